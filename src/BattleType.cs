@@ -1,0 +1,5 @@
+public enum BattleType
+{
+    Battle = 0,
+    RaidBattle = 1,
+}

@@ -1,0 +1,5 @@
+public enum ClubHelpType
+{
+    Help = 1,
+    Hint = 2
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ClubSetting {
+    public static __Datatable.ClubSettingEx Inst{
+		get{
+			return __Datatable.ClubSettingEx.Inst; 
+		}
+	}
+}

@@ -1,0 +1,4 @@
+public class ConstValue
+{
+    public const int TutorialStoryID = 1000;
+}

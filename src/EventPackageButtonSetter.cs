@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class EventPackageButtonSetter : MonoBehaviour
+{
+	[SerializeField]
+	private UIImageLabel leftTimeLabel;
+
+	private List<LSHandler.EventPackageSchedule> _packagelist;
+
+	private float androidX = 477f;
+
+	private float androidY = 299f;
+
+	private float iosX = 572f;
+
+	private float iosY = 299f;
+
+	public void SetEventPackageButton()
+	{
+		bool flag = CheckIsEventPackage();
+		if (flag)
+		{
+			base.gameObject.SetActive(value: true);
+			SetTimer();
+			SetPosition();
+		}
+		else
+		{
+			base.gameObject.SetActive(value: false);
+		}
+	}
+
+	private void SetPosition()
+	{
+		Vector3 localPosition = base.transform.localPosition;
+		localPosition.x = androidX;
+		localPosition.y = androidY;
+		localPosition.z = base.transform.localPosition.z;
+		base.transform.localPosition = localPosition;
+	}
+
+	private bool CheckIsEventPackage()
+	{
+		_packagelist = LSHandler.Inst.GetCurrentEventPackageSchedules();
+		if (_packagelist.Count < 1)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	private void SetTimer()
+	{
+		if (_packagelist.Count < 1)
+		{
+			return;
+		}
+		CancelInvoke("UpdateLeftTimeLabel");
+		InvokeRepeating("UpdateLeftTimeLabel", 0f, 1f);
+	}
+
+	private void UpdateLeftTimeLabel()
+	{
+		long num = (long)Mathf.Max(0f, _packagelist[0].finish - LSHandler.Inst.serverTime);
+		num /= 1000;
+		long num2 = num / 3600;
+		long num3 = num % 3600 / 60;
+		long num4 = num % 60;
+		if (num <= 0)
+		{
+			SetEndTime();
+		}
+		else
+		{
+			leftTimeLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat("{0:00}:{1:00}:{2:00}", num2, num3, num4);
+		}
+	}
+
+	private void SetEndTime()
+	{
+		CancelInvoke("UpdateLeftTimeLabel");
+		base.gameObject.SetActive(value: false);
+		leftTimeLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat("{0:00}:{1:00}:{2:00}", 0, 0, 0);
+	}
+}

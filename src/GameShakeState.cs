@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum GameShakeState
+{
+    FadingIn = 0,
+    FadingOut,
+    Sustained,
+    Inactive
+};

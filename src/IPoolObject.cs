@@ -1,0 +1,6 @@
+public interface IPoolObject
+{
+    void OnInitializePoolObject();
+
+    void OnReleasePoolObject();
+}

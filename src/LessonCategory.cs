@@ -1,0 +1,7 @@
+public enum LessonCategory
+{
+	MagicLesson = 2,
+	CraftLesson,
+	DayOfWeekLesson,
+	EventLesson
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using AL;
+
+public class Logger : AL.Logger
+{
+}

@@ -1,0 +1,7 @@
+public enum MainAlarmType
+{
+	EventAlarm,
+	ChargeAlarm,
+	GameAlaram,
+	HelpRequestAlarm
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ManageAlterSidianInfoControll : MonoBehaviour
+{
+    [SerializeField] SliderController m_CardCountSlider;
+    public void Init(PVPActor _actor)
+    {
+        m_CardCountSlider.SetData(_actor.iCount, _actor.CARD_MAX);
+    }
+}

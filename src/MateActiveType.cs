@@ -1,0 +1,7 @@
+public enum MateActiveType
+{
+	Random = 1,
+	ConRandom,
+	ConCertain,
+	ConOneCertain_AfterConRanDom
+}

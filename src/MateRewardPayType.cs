@@ -1,0 +1,6 @@
+public enum MateRewardPayType
+{
+	RandomCookie = 1,
+	CertainCookie,
+	Crystal
+}

@@ -1,0 +1,8 @@
+public enum MateSliceOnScene
+{
+	None,
+	FondForest,
+	MapSpots,
+	PlayLesson,
+	Feed
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MateThumbnail : MonoBehaviour
+{
+    [SerializeField]
+    private UIImageView ServantImage;
+
+    private int _ServantID;
+}

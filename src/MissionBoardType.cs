@@ -1,0 +1,5 @@
+public enum MissionBoardType
+{
+	Normal = 1,
+	Event
+}

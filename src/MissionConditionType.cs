@@ -1,0 +1,5 @@
+public enum MissionConditionType
+{
+	Level = 1,
+	HasItem
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class OperatorThumnail : MonoBehaviour
+{
+	void Start ()
+    {
+	
+	}
+	
+	void Update ()
+    {
+	
+	}
+}

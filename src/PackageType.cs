@@ -1,0 +1,7 @@
+public enum PackageType
+{
+	none,
+	LevelUp,
+	Limited,
+	Special
+}

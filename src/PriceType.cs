@@ -1,0 +1,6 @@
+public enum PriceType
+{
+	Won,
+	Dollar,
+	Yen
+}

@@ -1,0 +1,9 @@
+public enum ServantAttributeType
+{
+	None,
+	Frozen,
+	Flame,
+	Electric,
+	Darkness,
+	Holy
+}

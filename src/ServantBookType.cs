@@ -1,0 +1,7 @@
+public enum ServantBookType
+{
+	None,
+	MakeUp0,
+	MakeUp1,
+	MakeUp2
+}

@@ -1,0 +1,6 @@
+public enum ServantImageType
+{
+	Thumb,
+	Battle,
+	Card
+}

@@ -1,0 +1,5 @@
+public enum ServantMultipleType
+{
+	ATK = 1,
+	HP
+}

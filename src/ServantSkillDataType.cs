@@ -1,0 +1,6 @@
+public enum ServantSkillDataType
+{
+	SkillName,
+	SkillDescription,
+	SkillCastScript
+}

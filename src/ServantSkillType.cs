@@ -1,0 +1,8 @@
+public enum ServantSkillType
+{
+	None,
+	AttackUP,
+	Heal,
+	ReduceDamage,
+	ChangeAttribute
+}

@@ -1,0 +1,8 @@
+public enum ServantType
+{
+	Servant = 1,
+	Monster,
+	EXPJoker,
+	FusionJoker4,
+	FusionLesser
+}

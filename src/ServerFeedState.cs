@@ -1,0 +1,7 @@
+public enum ServerFeedState
+{
+	Before = 1,
+	After,
+	Ing,
+	End
+}

@@ -1,0 +1,11 @@
+public enum SoundBGM
+{
+	INIT,
+	MAIN,
+	BATTLE_NORMAL,
+	BATTLE_BOSS,
+	BATTLE_EVENT,
+	LESSON,
+	PVP_BATTLE,
+	PVP_HOME
+}

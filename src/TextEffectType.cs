@@ -1,0 +1,14 @@
+public enum TextEffectType
+{
+	LevelUp,
+	ExplorationComplete,
+	SkillUp,
+	LessonComplete,
+	Success,
+	None,
+	ClubOpen,
+	MissionComplete,
+	Good,
+	Great,
+	Perfect
+}

@@ -1,0 +1,6 @@
+public enum UIBaseLineAlignment
+{
+	Bottom,
+	Center,
+	Top
+}

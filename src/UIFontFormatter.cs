@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIFontFormatter : MonoBehaviour {
+
+	public Font font;
+	public float fontSize;
+}

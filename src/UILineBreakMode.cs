@@ -1,0 +1,5 @@
+public enum UILineBreakMode
+{
+	WithWordBreak,
+	WithoutWordBreak
+}

@@ -1,0 +1,30 @@
+/*
+ * Loads an item's thumbnail texture named in the item table and wraps its 128 by 128 region at the
+ * origin in a sprite for the image.
+ */
+using UnityEngine;
+
+public class UItemThumnail : MonoBehaviour {
+	
+	[SerializeField] public UnityEngine.UI.Image itemImage;
+
+	private Rect m_SliceRect = new Rect(0, 0, 128, 128);
+	
+	private void Start () {
+		SetThumnail(1000001);
+	}
+
+	private void Update () {
+	
+	}
+	
+	public void SetThumnail(int itemid)
+	{
+		ResourceManager.Inst.LoadTexture( Datatable.Inst.dtItem[itemid].ThumbImage, (Texture tex) => {
+			
+			// The loaded texture is cast to Texture2D and the sprite's pivot is centred.
+			itemImage.sprite = Sprite.Create( (Texture2D) tex, m_SliceRect, new Vector2( 0.5f, 0.5f));
+		});
+	}
+
+}
