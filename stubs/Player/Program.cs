@@ -1,0 +1,46 @@
+// The start: does the Unity player's part and no more. It points the client's settings at this
+// machine, creates the first scene's objects (the GameManager object with its manager prefabs,
+// then the first scene, CI) and runs frames, printing the Debug log.
+//   --frames N     run N frames, then exit 0 (default 900)
+//   --scene NAME   after start-up (Home reached), load NAME through the project's SceneManager
+//   --dump         at the end, print the active objects' hierarchy with each component's text
+//   --data DIR     the persistent data folder (default: data/ beside the program)
+using System;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		int frames = 900;
+		string scene = null;
+		bool dump = false;
+		for (int i = 0; i < args.Length; i++)
+		{
+			switch (args[i])
+			{
+				case "--frames": frames = int.Parse(args[++i]); break;
+				case "--scene": scene = args[++i]; break;
+				case "--dump": dump = true; break;
+				case "--data": Application.persistentDataPath = args[++i]; break;
+				default:
+					Console.Error.WriteLine("unknown option " + args[i]);
+					return 2;
+			}
+		}
+		Player.Start();
+		bool sceneAsked = false;
+		for (int i = 0; i < frames; i++)
+		{
+			Engine.Step();
+			if (scene != null && !sceneAsked && Player.CurrentSceneName() == "Home")
+			{
+				sceneAsked = true;
+				Player.LoadScene(scene);
+			}
+		}
+		if (dump) Console.Write(Engine.Dump());
+		Console.WriteLine("frames run: " + frames + ", scene: " + Player.CurrentSceneName());
+		return 0;
+	}
+}
