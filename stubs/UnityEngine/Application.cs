@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-	public static class Application
+	public static partial class Application
 	{
 		static string _persistent;
 
@@ -48,17 +48,17 @@ namespace UnityEngine
 
 	public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34, Thai = 36, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
 
-	public static class SleepTimeout
+	public static partial class SleepTimeout
 	{
 		public const int NeverSleep = -1;
 	}
 
-	public struct Resolution
+	public partial struct Resolution
 	{
 		public int width, height, refreshRate;
 	}
 
-	public static class Screen
+	public static partial class Screen
 	{
 		public static int width { get; set; } = 640;
 		public static int height { get; set; } = 1136;
@@ -70,7 +70,7 @@ namespace UnityEngine
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public struct Touch
+	public partial struct Touch
 	{
 		public int fingerId;
 		public Vector2 position;
@@ -79,7 +79,7 @@ namespace UnityEngine
 
 	public enum KeyCode { None = 0, Escape = 27 }
 
-	public static class Input
+	public static partial class Input
 	{
 		public static int touchCount { get { return 0; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }

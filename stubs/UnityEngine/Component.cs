@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Component : Object
+	public partial class Component : Object
 	{
 		internal GameObject _gameObject;
 		internal bool _awoken;
@@ -43,7 +43,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component
+	public partial class Behaviour : Component
 	{
 		internal bool _enabled = true;
 
@@ -62,7 +62,7 @@ namespace UnityEngine
 		public bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
 	}
 
-	public class MonoBehaviour : Behaviour
+	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool _started;
 		internal readonly List<Coroutine> _coroutines = new List<Coroutine>();

@@ -5,19 +5,19 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction { }
+	public partial class YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed partial class WaitForSeconds : YieldInstruction
 	{
 		internal readonly float _seconds;
 		public WaitForSeconds(float seconds) { _seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
+	public abstract partial class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current { get { return null; } }
@@ -25,21 +25,21 @@ namespace UnityEngine
 		public virtual void Reset() { }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
+	public sealed partial class WaitUntil : CustomYieldInstruction
 	{
 		readonly Func<bool> _predicate;
 		public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
 		public override bool keepWaiting { get { return !_predicate(); } }
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
+	public sealed partial class WaitWhile : CustomYieldInstruction
 	{
 		readonly Func<bool> _predicate;
 		public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
 		public override bool keepWaiting { get { return _predicate(); } }
 	}
 
-	public class AsyncOperation : YieldInstruction
+	public partial class AsyncOperation : YieldInstruction
 	{
 		internal bool _isDone;
 		public bool isDone { get { return _isDone; } }
@@ -48,7 +48,7 @@ namespace UnityEngine
 		public int priority { get; set; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed partial class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour _owner;
 		internal readonly string _methodName;

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public static class Debug
+	public static partial class Debug
 	{
 		/// <summary>Called with each line logged (type, text).</summary>
 		public static event Action<LogType, string> Logged;

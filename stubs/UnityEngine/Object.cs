@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public class Object
+	public partial class Object
 	{
 		static int _nextId;
 		readonly int _id = ++_nextId;

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class TextAsset : Object
+	public partial class TextAsset : Object
 	{
 		readonly byte[] _bytes;
 
@@ -20,14 +20,14 @@ namespace UnityEngine
 		public byte[] bytes { get { return _bytes; } }
 	}
 
-	public class ScriptableObject : Object
+	public partial class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 
 		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
 	}
 
-	public static class Resources
+	public static partial class Resources
 	{
 		static readonly string[] TextExtensions = { ".json", ".txt", ".bytes", ".xml", ".csv" };
 		static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
@@ -92,6 +92,13 @@ namespace UnityEngine
 				if (t != null) return t;
 			}
 			return null;
+		}
+
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object
+		{
+			var list = new List<T>();
+			foreach (GameObject go in Engine.AllObjects()) list.AddRange(go.GetComponents<T>());
+			return list.ToArray();
 		}
 
 		public static void UnloadAsset(Object assetToUnload) { }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Time: game time that the loop advances by a fixed step per frame.
 namespace UnityEngine
 {
-	public static class Time
+	public static partial class Time
 	{
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }

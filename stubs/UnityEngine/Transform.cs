@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public partial class Transform : Component, IEnumerable
 	{
 		internal Transform _parent;
 		internal readonly List<Transform> _children = new List<Transform>();
@@ -67,6 +67,20 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation) { position += rotation * translation; }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 f = (worldPosition - position).normalized;
+			if (f == Vector3.zero) return;
+			Vector3 r = Vector3.Cross(worldUp, f).normalized, u = Vector3.Cross(f, r);
+			float t = r.x + u.y + f.z;
+			Quaternion q;
+			if (t > 0f) { float s = Mathf.Sqrt(t + 1f) * 2f; q = new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, 0.25f * s); }
+			else if (r.x > u.y && r.x > f.z) { float s = Mathf.Sqrt(1f + r.x - u.y - f.z) * 2f; q = new Quaternion(0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s); }
+			else if (u.y > f.z) { float s = Mathf.Sqrt(1f + u.y - r.x - f.z) * 2f; q = new Quaternion((u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s); }
+			else { float s = Mathf.Sqrt(1f + f.z - r.x - u.y) * 2f; q = new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, 0.25f * s, (r.y - u.x) / s); }
+			rotation = q;
+		}
+
 		public void Rotate(Vector3 eulers) { _localRotation = _localRotation * Quaternion.Euler(eulers); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
@@ -166,12 +180,23 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 	}
 
-	public class RectTransform : Transform
+	public partial class RectTransform : Transform
 	{
 		public Vector2 anchoredPosition
 		{
 			get { return new Vector2(localPosition.x, localPosition.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+		}
+
+		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
+
+		public void GetWorldCorners(Vector3[] fourCornersArray)
+		{
+			Rect r = rect;
+			fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
+			fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
+			fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
+			fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
 		}
 
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);

@@ -4,13 +4,13 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single, Additive }
 
-	public struct Scene
+	public partial struct Scene
 	{
 		public string name { get; internal set; }
 		public bool isLoaded { get { return name != null && Engine._scenes.Contains(name); } }
 	}
 
-	public static class SceneManager
+	public static partial class SceneManager
 	{
 		public static Scene GetActiveScene()
 		{

@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine.Events: listeners are called in order when the event is invoked.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public partial class UnityEvent
+	{
+		readonly List<UnityAction> _listeners = new List<UnityAction>();
+
+		public void AddListener(UnityAction call) { _listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
+		public void RemoveAllListeners() { _listeners.Clear(); }
+		public void Invoke() { foreach (UnityAction a in _listeners.ToArray()) a(); }
+	}
+
+	public partial class UnityEvent<T0>
+	{
+		readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+		public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
+		public void RemoveAllListeners() { _listeners.Clear(); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in _listeners.ToArray()) a(arg0); }
+	}
+}

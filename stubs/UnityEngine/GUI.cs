@@ -1,0 +1,33 @@
+// Stand-in for Unity's immediate-mode GUI: nothing is drawn.
+namespace UnityEngine
+{
+	public partial class GUIStyleState
+	{
+		public Texture2D background { get; set; }
+		public Color textColor { get; set; }
+	}
+
+	public partial class GUIStyle
+	{
+		public GUIStyleState normal { get; set; } = new GUIStyleState();
+		public int fontSize { get; set; }
+	}
+
+	public partial class RectOffset
+	{
+		public int left, right, top, bottom;
+
+		public RectOffset() { }
+		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+
+		public int horizontal { get { return left + right; } }
+		public int vertical { get { return top + bottom; } }
+	}
+
+	public static partial class GUI
+	{
+		public static void Box(Rect position, string text, GUIStyle style) { }
+		public static bool Button(Rect position, string text) { return false; }
+		public static void Label(Rect position, string text) { }
+	}
+}
