@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using __Datatable;
+using static __Datatable;
 using LitJson;
 
 public class AlbumCell : MonoBehaviour

@@ -1,8 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using _Datatable;
-using __Datatable;
+using static _Datatable;
+using static __Datatable;
 
 
 public class AlbumDetailDetailInfo : MonoBehaviour

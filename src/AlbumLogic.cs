@@ -1,10 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
-using TheBlackMarch.JsonLisp;
 using System;
-using _Datatable;
-using __Datatable;
+using static _Datatable;
+using static __Datatable;
 
 
 public class AlbumLogic : LSSceneLogic
@@ -16,7 +15,7 @@ public class AlbumLogic : LSSceneLogic
 	[SerializeField] private FilterAndSorterPopup filterAndSorterPopup;
 	[SerializeField] private GuageController gauge;
 
-	private List<ServantType> servantDataList = new List<ServantType>();
+	private List<_Datatable.ServantType> servantDataList = new List<_Datatable.ServantType>();
 	private List<AlbumData> albumDataList = new List<AlbumData>();
 	private Dictionary<int, TitleData> dtTitleData = new Dictionary<int, TitleData>();
 
@@ -155,7 +154,7 @@ public class AlbumLogic : LSSceneLogic
 	{
 		this.servantDataList.Clear();
 
-		foreach (KeyValuePair<int, ServantType> pair in Datatable.Inst.dtServantType)
+		foreach (KeyValuePair<int, _Datatable.ServantType> pair in Datatable.Inst.dtServantType)
 		{
 			if (pair.Value.AlbumNum < 0)
 			{
@@ -230,7 +229,7 @@ public class AlbumLogic : LSSceneLogic
 		int maxValue = 0;
 		int currentValue = 0;
 
-		foreach (ServantType servantType in this.servantDataList)
+		foreach (_Datatable.ServantType servantType in this.servantDataList)
 		{
 			if (servantType.AlbumNum > 0)
 			{

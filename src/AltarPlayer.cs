@@ -1,4 +1,3 @@
-using P31RestKit;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Collections;
@@ -198,7 +197,7 @@ public class AltarPlayer : MonoBehaviour
             MakeGreatEffect();
             yield return 0;
 
-            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_GREAT, isPlayTrigger:true);
+            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_GREAT);
             _greatEffect.Play();
 
             while (_greatEffect.isPlaying)
@@ -211,7 +210,7 @@ public class AltarPlayer : MonoBehaviour
         yield return 0;
         _callBackEffect.Play(null, delegate
         {
-            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE, isPlayTrigger:true);
+            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE);
         });
         
         while (_callBackEffect.isPlaying)
@@ -235,17 +234,17 @@ public class AltarPlayer : MonoBehaviour
         if (_currentAltarEnergy < GameSetting.Inst.AltarFull2)
         {
             _chargeAnimation.Play(Charge100PerAnimationClipName);
-            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE_100, isPlayTrigger:true);
+            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE_100);
         }
         else if (_currentAltarEnergy < GameSetting.Inst.AltarFull3)
         {
             _chargeAnimation.Play(Charge200PerAnimationClipName);
-            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE_200, isPlayTrigger:true);
+            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE_200);
         }
         else
         {
             _chargeAnimation.Play(Charge300PerAnimationClipName);
-            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE_300, isPlayTrigger:true);
+            SoundManager.Inst.PlayEffect(SoundEffect.N_ALTAR_CHARGE_300);
         }
     }
     

@@ -116,7 +116,7 @@ public class AltarSceneLogic : LSSceneLogic
             }
             else
             {
-                Mate.Inst.LoadMate(38, hideInterval:0, callback:delegate
+                Mate.Inst.LoadMate(38, endDelegate:delegate
                 {
                     int currentAltarEnergy = 0;
                     currentAltarEnergy = LSHandler.Inst.user.iAltarEnergy;
@@ -217,11 +217,11 @@ public class AltarSceneLogic : LSSceneLogic
         for (int i = 0; i < rewards.Count; i++)
         {
             LSHandler.Reward reward = rewards[i];
-            if (LSHandler.isCorrectReward(reward, rewardType: "Servant"))
+            if (LSHandler.isCorrectReward(reward, type: "Servant"))
             {
                 idList.Add(long.Parse(reward.values[0]));
             }
-            else if (LSHandler.isCorrectReward(reward, rewardType: "Item", kind:new int[] {0, 1}))
+            else if (LSHandler.isCorrectReward(reward, type: "Item", values:new int[] {0, 1}))
             {
                 rewardItem = reward;
             }
@@ -252,7 +252,7 @@ public class AltarSceneLogic : LSSceneLogic
         }
 
         LSUIHandler.Inst.altar.idSummonStoneItem = 0;
-        SceneManager.Inst.BackSceneAsync(useTransition: true);
+        SceneManager.Inst.BackSceneAsync();
     }
     
     private void TouchEnergyButton(UIButton button)
@@ -344,7 +344,7 @@ public class AltarSceneLogic : LSSceneLogic
                 if (result == null)
                 {
             var reward = LSHandler.Inst.rewards[0];
-            if (LSHandler.isCorrectReward(reward, rewardType: "Servant", kind:new int[] {0}))
+            if (LSHandler.isCorrectReward(reward, type: "Servant", values:new int[] {0}))
             {
                 LSUIHandler.Inst.altar.idSummonStoneItem = 0;
                 PlayServantCardShop(LSHandler.Inst.rewards);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using _Datatable;
+using static _Datatable;
 
 /// <summary>
 /// Alter Sidian Manage UI Script

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using P31RestKit;
 using System.Collections.Generic;
 
 public class AlterSidianClassLogic : LSSceneLogic
@@ -173,6 +172,6 @@ public class AlterSidianClassLogic : LSSceneLogic
 
     public void TouchBackButton()
     {
-        SceneManager.Inst.BackSceneAsync(useTransition: true);
+        SceneManager.Inst.BackSceneAsync();
     }
 }

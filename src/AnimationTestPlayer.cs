@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Assets.Scripts.Manager;
 
 public class AnimationTestPlayer : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using _Datatable;
+using static _Datatable;
 using System.Linq;
 
 public class AtelierSceneLogic : LSSceneLogic {
@@ -340,7 +340,7 @@ public class AtelierSceneLogic : LSSceneLogic {
         SceneManager.Inst.LoadSceneAsync("Purify");
     }
 	void TouchBackButton() {
-		SceneManager.Inst.BackSceneAsync(sceneNumType: 1);
+		SceneManager.Inst.BackSceneAsync(1);
 	}
     #endregion
 

@@ -76,7 +76,7 @@ public class BattleAnimationTestPlayer : AnimationTestPlayer
     private LSHandler.FeedBattle MakeFeedBattle()
     {
         LSHandler.FeedBattle feedBattle = new LSHandler.FeedBattle();
-        feedBattle.iState = 2;
+        ((LSHandler._Feed)feedBattle).iState = 2;
 
         switch (enemyType)
         {

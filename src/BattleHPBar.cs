@@ -1,4 +1,5 @@
 using UnityEngine;
+using STExtensions;
 
 /// <summary>
 /// HP 게이지 바 .

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using STExtensions;
 
 
 public class BattleLobbyLogic : LSSceneLogicSingle<BattleLobbyLogic>
@@ -290,7 +291,7 @@ public class BattleLobbyLogic : LSSceneLogicSingle<BattleLobbyLogic>
 				dayRewardWarnCheck = DatatableManager.GetUIText(UIText.ALTERSIDIAN_CLASS_FULL_WARN_BATTLE_REWARD);
 			}
 
-			if (dayRewardWarnCheck.IsNullOrEmpty() == false)
+			if (dayRewardWarnCheck.IsEmpty() == false)
 			{
 				PVPConfirmWindow.Show_OK_CANCEL(dayRewardWarnCheck,
 					()=>
@@ -346,7 +347,7 @@ public class BattleLobbyLogic : LSSceneLogicSingle<BattleLobbyLogic>
 			string txt = SUtil.Format(DatatableManager.GetUIText(UIText.PVP_INCLUDE_NO_AP_SIDIAN_TEXT));
 			string okbox = DatatableManager.GetUIText(UIText.ALERT_OK);
 
-			PVPConfirmWindow.Show(txt, okbox);
+			PVPConfirmWindow.Show(txt, okbox, null);
 
 			_CancelCB();
 

@@ -246,7 +246,7 @@ public class BattleLogic : LSSceneLogic
 
     private void MakeRewardData()
     {
-        for (int i = 0; i < LSUIHandler.Inst.battleData.rewards.Length; ++i)
+        for (int i = 0; i < LSUIHandler.Inst.battleData.rewards.Count; ++i)
         {
             LSHandler.Reward reward = LSUIHandler.Inst.battleData.rewards[i];
             if (LSHandler.isCorrectReward(reward, "feed", "Servant", new int[] { 0 }))

@@ -129,30 +129,30 @@ public class BattleManager : MonoBehaviour
     private static readonly Dictionary<int, string>                     EnemyTypeImageName = DictionaryExtensions.Create
         <int, string>
         (
-            (int)EnemyType_Old.NORMAL,          "enemytype_irregular",
-            (int)EnemyType_Old.BOSS,            "enemytype_boss",
-            (int)EnemyType_Old.EXEPTION,        "enemytype_exceptional",
-            (int)EnemyType_Old.INTRUDER,        "enemytype_intruder",
-            (int)EnemyType_Old.RAND_BOSS,       "enemytype_raidBoss"
+            (int)EnemyType.Irregular,          "enemytype_irregular",
+            (int)EnemyType.Boss,            "enemytype_boss",
+            (int)EnemyType.Exceptional,        "enemytype_exceptional",
+            (int)EnemyType.Intruder,        "enemytype_intruder",
+            (int)EnemyType.RaidBoss,       "enemytype_raidBoss"
         );
 
     private static readonly Dictionary<int, string>                     EnemyAttributeImageName                 = DictionaryExtensions.Create
         <int, string>
         (
-            (int)AttributeType.None,            "attribute_0",
-            (int)AttributeType.Forzen,          "attribute_1",
-            (int)AttributeType.Flame,           "attribute_2",
-            (int)AttributeType.Eletric,         "attribute_3",
-            (int)AttributeType.Darkness,        "attribute_4",
-            (int)AttributeType.Holly,           "attribute_5"
+            (int)ServantAttributeType.None,            "attribute_0",
+            (int)ServantAttributeType.Frozen,          "attribute_1",
+            (int)ServantAttributeType.Flame,           "attribute_2",
+            (int)ServantAttributeType.Electric,         "attribute_3",
+            (int)ServantAttributeType.Darkness,        "attribute_4",
+            (int)ServantAttributeType.Holy,           "attribute_5"
         );
         
     private static readonly Dictionary<int, string>                     ServantSkillTypeImageName               = DictionaryExtensions.Create
         <int, string>
         (
-            (int)ServantSkillTypeDisplay.AttackUp,      "skilltype_attackup",
-            (int)ServantSkillTypeDisplay.Healing,       "skilltype_healing",
-            (int)ServantSkillTypeDisplay.DamageDown,    "skilltype_damagedown"
+            (int)ServantSkillType.AttackUP,      "skilltype_attackup",
+            (int)ServantSkillType.Heal,       "skilltype_healing",
+            (int)ServantSkillType.ReduceDamage,    "skilltype_damagedown"
         );
 
     private static readonly string[]                                    IdleAnimationData                       = new string[] { ClipName[ClipType.Idle] };
@@ -537,10 +537,10 @@ public class BattleManager : MonoBehaviour
             {
                 switch (_battleData.servantSkillDisaplyType)
                 {
-                case  (int)ServantSkillTypeDisplay.Healing:
+                case  (int)ServantSkillType.Heal:
                     _battleAnimationPlayer.Play(MakeBattleAnimationData(Skill_Heal_UserAttackAnimationData));
                     break;
-                case (int)ServantSkillTypeDisplay.DamageDown:
+                case (int)ServantSkillType.ReduceDamage:
                     _battleAnimationPlayer.Play(MakeBattleAnimationData(Skill_Reduce_UserAttackAnimationData));
                     break;
                 default:
@@ -988,15 +988,15 @@ public class BattleManager : MonoBehaviour
 
         switch (type)
         {
-        case (int)ServantSkillTypeDisplay.AttackUp:
+        case (int)ServantSkillType.AttackUP:
             _servantSkill.attackUpParticle.SetActive(false);
             _servantSkill.attackUpParticle.SetActive(true);
             break;
-        case (int)ServantSkillTypeDisplay.Healing:
+        case (int)ServantSkillType.Heal:
             _servantSkill.healParticle.SetActive(false);
             _servantSkill.healParticle.SetActive(true);
             break;
-        case (int)ServantSkillTypeDisplay.DamageDown:
+        case (int)ServantSkillType.ReduceDamage:
             _servantSkill.reduceDamageParticle.SetActive(false);
             _servantSkill.reduceDamageParticle.SetActive(true);
             break;
@@ -1047,16 +1047,16 @@ public class BattleManager : MonoBehaviour
     {
         switch (enemyType)
         {
-        case (int)EnemyType_Old.NORMAL:
+        case (int)EnemyType.Irregular:
             PlaySoundEffect(SoundEffect.BATTLE_INTRO_ENEMY_TYPE_IRREGULAR);
             break;
-        case (int)EnemyType_Old.BOSS:
+        case (int)EnemyType.Boss:
             PlaySoundEffect(SoundEffect.BATTLE_INTRO_ENEMY_TYPE_BOSS);
             break;
-        case (int)EnemyType_Old.EXEPTION:
+        case (int)EnemyType.Exceptional:
             PlaySoundEffect(SoundEffect.BATTLE_INTRO_ENEMY_TYPE_EXCEPTIONAL);
             break;
-        case (int)EnemyType_Old.INTRUDER:
+        case (int)EnemyType.Intruder:
             PlaySoundEffect(SoundEffect.BATTLE_INTRO_ENEMY_TYPE_INTRUDER);
             break;
         }
@@ -1210,9 +1210,9 @@ public class BattleManager : MonoBehaviour
         public int                              servant1Damage                  { get { return _currentServant1Damage; } }
         public int                              servant2Damage                  { get { return _currentServant2Damage; } }
         public int                              servant3Damage                  { get { return _currentServant3Damage; } }
-        public int                              servant1AttackUpDamage          { get { return servantSkillIndex == 0 && servantSkillDisaplyType == (int)ServantSkillTypeDisplay.AttackUp ? servantSkillValue : 0; } }
-        public int                              servant2AttackUpDamage          { get { return servantSkillIndex == 1 && servantSkillDisaplyType == (int)ServantSkillTypeDisplay.AttackUp ? servantSkillValue : 0; } }
-        public int                              servant3AttackUpDamage          { get { return servantSkillIndex == 2 && servantSkillDisaplyType == (int)ServantSkillTypeDisplay.AttackUp ? servantSkillValue : 0; } }
+        public int                              servant1AttackUpDamage          { get { return servantSkillIndex == 0 && servantSkillDisaplyType == (int)ServantSkillType.AttackUP ? servantSkillValue : 0; } }
+        public int                              servant2AttackUpDamage          { get { return servantSkillIndex == 1 && servantSkillDisaplyType == (int)ServantSkillType.AttackUP ? servantSkillValue : 0; } }
+        public int                              servant3AttackUpDamage          { get { return servantSkillIndex == 2 && servantSkillDisaplyType == (int)ServantSkillType.AttackUP ? servantSkillValue : 0; } }
         public int                              servantSumDamage                { get { return Mathf.Abs(currentTurn.enhp); } }
 
         public bool                             isServantSkill                  { get { return _currentServantSkillIndex != -1; } }
@@ -1270,9 +1270,9 @@ public class BattleManager : MonoBehaviour
                 }
                 switch (servantSkillDisaplyType)
                 {
-                case (int)ServantSkillTypeDisplay.AttackUp:
+                case (int)ServantSkillType.AttackUP:
                     return currentTurn.atks[servantSkillIndex].skl;
-                case (int)ServantSkillTypeDisplay.Healing:
+                case (int)ServantSkillType.Heal:
                     return currentTurn.atks[servantSkillIndex].hp;
                 default:
                     return 0;
@@ -1583,15 +1583,15 @@ public class BattleManager : MonoBehaviour
         {
             switch(type)
             {
-            case (int)EnemyType_Old.NORMAL:
+            case (int)EnemyType.Irregular:
                 return irregular;
-            case (int)EnemyType_Old.BOSS:
+            case (int)EnemyType.Boss:
                 return boss;
-            case (int)EnemyType_Old.EXEPTION:
+            case (int)EnemyType.Exceptional:
                 return exceptional;
-            case (int)EnemyType_Old.INTRUDER:
+            case (int)EnemyType.Intruder:
                 return intruder;
-            case (int)EnemyType_Old.RAND_BOSS:
+            case (int)EnemyType.RaidBoss:
                 return raidBoss;
             default:
                 return irregular;
@@ -1629,17 +1629,17 @@ public class BattleManager : MonoBehaviour
         {
             switch(attribute)
             {
-            case (int)AttributeType.None:
+            case (int)ServantAttributeType.None:
                 return attributeNone;
-            case (int)AttributeType.Forzen:
+            case (int)ServantAttributeType.Frozen:
                 return attributeFrozen;
-            case (int)AttributeType.Flame:
+            case (int)ServantAttributeType.Flame:
                 return attributeFlame;
-            case (int)AttributeType.Eletric:
+            case (int)ServantAttributeType.Electric:
                 return attributeElectric;
-            case (int)AttributeType.Darkness:
+            case (int)ServantAttributeType.Darkness:
                 return attributeDarkness;
-            case (int)AttributeType.Holly:
+            case (int)ServantAttributeType.Holy:
                 return attributeHoly;
             default:
                 return attributeNone;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using STExtensions;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -794,7 +795,7 @@ public class BattlePVPLogic : LSSceneLogicSingle<BattlePVPLogic>
 	void VfxPreLoad(string _name)
 	{
 		const int _buildCount = 8;
-		if(!_name.IsNullOrEmpty() && !m_PreLoadEffects.ContainsKey(_name))
+		if(!_name.IsEmpty() && !m_PreLoadEffects.ContainsKey(_name))
 		{
 			var _original = Resources.Load<Object>(_name);
 			if (_original != null)
@@ -1095,7 +1096,7 @@ public class BattlePVPLogic : LSSceneLogicSingle<BattlePVPLogic>
 
 		yield return InvokeSkill(owner, targets, skill, cam, null);
 
-		cam.Restore(0.25f);
+		cam.Restore(0.25f, LeanTweenType.easeOutExpo);
 		yield return owner.MoveBack(0.3f);
 	}
 

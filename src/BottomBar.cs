@@ -199,7 +199,7 @@ public class BottomBar : MonoBehaviour
         mpGauge.currentValue = apGauge.currentValue = 0.0f;
     }
 
-    public void ShowAnimation(bool isAnimation, float time = 0.3f)
+    public void ShowAnimation(bool isAnimation = true, float time = 0.3f)
     {
         if (_isShow == true)
         {
@@ -228,7 +228,7 @@ public class BottomBar : MonoBehaviour
         _isShowComplete = true;
     }
 
-    public void HideAnimation(bool isAnimation, float time = 0.3f)
+    public void HideAnimation(bool isAnimation = true, float time = 0.3f)
     {
         if (_isShow == false)
         {

@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using AL;
-using Data;
 
 [ExecuteInEditMode]
 public class BuiltInStringTable : NormalSingleton<BuiltInStringTable>

@@ -14,7 +14,7 @@ public class ChangeClassInfoControll : MonoBehaviour
     PVPClass m_SelectClass;
     
 
-    public void Init(PVPActor _actor, PVPClass _selectClass)
+    public void Init(PVPActor _actor, PVPClass _selectClass = null)
     {
         m_actor = _actor;
         m_NameText.text = DatatableManager.GetUIText(UIText.ALTERSIDIAN_CLASS_TITLE);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LeanTweenExtensions;
 using System;
 
 public class ChangeSceneContentViewAnimationEffector : ChangeSceneAnimationEffector

@@ -17,10 +17,10 @@ public class ClipboardPopup : MonoBehaviour
 
     public void ShowCopyClipboardPopup(long uidServant)
     {
-        _codeLabel1.text = string.Format(DatatableManager.GetUIText(UIText.FACEBOOK_SNSPOPUP_POPUP_MESSAGE), DatatableManager.GetUIText(UIText.MY_RARITY_0 + Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Card_Rarity), Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Name);
+        _codeLabel1.text = string.Format(DatatableManager.GetUIText(UIText.FACEBOOK_SNSPOPUP_POPUP_MESSAGE), DatatableManager.GetUIText(UIText.SERVANT_RARITY_0 + Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Card_Rarity), Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Name);
         _codeLabel2.text = _codeStr = ALFacebookManager.Inst.GetCodeString(Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID);
 
-        _codeStr = string.Format(DatatableManager.GetUIText(UIText.TWITTER_BRAG_MESSAGE), DatatableManager.GetUIText(UIText.MY_RARITY_0 + Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Card_Rarity), Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Name, _codeStr);
+        _codeStr = string.Format(DatatableManager.GetUIText(UIText.TWITTER_BRAG_MESSAGE), DatatableManager.GetUIText(UIText.SERVANT_RARITY_0 + Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Card_Rarity), Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Name, _codeStr);
 
         AnimationEffect.PopupShowAnimation(_thisView);
     }

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityExtension;
-using P31RestKit;
 
 public class ClubBoardTableViewCell : UITableViewCell
 { 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UILib;
 
 using TMPro;
 using System;
@@ -223,7 +222,7 @@ public class ClubManagingLogic : LSSceneLogic
                     switch (ClubSetting.Inst.ClubMinPointSettingDay)
                     {
                         case 0:
-                            valueText = LSUIHandler.Inst.StringBuilderAppendFormat(tempText, DatatableManager.GetUIText(UIText.DAY_OF_WEEK_7));
+                            valueText = LSUIHandler.Inst.StringBuilderAppendFormat(tempText, DatatableManager.GetUIText(UIText.CLUB_MINPOINT_SETTING_POPUP_SUN));
                             break;
                         case 1://mon
                         case 2://tue
@@ -231,7 +230,7 @@ public class ClubManagingLogic : LSSceneLogic
                         case 4://thu
                         case 5://fri
                         case 6://sat
-                            valueText = LSUIHandler.Inst.StringBuilderAppendFormat(tempText, DatatableManager.GetUIText(UIText.DAY_OF_WEEK_1 + (ClubSetting.Inst.ClubMinPointSettingDay - 1)));//Ex) Mon
+                            valueText = LSUIHandler.Inst.StringBuilderAppendFormat(tempText, DatatableManager.GetUIText(UIText.CLUB_MINPOINT_SETTING_POPUP_MON + (ClubSetting.Inst.ClubMinPointSettingDay - 1)));//Ex) Mon
                             break;
                         default:
                             valueText = string.Empty;

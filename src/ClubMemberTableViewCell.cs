@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityExtension;
-using P31RestKit;
 
 public class ClubMemberTableViewCell : UITableViewCell
 { 

@@ -211,7 +211,7 @@ public class ClubRaidSummonLogic : LSSceneLogic {
                 raidSummonAnimation.gameObject.SetActive(true);
                 raidSummonAnimation.GetComponent<RaidSummonPlayer>().SetIdEnemy(LSHandler.Inst._raid.idEnemy);
                 raidSummonAnimation.GetComponent<RaidSummonPlayer>().SetHideDelegate(endSummon);
-                SoundManager.Inst.PlayEffect(SoundEffect.N_SUMMON_RAIDBOSS, hasClipInResources:true);
+                SoundManager.Inst.PlayEffect(SoundEffect.N_SUMMON_RAIDBOSS);
                 raidSummonAnimation.Play("Summon");
 
             } else {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using tk2dRuntime.TileMap;
 
 public class ClubRewardPopupView : MonoBehaviour {
     public delegate void EndOfItemPopupViewAnimationDelegateMethod();

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityExtension;
 
 public class ClubTableViewCell : UITableViewCell
 { 

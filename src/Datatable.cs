@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
-using AL = AppletLib;
 
 public class Datatable : __Datatable {
 	static Datatable _inst = new Datatable();

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using AL;
-using AL5.UI;
-using AL5.Utility;
-using AL.Analytics;
 using STExtensions;
-using __Datatable;
-using _Datatable;
+using static __Datatable;
+using static _Datatable;
 
 public class DatatableManager
 {
@@ -48,12 +45,12 @@ public class DatatableManager
 		switch(type)
 		{
 		case "Servant":
-			return LSHandler.MakeReward (type:null, kind:"ServantID", data:value);
+			return LSHandler.MakeReward (null, "ServantID", value);
 		case "Item":
 			string[] itemValuePair = value.Split(',');
-			return LSHandler.MakeReward(type:null, kind:type, data: itemValuePair);
+			return LSHandler.MakeReward(null, type, itemValuePair);
 		default:
-			return LSHandler.MakeReward(type:null, kind:type, data: value);
+			return LSHandler.MakeReward(null, type, value);
 		}
 	}
 
@@ -882,7 +879,7 @@ public class DatatableManager
 		return (int)ErrorInt(startLevel, endLevel, rarity);	
 	}
 
-	public static ServantArousal GetServantArousal(int idServant)
+	public static _Datatable.ServantArousal GetServantArousal(int idServant)
 	{
 		if(!Datatable.Inst.dtServant.ContainsKey(idServant))
 			return null;
@@ -2183,10 +2180,10 @@ public class DatatableManager
 
 	#region HomePopup
 
-	public static List<HomePopup> GetAvailableHomePopup(int days, int level)
+	public static List<_Datatable.HomePopup> GetAvailableHomePopup(int days, int level)
 	{
 		return Datatable.Inst.dtHomePopup.Values.ToList()
-		.FindAll((HomePopup oneHomePopup) => {
+		.FindAll((_Datatable.HomePopup oneHomePopup) => {
 			if(oneHomePopup.Level <= level)
 			{
 				if(oneHomePopup.Days <= 0 || oneHomePopup.Days == days)

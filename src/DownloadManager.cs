@@ -219,6 +219,41 @@ public class DownloadManager : MonoBehaviour
     }
 
     #endregion
+    #region Font
+    public void CheckFont(Action endOfCheckFont)
+    {
+        List<string> fontFileNameList = new List<string>();
+
+        foreach (string fileName in ResourceManager.Inst.resfiles.Keys)
+        {
+            string id = (string)ResourceManager.Inst.resfiles[fileName];
+
+            if (fileName.StartsWith(prefixFont) && !File.Exists(AL.PersistentStore.ObjDir + id))
+            {
+                fontFileNameList.Add(id);
+            }
+        }
+
+        if (fontFileNameList.Count == 0)
+        {
+            endOfCheckFont();
+            return;
+        }
+
+        int downloadCount = 0;
+
+        for (int i = 0; i < fontFileNameList.Count; i++)
+        {
+            AL.PersistentStore.Inst.DownloadObject(fontFileNameList[i], (data) =>
+            {
+                if (++downloadCount >= fontFileNameList.Count)
+                {
+                    endOfCheckFont();
+                }
+            }, false);
+        }
+    }
+    #endregion
     #region Download
     public void Check(Action downloadStartEvent, bool isReloadResourceData)
     {

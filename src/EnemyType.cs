@@ -1,6 +1,4 @@
 using UnityEngine;
-using DATA;
-using TABLE;
 
 public enum EnemyType
 {

@@ -945,7 +945,7 @@ public static class ExtendMethod
         return count;
     }
 
-    public static float ComputeShowTime(float curAlpha, float time)
+    public static float ComputeShowTime(this float curAlpha, float time)
     {
        // Lerp clamps its last argument to 0..1, so the show time scales with how transparent the
        // object still is. Example: curAlpha 0.25 with time 1 gives 0.75, and an opaque object gets
@@ -953,7 +953,7 @@ public static class ExtendMethod
        return Mathf.Lerp(0.0f , time, 1.0f - curAlpha );
     }
 
-    public static float ComputeHideTime(float curAlpha, float time)
+    public static float ComputeHideTime(this float curAlpha, float time)
     {
         // The reverse of ComputeShowTime: curAlpha 0.25 with time 1 gives 0.25 to fade out.
         return Mathf.Lerp(0.0f, time, curAlpha);

@@ -67,19 +67,19 @@ public class FeedSceneLogic : LSSceneLogic
 		LSUIHandler.Inst.feedData.addFeedDelegate = null;
 		LSUIHandler.Inst.feedData.removeFeedDelegate = null;
 		LSHandler.Inst.battles.OnUpdated -= new Action<long, LSHandler.Battle>(this.OnUpdatedBattle);
-		if (SceneManager.Inst.nextLoadDirection == SceneManager.Direction.BACK && SceneManager.Inst.nextSceneName == "ReadyForClubRaidBattle")
+		if (SceneManager.Inst.nextLoadDirection == SceneManager.LoadDirection.Back && SceneManager.Inst.nextSceneName == "ReadyForClubRaidBattle")
 		{
 			LSUIHandler.Inst.kindOfTeam = KindOfTeam.SQUAD;
 			SceneManager.Inst.LoadSceneAsync("Home");
 			return false;
 		}
-		if (SceneManager.Inst.nextLoadDirection == SceneManager.Direction.BACK && SceneManager.Inst.nextSceneName == "Servants")
+		if (SceneManager.Inst.nextLoadDirection == SceneManager.LoadDirection.Back && SceneManager.Inst.nextSceneName == "Servants")
 		{
 			LSUIHandler.Inst.kindOfTeam = KindOfTeam.SQUAD;
 			SceneManager.Inst.LoadSceneAsync("Home");
 			return false;
 		}
-		if (SceneManager.Inst.nextLoadDirection == SceneManager.Direction.BACK && SceneManager.Inst.nextSceneName == "CrystalCharge")
+		if (SceneManager.Inst.nextLoadDirection == SceneManager.LoadDirection.Back && SceneManager.Inst.nextSceneName == "CrystalCharge")
 		{
 			LSUIHandler.Inst.kindOfTeam = KindOfTeam.SQUAD;
 			SceneManager.Inst.LoadSceneAsync("Home");
@@ -157,16 +157,16 @@ public class FeedSceneLogic : LSSceneLogic
 			if (this._feedList [i].iStart <= LSHandler.Inst.serverTime) {
 				if (this._feedList [i].isExpired) {
 					try {
-						if (((LSHandler.FeedBattle)this._feedList [i]).enemyType == LSHandler.EnemyType.FRIEND) {
+						if (((LSHandler.FeedBattle)this._feedList [i]).enemyType == (int)EnemyType.Irregular) {
 							list.Add (this._feedList [i].uidFeed);
-						} else if (this._feedList [i].iState == LSHandler.FeedState.END) {				
+						} else if (this._feedList [i].iState == (int)ServerFeedState.End) {				
 							list.Add (this._feedList [i].uidFeed);
 						}
 					} catch {
 						try {
-							if (this._feedList [i].idFeed == LSHandler.FeedType.CUSTOM) {
+							if (this._feedList [i].idFeed == (int)ServerFeedType.Custom) {
 								LSHandler.FeedCustom feedCustom = (LSHandler.FeedCustom)this._feedList [i];
-								if (feedCustom.customType == LSHandler.CustomFeedType.POPUP) {
+								if (feedCustom.customType == (int)CustomFeedType.Popup) {
 									list.Add (this._feedList [i].uidFeed);
 								}
 							}
@@ -176,7 +176,7 @@ public class FeedSceneLogic : LSSceneLogic
 					}
 				} else
 				{
-					if (this._feedList[i].uidBattle != 0L && !LSHandler.Inst.battles.ContainsKey((long)this._feedList[i].uidBattle) && ((LSHandler.FeedBattle)this._feedList[i]).enemyType == LSHandler.EnemyType.ROYAL)
+					if (this._feedList[i].uidBattle != 0L && !LSHandler.Inst.battles.ContainsKey((long)this._feedList[i].uidBattle) && ((LSHandler.FeedBattle)this._feedList[i]).enemyType == (int)EnemyType.Exceptional)
 					{
 						if (this._feedList[i].sData.IndexOf("lesson") != -1 || this._feedList[i].sData.IndexOf("explore") != -1)
 						{
@@ -329,30 +329,30 @@ public class FeedSceneLogic : LSSceneLogic
 		LSHandler.Feed feed = this._showFeedList[index];
 		switch (feed.idFeed)
 		{
-		case LSHandler.FeedType.ITEM:
+		case (int)ServerFeedType.Item:
 			gameObject = tableView.GetCellObjectInReusedPool("UITableViewFeedItemCell");
 			break;
-		case LSHandler.FeedType.BATTLE:
+		case (int)ServerFeedType.Battle:
 			gameObject = tableView.GetCellObjectInReusedPool ("UITableViewFeedBattleCell");
 			break;
-		case LSHandler.FeedType.NOTICE_MAGICBALL:
+		case (int)ServerFeedType.Notice:
 			gameObject = tableView.GetCellObjectInReusedPool("UITableViewFeedNoticeCell");
 			break;
-		case LSHandler.FeedType.GOODS:
+		case (int)ServerFeedType.Goods:
 			gameObject = tableView.GetCellObjectInReusedPool("UITableViewFeedGoodsCell");
 			break;
-		case LSHandler.FeedType.CUSTOM:
+		case (int)ServerFeedType.Custom:
 		{
 			LSHandler.FeedCustom feedCustom = (LSHandler.FeedCustom)feed;
 			switch (feedCustom.customType)
 			{
-			case LSHandler.CustomFeedType.POPUP:
+			case (int)CustomFeedType.Popup:
 				gameObject = tableView.GetCellObjectInReusedPool("UITableViewFeedPopupCell");
 				break;
-			case LSHandler.CustomFeedType.VIDEOAD:
+			case (int)CustomFeedType.VideoAD:
 				gameObject = tableView.GetCellObjectInReusedPool("UITableViewFeedVideoADCell");
 				break;
-			case LSHandler.CustomFeedType.PRODUCT:
+			case (int)CustomFeedType.InAppProduct:
 				gameObject = tableView.GetCellObjectInReusedPool("UITableViewFeedGoodsCell");
 				break;
 			}
@@ -363,30 +363,30 @@ public class FeedSceneLogic : LSSceneLogic
 		{
 			switch (feed.idFeed)
 			{
-			case LSHandler.FeedType.ITEM:
+			case (int)ServerFeedType.Item:
 				gameObject = UnityEngine.Object.Instantiate<GameObject>(this.feedItemPrefab);
 				break;
-			case LSHandler.FeedType.BATTLE:
+			case (int)ServerFeedType.Battle:
 				gameObject = UnityEngine.Object.Instantiate<GameObject>(this.feedBattlePrefab);
 				break;
-			case LSHandler.FeedType.NOTICE_MAGICBALL:
+			case (int)ServerFeedType.Notice:
 				gameObject = UnityEngine.Object.Instantiate<GameObject>(this.feedNoticePrefab);
 				break;
-			case LSHandler.FeedType.GOODS:
+			case (int)ServerFeedType.Goods:
 				gameObject = UnityEngine.Object.Instantiate<GameObject>(this.feedGoodsPrefab);
 				break;
-			case LSHandler.FeedType.CUSTOM:
+			case (int)ServerFeedType.Custom:
 			{
 				LSHandler.FeedCustom feedCustom = (LSHandler.FeedCustom)feed;
 				switch (feedCustom.customType)
 				{
-				case LSHandler.CustomFeedType.POPUP:
+				case (int)CustomFeedType.Popup:
 					gameObject = UnityEngine.Object.Instantiate<GameObject>(this.feedPopupPrefab);
 					break;
-				case LSHandler.CustomFeedType.VIDEOAD:
+				case (int)CustomFeedType.VideoAD:
 					gameObject = UnityEngine.Object.Instantiate<GameObject>(this.feedVideoADPrefab);
 					break;
-				case LSHandler.CustomFeedType.PRODUCT:
+				case (int)CustomFeedType.InAppProduct:
 					gameObject = UnityEngine.Object.Instantiate<GameObject>(this.feedGoodsPrefab);
 					break;
 				}
@@ -414,26 +414,26 @@ public class FeedSceneLogic : LSSceneLogic
 		LSHandler.Feed feed = this._showFeedList[index];
 		switch (feed.idFeed)
 		{
-		case LSHandler.FeedType.ITEM:
-		case LSHandler.FeedType.NOTICE_MAGICBALL:
-		case LSHandler.FeedType.GOODS:
+		case (int)ServerFeedType.Item:
+		case (int)ServerFeedType.Notice:
+		case (int)ServerFeedType.Goods:
 			this.SelectFeedItemAndFeedNoticeAndGoods(this._showFeedList[index], index);
 			break;
-		case LSHandler.FeedType.BATTLE:
+		case (int)ServerFeedType.Battle:
 			this.SelectFeedBattle(this._showFeedList[index], index);
 			break;
-		case LSHandler.FeedType.CUSTOM:
+		case (int)ServerFeedType.Custom:
 		{
 			LSHandler.FeedCustom feedCustom = (LSHandler.FeedCustom)feed;
 			switch (feedCustom.customType)
 			{
-			case LSHandler.CustomFeedType.POPUP:
+			case (int)CustomFeedType.Popup:
 				this.SelectFeedCustomPopup((LSHandler.FeedCustomPopup)feedCustom, index);
 				break;
-			case LSHandler.CustomFeedType.VIDEOAD:
+			case (int)CustomFeedType.VideoAD:
 				this.SelectFeedVideoAD(this._showFeedList[index], index, cell);
 				break;
-			case LSHandler.CustomFeedType.PRODUCT:
+			case (int)CustomFeedType.InAppProduct:
 				this.SelectFeedItemInappProduct(this._showFeedList[index], index);
 				break;
 			}
@@ -450,7 +450,7 @@ public class FeedSceneLogic : LSSceneLogic
 			this._ableRemove = true;
 		
 			SceneManager.Inst.ShowLoadingView(0.3f);
-			if (feed.idFeed == LSHandler.FeedType.BATTLE && ((LSHandler.FeedBattle)feed).enemyType == LSHandler.EnemyType.ROYAL)
+			if (feed.idFeed == (int)ServerFeedType.Battle && ((LSHandler.FeedBattle)feed).enemyType == (int)EnemyType.Exceptional)
 			{
 				LSHandler.Inst.doFeedReward(feed.uidFeed, new Action<object> (this.ResultFeedRewardAndFeedRemove));
 			}
@@ -487,7 +487,7 @@ public class FeedSceneLogic : LSSceneLogic
 			this.RemoveCell();
 			if (doFeedRewardResult == null)
 			{
-				if (feed.idFeed == LSHandler.FeedType.NOTICE_MAGICBALL)
+				if (feed.idFeed == (int)ServerFeedType.Notice)
 				{
 					if (((LSHandler.FeedNotice)feed).type == "pack")
 					{
@@ -554,7 +554,7 @@ public class FeedSceneLogic : LSSceneLogic
 	// Token: 0x06000DF5 RID: 3573 RVA: 0x0004DFD0 File Offset: 0x0004C1D0
 	private void SelectFeedBattle(LSHandler.Feed feedBattle, int index)
 	{
-		if (feedBattle.iState == LSHandler.FeedState.END)
+		if (feedBattle.iState == (int)ServerFeedState.End)
 		{
 			SceneManager.Inst.ShowLoadingView(0.3f);
 			LSHandler.Inst.doFeedOpen(feedBattle.uidFeed, delegate(object doFeedOpenResult)
@@ -624,7 +624,7 @@ public class FeedSceneLogic : LSSceneLogic
 			SceneManager.Inst.ShowLoadingView(0.3f);
 			FeedVideoADManager.Show(delegate(FeedVideoADManager.VideoErrorType errorType, Action nextStep)
 			{
-				if (errorType == FeedVideoADManager.VideoErrorType.SUCCESS)
+				if (errorType == FeedVideoADManager.VideoErrorType.NoError)
 				{
 					videoADCell.PlaySuccessAnimation(delegate
 					{
@@ -679,7 +679,7 @@ public class FeedSceneLogic : LSSceneLogic
 				flag = true;
 				this.RemoveFeed(feed.uidFeed, true);
 			}
-			else if (feed.idFeed == LSHandler.FeedType.ITEM || (feed.idFeed == LSHandler.FeedType.BATTLE && (((LSHandler.FeedBattle)feed).isNeedReward || (feed.idFeed == LSHandler.FeedType.BATTLE && ((LSHandler.FeedBattle)feed).isEndBeforeEnterFight))))
+			else if (feed.idFeed == (int)ServerFeedType.Item || (feed.idFeed == (int)ServerFeedType.Battle && (((LSHandler.FeedBattle)feed).isNeedReward || (feed.idFeed == (int)ServerFeedType.Battle && ((LSHandler.FeedBattle)feed).isEndBeforeEnterFight))))
 			{
 				list.Add(feed);
 				list2.Add(feed.uidFeed);
@@ -743,7 +743,7 @@ public class FeedSceneLogic : LSSceneLogic
 			LSHandler.FeedBattle feedBattle = this._showFeedList[selectedCellIndexes[i]] as LSHandler.FeedBattle;
 			if (feedBattle != null)
 			{
-				if (feedBattle.enemyType == LSHandler.EnemyType.FRIEND || feedBattle.enemyType == LSHandler.EnemyType.ROYAL_RESULT)
+				if (feedBattle.enemyType == (int)EnemyType.Irregular || feedBattle.enemyType == (int)EnemyType.Intruder)
 				{
 					deleteFeeds.Add(feedBattle.uidFeed);
 				}

@@ -71,12 +71,12 @@ public class FusionServantsSelectLogic : LSSceneLogic {
 		{
 			if (LSUIHandler.Inst.dicTableViewPositionY.ContainsKey("FusionServantsSelect") == true)
 			{
-				selectTableView.Reload(reloadData: false, resetContentPosition: true);
+				selectTableView.Reload(isInitPosition: true);
 				selectTableView.SetContentOffset(selectTableView.contentView.transform.localPosition.x,
-					LSUIHandler.Inst.dicTableViewPositionY["FusionServantsSelect"], animated: false);
+					LSUIHandler.Inst.dicTableViewPositionY["FusionServantsSelect"], isAnimation: false);
 			}
 
-			selectTableView.Reload(reloadData: true, resetContentPosition: false);
+			selectTableView.Reload(isInitPosition: false);
 		});
 	}
 
@@ -560,7 +560,7 @@ public class FusionServantsSelectLogic : LSSceneLogic {
 	{
 		inputLabelView.HideKeyboard();
 
-		if (button.marker == (int)InputViewButtonType.OK)
+		if (button.marker == (int)BottomButtonMakerIndex.OK)
 		{
 			if (searchText.Equals(inputLabelView.text) == true)
 			{
@@ -606,7 +606,7 @@ public class FusionServantsSelectLogic : LSSceneLogic {
 				}
 			}
 		}
-		else if (button.marker == (int)InputViewButtonType.CANCEL)
+		else if (button.marker == (int)BottomButtonMakerIndex.Cancel)
 		{
 			HideInputViewAnimation();
 		}

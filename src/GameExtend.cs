@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AL;
-using MiniJSON;
 using UnityEngine;
 
 public static class GameExtend

@@ -9,9 +9,6 @@
  * scheduled in pairs per table row, and their IDs are stored together as one comma-separated
  * string.
  */
-using com.ootii.Geometry;
-using ExSupport;
-using Spine.Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,7 +29,7 @@ using UnityEngine.UI;
 /// 9. 단체뽑기
 /// 10. 컴백 베이비
 /// </summary>
-public class GameLocalNotificationManager : ExSupport.MonoSingle<GameLocalNotificationManager>
+public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationManager>
 {
     //System.StringBuilder 재활용
     StringBuilder builder;
@@ -615,7 +612,7 @@ public class GameLocalNotificationManager : ExSupport.MonoSingle<GameLocalNotifi
                     // Counts the whole regeneration steps still needed after the one in progress
                     // and adds that step's remaining time, e.g. max 10, current 7, 300 s per point
                     // and 120,000 ms left give 2 × 300,000 + 120,000 = 720,000 ms.
-                    long diff_AP = (LSHandler.Inst.user.iAPMax - LSHandler.Inst.user.iAPCur - 1) * GameSetting.Inst.APRegenSec * 1000;
+                    long diff_AP = (long)((LSHandler.Inst.user.iAPMax - LSHandler.Inst.user.iAPCur - 1) * GameSetting.Inst.APRegenSec * 1000);
                     long baseAP = LSHandler.Inst.user.iAPNextRegenMilli;
                     if (baseAP > 0)
                     {//남은 시간이 있을 시 추가
@@ -632,7 +629,7 @@ public class GameLocalNotificationManager : ExSupport.MonoSingle<GameLocalNotifi
                 if (LSHandler.Inst.user.iMPCur < LSHandler.Inst.user.iMPMax)
                 {
                     // Same calculation as for AP, using the MP regeneration values.
-                    long diff_MP = (LSHandler.Inst.user.iMPMax - LSHandler.Inst.user.iMPCur - 1) * GameSetting.Inst.MPRegenSec * 1000;
+                    long diff_MP = (long)((LSHandler.Inst.user.iMPMax - LSHandler.Inst.user.iMPCur - 1) * GameSetting.Inst.MPRegenSec * 1000);
                     long baseMP = LSHandler.Inst.user.iMPNextRegenMilli;
                     if (baseMP > 0)
                     {//남은 시간이 있을 시 추가
@@ -703,7 +700,7 @@ public class GameLocalNotificationManager : ExSupport.MonoSingle<GameLocalNotifi
     {
         // Finds the soonest moment at which any feed reaches one hour before its expiry, measured
         // from the current server time.
-        List<LSHandler.Feed> feedList = LSUIHandler.Inst.feedData.GetFeedList((long)0);
+        List<LSHandler.Feed> feedList = LSUIHandler.Inst.feedData.GetFeedList(0);
 
         long feedEndDelayTick = 60 * 60 * 1000;
 

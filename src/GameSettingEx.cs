@@ -28,6 +28,7 @@ public partial class __Datatable
         public string     RegainAPItem        = null;
         public string     RegainMPItem        = null;
         public List<int>  RegainAPItemList    = new List<int>();
+        public List<string> HomeList          = new List<string>();
         public List<int>  RegainMPItemList    = new List<int>();
         public int        SellRewardItem1     = 0;
         public int        SellRewardItem2     = 0;

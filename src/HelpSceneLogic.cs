@@ -29,7 +29,7 @@ public class HelpSceneLogic : LSSceneLogic
 	{
 		Action obj = delegate
 		{
-			feedTableView.Reload(isReusedCell: true, isAnimation: false);
+			feedTableView.Reload(isAnimation: false);
 			userNameRollingViewGroup.StartAnimation();
 		};
 		base.ShowAnimation(endOfShowAnimation, obj);

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using LSHandler;
-using _Datatable;
+using static LSHandler;
+using static _Datatable;
 
 public class HomePopup : MonoBehaviour
 {
@@ -39,7 +39,7 @@ public class HomePopup : MonoBehaviour
 
     public int Check()
     {
-        List<_Datatable.HomePopup> availableHomePopup = DatatableManager.GetAvailableHomePopup(LSHandler.LSHandler.Inst.user.iCreatedDays, LSHandler.LSHandler.Inst.user.iLV);
+        List<_Datatable.HomePopup> availableHomePopup = DatatableManager.GetAvailableHomePopup(LSHandler.Inst.user.iCreatedDays, LSHandler.Inst.user.iLV);
         if (availableHomePopup == null || availableHomePopup.Count <= 0)
         {
             return -1;
@@ -47,7 +47,7 @@ public class HomePopup : MonoBehaviour
 
         availableHomePopup.RemoveAll((_Datatable.HomePopup oneHomePopup) =>
         {
-            return LSHandler.LSHandler.Inst.clientData.homePopupList.Contains(oneHomePopup.ID);
+            return LSHandler.Inst.clientData.homePopupList.Contains(oneHomePopup.ID);
         });
 
         availableHomePopup.RemoveAll((_Datatable.HomePopup oneHomePopup) =>
@@ -84,7 +84,7 @@ public class HomePopup : MonoBehaviour
         }
         else
         {
-            _expireTime = LSHandler.LSHandler.Inst.serverTime + _data.FeedExpireSec * 1000;    
+            _expireTime = LSHandler.Inst.serverTime + _data.FeedExpireSec * 1000;    
         }
         
         _loadingView.isVisible = true;
@@ -149,7 +149,7 @@ public class HomePopup : MonoBehaviour
 
     void UpdateTimeLabel()
     {
-       long expireTime = (long)Mathf.Max(0f, _expireTime - LSHandler.LSHandler.Inst.serverTime);
+       long expireTime = (long)Mathf.Max(0f, _expireTime - LSHandler.Inst.serverTime);
 
 		expireTime = expireTime / 1000L;
 		long expireHour = expireTime / 3600L;
@@ -235,12 +235,12 @@ public class HomePopup : MonoBehaviour
     
     FeedCustomPopup FindPopupFeed(int idHomePopup)
     {
-        return LSHandler.LSHandler.Inst.feeds.Values.FirstOrDefault((Feed oneFeed) => oneFeed is FeedCustomPopup && (oneFeed as FeedCustomPopup).idPopup == idHomePopup) as FeedCustomPopup;
+        return LSHandler.Inst.feeds.Values.FirstOrDefault((Feed oneFeed) => oneFeed is FeedCustomPopup && (oneFeed as FeedCustomPopup).idPopup == idHomePopup) as FeedCustomPopup;
     }
 
     void CheckMakeFeed(Vector2 startAnimationPosition)
     {
-        if (LSHandler.LSHandler.Inst.clientData.homePopupList.Contains(_data.ID) || FindPopupFeed(_data.ID) != null)
+        if (LSHandler.Inst.clientData.homePopupList.Contains(_data.ID) || FindPopupFeed(_data.ID) != null)
         {
             return;
         }
@@ -263,12 +263,12 @@ public class HomePopup : MonoBehaviour
             return;    
         }
 
-        if (LSHandler.LSHandler.Inst.clientData.homePopupList.Contains(_data.ID) || FindPopupFeed(_data.ID) != null)
+        if (LSHandler.Inst.clientData.homePopupList.Contains(_data.ID) || FindPopupFeed(_data.ID) != null)
         {
             return;
         }
         
-        LSHandler.LSHandler.Inst.doFeedCustomPopup(_data.ID, _expireTime, (object doFeedCustomPopupResult)=>
+        LSHandler.Inst.doFeedCustomPopup(_data.ID, _expireTime, (object doFeedCustomPopupResult)=>
         {
             if (doFeedCustomPopupResult == null)
             {
@@ -283,13 +283,13 @@ public class HomePopup : MonoBehaviour
 
     void SetHomePopupID(int idHomePopup)
     {
-        LSHandler.LSHandler.Inst.AddHomePopupFeed(idHomePopup);
-        LSHandler.LSHandler.Inst.doClientDataSet(null);
+        LSHandler.Inst.AddHomePopupFeed(idHomePopup);
+        LSHandler.Inst.doClientDataSet(null);
     }
 
     void SuccessPurchaseProduct()
     {
-        LSUIHandler.Inst.rewards = LSHandler.LSHandler.Inst.rewards;
+        LSUIHandler.Inst.rewards = LSHandler.Inst.rewards;
         BottomBar.Inst._ItemPopUpView.endOfHideItemPopupViewAnimationDelegate = () =>
         {
             Hide();
@@ -300,13 +300,13 @@ public class HomePopup : MonoBehaviour
         LSHandler.FeedCustomPopup popupFeed = FindPopupFeed(_data.ID);
         if (popupFeed != null)
         {
-            LSHandler.LSHandler.Inst.doFeedRemove(popupFeed.uidFeed, null);
+            LSHandler.Inst.doFeedRemove(popupFeed.uidFeed, null);
         }
     }
     
 	bool CrystalOverFlow()
     {
-        if (LSHandler.LSHandler.Inst.user.iCrystal >= GameSetting.Inst.CrystalMaxOverflow)
+        if (LSHandler.Inst.user.iCrystal >= GameSetting.Inst.CrystalMaxOverflow)
         {
             SSAlertView.ShowConfirmAlertView(UIText.SHOP_PAYMENTWALL_BUY_CRYSTALOVERFLOW, null);
             
@@ -318,7 +318,7 @@ public class HomePopup : MonoBehaviour
 	
 	bool GoldOverFlow()
     {
-        if (LSHandler.LSHandler.Inst.user.iGold > GameSetting.Inst.GoldMaxOverflow)
+        if (LSHandler.Inst.user.iGold > GameSetting.Inst.GoldMaxOverflow)
         {
             SSAlertView.ShowConfirmAlertView(UIText.SHOP_PAYMENTWALL_BUY_GOLDOVERFLOW, null);
             
@@ -351,7 +351,7 @@ public class HomePopup : MonoBehaviour
                 {
                     if (Datatable.Inst.dtHomePopup.ContainsKey(_data.ID))
                     {
-                        LSHandler.LSHandler.Inst.doCrystalCharge(id, (object result) =>
+                        LSHandler.Inst.doCrystalCharge(id, (object result) =>
                         {
                             if(result != null)
                             {

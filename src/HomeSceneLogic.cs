@@ -192,10 +192,10 @@ public class HomeSceneLogic : LSSceneLogic
         missionMainButtonAlarmImageView.Init(true);
 		missionMainButtonAlarmImageView.gameObject.SetActive(normalBoardFlag || (eventBoardFlag && isValidEvent));
 
-		normalMissionButtonAlarmImageView.Init();
+		normalMissionButtonAlarmImageView.Init(true);
 		normalMissionButtonAlarmImageView.gameObject.SetActive(normalBoardFlag);
 
-		eventMaissionButtonAlarmImageView.Init();
+		eventMaissionButtonAlarmImageView.Init(true);
 		eventMaissionButtonAlarmImageView.gameObject.SetActive(eventBoardFlag);
 	}
 
@@ -623,7 +623,7 @@ public class HomeSceneLogic : LSSceneLogic
 		Color normalColor = new Color(0f,0f,0f,1f);
 		Color darkColor = new Color(0.5f, 0.5f, 0f, 1f);
 		
-		Color toColor = button.GetImageColor().Equals(normalColor) ? darkColor : normalColor;
+		Color toColor = button.GetImageColor(button.state).Equals(normalColor) ? darkColor : normalColor;
 		button.ChangeImageColorAnimation(1f, toColor, UIView.AnimationCurveOption.Linear, () => 
 		{
 			button.PerformEvent(() => 
@@ -714,7 +714,7 @@ public class HomeSceneLogic : LSSceneLogic
 			SceneManager.Inst.LoadSceneAsync("Notice");
 			break;
 		case (int)HomeSubMenu.Calendar: // 캘린더.	
-			dailyRewardDaysPopupView.Show();
+			dailyRewardDaysPopupView.Show(null);
 			break;
 		case (int)HomeSubMenu.Mate: // 메이트
 			SceneManager.Inst.LoadSceneAsync("MateSetting");

@@ -2,8 +2,6 @@
  * Darkens both the icon and its background while pressed, and restores them to white when the
  * touch ends, whether it ends inside or outside.
  */
-using UI;
-using UI.Views;
 using UnityEngine;
 using UnityEngine.UI;
 

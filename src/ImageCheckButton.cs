@@ -1,8 +1,6 @@
 /*
  * Toggles a check mark on click, keeping its state only in the mark's active flag.
  */
-using UI;
-using UI.Views;
 using UnityEngine;
 using UnityEngine.UI;
 

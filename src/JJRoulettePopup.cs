@@ -6,8 +6,7 @@
  */
 using System;
 using System.Collections.Generic;
-using _Datatable;
-using UI.Views;
+using static _Datatable;
 using UnityEngine;
 using UnityEngine.UI;
 

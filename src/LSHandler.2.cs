@@ -14,12 +14,10 @@ using System.Collections;
 using System.Collections.Generic;
 using AL;
 using UnityEngine.SceneManagement;
-using TM = TableManager.TM;
 using System.Text;
 using System.Linq;
 using System.Reflection;
 
-using DL = Discrete<int>;
 
 public partial class LSHandler
 {

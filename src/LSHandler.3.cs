@@ -185,7 +185,7 @@ public partial class LSHandler
         doClientDataSet(cb);
     }
 
-    public void doClientDataSet(Action<object> cb)
+    public void doClientDataSet(Action<object> cb = null)
     {
         // The whole clientData object is sent as JSON from Util.JsonEncode2 each time; nothing is
         // sent as a partial update.

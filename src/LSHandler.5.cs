@@ -13,8 +13,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ExitGames;
-using ExitGames.Client.Photon;
 using AL;
 
 public partial class LSHandler
@@ -1279,7 +1277,7 @@ public partial class LSHandler
             {
                 // Only BOSS-type enemies with a numeric idEnemy yield an id. This id keys
                 // LSHandler.Inst.bosses in levelDownCount.
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     int id;
                     if (System.Int32.TryParse(this.idEnemy, out id))
@@ -1342,7 +1340,7 @@ public partial class LSHandler
                 if (iState == 1)
                 {
                     // 몬스터 출현시 일정 시간 제한이 있기 때문에 화면에서 몬스터 타입에 대한 변경이 필요해서 처리함.
-                    return (int)EnemyType.NORMAL;
+                    return (int)EnemyType.Irregular;
                 }
                 return DatatableManager.GetEnemyType(this.idEnemy);
             }
@@ -1357,7 +1355,7 @@ public partial class LSHandler
                 if (iState == 1)
                 {
                     // 몬스터 출현시 일정 시간 제한이 있기 때문에 화면에서 몬스터 타입에 대한 변경이 필요해서 처리함.
-                    return (int)Attribute.None;
+                    return (int)ServantAttributeType.None;
                 }
                 return DatatableManager.GetServantAttributeByID(idEnemyServant);
             }
@@ -1377,11 +1375,11 @@ public partial class LSHandler
                 // BOSS enemies scale by the exceptional ratio and RAID enemies by the raid ratio,
                 // both at enemyLevel. The int cast truncates, so 1000 * 1.2345 gives 1234.
                 int hp = DatatableManager.GetEnemyHP(idEnemy);
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     return (int)(hp * DatatableManager.GetExceptionalIncreaseRatioHP(exceptionalType, enemyLevel));
                 }
-                else if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.RAID)
+                else if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.RaidBoss)
                 {
                     return (int)(hp * DatatableManager.GetRaidBossIncreaseRatioHP(exceptionalType, enemyLevel));
 
@@ -1400,7 +1398,7 @@ public partial class LSHandler
                 // Only BOSS enemies are scaled here, at the downgraded level. RAID enemies get the
                 // raw table HP, unlike in enemyMaxHP.
                 int hp = DatatableManager.GetEnemyHP(idEnemy);
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     return (int)(hp * DatatableManager.GetExceptionalIncreaseRatioHP(exceptionalType, this.enemyDownedLevel));
                 }
@@ -1417,7 +1415,7 @@ public partial class LSHandler
             {
                 // Only BOSS enemies are scaled here, at the fixed changed level.
                 int hp = DatatableManager.GetEnemyHP(idEnemy);
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     return (int)(hp * DatatableManager.GetExceptionalIncreaseRatioHP(exceptionalType, this.enemyChangedLevel));
                 }
@@ -1433,12 +1431,12 @@ public partial class LSHandler
             get
             {
                 // A live battle's remaining HP wins, and an ended feed reports 0. Because
-                // enemyType reports NORMAL in state 1, the time-limited subtraction applies only
+                // enemyType reports Irregular in state 1, the time-limited subtraction applies only
                 // outside state 1.
                 if (LSHandler.Inst.battles.ContainsKey(uidBattle)) return LSHandler.Inst.battles[uidBattle].iLeftHP;
                 if (iState == 4) return 0;
                 // 기간 제한이 있는 피드보스는 이미 공격한 값을 빼서 보여 줌.
-                if (enemyType == (int)EnemyType.TIMELIMITED_BOSS)
+                if (enemyType == (int)EnemyType.Exceptional)
                 {
                     return enemyMaxHP - iAttackHP;
                 }
@@ -1452,7 +1450,7 @@ public partial class LSHandler
             {
                 // Only BOSS enemies scale ATK. RAID enemies use the raw table value.
                 int atk = DatatableManager.GetEnemyATK(idEnemy);
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     return (int)(atk * DatatableManager.GetExceptionalIncreaseRatioATK(exceptionalType, this.enemyLevel));
                 }
@@ -1490,11 +1488,11 @@ public partial class LSHandler
             {
                 // Follows the same branching as enemyMaxHP: BOSS and RAID costs come from their
                 // own tables at enemyLevel, and other enemies use the plain enemy cost.
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     return DatatableManager.GetExceptionalMPCost(exceptionalType, this.enemyLevel);
                 }
-                else if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.RAID)
+                else if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.RaidBoss)
                 {
                     return DatatableManager.GetRaidBossMPCost(exceptionalType, this.enemyLevel);
                 }
@@ -1510,7 +1508,7 @@ public partial class LSHandler
             get
             {
                 // Only BOSS enemies get a level-dependent cost, taken at enemyDownedLevel.
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     return DatatableManager.GetExceptionalMPCost(exceptionalType, this.enemyDownedLevel);
                 }
@@ -1526,7 +1524,7 @@ public partial class LSHandler
             get
             {
                 // Only BOSS enemies get a level-dependent cost, taken at enemyChangedLevel.
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS)
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss)
                 {
                     return DatatableManager.GetExceptionalMPCost(exceptionalType, this.enemyChangedLevel);
                 }
@@ -1543,7 +1541,7 @@ public partial class LSHandler
             {
                 // Reads the level-down count from the matching entry in LSHandler.Inst.bosses. It
                 // is 0 for non-boss enemies and for bosses that have no entry.
-                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.BOSS && LSHandler.Inst.bosses.ContainsKey(idBossEnemy))
+                if (DatatableManager.GetEnemyType(idEnemy) == (int)EnemyType.Boss && LSHandler.Inst.bosses.ContainsKey(idBossEnemy))
                 {
                     return LSHandler.Inst.bosses[idBossEnemy].iCntLVDn;
                 }

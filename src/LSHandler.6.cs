@@ -15,6 +15,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 public partial class LSHandler {
+	public static class MateLocation {
+		public const int Mileage = 0;
+	}
+
 	public class FeedExplore : LSHandler.Feed {
 		public int idServant;
 		public int idSpot;

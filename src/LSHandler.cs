@@ -18,7 +18,6 @@ using System.Reflection;
 using NewTutorial;
 
 using AL;
-using P31RestKit;
 using UnityEngine.UI;
 
 public partial class LSHandler
@@ -1013,7 +1012,7 @@ public partial class LSHandler
         // Uses the last matching in-service entry in list order and clamps it to 1 to 5: an
         // iMultiple of 8 gives 5, 0 gives 1, and no entry gives 1. GetServantATKMultiple does the
         // same for the ATK type.
-        var data = servantMultiSchedules.FindLast(obj => obj.idServant == idServantType && obj.iType == (int)eServantMultiSchduleType.HP && obj.bOnService == true);
+        var data = servantMultiSchedules.FindLast(obj => obj.idServant == idServantType && obj.iType == (int)ServantMultipleType.HP && obj.bOnService == true);
         if (data != null)
         {
             return Mathf.Clamp(data.iMultiple, 1, 5);   // 단위 조정
@@ -1024,7 +1023,7 @@ public partial class LSHandler
 
     public int GetServantATKMultiple(int idServantType)
     {
-        var data = servantMultiSchedules.FindLast(obj => obj.idServant == idServantType && obj.iType == (int)eServantMultiSchduleType.ATK && obj.bOnService == true);
+        var data = servantMultiSchedules.FindLast(obj => obj.idServant == idServantType && obj.iType == (int)ServantMultipleType.ATK && obj.bOnService == true);
         if (data != null)
         {
             return Mathf.Clamp(data.iMultiple, 1, 5);   // 단위 조정

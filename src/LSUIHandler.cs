@@ -178,6 +178,8 @@ public class LSUIHandler
 
 	//-----------------------------------
 	public LSHandler.Servant fusionBase;
+	public ServantsInfo fusionServant;
+	public int fusionMaterial;
 
 	//-----------------------------------
 	//GC 방지용 stringBuilder
@@ -946,7 +948,7 @@ public class LSUIHandler
 		}
 
 		//-----------
-		public List<LSHandler.Feed> GetFeedList(int state, List<LSHandler.Feed> originalFeedList = null, bool getBoss = false)
+		public List<LSHandler.Feed> GetFeedList(int state = 0, List<LSHandler.Feed> originalFeedList = null, bool getBoss = false)
 		{
 			if (originalFeedList == null)
 				originalFeedList = feedList;
@@ -966,7 +968,7 @@ public class LSUIHandler
 				if (feed.sData.IndexOf("members") != -1 && !getBoss)
 					continue;
 
-				if (state == (int)PopupFilter.FeedList_Normal)
+				if (state == (int)PopupFilter.Init)
 				{
 					resultList.Add(feed);
 				}else{
@@ -1016,7 +1018,7 @@ public class LSUIHandler
 		}
 
 
-		public List<LSHandler.Feed> GetBossFeedList(int state, List<LSHandler.Feed> originalFeedList = null)
+		public List<LSHandler.Feed> GetBossFeedList(int state = 0, List<LSHandler.Feed> originalFeedList = null)
 		{
 			if (originalFeedList == null)
 				originalFeedList = feedList;
@@ -1127,10 +1129,10 @@ public class LSUIHandler
 
 		int iStartSort(LSHandler.Feed feed1, LSHandler.Feed feed2)
 		{
-			if (feed1.idFeed == (int)FeedType.CustomAD && feed1 is LSHandler.FeedCustomVideoAD)
+			if (feed1.idFeed == (int)ServerFeedType.Custom && feed1 is LSHandler.FeedCustomVideoAD)
 				return -1;
 
-			if (feed2.idFeed == (int)FeedType.CustomAD && feed2 is LSHandler.FeedCustomVideoAD)
+			if (feed2.idFeed == (int)ServerFeedType.Custom && feed2 is LSHandler.FeedCustomVideoAD)
 				return 1;
 
 			if (feed1.iStart == feed2.iStart)
@@ -1171,7 +1173,7 @@ public class LSUIHandler
 			if (!LSHandler.Inst.feeds.ContainsKey(uidFeed))
 				return;
 
-			if (LSHandler.Inst.feeds[uidFeed].idFeed != (int)FeedType.Battle)
+			if (LSHandler.Inst.feeds[uidFeed].idFeed != (int)ServerFeedType.Battle)
 				return;
 
 			_uidFeed = uidFeed;
@@ -1414,7 +1416,7 @@ public class LSUIHandler
 			{
 				idExploreSpot = user.idExploreSpot;
 				iExploreEnd = user.iExploreEnd;
-				ExSupport.MonoSingle<GameLocalNotificationManager>.mThis.ReserveExploreComplete();
+				MonoSingle<GameLocalNotificationManager>.mThis.ReserveExploreComplete();
             }
 
 			//중지
@@ -1422,7 +1424,7 @@ public class LSUIHandler
 			{
 				idExploreSpot = 0;
 
-                ExSupport.MonoSingle<GameLocalNotificationManager>.mThis.CancelExploreComplete();
+                MonoSingle<GameLocalNotificationManager>.mThis.CancelExploreComplete();
             }
 
             //변경
@@ -1431,8 +1433,8 @@ public class LSUIHandler
 				idExploreSpot = user.idExploreSpot;
 				iExploreEnd = user.iExploreEnd;
 
-				ExSupport.MonoSingle<GameLocalNotificationManager>.mThis.CancelExploreComplete();
-				ExSupport.MonoSingle<GameLocalNotificationManager>.mThis.ReserveExploreComplete();
+				MonoSingle<GameLocalNotificationManager>.mThis.CancelExploreComplete();
+				MonoSingle<GameLocalNotificationManager>.mThis.ReserveExploreComplete();
 		    }
 		}
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using _Datatable;
+using static _Datatable;
 
 public class LessonRewardThumbnail : MonoBehaviour, TooltipEventer.IServantTooltipEventer, TooltipEventer.ITextTooltipEventer
 {
@@ -150,7 +150,7 @@ public class LessonRewardThumbnail : MonoBehaviour, TooltipEventer.IServantToolt
         switch (Datatable.Inst.dtLessonSubList[_data.idLesson].RWD_Complete_Type)
         {
             case "Item":
-                return LSUIHandler.ItemNameFormat(int.Parse(Datatable.Inst.dtLessonSubList[_data.idLesson].RWD_Complete_ID.Split(',')[0]));
+                return LSUIHandler.ItemNameFormat(int.Parse(Datatable.Inst.dtLessonSubList[_data.idLesson].RWD_Complete_ID.Split(',')[0]), 1);
             case "Crystal":
                 return LSUIHandler.CrystalNameFormat(int.Parse(Datatable.Inst.dtLessonSubList[_data.idLesson].RWD_Complete_ID));
             case "Gold":

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using _Datatable;
+using static _Datatable;
 
 public class LessonSceneLogic : LSSceneLogic
 {
@@ -105,12 +105,12 @@ public class LessonSceneLogic : LSSceneLogic
         {
             string imageName = "menu_event";
 
-            if (availableLessons[i].Category == (int)LessonCategory.Magic)
+            if (availableLessons[i].Category == (int)LessonCategory.MagicLesson)
             {
                 imageName = "menu_magic";
             }
 
-            if (availableLessons[i].Category == (int)LessonCategory.HolyGrail)
+            if (availableLessons[i].Category == (int)LessonCategory.CraftLesson)
             {
                 imageName = "menu_making";
             }

@@ -477,7 +477,7 @@ public class MapSpotsExploringState : MonoBehaviour
 	{
         MakeExplorationCompleteEffect();
 		//탐색 complete사운드 재생
-		SoundManager.Inst.PlayEffect(SoundEffect.N_EXPLORE_COMPLETE, isLoop: false, isSave: true);
+		SoundManager.Inst.PlayEffect(SoundEffect.N_EXPLORE_COMPLETE, isLoop: false);
 		explorationCompleteEffect.gameObject.SetActive(false);
         explorationCompleteEffect.gameObject.SetActive(true);
         yield return new WaitForSeconds(2.5f);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using _Datatable;
+using static _Datatable;
 /// <summary>
 /// Scene MapSpot Logic
 /// </summary>

@@ -7,5 +7,6 @@ public enum MarketType
 	Amazon,
 	FHL,
 	AppStore_Freeze,
-	PlayStore_Freeze
+	PlayStore_Freeze,
+	MELVIFEN
 }

@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using _Datatable;
-using Velsania;
-using WebAPI;
+using static _Datatable;
 using LitJson;
 
 public class MateApplicationPopup : MonoBehaviour

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System;
 
-using _Datatable;
-using WebAPI;
+using static _Datatable;
 using LitJson;
-using Velsania;
 
 public class MateBuffDetailpopup : MonoBehaviour
 {

@@ -170,7 +170,7 @@ public class MateDatableManager : MonoBehaviour {
 						{
 							var _dtServant = Datatable.Inst.dtServant[_iType.ID];
 							ServantBookType _servantBookType = LSHandler.Inst.user.GetCurrentServantStep(_dtServant.ID);
-							if (_servantBookType != ServantBookType.NONE)
+							if (_servantBookType != ServantBookType.None)
 								servantBookCount++;
 						}
 					}

@@ -186,7 +186,7 @@ public class MateQuestLink : MonoBehaviour
         for (int i = 0; i < ls.Count; i++)
         {
             int type = ls[i].idFeed;
-            if (type == (int)LSHandler.FeedType.ServantBattle)
+            if (type == (int)ServerFeedType.Battle)
             {
                 int idEnemy = (ls[i] as LSHandler.FeedBattle).idEnemyServant;
                 if (idEnemy == idServant)
@@ -206,7 +206,7 @@ public class MateQuestLink : MonoBehaviour
             for (int i = 0; i < feeds.Count; i++)
             {
                 int type = feeds[i].idFeed;
-                if (type == (int)LSHandler.FeedType.ServantBattle)
+                if (type == (int)ServerFeedType.Battle)
                 {
                     int idEnemy = (feeds[i] as LSHandler.FeedBattle).idEnemyServant;
                     if (idEnemy == idServant)

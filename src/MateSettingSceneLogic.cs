@@ -186,7 +186,7 @@ public class MateSettingSceneLogic : LSSceneLogic
     private void ReloadQuestData()
     {
         MakeQuestData();
-        mateQuestTableView.Reload(needReloadVisibleCells: true);
+        mateQuestTableView.Reload();
     }
 
     private void MakeQuestData()

@@ -11,7 +11,7 @@ public class MenuButtonLeftTime : MonoBehaviour
     [SerializeField]
     private string _methodName = null;
     
-    private STUpdateTimer _updateTimer = null;
+    private STUpdateTimer _updateTimer = default;
     
 
 	void Start ()

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using _Datatable;
+using static _Datatable;
 
 public class MissionBoard : MonoBehaviour
 {

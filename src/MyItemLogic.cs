@@ -181,19 +181,19 @@ public class MyItemLogic : LSSceneLogic
         switch (LSUIHandler.Inst.itemData.myItemType)
         {
             case LSUIHandler.ItemData.MyItemType.Normal:
-                _itemList = _itemList.FindAll(item => item.itemType != ItemType.Trophy);
+                _itemList = _itemList.FindAll(item => item.itemType != (int)ItemType.Trophy);
                 break;
 
             case LSUIHandler.ItemData.MyItemType.SelectSummonStone:
-                _itemList = _itemList.FindAll(item => item.itemType == ItemType.SummonTicket);
+                _itemList = _itemList.FindAll(item => item.itemType == (int)ItemType.SummonStone);
                 break;
 
             case LSUIHandler.ItemData.MyItemType.Trophy:
-                _itemList = _itemList.FindAll(item => item.itemType == ItemType.Trophy);
+                _itemList = _itemList.FindAll(item => item.itemType == (int)ItemType.Trophy);
                 break;
 
             case LSUIHandler.ItemData.MyItemType.SelectRaidBossSummon:
-                _itemList = _itemList.FindAll(item => item.itemType == ItemType.RaidBossSummonItem);
+                _itemList = _itemList.FindAll(item => item.itemType == (int)ItemType.RaidBossSummonRecipe);
                 break;
         }
     }
@@ -243,8 +243,8 @@ public class MyItemLogic : LSSceneLogic
 
     /// <summary>
     /// A lower number sorts earlier. Potions take 100 to 103 by effect, and listed types take fixed
-    /// slots from 200 to 600. Any other type gets 700 if it is a recipe outcome or a TimeItem,
-    /// otherwise 701.
+    /// slots from 200 to 600. Any other type gets 700 if it is a recipe outcome, otherwise 701 (the
+    /// TimeMaterial test never fires here, as that type already takes 500).
     /// </summary>
     private int GetItemSortPriority(_Datatable.Item data)
     {
@@ -267,7 +267,7 @@ public class MyItemLogic : LSSceneLogic
 
             default:
                 if (DatatableManager.GetIsRecipeOutcomeItemID(data.ID) == true
-                    || DatatableManager.GetItemType(data.ID) == ItemType.TimeItem)
+                    || DatatableManager.GetItemType(data.ID) == (int)ItemType.TimeMaterial)
                     return 700;
                 else
                     return 701;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LS_SideInfo;
 
 public class PVPActor : LSHandler.AlterSidian
 {

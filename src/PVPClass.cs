@@ -1,5 +1,4 @@
-using _Datatable;
-using LS_SideInfo;
+using static _Datatable;
 
 public class PVPClass : LSHandler.AlterSidianClass
 {

@@ -77,7 +77,7 @@ public class PVPConfirmWindow : MonoSingle<PVPConfirmWindow>
         mThis.ShowOneButton();
     }
 
-    public static void Show_OK(string descText, Action _OKCB)
+    public static void Show_OK(string descText, Action _OKCB = null)
     {
         string ok_text = DatatableManager.GetUIText(UIText.ALERT_YES);
         Show(descText, ok_text, _OKCB);

@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AL;
-using LS_SideInfo;
-using _Datatable;
+using static _Datatable;
 
 public class PVPDeck : LSHandler.DeckInfo
 {

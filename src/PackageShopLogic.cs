@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using _LSErrCode = LSErrCode;
 public class PackageShopLogic : LSSceneLogic
 {
 
@@ -251,7 +250,7 @@ public class PackageShopLogic : LSSceneLogic
         if (isPreView)
             ShowCurrent();
         else
-            SceneManager.Inst.BackSceneAsync(EffectType.Right_To_Left_Fast);
+            SceneManager.Inst.BackSceneAsync();
     }
 
     void TouchSwitchButton(UIButton button)
@@ -354,7 +353,7 @@ public class PackageShopLogic : LSSceneLogic
                     if (Datatable.Inst.dtPackageShop[limitedPackList[i]].IAPID == _iapId)
                     {
                         LSHandler.FeedCustomPopup feed = FindPopupFeed(Datatable.Inst.dtPackageShop[limitedPackList[i]].BlockCondition);
-                        if (feed != null) LSHandler.Inst.doFeedRemove(feed.uidFeed);
+                        if (feed != null) LSHandler.Inst.doFeedRemove(feed.uidFeed, null);
                         break;
                     }
                 }

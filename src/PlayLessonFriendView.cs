@@ -1,5 +1,4 @@
 using UnityEngine;
-using SwordAndSorcery.Resource;
 
 public class PlayLessonFriendView : MonoBehaviour, TooltipEventer.IServantTooltipEventer
 {

@@ -226,7 +226,7 @@ public class PlayLessonLogic : LSSceneLogic
 			{
 				try
 				{
-					if ((_feedList[i] as LSHandler.FeedBattle).enemyType == LSHandler.FeedBattle.EnemyType.Friend)
+					if ((_feedList[i] as LSHandler.FeedBattle).enemyType == (int)EnemyType.Irregular)
 					{
 						list.Add(_feedList[i].uidFeed);
 					}
@@ -252,7 +252,7 @@ public class PlayLessonLogic : LSSceneLogic
 					Debug.LogError("FriendFeedRemoveError");
 				}
 			}
-			else if (_feedList[i].uidBattle != 0L && !LSHandler.Inst.battles.ContainsKey(_feedList[i].uidBattle) && (_feedList[i] as LSHandler.FeedBattle).enemyType == LSHandler.FeedBattle.EnemyType.Player)
+			else if (_feedList[i].uidBattle != 0L && !LSHandler.Inst.battles.ContainsKey(_feedList[i].uidBattle) && (_feedList[i] as LSHandler.FeedBattle).enemyType == (int)EnemyType.Exceptional)
 			{
 				if (_feedList[i].sData.IndexOf("lesson") != -1 || _feedList[i].sData.IndexOf("explore") != -1)
 				{
@@ -421,7 +421,7 @@ public class PlayLessonLogic : LSSceneLogic
 							_Datatable.ItemShop itemShop2 = GameExtend.FindExpandServantSlotItemShop(itemIDByType2);
 							if (itemShop2 != null)
 							{
-								BottomBar.Inst.ShowDirectShopPopup(itemShop2.ID);
+								BottomBar.Inst.ShowDirectShopPopup(itemShop2.ID, null);
 							}
 						}
 						break;
@@ -529,7 +529,7 @@ public class PlayLessonLogic : LSSceneLogic
 	{
 		if (lessonPlayer.HasBattle)
 		{
-			if (!_isAutoPlay || lessonPlayer.feedBattle.enemyType == LSHandler.FeedBattle.EnemyType.Player)
+			if (!_isAutoPlay || lessonPlayer.feedBattle.enemyType == (int)EnemyType.Exceptional)
 			{
 				Invoke("GoReadyForBattle", 0.1f);
 				return;

@@ -1,5 +1,3 @@
-using Coffee;
-using Coffee.UIExtensions;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -103,7 +103,7 @@ public class Pvp_LobbyCharacterInfo : MonoPoolObject
             {
                 m_ClassTextGroup.SetActive(true);
             }
-            m_BpText.text = _actor.BP.Text();
+            m_BpText.text = SUtil.Text(_actor.BP);
             if (m_ApText != null)
                 m_ApText.text = _actor.APText;
         }

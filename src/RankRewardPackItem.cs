@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using _Datatable;
+using static _Datatable;
 
 public class RankRewardPackItem : MonoPoolObject, IPointerClickHandler
 {

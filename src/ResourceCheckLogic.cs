@@ -82,7 +82,7 @@ public class ResourceCheckLogic : LSSceneLogic
                 notFoundImageFilePathSet.Add(imageFilePath);
         }
 
-        foreach (var imageFilePath in ResourceManager.Inst.resfiles.Keys)
+        foreach (string imageFilePath in ResourceManager.Inst.resfiles.Keys)
         {
             // Only keys under the "raw/img/" prefix that AddImagePath adds are candidates, so
             // other resource folders never count as unused.

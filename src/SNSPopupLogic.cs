@@ -52,7 +52,7 @@ public class SNSPopupLogic : MonoBehaviour
                 if (buttonEnableList[i])
                 {
                     SNSButtonList[button_index].marker = i;
-                    SNSButtonList[button_index].SetTitle(UIControl.UIControlState.Normal, DatatableManager.GetUIText(UIText.FACEBOOK_SNSPOPUP_BUTTON_0 + i));
+                    SNSButtonList[button_index].SetTitle(UIControl.UIControlState.Normal, DatatableManager.GetUIText(UIText.FACEBOOK_SNSPOPUP_FACKBOOK + i));
                     SNSButtonList[button_index].gameObject.SetActive(true);
                     if (iconEnableList[i])
                     {
@@ -123,7 +123,7 @@ public class SNSPopupLogic : MonoBehaviour
     private void TouchTwitterButton(UIButton button)
     {
         string codeStr = ALFacebookManager.Inst.GetCodeString(Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID);
-        string formattedStr = string.Format(DatatableManager.GetUIText(UIText.TWITTER_BRAG_MESSAGE), DatatableManager.GetUIText(UIText.MY_RARITY_0 + Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Card_Rarity), Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Name, codeStr);
+        string formattedStr = string.Format(DatatableManager.GetUIText(UIText.TWITTER_BRAG_MESSAGE), DatatableManager.GetUIText(UIText.SERVANT_RARITY_0 + Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Card_Rarity), Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].Name, codeStr);
         ALTwitterManager.GetInstance().BragForTwitter(formattedStr);
         Hide();
     }

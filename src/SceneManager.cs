@@ -37,6 +37,11 @@ public class SceneManager : MonoBehaviour
         Next
     }
 
+    public enum SceneType
+    {
+        ReplaceServants
+    }
+
     // delegate type
     public delegate void BackButtonDelegateMethod();
 

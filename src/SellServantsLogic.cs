@@ -967,7 +967,7 @@ public class SellServantsLogic : LSSceneLogic
   {
     if (!TouchScreenKeyboard.visible)
     {
-      inputLabelView.Init("", 30);
+      inputLabelView.Init("", 30, true, true);
       ShowInputViewAnimation();
     }
   }

@@ -51,7 +51,7 @@ public class ServantCardGetPlayer : MonoBehaviour
         this._hideDelegate = hideDelegate;
     }
 
-    public void Play(long uidServant, List<LSHandler.Reward> itemRewards, bool isHideBackground = false)
+    public void Play(long uidServant, List<LSHandler.Reward> itemRewards = null, bool isHideBackground = false)
     {
         Init();
         this._backgroundImageView.gameObject.SetActive(!isHideBackground);

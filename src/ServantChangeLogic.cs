@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using _Datatable;
+using static _Datatable;
 using UnityEngine;
 
 public class ServantChangeLogic : LSSceneLogic {
@@ -187,13 +187,13 @@ public class ServantChangeLogic : LSSceneLogic {
 				var clone = new List<LSHandler.Reward>(LSHandler.Inst.rewards);
 
 				for(int i = 0; i < clone.Count; i++) {
-					if(LSHandler.isCorrectReward(clone[i], null, RewardType.Servant.ToString(), new int[]{0})) {
+					if(LSHandler.isCorrectReward(clone[i], null, "Servant", new int[]{0})) {
 						long.TryParse(clone[i].values[0], out uidAfterServant);
 						// 보너스 보상이 아닌 원본 보상이 나올 때 and 타입을 찾았을 때
 						// 원본 리스트에서 복제한 리스트에서 찾은 보상을 전부 지움
 						clone.RemoveAt(i--);
 					} else {
-						if(!LSHandler.isCorrectReward(clone[i], null, RewardType.Item.ToString(), new int[]{0, 1})) {
+						if(!LSHandler.isCorrectReward(clone[i], null, "Item", new int[]{0, 1})) {
 							// 서번트 보상이나 아이템 보상이 아니면 삭제
 							clone.RemoveAt(i--);
 						}
@@ -222,7 +222,7 @@ public class ServantChangeLogic : LSSceneLogic {
 	#region - Touch Event
 
 	private void TouchBackButton (UIButton button) {
-		SceneManager.Inst.BackSceneAsync(1, isPlayAnimation: true);
+		SceneManager.Inst.BackSceneAsync(1);
 	}
 
 	private void TouchFilterButton (UIButton button) {

@@ -11,7 +11,7 @@ public class ServantDetailDetailInfo : MonoBehaviour {
     private static Color redColor = Color.red;
     private static Color whiteColor = Color.white;
 
-	public void setData(int cardID) {
+	public void setData(long cardID) {
 		if(LSHandler.Inst.servants.ContainsKey(cardID)) {
 			HPLabel.text = LSHandler.Inst.servants[cardID].multipleHP.ToString();
 			HPLabel.fontColor = LSHandler.Inst.servants[cardID].hpMultipleValue > 1 ? redColor : whiteColor;
@@ -25,7 +25,7 @@ public class ServantDetailDetailInfo : MonoBehaviour {
 				int targetFusion = 0;
 
 				// 서번트가 아닐 때
-				if(Datatable.Inst.dtServantType[Datatable.Inst.dtServant[LSHandler.Inst.servants[cardID].idServant].typeID].Type != (int)_Datatable.ServantType.servant) {
+				if(Datatable.Inst.dtServantType[Datatable.Inst.dtServant[LSHandler.Inst.servants[cardID].idServant].typeID].Type != (int)ServantType.Servant) {
 
 					// 해당 서번트의 희귀도에 맞는 서번트 LV을 Dt에서 찾아옴 -> 조건에 맞는 서번트 LV을 보유하는 마지막 원소
 					_Datatable.ServantLV findServantLV = Datatable.Inst.dtServantLV.FindLast(delegate(_Datatable.ServantLV obj) {

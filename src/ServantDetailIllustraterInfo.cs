@@ -1,5 +1,5 @@
 using UnityEngine;
-using _Datatable;
+using static _Datatable;
 
 public class ServantDetailIllustraterInfo : MonoBehaviour {
 

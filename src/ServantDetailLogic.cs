@@ -1,7 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
 using System.Collections.Generic;
-using P31RestKit;
 
 public class ServantDetailLogic : SceneLogic
 {

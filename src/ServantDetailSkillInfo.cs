@@ -18,7 +18,7 @@ public class ServantDetailSkillInfo : MonoBehaviour {
     private UILabel ItemNameILabel;
     
 
-    public void setData(int cardID)
+    public void setData(long cardID)
     {
         if (LSHandler.Inst.servants.ContainsKey(cardID) && Datatable.Inst.dtServant.ContainsKey(LSHandler.Inst.servants[cardID].idServant))
         {

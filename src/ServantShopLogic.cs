@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using _Datatable;
+using static _Datatable;
 
 public class ServantShopLogic : LSSceneLogic
 {
@@ -357,7 +357,7 @@ public class ServantShopLogic : LSSceneLogic
                     {
                         serverIdList.Add(long.Parse(reward.values[0]));
                     }
-                    else if (LSHandler.isCorrectReward(reward, null, "Item", new int[] { (int)Item.ItemType.EXPUP, (int)Item.ItemType.SKILLUP }))
+                    else if (LSHandler.isCorrectReward(reward, null, "Item", new int[] { (int)ItemType.ServantEXP, (int)ItemType.Product }))
                     {
                         itemReward = reward;
                     }
@@ -417,7 +417,7 @@ public class ServantShopLogic : LSSceneLogic
                     {
                         serverIdList.Add(long.Parse(reward.values[0]));
                     }
-                    else if (LSHandler.isCorrectReward(reward, null, "Item", new int[] { (int)Item.ItemType.EXPUP, (int)Item.ItemType.SKILLUP }))
+                    else if (LSHandler.isCorrectReward(reward, null, "Item", new int[] { (int)ItemType.ServantEXP, (int)ItemType.Product }))
                     {
                         itemReward = reward;
                     }

@@ -45,7 +45,7 @@ public class ServantShopResultLogic : LSSceneLogic
             {
                 serverIdList.Add(long.Parse(reward.values[0]));
             }
-            else if (LSHandler.isCorrectReward(reward, null, "Item", new int[] { (int)Item.ItemType.EXPUP, (int)Item.ItemType.SKILLUP }))
+            else if (LSHandler.isCorrectReward(reward, null, "Item", new int[] { (int)ItemType.ServantEXP, (int)ItemType.Product }))
             {
                 itemReward = reward;
             }

@@ -27,7 +27,7 @@ public class ServantShopTransformRewardLWF : MonoBehaviour
 	private GameObject facebookButton;
 
 	// 등장 애니메이션 종료 델리게이트
-	public EndOfAnimationDelegateMethod endOfAnimationDelegate;
+	public ServantShopRewardLWF.EndOfAnimationDelegateMethod endOfAnimationDelegate;
 
 	// 카드 희귀도별 텍스쳐명
 	private List<string> cardRarityImageNames = new List<string>();

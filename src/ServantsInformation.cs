@@ -95,14 +95,14 @@ public class ServantsInformation : MonoBehaviour {
 
 			LSHandler.Servant tempServant = LSHandler.Inst.servants [ addData [ i ] ];
 			switch ( tempServant.type ) {
-				case SERVANT_TYPE.PET:
+				case (int)ServantType.EXPJoker:
 					break;
-				case SERVANT_TYPE.ELEM:
+				case (int)ServantType.FusionJoker4:
 					if ( origin.rarity != 4 || origin.attribute != tempServant.attribute ) {
 						continue;
 					}
 					break;
-				case SERVANT_TYPE.RARE:
+				case (int)ServantType.FusionLesser:
 					if ( origin.rarity != tempServant.rarity ) {
 						continue;
 					}
@@ -117,7 +117,7 @@ public class ServantsInformation : MonoBehaviour {
 			iEXP += tempServant.iEXP;
 			if(CheckFusionExpBuff())
 			{				
-				iEXP += Mathf.RoundToInt((float)tempServant.baseServantExp * Datatable.Inst.dtMateReward[27].Value) + tempServant.baseServantExp;
+				iEXP += Mathf.RoundToInt((float)tempServant.baseServantExp * (float)Datatable.Inst.dtMateReward[27].Value) + tempServant.baseServantExp;
 			}
 			else
 			{
@@ -127,7 +127,7 @@ public class ServantsInformation : MonoBehaviour {
 			if ( tempServant.iSkillLV > iSkillLV ) {
 				iSkillLV = tempServant.iSkillLV;
 			}
-			if ( tempServant.type != SERVANT_TYPE.PET ) {
+			if ( tempServant.type != (int)ServantType.EXPJoker ) {
 				iFusion = Mathf.Min (
 					iFusion + tempServant.iFusion,
 					origin.maxFusion

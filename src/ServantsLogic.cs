@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using _Datatable;
+using static _Datatable;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -211,7 +211,7 @@ public class ServantsLogic : LSSceneLogic {
 
 	private void SetTitleAndRightButtons() {
 		if (LSUIHandler.Inst.dicSceneData.ContainsKey("Servants_Team") && LSUIHandler.Inst.dicSceneData.ContainsKey("Servants_Servant")) {
-			titleLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_LIST_TITLE_SELECT_SERVANT);
+			titleLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_SELECT_TITLE);
 
 			if (LSUIHandler.Inst.kindOfTeam == KindOfTeam.RAIDALLIANCE) {
 				long sum = LSUIHandler.Inst.dicSceneData["Servants_Servant"];
@@ -225,7 +225,7 @@ public class ServantsLogic : LSSceneLogic {
 						if (LSUIHandler.Inst.clientData.currentRaidAlliance[x][y][z] != 0) {
 							rightButtonView.gameObject.SetActive(true);
 							rightButton.SetSpriteName(UIControl.UIControlState.Normal, "main_delete");
-							rightButtonLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_LIST_DELETE_FORMATION);
+							rightButtonLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_DELETE);
 						}
 						break;
 					}
@@ -234,7 +234,7 @@ public class ServantsLogic : LSSceneLogic {
 				if (tempSquad[(int)LSUIHandler.Inst.dicSceneData["Servants_Team"] % 1000][(int)LSUIHandler.Inst.dicSceneData["Servants_Servant"]] != 0) {
 					rightButtonView.gameObject.SetActive(true);
 					rightButton.SetSpriteName(UIControl.UIControlState.Normal, "main_delete");
-					rightButtonLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_LIST_DELETE_FORMATION);
+					rightButtonLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_DELETE);
 				} else {
 					rightButtonView.gameObject.SetActive(false);
 				}
@@ -244,7 +244,7 @@ public class ServantsLogic : LSSceneLogic {
 			lockButton.gameObject.SetActive(false);
 
 		} else if (LSUIHandler.Inst.dicSceneData.ContainsKey("ListSpotsToServants")) {
-			titleLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_LIST_TITLE_SELECT_SERVANT);
+			titleLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_SELECT_TITLE);
 			rightButton.SetSpriteName(UIControl.UIControlState.Normal, "main_explore");
 			rightButtonLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_EXPLORE_START);
             rightButtonView.gameObject.SetActive(false);
@@ -253,10 +253,10 @@ public class ServantsLogic : LSSceneLogic {
             lockButton.gameObject.SetActive(false);
             SetRightCountLabel();
 		} else {
-			titleLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_LIST_TITLE);
+			titleLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_TITLE);
 			rightButtonView.gameObject.SetActive(true);
 			rightButton.SetSpriteName(UIControl.UIControlState.Normal, "main_edit");
-			rightButtonLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_LIST_EDIT_FORMATION);
+			rightButtonLabel.text = DatatableManager.GetUIText(UIText.SERVANTS_EDIT_TEAM);
 			rightBackgroundImageView.SetActive(false);
             levelMaxFilterButton.gameObject.SetActive(false);
             lockButton.gameObject.SetActive(true);
@@ -561,7 +561,7 @@ public class ServantsLogic : LSSceneLogic {
 			if (buttonIndex == 0) {
 				List<long> emptySelect = new List<long>();
 				for (int i = 0; i < selectedCardList.Count; i++) {
-					if (selectedCardList[i].cellType == ServantsInfo.CellType.Normal) {
+					if (selectedCardList[i].cellType == ServantsInfo.CellType.Servant) {
 						emptySelect.Add(selectedCardList[i].cardID);
 					}
 				}

@@ -62,13 +62,13 @@ public class ShowMessagePopUpView : MonoBehaviour
             {
                 replyButton.isDisabled = true;
             }
-            messageLabelView.Init(_message.sSafeMsg);
+            messageLabelView.Init(_message.sSafeMsg, -1, false, false);
 
             deleteMessageButton.marker = (int)messageUid;
         }
         else
         {
-            messageLabelView.Init(string.Empty);
+            messageLabelView.Init(string.Empty, -1, false, false);
         }
 
 

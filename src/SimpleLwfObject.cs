@@ -68,7 +68,7 @@ public class SimpleLwfObject : LWFObject
 		UICamera.preprocessMakeScreenShotDelegate -= Render;
     }
 
-    private UnityRenderer.ISystemFontRenderer AWLabelRendererConstructor()
+    private LWF.UnityRenderer.ISystemFontRenderer AWLabelRendererConstructor()
 	{
 		var renderer = new AWLabelRenderer();
 		renderer.SetFont( _font );
@@ -112,7 +112,7 @@ public class SimpleLwfObject : LWFObject
 
 			if (_font != null)
 			{
-				UnityRenderer.ISystemFontRenderer.SetConstructor(AWLabelRendererConstructor);
+				LWF.UnityRenderer.ISystemFontRenderer.SetConstructor(AWLabelRendererConstructor);
 			}
 
 			Load(

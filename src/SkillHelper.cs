@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using AL;
-using _Datatable;
+using static _Datatable;
 
 public static class SkillHelper
 {

@@ -98,8 +98,8 @@ public class SkillUPCondition : MonoBehaviour {
 			if (skillUPCondition > 1) {
 				UIAlertView.ShowAlert (DatatableManager.GetUIText ((UIText)(UIText.SKILLUP_CONDITION_INCORRECT_1 + (skillUPCondition - 1))), 
 			                      new string[] {
-					Datatable.Inst.dtUIText.ContainsKey (UIText.Make_Only) ? Datatable.Inst.dtUIText [UIText.Make_Only].Text : "Make",
-					Datatable.Inst.dtUIText.ContainsKey (UIText.Cancel) ? Datatable.Inst.dtUIText [UIText.Cancel].Text : "Cancel"
+					Datatable.Inst.dtUIText.ContainsKey ((int)UIText.SKILLUP_ALERT_MAKE) ? Datatable.Inst.dtUIText [(int)UIText.SKILLUP_ALERT_MAKE].Text : "Make",
+					Datatable.Inst.dtUIText.ContainsKey ((int)UIText.SKILLUP_ALERT_CLOSE) ? Datatable.Inst.dtUIText [(int)UIText.SKILLUP_ALERT_CLOSE].Text : "Cancel"
 				}, (alertView, index) => {
 					if (index == 0) {
 						LSUIHandler.Inst.atelierTabType = AtelierTabType.Item;

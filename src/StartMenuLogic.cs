@@ -256,7 +256,7 @@ public class StartMenuLogic : LSSceneLogic
 	{
 		LoginManager.Inst.Signup(name, passcode, email, () => {
 			LoginManager.Inst.Login(() => {
-				ExSupport.MonoSingle<FictionNotice>.mThis.Run(() => {
+				MonoSingle<FictionNotice>.mThis.Run(() => {
 					StartMenuLogic.OpeningMovivePlay();
 					TutorialManager.CheckAndStart();
 				});

@@ -90,7 +90,7 @@ public class StoryPlayerLogic : LSSceneLogic
         }
 
         // 현재 운영중인 마지막 스팟
-        Datatable._Datatable.Spot onServiceLastSpot = GetOnServiceLastSpot();
+        _Datatable.Spot onServiceLastSpot = GetOnServiceLastSpot();
         LSHandler.User user = LSHandler.Inst.user;
         if ((onServiceLastSpot != null && onServiceLastSpot.NextID == 0 && user.idSpot == onServiceLastSpot.ID && user.iSpotRepeat >= 1)
             || (onServiceLastSpot != null && onServiceLastSpot.NextID != 0 && user.idSpot == onServiceLastSpot.NextID))
@@ -99,11 +99,11 @@ public class StoryPlayerLogic : LSSceneLogic
         }
     }
 
-    private Datatable._Datatable.Spot GetOnServiceLastSpot()
+    private _Datatable.Spot GetOnServiceLastSpot()
     {
         // 제일 큰 area를 찾는다.
         int onServiceAreaIndex = 0;
-        foreach (Datatable._Datatable.Area area in Datatable.Inst.dtArea.Values)
+        foreach (_Datatable.Area area in Datatable.Inst.dtArea.Values)
         {
             if (area.OpenService() > 0 && onServiceAreaIndex < area.ID)
             {
@@ -114,7 +114,7 @@ public class StoryPlayerLogic : LSSceneLogic
         // 제일 큰 Zone을 찾는다.
         int onServiceZoneIndex = 0;
         int lastSpotId = 0;
-        foreach (Datatable._Datatable.Zone oneZone in Datatable.Inst.dtZone.Values)
+        foreach (_Datatable.Zone oneZone in Datatable.Inst.dtZone.Values)
         {
             if (oneZone.AreaID != onServiceAreaIndex)
             {
@@ -139,7 +139,7 @@ public class StoryPlayerLogic : LSSceneLogic
             }
 
             // Zone이 바뀌면 break
-            Datatable._Datatable.Spot oneSpot = Datatable.Inst.dtSpot[dolID];
+            _Datatable.Spot oneSpot = Datatable.Inst.dtSpot[dolID];
             if (onServiceZoneIndex != oneSpot.ZoneID)
             {
                 break;

@@ -164,7 +164,7 @@ public class StorySceneLogic : SceneLogic
 
 		// The review prompt is offered at most until the player answers it, and only when the
 		// current spot exists in the spot table.
-		if (LSHandler.Inst.isPRIVILIXFirstReview() == false && LSHandler.Inst.clientData.bReview == false && Datatable.Inst.dtSpot.ContainsKey(LSHandler.Inst.user.idSpot))
+		if (LSHandler.Inst.isNHNFirstReview() == false && LSHandler.Inst.clientData.bReview == false && Datatable.Inst.dtSpot.ContainsKey(LSHandler.Inst.user.idSpot))
 		{
 			var arrSpotObject = new List<_Datatable.Spot>(Datatable.Inst.dtSpot.Values);
 

@@ -24,11 +24,11 @@ public class SubStoryListLogic : LSSceneLogic
     [SerializeField]
     private GameObject _voiceEntryListCellPrefab;
 
-    List<Datatable._Datatable.SubStory> _subStoryDatas = new List<Datatable._Datatable.SubStory>();
+    List<_Datatable.SubStory> _subStoryDatas = new List<_Datatable.SubStory>();
     List<int> _collectionList = new List<int>();
 
     List<int> _storyServantList;
-    Datatable._Datatable.SubStory _selectSubStory;
+    _Datatable.SubStory _selectSubStory;
 
     public static SubStoryListLogic Inst
     {
@@ -54,11 +54,11 @@ public class SubStoryListLogic : LSSceneLogic
     void CustomInit()
     {
         _subStoryDatas = Datatable.Inst.dtSubStory.Values.ToList();
-        _subStoryDatas.RemoveAll(delegate (Datatable._Datatable.SubStory oneSubStroyData)
+        _subStoryDatas.RemoveAll(delegate (_Datatable.SubStory oneSubStroyData)
         {
             return oneSubStroyData.OnService == 0;
         });
-        _subStoryDatas.Sort(delegate (Datatable._Datatable.SubStory subStoryData1, Datatable._Datatable.SubStory subStoryData2)
+        _subStoryDatas.Sort(delegate (_Datatable.SubStory subStoryData1, _Datatable.SubStory subStoryData2)
         {
             return subStoryData1.Sort.CompareTo(subStoryData2.Sort);
         });
@@ -193,7 +193,7 @@ public class SubStoryListLogic : LSSceneLogic
         }
     }
 
-    void TouchInformationButton(Datatable._Datatable.SubStory subStory)
+    void TouchInformationButton(_Datatable.SubStory subStory)
     {
         _collectionList.Clear();
         if (subStory.ServantID_0 != 0)
@@ -230,7 +230,7 @@ public class SubStoryListLogic : LSSceneLogic
         });
     }
 
-    void TouchVoiceInformationButton(Datatable._Datatable.SubStory subStory)
+    void TouchVoiceInformationButton(_Datatable.SubStory subStory)
     {
         _storyServantList = DatatableManager.GetStoryServantList(subStory.StoryTextID);
         RemoveNoVoiceServant(subStory.StoryTextID);

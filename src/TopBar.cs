@@ -82,7 +82,7 @@ public class TopBar : MonoBehaviour
     /// Table that TouchTopActionButton scrolls to the top; null while none is registered.
     /// </summary>
     private UITableView _mainTableView = null;
-    private STUpdateTimer _updateTimer = null;
+    private STUpdateTimer _updateTimer = default;
     /// <summary>
     /// Cleared by PauseAllUpdate; while false the timer keeps ticking but UpdateData writes
     /// nothing.
@@ -369,7 +369,7 @@ public class TopBar : MonoBehaviour
     /// Guarded by _isShow, so repeated calls do nothing. X and Z are kept and only Y returns to
     /// _originalPositionY, either eased over the given time or set at once.
     /// </summary>
-    public void ShowAnimation( bool isAnimation, float time = 0.3f )
+    public void ShowAnimation( bool isAnimation = true, float time = 0.3f )
     {
         if ( _isShow )
             return;
@@ -392,7 +392,7 @@ public class TopBar : MonoBehaviour
     /// Moves the bar 126 above its resting Y, so resting Y 0 gives 126. _isShow flips as soon as
     /// the move starts, not when an eased move ends.
     /// </summary>
-    public void HideAnimation( bool isAnimation, float time = 0.3f )
+    public void HideAnimation( bool isAnimation = true, float time = 0.3f )
     {
         if ( !_isShow )
             return;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using _Datatable;
+using static _Datatable;
 
 /*
  * 튜토리얼 서번트 선택 목록 하나에 대한 class
@@ -25,7 +25,7 @@ public class TutorialServantSelectSlot : MonoBehaviour {
     /// asynchronous load calls back.
     /// </summary>
     public void SetData(int servantArousalID) {
-        ServantArousal servantArousal = Datatable.Inst.dtServantArousal[servantArousalID];
+        _Datatable.ServantArousal servantArousal = Datatable.Inst.dtServantArousal[servantArousalID];
         ResourceManager.Inst.LoadTexture(servantArousal.CardImage, (tex) => {
             servantImage.image = tex;
         });

@@ -142,7 +142,7 @@ public class TweenUIAnimator : MonoTransObject
 
 
 
-	public UnityEngine.Coroutine Show(Action _endCB)
+	public UnityEngine.Coroutine Show(Action _endCB = null)
 	{
 		StopTween();
 
@@ -219,7 +219,7 @@ public class TweenUIAnimator : MonoTransObject
 
 
 
-	public UnityEngine.Coroutine Hide(Action _endCB)
+	public UnityEngine.Coroutine Hide(Action _endCB = null)
 	{
 		StopTween();
 

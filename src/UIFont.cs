@@ -28,7 +28,7 @@ public class UIFont : MonoBehaviour
 		get { return fontFormatter != null ? fontFormatter.fontSize : 1; }
 	}
 
-	public void RequestCharactersInTexture(string str, int customFontSize)
+	public void RequestCharactersInTexture(string str, int customFontSize = -1)
 	{
 		if (fontFormatter == null || fontFormatter.font == null)
 			return;

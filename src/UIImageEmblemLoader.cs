@@ -1,4 +1,5 @@
 using UnityEngine;
+using STExtensions;
 using UnityEngine.UI;
 
 public class UIImageEmblemLoader : MonoBehaviour
@@ -32,7 +33,7 @@ public class UIImageEmblemLoader : MonoBehaviour
         string _path = (_size == SizeDef.Big) ? ClassTBL.EmblemBigSizeImage : ClassTBL.EmblemSmallSizeImage;
         Rect  _rt  = ( _size == SizeDef.Big ? PVPCard.m_EmblemBigSliceRect : PVPCard.m_EmblemSmallSliceRect);
 
-        m_TargetImage.gameObject.SetActive(!_path.IsNullOrEmpty());
+        m_TargetImage.gameObject.SetActive(!_path.IsEmpty());
 
         ResourceManager.Inst.LoadTexture(_path, (Texture tex) =>
         {

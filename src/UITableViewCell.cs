@@ -18,7 +18,7 @@ public class UITableViewCell : UIView
 		originalLocalScale = this._transformRef.localScale;
 	}
 
-	protected new void Awake()
+	protected new virtual void Awake()
 	{
 		base.Awake();
 		CustomInit();

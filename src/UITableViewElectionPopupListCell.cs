@@ -53,7 +53,7 @@ public class UITableViewElectionPopupListCell : UITableViewCell
 
         servantNameLabel.text = DatatableManager.GetServant(_electionData.servantId).Name;
 
-        if (_electionType == HomeElectionPopup.ElectionType.Entry)
+        if (_electionType == HomeElectionPopup.ElectionType.Classic)
         {
             servantThumbnail.setOnlyServantData(_electionData.servantId);
             LSHandler.Reward reward = MakeRewardData(string.Empty
@@ -112,7 +112,7 @@ public class UITableViewElectionPopupListCell : UITableViewCell
 
         rankStarImageView.SetTk2dImage(voteImageName + candidatateIndex);
 
-        if (_electionType == HomeElectionPopup.ElectionType.Entry)
+        if (_electionType == HomeElectionPopup.ElectionType.Classic)
         {
             servantNameLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat(Datatable.Inst.dtElection[GameSetting.Inst.Election].HideCandidate, (candidatateIndex + 1).ToString());
             servantThumbnail.setOnlyServantData(0);
@@ -210,12 +210,12 @@ public class UITableViewElectionPopupListCell : UITableViewCell
             return;
         }
 
-        if (_popupType == HomeElectionPopup.PopUpType.Middle && _electionType == HomeElectionPopup.ElectionType.Entry)
+        if (_popupType == HomeElectionPopup.PopUpType.Middle && _electionType == HomeElectionPopup.ElectionType.Classic)
         {
             return;
         }
 
-        if (_popupType == HomeElectionPopup.PopUpType.ImminentDeadline && _electionType == HomeElectionPopup.ElectionType.Entry)
+        if (_popupType == HomeElectionPopup.PopUpType.ImminentDeadline && _electionType == HomeElectionPopup.ElectionType.Classic)
         {
             return;
         }

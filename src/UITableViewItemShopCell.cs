@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CalmedorLib.Sqlite;
 
 public class UITableViewItemShopCell : UITableViewCell
 {
@@ -114,21 +113,21 @@ public class UITableViewItemShopCell : UITableViewCell
 		});
 
 //구입 요청: 서번트 최대 슬롯수 초과
-		if (DatatableManager.GetItemType(data.Item_ID) == (int)ITEM_TYPE.SERVANT_SLOT && (LSHandler.Inst.user.iServantSlot + data.Item_Quantity) > GameSetting.Inst.ServantAddMax)
+		if (DatatableManager.GetItemType(data.Item_ID) == (int)ItemType.ServantSlot && (LSHandler.Inst.user.iServantSlot + data.Item_Quantity) > GameSetting.Inst.ServantAddMax)
 		{
 			SSAlertView.ShowConfirmAlertView(UIText.SHOP_ALERT_INVALID_SERVANTSLOT);
 			return;
 		}
 
 //구입 요청: 친구 최대 슬롯수 초과
-		if (DatatableManager.GetItemType(data.Item_ID) == (int)ITEM_TYPE.FRIEND_SLOT && (LSHandler.Inst.user.iFriendSlot + data.Item_Quantity) > GameSetting.Inst.FriendAddMax)
+		if (DatatableManager.GetItemType(data.Item_ID) == (int)ItemType.FriendSlot && (LSHandler.Inst.user.iFriendSlot + data.Item_Quantity) > GameSetting.Inst.FriendAddMax)
 		{
 			SSAlertView.ShowConfirmAlertView(UIText.SHOP_ALERT_INVALID_FRIENDSLOT);
 			return;
 		}
 
 		//구입 요청: 모험슬롯 최대 슬롯수 초과
-		if (DatatableManager.GetItemType(data.Item_ID) == (int)ITEM_TYPE.EXPLORE_SLOT && (LSHandler.Inst.user.iExploreSlot + data.Item_Quantity) > GameSetting.Inst.ExploreServantSlotMax)
+		if (DatatableManager.GetItemType(data.Item_ID) == (int)ItemType.ExploreSlot && (LSHandler.Inst.user.iExploreSlot + data.Item_Quantity) > GameSetting.Inst.ExploreServantSlotMax)
 		{
 			SSAlertView.ShowConfirmAlertView(UIText.SHOP_ALERT_INVALID_EXPLORESLOT);
 			return;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using CalmedorLib.Sqlite;
 using System;
 
 public class UITableViewLevelPackageCell : UITableViewCell {

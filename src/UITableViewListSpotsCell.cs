@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using _GoogleValue;
 using STExtensions;
 
 public class UITableViewListSpotsCell : UITableViewCell

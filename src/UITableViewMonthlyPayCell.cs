@@ -1,5 +1,4 @@
 using UnityEngine;
-using CalmedorLib.Sqlite;
 using System;
 
 public class UITableViewMonthlyPayCell : UITableViewCell

@@ -202,7 +202,7 @@ public class UITableViewRecipeCell : UITableViewCell
 			}else {
 				SSAlertView.ShowConfirmCancelAlertView(UIText.SHOP_ALERT_NOTENOUGHCRYSTAL,(alertView)=>
 				{
-					SceneManager.Inst.LoadSceneAsync("CrystalCharge",false);
+					SceneManager.Inst.LoadSceneAsync("CrystalCharge");
 				},null);
 			}
 		} else if (DatatableManager.GetRecipeInstantCraft (_recipeId) == 2) {		// 골드

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using _Datatable;
+using static _Datatable;
 
 public class UITableViewServantChangeCell : UITableViewCell {
 	

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using CalmedorLib.Sqlite;
 
 public class UITableViewServantShopCell : UITableViewCell
 {

@@ -41,10 +41,10 @@ public class UITableViewSubStoryListCell : UITableViewCell
 
     static Dictionary<string, bool> dtVoiceState = new Dictionary<string, bool>();
 
-    Action<Datatable._Datatable.SubStory> _touchInformationDelegate;
-    Action<Datatable._Datatable.SubStory> _touchVoiceEntryButtonDelegate;
+    Action<_Datatable.SubStory> _touchInformationDelegate;
+    Action<_Datatable.SubStory> _touchVoiceEntryButtonDelegate;
     Action<int> _touchSoundDownDelegate;
-    Datatable._Datatable.SubStory _subStory;
+    _Datatable.SubStory _subStory;
 
     CellState _currentCellState;
 
@@ -66,8 +66,8 @@ public class UITableViewSubStoryListCell : UITableViewCell
         dtVoiceState[path] = isExist;
     }
 
-    public void SetData(Datatable._Datatable.SubStory subStory,
-                        Action<Datatable._Datatable.SubStory> touchInformationDelegate, Action<int> touchSoundDownDelegate, Action<Datatable._Datatable.SubStory> touchVoiceEntryDelegate)
+    public void SetData(_Datatable.SubStory subStory,
+                        Action<_Datatable.SubStory> touchInformationDelegate, Action<int> touchSoundDownDelegate, Action<_Datatable.SubStory> touchVoiceEntryDelegate)
     {
         _subStory = subStory;
 
@@ -205,10 +205,10 @@ public class UITableViewSubStoryListCell : UITableViewCell
         float textureHeight = texture.height;
 
         _bannerImageView.isUseClipping = true;
-        _bannerImageView.clippingRegionTop = _subStory.Banner_Y;
-        _bannerImageView.clippingRegionBottom = textureHeight - (_subStory.Banner_Y + _subStory.Banner_Height);
-        _bannerImageView.clippingRegionLeft = _subStory.Banner_X;
-        _bannerImageView.clippingRegionRight = textureWidth - (_subStory.Banner_X + _subStory.Banner_Width);
+        _bannerImageView.clippingRegionTop = (float)_subStory.Banner_Y;
+        _bannerImageView.clippingRegionBottom = textureHeight - (float)(_subStory.Banner_Y + _subStory.Banner_Height);
+        _bannerImageView.clippingRegionLeft = (float)_subStory.Banner_X;
+        _bannerImageView.clippingRegionRight = textureWidth - (float)(_subStory.Banner_X + _subStory.Banner_Width);
     }
 
     void SetServantThumbnail()

@@ -26,9 +26,9 @@ public class UserInformationLogic : LSSceneLogic
     public override void DestroyScene()
     {
         base.DestroyScene();
-        // Cached data for this screen is removed only when the load direction is OUT; for any
+        // Cached data for this screen is removed only when the load direction is Back; for any
         // other direction it stays in dicSceneData.
-        if (SceneManager.Inst.nextLoadDirection == SceneLoadDirection.OUT)
+        if (SceneManager.Inst.nextLoadDirection == SceneManager.LoadDirection.Back)
         {
             LSUIHandler.Inst.dicSceneData.Remove(nameof(UserInformation));
         }

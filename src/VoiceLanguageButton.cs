@@ -38,7 +38,7 @@ public class VoiceLanguageButton : MonoBehaviour
 
 	private VoiceLanguageButton.CancelDownloadButtonDelegateMethod _cancelDownloadButtonDelegate;
 
-	private _Datatable.VoiceLanguage _voiceLanguage;
+	private _Datatable.Language _voiceLanguage;
 
 	private bool _isSelected;
 
@@ -58,7 +58,7 @@ public class VoiceLanguageButton : MonoBehaviour
 		}
 	}
 
-	public void SetData(_Datatable.VoiceLanguage voiceLanguage, VoiceLanguageButton.VoiceLanguageTapDelegateMethod voiceLanguageTapDelegate, VoiceLanguageButton.DownloadButtonDelegateMethod downloadButtonDelegate, VoiceLanguageButton.CancelDownloadButtonDelegateMethod cancelDownloadButtonDelegate)
+	public void SetData(_Datatable.Language voiceLanguage, VoiceLanguageButton.VoiceLanguageTapDelegateMethod voiceLanguageTapDelegate, VoiceLanguageButton.DownloadButtonDelegateMethod downloadButtonDelegate, VoiceLanguageButton.CancelDownloadButtonDelegateMethod cancelDownloadButtonDelegate)
 	{
 		this._voiceLanguage = voiceLanguage;
 		this._voiceLanguageTapDelegate = voiceLanguageTapDelegate;

@@ -53,7 +53,7 @@ public class VoiceLanguageSelectPopup : MonoBehaviour
 			return;
 		}
 		this._hidePopupDelegate = hidePopupDelegate;
-		List<_Datatable.VoiceLanguage> voiceLanguages = this.GetVoiceLanguages();
+		List<_Datatable.Language> voiceLanguages = this.GetVoiceLanguages();
 		for (int i = 0; i < this._voiceLanguageButtons.Count; i++)
 		{
 			// Any extra serialized buttons are left unset and are not added to the used list.
@@ -80,13 +80,13 @@ public class VoiceLanguageSelectPopup : MonoBehaviour
 		}
 	}
 
-	private List<_Datatable.VoiceLanguage> GetVoiceLanguages()
+	private List<_Datatable.Language> GetVoiceLanguages()
 	{
-		List<_Datatable.VoiceLanguage> voiceLanguageDataList = DatatableManager.GetVoiceLanguageDataList();
-		voiceLanguageDataList.Sort((_Datatable.VoiceLanguage voiceLanguage1, _Datatable.VoiceLanguage voiceLanguage2) => voiceLanguage1.ID.CompareTo(voiceLanguage2.ID));
+		List<_Datatable.Language> voiceLanguageDataList = DatatableManager.GetLanguageDataList();
+		voiceLanguageDataList.Sort((_Datatable.Language voiceLanguage1, _Datatable.Language voiceLanguage2) => voiceLanguage1.ID.CompareTo(voiceLanguage2.ID));
 		// The entry with no language type stands for "no voice". It is taken out before trimming
 		// and added back at the end, so it is always last.
-		_Datatable.VoiceLanguage voiceLanguage3 = voiceLanguageDataList.Find((_Datatable.VoiceLanguage voiceLanguage) => voiceLanguage.LanguageType == null || voiceLanguage.LanguageType == string.Empty);
+		_Datatable.Language voiceLanguage3 = voiceLanguageDataList.Find((_Datatable.Language voiceLanguage) => voiceLanguage.LanguageType == null || voiceLanguage.LanguageType == string.Empty);
 		if (voiceLanguage3 != null)
 		{
 			voiceLanguageDataList.Remove(voiceLanguage3);

@@ -68,8 +68,8 @@ public class VoiceManager
         for (int i = 0; i < servantVoices.Length; i++)
         {
             // 터치 관련 보이스가 걸릴 경우 혼동을 방지하기 위해 예외처리
-            if (servantVoices[i].SituationType == VoiceType.TOUCH||
-                servantVoices[i].SituationType == VoiceType.TOUCH_STORY)
+            if (servantVoices[i].SituationType == (int)VoiceType.TOUCH||
+                servantVoices[i].SituationType == (int)VoiceType.TOUCH_STORY)
                 continue;
 
             string servantVoicePath = DatatableManager.GetServantVoicePath(servantVoices[i]);

@@ -472,6 +472,7 @@ public partial class __Datatable : _Datatable
 
         public bool IsExistServantVoice(VoiceType voiceType)
         {
+            if (!idVoices.ContainsKey(voiceType)) return false;
             var list = idVoices[voiceType];
             for (int i = 0; i < list.Count; i++)
             {

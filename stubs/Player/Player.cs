@@ -20,27 +20,16 @@ public static class Player
 	public static void Start()
 	{
 		Engine.SceneBuilder = BuildScene;
-		MakeGameManager();
 		Engine.LoadNow("CI", false);
 	}
 
-	static void MakeGameManager()
+	// The first scene also holds the GameManager object; its manager prefabs are placeholders
+	// by the engine's convention (a field "_globalManagerPrefab" is a prefab with GlobalManager).
+	static void BuildFirstScene()
 	{
 		Type gm = Find("GameManager");
 		if (gm == null) { Debug.LogWarning("GameManager is not in the build yet"); return; }
-		GameObject go = Engine.NewPlaceholder("GameManager", null, gm);
-		Component c = go.GetComponent(gm);
-		foreach (string manager in new[] { "GlobalManager", "DownloadManager", "LoginManager", "SoundManager" })
-		{
-			Type t = Find(manager);
-			FieldInfo f = gm.GetField("_" + char.ToLower(manager[0]) + manager.Substring(1) + "Prefab", BindingFlags.Instance | BindingFlags.NonPublic);
-			if (t == null || f == null) continue;
-			GameObject prefab = Engine.NewPlaceholder(manager, null, t);
-			Engine.FinishPlaceholder(prefab, false);
-			f.SetValue(c, prefab);
-		}
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		Engine.FinishPlaceholder(go, true);
+		Engine.FinishPlaceholder(Engine.NewPlaceholder("GameManager", null, gm), true);
 	}
 
 	public static Type LogicType(string scene)
@@ -51,6 +40,7 @@ public static class Player
 
 	static void BuildScene(string name)
 	{
+		if (name == "CI") BuildFirstScene();
 		Type sceneType = Find("Scene");
 		Type logic = LogicType(name);
 		if (sceneType == null || logic == null)

@@ -28,6 +28,8 @@ public static class Program
 					return 2;
 			}
 		}
+		// The game server stand-in, at the port the client's settings name (config/config.json).
+		GameServer.Server server = GameServer.Server.Start((int)Global.cfg.GetNumber("serverPort", 0));
 		Player.Start();
 		bool sceneAsked = false;
 		for (int i = 0; i < frames; i++)
@@ -41,6 +43,7 @@ public static class Program
 		}
 		if (dump) Console.Write(Engine.Dump());
 		Console.WriteLine("frames run: " + frames + ", scene: " + Player.CurrentSceneName());
+		server.Stop();
 		return 0;
 	}
 }

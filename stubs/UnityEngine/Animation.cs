@@ -199,10 +199,12 @@ namespace UnityEngine
 
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
-		public void Play(string stateName, int layer, float normalizedTime)
+		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
+
+		public void Play(int stateNameHash, int layer, float normalizedTime)
 		{
-			_state = StringToHash(stateName);
-			_stateStart = Time.time;
+			_state = stateNameHash;
+			_stateStart = Time.time - normalizedTime / Math.Max(0.0001f, speed);
 		}
 
 		public void SetTrigger(string name) { _bools[StringToHash(name)] = true; }

@@ -7,8 +7,19 @@ namespace UnityEngine
 		public Color textColor { get; set; }
 	}
 
+	public partial class GUISkin : ScriptableObject
+	{
+		public GUIStyle button { get; set; } = new GUIStyle();
+	}
+
+	public static partial class GUIUtility
+	{
+		public static string systemCopyBuffer { get; set; } = "";
+	}
+
 	public partial class GUIStyle
 	{
+		public bool wordWrap { get; set; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 		public int fontSize { get; set; }
 	}
@@ -29,5 +40,7 @@ namespace UnityEngine
 		public static void Box(Rect position, string text, GUIStyle style) { }
 		public static bool Button(Rect position, string text) { return false; }
 		public static void Label(Rect position, string text) { }
+		public static string TextField(Rect position, string text) { return text; }
+		public static GUISkin skin { get; set; } = ScriptableObject.CreateInstance<GUISkin>();
 	}
 }

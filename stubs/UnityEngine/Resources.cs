@@ -66,7 +66,7 @@ namespace UnityEngine
 			{
 				var components = new List<Type>();
 				if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform) && !type.IsAbstract) components.Add(type);
-				Type named = FindBehaviour(name);
+				Type named = Engine.FindBehaviour(name);
 				if (named != null && !components.Any(c => named.IsAssignableFrom(c))) components.Add(named);
 				GameObject prefab = Engine.NewPlaceholder(name, null, components.ToArray());
 				Engine.FinishPlaceholder(prefab, false);
@@ -78,18 +78,6 @@ namespace UnityEngine
 				var blank = (Object)Activator.CreateInstance(type);
 				blank.name = name;
 				return blank;
-			}
-			return null;
-		}
-
-		static Type FindBehaviour(string name)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t;
-				try { t = asm.GetTypes().FirstOrDefault(x => x.Name == name && typeof(MonoBehaviour).IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericType); }
-				catch (System.Reflection.ReflectionTypeLoadException) { continue; }
-				if (t != null) return t;
 			}
 			return null;
 		}

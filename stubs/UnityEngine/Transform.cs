@@ -82,6 +82,12 @@ namespace UnityEngine
 		}
 
 		public void Rotate(Vector3 eulers) { _localRotation = _localRotation * Quaternion.Euler(eulers); }
+		public void Rotate(Vector3 eulers, Space relativeTo)
+		{
+			if (relativeTo == Space.Self) Rotate(eulers);
+			else rotation = Quaternion.Euler(eulers) * rotation;
+		}
+
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
 		public Transform parent
@@ -178,6 +184,15 @@ namespace UnityEngine
 		public void SetAsLastSibling() { if (_parent != null) SetSiblingIndex(_parent._children.Count); }
 
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
+	}
+
+	public enum Space { World, Self }
+
+	public static partial class LayerMask
+	{
+		static readonly string[] Builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+
+		public static int NameToLayer(string layerName) { return Array.IndexOf(Builtin, layerName) is int i && i >= 0 && layerName != "" ? i : -1; }
 	}
 
 	public partial class RectTransform : Transform

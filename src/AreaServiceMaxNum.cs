@@ -1,0 +1,4 @@
+public enum AreaServiceMaxNum
+{
+	ONE = 1
+}

@@ -1,0 +1,5 @@
+public enum BottomButtonMakerIndex
+{
+	OK,
+	Cancel
+}

@@ -1,0 +1,5 @@
+public enum ClubSettingViewMarker
+{
+	ClubName,
+	EmblemHistory
+}

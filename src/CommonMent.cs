@@ -1,0 +1,4 @@
+public enum CommonMent
+{
+	PACKAGE_SHOP_ACCESS
+}

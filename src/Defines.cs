@@ -1,0 +1,4 @@
+public static class Defines
+{
+	public const long OneDayMillis = 86400000L;
+}

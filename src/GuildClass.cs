@@ -1,0 +1,4 @@
+public enum GuildClass
+{
+	Student = 3
+}

@@ -1,0 +1,5 @@
+public enum MateQuestType
+{
+	ForestLesson = 22,
+	Explore = 32
+}

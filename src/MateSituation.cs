@@ -1,0 +1,4 @@
+public enum MateSituation
+{
+	EVENT_PACKAGE
+}

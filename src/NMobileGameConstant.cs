@@ -1,0 +1,4 @@
+public static class NMobileGameConstant
+{
+	public const string result = "result";
+}

@@ -1,0 +1,7 @@
+namespace NewTutorial
+{
+	public enum TUTORIAL_STEP
+	{
+		ENHANCEMENT_COMPLETE = 10
+	}
+}

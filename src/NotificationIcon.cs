@@ -1,0 +1,6 @@
+/// <summary>
+/// The small icon of a local notification (NotificationParams.SmallIcon).
+/// </summary>
+public enum NotificationIcon
+{
+}

@@ -1,0 +1,6 @@
+public enum UITextAlignment
+{
+	Left,
+	Center,
+	Right,
+}

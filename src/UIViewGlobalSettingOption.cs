@@ -1,0 +1,4 @@
+public enum UIViewGlobalSettingOption
+{
+	Label_LineBreakMode,
+}

@@ -1,0 +1,4 @@
+public enum eDeckCategory
+{
+	ALTERSIDIAN_PVP
+}

@@ -1,0 +1,4 @@
+public enum lessonServiceMaxNum
+{
+	ONE = 1
+}

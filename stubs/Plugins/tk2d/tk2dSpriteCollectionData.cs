@@ -1,0 +1,20 @@
+// Stand-in for 2D Toolkit's sprite collection: the component that lists a sprite atlas's
+// definitions (name, material, UVs, flip). It keeps what it is given; nothing is drawn.
+using System;
+using UnityEngine;
+
+public class tk2dSpriteCollectionData : MonoBehaviour
+{
+	public tk2dSpriteDefinition[] spriteDefinitions;
+}
+
+[Serializable]
+public class tk2dSpriteDefinition
+{
+	public enum FlipMode { None, Tk2d }
+
+	public string name;
+	public Material material;
+	public Vector2[] uvs;
+	public FlipMode flipped;
+}
