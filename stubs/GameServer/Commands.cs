@@ -154,5 +154,28 @@ namespace GameServer
 			});
 			return null;
 		}
+	
+		// Adds a record to a collection under a new key and pushes it (evt<Name>(key, record)).
+		object AddRecord(Call c, string collection, string keyName, Dictionary<string, object> record)
+		{
+			long key = ++_lastUid;
+			record[keyName] = key;
+			c.account.records[collection][key.ToString()] = record;
+			c.Push("evt" + collection, key, record);
+			return key;
+		}
+
+		// initServant(index): the starting servant the GameSetting InitialServant_<index> names.
+		string Ch_initServant(Call c)
+		{
+			string id = Data.Setting("InitialServant_" + c.Long(0));
+			if (id == null)
+				return "INVALID_PARAM";
+			AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
+			{
+				{ "uidUser", c.account.uid }, { "idServant", long.Parse(id) }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
+			});
+			return null;
+		}
 	}
 }

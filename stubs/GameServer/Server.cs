@@ -5,7 +5,8 @@
 //     request {"args": [command, args...]} (+ "ch": channel id on /ch; no "ch" opens a channel)
 //     reply   {"error": code or null, "result": value, "events": [[evtName, args...], ...]}
 //   GET /res/<id>  a resource object (the resource index has the id "index")
-// It keeps accounts and their records in memory, applies what a request plainly asks and pushes
+// It keeps accounts and their records in memory (and, when its host names a file, in that file,
+// so that a later start finds them), applies what a request plainly asks and pushes
 // the changed records through the client's evtXxx handlers; it decides no game rules. Commands
 // are the methods of Commands.cs, one per command (Router_x, Se_x, Ch_x for the three paths);
 // an unknown command answers UNKNOWN_COMMAND.
@@ -25,6 +26,7 @@ namespace GameServer
 		readonly HttpListener _listener = new HttpListener();
 		readonly object _lock = new object();
 		readonly string _base;
+		string _file;
 
 		readonly Dictionary<long, Account> _accounts = new Dictionary<long, Account>();
 		readonly Dictionary<string, Channel> _channels = new Dictionary<string, Channel>();
@@ -41,9 +43,12 @@ namespace GameServer
 			_listener.Prefixes.Add(_base);
 		}
 
-		public static Server Start(int port)
+		public static Server Start(int port, string file = null)
 		{
 			var server = new Server(port);
+			server._file = file;
+			if (file != null && File.Exists(file))
+				server.Load((IDictionary)Json.Parse(File.ReadAllText(file)));
 			server._listener.Start();
 			Task.Run(server.Listen);
 			return server;
@@ -53,6 +58,26 @@ namespace GameServer
 		{
 			_listener.Stop();
 			_listener.Close();
+		}
+
+		void Load(IDictionary saved)
+		{
+			_lastUid = (long)saved["lastUid"];
+			foreach (IDictionary a in (IList)saved["accounts"])
+			{
+				var account = new Account { uid = (long)a["uid"], pw = (string)a["pw"], user = (Dictionary<string, object>)a["user"] };
+				foreach (DictionaryEntry r in (IDictionary)a["records"])
+					account.records[(string)r.Key] = (Dictionary<string, object>)r.Value;
+				_accounts[account.uid] = account;
+			}
+		}
+
+		void Save()
+		{
+			var accounts = new List<object>();
+			foreach (Account a in _accounts.Values)
+				accounts.Add(new Dictionary<string, object> { { "uid", a.uid }, { "pw", a.pw }, { "user", a.user }, { "records", a.records } });
+			File.WriteAllText(_file, Json.Write(new Dictionary<string, object> { { "lastUid", _lastUid }, { "accounts", accounts } }));
 		}
 
 		static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }
@@ -94,7 +119,11 @@ namespace GameServer
 						text = reader.ReadToEnd();
 					IDictionary reply;
 					lock (_lock)
+					{
 						reply = Answer(path, Json.Parse(text) as IDictionary);
+						if (_file != null)
+							Save();
+					}
 					body = Encoding.UTF8.GetBytes(Json.Write(reply));
 					context.Response.ContentType = "application/json";
 				}

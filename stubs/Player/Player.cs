@@ -17,19 +17,86 @@ public static class Player
 
 	static Type Find(string name) { return Game.GetType(name); }
 
+	// Prefabs whose name does not say what they carry.
+	static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
+	{
+		{ "Prefab/AlertViewManager", new[] { "UIView" } },
+	};
+
 	public static void Start()
 	{
+		foreach (var p in Prefabs) Engine.PrefabComponents[p.Key] = p.Value;
 		Engine.SceneBuilder = BuildScene;
 		Engine.LoadNow("CI", false);
 	}
 
-	// The first scene also holds the GameManager object; its manager prefabs are placeholders
-	// by the engine's convention (a field "_globalManagerPrefab" is a prefab with GlobalManager).
+	// The first scene also holds the GameManager object (its manager prefabs are placeholders by
+	// the engine's convention: a field "_globalManagerPrefab" is a prefab with GlobalManager), the
+	// event system, and the objects that live for the whole run: the bars, the mate, the font and
+	// service managers.
+	static readonly string[] FirstSceneObjects =
+	{
+		"GameManager", "TopBar", "BottomBar", "Mate", "FontManager", "ALFacebookManager", "STGooglePlayGameServicesManager",
+		"STGameCenterManager", "STAppsFlyerManager", "STKochavaManager",
+	};
+
+	// Objects a scene file holds beside its logic, found by their callers (MonoSingle<T>.mThis).
+	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
+	{
+		{ "StartMenu", new[] { "FictionNotice" } },
+	};
+
+	// What a scene file sets where the engine's conventions cannot tell: a list or array field of
+	// the scene's logic with that many elements, each carrying those components and a child with
+	// each of the child components.
+	class Slots
+	{
+		public string field;
+		public int count;
+		public string[] components = new string[0];
+		public string[] children = new string[0];
+	}
+
+	static readonly Dictionary<string, Slots[]> SceneSlots = new Dictionary<string, Slots[]>
+	{
+		{ "CI", new[] { new Slots { field = "_ciObjectList" } } },
+		{ "Home", new[] { new Slots { field = "homeMenuList", count = 10, components = new[] { "HomeButton" }, children = new[] { "UIButton" } } } },
+	};
+
+	static void SetSlots(Component logic, Slots slots)
+	{
+		FieldInfo f = null;
+		for (Type t = logic.GetType(); f == null && t != null; t = t.BaseType)
+			f = t.GetField(slots.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+		Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+		var items = new System.Collections.ArrayList();
+		for (int i = 0; i < slots.count; i++)
+		{
+			var types = new List<Type>();
+			if (element != typeof(GameObject)) types.Add(element);
+			foreach (string c in slots.components) types.Add(Find(c));
+			GameObject go = Engine.NewPlaceholder(slots.field + i, logic.transform, types.ToArray());
+			foreach (string c in slots.children) Engine.NewPlaceholder(c, go.transform, Find(c));
+			Engine.FillPlaceholder(go);
+			items.Add(element == typeof(GameObject) ? (object)go : go.GetComponent(element));
+		}
+		if (f.FieldType.IsArray) f.SetValue(logic, items.ToArray(element));
+		else
+		{
+			var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+			foreach (object o in items) list.Add(o);
+			f.SetValue(logic, list);
+		}
+	}
+
 	static void BuildFirstScene()
 	{
-		Type gm = Find("GameManager");
-		if (gm == null) { Debug.LogWarning("GameManager is not in the build yet"); return; }
-		Engine.FinishPlaceholder(Engine.NewPlaceholder("GameManager", null, gm), true);
+		Engine.FinishPlaceholder(Engine.NewPlaceholder("MainEventSystem", null, typeof(UnityEngine.EventSystems.EventSystem)), true);
+		foreach (string name in FirstSceneObjects)
+		{
+			Type t = Find(name);
+			if (t != null) Engine.FinishPlaceholder(Engine.NewPlaceholder(name, null, t), true);
+		}
 	}
 
 	public static Type LogicType(string scene)
@@ -38,19 +105,46 @@ public static class Player
 		return Find(scene + "Logic") ?? Find(scene + "SceneLogic");
 	}
 
+	// A scene is a root object with Scene and its logic, and a camera of its own beside it (the
+	// first scene's camera becomes the shared "UIMainCamera"; Scene.Awake drops later ones).
 	static void BuildScene(string name)
 	{
+		Debug.Log("scene " + name);
 		if (name == "CI") BuildFirstScene();
-		Type sceneType = Find("Scene");
+		Type sceneType = Find(name == "BattlePVP" ? "Scene5" : "Scene");
 		Type logic = LogicType(name);
-		if (sceneType == null || logic == null)
+		if (logic == null)
 		{
-			Debug.LogWarning("scene " + name + " cannot be built: " + (sceneType == null ? "Scene" : "its logic") + " is not in the build");
+			Debug.LogError("scene " + name + " has no logic class");
 			return;
 		}
+		GameObject camera = Engine.NewPlaceholder("Camera", null, typeof(Camera), Find("UICamera"));
+		camera.tag = "MainCamera";
+		Engine.FinishPlaceholder(camera, true);
 		GameObject root = Engine.NewPlaceholder(name, null, sceneType, logic);
-		sceneType.GetField("sceneLogic").SetValue(root.GetComponent(sceneType), root.GetComponent(logic));
-		Engine.FinishPlaceholder(root, true);
+		Component scene = root.GetComponent(sceneType);
+		Set(scene, "sceneLogic", root.GetComponent(logic));
+		Set(scene, "mainCamera", camera.GetComponent<Camera>());
+		foreach (string field in new[] { "alertViewPrefab", "alertViewPrefab2", "alertViewPrefab3" })
+			Set(scene, field, Prefab("UIAlertView"));
+		if (SceneObjects.TryGetValue(name, out string[] extras))
+			foreach (string extra in extras) Engine.FinishPlaceholder(Engine.NewPlaceholder(extra, root.transform, Find(extra)), false);
+		Engine.FillPlaceholder(root);
+		if (SceneSlots.TryGetValue(name, out Slots[] slots))
+			foreach (Slots s in slots) SetSlots(root.GetComponent(logic), s);
+		Engine.ActivatePlaceholder(root);
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	static GameObject Prefab(string component)
+	{
+		GameObject prefab = Engine.NewPlaceholder(component, null, Find(component));
+		Engine.FinishPlaceholder(prefab, false);
+		return prefab;
 	}
 
 	public static string CurrentSceneName()

@@ -95,7 +95,10 @@ namespace UnityEngine
 				ReplaceTransform((Transform)Activator.CreateInstance(type, true));
 				return _transform;
 			}
-			Component c = (Component)Activator.CreateInstance(type, true);
+			// As the engine does, a script with no parameterless constructor is made without one.
+			Component c = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? (Component)Activator.CreateInstance(type, true)
+				: (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 			c._gameObject = this;
 			_components.Add(c);
 			if (c is MonoBehaviour mb) Engine.Register(mb);

@@ -71,6 +71,7 @@ namespace UnityEngine
 
 	public partial class Material : Object
 	{
+		internal Material() { shader = Shader.Find("Standard"); }
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; }
 
@@ -161,7 +162,15 @@ namespace UnityEngine
 		public bool useOcclusionCulling { get; set; } = true;
 		public void Render() { }
 
-		public static Camera main { get { return FindObjectOfType<Camera>(); } }
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in FindObjectsOfType<Camera>())
+					if (c.enabled && c.gameObject.CompareTag("MainCamera")) return c;
+				return null;
+			}
+		}
 
 		public int eventMask { get; set; } = -1;
 		public float orthographicSize { get; set; } = 5f;
@@ -194,6 +203,8 @@ namespace UnityEngine
 
 	public sealed partial class Font : Object
 	{
+		public Font() { material = new Material { mainTexture = new Texture2D(256, 256) }; }
+
 		public static event Action<Font> textureRebuilt;
 
 		public Material material { get; set; }

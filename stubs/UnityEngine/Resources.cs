@@ -66,8 +66,10 @@ namespace UnityEngine
 			{
 				var components = new List<Type>();
 				if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform) && !type.IsAbstract) components.Add(type);
-				Type named = Engine.FindBehaviour(name);
+				Type named = Engine.BehaviourNamedBy(name);
 				if (named != null && !components.Any(c => named.IsAssignableFrom(c))) components.Add(named);
+				if (Engine.PrefabComponents.TryGetValue(path, out string[] more))
+					foreach (string m in more) components.Add(Engine.FindBehaviour(m));
 				GameObject prefab = Engine.NewPlaceholder(name, null, components.ToArray());
 				Engine.FinishPlaceholder(prefab, false);
 				return typeof(Component).IsAssignableFrom(type) ? (Object)prefab.GetComponent(type) : prefab;

@@ -5,7 +5,8 @@ using UnityEngine;
 
 public class tk2dSpriteCollectionData : MonoBehaviour
 {
-	public tk2dSpriteDefinition[] spriteDefinitions;
+	// A placeholder atlas (the art is missing) holds one blank sprite.
+	public tk2dSpriteDefinition[] spriteDefinitions = { new tk2dSpriteDefinition { name = "", uvs = new Vector2[4], material = new Material(Shader.Find("blank")) { mainTexture = new Texture2D(2, 2) } } };
 }
 
 [Serializable]
