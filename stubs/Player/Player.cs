@@ -8,24 +8,42 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public static class Player
+public static partial class Player
 {
 	static readonly Assembly Game = Assembly.Load("Game");
 
-	/// <summary>Scenes whose logic class is not named after them.</summary>
-	static readonly Dictionary<string, string> LogicNames = new Dictionary<string, string>();
-
 	static Type Find(string name) { return Game.GetType(name); }
 
-	// Prefabs whose name does not say what they carry.
-	static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
+	// What the scene files would say where the conventions cannot tell, one table an area
+	// (Tables.<Area>.cs): scenes whose logic class is not named after them, objects a scene holds
+	// beside its logic (found by their callers, e.g. MonoSingle<T>.mThis), list slots a screen
+	// indexes, and prefabs whose name does not say what they carry.
+	class Table
 	{
-		{ "Prefab/AlertViewManager", new[] { "UIView" } },
-	};
+		public Dictionary<string, string> logicNames = new Dictionary<string, string>();
+		public Dictionary<string, string[]> objects = new Dictionary<string, string[]>();
+		public Dictionary<string, Slots[]> slots = new Dictionary<string, Slots[]>();
+		public Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
+	}
+
+	static readonly Table Tables = Merge(StartupTable(), HomeTable(), ServantsTable(), BattleTable(), PvpTable(), ShopTable(), ClubTable(), SocialTable());
+
+	static Table Merge(params Table[] tables)
+	{
+		var all = new Table();
+		foreach (Table t in tables)
+		{
+			foreach (var e in t.logicNames) all.logicNames[e.Key] = e.Value;
+			foreach (var e in t.objects) all.objects[e.Key] = e.Value;
+			foreach (var e in t.slots) all.slots[e.Key] = e.Value;
+			foreach (var e in t.prefabs) all.prefabs[e.Key] = e.Value;
+		}
+		return all;
+	}
 
 	public static void Start()
 	{
-		foreach (var p in Prefabs) Engine.PrefabComponents[p.Key] = p.Value;
+		foreach (var p in Tables.prefabs) Engine.PrefabComponents[p.Key] = p.Value;
 		Engine.SceneBuilder = BuildScene;
 		Engine.LoadNow("CI", false);
 	}
@@ -40,15 +58,8 @@ public static class Player
 		"STGameCenterManager", "STAppsFlyerManager", "STKochavaManager",
 	};
 
-	// Objects a scene file holds beside its logic, found by their callers (MonoSingle<T>.mThis).
-	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
-	{
-		{ "StartMenu", new[] { "FictionNotice" } },
-	};
-
-	// What a scene file sets where the engine's conventions cannot tell: a list or array field of
-	// the scene's logic with that many elements, each carrying those components and a child with
-	// each of the child components.
+	// A list or array field of the scene's logic with that many elements, each carrying those
+	// components and a child with each of the child components.
 	class Slots
 	{
 		public string field;
@@ -56,12 +67,6 @@ public static class Player
 		public string[] components = new string[0];
 		public string[] children = new string[0];
 	}
-
-	static readonly Dictionary<string, Slots[]> SceneSlots = new Dictionary<string, Slots[]>
-	{
-		{ "CI", new[] { new Slots { field = "_ciObjectList" } } },
-		{ "Home", new[] { new Slots { field = "homeMenuList", count = 10, components = new[] { "HomeButton" }, children = new[] { "UIButton" } } } },
-	};
 
 	static void SetSlots(Component logic, Slots slots)
 	{
@@ -101,7 +106,7 @@ public static class Player
 
 	public static Type LogicType(string scene)
 	{
-		if (LogicNames.TryGetValue(scene, out string name)) return Find(name);
+		if (Tables.logicNames.TryGetValue(scene, out string name)) return Find(name);
 		return Find(scene + "Logic") ?? Find(scene + "SceneLogic");
 	}
 
@@ -127,10 +132,10 @@ public static class Player
 		Set(scene, "mainCamera", camera.GetComponent<Camera>());
 		foreach (string field in new[] { "alertViewPrefab", "alertViewPrefab2", "alertViewPrefab3" })
 			Set(scene, field, Prefab("UIAlertView"));
-		if (SceneObjects.TryGetValue(name, out string[] extras))
+		if (Tables.objects.TryGetValue(name, out string[] extras))
 			foreach (string extra in extras) Engine.FinishPlaceholder(Engine.NewPlaceholder(extra, root.transform, Find(extra)), false);
 		Engine.FillPlaceholder(root);
-		if (SceneSlots.TryGetValue(name, out Slots[] slots))
+		if (Tables.slots.TryGetValue(name, out Slots[] slots))
 			foreach (Slots s in slots) SetSlots(root.GetComponent(logic), s);
 		Engine.ActivatePlaceholder(root);
 	}

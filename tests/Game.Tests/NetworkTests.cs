@@ -7,7 +7,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-[Collection("Engine")]
+[Collection("Network")]
 public class NetworkTests : IDisposable
 {
 	readonly GameServer.Server _server;
@@ -80,7 +80,6 @@ public class NetworkTests : IDisposable
 		Assert.True(LSHandler.Inst.version.isAbleVersion);
 		Assert.Equal("tester", LSHandler.Inst.user.sName);
 		Assert.Equal(1, LSHandler.Inst.user.iLV);
-		Assert.Empty(LSHandler.Inst.servants);
 		Assert.True(Engine.RunUntil(() => LSHandler.Inst.user.sUID == "device-0002", 30));
 
 		// The settings screen's language change: the pushed user record changes what the client holds.

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
-[Collection("Engine")]
+[Collection("Startup")]
 public class StartupTests : IDisposable
 {
 	readonly string _data = Path.Combine(Path.GetTempPath(), "startup-tests-" + Guid.NewGuid().ToString("N"));

@@ -1,0 +1,10 @@
+// The start's scene table for the home screens (see Player.Table).
+public static partial class Player
+{
+	static Table HomeTable()
+	{
+		var t = new Table();
+		t.slots["Home"] = new[] { new Slots { field = "homeMenuList", count = 10, components = new[] { "HomeButton" }, children = new[] { "UIButton" } } };
+		return t;
+	}
+}

@@ -1,0 +1,9 @@
+// The start's scene table for the pvp screens (see Player.Table).
+public static partial class Player
+{
+	static Table PvpTable()
+	{
+		var t = new Table();
+		return t;
+	}
+}

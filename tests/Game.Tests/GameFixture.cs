@@ -1,0 +1,61 @@
+// The program started once for the job tests, as a new user would start it: the game server
+// stand-in on loopback, the first scene, terms, sign-up and the prologue, up to Home. Each job
+// test then walks from Home to its screen through the screens' own handlers.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("GameFirst", "Game.Tests")]
+
+public class GameFixture : IDisposable
+{
+	public readonly GameServer.Server Server;
+
+	public GameFixture()
+	{
+		Engine.Reset();
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Server = GameServer.Server.Start((int)Global.cfg.GetNumber("serverPort", 0));
+		Player.Start();
+		Assert.True(Engine.RunUntil(() => { User.NewUser("Tester"); return Player.CurrentSceneName() == "Home"; }, 3000), "start-up did not reach Home");
+	}
+
+	public void Dispose()
+	{
+		Server.Stop();
+		Engine.Reset();
+	}
+
+	/// <summary>Runs frames until the screen of that name is shown.</summary>
+	public static void WaitFor(string scene, int frames = 600)
+	{
+		Assert.True(Engine.RunUntil(() => Player.CurrentSceneName() == scene, frames), "not at " + scene + " but " + Player.CurrentSceneName());
+	}
+
+	/// <summary>The logic of the screen shown now.</summary>
+	public static T Screen<T>() where T : SceneLogic { return Assert.IsType<T>(User.Screen); }
+
+	/// <summary>Runs frames until the condition holds.</summary>
+	public static void Until(Func<bool> condition, int frames = 300)
+	{
+		Assert.True(Engine.RunUntil(condition, frames), "condition not met within " + frames + " frames");
+	}
+}
+
+[CollectionDefinition("Game")]
+public class GameCollection : ICollectionFixture<GameFixture> { }
+
+// The game's own singletons live as long as the process: the started program's tests run first,
+// before the tests that drive LSHandler by hand.
+public class GameFirst : ITestCollectionOrderer
+{
+	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+	{
+		return collections.OrderBy(c => c.DisplayName.EndsWith("Game") ? 0 : 1).ThenBy(c => c.DisplayName);
+	}
+}
