@@ -127,6 +127,7 @@ public class LoginManager : MonoBehaviour
 						_isLoggingIn = false;
 						_isLogin = true;
 						Global.Inst.loadState = Global.LoadState.OK;
+						CheckDailyReward();
 						Action[] callbacks = _callbacks.ToArray();
 						_callbacks.Clear();
 						foreach (Action callback in callbacks)
@@ -134,6 +135,21 @@ public class LoginManager : MonoBehaviour
 					});
 				});
 			});
+		});
+	}
+
+	// The day's first login brings the attendance rewards, told in order: the day of the month
+	// (the calendar), then the days in a row; Home shows them (LSUIHandler.isExistDailyReward).
+	void CheckDailyReward()
+	{
+		LSHandler.Inst.doDailyReward((err) =>
+		{
+			if (err != null || LSHandler.Inst.rewards.Count < 2)
+				return;
+			LSUIHandler.Inst.InitDailyReward();
+			LSUIHandler.Inst.daysReward.SetData(LSHandler.Inst.rewards[0]);
+			LSUIHandler.Inst.seqReward.SetData(LSHandler.Inst.rewards[1]);
+			LSUIHandler.Inst.isExistDailyReward = true;
 		});
 	}
 

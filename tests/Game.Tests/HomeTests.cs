@@ -1,5 +1,7 @@
 // Home and hub jobs, from Home through the screens' own handlers.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,6 +9,30 @@ using Xunit;
 [Collection("Game")]
 public class HomeTests
 {
+	readonly GameServer.Server _server;
+
+	public HomeTests(GameFixture fixture)
+	{
+		_server = fixture.Server;
+	}
+
+	// ---- the server's pushes -----------------------------------------------------------------
+
+	// What the server pushes of its own accord (an operator's publish or gift) reaches the client
+	// as a reply on its channel does: the project's own channel code applies it.
+	class Channel : AL.MsgContext
+	{
+		public Channel() : base(null, LSHandler.Inst) { }
+
+		public void Deliver(string reply) { Apply((IDictionary)AL.Util.JsonDecode(reply)); }
+	}
+
+	static void Deliver(string pushed) { new Channel().Deliver(pushed); }
+
+	static long Now { get { return LSHandler.Inst.serverTime; } }
+
+	const long Day = 24L * 3600 * 1000;
+
 	// ---- walking the screens ---------------------------------------------------------------
 
 	static HomeSceneLogic AtHome()
@@ -34,6 +60,43 @@ public class HomeTests
 	{
 		User.Press(AtHome(), "TouchHomeSubMenuButton", User.Button(marker));
 		if (scene != null) GameFixture.WaitFor(scene);
+	}
+
+	// A popup's object carries a UIView beside its script, as the scene file has it, and has been
+	// awake (its views set up) before it is hidden.
+	static T View<T>(T popup) where T : Component
+	{
+		if (popup.GetComponent<UIView>() != null) return popup;
+		popup.gameObject.AddComponent<UIView>();
+		popup.gameObject.SetActive(true);
+		popup.gameObject.SetActive(false);
+		return popup;
+	}
+
+	// Home shows its own popups once the tutorial is over; its sheet has no lines here, so the
+	// test ends it as its last line would.
+	static void TutorialDone()
+	{
+		if (!LSHandler.Inst.IsTutorialComplete()) TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
+		Assert.False(TutorialManager.isProgress);
+	}
+
+	// Home again, from a screen that asks nothing of it, built with its popups' views.
+	static HomeSceneLogic HomeAgain()
+	{
+		SubMenu(5, "Notice");
+		Action<string> build = Engine.SceneBuilder;
+		Engine.SceneBuilder = (name) =>
+		{
+			build(name);
+			if (name != "Home") return;
+			Component home = UnityEngine.Object.FindObjectsOfType<HomeSceneLogic>().Last();
+			foreach (string popup in new[] { "dailyRewardDaysPopupView", "dailyRewardSeqPopupView", "teaTimePopupView", "jjRoulettePopup", "electionPopup", "eventPackagePopup" })
+				View(User.Field<Component>(home, popup));
+		};
+		try { BackHome(); }
+		finally { Engine.SceneBuilder = build; }
+		return AtHome();
 	}
 
 	// ---- alerts ------------------------------------------------------------------------------
@@ -93,5 +156,72 @@ public class HomeTests
 			SubMenu(marker, scenes[marker]);
 			BackHome();
 		}
+	}
+
+	// ---- Home: banners -----------------------------------------------------------------------
+
+	[Fact]
+	public void ABannerInItsTimeWindowShowsAtHomeAndItsTapOpensItsScreen()
+	{
+		Deliver(_server.PublishBanner(new Dictionary<string, object> { { "sAction", "GoLesson" }, { "sBannerImage", "banner_lesson" }, { "iOrder", 2 }, { "activeStart", Now - Day }, { "activeFinish", Now + Day } }));
+		Deliver(_server.PublishBanner(new Dictionary<string, object> { { "sAction", "GoItemShop" }, { "sBannerImage", "banner_shop" }, { "iOrder", 1 }, { "activeStart", Now - 2 * Day }, { "activeFinish", Now - Day } }));
+		Assert.Equal(2, LSHandler.Inst.serverMessageInfo.banner.Count);
+		SubMenu(5, "Notice");
+		BackHome();
+		HomeBanner banner = AtHome().homeBanner;
+		Assert.Single(User.Field<IList>(banner, "_bannerDatas"));
+		Assert.True(User.Field<UIView>(banner, "_thisView").gameObject.activeSelf);
+		User.Press(banner, "TapBanner", (UITapGestureRecognizer)null);
+		GameFixture.WaitFor("Lesson");
+		BackHome();
+	}
+
+	// ---- Home: daily reward ------------------------------------------------------------------
+
+	[Fact]
+	public void TheDaysFirstLoginGivesTheAttendanceRewardsThatHomeShows()
+	{
+		// The fixture's login was the day's first: day 1 of the month's calendar and of the run.
+		Assert.True(LSUIHandler.Inst.isExistDailyReward);
+		Assert.Equal(1, LSHandler.Inst.user.iLoginDays);
+		Assert.Equal(1, LSHandler.Inst.user.iLoginSeq);
+		_Datatable.DailyReward day1 = Datatable.Inst.dtDailyReward.First(r => r.Type == "Days" && r.Value == 1);
+		Assert.Equal(day1.RWD_Type, LSUIHandler.Inst.daysReward.type.ToString());
+		Assert.Equal(int.Parse(day1.RWD_ID), LSUIHandler.Inst.daysReward.count);
+		Assert.NotEqual(LSUIHandler.DailyReward.DailyRewardType.None, LSUIHandler.Inst.seqReward.type);
+
+		TutorialDone();
+		HomeSceneLogic home = HomeAgain();
+		DailyRewardDaysPopupView days = User.Field<DailyRewardDaysPopupView>(home, "dailyRewardDaysPopupView");
+		GameFixture.Until(() => days.gameObject.activeSelf);
+		Engine.RunUntil(() => false, 30);
+		User.Press(days, "TouchConfirmButton", (UIButton)null);
+		DailyRewardSeqPopupView seq = User.Field<DailyRewardSeqPopupView>(home, "dailyRewardSeqPopupView");
+		GameFixture.Until(() => seq.gameObject.activeSelf);
+		Engine.RunUntil(() => false, 30);
+		User.Press(seq, "TouchConfirmButton", (UIButton)null);
+		GameFixture.Until(() => !LSUIHandler.Inst.isExistDailyReward && !seq.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ASecondDailyRewardTheSameDayGivesNothingAndTheCalendarShowsTheDayStamped()
+	{
+		long gold = LSHandler.Inst.user.iGold;
+		bool done = false;
+		LSHandler.Inst.doDailyReward((err) => { done = true; });
+		GameFixture.Until(() => done);
+		Assert.Empty(LSHandler.Inst.rewards);
+		Assert.Equal(gold, LSHandler.Inst.user.iGold);
+		Assert.Equal(1, LSHandler.Inst.user.iLoginDays);
+
+		HomeSceneLogic home = AtHome();
+		DailyRewardDaysPopupView days = View(User.Field<DailyRewardDaysPopupView>(home, "dailyRewardDaysPopupView"));
+		SubMenu(6, null);
+		GameFixture.Until(() => days.gameObject.activeSelf);
+		DailyRewardDaysSlot first = User.Field<DailyRewardDaysSlot[]>(days, "slots")[0];
+		Assert.True(User.Field<GameObject>(first, "stampImage").activeSelf);
+		Engine.RunUntil(() => false, 30);
+		User.Press(days, "TouchConfirmButton", (UIButton)null);
+		GameFixture.Until(() => !days.gameObject.activeSelf);
 	}
 }

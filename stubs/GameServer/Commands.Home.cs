@@ -1,0 +1,142 @@
+// Part of the game server stand-in: the commands of the home and hub screens (Home, Feed, Notice,
+// settings, profile, top and bottom bars), and the operators' side of the server: what the game's
+// operators publish for every player (main notices, banners) or give one account (a feed), which no
+// game request makes. A publish or a gift answers with the push the server sends the connected
+// client at once (a reply's JSON, as the client's channel reads it), for the host to hand on.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		readonly List<object> _mainNotices = new List<object>();
+		readonly List<object> _banners = new List<object>();
+
+		// The push of one call as the client's channel reads a reply.
+		static string Pushed(Call c)
+		{
+			return Json.Write(c.Reply(null));
+		}
+
+		static long HomeLong(Dictionary<string, object> record, string field)
+		{
+			object v;
+			return record.TryGetValue(field, out v) && v != null ? Convert.ToInt64(v) : 0;
+		}
+
+		// The day number the client reckons by (serverOffsetTimeDay).
+		static long HomeDay { get { return (Now + (long)(double.Parse(Data.Setting("TimeOffsetHour") ?? "0") * 3600000)) / 86400000L; } }
+
+		// Gives a reward as the data sheets write it (type Gold, Crystal, Ticket: an amount; Item: "id,count";
+		// Servant: an id) and lists it for evtRewards as [category, type, values...].
+		void HomeGive(Call c, List<object> rewards, string category, string type, string value)
+		{
+			string[] v = value.Split(',');
+			switch (type)
+			{
+				case "Gold":
+				case "Crystal":
+				case "Ticket":
+					string field = type == "Gold" ? "iGold" : type == "Crystal" ? "iCrystal_google" : "iTicket";
+					SetUser(c, new Dictionary<string, object> { { field, HomeLong(c.account.user, field) + long.Parse(v[0]) } });
+					rewards.Add(new List<object> { category, type, long.Parse(v[0]) });
+					break;
+				case "Item":
+					long idItem = long.Parse(v[0]), count = v.Length > 1 ? long.Parse(v[1]) : 1;
+					HomeAddItem(c, idItem, count);
+					rewards.Add(new List<object> { category, type, idItem, count });
+					break;
+				case "Servant":
+					object uid = AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
+					{
+						{ "uidUser", c.account.uid }, { "idServant", long.Parse(v[0]) }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
+					});
+					rewards.Add(new List<object> { category, type, uid });
+					break;
+			}
+		}
+
+		void HomeAddItem(Call c, long idItem, long count)
+		{
+			foreach (KeyValuePair<string, object> r in c.account.records["Item"])
+			{
+				var item = (Dictionary<string, object>)r.Value;
+				if (HomeLong(item, "idItem") != idItem)
+					continue;
+				item["iCount"] = HomeLong(item, "iCount") + count;
+				c.Push("evtItem", long.Parse(r.Key), item);
+				return;
+			}
+			AddRecord(c, "Item", "uidItem", new Dictionary<string, object> { { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", count } });
+		}
+
+		// ---- the operators' side ------------------------------------------------------------------
+
+		/// <summary>A main notice (sTitle, sContent, sUrl, start, finish ...), read by mainNotice.</summary>
+		public void PublishNotice(Dictionary<string, object> notice)
+		{
+			lock (_lock)
+				_mainNotices.Add(notice);
+		}
+
+		/// <summary>A home banner (sAction, sValue, sBannerImage, iOrder, activeStart, activeFinish ...).</summary>
+		public string PublishBanner(Dictionary<string, object> banner)
+		{
+			lock (_lock)
+			{
+				_banners.Add(banner);
+				var c = new Call(new List<object>());
+				c.Push("evtBanner", _banners);
+				return Pushed(c);
+			}
+		}
+
+		// ---- Notice -------------------------------------------------------------------------------
+
+		// mainNotice(): the notices the operators published.
+		string Ch_mainNotice(Call c)
+		{
+			c.Push("evtMainNotice", _mainNotices);
+			return null;
+		}
+	
+		// ---- Home ---------------------------------------------------------------------------------
+
+		// clientDataSet(json): the client's own data (tutorial step, settings), kept as it sends it.
+		string Ch_clientDataSet(Call c)
+		{
+			c.account.user["sClientData"] = c.String(0);
+			return null;
+		}
+
+		// dailyReward(): the first of a day counts the day: the days of this month and the days in
+		// a row; it gives the DailyReward rows of both (Days: that day of the month; Sequence: the
+		// last row the run has reached) and tells them in that order. Later the same day it gives none.
+		string Ch_dailyReward(Call c)
+		{
+			var rewards = new List<object>();
+			long today = HomeDay, last = HomeLong(c.account.user, "iLoginKey");
+			if (last != today)
+			{
+				DateTime lastDate = new DateTime(1970, 1, 1).AddDays(last), todayDate = new DateTime(1970, 1, 1).AddDays(today);
+				long days = last != 0 && lastDate.Year == todayDate.Year && lastDate.Month == todayDate.Month ? HomeLong(c.account.user, "iLoginDays") + 1 : 1;
+				long seq = last == today - 1 ? HomeLong(c.account.user, "iLoginSeq") + 1 : 1;
+				SetUser(c, new Dictionary<string, object> { { "iLoginKey", today }, { "iLoginDays", days }, { "iLoginSeq", seq } });
+				Dictionary<string, object> daysRow = null, seqRow = null;
+				foreach (Dictionary<string, object> row in Data.Sheet("DailyReward"))
+				{
+					if ((string)row["Type"] == "Days" && HomeLong(row, "Value") == days)
+						daysRow = row;
+					if ((string)row["Type"] == "Sequence" && HomeLong(row, "Value") <= seq && (seqRow == null || HomeLong(row, "Value") > HomeLong(seqRow, "Value")))
+						seqRow = row;
+				}
+				foreach (Dictionary<string, object> row in new[] { daysRow, seqRow })
+					if (row != null)
+						HomeGive(c, rewards, "dailyReward", (string)row["RWD_Type"], (string)row["RWD_ID"]);
+			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+	}
+}
