@@ -12,6 +12,8 @@ namespace GameServer
 	{
 		readonly List<object> _mainNotices = new List<object>();
 		readonly List<object> _banners = new List<object>();
+		// Event schedules by kind (VeronicaTeatime, Election, EventPackage, Mileage): evt<Kind>Schedule.
+		readonly Dictionary<string, List<object>> _schedules = new Dictionary<string, List<object>>();
 
 		// The push of one call as the client's channel reads a reply.
 		static string Pushed(Call c)
@@ -92,6 +94,43 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>An event schedule of a kind (VeronicaTeatime, Election, EventPackage, Mileage).</summary>
+		public string PublishSchedule(string kind, Dictionary<string, object> schedule)
+		{
+			lock (_lock)
+			{
+				HomeSchedules(kind).Add(schedule);
+				var c = new Call(new List<object>());
+				c.Push("evt" + kind + "Schedule", HomeSchedules(kind));
+				return Pushed(c);
+			}
+		}
+
+		List<object> HomeSchedules(string kind)
+		{
+			if (!_schedules.ContainsKey(kind))
+				_schedules[kind] = new List<object>();
+			return _schedules[kind];
+		}
+
+		// The schedule of a kind whose field has that value and whose time window holds now (with the
+		// days after its finish that it grants).
+		Dictionary<string, object> HomeSchedule(string kind, string field, long value, long daysAfter = 0)
+		{
+			foreach (Dictionary<string, object> s in HomeSchedules(kind))
+				if (HomeLong(s, field) == value && HomeLong(s, "start") <= Now && Now <= HomeLong(s, "finish") + daysAfter * 86400000L)
+					return s;
+			return null;
+		}
+
+		// A collection the account holds that join does not send.
+		static Dictionary<string, object> HomeRecords(Call c, string collection)
+		{
+			if (!c.account.records.ContainsKey(collection))
+				c.account.records[collection] = new Dictionary<string, object>();
+			return c.account.records[collection];
+		}
+
 		// ---- Notice -------------------------------------------------------------------------------
 
 		// mainNotice(): the notices the operators published.
@@ -135,6 +174,39 @@ namespace GameServer
 					if (row != null)
 						HomeGive(c, rewards, "dailyReward", (string)row["RWD_Type"], (string)row["RWD_ID"]);
 			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+	
+		// veronicaTeatimeReward(iGroup, store): the tea time of a current schedule gives its next day's
+		// reward (VeronicaTeatimeReward of the group), once a day; the account's tea time record (by
+		// group) counts the days taken.
+		string Ch_veronicaTeatimeReward(Call c)
+		{
+			long group = c.Long(0), today = HomeDay;
+			Dictionary<string, object> records = HomeRecords(c, "VeronicaTeatime"), teatime = null;
+			object found;
+			if (records.TryGetValue(group.ToString(), out found))
+				teatime = (Dictionary<string, object>)found;
+			Dictionary<string, object> schedule = HomeSchedule("VeronicaTeatime", "iGroup", group, teatime == null ? 0 : 1);
+			if (schedule == null)
+				return "INVALID_TEATIME";
+			if (teatime != null && HomeLong(teatime, "iRewardKey") == today)
+				return "ALREADY_TEATIME_REWARD";
+			long day = teatime == null ? 1 : HomeLong(teatime, "iRewardDay") + 1;
+			Dictionary<string, object> row = Data.Sheet("VeronicaTeatimeReward").Find((r) => HomeLong(r, "Group") == group && HomeLong(r, "Day") == day);
+			if (row == null || day > HomeLong(schedule, "iPeriod"))
+				return "INVALID_TEATIME";
+			if (teatime == null)
+			{
+				teatime = new Dictionary<string, object> { { "uidVeronicaTeatime", ++_lastUid }, { "uidUser", c.account.uid }, { "iGroup", group }, { "iCreated", today } };
+				records[group.ToString()] = teatime;
+			}
+			teatime["iRewardKey"] = today;
+			teatime["iRewardDay"] = day;
+			c.Push("evtVeronicaTeatime", group, teatime);
+			var rewards = new List<object>();
+			HomeGive(c, rewards, "veronicaTeatimeReward", (string)row["RWD_Type"], (string)row["RWD_ID"]);
 			c.Push("evtRewards", rewards);
 			return null;
 		}

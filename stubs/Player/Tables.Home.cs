@@ -5,6 +5,8 @@ public static partial class Player
 	{
 		var t = new Table();
 		t.slots["Home"] = new[] { new Slots { field = "homeMenuList", count = 10, components = new[] { "HomeButton" }, children = new[] { "UIButton" } } };
+		// The mission menu bar beside the logic: the mission boards and the tea time button.
+		t.objects["Home"] = new[] { "MissionMenuBar" };
 		return t;
 	}
 }

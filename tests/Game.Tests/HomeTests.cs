@@ -62,15 +62,29 @@ public class HomeTests
 		if (scene != null) GameFixture.WaitFor(scene);
 	}
 
-	// A popup's object carries a UIView beside its script, as the scene file has it, and has been
-	// awake (its views set up) before it is hidden.
+	// A popup's object carries a UIView beside its script, as the scene file has it (so do the
+	// slots it lists), and has been awake (its views set up) before it is hidden.
 	static T View<T>(T popup) where T : Component
 	{
 		if (popup.GetComponent<UIView>() != null) return popup;
 		popup.gameObject.AddComponent<UIView>();
-		popup.gameObject.SetActive(true);
-		popup.gameObject.SetActive(false);
+		foreach (System.Reflection.FieldInfo f in popup.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			if (f.GetValue(popup) is IEnumerable slots && !(slots is string))
+				foreach (object slot in slots)
+					if (slot is MonoBehaviour c && !(c is UIView) && c.GetComponent<UIView>() == null) c.gameObject.AddComponent<UIView>();
+		Wake(popup.gameObject);
 		return popup;
+	}
+
+	// An object of the scene file that waits hidden has been awake before: wakes it and the hidden
+	// objects inside it, then hides them again.
+	static void Wake(GameObject go)
+	{
+		bool hidden = !go.activeSelf;
+		go.SetActive(true);
+		foreach (Transform child in go.transform.Cast<Transform>().ToArray())
+			if (!child.gameObject.activeSelf) Wake(child.gameObject);
+		if (hidden) go.SetActive(false);
 	}
 
 	// Home shows its own popups once the tutorial is over; its sheet has no lines here, so the
@@ -93,10 +107,24 @@ public class HomeTests
 			Component home = UnityEngine.Object.FindObjectsOfType<HomeSceneLogic>().Last();
 			foreach (string popup in new[] { "dailyRewardDaysPopupView", "dailyRewardSeqPopupView", "teaTimePopupView", "jjRoulettePopup", "electionPopup", "eventPackagePopup" })
 				View(User.Field<Component>(home, popup));
+			View(User.Field<TeaTimePopupView>(MenuBar(home), "_teatimePopupView"));
 		};
 		try { BackHome(); }
 		finally { Engine.SceneBuilder = build; }
 		return AtHome();
+	}
+
+	static MissionMenuBar MenuBar(Component home) { return home.GetComponentInChildren<MissionMenuBar>(true); }
+
+	// The day's attendance popups, confirmed if Home shows them.
+	static void PassDailyReward(HomeSceneLogic home)
+	{
+		foreach (string field in new[] { "dailyRewardDaysPopupView", "dailyRewardSeqPopupView" })
+		{
+			Component popup = User.Field<Component>(home, field);
+			if (popup.gameObject.activeSelf && !popup.GetComponent<UIView>().isAnimationPlaying)
+				User.Press(popup, "TouchConfirmButton", (UIButton)null);
+		}
 	}
 
 	// ---- alerts ------------------------------------------------------------------------------
@@ -223,5 +251,64 @@ public class HomeTests
 		Engine.RunUntil(() => false, 30);
 		User.Press(days, "TouchConfirmButton", (UIButton)null);
 		GameFixture.Until(() => !days.gameObject.activeSelf);
+	}
+
+	// ---- Home: tea time ----------------------------------------------------------------------
+
+	// Tea time group 1 (its rewards in VeronicaTeatimeReward), on from yesterday to tomorrow.
+	void TeaTimeSchedule()
+	{
+		if (LSHandler.Inst.GetCurrentTeatimeSchedule() == null)
+			Deliver(_server.PublishSchedule("VeronicaTeatime", new Dictionary<string, object>
+			{
+				{ "uidVeronicaTeatimeSchedule", 1 }, { "iGroup", 1 }, { "iPeriod", 7 }, { "bActive", 1 }, { "bGoogle", 1 }, { "start", Now - Day }, { "finish", Now + Day },
+			}));
+	}
+
+	// Home, after the tutorial, shows the tea time of the day: its button takes day 1's reward.
+	void TakeTeaTime()
+	{
+		if (LSHandler.Inst.teatimes.ContainsKey(1)) return;
+		TeaTimeSchedule();
+		TutorialDone();
+		HomeSceneLogic home = HomeAgain();
+		TeaTimePopupView tea = User.Field<TeaTimePopupView>(home, "teaTimePopupView");
+		GameFixture.Until(() => { PassDailyReward(home); return tea.gameObject.activeSelf; });
+		Engine.RunUntil(() => false, 30);
+		long gold = LSHandler.Inst.user.iGold;
+		// The reward item's holder is no popup of its own: its view inside is.
+		BattleRewardItem item = User.Field<BattleRewardItem>(tea, "itemPopup");
+		item.gameObject.SetActive(true);
+		User.Press(tea, "TouchButton", User.Field<UIButton>(tea, "popupButton"));
+		GameFixture.Until(() => LSHandler.Inst.teatimes.ContainsKey(1));
+		Assert.Equal(gold + 500, LSHandler.Inst.user.iGold);
+		UIView shown = User.Field<UIView>(item, "rewardItemView");
+		GameFixture.Until(() => shown.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void HomesTeaTimeGivesTheFirstDaysReward()
+	{
+		TakeTeaTime();
+		LSHandler.Teatime teatime = LSHandler.Inst.teatimes[1];
+		Assert.Equal(1, teatime.iRewardDay);
+		Assert.Equal(LSHandler.Inst.GetServerTimeDay(), teatime.iRewardKey);
+	}
+
+	[Fact]
+	public void TheTeaTimeButtonTakesNoSecondRewardTheSameDay()
+	{
+		TakeTeaTime();
+		long gold = LSHandler.Inst.user.iGold;
+		MissionMenuBar bar = MenuBar(AtHome());
+		TeaTimePopupView tea = View(User.Field<TeaTimePopupView>(bar, "_teatimePopupView"));
+		User.Press(bar, "TouchSubMenu3Button", User.Button(0));
+		GameFixture.Until(() => tea.gameObject.activeSelf && !tea.GetComponent<UIView>().isAnimationPlaying);
+		UIButton button = User.Field<UIButton>(tea, "popupButton");
+		Assert.Equal(Text(UIText.TEATIME_POPUP_CONFIRM), button.GetTitle(UIControl.UIControlState.Normal));
+		User.Press(tea, "TouchButton", button);
+		GameFixture.Until(() => !tea.gameObject.activeSelf);
+		Assert.Equal(1, LSHandler.Inst.teatimes[1].iRewardDay);
+		Assert.Equal(gold, LSHandler.Inst.user.iGold);
 	}
 }
