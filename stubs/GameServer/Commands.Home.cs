@@ -210,5 +210,28 @@ namespace GameServer
 			c.Push("evtRewards", rewards);
 			return null;
 		}
+	
+		// JJRouletteReward(): the roulette's prize, once in JJRouletteRefreshHour hours: the first row
+		// of JJRouletteReward (its quantity of the currency, or its item or servant); the flag
+		// JJRouletteReward keeps the time it was taken.
+		string Ch_JJRouletteReward(Call c)
+		{
+			object flag;
+			if (c.account.records["Flag"].TryGetValue("JJRouletteReward", out flag)
+				&& Now < HomeLong((Dictionary<string, object>)flag, "iValue") + long.Parse(Data.Setting("JJRouletteRefreshHour")) * 3600000L)
+				return "ALREADY_JJROULETTE";
+			List<Dictionary<string, object>> rows = Data.Sheet("JJRouletteReward");
+			if (rows.Count == 0)
+				return "INVALID_JJROULETTE";
+			Dictionary<string, object> row = rows[0];
+			string type = (string)row["RwdType"];
+			var rewards = new List<object>();
+			HomeGive(c, rewards, "JJRouletteReward", type, type == "Item" ? row["RwdValue"] + "," + row["RwdQt"] : type == "Servant" ? (string)row["RwdValue"] : Convert.ToString(row["RwdQt"]));
+			var record = new Dictionary<string, object> { { "sFlag", "JJRouletteReward" }, { "iValue", Now } };
+			c.account.records["Flag"]["JJRouletteReward"] = record;
+			c.Push("evtFlag", "JJRouletteReward", record);
+			c.Push("evtRewards", rewards);
+			return null;
+		}
 	}
 }

@@ -76,6 +76,13 @@ public class HomeTests
 		return popup;
 	}
 
+	// A reference the scene file sets that the placeholders leave empty: a script's link back to
+	// the popup that holds it.
+	static void Wire(Component target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+	}
+
 	// An object of the scene file that waits hidden has been awake before: wakes it and the hidden
 	// objects inside it, then hides them again.
 	static void Wake(GameObject go)
@@ -280,10 +287,10 @@ public class HomeTests
 		BattleRewardItem item = User.Field<BattleRewardItem>(tea, "itemPopup");
 		item.gameObject.SetActive(true);
 		User.Press(tea, "TouchButton", User.Field<UIButton>(tea, "popupButton"));
-		GameFixture.Until(() => LSHandler.Inst.teatimes.ContainsKey(1));
+		// The popup gives way to the reward's item view.
+		GameFixture.Until(() => LSHandler.Inst.teatimes.ContainsKey(1) && !tea.gameObject.activeSelf);
 		Assert.Equal(gold + 500, LSHandler.Inst.user.iGold);
-		UIView shown = User.Field<UIView>(item, "rewardItemView");
-		GameFixture.Until(() => shown.gameObject.activeSelf);
+		Assert.True(User.Field<UIView>(item, "rewardItemView").gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -310,5 +317,46 @@ public class HomeTests
 		GameFixture.Until(() => !tea.gameObject.activeSelf);
 		Assert.Equal(1, LSHandler.Inst.teatimes[1].iRewardDay);
 		Assert.Equal(gold, LSHandler.Inst.user.iGold);
+	}
+
+	// ---- Home: roulette ----------------------------------------------------------------------
+
+	// After the tea time of the day, Home shows the roulette: its wheel stops at the prize.
+	void SpinRoulette()
+	{
+		if (LSHandler.Inst.flags.ContainsKey("JJRouletteReward")) return;
+		TakeTeaTime();
+		HomeSceneLogic home = HomeAgain();
+		JJRoulettePopup roulette = User.Field<JJRoulettePopup>(home, "jjRoulettePopup");
+		GameFixture.Until(() => { PassDailyReward(home); return roulette.gameObject.activeSelf; });
+		Engine.RunUntil(() => false, 30);
+		RouletteBoard board = User.Field<RouletteBoard>(roulette, "rouletteBoard");
+		Wire(board, "jjRoulettePopup", roulette);
+		BattleRewardItem item = User.Field<BattleRewardItem>(board, "itemPopup");
+		item.gameObject.SetActive(true);
+		long gold = LSHandler.Inst.user.iGold;
+		User.Press(board, "TouchStartRoulette", User.Button(0));
+		// The wheel stops at the prize: the popup gives way to the prize's item view.
+		GameFixture.Until(() => !roulette.gameObject.activeSelf, 900);
+		Assert.True(LSHandler.Inst.flags.ContainsKey("JJRouletteReward"));
+		Assert.Equal(gold + Datatable.Inst.dtJJRouletteReward[1].RwdQt, LSHandler.Inst.user.iGold);
+		Assert.True(User.Field<UIView>(item, "rewardItemView").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void HomesRouletteSpinsToItsPrize()
+	{
+		SpinRoulette();
+		Assert.True(LSHandler.Inst.flags["JJRouletteReward"].iValue <= LSHandler.Inst.serverTime);
+	}
+
+	[Fact]
+	public void TheRouletteIsNotOfferedAgainBeforeItsRefreshTime()
+	{
+		SpinRoulette();
+		HomeSceneLogic home = HomeAgain();
+		JJRoulettePopup roulette = User.Field<JJRoulettePopup>(home, "jjRoulettePopup");
+		Engine.RunUntil(() => { PassDailyReward(home); return roulette.gameObject.activeSelf; }, 300);
+		Assert.False(roulette.gameObject.activeSelf);
 	}
 }
