@@ -359,4 +359,49 @@ public class HomeTests
 		Engine.RunUntil(() => { PassDailyReward(home); return roulette.gameObject.activeSelf; }, 300);
 		Assert.False(roulette.gameObject.activeSelf);
 	}
+
+	// ---- Home: event package -----------------------------------------------------------------
+
+	// The event package popup shows itself at Home once a day while its schedule is on.
+	PackagePopup EventPackageAtHome()
+	{
+		if (LSHandler.Inst.GetCurrentEventPackageSchedules().Count == 0)
+			Deliver(_server.PublishSchedule("EventPackage", new Dictionary<string, object>
+			{
+				{ "uidEventPackageSchedule", 1 }, { "idEventPackage", 1 }, { "bActive", 1 }, { "start", Now - Day }, { "finish", Now + Day },
+			}));
+		SpinRoulette();
+		HomeSceneLogic home = HomeAgain();
+		Assert.True(User.Field<EventPackageButtonSetter>(home, "eventPackageButtonSetter").gameObject.activeSelf);
+		PackagePopup popup = User.Field<PackagePopup>(home, "eventPackagePopup");
+		Engine.RunUntil(() => { PassDailyReward(home); return popup.gameObject.activeSelf; }, 300);
+		return popup;
+	}
+
+	[Fact]
+	public void HomesEventPackagePopupOffersItsPackageAndThePurchaseEndsUnpaid()
+	{
+		if (LSHandler.Inst.clientData.checkEventPackageDay == LSHandler.Inst.serverOffsetTimeDay) return;
+		PackagePopup popup = EventPackageAtHome();
+		Assert.True(popup.gameObject.activeSelf);
+		EventPackage lite = User.Field<EventPackage>(popup, "litePackage");
+		Assert.Equal("Event package", User.Field<UILabel>(lite, "packageTitle").text);
+		GameFixture.Until(() => LSHandler.Inst.clientData.checkEventPackageDay == LSHandler.Inst.serverOffsetTimeDay);
+
+		User.Press(lite, "TouchPurChaseButton");
+		Assert.Equal(Text(UIText.HOME_POPUP_IAP_BUY_POPUP), Answer(0));
+		Engine.RunUntil(() => false, 60);
+		Assert.Empty(Alerts());
+		Assert.False(LSHandler.Inst.flags.ContainsKey("eventPackage_1"));
+		User.Press(popup, "TouchCloseButton", (UIButton)null);
+		GameFixture.Until(() => !popup.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheEventPackagePopupShowsItselfOnlyOnceADay()
+	{
+		HomesEventPackagePopupOffersItsPackageAndThePurchaseEndsUnpaid();
+		PackagePopup popup = EventPackageAtHome();
+		Assert.False(popup.gameObject.activeSelf);
+	}
 }
