@@ -13,10 +13,10 @@ namespace GameServer
 		readonly List<object> _mainNotices = new List<object>();
 		readonly List<object> _banners = new List<object>();
 		// Event schedules by kind (VeronicaTeatime, Election, EventPackage, Mileage): evt<Kind>Schedule.
-		readonly Dictionary<string, List<object>> _schedules = new Dictionary<string, List<object>>();
+		readonly Dictionary<string, List<object>> _homeSchedules = new Dictionary<string, List<object>>();
 
 		// The push of one call as the client's channel reads a reply.
-		static string Pushed(Call c)
+		static string HomePushed(Call c)
 		{
 			return Json.Write(c.Reply(null));
 		}
@@ -90,7 +90,7 @@ namespace GameServer
 				_banners.Add(banner);
 				var c = new Call(new List<object>());
 				c.Push("evtBanner", _banners);
-				return Pushed(c);
+				return HomePushed(c);
 			}
 		}
 
@@ -102,15 +102,15 @@ namespace GameServer
 				HomeSchedules(kind).Add(schedule);
 				var c = new Call(new List<object>());
 				c.Push("evt" + kind + "Schedule", HomeSchedules(kind));
-				return Pushed(c);
+				return HomePushed(c);
 			}
 		}
 
 		List<object> HomeSchedules(string kind)
 		{
-			if (!_schedules.ContainsKey(kind))
-				_schedules[kind] = new List<object>();
-			return _schedules[kind];
+			if (!_homeSchedules.ContainsKey(kind))
+				_homeSchedules[kind] = new List<object>();
+			return _homeSchedules[kind];
 		}
 
 		// The schedule of a kind whose field has that value and whose time window holds now (with the
@@ -131,6 +131,28 @@ namespace GameServer
 			return c.account.records[collection];
 		}
 
+		/// <summary>
+		/// A feed the operators send to an account (idFeed: 2 item, 6 notice, 8 goods ...), its own
+		/// fields in sData; iExpire 0 for none.
+		/// </summary>
+		public string GiveFeed(long uid, int idFeed, Dictionary<string, object> data, long iExpire = 0)
+		{
+			lock (_lock)
+			{
+				var c = new Call(new List<object>()) { account = _accounts[uid] };
+				HomeFeed(c, idFeed, data, iExpire);
+				return HomePushed(c);
+			}
+		}
+
+		object HomeFeed(Call c, int idFeed, Dictionary<string, object> data, long iExpire)
+		{
+			return AddRecord(c, "Feed", "uidFeed", new Dictionary<string, object>
+			{
+				{ "uidUser", c.account.uid }, { "idFeed", idFeed }, { "iState", 1 }, { "iStart", Now }, { "iExpire", iExpire }, { "uidBattle", 0 }, { "sData", Json.Write(data) },
+			});
+		}
+
 		// ---- Notice -------------------------------------------------------------------------------
 
 		// mainNotice(): the notices the operators published.
@@ -140,6 +162,74 @@ namespace GameServer
 			return null;
 		}
 	
+		// ---- Feed ---------------------------------------------------------------------------------
+
+		static List<long> HomeKeys(object arg)
+		{
+			var keys = new List<long>();
+			if (arg is System.Collections.IList)
+				foreach (object k in (System.Collections.IList)arg)
+					keys.Add(Convert.ToInt64(k));
+			else
+				keys.Add(Convert.ToInt64(arg));
+			return keys;
+		}
+
+		// feedReward(uidFeed or uidFeeds): takes what each feed holds and removes it: an item feed's
+		// item; a notice or goods feed's gold, crystals, tickets, item or servant (its type, iCount,
+		// idItem, idServant).
+		string Ch_feedReward(Call c)
+		{
+			var rewards = new List<object>();
+			foreach (long uidFeed in HomeKeys(c.args[1]))
+			{
+				object found;
+				if (!c.account.records["Feed"].TryGetValue(uidFeed.ToString(), out found))
+					return "FEED_INVALID";
+				var feed = (Dictionary<string, object>)found;
+				var data = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
+				string type = data.ContainsKey("type") ? Convert.ToString(data["type"]) : null;
+				switch (HomeLong(feed, "idFeed"))
+				{
+					case 2:
+						HomeGive(c, rewards, "feed", "Item", HomeLong(data, "idItem") + "," + HomeLong(data, "iCount"));
+						break;
+					case 6:
+					case 8:
+						if (type == "Item")
+							HomeGive(c, rewards, "feed", type, HomeLong(data, "idItem") + "," + HomeLong(data, "iCount"));
+						else if (type == "Servant")
+							HomeGive(c, rewards, "feed", type, HomeLong(data, "idServant").ToString());
+						else if (type != null)
+							HomeGive(c, rewards, "feed", type, HomeLong(data, "iCount").ToString());
+						break;
+				}
+				c.account.records["Feed"].Remove(uidFeed.ToString());
+				c.Push("evtFeed", uidFeed, null);
+			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// feedRemove(uidFeed or uidFeeds): the feeds are dropped.
+		string Ch_feedRemove(Call c)
+		{
+			foreach (long uidFeed in HomeKeys(c.args[1]))
+			{
+				if (!c.account.records["Feed"].Remove(uidFeed.ToString()))
+					return "FEED_INVALID";
+				c.Push("evtFeed", uidFeed, null);
+			}
+			return null;
+		}
+
+		// feedCustom(sData, iExpire): a feed the client makes (a popup's, the video ad's), as sent.
+		string Ch_feedCustom(Call c)
+		{
+			HomeFeed(c, 7, (Dictionary<string, object>)Json.Parse(c.String(0)), c.Long(1));
+			return null;
+		}
+
 		// ---- Home ---------------------------------------------------------------------------------
 
 		// clientDataSet(json): the client's own data (tutorial step, settings), kept as it sends it.

@@ -7,6 +7,13 @@ public static partial class Player
 		t.slots["Home"] = new[] { new Slots { field = "homeMenuList", count = 10, components = new[] { "HomeButton" }, children = new[] { "UIButton" } } };
 		// The mission menu bar beside the logic: the mission boards and the tea time button.
 		t.objects["Home"] = new[] { "MissionMenuBar" };
+		// The feed list's cell prefabs.
+		t.prefabs["FeedSceneLogic.feedItemPrefab"] = new[] { "UITableViewFeedItemCell" };
+		t.prefabs["FeedSceneLogic.feedBattlePrefab"] = new[] { "UITableViewFeedBattleCell" };
+		t.prefabs["FeedSceneLogic.feedNoticePrefab"] = new[] { "UITableViewFeedNoticeCell" };
+		t.prefabs["FeedSceneLogic.feedPopupPrefab"] = new[] { "UITableViewFeedPopupCell" };
+		t.prefabs["FeedSceneLogic.feedVideoADPrefab"] = new[] { "UITableViewFeedVideoADCell" };
+		t.prefabs["FeedSceneLogic.feedGoodsPrefab"] = new[] { "UITableViewFeedGoodsCell" };
 		return t;
 	}
 }

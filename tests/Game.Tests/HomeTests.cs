@@ -385,7 +385,7 @@ public class HomeTests
 		PackagePopup popup = EventPackageAtHome();
 		Assert.True(popup.gameObject.activeSelf);
 		EventPackage lite = User.Field<EventPackage>(popup, "litePackage");
-		Assert.Equal("Event package", User.Field<UILabel>(lite, "packageTitle").text);
+		Assert.Equal(Datatable.Inst.dtEventPackage[1].PackageTitle, User.Field<UILabel>(lite, "packageTitle").text);
 		GameFixture.Until(() => LSHandler.Inst.clientData.checkEventPackageDay == LSHandler.Inst.serverOffsetTimeDay);
 
 		User.Press(lite, "TouchPurChaseButton");
@@ -403,5 +403,95 @@ public class HomeTests
 		HomesEventPackagePopupOffersItsPackageAndThePurchaseEndsUnpaid();
 		PackagePopup popup = EventPackageAtHome();
 		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	// ---- Feed --------------------------------------------------------------------------------
+
+	// A feed the operators send the user (a notice with gold, an item ...): the new feed's key.
+	long Gift(int idFeed, Dictionary<string, object> data, long expire = 0)
+	{
+		Deliver(_server.GiveFeed(LSHandler.Inst.user.uidUser, idFeed, data, expire));
+		return LSHandler.Inst.feeds.Keys.Max();
+	}
+
+	// The feed screen through the bottom bar's feed button, with the tutorial over (it shows
+	// only the tutorial's feeds before).
+	static FeedSceneLogic FeedScreen()
+	{
+		TutorialDone();
+		AtHome();
+		GameFixture.Until(() => User.Field<bool>(BottomBar.Inst, "_isShowComplete"));
+		User.Press(BottomBar.Inst, "TouchFeedButton", BottomBar.Inst.feedButton);
+		GameFixture.WaitFor("Feed");
+		return GameFixture.Screen<FeedSceneLogic>();
+	}
+
+	static List<LSHandler.Feed> Shown(FeedSceneLogic feed) { return User.Field<List<LSHandler.Feed>>(feed, "_showFeedList"); }
+
+	static void Tap(FeedSceneLogic feed, long uidFeed)
+	{
+		int index = Shown(feed).FindIndex(f => f.uidFeed == uidFeed);
+		Assert.True(index >= 0, "feed " + uidFeed + " not listed");
+		User.Press(feed, "SelectCell", User.Field<UITableView>(feed, "feedTableView"), index, (UITableViewCell)null);
+	}
+
+	[Fact]
+	public void AFeedsRewardIsClaimedByTappingIt()
+	{
+		long uid = Gift(6, new Dictionary<string, object> { { "sender", "Operator" }, { "message", "A gift for you." }, { "type", "Gold" }, { "iCount", 300 } });
+		FeedSceneLogic feed = FeedScreen();
+		long gold = LSHandler.Inst.user.iGold;
+		Tap(feed, uid);
+		GameFixture.Until(() => !LSHandler.Inst.feeds.ContainsKey(uid));
+		Assert.Equal(gold + 300, LSHandler.Inst.user.iGold);
+		Assert.True(LSHandler.isCorrectReward(LSHandler.Inst.rewards[0], "feed", "Gold"));
+		GameFixture.Until(() => !Shown(feed).Any(f => f.uidFeed == uid));
+		BackHome();
+	}
+
+	[Fact]
+	public void AllItemFeedsAreClaimedAtOnce()
+	{
+		long first = Gift(2, new Dictionary<string, object> { { "idItem", 81001 }, { "iCount", 2 } });
+		long second = Gift(2, new Dictionary<string, object> { { "idItem", 81001 }, { "iCount", 3 } });
+		long notice = Gift(6, new Dictionary<string, object> { { "sender", "Operator" }, { "message", "Kept for a tap." }, { "type", "Crystal" }, { "iCount", 1 } });
+		int before = LSHandler.Inst.items.Values.Where(i => i.idItem == 81001).Sum(i => i.iCount);
+		FeedSceneLogic feed = FeedScreen();
+		User.Press(feed, "TouchGetAllItemButton", (UIButton)null);
+		GameFixture.Until(() => !LSHandler.Inst.feeds.ContainsKey(first) && !LSHandler.Inst.feeds.ContainsKey(second));
+		Assert.Equal(before + 5, LSHandler.Inst.items.Values.Where(i => i.idItem == 81001).Sum(i => i.iCount));
+		Assert.True(LSHandler.Inst.feeds.ContainsKey(notice));
+		BackHome();
+	}
+
+	[Fact]
+	public void AFeedThatExpiredWhileShownIsDeletedNotClaimed()
+	{
+		long uid = Gift(6, new Dictionary<string, object> { { "sender", "Operator" }, { "message", "Soon gone." }, { "type", "Gold" }, { "iCount", 700 } }, Now + 1500);
+		FeedSceneLogic feed = FeedScreen();
+		long gold = LSHandler.Inst.user.iGold;
+		GameFixture.Until(() => LSHandler.Inst.feeds[uid].isExpired, 900);
+		Tap(feed, uid);
+		GameFixture.Until(() => !LSHandler.Inst.feeds.ContainsKey(uid));
+		Assert.Equal(gold, LSHandler.Inst.user.iGold);
+		BackHome();
+	}
+
+	[Fact]
+	public void TheFeedFilterShowsOnlyTheKindsChosen()
+	{
+		long uid = Gift(6, new Dictionary<string, object> { { "sender", "Operator" }, { "message", "Filtered." }, { "type", "Gold" }, { "iCount", 1 } });
+		FeedSceneLogic feed = FeedScreen();
+		FilterAndSorterPopup filter = User.Field<FilterAndSorterPopup>(feed, "filterAndSorterPopup");
+		foreach (int kind in new[] { (int)PopupFilter.EnemyType_Boss, (int)PopupFilter.EnemyType_Etc, 0 })
+		{
+			User.Press(feed, "TouchFilterButton", (UIButton)null);
+			User.Press(filter, "TouchClearButton", (UIButton)null);
+			if (kind != 0) User.Press(filter, "TouchFilterButton", User.Button(kind));
+			User.Press(filter, "TouchConfirmButton", (UIButton)null);
+			Assert.Equal(kind != (int)PopupFilter.EnemyType_Boss, Shown(feed).Any(f => f.uidFeed == uid));
+			Assert.Equal(kind != 0, User.Field<UIButton>(feed, "filterButton").isSelected);
+		}
+		BackHome();
 	}
 }
