@@ -213,18 +213,11 @@ public class HomeTests
 
 	// ---- Home: daily reward ------------------------------------------------------------------
 
-	[Fact]
-	public void TheDaysFirstLoginGivesTheAttendanceRewardsThatHomeShows()
+	// The fixture's login was the day's first: Home, once the tutorial is over, shows the
+	// attendance rewards (the calendar, then the days in a row) the first time it is reached.
+	static void DailyRewardShown()
 	{
-		// The fixture's login was the day's first: day 1 of the month's calendar and of the run.
-		Assert.True(LSUIHandler.Inst.isExistDailyReward);
-		Assert.Equal(1, LSHandler.Inst.user.iLoginDays);
-		Assert.Equal(1, LSHandler.Inst.user.iLoginSeq);
-		_Datatable.DailyReward day1 = Datatable.Inst.dtDailyReward.First(r => r.Type == "Days" && r.Value == 1);
-		Assert.Equal(day1.RWD_Type, LSUIHandler.Inst.daysReward.type.ToString());
-		Assert.Equal(int.Parse(day1.RWD_ID), LSUIHandler.Inst.daysReward.count);
-		Assert.NotEqual(LSUIHandler.DailyReward.DailyRewardType.None, LSUIHandler.Inst.seqReward.type);
-
+		if (!LSUIHandler.Inst.isExistDailyReward) return;
 		TutorialDone();
 		HomeSceneLogic home = HomeAgain();
 		DailyRewardDaysPopupView days = User.Field<DailyRewardDaysPopupView>(home, "dailyRewardDaysPopupView");
@@ -236,6 +229,20 @@ public class HomeTests
 		Engine.RunUntil(() => false, 30);
 		User.Press(seq, "TouchConfirmButton", (UIButton)null);
 		GameFixture.Until(() => !LSUIHandler.Inst.isExistDailyReward && !seq.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheDaysFirstLoginGivesTheAttendanceRewardsThatHomeShows()
+	{
+		Assert.Equal(1, LSHandler.Inst.user.iLoginDays);
+		Assert.Equal(1, LSHandler.Inst.user.iLoginSeq);
+		Assert.Equal(LSHandler.Inst.GetServerTimeDay(), LSHandler.Inst.user.iLoginKey);
+		_Datatable.DailyReward day1 = Datatable.Inst.dtDailyReward.First(r => r.Type == "Days" && r.Value == 1);
+		Assert.Equal(day1.RWD_Type, LSUIHandler.Inst.daysReward.type.ToString());
+		Assert.Equal(int.Parse(day1.RWD_ID), LSUIHandler.Inst.daysReward.count);
+		Assert.NotEqual(LSUIHandler.DailyReward.DailyRewardType.None, LSUIHandler.Inst.seqReward.type);
+		DailyRewardShown();
+		Assert.False(LSUIHandler.Inst.isExistDailyReward);
 	}
 
 	[Fact]
@@ -276,8 +283,8 @@ public class HomeTests
 	void TakeTeaTime()
 	{
 		if (LSHandler.Inst.teatimes.ContainsKey(1)) return;
+		DailyRewardShown();
 		TeaTimeSchedule();
-		TutorialDone();
 		HomeSceneLogic home = HomeAgain();
 		TeaTimePopupView tea = User.Field<TeaTimePopupView>(home, "teaTimePopupView");
 		GameFixture.Until(() => { PassDailyReward(home); return tea.gameObject.activeSelf; });
@@ -492,6 +499,30 @@ public class HomeTests
 			Assert.Equal(kind != (int)PopupFilter.EnemyType_Boss, Shown(feed).Any(f => f.uidFeed == uid));
 			Assert.Equal(kind != 0, User.Field<UIButton>(feed, "filterButton").isSelected);
 		}
+		BackHome();
+	}
+
+	[Fact]
+	public void TheVideoAdFeedEndsInTheAdServicesNoAd()
+	{
+		// The client makes the video ad's feed (feedCustom); it shows once its interval has passed.
+		AtHome();
+		LSHandler.FeedCustomVideoAD video = null;
+		GameFixture.Until(() => (video = LSHandler.Inst.IsExistFeedCustomVideoAD()) != null && video.isStarted, 2400);
+		FeedSceneLogic feed = FeedScreen();
+		int index = Shown(feed).IndexOf(video);
+		UITableView table = User.Field<UITableView>(feed, "feedTableView");
+		// The list makes the cell as it scrolls into view.
+		GameObject cell = (GameObject)User.Press(feed, "MakeCell", table, index);
+		// The cell's failure animation, one frame of art as the prefab has it.
+		UISpriteAnimation fail = User.Field<UISpriteAnimation>(User.Field<UISpriteAnimationImageView>(cell.GetComponent<UITableViewFeedVideoADCell>(), "_adFailSpriteAnimationImageView"), "_spriteAnimation");
+		fail.tk2dTextureNameList.Add("feed_ad_fail");
+		fail.timeList.Add(0.1f);
+		fail.sumTimeList.Add(0.1f);
+		User.Press(feed, "SelectCell", table, index, cell.GetComponent<UITableViewCell>());
+		Assert.Equal(Text(UIText.FEED_VIDEOAD_FAIL_TITLE), Answer());
+		Assert.False(LSHandler.Inst.feeds.ContainsKey(video.uidFeed));
+		UnityEngine.Object.Destroy(cell);
 		BackHome();
 	}
 }
