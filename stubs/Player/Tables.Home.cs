@@ -14,6 +14,7 @@ public static partial class Player
 		t.prefabs["FeedSceneLogic.feedPopupPrefab"] = new[] { "UITableViewFeedPopupCell" };
 		t.prefabs["FeedSceneLogic.feedVideoADPrefab"] = new[] { "UITableViewFeedVideoADCell" };
 		t.prefabs["FeedSceneLogic.feedGoodsPrefab"] = new[] { "UITableViewFeedGoodsCell" };
+		t.prefabs["NoticeLogic.noticeTableVIewCellPrefab"] = new[] { "UITableViewNoticeCell" };
 		return t;
 	}
 }

@@ -76,6 +76,13 @@ public class HomeTests
 		return popup;
 	}
 
+	// A holder the scene file shows, awake, with what waits hidden inside it.
+	static void ShowHolder(Component holder)
+	{
+		Wake(holder.gameObject);
+		holder.gameObject.SetActive(true);
+	}
+
 	// A reference the scene file sets that the placeholders leave empty: a script's link back to
 	// the popup that holds it.
 	static void Wire(Component target, string field, object value)
@@ -102,22 +109,30 @@ public class HomeTests
 		Assert.False(TutorialManager.isProgress);
 	}
 
-	// Home again, from a screen that asks nothing of it, built with its popups' views.
-	static HomeSceneLogic HomeAgain()
+	// Walks to a scene whose objects are set up as its scene file has them (see View, Wake) once
+	// it is built.
+	static void Building(string scene, Action<Component> fix, Action walk)
 	{
-		SubMenu(5, "Notice");
 		Action<string> build = Engine.SceneBuilder;
 		Engine.SceneBuilder = (name) =>
 		{
 			build(name);
-			if (name != "Home") return;
-			Component home = UnityEngine.Object.FindObjectsOfType<HomeSceneLogic>().Last();
+			if (name == scene) fix(UnityEngine.Object.FindObjectsOfType(Player.LogicType(scene)).Cast<Component>().Last());
+		};
+		try { walk(); }
+		finally { Engine.SceneBuilder = build; }
+	}
+
+	// Home again, from a screen that asks nothing of it, built with its popups' views.
+	static HomeSceneLogic HomeAgain()
+	{
+		SubMenu(5, "Notice");
+		Building("Home", (home) =>
+		{
 			foreach (string popup in new[] { "dailyRewardDaysPopupView", "dailyRewardSeqPopupView", "teaTimePopupView", "jjRoulettePopup", "electionPopup", "eventPackagePopup" })
 				View(User.Field<Component>(home, popup));
 			View(User.Field<TeaTimePopupView>(MenuBar(home), "_teatimePopupView"));
-		};
-		try { BackHome(); }
-		finally { Engine.SceneBuilder = build; }
+		}, BackHome);
 		return AtHome();
 	}
 
@@ -524,5 +539,31 @@ public class HomeTests
 		Assert.False(LSHandler.Inst.feeds.ContainsKey(video.uidFeed));
 		UnityEngine.Object.Destroy(cell);
 		BackHome();
+	}
+
+	// ---- Notice ------------------------------------------------------------------------------
+
+	[Fact]
+	public void TheNoticesInTheirTimeWindowAreListedAndOneOpensItsLink()
+	{
+		_server.PublishNotice(new Dictionary<string, object> { { "sTitle", "Maintenance done" }, { "sContent", "Thank you for waiting." }, { "sUrl", "https://example.com/notice/1" }, { "start", Now - Day }, { "finish", Now + Day } });
+		_server.PublishNotice(new Dictionary<string, object> { { "sTitle", "Old event" }, { "sContent", "Over." }, { "sUrl", "" }, { "start", Now - 3 * Day }, { "finish", Now - Day } });
+		_server.PublishNotice(new Dictionary<string, object> { { "sTitle", "Next event" }, { "sContent", "Soon." }, { "sUrl", "" }, { "start", Now + Day }, { "finish", Now + 2 * Day } });
+		// The popup's script sits on a shown holder; its view inside waits hidden.
+		Building("Notice", (notice) => ShowHolder(User.Field<NoticePopupLogic>(notice, "noticePopupLogic")), () => SubMenu(5, "Notice"));
+		NoticeLogic logic = GameFixture.Screen<NoticeLogic>();
+		var list = User.Field<List<NoticeLogic.NoticeData>>(logic, "dataList");
+		GameFixture.Until(() => list.Count > 0);
+		Assert.Equal(new[] { "Maintenance done" }, list.Select(n => n.title));
+
+		User.Press(logic, "SelectCellDelegate", User.Field<UITableView>(logic, "noticeTableView"), 0, (UITableViewCell)null);
+		NoticePopupLogic popup = User.Field<NoticePopupLogic>(logic, "noticePopupLogic");
+		UIView view = User.Field<UIView>(popup, "PopUpView");
+		GameFixture.Until(() => view.gameObject.activeSelf && !view.isAnimationPlaying);
+		Assert.Equal("Maintenance done", User.Field<UILabel>(popup, "PopUpTitleLabel").text);
+		User.Press(popup, "TouchPopUpButton", User.Field<UIButton>(popup, "PopupButton"));
+		GameFixture.Until(() => Application.lastOpenedURL == "https://example.com/notice/1");
+		User.Press(logic, "TouchBackButton", (UIButton)null);
+		GameFixture.WaitFor("Home");
 	}
 }
