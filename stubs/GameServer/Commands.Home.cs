@@ -323,5 +323,21 @@ namespace GameServer
 			c.Push("evtRewards", rewards);
 			return null;
 		}
+	
+		// ---- UserInformation, GameInquiry, GameSetting -----------------------------------------------
+
+		// nameSet(sName)
+		string Ch_nameSet(Call c)
+		{
+			SetUser(c, new Dictionary<string, object> { { "sName", c.String(0) } });
+			return null;
+		}
+
+		// greetingSet(sGreeting)
+		string Ch_greetingSet(Call c)
+		{
+			SetUser(c, new Dictionary<string, object> { { "sGreeting", c.String(0) } });
+			return null;
+		}
 	}
 }

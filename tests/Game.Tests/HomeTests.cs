@@ -566,4 +566,42 @@ public class HomeTests
 		User.Press(logic, "TouchBackButton", (UIButton)null);
 		GameFixture.WaitFor("Home");
 	}
+
+	// ---- UserInformation ---------------------------------------------------------------------
+
+	// Types into the profile's input view, as the keyboard does, and presses OK.
+	static void EditProfile(UserInformation info, string button, string text)
+	{
+		User.Press(info, button, (UIButton)null);
+		User.Field<ScrollableLabelView>(info, "inputLabelView").text = text;
+		User.Press(info, "TouchInputViewButton", User.Button(0));
+	}
+
+	[Fact]
+	public void TheOwnProfileSetsItsNameAndGreeting()
+	{
+		SubMenu(0, "UserInformation");
+		UserInformation info = User.Field<UserInformation>(GameFixture.Screen<UserInformationLogic>(), "userInformation");
+		EditProfile(info, "TouchChangeGreetingButton", "Hello from the tests.");
+		GameFixture.Until(() => LSHandler.Inst.user.sGreeting == "Hello from the tests.");
+		Assert.Equal("Hello from the tests.", User.Field<UILabel>(info, "greetingLabel").text);
+		foreach (string name in new[] { "Testing", "Tester" })
+		{
+			EditProfile(info, "TouchChangeNameButton", name);
+			GameFixture.Until(() => LSHandler.Inst.user.sName == name && !User.Field<UIView>(info, "inputView").gameObject.activeSelf);
+		}
+		BackHome();
+	}
+
+	[Fact]
+	public void AOneLetterNameIsRefused()
+	{
+		SubMenu(0, "UserInformation");
+		UserInformation info = User.Field<UserInformation>(GameFixture.Screen<UserInformationLogic>(), "userInformation");
+		EditProfile(info, "TouchChangeNameButton", "T");
+		Assert.Equal(Text(UIText.STARTMENU_INVALIDNICKNAME), Answer());
+		Assert.Equal("Tester", LSHandler.Inst.user.sName);
+		User.Press(info, "TouchInputViewButton", User.Button(1));
+		BackHome();
+	}
 }
