@@ -12,6 +12,11 @@ namespace GameServer
 	{
 		readonly List<object> _mainNotices = new List<object>();
 		readonly List<object> _banners = new List<object>();
+		// Coupons: code -> the notice feed (sData) each account that redeems it gets; by whom used.
+		readonly Dictionary<string, Dictionary<string, object>> _coupons = new Dictionary<string, Dictionary<string, object>>();
+		readonly HashSet<string> _couponsUsed = new HashSet<string>();
+		// Present codes (fbCode): code -> the servant it gives.
+		readonly Dictionary<string, long> _presentCodes = new Dictionary<string, long>();
 		// Event schedules by kind (VeronicaTeatime, Election, EventPackage, Mileage): evt<Kind>Schedule.
 		readonly Dictionary<string, List<object>> _homeSchedules = new Dictionary<string, List<object>>();
 
@@ -92,6 +97,20 @@ namespace GameServer
 				c.Push("evtBanner", _banners);
 				return HomePushed(c);
 			}
+		}
+
+		/// <summary>A coupon code and the notice feed (sender, message, type, iCount ...) it gives.</summary>
+		public void PublishCoupon(string code, Dictionary<string, object> feed)
+		{
+			lock (_lock)
+				_coupons[code] = feed;
+		}
+
+		/// <summary>A present code and the servant it gives, once an account.</summary>
+		public void PublishPresentCode(string code, long idServant)
+		{
+			lock (_lock)
+				_presentCodes[code] = idServant;
 		}
 
 		/// <summary>An event schedule of a kind (VeronicaTeatime, Election, EventPackage, Mileage).</summary>
@@ -337,6 +356,34 @@ namespace GameServer
 		string Ch_greetingSet(Call c)
 		{
 			SetUser(c, new Dictionary<string, object> { { "sGreeting", c.String(0) } });
+			return null;
+		}
+	
+		// ---- SettingMain --------------------------------------------------------------------------
+
+		// coupon(code): a published coupon, once an account: its notice feed.
+		string Ch_coupon(Call c)
+		{
+			Dictionary<string, object> feed;
+			if (!_coupons.TryGetValue(c.String(0), out feed))
+				return "INVALID_COUPON";
+			if (!_couponsUsed.Add(c.account.uid + ":" + c.String(0)))
+				return "ALREADY_USED_COUPON";
+			HomeFeed(c, 6, new Dictionary<string, object>(feed), 0);
+			return null;
+		}
+
+		// fbCode(code): a published present code gives its servant, once an account (uidFbPresent
+		// keeps the servant given).
+		string Ch_fbCode(Call c)
+		{
+			long idServant;
+			if (!_presentCodes.TryGetValue(c.String(0), out idServant) || HomeLong(c.account.user, "uidFbPresent") != 0)
+				return "FB_CODE_INVALID";
+			var rewards = new List<object>();
+			HomeGive(c, rewards, "fbCode", "Servant", idServant.ToString());
+			SetUser(c, new Dictionary<string, object> { { "uidFbPresent", ((List<object>)rewards[0])[2] }, { "iFbPresent", 1 } });
+			c.Push("evtRewards", rewards);
 			return null;
 		}
 	}

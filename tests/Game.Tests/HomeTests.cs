@@ -604,4 +604,79 @@ public class HomeTests
 		User.Press(info, "TouchInputViewButton", User.Button(1));
 		BackHome();
 	}
+
+	// ---- SettingMain -------------------------------------------------------------------------
+
+	static SettingMainLogic Settings()
+	{
+		SubMenu(4, "SettingMain");
+		return GameFixture.Screen<SettingMainLogic>();
+	}
+
+	// Types a coupon code into the four labels, as the keyboard does, and confirms it.
+	static void Coupon(SettingMainLogic settings, string code)
+	{
+		User.Press(settings, "TouchCouponButton", (UIButton)null);
+		UILabel[] labels = User.Field<UILabel[]>(settings, "_couponLabels");
+		for (int i = 0; i < 4; i++) labels[i].text = code.Length > i * 4 ? code.Substring(i * 4, Math.Min(4, code.Length - i * 4)) : "";
+		User.Press(settings, "TouchCouponConfirmButton", (UIButton)null);
+	}
+
+	[Fact]
+	public void ACouponCodeGivesItsFeed()
+	{
+		_server.PublishCoupon("GIFTGIFTGIFT2026", new Dictionary<string, object> { { "sender", "Operator" }, { "message", "Coupon gift." }, { "type", "Crystal" }, { "iCount", 30 } });
+		SettingMainLogic settings = Settings();
+		UIViewContainer menu = User.Field<UIViewContainer>(settings, "_viewContainer");
+		Assert.Contains(User.Field<System.Collections.Generic.List<UIView>>(menu, "_viewList")[2], User.Field<System.Collections.Generic.List<UIView>>(menu, "_showViewList"));
+		int feeds = LSHandler.Inst.feeds.Count;
+		Coupon(settings, "GIFTGIFTGIFT2026");
+		Assert.Equal(Text(UIText.GAMESETTING_COUPON_SUCCESS), Answer());
+		LSHandler.FeedNotice gift = LSHandler.Inst.feeds.Values.OfType<LSHandler.FeedNotice>().Last();
+		Assert.Equal(feeds + 1, LSHandler.Inst.feeds.Count);
+		Assert.Equal("Coupon gift.", gift.message);
+		Assert.Equal(30, gift.iCount);
+		BackHome();
+	}
+
+	[Fact]
+	public void AnUnknownOrShortCouponCodeIsRefused()
+	{
+		SettingMainLogic settings = Settings();
+		Coupon(settings, "NOSUCHCOUPON0000");
+		Assert.Equal(Text(UIText.GAMESETTING_COUPON_INVALID), Answer());
+		Coupon(settings, "SHORT");
+		Assert.Equal(Text(UIText.GAMESETTING_COUPON_INVALID), Answer());
+		User.Press(settings, "TouchCouponCloseButton", (UIButton)null);
+		BackHome();
+	}
+
+	[Fact]
+	public void APresentCodeGivesItsServantCard()
+	{
+		_server.PublishPresentCode("friend-present-1", 10002000);
+		SettingMainLogic settings = Settings();
+		Assert.Equal(0, LSHandler.Inst.user.uidFbPresent);
+		User.Press(settings, "TouchCodeButton", (UIButton)null);
+		User.Field<UILabel>(settings, "_codeLabel").text = "friend-present-1";
+		User.Press(settings, "TouchCodeConfirmButton", (UIButton)null);
+		GameFixture.Until(() => LSHandler.Inst.user.uidFbPresent != 0);
+		Assert.Equal(10002000, LSHandler.Inst.servants[LSHandler.Inst.user.uidFbPresent].idServant);
+		GameFixture.Until(() => User.Field<ServantCardGetPlayer>(settings, "_servantCardGetPlayer") != null);
+		BackHome();
+	}
+
+	[Fact]
+	public void AnEmptyOrUnknownPresentCodeIsRefused()
+	{
+		SettingMainLogic settings = Settings();
+		User.Press(settings, "TouchCodeButton", (UIButton)null);
+		User.Press(settings, "TouchCodeConfirmButton", (UIButton)null);
+		Assert.Equal(Text(UIText.STARTMENU_ALERT_INVALIDCODE), Answer());
+		User.Field<UILabel>(settings, "_codeLabel").text = "no-such-code";
+		User.Press(settings, "TouchCodeConfirmButton", (UIButton)null);
+		Assert.Equal(Text(UIText.STARTMENU_ALERT_INVALIDCODE), Answer());
+		User.Press(settings, "TouchCodeCloseButton", (UIButton)null);
+		BackHome();
+	}
 }
