@@ -352,6 +352,15 @@ namespace GameServer
 			return null;
 		}
 
+		// passwordSet(password): the account's new password (as the client hashes it).
+		string Ch_passwordSet(Call c)
+		{
+			if (string.IsNullOrEmpty(c.String(0)))
+				return "INVALID_PARAM";
+			c.account.pw = c.String(0);
+			return null;
+		}
+
 		// greetingSet(sGreeting)
 		string Ch_greetingSet(Call c)
 		{

@@ -679,4 +679,135 @@ public class HomeTests
 		User.Press(settings, "TouchCodeCloseButton", (UIButton)null);
 		BackHome();
 	}
+
+	// ---- GameSetting -------------------------------------------------------------------------
+
+	// The settings screen from the settings menu, built as its scene file has it: the passcode
+	// popup carries its script, the language popup is its own view.
+	static GameSettingSceneLogic GameSettings()
+	{
+		SettingMainLogic settings = Settings();
+		Building("GameSetting", (logic) =>
+		{
+			UIView passcode = User.Field<UIView>(logic, "changePasscodePopup");
+			passcode.gameObject.AddComponent<ChangePasscode>();
+			Engine.FillPlaceholder(passcode.gameObject);
+			Wake(passcode.gameObject);
+			LanguageCountryPopup language = User.Field<LanguageCountryPopup>(logic, "languageCountryPopup");
+			Wire(language, "_thisView", language.gameObject.AddComponent<UIView>());
+			Wake(language.gameObject);
+		}, () =>
+		{
+			User.Press(settings, "TouchGameSettingButton", (UIButton)null);
+			GameFixture.WaitFor("GameSetting");
+		});
+		return GameFixture.Screen<GameSettingSceneLogic>();
+	}
+
+	static void BackToHome(GameSettingSceneLogic logic)
+	{
+		User.Press(logic, "TouchBackButton");
+		GameFixture.WaitFor("SettingMain");
+		BackHome();
+	}
+
+	[Fact]
+	public void TheSoundSwitchesAndVolumesAreKeptOnTheDevice()
+	{
+		GameSettingSceneLogic logic = GameSettings();
+		LSUIHandler.GameSettingData data = LSUIHandler.Inst.gameSettingData;
+		User.Press(logic, "TouchToggleBGMButton", User.Button(1));
+		User.Press(logic, "TouchToggleSEButton", User.Button(1));
+		User.Press(logic, "ChangeVoiceVolume", 0.4f);
+		Assert.False(data.enablePlayBgm);
+		Assert.False(data.enablePlaySe);
+		Assert.Equal(0.4, data.voiceVolume, 3);
+		BackToHome(logic);
+
+		logic = GameSettings();
+		User.Press(logic, "TouchToggleBGMButton", User.Button(0));
+		User.Press(logic, "TouchToggleSEButton", User.Button(0));
+		Assert.True(data.enablePlayBgm && data.enablePlaySe);
+		BackToHome(logic);
+	}
+
+	[Fact]
+	public void APushSwitchIsSetOnTheServer()
+	{
+		GameSettingSceneLogic logic = GameSettings();
+		foreach (int marker in new[] { 1, 0 })
+		{
+			User.Press(logic, "TouchToggleEventPushButton", User.Button(marker));
+			GameFixture.Until(() => LSUIHandler.Inst.gameSettingData.enableEventAlramPush == (marker == 0));
+			Assert.Equal(marker == 0 ? 1 : 0, LSHandler.Inst.user.iAlarmPush);
+		}
+		BackToHome(logic);
+	}
+
+	[Fact]
+	public void TheLanguageIsChangedAndBack()
+	{
+		GameSettingSceneLogic logic = GameSettings();
+		LanguageCountryPopup popup = User.Field<LanguageCountryPopup>(logic, "languageCountryPopup");
+		foreach (string language in new[] { "de", "en" })
+		{
+			User.Press(logic, "TouchLanguageButton", (UIButton)null);
+			int index = DatatableManager.GetLanguageDataList().FindIndex(l => l.LanguageType == language);
+			User.Press(popup, "SelectCellDelegate", User.Field<UITableView>(popup, "_mainTableView"), index, (UITableViewCell)null);
+			User.Press(popup, "TouchConfirm", (UIButton)null);
+			Answer();
+			GameFixture.Until(() => LSUIHandler.Inst.language.GetLanguageType() == language);
+			Assert.Equal(language, LSHandler.Inst.user.sLanguage);
+		}
+		Assert.Equal("Gamesetting language change title", Text(UIText.GAMESETTING_LANGUAGE_CHANGE_TITLE));
+		BackToHome(logic);
+	}
+
+	// Types the passcode twice into the popup, as the keyboard does, and presses change.
+	static void Passcode(GameSettingSceneLogic logic, string first, string second)
+	{
+		User.Press(logic, "TouchChangeButton", (UIButton)null);
+		ChangePasscode popup = User.Field<UIView>(logic, "changePasscodePopup").GetComponent<ChangePasscode>();
+		GameFixture.Until(() => popup.gameObject.activeSelf);
+		Wire(popup, "passcode1", first);
+		Wire(popup, "passcode2", second);
+		User.Press(popup, "TouchChangeButton", (UIButton)null);
+	}
+
+	[Fact]
+	public void ThePasscodeIsChanged()
+	{
+		GameSettingSceneLogic logic = GameSettings();
+		Passcode(logic, "newpass2026", "newpass2026");
+		Assert.Equal(Text(UIText.GAMESETTING_PASSCODECHANGED), Answer());
+		object account = User.Field<object>(LSHandler.Inst, "privateData");
+		Assert.Equal(Util.ToSHA1("newpass2026"), User.Field<string>(account, "pw1"));
+		BackToHome(logic);
+	}
+
+	[Fact]
+	public void ADifferentOrShortPasscodeIsRefused()
+	{
+		GameSettingSceneLogic logic = GameSettings();
+		Passcode(logic, "newpass2026", "newpass2027");
+		Assert.Equal(Text(UIText.GAMESETTING_NOTSAMEPASSCODE), Answer());
+		Passcode(logic, "short1", "short1");
+		Assert.Equal(Text(UIText.GAMESETTING_INVALIDPASSCODE), Answer());
+		User.Press(User.Field<UIView>(logic, "changePasscodePopup").GetComponent<ChangePasscode>(), "TouchCloseButton", (UIButton)null);
+		BackToHome(logic);
+	}
+
+	[Fact]
+	public void TheSignInLinksEndCancelled()
+	{
+		GameSettingSceneLogic logic = GameSettings();
+		User.Press(logic, "TouchFacebookButton", (UIButton)null);
+		Assert.Equal(Text(UIText.FACEBOOK_ALERT_LOGIN_FAIL_CANCEL), Answer());
+		Assert.False(Facebook.Unity.FB.IsLoggedIn);
+		Assert.False(User.Field<UIButton>(logic, "facebookButton").isDisabled);
+		User.Press(logic, "TouchGoogleButton", (UIButton)null);
+		Assert.Equal(new[] { Text(UIText.GOOGLE_LOGIN_FAIL), Text(UIText.GOOGLE_NOT_UNIQUE) }.OrderBy(t => t), new[] { Answer(), Answer() }.OrderBy(t => t));
+		Assert.False(User.Field<UIButton>(logic, "googleButton").isDisabled);
+		BackToHome(logic);
+	}
 }
