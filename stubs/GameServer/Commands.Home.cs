@@ -352,6 +352,17 @@ namespace GameServer
 			return null;
 		}
 
+		// emailSet(sEmail): an address, at least something@something.
+		string Ch_emailSet(Call c)
+		{
+			string email = c.String(0) ?? string.Empty;
+			int at = email.IndexOf('@');
+			if (at <= 0 || at == email.Length - 1)
+				return "INVALID_EMAIL";
+			SetUser(c, new Dictionary<string, object> { { "sEmail", email } });
+			return null;
+		}
+
 		// passwordSet(password): the account's new password (as the client hashes it).
 		string Ch_passwordSet(Call c)
 		{

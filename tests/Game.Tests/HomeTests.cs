@@ -810,4 +810,90 @@ public class HomeTests
 		Assert.False(User.Field<UIButton>(logic, "googleButton").isDisabled);
 		BackToHome(logic);
 	}
+
+	// ---- GameInformation ---------------------------------------------------------------------
+
+	// The device's back key, as the scene manager hears it.
+	static void BackKey()
+	{
+		User.Field<SceneManager.BackButtonDelegateMethod>(SceneManager.Inst, "_backButtonDelegate")();
+	}
+
+	[Fact]
+	public void GameInformationShowsItsPopupAndLinksAndTheBackKeyClosesThePopupFirst()
+	{
+		SettingMainLogic settings = Settings();
+		User.Press(settings, "TouchGameInformationButton", (UIButton)null);
+		GameFixture.WaitFor("GameInformation");
+		GameInformationSceneLogic logic = GameFixture.Screen<GameInformationSceneLogic>();
+		GameInformationPopup popup = User.Field<GameInformationPopup>(logic, "gameInformationPopup");
+		logic.TouchGameInformationButton();
+		GameFixture.Until(() => popup.gameObject.activeSelf);
+		Engine.RunUntil(() => false, 15);
+		Assert.Contains(LSUIHandler.GetAppVersionString(), User.Field<UnityEngine.UI.Text>(popup, "versionText").text);
+		BackKey();
+		GameFixture.Until(() => !popup.gameObject.activeSelf);
+		Assert.Equal("GameInformation", Player.CurrentSceneName());
+		logic.TouchCreditButton();
+		Assert.Equal(GameSetting.Inst.CreditURLText, Application.lastOpenedURL);
+		logic.TouchPrivacyButton();
+		Assert.Equal(GameSetting.Inst.PrivacyURLText, Application.lastOpenedURL);
+		BackKey();
+		GameFixture.WaitFor("SettingMain");
+		BackHome();
+	}
+
+	// ---- GameInquiry -------------------------------------------------------------------------
+
+	// The inquiry screen, its e-mail input waiting hidden as the scene file has it.
+	static GameInquirySceneLogic Inquiry()
+	{
+		SettingMainLogic settings = Settings();
+		Building("GameInquiry", (logic) => User.Field<InputView>(logic, "inputView").gameObject.SetActive(false), () =>
+		{
+			User.Press(settings, "TouchGameInquiryButton", (UIButton)null);
+			GameFixture.WaitFor("GameInquiry");
+		});
+		return GameFixture.Screen<GameInquirySceneLogic>();
+	}
+
+	// Types an address into the input view, as its field reports it, and confirms.
+	static void Email(GameInquirySceneLogic logic, string email)
+	{
+		logic.TouchEmailChangeButton();
+		InputView input = User.Field<InputView>(logic, "inputView");
+		UnityEngine.UI.InputField field = User.Field<UnityEngine.UI.InputField>(input, "_inputField");
+		field.text = email;
+		input.OnInputFieldValueChange(field);
+		input.TouchConfirmButton();
+	}
+
+	[Fact]
+	public void TheInquiryEmailIsSet()
+	{
+		GameInquirySceneLogic logic = Inquiry();
+		Email(logic, "tester@example.com");
+		GameFixture.Until(() => LSHandler.Inst.user.sEmail == "tester@example.com");
+		GameFixture.Until(() => !User.Field<InputView>(logic, "inputView").gameObject.activeSelf);
+		Assert.Equal("tester@example.com", User.Field<UnityEngine.UI.Text>(logic, "emailText").text);
+		logic.TouchEmailSendButton();
+		Assert.Equal(GameSetting.Inst.GameInquiryMailtoText, Application.lastOpenedURL);
+		logic.TouchBackButton();
+		GameFixture.WaitFor("SettingMain");
+		BackHome();
+	}
+
+	[Fact]
+	public void AnEmailThatIsNoAddressIsRefused()
+	{
+		GameInquirySceneLogic logic = Inquiry();
+		string before = LSHandler.Inst.user.sEmail;
+		Email(logic, "tester.example.com");
+		Assert.Equal(DatatableManager.GetServerErrorText("INVALID_EMAIL"), Answer());
+		Assert.Equal(before, LSHandler.Inst.user.sEmail);
+		User.Field<InputView>(logic, "inputView").TouchCancelButton();
+		logic.TouchBackButton();
+		GameFixture.WaitFor("SettingMain");
+		BackHome();
+	}
 }
