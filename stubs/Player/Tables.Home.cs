@@ -15,6 +15,7 @@ public static partial class Player
 		t.prefabs["FeedSceneLogic.feedVideoADPrefab"] = new[] { "UITableViewFeedVideoADCell" };
 		t.prefabs["FeedSceneLogic.feedGoodsPrefab"] = new[] { "UITableViewFeedGoodsCell" };
 		t.prefabs["NoticeLogic.noticeTableVIewCellPrefab"] = new[] { "UITableViewNoticeCell" };
+		t.prefabs["HelpSceneLogic.feedPopupPrefab"] = new[] { "UITableViewFeedPopupCell" };
 		return t;
 	}
 }

@@ -896,4 +896,51 @@ public class HomeTests
 		GameFixture.WaitFor("SettingMain");
 		BackHome();
 	}
+
+	// ---- Help --------------------------------------------------------------------------------
+
+	// The bottom bar's home popup: its script on a shown holder, its view waiting hidden.
+	static HomePopup HomePopupView()
+	{
+		HomePopup popup = BottomBar.Inst.homePopup;
+		UIView view = User.Field<UIView>(popup, "_thisView");
+		if (!popup.gameObject.activeSelf)
+		{
+			ShowHolder(popup);
+			view.gameObject.SetActive(false);
+		}
+		return popup;
+	}
+
+	[Fact]
+	public void AHelpPopupSeenAtHomeIsListedInHelpAndOpensAgain()
+	{
+		HomePopup popup = HomePopupView();
+		UIView view = User.Field<UIView>(popup, "_thisView");
+		if (!LSHandler.Inst.clientData.homePopupList.Contains(2))
+		{
+			// Home shows the day's popups, then the help popup of the player's level.
+			SpinRoulette();
+			HomeSceneLogic home = HomeAgain();
+			GameFixture.Until(() => { PassDailyReward(home); return view.gameObject.activeSelf && !view.isAnimationPlaying; }, 600);
+			Assert.Equal(Datatable.Inst.dtHomePopup[2].Comment, User.Field<UILabel>(popup, "_commentLabel").text);
+			User.Press(popup, "TouchCenterButton", User.Button(0));
+			GameFixture.Until(() => LSHandler.Inst.clientData.homePopupList.Contains(2) && !view.gameObject.activeSelf);
+		}
+
+		SettingMainLogic settings = Settings();
+		User.Press(settings, "TouchHelpButton", (UIButton)null);
+		GameFixture.WaitFor("Help");
+		HelpSceneLogic help = GameFixture.Screen<HelpSceneLogic>();
+		var topics = User.Field<List<LSHandler.FeedCustomPopup>>(help, "_showFeedList");
+		// Only the one-button help popups seen are listed, not the purchase popups.
+		Assert.Equal(LSHandler.Inst.clientData.homePopupList.Where(id => Datatable.Inst.dtHomePopup.ContainsKey(id) && Datatable.Inst.dtHomePopup[id].PopupType == 2), topics.Select(t => t.idPopup));
+		User.Press(help, "SelectCell", User.Field<UITableView>(help, "feedTableView"), topics.FindIndex(t => t.idPopup == 2), (UITableViewCell)null);
+		GameFixture.Until(() => view.gameObject.activeSelf && !view.isAnimationPlaying);
+		User.Press(popup, "TouchCenterButton", User.Button(0));
+		GameFixture.Until(() => !view.gameObject.activeSelf);
+		User.Press(help, "TouchBackButton", (UIButton)null);
+		GameFixture.WaitFor("SettingMain");
+		BackHome();
+	}
 }
