@@ -99,6 +99,20 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>
+		/// What play elsewhere earns or spends and no request of these screens sets (crystals,
+		/// action and battle points), set on an account's user record.
+		/// </summary>
+		public string GiveUser(long uid, Dictionary<string, object> fields)
+		{
+			lock (_lock)
+			{
+				var c = new Call(new List<object>()) { account = _accounts[uid] };
+				SetUser(c, fields);
+				return HomePushed(c);
+			}
+		}
+
 		/// <summary>A coupon code and the notice feed (sender, message, type, iCount ...) it gives.</summary>
 		public void PublishCoupon(string code, Dictionary<string, object> feed)
 		{
@@ -404,6 +418,46 @@ namespace GameServer
 			HomeGive(c, rewards, "fbCode", "Servant", idServant.ToString());
 			SetUser(c, new Dictionary<string, object> { { "uidFbPresent", ((List<object>)rewards[0])[2] }, { "iFbPresent", 1 } });
 			c.Push("evtRewards", rewards);
+			return null;
+		}
+	
+		// ---- TopBar and BottomBar -----------------------------------------------------------------
+
+		static long HomePvpSetting(string key)
+		{
+			foreach (Dictionary<string, object> row in Data.Sheet("PvPSetting"))
+				if ((string)row["Key"] == key)
+					return Convert.ToInt64(Convert.ToDouble(row["Value"]));
+			return 0;
+		}
+
+		void HomeFlag(Call c, string name, long value)
+		{
+			var flag = new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } };
+			c.account.records["Flag"][name] = flag;
+			c.Push("evtFlag", name, flag);
+		}
+
+		// alterSidianPurchase(units): dark crystals (DarkCrystal_Purchase_Unit each unit) for
+		// crystals (DarkCrystal_Purchase_Unit_Price each unit), up to DarkCrystal_Purchase_DailyMax a
+		// day (the flags alterSidian_purchase_date and _max keep the day and what it bought).
+		string Ch_alterSidianPurchase(Call c)
+		{
+			long units = c.Long(0), today = HomeDay;
+			object date, max;
+			long bought = c.account.records["Flag"].TryGetValue("alterSidian_purchase_date", out date) && HomeLong((Dictionary<string, object>)date, "iValue") == today
+				&& c.account.records["Flag"].TryGetValue("alterSidian_purchase_max", out max) ? HomeLong((Dictionary<string, object>)max, "iValue") : 0;
+			long dark = units * HomePvpSetting("DarkCrystal_Purchase_Unit"), price = units * HomePvpSetting("DarkCrystal_Purchase_Unit_Price");
+			if (units <= 0 || bought + dark > HomePvpSetting("DarkCrystal_Purchase_DailyMax"))
+				return "ALTERSIDIAN_PURCHASE_MAX";
+			if (HomeLong(c.account.user, "iCrystal_google") < price)
+				return "NOT_ENOUGH_CRYSTAL";
+			SetUser(c, new Dictionary<string, object>
+			{
+				{ "iCrystal_google", HomeLong(c.account.user, "iCrystal_google") - price }, { "iDarkCrystal", HomeLong(c.account.user, "iDarkCrystal") + dark },
+			});
+			HomeFlag(c, "alterSidian_purchase_date", today);
+			HomeFlag(c, "alterSidian_purchase_max", bought + dark);
 			return null;
 		}
 	}

@@ -943,4 +943,75 @@ public class HomeTests
 		GameFixture.WaitFor("SettingMain");
 		BackHome();
 	}
+
+	// ---- TopBar and BottomBar ----------------------------------------------------------------
+
+	[Fact]
+	public void TheBackKeyAtHomeAsksBeforeQuittingAndElsewhereGoesBack()
+	{
+		AtHome();
+		BackKey();
+		Assert.Equal(Text(UIText.HOME_BACK_BUTTON_POPUP_MESSAGE), Answer(1));
+		Assert.Equal("Home", Player.CurrentSceneName());
+		SubMenu(4, "SettingMain");
+		BackKey();
+		GameFixture.WaitFor("Home");
+	}
+
+	// The top bar's dark crystal purchase: its script on a shown holder, its view waiting hidden.
+	static DarkCrystalPurchasePopup DarkCrystalPopup()
+	{
+		DarkCrystalPurchasePopup popup = TopBar.Inst.darkCrystalPurchasePopup;
+		if (!popup.gameObject.activeSelf)
+		{
+			ShowHolder(popup);
+			popup.thisView.gameObject.SetActive(false);
+		}
+		return popup;
+	}
+
+	// Buys the day's dark crystals (the top bar's button), once a day.
+	void BuyDarkCrystals()
+	{
+		AtHome();
+		Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object> { { "iCrystal_google", LSHandler.Inst.user.iCrystal + 5 } }));
+		long crystals = LSHandler.Inst.user.iCrystal, dark = LSHandler.Inst.user.iDarkCrystal;
+		DarkCrystalPurchasePopup popup = DarkCrystalPopup();
+		long bought = LSHandler.Inst.flags.ContainsKey("alterSidian_purchase_date") && LSHandler.Inst.flags["alterSidian_purchase_date"].iValue == LSHandler.Inst.GetServerTimeDay() ? LSHandler.Inst.flags["alterSidian_purchase_max"].iValue : 0;
+		if (bought < PvPSetting.Inst.DarkCrystal_Purchase_DailyMax)
+		{
+			User.Press(TopBar.Inst, "TouchChargeDarkCrystal", (UIButton)null);
+			GameFixture.Until(() => popup.thisView.gameObject.activeSelf);
+			User.Press(popup, "TouchPruchaseButton", (UIButton)null);
+			Answer(0);
+			GameFixture.Until(() => LSHandler.Inst.user.iDarkCrystal == dark + PvPSetting.Inst.DarkCrystal_Purchase_Unit);
+			Assert.Equal(crystals - (long)PvPSetting.Inst.DarkCrystal_Purchase_Unit_Price, LSHandler.Inst.user.iCrystal);
+			Answer();
+		}
+	}
+
+	[Fact]
+	public void DarkCrystalsAreBoughtWithCrystals()
+	{
+		BuyDarkCrystals();
+		Assert.Equal(LSHandler.Inst.GetServerTimeDay(), LSHandler.Inst.flags["alterSidian_purchase_date"].iValue);
+		Assert.True(LSHandler.Inst.user.iDarkCrystal >= PvPSetting.Inst.DarkCrystal_Purchase_Unit);
+	}
+
+	[Fact]
+	public void NoMoreDarkCrystalsThanTheDaysMostAreBought()
+	{
+		BuyDarkCrystals();
+		DarkCrystalPurchasePopup popup = DarkCrystalPopup();
+		long crystals = LSHandler.Inst.user.iCrystal;
+		User.Press(TopBar.Inst, "TouchChargeDarkCrystal", (UIButton)null);
+		GameFixture.Until(() => popup.thisView.gameObject.activeSelf && !popup.thisView.isAnimationPlaying);
+		Assert.Equal("0", popup.crystalPurchaseLabel.text);
+		User.Press(popup, "TouchPruchaseButton", (UIButton)null);
+		Answer(0);
+		Assert.Equal(DatatableManager.GetServerErrorText("ALTERSIDIAN_PURCHASE_MAX"), Answer());
+		Assert.Equal(crystals, LSHandler.Inst.user.iCrystal);
+		User.Press(popup, "TouchCloseButton", (UIButton)null);
+		GameFixture.Until(() => !popup.thisView.gameObject.activeSelf);
+	}
 }
