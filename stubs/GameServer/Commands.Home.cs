@@ -64,18 +64,17 @@ namespace GameServer
 			}
 		}
 
+		// The account's items are kept by their id (the client's items are keyed so).
 		void HomeAddItem(Call c, long idItem, long count)
 		{
-			foreach (KeyValuePair<string, object> r in c.account.records["Item"])
-			{
-				var item = (Dictionary<string, object>)r.Value;
-				if (HomeLong(item, "idItem") != idItem)
-					continue;
-				item["iCount"] = HomeLong(item, "iCount") + count;
-				c.Push("evtItem", long.Parse(r.Key), item);
-				return;
-			}
-			AddRecord(c, "Item", "uidItem", new Dictionary<string, object> { { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", count } });
+			object found;
+			Dictionary<string, object> item;
+			if (c.account.records["Item"].TryGetValue(idItem.ToString(), out found))
+				item = (Dictionary<string, object>)found;
+			else
+				c.account.records["Item"][idItem.ToString()] = item = new Dictionary<string, object> { { "uidItem", ++_lastUid }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
+			item["iCount"] = HomeLong(item, "iCount") + count;
+			c.Push("evtItem", idItem, item);
 		}
 
 		// ---- the operators' side ------------------------------------------------------------------
@@ -458,6 +457,55 @@ namespace GameServer
 			});
 			HomeFlag(c, "alterSidian_purchase_date", today);
 			HomeFlag(c, "alterSidian_purchase_max", bought + dark);
+			return null;
+		}
+	
+		// Action (AP) or battle (MP) points now: those at the last sync, and one a regen span since,
+		// up to the most.
+		static long HomePoints(Call c, string kind)
+		{
+			long max = HomeLong(c.account.user, "i" + kind + "Max"), points = HomeLong(c.account.user, "i" + kind);
+			double span = double.Parse(Data.Setting(kind + "RegenSec") ?? "0") * 1000;
+			if (points < max && span > 0)
+				points = Math.Min(max, points + (long)((Now - HomeLong(c.account.user, "i" + kind + "Sync")) / span));
+			return points;
+		}
+
+		// itemUse(idItem): uses one of the item: a point drink (Effect 2/3 a share of the most, 4/5 an
+		// amount, its Value) restores action (AP) or battle (MP) points up to the most.
+		string Ch_itemUse(Call c)
+		{
+			long idItem = c.Long(0);
+			Dictionary<string, object> row = Data.Sheet("Item").Find((r) => HomeLong(r, "ID") == idItem);
+			object owned;
+			if (row == null || !c.account.records["Item"].TryGetValue(idItem.ToString(), out owned) || HomeLong((Dictionary<string, object>)owned, "iCount") <= 0)
+				return "ITEM_NOT_FOUND";
+			long effect = HomeLong(row, "Effect");
+			if (effect < 2 || effect > 5)
+				return "ITEM_NOT_USABLE";
+			string kind = effect % 2 == 0 ? "AP" : "MP";
+			long max = HomeLong(c.account.user, "i" + kind + "Max"), value = (long)Convert.ToDouble(row["Value"]);
+			long gain = effect <= 3 ? max * value / 100 : value;
+			SetUser(c, new Dictionary<string, object> { { "i" + kind, Math.Min(max, HomePoints(c, kind) + gain) }, { "i" + kind + "Sync", Now } });
+			var item = (Dictionary<string, object>)owned;
+			item["iCount"] = HomeLong(item, "iCount") - 1;
+			c.Push("evtItem", idItem, item);
+			return null;
+		}
+
+		// shopItem(idItemShop): buys the ItemShop row's items for its crystals or gold.
+		string Ch_shopItem(Call c)
+		{
+			Dictionary<string, object> row = Data.Sheet("ItemShop").Find((r) => HomeLong(r, "ID") == c.Long(0));
+			if (row == null || HomeLong(row, "OnService") == 0)
+				return "ITEMSHOP_INVALID";
+			long crystal = HomeLong(row, "Price_Crystal"), gold = HomeLong(row, "Price_Gold");
+			if (HomeLong(c.account.user, "iCrystal_google") < crystal)
+				return "NOT_ENOUGH_CRYSTAL";
+			if (HomeLong(c.account.user, "iGold") < gold)
+				return "NOT_ENOUGH_GOLD";
+			SetUser(c, new Dictionary<string, object> { { "iCrystal_google", HomeLong(c.account.user, "iCrystal_google") - crystal }, { "iGold", HomeLong(c.account.user, "iGold") - gold } });
+			HomeAddItem(c, HomeLong(row, "Item_ID"), HomeLong(row, "Item_Quantity"));
 			return null;
 		}
 	}

@@ -16,6 +16,7 @@ public static partial class Player
 		t.prefabs["FeedSceneLogic.feedGoodsPrefab"] = new[] { "UITableViewFeedGoodsCell" };
 		t.prefabs["NoticeLogic.noticeTableVIewCellPrefab"] = new[] { "UITableViewNoticeCell" };
 		t.prefabs["HelpSceneLogic.feedPopupPrefab"] = new[] { "UITableViewFeedPopupCell" };
+		t.prefabs["RegainPopupView.regainPopupItemPrefab"] = new[] { "RegainPopupItemCell" };
 		return t;
 	}
 }

@@ -138,9 +138,14 @@ public class HomeTests
 
 	static MissionMenuBar MenuBar(Component home) { return home.GetComponentInChildren<MissionMenuBar>(true); }
 
-	// The day's attendance popups, confirmed if Home shows them.
+	// The day's attendance popups and the help popup of the player's level, confirmed if Home
+	// shows them on its way to the popups after them.
 	static void PassDailyReward(HomeSceneLogic home)
 	{
+		HomePopup help = HomePopupView();
+		UIView view = User.Field<UIView>(help, "_thisView");
+		if (view.gameObject.activeSelf && !view.isAnimationPlaying)
+			User.Press(help, "TouchCenterButton", User.Button(0));
 		foreach (string field in new[] { "dailyRewardDaysPopupView", "dailyRewardSeqPopupView" })
 		{
 			Component popup = User.Field<Component>(home, field);
@@ -477,11 +482,11 @@ public class HomeTests
 		long first = Gift(2, new Dictionary<string, object> { { "idItem", 81001 }, { "iCount", 2 } });
 		long second = Gift(2, new Dictionary<string, object> { { "idItem", 81001 }, { "iCount", 3 } });
 		long notice = Gift(6, new Dictionary<string, object> { { "sender", "Operator" }, { "message", "Kept for a tap." }, { "type", "Crystal" }, { "iCount", 1 } });
-		int before = LSHandler.Inst.items.Values.Where(i => i.idItem == 81001).Sum(i => i.iCount);
+		int before = Count(81001);
 		FeedSceneLogic feed = FeedScreen();
 		User.Press(feed, "TouchGetAllItemButton", (UIButton)null);
 		GameFixture.Until(() => !LSHandler.Inst.feeds.ContainsKey(first) && !LSHandler.Inst.feeds.ContainsKey(second));
-		Assert.Equal(before + 5, LSHandler.Inst.items.Values.Where(i => i.idItem == 81001).Sum(i => i.iCount));
+		Assert.Equal(before + 5, Count(81001));
 		Assert.True(LSHandler.Inst.feeds.ContainsKey(notice));
 		BackHome();
 	}
@@ -1013,5 +1018,110 @@ public class HomeTests
 		Assert.Equal(crystals, LSHandler.Inst.user.iCrystal);
 		User.Press(popup, "TouchCloseButton", (UIButton)null);
 		GameFixture.Until(() => !popup.thisView.gameObject.activeSelf);
+	}
+
+	// Action points spent in play (5 of 50) and crystals earned, as the server sets them.
+	void SpendActionPoints(int crystals)
+	{
+		Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object>
+		{
+			{ "iAP", 5 }, { "iAPMax", 50 }, { "iAPSync", Now }, { "iCrystal_google", crystals },
+		}));
+	}
+
+	static int Count(int idItem) { return LSHandler.Inst.GetItemCount(idItem); }
+
+	// The bottom bar's regain popup, its views awake before they are hidden.
+	static RegainPopupView Regain()
+	{
+		RegainPopupView regain = BottomBar.Inst.regainPopView;
+		if (!User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf) Wake(regain.gameObject);
+		return regain;
+	}
+
+	[Fact]
+	public void TheActionPointRegainBuysAndDrinksARegainItem()
+	{
+		SpendActionPoints(20);
+		int drinks = Count(GameSetting.Inst.RegainAPItemList[0]);
+		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainAPItemShopID];
+		AtHome();
+		RegainPopupView regain = Regain();
+		User.Press(BottomBar.Inst, "TouchAPButton", (UIButton)null);
+		Assert.True(User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
+		Assert.Equal(shop.Price_Crystal.ToString(), User.Field<UIImageLabel>(regain, "instantRegainCrystalLabel").text);
+		User.Press(regain, "TouchInstantRegainButton", (UIButton)null);
+		Assert.Equal(LSUIHandler.Inst.StringBuilderAppendFormat(UIText.REGAIN_ALERT_INSTANT_AP, shop.Price_Crystal), Answer(0));
+		GameFixture.Until(() => LSHandler.Inst.user.iAPCur >= 15);
+		Assert.Equal(20 - shop.Price_Crystal, LSHandler.Inst.user.iCrystal);
+		Assert.Equal(drinks, Count(GameSetting.Inst.RegainAPItemList[0]));
+		regain.Hide();
+	}
+
+	[Fact]
+	public void ARegainItemNotOwnedOffersTheItemShopInstead()
+	{
+		SpendActionPoints(0);
+		int drink = GameSetting.Inst.RegainAPItemList[0];
+		AtHome();
+		RegainPopupView regain = Regain();
+		User.Press(BottomBar.Inst, "TouchAPButton", (UIButton)null);
+		if (Count(drink) == 0)
+		{
+			User.Press(regain, "TouchItemButton", drink);
+			Assert.Equal(Text(UIText.REGAIN_POPUPVIEW_RECHARGE), Answer(1));
+		}
+		User.Press(regain, "TouchInstantRegainButton", (UIButton)null);
+		Assert.Equal(Text(UIText.SHOP_ALERT_NOTENOUGHCRYSTAL), Answer(1));
+		Assert.Equal(5, LSHandler.Inst.user.iAPCur);
+		Assert.Equal("Home", Player.CurrentSceneName());
+		regain.Hide();
+	}
+
+	// The bottom bar's direct shop popup: its script on a shown holder, its view waiting hidden.
+	static DirectShopPopup DirectShop()
+	{
+		DirectShopPopup popup = BottomBar.Inst.directShopPopup;
+		if (!popup.gameObject.activeSelf)
+		{
+			ShowHolder(popup);
+			User.Field<UIView>(popup, "_thisView").gameObject.SetActive(false);
+		}
+		return popup;
+	}
+
+	[Fact]
+	public void TheDirectShopPopupBuysItsItem()
+	{
+		SpendActionPoints(30);
+		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
+		int before = Count(shop.Item_ID);
+		DirectShopPopup popup = DirectShop();
+		bool? bought = null;
+		AtHome();
+		BottomBar.Inst.ShowDirectShopPopup(shop.ID, (isBuy) => bought = isBuy);
+		Assert.True(User.Field<UIView>(popup, "_thisView").gameObject.activeSelf);
+		User.Press(popup, "TouchBuyCrystalButton", (UIButton)null);
+		Answer(0);
+		GameFixture.Until(() => Count(shop.Item_ID) == before + shop.Item_Quantity);
+		Assert.Equal(30 - shop.Price_Crystal, LSHandler.Inst.user.iCrystal);
+		Answer();
+		Assert.True(bought);
+	}
+
+	[Fact]
+	public void TheDirectShopPopupRefusesAPurchaseWithoutTheCrystals()
+	{
+		SpendActionPoints(0);
+		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
+		int before = Count(shop.Item_ID);
+		DirectShopPopup popup = DirectShop();
+		AtHome();
+		BottomBar.Inst.ShowDirectShopPopup(shop.ID, null);
+		User.Press(popup, "TouchBuyCrystalButton", (UIButton)null);
+		Assert.Equal(Text(UIText.SHOP_ALERT_NOTENOUGHCRYSTAL), Answer(1));
+		Assert.Equal(before, Count(shop.Item_ID));
+		User.Press(popup, "TouchCloseButton", (UIButton)null);
+		Assert.Equal("Home", Player.CurrentSceneName());
 	}
 }
