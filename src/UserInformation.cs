@@ -444,6 +444,14 @@ public class UserInformation : MonoBehaviour
 
 	#region My information: name and greeting
 
+	// The leader on the player's own profile: the servant list picks a new one (leaderSet) and
+	// comes back here.
+	private void TouchLeaderButton(UIButton button)
+	{
+		LSUIHandler.Inst.dicSceneData[nameof(UserInformation)] = LSHandler.Inst.user.uidLeader;
+		SceneManager.Inst.LoadSceneAsync("Servants");
+	}
+
 	private void TouchChangeNameButton(UIButton button)
 	{
 		_isEditName = true;

@@ -1,0 +1,246 @@
+// Servant and item jobs, from Home through the screens' own handlers.
+// The account: the new user's first servant comes from the prologue (initServant); the others a
+// test needs are granted on the server stand-in (Grant, what a reward would give) and the same
+// push is applied to the client, as the server's reply to the next request would carry it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[Collection("Game")]
+public class ServantTests
+{
+	readonly GameFixture _game;
+	readonly int _exceptions = Engine.ExceptionCount;
+
+	// The list cells' prefabs the scene files name, which the placeholder conventions cannot tell
+	// (scene -> field of its logic -> component the prefab carries).
+	static readonly Dictionary<string, string[][]> CellPrefabs = new Dictionary<string, string[][]>
+	{
+		{ "Servants", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
+		{ "ListTeam", new[] { new[] { "listTeamTableVIewCellPrefab", "UITableViewListTeamCell" }, new[] { "listAllianceTableVIewCellPrefab", "UITableViewAllianceCell" } } },
+		{ "FusionServantsSelect", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
+		{ "SellServants", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
+		{ "SkillUPSelect", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
+		{ "Charge", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
+		{ "ServantChange", new[] { new[] { "servantChangeTableVIewCellPrefab", "UITableViewServantChangeCell" } } },
+		{ "ReplaceServants", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewReplaceServantsCell" } } },
+		{ "Atelier", new[] { new[] { "recipeCellPrefab", "UITableViewRecipeCell" } } },
+		{ "MyItem", new[] { new[] { "myItemCellPrefab", "UITableViewMyItemCell" } } },
+	};
+	static bool _hooked;
+
+	public ServantTests(GameFixture game)
+	{
+		_game = game;
+		if (_hooked) return;
+		_hooked = true;
+		Action<string> build = Engine.SceneBuilder;
+		Engine.SceneBuilder = name =>
+		{
+			build(name);
+			string[][] fields;
+			if (!CellPrefabs.TryGetValue(name, out fields)) return;
+			Component logic = (Component)UnityEngine.Object.FindObjectsOfType(Player.LogicType(name)).Last();
+			foreach (string[] f in fields)
+			{
+				Type t = logic.GetType().Assembly.GetType(f[1]);
+				GameObject prefab = Engine.NewPlaceholder(f[0], null, t);
+				Engine.FinishPlaceholder(prefab, false);
+				logic.GetType().GetField(f[0], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(logic, prefab);
+			}
+		};
+	}
+
+	// ---- helpers ----------------------------------------------------------------------------
+
+	static long Uid { get { return LSHandler.Inst.user.uidUser; } }
+
+	// A servant granted to the account, pushed to the client as the server pushes a new record.
+	long GrantServant(int idServant, int level = 1)
+	{
+		var record = new Dictionary<string, object> { { "uidUser", Uid }, { "idServant", idServant }, { "iFusion", 0 }, { "iLV", level }, { "iEXP", 0 }, { "iSkillLV", 1 } };
+		long key = _game.Server.Grant(Uid, "Servant", "uidServant", record);
+		LSHandler.Inst.evtServant(key, record);
+		return key;
+	}
+
+	// Walks from Home through the dorm menu to one of its screens.
+	static T OpenFromDorm<T>(int marker, string scene) where T : SceneLogic
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(2 /* HomeMenu.Dormitory */));
+		GameFixture.WaitFor("Dorm");
+		User.Press(GameFixture.Screen<DormLogic>(), "TouchDromButton", User.Button(marker));
+		GameFixture.WaitFor(scene);
+		Settle();
+		return Assert.IsAssignableFrom<T>(User.Screen);
+	}
+
+	// Runs a second of frames: show animations and list reloads end.
+	static void Settle() { Engine.RunUntil(() => false, 30); }
+
+	// Ends a test: back at Home, and no script threw on the way.
+	void Home()
+	{
+		SceneManager.Inst.LoadSceneAsync_Single("Home");
+		GameFixture.WaitFor("Home");
+		Settle();
+		Assert.Equal(_exceptions, Engine.ExceptionCount);
+	}
+
+	IDictionary ServerUser { get { return _game.Server.Read(Uid, null); } }
+
+	// Taps a row of a list, as the table view does on a touch (a row out of the placeholder
+	// view's small sight gets its cell made, as scrolling to it would).
+	static void TapCell(UITableView table, int index)
+	{
+		UITableView.CellInformation info = table.showCells.FirstOrDefault(c => c.index == index);
+		GameObject cell = info != null ? info.cellObject : table.makeCellDelegate(table, index);
+		table.selectCellDelegate(table, index, cell.GetComponent<UITableViewCell>());
+	}
+
+	static UIAlertView Alert()
+	{
+		return UnityEngine.Object.FindObjectsOfType<UIAlertView>().FirstOrDefault(a => a.gameObject.activeInHierarchy);
+	}
+
+	// Presses a button of the alert shown now.
+	static void AnswerAlert(int button)
+	{
+		Settle();
+		UIAlertView alert = Alert();
+		Assert.NotNull(alert);
+		MendControlActions();
+		User.Press(alert, "TouchAlertButton", User.Button(button));
+		GameFixture.Until(() => UIAlertView.showAlertViewCount == 0);
+	}
+
+	// Engine stand-in fault (reported to the lead): a script made without its constructor
+	// (UIControlAction, which an alert adds to its buttons) has no coroutine list, and hiding it
+	// throws. Until the engine mends it, the alert's actions get their list here.
+	static void MendControlActions()
+	{
+		FieldInfo f = typeof(MonoBehaviour).GetField("_coroutines", BindingFlags.Instance | BindingFlags.NonPublic);
+		foreach (UIControlAction a in UnityEngine.Object.FindObjectsOfType<UIControlAction>())
+			if (f.GetValue(a) == null) f.SetValue(a, new List<Coroutine>());
+	}
+
+	// Sends through a callback-taking request and runs frames until its answer.
+	static object Wait(Action<Action<object>> send)
+	{
+		object result = "no reply";
+		bool done = false;
+		send(r => { result = r; done = true; });
+		GameFixture.Until(() => done);
+		return result;
+	}
+
+	// ---- Dorm ---------------------------------------------------------------------------------
+
+	[Fact]
+	public void DormMenuLeadsToEachServantScreen()
+	{
+		string[] scenes = { "Servants", "FusionServantsSelect", "SkillUPSelect", "SellServants", "ServantChange" };
+		for (int i = 0; i < scenes.Length; i++)
+		{
+			OpenFromDorm<SceneLogic>(i, scenes[i]);
+			SceneManager.Inst.BackSceneAsync();
+			GameFixture.WaitFor("Dorm");
+			User.Press(GameFixture.Screen<DormLogic>(), "TouchBackButton", User.Button(0));
+			GameFixture.WaitFor("Home");
+		}
+	}
+
+	// ---- Servants -----------------------------------------------------------------------------
+
+	[Fact]
+	public void ServantListFiltersSortsAndSearchesByName()
+	{
+		GrantServant(10002000);
+		GrantServant(10003000, 5);
+		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");
+		Func<List<ServantsInfo>> shown = () => User.Field<List<ServantsInfo>>(list, "_showDataList");
+		Assert.Equal(LSHandler.Inst.servants.Count, shown().Count);
+
+		// Filter: attribute 2 only.
+		User.Press(list, "TouchFilterButton", User.Button(0));
+		FilterAndSorterPopup popup = User.Field<FilterAndSorterPopup>(list, "sortPopup");
+		User.Press(popup, "TouchFilterButton", User.Button((int)PopupFilter.Attribute_Flame));
+		User.Press(popup, "TouchConfirmButton", User.Button(0));
+		Assert.NotEmpty(shown());
+		Assert.All(shown(), s => Assert.Equal(2, s.Attribute));
+
+		// Clear the filter and sort by level, descending.
+		User.Press(list, "TouchFilterButton", User.Button(0));
+		User.Press(popup, "TouchClearButton", User.Button(0));
+		User.Press(popup, "TouchSorterButton", User.Button((int)PopupSorter.SERVANT_LV));
+		User.Press(popup, "TouchConfirmButton", User.Button(0));
+		Assert.Equal(LSHandler.Inst.servants.Count, shown().Count);
+		Assert.Equal(5, shown()[0].LV);
+
+		// Name search.
+		string name = Datatable.Inst.dtServant[10003000].Name;
+		User.Press(list, "TouchSearchFilterButton", User.Button(0));
+		User.Field<ScrollableLabelView>(list, "inputLabelView").text = name;
+		User.Press(list, "TouchInputViewButton", User.Button(0));
+		Assert.NotEmpty(shown());
+		Assert.All(shown(), s => Assert.Equal(name, s.servantName));
+		Home();
+	}
+
+	[Fact]
+	public void ServantListLocksServantsAndSavesOnLeave()
+	{
+		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");
+		UIButton lockButton = User.Field<UIButton>(list, "lockButton");
+		UITableView table = User.Field<UITableView>(list, "servantsTableView");
+		long uid = User.Field<List<ServantsInfo>>(list, "_showDataList")[0].cardID;
+		bool locked = LSHandler.Inst.isLockingServant(uid);
+
+		User.Press(list, "TouchLockButton", lockButton);
+		TapCell(table, 0);
+		Assert.Equal(!locked, LSHandler.Inst.isLockingServant(uid));
+		User.Press(list, "TouchLockButton", lockButton);
+		GameFixture.Until(() => !lockButton.isSelected);
+		Assert.Equal(!locked, ((string)ServerUser["sClientData"]).Contains(uid.ToString()));
+		Home();
+	}
+
+	[Fact]
+	public void ServantListSetsTheLeaderFromTheProfile()
+	{
+		long uid = GrantServant(10002000);
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeSubMenuButton", User.Button(0 /* MyInfo */));
+		GameFixture.WaitFor("UserInformation");
+		Settle();
+		User.Press(User.Field<UserInformation>(User.Screen, "userInformation"), "TouchLeaderButton", User.Button(0));
+		GameFixture.WaitFor("Servants");
+		Settle();
+		ServantsLogic list = GameFixture.Screen<ServantsLogic>();
+		int index = User.Field<List<ServantsInfo>>(list, "_showDataList").FindIndex(s => s.cardID == uid);
+		TapCell(User.Field<UITableView>(list, "servantsTableView"), index);
+		var thumbnails = User.Field<List<ServantThumbnail>>(User.Field<SelectLeaderPopupLogic>(list, "selectLeaderPopup"), "servantThumbnailList");
+		User.Press(thumbnails[0], "TouchServantThumbnail", (UITapGestureRecognizer)null);
+		GameFixture.WaitFor("UserInformation");
+		Assert.Equal(uid, LSHandler.Inst.user.uidLeader);
+		Assert.Equal(uid, Convert.ToInt64(ServerUser["uidLeader"]));
+		Home();
+	}
+
+	[Fact]
+	public void ServantSearchWithNoMatchAlertsAndKeepsTheList()
+	{
+		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");
+		int count = User.Field<List<ServantsInfo>>(list, "_showDataList").Count;
+		User.Press(list, "TouchSearchFilterButton", User.Button(0));
+		User.Field<ScrollableLabelView>(list, "inputLabelView").text = "no such name";
+		User.Press(list, "TouchInputViewButton", User.Button(0));
+		Assert.Equal(DatatableManager.GetUIText(UIText.SERVANTS_SEARCH_EMPTY), Alert().titleLabel.text);
+		AnswerAlert(0);
+		Assert.Equal(count, User.Field<List<ServantsInfo>>(list, "_showDataList").Count);
+		Home();
+	}
+}
