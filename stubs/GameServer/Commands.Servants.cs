@@ -30,11 +30,11 @@ namespace GameServer
 				return collection == null ? (IDictionary)_accounts[uid].user : _accounts[uid].records[collection];
 		}
 
-		// clientDataSet(json): the client's own settings (teams, locks); it holds them already, so
-		// nothing is pushed back.
+		// clientDataSet(json): the client's own settings (teams, locks), pushed back as the user
+		// record's sClientData.
 		string Ch_clientDataSet(Call c)
 		{
-			c.account.user["sClientData"] = c.String(0);
+			SetUser(c, new Dictionary<string, object> { { "sClientData", c.String(0) } });
 			return null;
 		}
 

@@ -102,6 +102,16 @@ public class ServantTests
 		table.selectCellDelegate(table, index, cell.GetComponent<UITableViewCell>());
 	}
 
+	// A tap on a view carrying that marker, as a gesture recognizer reports it.
+	static UITapGestureRecognizer Tap(int marker)
+	{
+		GameObject go = Engine.NewPlaceholder("tap", null, typeof(UITapGestureRecognizer));
+		Engine.FinishPlaceholder(go, true);
+		UITapGestureRecognizer tap = go.GetComponent<UITapGestureRecognizer>();
+		tap.parentView.marker = marker;
+		return tap;
+	}
+
 	static UIAlertView Alert()
 	{
 		return UnityEngine.Object.FindObjectsOfType<UIAlertView>().FirstOrDefault(a => a.gameObject.activeInHierarchy);
@@ -241,6 +251,102 @@ public class ServantTests
 		Assert.Equal(DatatableManager.GetUIText(UIText.SERVANTS_SEARCH_EMPTY), Alert().titleLabel.text);
 		AnswerAlert(0);
 		Assert.Equal(count, User.Field<List<ServantsInfo>>(list, "_showDataList").Count);
+		Home();
+	}
+
+	// ---- ListTeam -----------------------------------------------------------------------------
+
+	static ListTeamLogic OpenTeams()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeSubMenuButton", User.Button(1 /* ServantEdit */));
+		GameFixture.WaitFor("ListTeam");
+		Settle();
+		return GameFixture.Screen<ListTeamLogic>();
+	}
+
+	static ListTeamServantGroup SquadRow(ListTeamLogic teams, int index)
+	{
+		UITableView table = User.Field<UITableView>(teams, "listTeamTableView");
+		GameObject cell = table.showCells.First(c => c.index == index).cellObject;
+		return User.Field<ListTeamServantGroup>(cell.GetComponent<UITableViewListTeamCell>(), "servantGroup");
+	}
+
+	[Fact]
+	public void TeamSlotPicksAServantFromTheListAndSaves()
+	{
+		long uid = GrantServant(10002000, 3);
+		ListTeamLogic teams = OpenTeams();
+		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
+		User.Press(SquadRow(teams, 0), "TouchServantImage", Tap(1));
+		GameFixture.WaitFor("Servants");
+		Settle();
+		ServantsLogic list = GameFixture.Screen<ServantsLogic>();
+		TapCell(User.Field<UITableView>(list, "servantsTableView"), User.Field<List<ServantsInfo>>(list, "_showDataList").FindIndex(s => s.cardID == uid));
+		GameFixture.WaitFor("ListTeam");
+		Settle();
+		Assert.Equal(new long[] { 0, uid, 0 }, LSUIHandler.Inst.clientData.currentSquads[0]);
+
+		User.Press(GameFixture.Screen<ListTeamLogic>(), "TouchRightButton", User.Button(0));
+		GameFixture.WaitFor("Home");
+		Assert.Equal(new long[] { 0, uid, 0 }, LSUIHandler.Inst.clientData.squads[0]);
+		Assert.Contains(uid.ToString(), (string)ServerUser["sClientData"]);
+		Home();
+	}
+
+	[Fact]
+	public void TeamsAutoFillClearAndSaveOnLeave()
+	{
+		ListTeamLogic teams = OpenTeams();
+		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
+		Assert.All(LSUIHandler.Inst.clientData.currentSquads, s => Assert.All(s, u => Assert.Equal(0, u)));
+		User.Press(teams, "TouchAutoButton", User.Button(0));
+		long[] squad = LSUIHandler.Inst.clientData.currentSquads[0];
+		Assert.All(squad, u => Assert.True(LSHandler.Inst.servants.ContainsKey(u)));
+		Assert.Equal(squad.Length, squad.Select(u => LSHandler.Inst.servants[u].servantTypeID).Distinct().Count());
+		User.Press(teams, "TouchDeleteSquadButton", User.Button(0));
+		Assert.All(LSUIHandler.Inst.clientData.currentSquads[0], u => Assert.Equal(0, u));
+		User.Press(teams, "TouchAutoButton", User.Button(1));
+
+		// The alliance: its first team filled too.
+		User.Press(teams, "TouchSwitchButton", User.Button((int)KindOfTeam.ALLIANCE));
+		Settle();
+		User.Press(teams, "TouchAutoButton", User.Button(0));
+		Assert.All(LSUIHandler.Inst.clientData.currentAlliance[0][0], u => Assert.True(LSHandler.Inst.servants.ContainsKey(u)));
+
+		// Leaving asks to save; the answer saves both.
+		User.Press(teams, "TouchBackButton", User.Button(0));
+		Assert.Equal(DatatableManager.GetUIText(UIText.TEAM_ALERT_BACK), Alert().titleLabel.text);
+		AnswerAlert(0);
+		GameFixture.WaitFor("Home");
+		Assert.All(LSUIHandler.Inst.clientData.squads[1], u => Assert.True(LSHandler.Inst.servants.ContainsKey(u)));
+		Assert.All(LSUIHandler.Inst.clientData.alliance[0][0], u => Assert.True(LSHandler.Inst.servants.ContainsKey(u)));
+		Assert.Contains(LSUIHandler.Inst.clientData.squads[1][0].ToString(), (string)ServerUser["sClientData"]);
+		Home();
+	}
+
+	[Fact]
+	public void TeamSlotListLeavesOutServantsOfATypeTheSquadHolds()
+	{
+		long first = GrantServant(10003000);
+		long twin = GrantServant(10003000);
+		ListTeamLogic teams = OpenTeams();
+		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
+		LSUIHandler.Inst.clientData.currentSquads[0][0] = first;
+		User.Press(SquadRow(teams, 0), "TouchServantImage", Tap(1));
+		GameFixture.WaitFor("Servants");
+		Settle();
+		var offered = User.Field<List<ServantsInfo>>(GameFixture.Screen<ServantsLogic>(), "_showDataList").Select(s => s.cardID).ToList();
+		Assert.Contains(first, offered);
+		Assert.DoesNotContain(twin, offered);
+		SceneManager.Inst.BackSceneAsync();
+		GameFixture.WaitFor("ListTeam");
+		Settle();
+
+		// Leaving without saving keeps the saved teams.
+		User.Press(GameFixture.Screen<ListTeamLogic>(), "TouchBackButton", User.Button(0));
+		AnswerAlert(1);
+		GameFixture.WaitFor("Home");
+		Assert.DoesNotContain(first, LSUIHandler.Inst.clientData.squads[0]);
 		Home();
 	}
 }
