@@ -4,6 +4,9 @@ public static partial class Player
 	static Table ServantsTable()
 	{
 		var t = new Table();
+		// The brag popup animates its own view (PopupManager.ShowSNSPopup); a container view, since
+		// a plain UIView on the root would keep the placeholder from filling its UIView fields.
+		t.prefabs["prefab/ui/SNSPopup"] = new[] { "UIViewContainer" };
 		return t;
 	}
 }

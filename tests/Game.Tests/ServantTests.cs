@@ -62,7 +62,7 @@ public class ServantTests
 	// A servant granted to the account, pushed to the client as the server pushes a new record.
 	long GrantServant(int idServant, int level = 1)
 	{
-		var record = new Dictionary<string, object> { { "uidUser", Uid }, { "idServant", idServant }, { "iFusion", 0 }, { "iLV", level }, { "iEXP", 0 }, { "iSkillLV", 1 } };
+		var record = new Dictionary<string, object> { { "uidUser", Uid }, { "idServant", idServant }, { "iFusion", 1 }, { "iLV", level }, { "iEXP", 0 }, { "iSkillLV", 1 } };
 		long key = _game.Server.Grant(Uid, "Servant", "uidServant", record);
 		LSHandler.Inst.evtServant(key, record);
 		return key;
@@ -102,15 +102,17 @@ public class ServantTests
 		table.selectCellDelegate(table, index, cell.GetComponent<UITableViewCell>());
 	}
 
-	// A tap on a view carrying that marker, as a gesture recognizer reports it.
-	static UITapGestureRecognizer Tap(int marker)
+	// A gesture (tap, long press) on a view carrying that marker, as its recognizer reports it.
+	static T Gesture<T>(int marker) where T : UIGestureRecognizer
 	{
-		GameObject go = Engine.NewPlaceholder("tap", null, typeof(UITapGestureRecognizer));
+		GameObject go = Engine.NewPlaceholder("gesture", null, typeof(T));
 		Engine.FinishPlaceholder(go, true);
-		UITapGestureRecognizer tap = go.GetComponent<UITapGestureRecognizer>();
-		tap.parentView.marker = marker;
-		return tap;
+		T gesture = go.GetComponent<T>();
+		gesture.parentView.marker = marker;
+		return gesture;
 	}
+
+	static UITapGestureRecognizer Tap(int marker) { return Gesture<UITapGestureRecognizer>(marker); }
 
 	static UIAlertView Alert()
 	{
@@ -271,19 +273,26 @@ public class ServantTests
 		return User.Field<ListTeamServantGroup>(cell.GetComponent<UITableViewListTeamCell>(), "servantGroup");
 	}
 
-	[Fact]
-	public void TeamSlotPicksAServantFromTheListAndSaves()
+	// Taps a squad's slot, then the servant in the list it opens; back at the teams.
+	static ListTeamLogic PickForSlot(ListTeamLogic teams, int squad, int slot, long uid)
 	{
-		long uid = GrantServant(10002000, 3);
-		ListTeamLogic teams = OpenTeams();
-		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
-		User.Press(SquadRow(teams, 0), "TouchServantImage", Tap(1));
+		User.Press(SquadRow(teams, squad), "TouchServantImage", Tap(slot));
 		GameFixture.WaitFor("Servants");
 		Settle();
 		ServantsLogic list = GameFixture.Screen<ServantsLogic>();
 		TapCell(User.Field<UITableView>(list, "servantsTableView"), User.Field<List<ServantsInfo>>(list, "_showDataList").FindIndex(s => s.cardID == uid));
 		GameFixture.WaitFor("ListTeam");
 		Settle();
+		return GameFixture.Screen<ListTeamLogic>();
+	}
+
+	[Fact]
+	public void TeamSlotPicksAServantFromTheListAndSaves()
+	{
+		long uid = GrantServant(10002000, 3);
+		ListTeamLogic teams = OpenTeams();
+		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
+		PickForSlot(teams, 0, 1, uid);
 		Assert.Equal(new long[] { 0, uid, 0 }, LSUIHandler.Inst.clientData.currentSquads[0]);
 
 		User.Press(GameFixture.Screen<ListTeamLogic>(), "TouchRightButton", User.Button(0));
@@ -331,7 +340,7 @@ public class ServantTests
 		long twin = GrantServant(10003000);
 		ListTeamLogic teams = OpenTeams();
 		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
-		LSUIHandler.Inst.clientData.currentSquads[0][0] = first;
+		teams = PickForSlot(teams, 0, 0, first);
 		User.Press(SquadRow(teams, 0), "TouchServantImage", Tap(1));
 		GameFixture.WaitFor("Servants");
 		Settle();
@@ -347,6 +356,102 @@ public class ServantTests
 		AnswerAlert(1);
 		GameFixture.WaitFor("Home");
 		Assert.DoesNotContain(first, LSUIHandler.Inst.clientData.squads[0]);
+		Home();
+	}
+
+	// ---- ServantDetail ------------------------------------------------------------------------
+
+	static ServantDetailLogic OpenDetail(long uid)
+	{
+		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");
+		TapCell(User.Field<UITableView>(list, "servantsTableView"), User.Field<List<ServantsInfo>>(list, "_showDataList").FindIndex(s => s.cardID == uid));
+		GameFixture.WaitFor("ServantDetail");
+		Settle();
+		return GameFixture.Screen<ServantDetailLogic>();
+	}
+
+	[Fact]
+	public void ServantDetailShowsItsInfoTabsAndBragsThroughTwitter()
+	{
+		long uid = GrantServant(10004000, 7);
+		ServantDetailLogic detail = OpenDetail(uid);
+		Assert.Equal("7", User.Field<UIImageLabel>(User.Field<ServantDetailDetailInfo>(detail, "servantDetailInfo"), "LVLabel").text);
+
+		// Info tabs: the information panel slides in and out.
+		UIView info = User.Field<UIView>(detail, "InformationView");
+		User.Press(detail, "SwipeLeft", (UISwipeGestureRecognizer)null);
+		Settle();
+		Assert.Equal(-640f, info.transform.localPosition.x);
+		User.Press(detail, "TouchMoreButton", User.Button(0));
+		Settle();
+		Assert.Equal(0f, info.transform.localPosition.x);
+
+		// A rare servant can be bragged about: the SNS popup offers Twitter, whose sheet the user closes.
+		UIButton brag = User.Field<UIButton>(detail, "BragFacebookButton");
+		Assert.True(brag.gameObject.activeSelf);
+		User.Press(detail, "TouchBragFacebookButton", brag);
+		Settle();
+		SNSPopupLogic sns = UnityEngine.Object.FindObjectOfType<SNSPopupLogic>();
+		Assert.True(sns.gameObject.activeInHierarchy);
+		UIButton twitter = User.Field<List<UIButton>>(sns, "SNSButtonList")[0];
+		Assert.Equal(1 /* SNS.TWITTER */, twitter.marker);
+		User.Press(sns, "TouchBragButton", twitter);
+		Settle();
+		Assert.False(sns.gameObject.activeInHierarchy);
+		Assert.Equal(0, UIAlertView.showAlertViewCount);
+
+		User.Press(detail, "TouchBackButton");
+		GameFixture.WaitFor("Servants");
+		Home();
+	}
+
+	[Fact]
+	public void ServantDetailFromTheTeamPicksTheLeaderImage()
+	{
+		long uid = GrantServant(10002001);
+		ListTeamLogic teams = OpenTeams();
+		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
+		teams = PickForSlot(teams, 0, 0, uid);
+		User.Press(SquadRow(teams, 0), "PressServantImage", Gesture<UILongPressGestureRecognizer>(0));
+		GameFixture.WaitFor("ServantDetail");
+		Settle();
+		ServantDetailLogic detail = GameFixture.Screen<ServantDetailLogic>();
+		var thumbnails = User.Field<List<ServantThumbnail>>(User.Field<SelectLeaderPopupLogic>(detail, "selectLeaderPopup"), "servantThumbnailList");
+
+		// The second image is this servant's own; the first, its type's base image.
+		Assert.Equal(10002001, LSUIHandler.Inst.clientData.currentSquadsImage[10002001]);
+		User.Press(thumbnails[0], "TouchServantThumbnail", (UITapGestureRecognizer)null);
+		Assert.Equal(10002000, LSUIHandler.Inst.clientData.currentSquadsImage[10002001]);
+
+		User.Press(detail, "TouchBackButton");
+		GameFixture.WaitFor("ListTeam");
+		Settle();
+		User.Press(GameFixture.Screen<ListTeamLogic>(), "TouchRightButton", User.Button(0));
+		GameFixture.WaitFor("Home");
+		Assert.Equal(10002000, LSHandler.Inst.clientData.dtSquadsImage[10002001]);
+		Home();
+	}
+
+	[Fact]
+	public void ServantDetailLeaderPopupIgnoresAnImageNotYetReached()
+	{
+		long uid = GrantServant(10002000);
+		ListTeamLogic teams = OpenTeams();
+		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
+		teams = PickForSlot(teams, 0, 0, uid);
+		User.Press(SquadRow(teams, 0), "PressServantImage", Gesture<UILongPressGestureRecognizer>(0));
+		GameFixture.WaitFor("ServantDetail");
+		Settle();
+		ServantDetailLogic detail = GameFixture.Screen<ServantDetailLogic>();
+		var thumbnails = User.Field<List<ServantThumbnail>>(User.Field<SelectLeaderPopupLogic>(detail, "selectLeaderPopup"), "servantThumbnailList");
+		User.Press(thumbnails[1], "TouchServantThumbnail", (UITapGestureRecognizer)null);
+		Assert.Equal(10002000, LSUIHandler.Inst.clientData.currentSquadsImage[10002000]);
+		User.Press(detail, "TouchBackButton");
+		GameFixture.WaitFor("ListTeam");
+		Settle();
+		User.Press(GameFixture.Screen<ListTeamLogic>(), "TouchBackButton", User.Button(0));
+		AnswerAlert(1);
+		GameFixture.WaitFor("Home");
 		Home();
 	}
 }
