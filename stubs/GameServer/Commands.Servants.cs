@@ -3,6 +3,7 @@
 // asks and pushes the changed records; where the client waits for a rule's result (a fusion, a
 // summon's draw) it answers the plainest valid one, built from the request, the records and the
 // data sheets.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -44,6 +45,68 @@ namespace GameServer
 			if (!c.account.records["Servant"].ContainsKey(c.String(0)))
 				return "SERVANT_NOT_FOUND";
 			SetUser(c, new Dictionary<string, object> { { "uidLeader", c.Long(0) }, { "iLeaderType", c.Long(1) } });
+			return null;
+		}
+
+		// A list argument (uids) as numbers.
+		static List<long> Longs(Call c, int i)
+		{
+			var list = new List<long>();
+			foreach (object o in (IList)c.args[i + 1])
+				list.Add(Convert.ToInt64(o));
+			return list;
+		}
+
+		// A servant record of the account, or null.
+		static Dictionary<string, object> Servant(Call c, long uid)
+		{
+			object record;
+			return c.account.records["Servant"].TryGetValue(uid.ToString(), out record) ? (Dictionary<string, object>)record : null;
+		}
+
+		static void RemoveServant(Call c, long uid)
+		{
+			c.account.records["Servant"].Remove(uid.ToString());
+			c.Push("evtServant", uid, null);
+		}
+
+		// The ServantType row of a servant id (its type's id drops the variation digit).
+		static Dictionary<string, object> ServantType(object idServant)
+		{
+			long typeID = Convert.ToInt64(idServant) / 10 * 10;
+			return Data.Sheet("ServantType").Find(row => Convert.ToInt64(row["ID"]) == typeID);
+		}
+
+		// fusion(uidTarget, uidMaterials): the materials join the target, which gains their fusion
+		// counts up to its rarity's last (ServantLV ReqCard); the materials are gone.
+		string Ch_fusion(Call c)
+		{
+			Dictionary<string, object> target = Servant(c, c.Long(0));
+			List<long> materials = Longs(c, 1);
+			if (target == null || materials.Count == 0)
+				return "INVALID_PARAM";
+			long fusion = Convert.ToInt64(target["iFusion"]);
+			foreach (long uid in materials)
+			{
+				Dictionary<string, object> material = Servant(c, uid);
+				if (material == null || uid == c.Long(0))
+					return "SERVANT_NOT_FOUND";
+				if (Convert.ToInt64(c.account.user.GetValueOrDefault("uidLeader", 0L)) == uid)
+					return "SERVANT_LEADER";
+				fusion += Convert.ToInt64(material["iFusion"]);
+			}
+			long rarity = Convert.ToInt64(ServantType(target["idServant"])["Card_Rarity"]);
+			long max = 0;
+			foreach (Dictionary<string, object> row in Data.Sheet("ServantLV"))
+				if (Convert.ToInt64(row["Rarity"]) == rarity)
+					max = Math.Max(max, Convert.ToInt64(row["ReqCard"]));
+			fusion = Math.Min(fusion, max);
+			long added = fusion - Convert.ToInt64(target["iFusion"]);
+			foreach (long uid in materials)
+				RemoveServant(c, uid);
+			target["iFusion"] = fusion;
+			c.Push("evtServant", c.Long(0), target);
+			c.Push("evtRewards", new List<object> { new List<object> { "fusion", "ServantFusion", c.Long(0), added } });
 			return null;
 		}
 	}

@@ -24,6 +24,7 @@ public class ServantTests
 		{ "ListTeam", new[] { new[] { "listTeamTableVIewCellPrefab", "UITableViewListTeamCell" }, new[] { "listAllianceTableVIewCellPrefab", "UITableViewAllianceCell" } } },
 		{ "FusionServantsSelect", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
 		{ "SellServants", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
+		{ "FusionServantsFusion", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
 		{ "SkillUPSelect", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
 		{ "Charge", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
 		{ "ServantChange", new[] { new[] { "servantChangeTableVIewCellPrefab", "UITableViewServantChangeCell" } } },
@@ -452,6 +453,113 @@ public class ServantTests
 		User.Press(GameFixture.Screen<ListTeamLogic>(), "TouchBackButton", User.Button(0));
 		AnswerAlert(1);
 		GameFixture.WaitFor("Home");
+		Home();
+	}
+
+	// ---- Fusion -------------------------------------------------------------------------------
+
+	static int IndexOf(SceneLogic screen, long uid)
+	{
+		return User.Field<List<ServantsInfo>>(screen, "_showDataList").FindIndex(s => s.cardID == uid);
+	}
+
+	static FusionServantsFusionLogic OpenFusion(long baseUid)
+	{
+		FusionServantsSelectLogic select = OpenFromDorm<FusionServantsSelectLogic>(1, "FusionServantsSelect");
+		TapCell(User.Field<UITableView>(select, "selectTableView"), IndexOf(select, baseUid));
+		GameFixture.WaitFor("FusionServantsFusion");
+		Settle();
+		return GameFixture.Screen<FusionServantsFusionLogic>();
+	}
+
+	[Fact]
+	public void FusionEntryOfTheHomeDormMenuOpensTheBasePick()
+	{
+		HomeDormMenu menu = UnityEngine.Object.FindObjectOfType<HomeDormMenu>();
+		User.Press(menu, "TouchFusionServantsButton", User.Button(0));
+		GameFixture.WaitFor("FusionServants");
+		Settle();
+		FusionServantsSelectLogic select = GameFixture.Screen<FusionServantsSelectLogic>();
+		Assert.NotEmpty(User.Field<List<ServantsInfo>>(select, "_showDataList"));
+		SceneManager.Inst.BackSceneAsync();
+		GameFixture.WaitFor("Home");
+		Home();
+	}
+
+	[Fact]
+	public void FusionPicksABaseThenAMaterialAndFuses()
+	{
+		long baseUid = GrantServant(10001000, 4);
+		long material = GrantServant(10001000);
+		FusionServantsFusionLogic fusion = OpenFusion(baseUid);
+		var materials = User.Field<List<LSHandler.Servant>>(fusion, "dataList");
+		Assert.All(materials, m => Assert.Equal(10001000, m.servantTypeID));
+		TapCell(User.Field<UITableView>(fusion, "materialTableView"), materials.FindIndex(m => m.uidServant == material));
+		Assert.False(User.Field<UIButton>(fusion, "fusionButton").isDisabled);
+		User.Press(fusion, "TouchFusionButton", User.Button(0));
+
+		// The fusion plays; a tap once it has played closes it, and the base list is back with the
+		// base fused once more.
+		GameFixture.Until(() => User.Field<ServantFusionPlayer>(fusion, "servantFusionPlayer") != null);
+		ServantFusionPlayer player = User.Field<ServantFusionPlayer>(fusion, "servantFusionPlayer");
+		GameFixture.Until(() => User.Field<object>(player, "_isPlaying").ToString() == "None", 900);
+		User.Press(player, "TapBlockUpView", (UITapGestureRecognizer)null);
+		GameFixture.WaitFor("FusionServantsSelect");
+		Assert.Equal(2, LSHandler.Inst.servants[baseUid].iFusion);
+		Assert.False(LSHandler.Inst.servants.ContainsKey(material));
+		Assert.False(_game.Server.Read(Uid, "Servant").Contains(material.ToString()));
+		Home();
+	}
+
+	[Fact]
+	public void FusionSelectFusesEachTypeAutomatically()
+	{
+		GrantServant(10003000);
+		GrantServant(10003000);
+		Func<IEnumerable<LSHandler.Servant>> type3 = () => LSHandler.Inst.servants.Values.Where(v => v.servantTypeID == 10003000 && !v.isLock && !v.isLeader);
+		int fusions = type3().Sum(v => v.iFusion), count = type3().Count();
+		FusionServantsSelectLogic select = OpenFromDorm<FusionServantsSelectLogic>(1, "FusionServantsSelect");
+
+		// Only the third type's servants shown, then auto fusion.
+		User.Press(select, "TouchFilterButton", User.Button(0));
+		FilterAndSorterPopup popup = User.Field<FilterAndSorterPopup>(select, "sortPopup");
+		User.Press(popup, "TouchClearButton", User.Button(0));
+		User.Press(popup, "TouchFilterButton", User.Button((int)PopupFilter.Attribute_Electric));
+		User.Press(popup, "TouchConfirmButton", User.Button(0));
+		Assert.All(User.Field<List<ServantsInfo>>(select, "_showDataList"), s => Assert.Equal(3, s.Attribute));
+		User.Press(select, "ShowAutoFusionButton", User.Button(0));
+		User.Press(select, "TouchAutoFusion", User.Button(0));
+		GameFixture.Until(() => !User.Field<bool>(select, "autoFusionFlag"), 900);
+		Assert.Equal(0, UIAlertView.showAlertViewCount);
+		Assert.True(type3().Count() < count);
+		Assert.Equal(fusions, type3().Sum(v => v.iFusion));
+
+		User.Press(select, "TouchFilterButton", User.Button(0));
+		User.Press(popup, "TouchClearButton", User.Button(0));
+		User.Press(popup, "TouchConfirmButton", User.Button(0));
+		Home();
+	}
+
+	[Fact]
+	public void FusionWithNoMaterialDoesNothingAndTheLeaderIsRefused()
+	{
+		long baseUid = GrantServant(10002000);
+		long leaderUid = GrantServant(10002000);
+		Assert.Null(Wait(cb => LSHandler.Inst.doLeaderSet(leaderUid, 0, cb)));
+		FusionServantsFusionLogic fusion = OpenFusion(baseUid);
+		Assert.Empty(User.Field<HashSet<long>>(fusion, "selectedServantSet"));
+		User.Press(fusion, "TouchFusionButton", User.Button(0));
+		Settle();
+		Assert.Equal("FusionServantsFusion", Player.CurrentSceneName());
+		Assert.Equal(1, LSHandler.Inst.servants[baseUid].iFusion);
+
+		// The leader (of the same type) is no material: the screen says so.
+		TapCell(User.Field<UITableView>(fusion, "materialTableView"), User.Field<List<LSHandler.Servant>>(fusion, "dataList").FindIndex(m => m.uidServant == leaderUid));
+		Assert.Equal(DatatableManager.GetUIText(UIText.FUSION_SERVANTS_SELECT_LEADER), Alert().titleLabel.text);
+		AnswerAlert(1);
+		Assert.Empty(User.Field<HashSet<long>>(fusion, "selectedServantSet"));
+		User.Press(fusion, "TouchBackButton", User.Button(0));
+		GameFixture.WaitFor("FusionServantsSelect");
 		Home();
 	}
 }
