@@ -37,6 +37,9 @@ public class ServantTests
 	public ServantTests(GameFixture game)
 	{
 		_game = game;
+		// A test that failed half way left its screen: the next starts at Home all the same.
+		while (UIAlertView.showAlertViewCount > 0) AnswerAlert(0);
+		if (Player.CurrentSceneName() != "Home") Home();
 		if (_hooked) return;
 		_hooked = true;
 		Action<string> build = Engine.SceneBuilder;
@@ -192,7 +195,7 @@ public class ServantTests
 		User.Press(popup, "TouchSorterButton", User.Button((int)PopupSorter.SERVANT_LV));
 		User.Press(popup, "TouchConfirmButton", User.Button(0));
 		Assert.Equal(LSHandler.Inst.servants.Count, shown().Count);
-		Assert.Equal(5, shown()[0].LV);
+		Assert.Equal(shown().Select(s => s.LV).OrderByDescending(lv => lv), shown().Select(s => s.LV));
 
 		// Name search.
 		string name = Datatable.Inst.dtServant[10003000].Name;
