@@ -11,17 +11,29 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		// For the job tests: a record granted to an account (what a reward would give) under a new
-		// key; the caller hands the client the same record as the push of it.
-		public long Grant(long uid, string collection, string keyName, Dictionary<string, object> record)
+		// For the job tests: grants to an account what a reward would give (a servant, items, a
+		// user value); the caller hands the client the same record as the push of it.
+		public long GrantServant(long uid, Dictionary<string, object> record)
 		{
 			lock (_lock)
 			{
 				long key = ++_lastUid;
-				record[keyName] = key;
-				_accounts[uid].records[collection][key.ToString()] = record;
+				record["uidServant"] = key;
+				_accounts[uid].records["Servant"][key.ToString()] = record;
 				return key;
 			}
+		}
+
+		public Dictionary<string, object> GrantItem(long uid, int idItem, long count)
+		{
+			lock (_lock)
+				return AddItem(_accounts[uid], idItem, count);
+		}
+
+		public void GrantUser(long uid, string field, object value)
+		{
+			lock (_lock)
+				_accounts[uid].user[field] = value;
 		}
 
 		// For the job tests: the user record (collection null) or a collection of an account.
@@ -107,6 +119,75 @@ namespace GameServer
 			target["iFusion"] = fusion;
 			c.Push("evtServant", c.Long(0), target);
 			c.Push("evtRewards", new List<object> { new List<object> { "fusion", "ServantFusion", c.Long(0), added } });
+			return null;
+		}
+
+		// An item count of the account changed by delta; the record (keyed by the item's id, as
+		// the client keeps them), or null once none is left.
+		static Dictionary<string, object> AddItem(Account account, long idItem, long delta)
+		{
+			Dictionary<string, object> items = account.records["Item"];
+			object found;
+			var item = items.TryGetValue(idItem.ToString(), out found) ? (Dictionary<string, object>)found
+				: new Dictionary<string, object> { { "uidItem", idItem }, { "uidUser", account.uid }, { "idItem", idItem }, { "iCount", 0L } };
+			item["iCount"] = Convert.ToInt64(item["iCount"]) + delta;
+			if (Convert.ToInt64(item["iCount"]) <= 0)
+			{
+				items.Remove(idItem.ToString());
+				return null;
+			}
+			items[idItem.ToString()] = item;
+			return item;
+		}
+
+		static long ItemCount(Call c, long idItem)
+		{
+			object item;
+			return c.account.records["Item"].TryGetValue(idItem.ToString(), out item) ? Convert.ToInt64(((Dictionary<string, object>)item)["iCount"]) : 0;
+		}
+
+		static void PushItem(Call c, long idItem, long delta)
+		{
+			c.Push("evtItem", idItem, AddItem(c.account, idItem, delta));
+		}
+
+		static long UserLong(Call c, string field)
+		{
+			object value;
+			return c.account.user.TryGetValue(field, out value) ? Convert.ToInt64(value) : 0;
+		}
+
+		// A row of a sheet by its ID column.
+		static Dictionary<string, object> Row(string sheet, string idColumn, long id)
+		{
+			return Data.Sheet(sheet).Find(row => Convert.ToInt64(row[idColumn]) == id);
+		}
+
+		// skillUp(uidServant, bTutorial): one skill level more for the SkillUpCost row of the
+		// servant's attribute, skill and grade (-1 for any), paid with its item and gold.
+		string Ch_skillUp(Call c)
+		{
+			Dictionary<string, object> servant = Servant(c, c.Long(0));
+			if (servant == null)
+				return "SERVANT_NOT_FOUND";
+			Dictionary<string, object> type = ServantType(servant["idServant"]);
+			long grade = Convert.ToInt64(servant["iSkillLV"]);
+			Dictionary<string, object> cost = null;
+			foreach (long attribute in new[] { Convert.ToInt64(type["Attribute"]), -1L })
+				foreach (long skill in new[] { Convert.ToInt64(type["Skill"]), -1L })
+					cost = cost ?? Data.Sheet("SkillUpCost").Find(row => Convert.ToInt64(row["Attribute"]) == attribute
+						&& Convert.ToInt64(row["SkillID"]) == skill && Convert.ToInt64(row["SkillGrade"]) == grade);
+			if (cost == null)
+				return "SKILL_LEVEL_MAX";
+			long idItem = Convert.ToInt64(cost["Cost_Item"]), gold = Convert.ToInt64(cost["Cost_Gold"]);
+			if (ItemCount(c, idItem) < 1)
+				return "ITEM_NOT_ENOUGH";
+			if (UserLong(c, "iGold") < gold)
+				return "GOLD_NOT_ENOUGH";
+			PushItem(c, idItem, -1);
+			SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") - gold } });
+			servant["iSkillLV"] = grade + 1;
+			c.Push("evtServant", c.Long(0), servant);
 			return null;
 		}
 	}

@@ -16,21 +16,24 @@ public class ServantTests
 	readonly GameFixture _game;
 	readonly int _exceptions = Engine.ExceptionCount;
 
-	// The list cells' prefabs the scene files name, which the placeholder conventions cannot tell
-	// (scene -> field of its logic -> component the prefab carries).
-	static readonly Dictionary<string, string[][]> CellPrefabs = new Dictionary<string, string[][]>
+	// What the scene files hold that the placeholder conventions cannot tell (reported, to move
+	// into the start's scene table once it has a kind for it): scene -> { component, field,
+	// value }, the value "prefab <Class>" (an asset carrying that component), "logic" (the
+	// scene's logic) or "transform" (an object of the scene).
+	static readonly Dictionary<string, string[][]> SceneFiles = new Dictionary<string, string[][]>
 	{
-		{ "Servants", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
-		{ "ListTeam", new[] { new[] { "listTeamTableVIewCellPrefab", "UITableViewListTeamCell" }, new[] { "listAllianceTableVIewCellPrefab", "UITableViewAllianceCell" } } },
-		{ "FusionServantsSelect", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
-		{ "SellServants", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
-		{ "FusionServantsFusion", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
-		{ "SkillUPSelect", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
-		{ "Charge", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewServantsCell" } } },
-		{ "ServantChange", new[] { new[] { "servantChangeTableVIewCellPrefab", "UITableViewServantChangeCell" } } },
-		{ "ReplaceServants", new[] { new[] { "servantsTableVIewCellPrefab", "UITableViewReplaceServantsCell" } } },
-		{ "Atelier", new[] { new[] { "recipeCellPrefab", "UITableViewRecipeCell" } } },
-		{ "MyItem", new[] { new[] { "myItemCellPrefab", "UITableViewMyItemCell" } } },
+		{ "Servants", new[] { new[] { "ServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "ListTeam", new[] { new[] { "ListTeamLogic", "listTeamTableVIewCellPrefab", "prefab UITableViewListTeamCell" }, new[] { "ListTeamLogic", "listAllianceTableVIewCellPrefab", "prefab UITableViewAllianceCell" } } },
+		{ "FusionServantsSelect", new[] { new[] { "FusionServantsSelectLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "FusionServantsFusion", new[] { new[] { "FusionServantsFusionLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "SellServants", new[] { new[] { "SellServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "SkillUPSelect", new[] { new[] { "SkillUPSelectLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "SkillUP", new[] { new[] { "SkillUPCondition", "mainLogic", "logic" }, new[] { "SkillUPCondition", "BeforeTrans", "transform" } } },
+		{ "Charge", new[] { new[] { "ChargeLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "ServantChange", new[] { new[] { "ServantChangeLogic", "servantChangeTableVIewCellPrefab", "prefab UITableViewServantChangeCell" } } },
+		{ "ReplaceServants", new[] { new[] { "ReplaceServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewReplaceServantsCell" } } },
+		{ "Atelier", new[] { new[] { "AtelierSceneLogic", "recipeCellPrefab", "prefab UITableViewRecipeCell" } } },
+		{ "MyItem", new[] { new[] { "MyItemLogic", "myItemCellPrefab", "prefab UITableViewMyItemCell" } } },
 	};
 	static bool _hooked;
 
@@ -46,18 +49,35 @@ public class ServantTests
 		Engine.SceneBuilder = name =>
 		{
 			build(name);
-			string[][] fields;
-			if (!CellPrefabs.TryGetValue(name, out fields)) return;
+			string[][] entries;
+			if (!SceneFiles.TryGetValue(name, out entries)) return;
 			Component logic = (Component)UnityEngine.Object.FindObjectsOfType(Player.LogicType(name)).Last();
-			foreach (string[] f in fields)
-			{
-				Type t = logic.GetType().Assembly.GetType(f[1]);
-				GameObject prefab = Engine.NewPlaceholder(f[0], null, t);
-				Engine.FinishPlaceholder(prefab, false);
-				logic.GetType().GetField(f[0], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(logic, prefab);
-			}
+			foreach (string[] e in entries)
+				foreach (Component c in logic.GetComponentsInChildren(Game.GetType(e[0]), true))
+				{
+					object value;
+					if (e[2] == "logic") value = logic;
+					else if (e[2] == "transform")
+					{
+						GameObject go = Engine.NewPlaceholder(e[1], c.transform);
+						Engine.FinishPlaceholder(go, true);
+						value = go.transform;
+					}
+					else
+					{
+						GameObject prefab = Engine.NewPlaceholder(e[1], null, Game.GetType(e[2].Substring(7)));
+						Engine.FinishPlaceholder(prefab, false);
+						value = prefab;
+					}
+					FieldInfo f = null;
+					for (Type t = c.GetType(); f == null; t = t.BaseType)
+						f = t.GetField(e[1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+					f.SetValue(c, value);
+				}
 		};
 	}
+
+	static readonly Assembly Game = typeof(SceneLogic).Assembly;
 
 	// ---- helpers ----------------------------------------------------------------------------
 
@@ -67,9 +87,22 @@ public class ServantTests
 	long GrantServant(int idServant, int level = 1)
 	{
 		var record = new Dictionary<string, object> { { "uidUser", Uid }, { "idServant", idServant }, { "iFusion", 1 }, { "iLV", level }, { "iEXP", 0 }, { "iSkillLV", 1 } };
-		long key = _game.Server.Grant(Uid, "Servant", "uidServant", record);
+		long key = _game.Server.GrantServant(Uid, record);
 		LSHandler.Inst.evtServant(key, record);
 		return key;
+	}
+
+	// Items of that id granted, pushed as the server pushes an item record.
+	void GrantItem(int idItem, int count)
+	{
+		LSHandler.Inst.evtItem(idItem, _game.Server.GrantItem(Uid, idItem, count));
+	}
+
+	// A user value (gold, ether, level) granted, pushed as the server pushes the user record.
+	void GrantUser(string field, long value)
+	{
+		_game.Server.GrantUser(Uid, field, value);
+		LSHandler.Inst.evtUser(0, new Dictionary<string, object> { { field, value } });
 	}
 
 	// Walks from Home through the dorm menu to one of its screens.
@@ -563,6 +596,63 @@ public class ServantTests
 		Assert.Empty(User.Field<HashSet<long>>(fusion, "selectedServantSet"));
 		User.Press(fusion, "TouchBackButton", User.Button(0));
 		GameFixture.WaitFor("FusionServantsSelect");
+		Home();
+	}
+
+	// ---- Skill up -----------------------------------------------------------------------------
+
+	static SkillUPLogic OpenSkillUp(long uid)
+	{
+		SkillUPSelectLogic select = OpenFromDorm<SkillUPSelectLogic>(2, "SkillUPSelect");
+		TapCell(User.Field<UITableView>(select, "selectTableView"), IndexOf(select, uid));
+		GameFixture.WaitFor("SkillUP");
+		Settle();
+		return GameFixture.Screen<SkillUPLogic>();
+	}
+
+	[Fact]
+	public void SkillUpRaisesTheSkillWithABookAndGold()
+	{
+		long uid = GrantServant(10004000);
+		GrantItem(2001, 1);
+		GrantUser("iGold", LSHandler.Inst.user.iGold + 100);
+		long gold = LSHandler.Inst.user.iGold;
+		SkillUPLogic skill = OpenSkillUp(uid);
+		Assert.Equal("1 / 3", User.Field<UIImageLabel>(skill, "ServantSkillLabel").text);
+		User.Press(User.Field<SkillUPCondition>(skill, "SkillUPCondition"), "TouchSkillUPButton", User.Button(0));
+		GameFixture.Until(() => LSHandler.Inst.servants[uid].iSkillLV == 2);
+		GameFixture.Until(() => User.Field<UIImageLabel>(skill, "ServantSkillLabel").text == "2 / 3", 600);
+		Assert.Equal(gold - 100, LSHandler.Inst.user.iGold);
+		Assert.Equal(0, LSHandler.Inst.GetItemCount(2001));
+		Home();
+	}
+
+	[Fact]
+	public void SkillUpIsRefusedWithoutTheBookAndTopSkillsAreNotOffered()
+	{
+		long top = GrantServant(10004000);
+		long uid = GrantServant(10004000);
+		SkillUPLogic skill = OpenSkillUp(uid);
+		User.Press(User.Field<SkillUPCondition>(skill, "SkillUPCondition"), "TouchSkillUPButton", User.Button(0));
+		Settle();
+		// No book: the screen (or, while the main tutorial lets the press through, the server)
+		// refuses, and says so.
+		Assert.NotNull(Alert());
+		AnswerAlert(1);
+		Assert.Equal(1, LSHandler.Inst.servants[uid].iSkillLV);
+
+		// A servant at its top skill level is not offered.
+		GrantItem(2001, 2);
+		GrantUser("iGold", LSHandler.Inst.user.iGold + 300);
+		for (int i = 1; i < 3; i++)
+			Assert.Null(Wait(cb => LSHandler.Inst.doSkillUp(top, false, cb)));
+		SceneManager.Inst.BackSceneAsync();
+		GameFixture.WaitFor("SkillUPSelect");
+		Home();
+		SkillUPSelectLogic select = OpenFromDorm<SkillUPSelectLogic>(2, "SkillUPSelect");
+		Assert.Equal(3, LSHandler.Inst.servants[top].iSkillLV);
+		Assert.Equal(-1, IndexOf(select, top));
+		Assert.NotEqual(-1, IndexOf(select, uid));
 		Home();
 	}
 }
