@@ -190,5 +190,39 @@ namespace GameServer
 			c.Push("evtServant", c.Long(0), servant);
 			return null;
 		}
+
+		// servantDisposal(uidServants): the servants go for their type's SellPrice in gold and its
+		// SellRewardItem ("id,count"), each times the servant's fusion count.
+		string Ch_servantDisposal(Call c)
+		{
+			List<long> uids = Longs(c, 0);
+			foreach (long uid in uids)
+				if (Servant(c, uid) == null)
+					return "SERVANT_NOT_FOUND";
+				else if (UserLong(c, "uidLeader") == uid)
+					return "SERVANT_LEADER";
+			long gold = 0;
+			var items = new Dictionary<long, long>();
+			foreach (long uid in uids)
+			{
+				Dictionary<string, object> servant = Servant(c, uid);
+				Dictionary<string, object> type = ServantType(servant["idServant"]);
+				long fusion = Convert.ToInt64(servant["iFusion"]);
+				gold += Convert.ToInt64(type["SellPrice"]) * fusion;
+				string[] item = Convert.ToString(type["SellRewardItem"]).Split(',');
+				if (item.Length == 2)
+					items[long.Parse(item[0])] = items.GetValueOrDefault(long.Parse(item[0])) + long.Parse(item[1]) * fusion;
+				RemoveServant(c, uid);
+			}
+			var rewards = new List<object> { new List<object> { "servantDisposal", "Gold", gold } };
+			SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") + gold } });
+			foreach (KeyValuePair<long, long> item in items)
+			{
+				PushItem(c, item.Key, item.Value);
+				rewards.Add(new List<object> { "servantDisposal", "Item", item.Key, item.Value });
+			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
 	}
 }

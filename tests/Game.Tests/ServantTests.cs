@@ -19,14 +19,18 @@ public class ServantTests
 	// What the scene files hold that the placeholder conventions cannot tell (reported, to move
 	// into the start's scene table once it has a kind for it): scene -> { component, field,
 	// value }, the value "prefab <Class>" (an asset carrying that component), "logic" (the
-	// scene's logic) or "transform" (an object of the scene).
+	// scene's logic), "transform" (an object of the scene), "active" (the object the field holds,
+	// or with no field the component's own, is active in the scene) or "woken" (the object the
+	// field holds woke with the scene and waits hidden).
 	static readonly Dictionary<string, string[][]> SceneFiles = new Dictionary<string, string[][]>
 	{
 		{ "Servants", new[] { new[] { "ServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
 		{ "ListTeam", new[] { new[] { "ListTeamLogic", "listTeamTableVIewCellPrefab", "prefab UITableViewListTeamCell" }, new[] { "ListTeamLogic", "listAllianceTableVIewCellPrefab", "prefab UITableViewAllianceCell" } } },
 		{ "FusionServantsSelect", new[] { new[] { "FusionServantsSelectLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
 		{ "FusionServantsFusion", new[] { new[] { "FusionServantsFusionLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
-		{ "SellServants", new[] { new[] { "SellServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "SellServants", new[] { new[] { "SellServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" },
+			new[] { "ServantsPopupLogic", "", "active" }, new[] { "ServantsPopupLogic", "PopUpTitleLabel", "active" },
+			new[] { "ServantsPopupLogic", "PopUpView", "woken" }, new[] { "ServantsPopupLogic", "SellServantPopupCellPrefab", "prefab UITableViewSellServantsPopupCell" }, new[] { "ItemPopupView", "itemTableViewCellPrefab", "prefab UITableViewItemPopupCell" } } },
 		{ "SkillUPSelect", new[] { new[] { "SkillUPSelectLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
 		{ "SkillUP", new[] { new[] { "SkillUPCondition", "mainLogic", "logic" }, new[] { "SkillUPCondition", "BeforeTrans", "transform" } } },
 		{ "Charge", new[] { new[] { "ChargeLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
@@ -56,6 +60,16 @@ public class ServantTests
 				foreach (Component c in logic.GetComponentsInChildren(Game.GetType(e[0]), true))
 				{
 					object value;
+					FieldInfo f = null;
+					for (Type t = c.GetType(); f == null && e[1] != ""; t = t.BaseType)
+						f = t.GetField(e[1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+					if (e[2] == "active" || e[2] == "woken")
+					{
+						GameObject held = f == null ? c.gameObject : ((Component)f.GetValue(c)).gameObject;
+						held.SetActive(true);
+						if (e[2] == "woken") held.SetActive(false);
+						continue;
+					}
 					if (e[2] == "logic") value = logic;
 					else if (e[2] == "transform")
 					{
@@ -69,9 +83,6 @@ public class ServantTests
 						Engine.FinishPlaceholder(prefab, false);
 						value = prefab;
 					}
-					FieldInfo f = null;
-					for (Type t = c.GetType(); f == null; t = t.BaseType)
-						f = t.GetField(e[1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
 					f.SetValue(c, value);
 				}
 		};
@@ -653,6 +664,77 @@ public class ServantTests
 		Assert.Equal(3, LSHandler.Inst.servants[top].iSkillLV);
 		Assert.Equal(-1, IndexOf(select, top));
 		Assert.NotEqual(-1, IndexOf(select, uid));
+		Home();
+	}
+
+	// ---- Sell ---------------------------------------------------------------------------------
+
+	static void SelectToSell(SellServantsLogic sell, long uid)
+	{
+		TapCell(User.Field<UITableView>(sell, "sellTableView"), IndexOf(sell, uid));
+	}
+
+	[Fact]
+	public void SellServantsGoForGoldAndTheirRewardItems()
+	{
+		long a = GrantServant(10001000), b = GrantServant(10003000);
+		long gold = LSHandler.Inst.user.iGold;
+		int powder = LSHandler.Inst.GetItemCount(1001), crystal = LSHandler.Inst.GetItemCount(1002);
+		SellServantsLogic sell = OpenFromDorm<SellServantsLogic>(3, "SellServants");
+		SelectToSell(sell, a);
+		SelectToSell(sell, b);
+		Assert.Equal((gold + 200).ToString(), User.Field<UIImageLabel>(sell, "selectingServantTotalLabel").text);
+		Assert.Equal((powder + 1).ToString(), User.Field<UIImageLabel>(sell, "selectingTotalSandPowderLabel").text);
+
+		// Rare servants among them: a list to confirm, then the rewards shown. (An account near the
+		// item limit is warned first; it sells all the same.)
+		User.Press(sell, "TouchSellButton", User.Field<UIButton>(sell, "sellButton"));
+		if (Alert() != null)
+			AnswerAlert(0);
+		ServantsPopupLogic confirm = User.Field<ServantsPopupLogic>(sell, "servantsPopupLogic");
+		Assert.Equal(2, User.Field<List<ServantsInfo>>(confirm, "dataList").Count);
+		User.Press(confirm, "TouchPopUpButton", User.Button(0));
+		ItemPopupView rewards = User.Field<ItemPopupView>(sell, "itemPopupView");
+		GameFixture.Until(() => rewards.gameObject.activeInHierarchy);
+		Assert.Equal(gold + 200, LSHandler.Inst.user.iGold);
+		Assert.Equal(powder + 1, LSHandler.Inst.GetItemCount(1001));
+		Assert.Equal(crystal + 1, LSHandler.Inst.GetItemCount(1002));
+		Assert.False(LSHandler.Inst.servants.ContainsKey(a) || LSHandler.Inst.servants.ContainsKey(b));
+		Settle();
+		User.Press(rewards, "TouchConfirmButton", User.Button(0));
+		Settle();
+		Assert.Equal(-1, IndexOf(sell, a));
+		Home();
+	}
+
+	[Fact]
+	public void SellServantsKeepsLockedOnesAndAlertsPastTheItemLimit()
+	{
+		long locked = GrantServant(10001000), free = GrantServant(10001000);
+		SellServantsLogic sell = OpenFromDorm<SellServantsLogic>(3, "SellServants");
+		UIButton lockButton = User.Field<UIButton>(sell, "lockButton");
+		User.Press(sell, "TouchLockButton", lockButton);
+		SelectToSell(sell, locked);
+		User.Press(sell, "TouchLockButton", lockButton);
+		GameFixture.Until(() => !lockButton.isSelected);
+
+		// A locked servant cannot be selected.
+		SelectToSell(sell, locked);
+		Assert.True(User.Field<UIButton>(sell, "sellButton").isDisabled);
+
+		// Holding the most sand powder there may be, a sale that would give more is warned of.
+		GrantItem(1001, GameSetting.Inst.ItemMaxCount - LSHandler.Inst.GetItemCount(1001));
+		SceneManager.Inst.BackSceneAsync();
+		GameFixture.WaitFor("Dorm");
+		User.Press(GameFixture.Screen<DormLogic>(), "TouchDromButton", User.Button(3));
+		GameFixture.WaitFor("SellServants");
+		Settle();
+		sell = GameFixture.Screen<SellServantsLogic>();
+		SelectToSell(sell, free);
+		User.Press(sell, "TouchSellButton", User.Field<UIButton>(sell, "sellButton"));
+		Assert.Equal(DatatableManager.GetUIText(UIText.SELL_SERVANTS_AMOUNT_LIMIT), Alert().titleLabel.text);
+		AnswerAlert(1);
+		Assert.True(LSHandler.Inst.servants.ContainsKey(free) && LSHandler.Inst.servants.ContainsKey(locked));
 		Home();
 	}
 }
