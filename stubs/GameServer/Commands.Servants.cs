@@ -224,5 +224,46 @@ namespace GameServer
 			c.Push("evtRewards", rewards);
 			return null;
 		}
+
+		// Adds a new servant of that id (first fusion, level 1) and pushes it.
+		object NewServant(Call c, long idServant)
+		{
+			return AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
+			{
+				{ "uidUser", c.account.uid }, { "idServant", idServant }, { "iFusion", 1 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
+			});
+		}
+
+		// Pays a price of a type the data names ("Gold", "Crystal") from the user record; false if
+		// short of it.
+		bool Pay(Call c, string type, long value)
+		{
+			string field = type == "Crystal" ? "iCrystal_google" : "i" + type;
+			if (UserLong(c, field) < value)
+				return false;
+			SetUser(c, new Dictionary<string, object> { { field, UserLong(c, field) - value } });
+			return true;
+		}
+
+		// servantChange(idServantChange, uidServant): the ServantChange row's material servant and
+		// price (and material item) go for the servant its reward names.
+		string Ch_servantChange(Call c)
+		{
+			Dictionary<string, object> change = Row("ServantChange", "ID", c.Long(0));
+			Dictionary<string, object> servant = Servant(c, c.Long(1));
+			if (change == null || servant == null)
+				return "INVALID_PARAM";
+			long idItem = Convert.ToInt64(change["MaterialItem_Id"]), items = Convert.ToInt64(change["MaterialItem_Value"]);
+			if (idItem != 0 && ItemCount(c, idItem) < items)
+				return "ITEM_NOT_ENOUGH";
+			if (!Pay(c, Convert.ToString(change["Price_Type"]), Convert.ToInt64(change["Price_Value"])))
+				return "PRICE_NOT_ENOUGH";
+			if (idItem != 0)
+				PushItem(c, idItem, -items);
+			RemoveServant(c, c.Long(1));
+			object uid = NewServant(c, long.Parse(Convert.ToString(change["RWD_Value"])));
+			c.Push("evtRewards", new List<object> { new List<object> { "servantChange", "Servant", uid } });
+			return null;
+		}
 	}
 }

@@ -162,6 +162,13 @@ public class ServantTests
 
 	static UITapGestureRecognizer Tap(int marker) { return Gesture<UITapGestureRecognizer>(marker); }
 
+	// The cell a list shows for a row (made as scrolling to it would, when out of sight).
+	static T Cell<T>(UITableView table, int index) where T : Component
+	{
+		UITableView.CellInformation info = table.showCells.FirstOrDefault(c => c.index == index);
+		return (info != null ? info.cellObject : table.makeCellDelegate(table, index)).GetComponent<T>();
+	}
+
 	static UIAlertView Alert()
 	{
 		return UnityEngine.Object.FindObjectsOfType<UIAlertView>().FirstOrDefault(a => a.gameObject.activeInHierarchy);
@@ -735,6 +742,82 @@ public class ServantTests
 		Assert.Equal(DatatableManager.GetUIText(UIText.SELL_SERVANTS_AMOUNT_LIMIT), Alert().titleLabel.text);
 		AnswerAlert(1);
 		Assert.True(LSHandler.Inst.servants.ContainsKey(free) && LSHandler.Inst.servants.ContainsKey(locked));
+		Home();
+	}
+
+	// ---- Servant change -----------------------------------------------------------------------
+
+	// The change list's cell of a ServantChange row.
+	static UITableViewServantChangeCell ChangeCell(ServantChangeLogic change, int id)
+	{
+		var rows = User.Field<List<_Datatable.ServantChange>>(change, "_showDataList");
+		return Cell<UITableViewServantChangeCell>(User.Field<UITableView>(change, "servantChangeTableView"), rows.FindIndex(r => r.ID == id));
+	}
+
+	// From a change row's material slot to the list of servants that fit it.
+	static ReplaceServantsLogic OpenReplace(ServantChangeLogic change, int id)
+	{
+		User.Press(ChangeCell(change, id), "TouchServantSelectButton", User.Button(0));
+		GameFixture.WaitFor("ReplaceServants");
+		Settle();
+		return GameFixture.Screen<ReplaceServantsLogic>();
+	}
+
+	[Fact]
+	public void ServantChangeTurnsThePickedMaterialIntoItsReward()
+	{
+		long material = GrantServant(10001000);
+		GrantItem(1001, 1);
+		GrantUser("iGold", LSHandler.Inst.user.iGold + 100);
+		long gold = LSHandler.Inst.user.iGold;
+		int items = LSHandler.Inst.GetItemCount(1001);
+		int fours = LSHandler.Inst.servants.Values.Count(v => v.idServant == 10004000);
+		ServantChangeLogic change = OpenFromDorm<ServantChangeLogic>(4, "ServantChange");
+		Assert.True(User.Field<UIButton>(ChangeCell(change, 1), "servantChangeButton").isDisabled);
+
+		ReplaceServantsLogic replace = OpenReplace(change, 1);
+		var offered = User.Field<List<ServantsInfo>>(replace, "dataList");
+		Assert.All(offered, s => Assert.Equal(10001000, s.ServantID));
+		TapCell(User.Field<UITableView>(replace, "servantsTableView"), offered.FindIndex(s => s.cardID == material));
+		GameFixture.WaitFor("ServantChange");
+		Settle();
+		change = GameFixture.Screen<ServantChangeLogic>();
+		Assert.Equal(material, LSUIHandler.Inst.dicSeletedServantChange[1]);
+		UITableViewServantChangeCell cell = ChangeCell(change, 1);
+		Assert.False(User.Field<UIButton>(cell, "servantChangeButton").isDisabled);
+
+		User.Press(cell, "TouchServantChangeButton", User.Button(0));
+		Assert.Equal(DatatableManager.GetUIText(UIText.SERVANT_CHANGE_SELECT), Alert().titleLabel.text);
+		AnswerAlert(0);
+		GameFixture.Until(() => User.Field<ServantChangePlayer>(change, "servantChangePlayer") != null);
+		Assert.False(LSHandler.Inst.servants.ContainsKey(material));
+		Assert.Equal(fours + 1, LSHandler.Inst.servants.Values.Count(v => v.idServant == 10004000));
+		Assert.Equal(gold - 100, LSHandler.Inst.user.iGold);
+		Assert.Equal(items - 1, LSHandler.Inst.GetItemCount(1001));
+		Home();
+	}
+
+	[Fact]
+	public void ServantChangeRefusesAMaterialShortOfItsCondition()
+	{
+		long low = GrantServant(10002000);
+		ServantChangeLogic change = OpenFromDorm<ServantChangeLogic>(4, "ServantChange");
+		ReplaceServantsLogic replace = OpenReplace(change, 2);
+		var offered = User.Field<List<ServantsInfo>>(replace, "dataList");
+		int index = offered.FindIndex(s => s.cardID == low);
+		UITableView table = User.Field<UITableView>(replace, "servantsTableView");
+		Assert.True(User.Field<UIView>(Cell<UITableViewReplaceServantsCell>(table, index), "inactiveView").gameObject.activeSelf);
+		TapCell(table, index);
+		Settle();
+		Assert.Equal("ReplaceServants", Player.CurrentSceneName());
+		Assert.False(LSUIHandler.Inst.dicSeletedServantChange.ContainsKey(2));
+
+		SceneManager.Inst.BackSceneAsync();
+		GameFixture.WaitFor("ServantChange");
+		Settle();
+		User.Press(ChangeCell(GameFixture.Screen<ServantChangeLogic>(), 2), "TouchServantChangeButton", User.Button(0));
+		Assert.Null(Alert());
+		Assert.True(LSHandler.Inst.servants.ContainsKey(low));
 		Home();
 	}
 }
