@@ -11,10 +11,11 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class ServantTests
+public class ServantTests : IDisposable
 {
 	readonly GameFixture _game;
 	readonly int _exceptions = Engine.ExceptionCount;
+	readonly int _tutorialStep = LSHandler.Inst.clientData.tutorialStep;
 
 	// What the scene files hold that the placeholder conventions cannot tell (reported, to move
 	// into the start's scene table once it has a kind for it): scene -> { component, field,
@@ -47,6 +48,13 @@ public class ServantTests
 		// A test that failed half way left its screen: the next starts at Home all the same.
 		while (UIAlertView.showAlertViewCount > 0) AnswerAlert(0);
 		if (Player.CurrentSceneName() != "Home") Home();
+		// These jobs are an account's after the main tutorial; its sheet has no lines here, so
+		// the test ends it as its last line would (and Dispose puts it back).
+		if (!LSHandler.Inst.IsTutorialComplete())
+		{
+			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
+			Settle();
+		}
 		if (_hooked) return;
 		_hooked = true;
 		Action<string> build = Engine.SceneBuilder;
@@ -86,6 +94,14 @@ public class ServantTests
 					f.SetValue(c, value);
 				}
 		};
+	}
+
+	public void Dispose()
+	{
+		if (LSHandler.Inst.clientData.tutorialStep == _tutorialStep) return;
+		TutorialManager.Inst.SaveStep(_tutorialStep);
+		TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
+		Settle();
 	}
 
 	static readonly Assembly Game = typeof(SceneLogic).Assembly;
@@ -653,9 +669,8 @@ public class ServantTests
 		SkillUPLogic skill = OpenSkillUp(uid);
 		User.Press(User.Field<SkillUPCondition>(skill, "SkillUPCondition"), "TouchSkillUPButton", User.Button(0));
 		Settle();
-		// No book: the screen (or, while the main tutorial lets the press through, the server)
-		// refuses, and says so.
-		Assert.NotNull(Alert());
+		// No book (and no gold, if short of it): the screen says which, and offers to make one.
+		Assert.Equal(DatatableManager.GetUIText(LSHandler.Inst.user.iGold >= 100 ? UIText.SKILLUP_CONDITION_INCORRECT_2 : UIText.SKILLUP_CONDITION_INCORRECT_3), Alert().titleLabel.text);
 		AnswerAlert(1);
 		Assert.Equal(1, LSHandler.Inst.servants[uid].iSkillLV);
 
