@@ -265,5 +265,60 @@ namespace GameServer
 			c.Push("evtRewards", new List<object> { new List<object> { "servantChange", "Servant", uid } });
 			return null;
 		}
+
+		static long SettingLong(string key)
+		{
+			return (long)Convert.ToDouble(Data.Setting(key), System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		// altarDevote(uidServants): the servants go into the altar's energy, each its type's
+		// BaseTSEnergy times its fusion count plus its experience times AddTSEnergyCoeff, up to
+		// the last level (AltarFull3).
+		string Ch_altarDevote(Call c)
+		{
+			List<long> uids = Longs(c, 0);
+			double energy = UserLong(c, "iAltarEnergy");
+			foreach (long uid in uids)
+			{
+				Dictionary<string, object> servant = Servant(c, uid);
+				if (servant == null)
+					return "SERVANT_NOT_FOUND";
+				if (UserLong(c, "uidLeader") == uid)
+					return "SERVANT_LEADER";
+				energy += Convert.ToInt64(ServantType(servant["idServant"])["BaseTSEnergy"]) * Convert.ToInt64(servant["iFusion"])
+					+ Convert.ToInt64(servant["iEXP"]) * Convert.ToDouble(Data.Setting("AddTSEnergyCoeff"), System.Globalization.CultureInfo.InvariantCulture);
+			}
+			foreach (long uid in uids)
+				RemoveServant(c, uid);
+			SetUser(c, new Dictionary<string, object> { { "iAltarEnergy", Math.Min((long)energy, SettingLong("AltarFull3")) } });
+			return null;
+		}
+
+		// itemUse(idItem): a summon stone (Effect 6) spends the altar energy of its level (Value:
+		// AltarFull1..3) and draws the first servant type of its AltarRarity (and Attribute, when it
+		// names one).
+		string Ch_itemUse(Call c)
+		{
+			Dictionary<string, object> item = Row("Item", "ID", c.Long(0));
+			if (item == null)
+				return "INVALID_PARAM";
+			if (ItemCount(c, c.Long(0)) < 1)
+				return "ITEM_NOT_ENOUGH";
+			if (Convert.ToInt64(item["Effect"]) != 6)
+				return "INVALID_PARAM";
+			long cost = SettingLong("AltarFull" + Convert.ToInt64(item["Value"]));
+			if (UserLong(c, "iAltarEnergy") < cost)
+				return "ALTAR_ENERGY_NOT_ENOUGH";
+			long rarity = Convert.ToInt64(item["AltarRarity"]), attribute = Convert.ToInt64(item["Attribute"]);
+			Dictionary<string, object> type = Data.Sheet("ServantType").Find(row => Convert.ToInt64(row["Type"]) == 1
+				&& Convert.ToInt64(row["Card_Rarity"]) == rarity && (attribute == 0 || Convert.ToInt64(row["Attribute"]) == attribute));
+			if (type == null)
+				return "INVALID_PARAM";
+			PushItem(c, c.Long(0), -1);
+			SetUser(c, new Dictionary<string, object> { { "iAltarEnergy", UserLong(c, "iAltarEnergy") - cost } });
+			object uid = NewServant(c, Convert.ToInt64(type["ID"]));
+			c.Push("evtRewards", new List<object> { new List<object> { "itemUse", "Servant", uid } });
+			return null;
+		}
 	}
 }

@@ -21,8 +21,9 @@ public class ServantTests : IDisposable
 	// into the start's scene table once it has a kind for it): scene -> { component, field,
 	// value }, the value "prefab <Class>" (an asset carrying that component), "logic" (the
 	// scene's logic), "transform" (an object of the scene), "active" (the object the field holds,
-	// or with no field the component's own, is active in the scene) or "woken" (the object the
-	// field holds woke with the scene and waits hidden).
+	// or with no field the component's own, is active in the scene), "woken" (the object the
+	// field holds woke with the scene and waits hidden) or "material" (the material its image
+	// holds).
 	static readonly Dictionary<string, string[][]> SceneFiles = new Dictionary<string, string[][]>
 	{
 		{ "Servants", new[] { new[] { "ServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
@@ -34,7 +35,9 @@ public class ServantTests : IDisposable
 			new[] { "ServantsPopupLogic", "PopUpView", "woken" }, new[] { "ServantsPopupLogic", "SellServantPopupCellPrefab", "prefab UITableViewSellServantsPopupCell" }, new[] { "ItemPopupView", "itemTableViewCellPrefab", "prefab UITableViewItemPopupCell" } } },
 		{ "SkillUPSelect", new[] { new[] { "SkillUPSelectLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
 		{ "SkillUP", new[] { new[] { "SkillUPCondition", "mainLogic", "logic" }, new[] { "SkillUPCondition", "BeforeTrans", "transform" } } },
-		{ "Charge", new[] { new[] { "ChargeLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
+		{ "Altar", new[] { new[] { "AltarPlayer", "_cutoffMaterial", "material" } } },
+		{ "Charge", new[] { new[] { "ChargeLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" },
+			new[] { "ServantsPopupLogic", "", "active" }, new[] { "ServantsPopupLogic", "PopUpTitleLabel", "active" }, new[] { "ServantsPopupLogic", "PopUpView", "woken" } } },
 		{ "ServantChange", new[] { new[] { "ServantChangeLogic", "servantChangeTableVIewCellPrefab", "prefab UITableViewServantChangeCell" } } },
 		{ "ReplaceServants", new[] { new[] { "ReplaceServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewReplaceServantsCell" } } },
 		{ "Atelier", new[] { new[] { "AtelierSceneLogic", "recipeCellPrefab", "prefab UITableViewRecipeCell" } } },
@@ -79,6 +82,7 @@ public class ServantTests : IDisposable
 						continue;
 					}
 					if (e[2] == "logic") value = logic;
+					else if (e[2] == "material") value = new Material(Shader.Find("Standard"));
 					else if (e[2] == "transform")
 					{
 						GameObject go = Engine.NewPlaceholder(e[1], c.transform);
@@ -833,6 +837,130 @@ public class ServantTests : IDisposable
 		User.Press(ChangeCell(GameFixture.Screen<ServantChangeLogic>(), 2), "TouchServantChangeButton", User.Button(0));
 		Assert.Null(Alert());
 		Assert.True(LSHandler.Inst.servants.ContainsKey(low));
+		Home();
+	}
+
+	// ---- Altar and charge ---------------------------------------------------------------------
+
+	// Home's altar, open from AltarOpenLV on.
+	AltarSceneLogic OpenAltar()
+	{
+		if (!LSHandler.Inst.user.isAltarOpen)
+			GrantUser("iLV", GameSetting.Inst.AltarOpenLV);
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(0 /* HomeMenu.Altar */));
+		GameFixture.WaitFor("Altar");
+		Settle();
+		return GameFixture.Screen<AltarSceneLogic>();
+	}
+
+	[Fact]
+	public void AltarSummonsAServantWithAChosenStone()
+	{
+		GrantItem(4001, 1);
+		GrantUser("iAltarEnergy", GameSetting.Inst.AltarFull1);
+		int fours = LSHandler.Inst.servants.Values.Count(v => v.idServant == 10004000);
+		AltarSceneLogic altar = OpenAltar();
+
+		// The stone: chosen among the held ones.
+		User.Press(altar, "TouchSummonStoneButton", User.Button(0));
+		GameFixture.WaitFor("MyItem");
+		Settle();
+		MyItemLogic stones = GameFixture.Screen<MyItemLogic>();
+		Assert.Equal(new[] { 4001 }, User.Field<List<LSHandler.Item>>(stones, "_showItemList").Select(i => i.idItem));
+		User.Press(stones, "TouchItem", 4001);
+		GameFixture.WaitFor("Altar");
+		Settle();
+		altar = GameFixture.Screen<AltarSceneLogic>();
+		Assert.Equal(4001, LSUIHandler.Inst.altar.idSummonStoneItem);
+
+		// The summon: asked once more, then the card plays; a tap when it has played closes it.
+		User.Press(altar, "TouchSummonButton", User.Button(0));
+		AnswerAlert(0);
+		GameFixture.Until(() => User.Field<ServantCardShopPlayer>(altar, "_servantCardShopPlayer") != null);
+		Assert.Equal(fours + 1, LSHandler.Inst.servants.Values.Count(v => v.idServant == 10004000));
+		Assert.Equal(0, LSHandler.Inst.GetItemCount(4001));
+		Assert.Equal(0, LSHandler.Inst.user.iAltarEnergy);
+		ServantCardShopPlayer card = User.Field<ServantCardShopPlayer>(altar, "_servantCardShopPlayer");
+		GameFixture.Until(() => !card.isPlaying, 900);
+		User.Press(card, "TapBlockUpView", (UITapGestureRecognizer)null);
+		Settle();
+		Assert.False(card.gameObject.activeSelf);
+		User.Press(altar, "TouchBackButton", User.Button(0));
+		GameFixture.WaitFor("Home");
+		Home();
+	}
+
+	[Fact]
+	public void AltarSaysWhenNoStoneIsHeldOrTheEnergyIsShort()
+	{
+		foreach (LSHandler.Item stone in LSHandler.Inst.items.Values.Where(i => i.itemType == (int)ItemType.SummonStone).ToList())
+			GrantItem(stone.idItem, -stone.iCount);
+		GrantUser("iAltarEnergy", 0);
+		AltarSceneLogic altar = OpenAltar();
+		User.Press(altar, "TouchSummonStoneButton", User.Button(0));
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTAR_EMPTY_SUMMON_STONE_MESSAGE), Alert().titleLabel.text);
+		AnswerAlert(0);
+		User.Press(altar, "TouchSummonButton", User.Button(0));
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTAR_SELECT_SUMMON_STONE_MESSAGE), Alert().titleLabel.text);
+		AnswerAlert(0);
+
+		GrantItem(4001, 1);
+		User.Press(altar, "TouchSummonStoneButton", User.Button(0));
+		GameFixture.WaitFor("MyItem");
+		Settle();
+		User.Press(GameFixture.Screen<MyItemLogic>(), "TouchItem", 4001);
+		GameFixture.WaitFor("Altar");
+		Settle();
+		User.Press(GameFixture.Screen<AltarSceneLogic>(), "TouchSummonButton", User.Button(0));
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTAR_SHORT_ENERGY), Alert().titleLabel.text);
+		AnswerAlert(0);
+		Assert.Equal(1, LSHandler.Inst.GetItemCount(4001));
+		Home();
+	}
+
+	[Fact]
+	public void ChargeDevotesServantsToTheAltarsEnergy()
+	{
+		long devoted = GrantServant(10004000);
+		GrantUser("iAltarEnergy", 0);
+		AltarSceneLogic altar = OpenAltar();
+		User.Press(altar, "TouchEnergyButton", User.Button(0));
+		GameFixture.WaitFor("Charge");
+		Settle();
+		ChargeLogic charge = GameFixture.Screen<ChargeLogic>();
+		TapCell(User.Field<UITableView>(charge, "selectTableView"), IndexOf(charge, devoted));
+		Assert.False(User.Field<UIButton>(charge, "chargeButton").isDisabled);
+		User.Press(charge, "TouchChargeButton", User.Button(0));
+		User.Press(User.Field<ServantsPopupLogic>(charge, "servantsPopupLogic"), "TouchPopUpButton", User.Button(0));
+		GameFixture.WaitFor("Altar");
+		Assert.Equal(100, LSHandler.Inst.user.iAltarEnergy);
+		Assert.False(LSHandler.Inst.servants.ContainsKey(devoted));
+		Assert.Equal(LSUIHandler.Altar.Type.Charge, LSUIHandler.Inst.altar.type);
+		// The altar plays the energy rising; it can be left once it has.
+		AltarPlayer player = User.Field<AltarPlayer>(GameFixture.Screen<AltarSceneLogic>(), "_altarPlayer");
+		GameFixture.Until(() => !player.isPlaying, 900);
+		Home();
+	}
+
+	[Fact]
+	public void ChargeOffersNoLeaderAndKeepsLockedServants()
+	{
+		long leader = GrantServant(10003000), locked = GrantServant(10003000);
+		Assert.Null(Wait(cb => LSHandler.Inst.doLeaderSet(leader, 0, cb)));
+		AltarSceneLogic altar = OpenAltar();
+		User.Press(altar, "TouchEnergyButton", User.Button(0));
+		GameFixture.WaitFor("Charge");
+		Settle();
+		ChargeLogic charge = GameFixture.Screen<ChargeLogic>();
+		Assert.Equal(-1, IndexOf(charge, leader));
+		UIButton lockButton = User.Field<UIButton>(charge, "lockButton");
+		UITableView table = User.Field<UITableView>(charge, "selectTableView");
+		User.Press(charge, "TouchLockButton", lockButton);
+		TapCell(table, IndexOf(charge, locked));
+		User.Press(charge, "TouchLockButton", lockButton);
+		GameFixture.Until(() => !lockButton.isSelected);
+		TapCell(table, IndexOf(charge, locked));
+		Assert.True(User.Field<UIButton>(charge, "chargeButton").isDisabled);
 		Home();
 	}
 }
