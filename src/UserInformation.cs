@@ -452,6 +452,13 @@ public class UserInformation : MonoBehaviour
 		SceneManager.Inst.LoadSceneAsync("Servants");
 	}
 
+	// The trophy on the player's own profile: the item list picks another (trophySet).
+	private void TouchTrophyButton(UIButton button)
+	{
+		LSUIHandler.Inst.itemData.myItemType = LSUIHandler.ItemData.MyItemType.Trophy;
+		SceneManager.Inst.LoadSceneAsync("MyItem");
+	}
+
 	private void TouchChangeNameButton(UIButton button)
 	{
 		_isEditName = true;

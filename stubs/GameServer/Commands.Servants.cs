@@ -294,7 +294,8 @@ namespace GameServer
 			return null;
 		}
 
-		// itemUse(idItem): a summon stone (Effect 6) spends the altar energy of its level (Value:
+		// itemUse(idItem): a servant slot item (Effect 8) adds its Value to the user's servant
+		// slots, up to ServantAddMax servants in all; a summon stone (Effect 6) spends the altar energy of its level (Value:
 		// AltarFull1..3) and draws the first servant type of its AltarRarity (and Attribute, when it
 		// names one).
 		string Ch_itemUse(Call c)
@@ -304,6 +305,8 @@ namespace GameServer
 				return "INVALID_PARAM";
 			if (ItemCount(c, c.Long(0)) < 1)
 				return "ITEM_NOT_ENOUGH";
+			if (Convert.ToInt64(item["Effect"]) == 8)
+				return UseServantSlot(c, item);
 			if (Convert.ToInt64(item["Effect"]) != 6)
 				return "INVALID_PARAM";
 			long cost = SettingLong("AltarFull" + Convert.ToInt64(item["Value"]));
@@ -318,6 +321,88 @@ namespace GameServer
 			SetUser(c, new Dictionary<string, object> { { "iAltarEnergy", UserLong(c, "iAltarEnergy") - cost } });
 			object uid = NewServant(c, Convert.ToInt64(type["ID"]));
 			c.Push("evtRewards", new List<object> { new List<object> { "itemUse", "Servant", uid } });
+			return null;
+		}
+
+		string UseServantSlot(Call c, Dictionary<string, object> item)
+		{
+			long slots = UserLong(c, "iServantSlot") + (long)Convert.ToDouble(item["Value"], System.Globalization.CultureInfo.InvariantCulture);
+			if (SettingLong("ServantMax") + slots > SettingLong("ServantAddMax"))
+				return "SERVANTSLOT_INVALID";
+			PushItem(c, Convert.ToInt64(item["ID"]), -1);
+			SetUser(c, new Dictionary<string, object> { { "iServantSlot", slots } });
+			return null;
+		}
+
+		// produce(idRecipe, bTutorial): the Recipe row's materials and gold go for its item.
+		string Ch_produce(Call c)
+		{
+			Dictionary<string, object> recipe = Row("Recipe", "RecipeID", c.Long(0));
+			if (recipe == null)
+				return "INVALID_PARAM";
+			for (int i = 0; i < 3; i++)
+			{
+				long id = Convert.ToInt64(recipe["Material_" + i + "_ID"]);
+				if (id != 0 && ItemCount(c, id) < Convert.ToInt64(recipe["Material_" + i + "_Count"]))
+					return "ITEM_NOT_ENOUGH";
+			}
+			long gold = Convert.ToInt64(recipe["RequiredGold"]);
+			if (UserLong(c, "iGold") < gold)
+				return "GOLD_NOT_ENOUGH";
+			for (int i = 0; i < 3; i++)
+			{
+				long id = Convert.ToInt64(recipe["Material_" + i + "_ID"]);
+				if (id != 0 && Convert.ToInt64(recipe["Material_" + i + "_Count"]) > 0)
+					PushItem(c, id, -Convert.ToInt64(recipe["Material_" + i + "_Count"]));
+			}
+			if (gold > 0)
+				SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") - gold } });
+			PushItem(c, Convert.ToInt64(recipe["Item_ID"]), Convert.ToInt64(recipe["Item_Count"]));
+			return null;
+		}
+
+		// itemPurify(idItem, count): the items go for their PurifyValue in ether, paying their
+		// PurifyGoldPrice in gold.
+		string Ch_itemPurify(Call c)
+		{
+			Dictionary<string, object> item = Row("Item", "ID", c.Long(0));
+			long count = c.Long(1);
+			if (item == null || Convert.ToInt64(item["bPurify"]) == 0 || count < 1)
+				return "INVALID_PARAM";
+			if (ItemCount(c, c.Long(0)) < count)
+				return "ITEM_NOT_ENOUGH";
+			long gold = Convert.ToInt64(item["PurifyGoldPrice"]) * count, ether = Convert.ToInt64(item["PurifyValue"]) * count;
+			if (UserLong(c, "iGold") < gold)
+				return "GOLD_NOT_ENOUGH";
+			PushItem(c, c.Long(0), -count);
+			SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") - gold }, { "iEther", UserLong(c, "iEther") + ether } });
+			c.Push("evtRewards", new List<object> { new List<object> { "itemPurify", "Ether", ether } });
+			return null;
+		}
+
+		// trophySet(idTrophyItem): the trophy item held shown on the profile (0 for none).
+		string Ch_trophySet(Call c)
+		{
+			if (c.Long(0) != 0 && ItemCount(c, c.Long(0)) < 1)
+				return "ITEM_NOT_ENOUGH";
+			SetUser(c, new Dictionary<string, object> { { "idTrophyItem", c.Long(0) } });
+			return null;
+		}
+
+		// etherSummon(type): 1 (basic) or 2 (high) for its ether price; the draw is the first
+		// EtherSummonRwdList row of that type (items), at its least quantity.
+		string Ch_etherSummon(Call c)
+		{
+			long price = SettingLong(c.Long(0) == 2 ? "EtherSummonHighPrice" : "EtherSummonBasicPrice");
+			Dictionary<string, object> row = Data.Sheet("EtherSummonRwdList").Find(r => Convert.ToInt64(r["EtherSummonType"]) == c.Long(0));
+			if (row == null || Convert.ToString(row["RwdType"]) != "Item")
+				return "INVALID_PARAM";
+			if (UserLong(c, "iEther") < price)
+				return "ETHER_NOT_ENOUGH";
+			long idItem = long.Parse(Convert.ToString(row["RwdValue"])), count = Convert.ToInt64(row["RwdQt_Min"]);
+			SetUser(c, new Dictionary<string, object> { { "iEther", UserLong(c, "iEther") - price } });
+			PushItem(c, idItem, count);
+			c.Push("evtRewards", new List<object> { new List<object> { "etherSummon", "Item", idItem, count } });
 			return null;
 		}
 	}

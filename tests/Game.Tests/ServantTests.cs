@@ -22,8 +22,9 @@ public class ServantTests : IDisposable
 	// value }, the value "prefab <Class>" (an asset carrying that component), "logic" (the
 	// scene's logic), "transform" (an object of the scene), "active" (the object the field holds,
 	// or with no field the component's own, is active in the scene), "woken" (the object the
-	// field holds woke with the scene and waits hidden) or "material" (the material its image
-	// holds).
+	// field holds, and all within it, woke with the scene and wait hidden), "material" (the
+	// material its image holds) or "add <Class>" (the object the field holds carries that
+	// component too).
 	static readonly Dictionary<string, string[][]> SceneFiles = new Dictionary<string, string[][]>
 	{
 		{ "Servants", new[] { new[] { "ServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
@@ -40,8 +41,10 @@ public class ServantTests : IDisposable
 			new[] { "ServantsPopupLogic", "", "active" }, new[] { "ServantsPopupLogic", "PopUpTitleLabel", "active" }, new[] { "ServantsPopupLogic", "PopUpView", "woken" } } },
 		{ "ServantChange", new[] { new[] { "ServantChangeLogic", "servantChangeTableVIewCellPrefab", "prefab UITableViewServantChangeCell" } } },
 		{ "ReplaceServants", new[] { new[] { "ReplaceServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewReplaceServantsCell" } } },
-		{ "Atelier", new[] { new[] { "AtelierSceneLogic", "recipeCellPrefab", "prefab UITableViewRecipeCell" } } },
-		{ "MyItem", new[] { new[] { "MyItemLogic", "myItemCellPrefab", "prefab UITableViewMyItemCell" } } },
+		{ "Atelier", new[] { new[] { "AtelierSceneLogic", "recipeCellPrefab", "prefab UITableViewRecipeCell" }, new[] { "AtelierSceneLogic", "itemDetailPopupView", "woken" },
+			new[] { "DetailPopupView", "useItemButton", "add UILocalizationSetter" } } },
+		{ "MyItem", new[] { new[] { "MyItemLogic", "myItemCellPrefab", "prefab UITableViewMyItemCell" }, new[] { "MyItemLogic", "itemDetailPopupView", "woken" },
+			new[] { "DetailPopupView", "useItemButton", "add UILocalizationSetter" } } },
 	};
 	static bool _hooked;
 
@@ -77,8 +80,14 @@ public class ServantTests : IDisposable
 					if (e[2] == "active" || e[2] == "woken")
 					{
 						GameObject held = f == null ? c.gameObject : ((Component)f.GetValue(c)).gameObject;
+						if (e[2] == "woken") Wake(held);
 						held.SetActive(true);
 						if (e[2] == "woken") held.SetActive(false);
+						continue;
+					}
+					if (e[2].StartsWith("add "))
+					{
+						((Component)f.GetValue(c)).gameObject.AddComponent(Game.GetType(e[2].Substring(4)));
 						continue;
 					}
 					if (e[2] == "logic") value = logic;
@@ -109,6 +118,16 @@ public class ServantTests : IDisposable
 	}
 
 	static readonly Assembly Game = typeof(SceneLogic).Assembly;
+
+	// Wakes a hidden object and the hidden objects within it, then hides them again.
+	static void Wake(GameObject go)
+	{
+		bool hidden = !go.activeSelf;
+		go.SetActive(true);
+		foreach (Transform child in go.transform.Cast<Transform>().ToArray())
+			Wake(child.gameObject);
+		if (hidden) go.SetActive(false);
+	}
 
 	// ---- helpers ----------------------------------------------------------------------------
 
@@ -961,6 +980,99 @@ public class ServantTests : IDisposable
 		GameFixture.Until(() => !lockButton.isSelected);
 		TapCell(table, IndexOf(charge, locked));
 		Assert.True(User.Field<UIButton>(charge, "chargeButton").isDisabled);
+		Home();
+	}
+
+	// ---- Atelier, items, ether ----------------------------------------------------------------
+
+	static AtelierSceneLogic OpenAtelier()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(1 /* HomeMenu.Atelier */));
+		GameFixture.WaitFor("Atelier");
+		Settle();
+		return GameFixture.Screen<AtelierSceneLogic>();
+	}
+
+	static UITableViewRecipeCell RecipeCell(AtelierSceneLogic atelier, int idRecipe)
+	{
+		var recipes = User.Field<List<_Datatable.Recipe>>(atelier, "_recipeList");
+		return Cell<UITableViewRecipeCell>(atelier.recipeTableView, recipes.FindIndex(r => r.RecipeID == idRecipe));
+	}
+
+	// Taps an item's thumbnail, as its button does.
+	static void TapThumbnail(ItemThumbnail thumbnail)
+	{
+		thumbnail.touchButtonDelegate(thumbnail.itemButton);
+	}
+
+	[Fact]
+	public void AtelierCraftsARecipeFromItsMaterialsAndGold()
+	{
+		GrantItem(1001, 2);
+		GrantUser("iGold", LSHandler.Inst.user.iGold + 50);
+		long gold = LSHandler.Inst.user.iGold;
+		int powder = LSHandler.Inst.GetItemCount(1001), books = LSHandler.Inst.GetItemCount(2001);
+		AtelierSceneLogic atelier = OpenAtelier();
+		UITableViewRecipeCell cell = RecipeCell(atelier, 1);
+		Assert.False(cell.recipeMakeButton.isDisabled);
+		User.Press(cell, "touchedRecipeMakeButton", cell.recipeMakeButton);
+		GameFixture.Until(() => LSHandler.Inst.GetItemCount(2001) == books + 1);
+		Assert.Equal(powder - 2, LSHandler.Inst.GetItemCount(1001));
+		Assert.Equal(gold - 50, LSHandler.Inst.user.iGold);
+		Settle();
+		Home();
+	}
+
+	[Fact]
+	public void AtelierUsesAnItemAndDecomposesAMaterial()
+	{
+		GrantItem(6001, 1);
+		GrantItem(1001, 1);
+		GrantUser("iGold", LSHandler.Inst.user.iGold + 1);
+		int slots = LSHandler.Inst.user.iServantSlot, powder = LSHandler.Inst.GetItemCount(1001), keys = LSHandler.Inst.GetItemCount(6001);
+		long ether = LSHandler.Inst.user.iEther;
+		AtelierSceneLogic atelier = OpenAtelier();
+		DetailPopupView detail = atelier.itemDetailPopupView;
+
+		// Use: the dorm key a recipe makes.
+		TapThumbnail(RecipeCell(atelier, 2).outcomeItem);
+		Assert.True(detail.useItemButton.gameObject.activeSelf);
+		User.Press(detail, "TouchUseButton", detail.useItemButton);
+		GameFixture.Until(() => LSHandler.Inst.user.iServantSlot == slots + 5);
+		Assert.Equal(keys - 1, LSHandler.Inst.GetItemCount(6001));
+
+		// Decompose: the sand powder a recipe takes, for its ether.
+		Settle();
+		TapThumbnail(RecipeCell(atelier, 1).materialItem0);
+		User.Press(detail, "TouchUseButton", detail.useItemButton);
+		DecompositionpopupView decompose = User.Field<DecompositionpopupView>(detail, "itemDecompositionpopupView");
+		Assert.Equal("1", decompose.itemCountLabel.text);
+		User.Press(decompose, "TouchUseButton", decompose.useItemButton);
+		GameFixture.Until(() => LSHandler.Inst.user.iEther == ether + 1);
+		Assert.Equal(powder - 1, LSHandler.Inst.GetItemCount(1001));
+		Settle();
+		Home();
+	}
+
+	[Fact]
+	public void AtelierMakesNothingShortOfMaterialsAndUsesNoSlotPastTheLimit()
+	{
+		foreach (int id in new[] { 1002 })
+			GrantItem(id, -LSHandler.Inst.GetItemCount(id));
+		AtelierSceneLogic atelier = OpenAtelier();
+		Assert.True(RecipeCell(atelier, 2).recipeMakeButton.isDisabled);
+
+		// A dorm key past the most servant slots there may be is refused, and the screen says so.
+		GrantUser("iServantSlot", GameSetting.Inst.ServantAddMax - GameSetting.Inst.ServantMax);
+		GrantItem(6001, 1);
+		int keys = LSHandler.Inst.GetItemCount(6001);
+		TapThumbnail(RecipeCell(atelier, 2).outcomeItem);
+		User.Press(atelier.itemDetailPopupView, "TouchUseButton", atelier.itemDetailPopupView.useItemButton);
+		GameFixture.Until(() => Alert() != null);
+		Assert.Equal(DatatableManager.GetUIText(UIText.ATELIER_INVALID_SERVANTSLOT), Alert().titleLabel.text);
+		AnswerAlert(0);
+		Assert.Equal(keys, LSHandler.Inst.GetItemCount(6001));
+		GrantUser("iServantSlot", 0);
 		Home();
 	}
 }
