@@ -43,6 +43,7 @@ public class ServantTests : IDisposable
 		{ "ReplaceServants", new[] { new[] { "ReplaceServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewReplaceServantsCell" } } },
 		{ "Atelier", new[] { new[] { "AtelierSceneLogic", "recipeCellPrefab", "prefab UITableViewRecipeCell" }, new[] { "AtelierSceneLogic", "itemDetailPopupView", "woken" },
 			new[] { "DetailPopupView", "useItemButton", "add UILocalizationSetter" } } },
+		{ "Purify", new[] { new[] { "PurifyLogic", "_PurifyRewardItem", "woken" } } },
 		{ "MyItem", new[] { new[] { "MyItemLogic", "myItemCellPrefab", "prefab UITableViewMyItemCell" }, new[] { "MyItemLogic", "itemDetailPopupView", "woken" },
 			new[] { "DetailPopupView", "useItemButton", "add UILocalizationSetter" } } },
 	};
@@ -1073,6 +1074,126 @@ public class ServantTests : IDisposable
 		AnswerAlert(0);
 		Assert.Equal(keys, LSHandler.Inst.GetItemCount(6001));
 		GrantUser("iServantSlot", 0);
+		Home();
+	}
+
+	// The item list, from the atelier's menu.
+	static MyItemLogic OpenMyItems()
+	{
+		User.Press(OpenAtelier(), "TouchHomeSubMenuButton");
+		GameFixture.WaitFor("MyItem");
+		Settle();
+		return GameFixture.Screen<MyItemLogic>();
+	}
+
+	[Fact]
+	public void MyItemsUseAnItemAndDecomposeOthers()
+	{
+		GrantItem(6001, 1);
+		GrantItem(1001, 2);
+		GrantUser("iGold", LSHandler.Inst.user.iGold + 2);
+		int slots = LSHandler.Inst.user.iServantSlot, keys = LSHandler.Inst.GetItemCount(6001), powder = LSHandler.Inst.GetItemCount(1001);
+		long ether = LSHandler.Inst.user.iEther;
+		MyItemLogic items = OpenMyItems();
+		var held = User.Field<List<LSHandler.Item>>(items, "_showItemList").Select(i => i.idItem).ToList();
+		Assert.Contains(6001, held);
+		Assert.DoesNotContain(12001, held);
+
+		User.Press(items, "TouchItem", 6001);
+		User.Press(items.itemDetailPopupView, "TouchUseButton", items.itemDetailPopupView.useItemButton);
+		GameFixture.Until(() => LSHandler.Inst.user.iServantSlot == slots + 5);
+		Assert.Equal(keys - 1, LSHandler.Inst.GetItemCount(6001));
+
+		// Two of the sand powder decomposed at once.
+		Settle();
+		User.Press(items, "TouchItem", 1001);
+		User.Press(items.itemDetailPopupView, "TouchUseButton", items.itemDetailPopupView.useItemButton);
+		DecompositionpopupView decompose = User.Field<DecompositionpopupView>(items.itemDetailPopupView, "itemDecompositionpopupView");
+		User.Press(decompose, "TouchItemCountUp", decompose.itemcounUp);
+		User.Press(decompose, "TouchItemCountUpStop", decompose.itemcounUp);
+		Assert.Equal("2", decompose.itemCountLabel.text);
+		User.Press(decompose, "TouchUseButton", decompose.useItemButton);
+		GameFixture.Until(() => LSHandler.Inst.user.iEther == ether + 2);
+		Assert.Equal(powder - 2, LSHandler.Inst.GetItemCount(1001));
+		Settle();
+		Home();
+	}
+
+	[Fact]
+	public void MyItemsSetAndRemoveTheProfilesTrophy()
+	{
+		GrantItem(12001, 1);
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeSubMenuButton", User.Button(0 /* MyInfo */));
+		GameFixture.WaitFor("UserInformation");
+		Settle();
+		User.Press(User.Field<UserInformation>(User.Screen, "userInformation"), "TouchTrophyButton", User.Button(0));
+		GameFixture.WaitFor("MyItem");
+		Settle();
+		MyItemLogic trophies = GameFixture.Screen<MyItemLogic>();
+		Assert.Equal(new[] { 12001 }, User.Field<List<LSHandler.Item>>(trophies, "_showItemList").Select(i => i.idItem));
+		User.Press(trophies, "TouchItem", 12001);
+		GameFixture.WaitFor("UserInformation");
+		Assert.Equal(12001, LSHandler.Inst.user.idTrophyItem);
+		Assert.Equal(12001L, Convert.ToInt64(ServerUser["idTrophyItem"]));
+
+		Settle();
+		User.Press(User.Field<UserInformation>(User.Screen, "userInformation"), "TouchTrophyButton", User.Button(0));
+		GameFixture.WaitFor("MyItem");
+		Settle();
+		User.Press(GameFixture.Screen<MyItemLogic>(), "TouchDeleteTrophy");
+		GameFixture.WaitFor("UserInformation");
+		Assert.Equal(0, LSHandler.Inst.user.idTrophyItem);
+		Home();
+	}
+
+	[Fact]
+	public void MyItemsDecomposeNothingWithoutTheGoldItCosts()
+	{
+		GrantItem(1002, 1);
+		GrantUser("iGold", 0);
+		MyItemLogic items = OpenMyItems();
+		User.Press(items, "TouchItem", 1002);
+		User.Press(items.itemDetailPopupView, "TouchUseButton", items.itemDetailPopupView.useItemButton);
+		DecompositionpopupView decompose = User.Field<DecompositionpopupView>(items.itemDetailPopupView, "itemDecompositionpopupView");
+		Assert.True(decompose.useItemButton.isDisabled);
+		Assert.Equal(UnityEngine.Color.red, decompose.GoldPriceLabel.fontColor);
+		Home();
+	}
+
+	[Fact]
+	public void PurifySummonsWithEther()
+	{
+		GrantUser("iEther", GameSetting.Inst.EtherSummonBasicPrice);
+		int powder = LSHandler.Inst.GetItemCount(1001);
+		User.Press(OpenAtelier(), "TouchPurifyButton");
+		GameFixture.WaitFor("Purify");
+		Settle();
+		PurifyLogic purify = GameFixture.Screen<PurifyLogic>();
+		Assert.False(purify.NomalItemButton.isDisabled);
+		User.Press(purify, "TouchPurify", User.Button(1));
+		GameFixture.Until(() => LSHandler.Inst.GetItemCount(1001) == powder + 1);
+		Assert.Equal(0, LSHandler.Inst.user.iEther);
+
+		// The summon plays; at its clip's event the draw is shown.
+		EtherSummonPlayer player = User.Field<EtherSummonPlayer>(purify, "_servantCardGetPlayer");
+		player.SendMessage("FireEvent", SSAnimationEventer.EventType.CardGet_Show_StarClass);
+		PurifyRwdItem shown = User.Field<PurifyRwdItem>(purify, "_PurifyRewardItem");
+		Assert.Equal(LSUIHandler.ItemNameFormat(1001, 1, false), User.Field<UILabel>(shown, "itemNameLabel").text);
+		Assert.True(purify.NomalItemButton.isDisabled);
+		Settle();
+		Home();
+	}
+
+	[Fact]
+	public void PurifyOffersNoSummonShortOfItsEther()
+	{
+		GrantUser("iEther", GameSetting.Inst.EtherSummonHighPrice - 1);
+		User.Press(OpenAtelier(), "TouchPurifyButton");
+		GameFixture.WaitFor("Purify");
+		Settle();
+		PurifyLogic purify = GameFixture.Screen<PurifyLogic>();
+		Assert.True(purify.HighItemButton.isDisabled);
+		Assert.False(purify.NomalItemButton.isDisabled);
 		Home();
 	}
 }
