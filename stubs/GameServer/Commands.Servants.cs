@@ -54,7 +54,7 @@ namespace GameServer
 		// leaderSet(uidServant, iLeaderType): the leader and which of its type's images leads.
 		string Ch_leaderSet(Call c)
 		{
-			if (!c.account.records["Servant"].ContainsKey(c.String(0)))
+			if (Servant(c, c.Long(0)) == null)
 				return "SERVANT_NOT_FOUND";
 			SetUser(c, new Dictionary<string, object> { { "uidLeader", c.Long(0) }, { "iLeaderType", c.Long(1) } });
 			return null;
@@ -103,7 +103,7 @@ namespace GameServer
 				Dictionary<string, object> material = Servant(c, uid);
 				if (material == null || uid == c.Long(0))
 					return "SERVANT_NOT_FOUND";
-				if (Convert.ToInt64(c.account.user.GetValueOrDefault("uidLeader", 0L)) == uid)
+				if (UserLong(c, "uidLeader") == uid)
 					return "SERVANT_LEADER";
 				fusion += Convert.ToInt64(material["iFusion"]);
 			}
@@ -295,9 +295,9 @@ namespace GameServer
 		}
 
 		// itemUse(idItem): a servant slot item (Effect 8) adds its Value to the user's servant
-		// slots, up to ServantAddMax servants in all; a summon stone (Effect 6) spends the altar energy of its level (Value:
-		// AltarFull1..3) and draws the first servant type of its AltarRarity (and Attribute, when it
-		// names one).
+		// slots, up to ServantAddMax servants in all; a summon stone (Effect 6) spends the altar
+		// energy of its level (Value: AltarFull1..3) and draws the first servant type of its
+		// AltarRarity (and Attribute, when it names one).
 		string Ch_itemUse(Call c)
 		{
 			Dictionary<string, object> item = Row("Item", "ID", c.Long(0));

@@ -181,13 +181,10 @@ public class ServantTests : IDisposable
 
 	IDictionary ServerUser { get { return _game.Server.Read(Uid, null); } }
 
-	// Taps a row of a list, as the table view does on a touch (a row out of the placeholder
-	// view's small sight gets its cell made, as scrolling to it would).
+	// Taps a row of a list, as the table view does on a touch.
 	static void TapCell(UITableView table, int index)
 	{
-		UITableView.CellInformation info = table.showCells.FirstOrDefault(c => c.index == index);
-		GameObject cell = info != null ? info.cellObject : table.makeCellDelegate(table, index);
-		table.selectCellDelegate(table, index, cell.GetComponent<UITableViewCell>());
+		table.selectCellDelegate(table, index, Cell<UITableViewCell>(table, index));
 	}
 
 	// A gesture (tap, long press) on a view carrying that marker, as its recognizer reports it.
@@ -202,7 +199,8 @@ public class ServantTests : IDisposable
 
 	static UITapGestureRecognizer Tap(int marker) { return Gesture<UITapGestureRecognizer>(marker); }
 
-	// The cell a list shows for a row (made as scrolling to it would, when out of sight).
+	// The cell a list shows for a row (a row out of the placeholder view's small sight gets its
+	// cell made, as scrolling to it would).
 	static T Cell<T>(UITableView table, int index) where T : Component
 	{
 		UITableView.CellInformation info = table.showCells.FirstOrDefault(c => c.index == index);
@@ -231,6 +229,7 @@ public class ServantTests : IDisposable
 	static void MendControlActions()
 	{
 		FieldInfo f = typeof(MonoBehaviour).GetField("_coroutines", BindingFlags.Instance | BindingFlags.NonPublic);
+		if (f == null) return;
 		foreach (UIControlAction a in UnityEngine.Object.FindObjectsOfType<UIControlAction>())
 			if (f.GetValue(a) == null) f.SetValue(a, new List<Coroutine>());
 	}
