@@ -444,6 +444,21 @@ public class UserInformation : MonoBehaviour
 
 	#region My information: name and greeting
 
+	// The leader on the player's own profile: the servant list picks a new one (leaderSet) and
+	// comes back here.
+	private void TouchLeaderButton(UIButton button)
+	{
+		LSUIHandler.Inst.dicSceneData[nameof(UserInformation)] = LSHandler.Inst.user.uidLeader;
+		SceneManager.Inst.LoadSceneAsync("Servants");
+	}
+
+	// The trophy on the player's own profile: the item list picks another (trophySet).
+	private void TouchTrophyButton(UIButton button)
+	{
+		LSUIHandler.Inst.itemData.myItemType = LSUIHandler.ItemData.MyItemType.Trophy;
+		SceneManager.Inst.LoadSceneAsync("MyItem");
+	}
+
 	private void TouchChangeNameButton(UIButton button)
 	{
 		_isEditName = true;
