@@ -77,6 +77,7 @@ namespace GameServer
 			};
 			foreach (string name in Collections)
 				account.records[name] = new Dictionary<string, object>();
+			NewAccountBattle(account.user);
 			_accounts[account.uid] = account;
 			c.Push("evtSignup", account.uid, account.pw);
 			return null;

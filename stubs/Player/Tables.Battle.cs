@@ -4,6 +4,24 @@ public static partial class Player
 	static Table BattleTable()
 	{
 		var t = new Table();
+		t.prefabs["MapSpotsLogic.MapSpotsZoneObjectPrefab"] = new[] { "UIView", "MapSpotsZoneObject" };
+		t.prefabs["MapSpotsChapterLogic.ChapterCellPrefab"] = new[] { "MapSpotsChapterCell" };
+		t.prefabs["MapSpotsChapterLogic.ChapterTitleCellPrefab"] = new[] { "UITableViewTitleCell" };
+		t.prefabs["MapSpotsExploringState.mapSpotsLogic"] = new[] { "^" };
+		t.prefabs["MapSpotsExploringState.RewordPopUp"] = new[] { "MapSpotsRewordPopUp" };
+		t.prefabs["MapSpotsBattleLWF.RewordPopUp"] = new[] { "^" };
+		t.prefabs["BattleRewardItem.rewardItemView"] = new[] { "UIView" };
+		t.prefabs["MapSpotsExploringState.backgroundServantThumbnail"] = new[] { "UIView" };
+		t.prefabs["MapSpotsExploringState.foregroundServantThumbnail"] = new[] { "UIView" };
+		t.prefabs["ListSpotsLogic.ListSpotsCellPrefab"] = new[] { "UITableViewListSpotsCell" };
+		t.prefabs["ItemPopupView.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
+		t.prefabs["ServantsLogic.servantsTableVIewCellPrefab"] = new[] { "UITableViewServantsCell" };
+		t.prefabs["ServantsLogic.servantPopup"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.ServantsPopUpTableView"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.PopUpTitleLabel"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.PopupBackgroundImageView"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.ServantPopUpCellPrefab"] = new[] { "UITableViewServantsPopupCell" };
+		t.prefabs["ServantsPopupLogic.BuyExploreSlotCellPrefab"] = new[] { "UITableViewBuyExploreSlotCell" };
 		return t;
 	}
 }

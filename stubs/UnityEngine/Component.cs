@@ -65,7 +65,9 @@ namespace UnityEngine
 	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool _started;
-		internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
+		List<Coroutine> _coroutineList;
+		// A script made without its constructor (see GameObject.CreateComponent) has no list yet.
+		internal List<Coroutine> _coroutines { get { return _coroutineList ?? (_coroutineList = new List<Coroutine>()); } }
 
 		public bool useGUILayout { get; set; } = true;
 

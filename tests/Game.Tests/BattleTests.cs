@@ -1,0 +1,220 @@
+// Map, battle, story, lesson and library jobs, from Home through the screens' own handlers.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Game")]
+public class BattleTests
+{
+	// Each test starts at Home (a failed one may have left another screen), the tutorial over:
+	// its sheet has no lines here, so it is ended as its last line would.
+	public BattleTests()
+	{
+		if (Player.CurrentSceneName() != "Home")
+			BackHome();
+		if (!LSHandler.Inst.IsTutorialComplete())
+			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
+	}
+
+	// A row of a table pressed, as a touch on its cell does.
+	static void Select(UITableView table, int index)
+	{
+		UITableView.CellInformation shown = table.showCells.FirstOrDefault(c => c.index == index);
+		GameObject cell = shown != null ? shown.cellObject : table.makeCellDelegate(table, index);
+		table.selectCellDelegate(table, index, cell.GetComponent<UITableViewCell>());
+	}
+
+	// The alert shown last; its button of that index pressed.
+	static UIAlertView Alert()
+	{
+		UIAlertView[] alerts = Object.FindObjectsOfType<UIAlertView>();
+		return alerts.Length == 0 ? null : alerts[alerts.Length - 1];
+	}
+
+	static void AnswerAlert(int button)
+	{
+		GameFixture.Until(() => Alert() != null && !User.Field<bool>(Alert(), "_isAnimation"));
+		User.Press(Alert(), "TouchAlertButton", User.Button(button));
+		GameFixture.Until(() => Alert() == null);
+	}
+
+	static void BackHome()
+	{
+		foreach (UIAlertView alert in Object.FindObjectsOfType<UIAlertView>())
+			alert.HideView();
+		GameFixture.Until(() => UIAlertView.showAlertViewCount == 0);
+		SceneManager.Inst.LoadSceneAsync_Single("Home");
+		GameFixture.WaitFor("Home");
+	}
+
+	static MapSpotsLogic OpenMap()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(4) /* HomeMenu.Gate */);
+		GameFixture.WaitFor("MapSpots");
+		return GameFixture.Screen<MapSpotsLogic>();
+	}
+
+	[Fact]
+	public void MapShowsTheZonesOfTheAreaAndItsChapters()
+	{
+		MapSpotsLogic map = OpenMap();
+		List<GameObject> zones = User.Field<List<GameObject>>(map, "_zoneObjectList");
+		Assert.Single(zones);
+		Assert.Equal(101, zones[0].GetComponent<UIView>().marker);
+		Assert.Equal("Old road", User.Field<UILabel>(zones[0].GetComponent<MapSpotsZoneObject>(), "ZoneNameLabel").text);
+
+		User.Press(map, "TouchRightButton", (UIButton)null);
+		MapSpotsChapterLogic chapters = User.Field<MapSpotsChapterLogic>(map, "chapterLogic");
+		UITableView table = User.Field<UITableView>(chapters, "ChapterTableView");
+		GameFixture.Until(() => table.countOfCellDelegate(table) == 1);
+		Select(table, 0);
+		Assert.Equal(1, LSUIHandler.Inst.dicSceneData["MapSpots"]);
+		Assert.Equal("First area", User.Field<UILabel>(map, "MapTitleLabel").text);
+
+		User.Press(map, "TouchBackButton", (UIButton)null);
+		GameFixture.WaitFor("Home");
+	}
+
+	static ListSpotsLogic OpenZone(MapSpotsLogic map)
+	{
+		GameObject zone = User.Field<List<GameObject>>(map, "_zoneObjectList")[0];
+		User.Press(zone.GetComponent<MapSpotsZoneObject>(), "TouchZoneObject", (UITapGestureRecognizer)null);
+		GameFixture.WaitFor("ListSpots");
+		return GameFixture.Screen<ListSpotsLogic>();
+	}
+
+	// Row of the spot in the zone's list.
+	static int SpotRow(ListSpotsLogic spots, int idSpot)
+	{
+		return User.Field<List<_Datatable.Spot>>(spots, "dataList").FindIndex(s => s.ID == idSpot);
+	}
+
+	// From Home: the map, the zone, the spot, the servants to send (by row) and the explore
+	// button of their popup; back at the map, the start of the exploration is confirmed.
+	static MapSpotsExploringState Explore(int idSpot, params int[] servantRows)
+	{
+		ListSpotsLogic spots = OpenZone(OpenMap());
+		Select(User.Field<UITableView>(spots, "listSpotsTableView"), SpotRow(spots, idSpot));
+		GameFixture.WaitFor("Servants");
+		ServantsLogic servants = GameFixture.Screen<ServantsLogic>();
+		UITableView table = User.Field<UITableView>(servants, "servantsTableView");
+		foreach (int row in servantRows)
+			Select(table, row);
+		ServantsPopupLogic popup = User.Field<ServantsPopupLogic>(servants, "servantPopup");
+		GameFixture.Until(() => User.Field<UIView>(popup, "PopUpView").gameObject.activeInHierarchy);
+		User.Press(popup, "TouchPopUpButton", User.Button(0));
+		GameFixture.WaitFor("MapSpots");
+		AnswerAlert(0);
+		Assert.Equal(idSpot, LSHandler.Inst.user.idExploreSpot);
+		return User.Field<MapSpotsExploringState>(GameFixture.Screen<MapSpotsLogic>(), "mapSpotsExploreState");
+	}
+
+	[Fact]
+	public void SpotsOfAZoneListWithTheirRewards()
+	{
+		ListSpotsLogic spots = OpenZone(OpenMap());
+		UITableView table = User.Field<UITableView>(spots, "listSpotsTableView");
+		int row = SpotRow(spots, 10101);
+		Assert.Equal(0, row);
+		UITableViewListSpotsCell cell = table.makeCellDelegate(table, row).GetComponent<UITableViewListSpotsCell>();
+		Assert.Equal("Road gate", User.Field<UILabel>(cell, "SpotNameLabel").text);
+		User.Press(cell, "TouchInformationButton", (UIButton)null);
+		ItemPopupView rewards = User.Field<ItemPopupView>(spots, "itemPopupView");
+		GameFixture.Until(() => User.Field<List<LSHandler.Reward>>(rewards, "_rewardList") != null);
+		Assert.Contains(User.Field<List<LSHandler.Reward>>(rewards, "_rewardList"), r => r.type == "Crystal" && r.values[0] == "10");
+
+		User.Press(spots, "TouchBackButton", (UIButton)null);
+		GameFixture.WaitFor("MapSpots");
+		BackHome();
+	}
+
+	[Fact]
+	public void ExplorationEndsWithTheSpotsRewards()
+	{
+		long uidServant = LSHandler.Inst.servants.Keys.First();
+		int exp = LSHandler.Inst.servants[uidServant].iEXP;
+		MapSpotsExploringState exploring = Explore(10101, 0);
+		Assert.Contains(LSHandler.Inst.explores.Values, e => e.uidServant == uidServant);
+		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0, 2000);
+		MapSpotsRewordPopUp popup = User.Field<UIView>(exploring, "RewordPopUp").GetComponent<MapSpotsRewordPopUp>();
+		GameFixture.Until(() => popup.gameObject.activeInHierarchy);
+		Assert.Contains(LSUIHandler.Inst.rewards, r => r.type == "Item" && r.values[0] == "71001");
+		Assert.Contains(LSHandler.Inst.items.Values, i => i.idItem == 71001);
+		Assert.True(LSHandler.Inst.servants[uidServant].iEXP > exp);
+		Assert.Empty(LSHandler.Inst.explores);
+		User.Press(popup, "TouchCloseButton", (UITapGestureRecognizer)null);
+		BackHome();
+	}
+
+	// An exploration run to its end at the map, its rewards popup closed.
+	static void FinishExploration(int idSpot)
+	{
+		MapSpotsExploringState exploring = Explore(idSpot, 0);
+		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0, 2000);
+		MapSpotsRewordPopUp popup = User.Field<UIView>(exploring, "RewordPopUp").GetComponent<MapSpotsRewordPopUp>();
+		GameFixture.Until(() => popup.gameObject.activeInHierarchy);
+		User.Press(popup, "TouchCloseButton", (UITapGestureRecognizer)null);
+	}
+
+	[Fact]
+	public void ExplorationPaidToFinish()
+	{
+		if (LSHandler.Inst.user.iCrystal < 1)
+		{
+			FinishExploration(10101);
+			BackHome();
+		}
+		int crystals = LSHandler.Inst.user.iCrystal;
+		MapSpotsExploringState exploring = Explore(10101, 0);
+		GameFixture.Until(() => User.Field<UIImageLabel>(exploring, "PayCountLabel").text == "1");
+		User.Press(exploring, "TouchPayButton", (UIButton)null);
+		AnswerAlert(0);
+		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0 && LSUIHandler.Inst.rewards.Count > 0);
+		int gained = LSUIHandler.Inst.rewards.Where(r => r.type == "Crystal").Sum(r => int.Parse(r.values[0]));
+		Assert.Equal(crystals - 1 + gained, LSHandler.Inst.user.iCrystal);
+		Assert.Contains(LSUIHandler.Inst.rewards, r => r.type == "Item" && r.values[0] == "71001");
+		BackHome();
+	}
+
+	[Fact]
+	public void ASecondSpotIsRefusedWhileExploring()
+	{
+		Explore(10101, 0);
+		BackHome();
+		ListSpotsLogic spots = OpenZone(OpenMap());
+		Select(User.Field<UITableView>(spots, "listSpotsTableView"), SpotRow(spots, 10101));
+		AnswerAlert(0);
+		GameFixture.WaitFor("MapSpots");
+		Assert.Equal(10101, LSHandler.Inst.user.idExploreSpot);
+
+		User.Press(User.Field<MapSpotsExploringState>(GameFixture.Screen<MapSpotsLogic>(), "mapSpotsExploreState"), "TouchCompleteAndCancelButton", (UIButton)null);
+		AnswerAlert(0);
+		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0);
+		BackHome();
+	}
+
+	[Fact]
+	public void ExplorationCancels()
+	{
+		MapSpotsExploringState exploring = Explore(10101, 0);
+		User.Press(exploring, "TouchCompleteAndCancelButton", (UIButton)null);
+		AnswerAlert(0);
+		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0);
+		Assert.Empty(LSHandler.Inst.explores);
+		BackHome();
+	}
+
+	[Fact]
+	public void ExplorationWithNoServantIsNotSent()
+	{
+		ListSpotsLogic spots = OpenZone(OpenMap());
+		Select(User.Field<UITableView>(spots, "listSpotsTableView"), SpotRow(spots, 10101));
+		GameFixture.WaitFor("Servants");
+		User.Press(GameFixture.Screen<ServantsLogic>(), "TouchRightButton", (UIButton)null);
+		Engine.RunUntil(() => false, 60);
+		Assert.Equal(0, LSHandler.Inst.user.idExploreSpot);
+		Assert.Equal("Servants", Player.CurrentSceneName());
+		BackHome();
+	}
+}
