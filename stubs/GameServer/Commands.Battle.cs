@@ -23,8 +23,8 @@ namespace GameServer
 					user["idSpot"] = Int(row, "StartSpotID");
 				}
 			user["iExploreSlot"] = 1;
-			user["iAP"] = user["iAPMax"] = 10;
-			user["iMP"] = user["iMPMax"] = 10;
+			user["iAP"] = user["iAPMax"] = 50;
+			user["iMP"] = user["iMPMax"] = 50;
 			user["iAPSync"] = user["iMPSync"] = Now;
 		}
 
@@ -279,6 +279,244 @@ namespace GameServer
 				{ "uidUser", c.account.uid }, { "idFeed", 3 }, { "iState", 2 }, { "iStart", Now }, { "iExpire", 0 }, { "uidBattle", 0 },
 				{ "sData", Json.Write(data) },
 			});
+		}
+
+		// clientDataSet(json): the client's own settings (teams, locks); it holds them already, so
+		// nothing is pushed back.
+		string Ch_clientDataSet(Call c)
+		{
+			c.account.user["sClientData"] = c.String(0);
+			return null;
+		}
+
+		// A feed's own fields (its record and the sData it carries).
+		static Dictionary<string, object> FeedData(Dictionary<string, object> feed)
+		{
+			var data = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
+			foreach (KeyValuePair<string, object> field in feed)
+				data[field.Key] = field.Value;
+			return data;
+		}
+
+		// A servant's HP or ATK at its level, between the type's Card_<stat>_Min and _Max over the
+		// levels of its rarity (the ServantLV sheet).
+		static long ServantStat(Dictionary<string, object> servant, string stat)
+		{
+			long idServant = Int(servant, "idServant");
+			Dictionary<string, object> type = Row("ServantType", "ID", idServant / 10 * 10);
+			long maxLevel = 1;
+			foreach (Dictionary<string, object> row in Data.Sheet("ServantLV"))
+				if (Int(row, "Rarity") == Int(type, "Card_Rarity"))
+					maxLevel = Math.Max(maxLevel, Int(row, "LevelMax"));
+			long min = Int(type, "Card_" + stat + "_Min"), max = Int(type, "Card_" + stat + "_Max");
+			return maxLevel <= 1 ? min : min + (max - min) * (Int(servant, "iLV") - 1) / (maxLevel - 1);
+		}
+
+		// The battle MP: what has come back since the last sync, up to the maximum.
+		static long CurrentMP(Call c)
+		{
+			double regen = double.Parse(Data.Setting("MPRegenSec"), CultureInfo.InvariantCulture) * 1000;
+			long max = UserInt(c, "iMPMax"), mp = UserInt(c, "iMP");
+			return mp >= max ? mp : Math.Min(max, mp + (long)((Now - UserInt(c, "iMPSync")) / regen));
+		}
+
+		static long[][] Squads(object list)
+		{
+			var squads = new List<long[]>();
+			foreach (object squad in (System.Collections.IList)list)
+				squads.Add(Longs(squad));
+			return squads.ToArray();
+		}
+
+		// feedBattle(uidFeed, uidServants): one squad fights the feed's enemy.
+		string Ch_feedBattle(Call c)
+		{
+			return FeedBattle(c, new[] { Longs(c.args[2]) }, "BattleCostMPx1");
+		}
+
+		// feedBattle9(uidFeed, [uidServants, ...]): an alliance of up to three squads.
+		string Ch_feedBattle9(Call c)
+		{
+			long[][] squads = Squads(c.args[2]);
+			return FeedBattle(c, squads, "BattleCostMPx" + Math.Max(1, squads.Length));
+		}
+
+		// The battle, turn by turn, as the client's BattleManager replays it: "rst" (the enemy's HP
+		// and the team's), then the squads' attacks ("atk": each servant of the squad in front
+		// strikes with its ATK) and the enemy's ("dmg": its ATK off the team's HP, the next squad
+		// coming to the front) in turn, until one side has no HP left. The enemy's HP stays with
+		// the feed's battle record between fights.
+		string FeedBattle(Call c, long[][] squads, string costSetting)
+		{
+			Dictionary<string, object> feed = Record(c, "Feed", c.Long(0));
+			if (feed == null || Int(feed, "idFeed") != 3)
+				return "FEED_INVALID";
+			Dictionary<string, object> data = FeedData(feed);
+			Dictionary<string, object> battle = Record(c, "Battle", Int(feed, "uidBattle"));
+			if (Int(feed, "iState") == 4 || (battle != null && Int(battle, "iLeftHP") <= 0))
+				return "BATTLE_DONE";
+			var rows = new List<List<Dictionary<string, object>>>();
+			foreach (long[] squad in squads)
+			{
+				var row = new List<Dictionary<string, object>>();
+				foreach (long uidServant in squad)
+				{
+					Dictionary<string, object> servant = Record(c, "Servant", uidServant);
+					if (servant == null)
+						return "SERVANT_INVALID";
+					row.Add(servant);
+				}
+				if (row.Count > 0)
+					rows.Add(row);
+			}
+			if (rows.Count == 0)
+				return "SERVANT_INVALID";
+			Dictionary<string, object> enemy = Row("Enemy", "ID", data["idEnemy"]);
+			long cost = (long)Math.Ceiling(Int(enemy, "MPCost") * double.Parse(Data.Setting(costSetting), CultureInfo.InvariantCulture));
+			long mp = CurrentMP(c);
+			if (mp < cost)
+				return "MP_LACK";
+			SetUser(c, new Dictionary<string, object> { { "iMP", mp - cost }, { "iMPSync", Now }, { "iLastBattle", Now } });
+
+			long enemyHP = battle != null ? Int(battle, "iLeftHP") : Int(enemy, "HP");
+			long teamHP = 0;
+			foreach (List<Dictionary<string, object>> row in rows)
+				foreach (Dictionary<string, object> servant in row)
+					teamHP += ServantStat(servant, "HP");
+			var turns = new List<object> { new Dictionary<string, object> { { "type", "rst" }, { "enhp", enemyHP }, { "hp", teamHP }, { "atks", new List<object>() } } };
+			long damage = 0;
+			for (int front = 0; enemyHP > 0 && teamHP > 0; front = (front + 1) % rows.Count)
+			{
+				var atks = new List<object>();
+				long strike = 0;
+				foreach (Dictionary<string, object> servant in rows[front])
+				{
+					long atk = ServantStat(servant, "ATK");
+					strike += atk;
+					atks.Add(new Dictionary<string, object> { { "sid", 0 }, { "atk", atk }, { "skl", 0 }, { "hp", 0 } });
+				}
+				strike = Math.Min(strike, enemyHP);
+				enemyHP -= strike;
+				damage += strike;
+				turns.Add(new Dictionary<string, object> { { "type", "atk" }, { "enhp", -strike }, { "hp", 0 }, { "atks", atks } });
+				if (enemyHP <= 0)
+					break;
+				long hit = Math.Min(Int(enemy, "ATK"), teamHP);
+				teamHP -= hit;
+				turns.Add(new Dictionary<string, object> { { "type", "dmg" }, { "enhp", 0 }, { "hp", -hit }, { "reduce", 0 }, { "atks", new List<object>() } });
+			}
+
+			long uidBattle = battle != null ? Int(battle, "uidBattle") : ++_lastUid;
+			var attacks = battle != null ? (List<object>)battle["attacks"] : new List<object>();
+			attacks.Add(new Dictionary<string, object> { { "uidUser", c.account.uid }, { "iAttackHP", damage } });
+			Records(c, "Battle")[uidBattle.ToString()] = battle = new Dictionary<string, object>
+			{
+				{ "uidBattle", uidBattle }, { "iLeftHP", enemyHP }, { "iExpire", 0 }, { "attacks", attacks }, { "friends", new List<object> { Me(c) } },
+			};
+			c.Push("evtBattle", uidBattle, battle);
+
+			var rewards = new List<object>();
+			bool won = enemyHP <= 0;
+			foreach (List<Dictionary<string, object>> row in rows)
+				foreach (Dictionary<string, object> servant in row)
+					GiveServantExp(c, rewards, "feed", Int(servant, "uidServant"), Math.Max(1, Int(enemy, "Level")));
+			var fields = new Dictionary<string, object> { { "uidBattle", uidBattle }, { "iState", won ? 4 : 3 }, { "iAttackHP", Int(data, "iAttackHP") + damage } };
+			if (won && Int(data, "idSpot") == UserInt(c, "idSpot") && Convert.ToString(Row("Spot", "ID", Int(data, "idSpot"))["Boss"]) == Convert.ToString(data["idEnemy"]))
+				ClearSpot(c, Row("Spot", "ID", Int(data, "idSpot")));
+			if (won && Int(data, "iLV") == 0)
+			{
+				// An enemy without a boss level gives its card at once and the feed is over.
+				AddReward(rewards, "feed", "Servant", GiveServant(c, Int(enemy, "ServantID")));
+				RemoveRecord(c, "Feed", c.Long(0));
+			}
+			else
+			{
+				var sData = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
+				sData["iAttackHP"] = fields["iAttackHP"];
+				fields["sData"] = Json.Write(sData);
+				SetRecord(c, "Feed", c.Long(0), fields);
+			}
+			c.Push("evtTurns", turns);
+			c.Push("evtRewards", rewards);
+			// Battle points come back by this server's clock: the client sets its own by it again.
+			c.Push("ntfSyncTime", Now, 0);
+			return null;
+		}
+
+		// The user as the client lists a friend (battle reports).
+		static Dictionary<string, object> Me(Call c)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "uidFriend", c.account.uid }, { "sName", c.account.user["sName"] }, { "iLV", UserInt(c, "iLV") }, { "iLastLogin", UserInt(c, "iLastLogin") },
+				{ "leader", new Dictionary<string, object> { { "idServant", 0 }, { "iLV", 0 } } },
+			};
+		}
+
+		// battleLog(uidBattle): the battle's record with who fought it.
+		string Ch_battleLog(Call c)
+		{
+			Dictionary<string, object> battle = Record(c, "Battle", c.Long(0));
+			if (battle == null)
+				return "BATTLE_INVALID";
+			c.Push("evtBattle", c.Long(0), battle);
+			return null;
+		}
+
+		// bossFixedLvDown(uidFeed): the boss's level becomes BossChangedLv for
+		// BossChangedLvCostCrystal crystals.
+		string Ch_bossFixedLvDown(Call c)
+		{
+			Dictionary<string, object> feed = Record(c, "Feed", c.Long(0));
+			if (feed == null || Int(FeedData(feed), "iLV") == 0)
+				return "FEED_INVALID";
+			long cost = long.Parse(Data.Setting("BossChangedLvCostCrystal"));
+			if (UserInt(c, "iCrystal_google") < cost)
+				return "CRYSTAL_LACK";
+			SetUser(c, new Dictionary<string, object> { { "iCrystal_google", UserInt(c, "iCrystal_google") - cost } });
+			var sData = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
+			sData["iLV"] = long.Parse(Data.Setting("BossChangedLv"));
+			SetRecord(c, "Feed", c.Long(0), new Dictionary<string, object> { { "sData", Json.Write(sData) } });
+			return null;
+		}
+
+		static long[] OneOrMany(object arg)
+		{
+			return arg is System.Collections.IList ? Longs(arg) : new[] { Convert.ToInt64(arg, CultureInfo.InvariantCulture) };
+		}
+
+		// feedReward(uidFeed or uidFeeds): takes what the feeds hold and removes them: an item
+		// feed's item; a battle feed whose boss (with a level) fell in a fight the user was in, the
+		// boss's card.
+		string Ch_feedReward(Call c)
+		{
+			var rewards = new List<object>();
+			foreach (long uidFeed in OneOrMany(c.args[1]))
+			{
+				Dictionary<string, object> feed = Record(c, "Feed", uidFeed);
+				if (feed == null)
+					return "FEED_INVALID";
+				Dictionary<string, object> data = FeedData(feed);
+				if (Int(data, "idFeed") == 2)
+					GiveReward(c, rewards, "feed", "Item", Int(data, "idItem"), Int(data, "iCount"));
+				else if (Int(data, "idFeed") == 3 && Int(data, "iState") == 4 && Int(data, "iAttackHP") > 0 && Int(data, "iLV") != 0)
+					AddReward(rewards, "feed", "Servant", GiveServant(c, Int(Row("Enemy", "ID", data["idEnemy"]), "ServantID")));
+				RemoveRecord(c, "Feed", uidFeed);
+			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// feedRemove(uidFeed or uidFeeds): the feeds are dropped (a battle given up).
+		string Ch_feedRemove(Call c)
+		{
+			foreach (long uidFeed in OneOrMany(c.args[1]))
+			{
+				if (Record(c, "Feed", uidFeed) == null)
+					return "FEED_INVALID";
+				RemoveRecord(c, "Feed", uidFeed);
+			}
+			return null;
 		}
 
 		// The user's spot is cleared: the next spot opens, or the last one counts a repeat.

@@ -8,8 +8,9 @@ public static partial class Player
 		t.prefabs["MapSpotsChapterLogic.ChapterCellPrefab"] = new[] { "MapSpotsChapterCell" };
 		t.prefabs["MapSpotsChapterLogic.ChapterTitleCellPrefab"] = new[] { "UITableViewTitleCell" };
 		t.prefabs["MapSpotsExploringState.mapSpotsLogic"] = new[] { "^" };
-		t.prefabs["MapSpotsExploringState.RewordPopUp"] = new[] { "MapSpotsRewordPopUp" };
-		t.prefabs["MapSpotsBattleLWF.RewordPopUp"] = new[] { "^" };
+		t.prefabs["MapSpotsExploringState.RewordPopUp"] = new[] { "/", "MapSpotsRewordPopUp" };
+		t.prefabs["MapSpotsRewordPopUp.BattleLWF"] = new[] { "/" };
+		t.prefabs["MapSpotsBattleLWF.RewordPopUp"] = new[] { "=RewordPopUp" };
 		t.prefabs["BattleRewardItem.rewardItemView"] = new[] { "UIView" };
 		t.prefabs["MapSpotsExploringState.backgroundServantThumbnail"] = new[] { "UIView" };
 		t.prefabs["MapSpotsExploringState.foregroundServantThumbnail"] = new[] { "UIView" };
@@ -22,6 +23,10 @@ public static partial class Player
 		t.prefabs["ServantsPopupLogic.PopupBackgroundImageView"] = new[] { "+" };
 		t.prefabs["ServantsPopupLogic.ServantPopUpCellPrefab"] = new[] { "UITableViewServantsPopupCell" };
 		t.prefabs["ServantsPopupLogic.BuyExploreSlotCellPrefab"] = new[] { "UITableViewBuyExploreSlotCell" };
+		t.prefabs["ReadyForBattleLogic.readyForBattleTeamCellPrefab"] = new[] { "UITableViewReadyForBattleTeamCell" };
+		t.prefabs["ReadyForBattleLogic.readyForBattleAllianceCellPrefab"] = new[] { "UITableViewReadyForBattleAllianceCell" };
+		t.prefabs["ReadyForBattleLogic.battleReportCellPrefab"] = new[] { "UITableViewBattleReportCell" };
+		t.prefabs["ScenarioAnimationPlayer._animatorList"] = new[] { "ScequenceAnimator", "OverlapAnimator" };
 		return t;
 	}
 }

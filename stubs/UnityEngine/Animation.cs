@@ -183,10 +183,34 @@ namespace UnityEngine
 
 		readonly List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
 
+		// The controller's states carry the state machine behaviour the scripts look for; a state
+		// entered by Play runs it (enter, then an update each frame) for its second.
 		public T GetBehaviour<T>() where T : StateMachineBehaviour
 		{
 			foreach (StateMachineBehaviour b in _behaviours) if (b is T t) return t;
-			return null;
+			T made = ScriptableObject.CreateInstance<T>();
+			_behaviours.Add(made);
+			return made;
+		}
+
+		bool _entered = true;
+		static readonly List<Animator> _playing = new List<Animator>();
+
+		internal static void Tick()
+		{
+			foreach (Animator a in _playing.ToArray())
+			{
+				if (!a) { _playing.Remove(a); continue; }
+				if (!a.isActiveAndEnabled) continue;
+				AnimatorStateInfo info = a.GetCurrentAnimatorStateInfo(0);
+				bool enter = !a._entered;
+				a._entered = true;
+				foreach (StateMachineBehaviour b in a._behaviours.ToArray())
+				{
+					if (enter) b.OnStateEnter(a, info, 0);
+					b.OnStateUpdate(a, info, 0);
+				}
+			}
 		}
 
 		public bool IsInTransition(int layerIndex) { return false; }
@@ -205,6 +229,8 @@ namespace UnityEngine
 		{
 			_state = stateNameHash;
 			_stateStart = Time.time - normalizedTime / Math.Max(0.0001f, speed);
+			_entered = false;
+			if (!_playing.Contains(this)) _playing.Add(this);
 		}
 
 		public void SetTrigger(string name) { _bools[StringToHash(name)] = true; }

@@ -217,4 +217,176 @@ public class BattleTests
 		Assert.Equal("Servants", Player.CurrentSceneName());
 		BackHome();
 	}
+
+	// The user's spot moved on to the given one of the first zone, clearing the spots before it.
+	static void ReachSpot(int idSpot)
+	{
+		while (LSHandler.Inst.user.idSpot < idSpot)
+		{
+			if (Datatable.Inst.dtSpot[LSHandler.Inst.user.idSpot].Boss == "0")
+				FinishExploration(LSHandler.Inst.user.idSpot);
+			else
+			{
+				FightWithSquad(MeetBoss(LSHandler.Inst.user.idSpot));
+				WinThrough();
+			}
+			BackHome();
+		}
+	}
+
+	// An exploration of a spot with a boss, to the end: the boss's feed opens for battle.
+	static ReadyForBattleLogic MeetBoss(int idSpot)
+	{
+		ReachSpot(idSpot);
+		MapSpotsExploringState exploring = Explore(idSpot, 0);
+		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0, 2000);
+		MapSpotsRewordPopUp popup = User.Field<UIView>(exploring, "RewordPopUp").GetComponent<MapSpotsRewordPopUp>();
+		GameFixture.Until(() => popup.gameObject.activeInHierarchy);
+		User.Press(popup, "TouchCloseButton", (UITapGestureRecognizer)null);
+		GameFixture.WaitFor("ReadyForBattle", 900);
+		return GameFixture.Screen<ReadyForBattleLogic>();
+	}
+
+	// The first squad sent to the fight; when it is empty the user's first servant is put in it,
+	// as the team screen ([servants]) saves a team.
+	static void FightWithSquad(ReadyForBattleLogic ready)
+	{
+		if (!LSUIHandler.Inst.clientData.squads[0].Any(uid => LSHandler.Inst.servants.ContainsKey(uid)))
+			LSUIHandler.Inst.clientData.squads[0][0] = LSHandler.Inst.servants.Keys.First();
+		User.Press(ready, "TouchTeamSelectButton", (UIButton)null);
+		Select(User.Field<UITableView>(ready, "mainTableView"), 0);
+		GameFixture.WaitFor("Battle");
+	}
+
+	// The battle played out and its result screens skipped, as far as the screen it leads to.
+	static void WinThrough()
+	{
+		BattleLogic battle = GameFixture.Screen<BattleLogic>();
+		GameFixture.Until(() => !battle.battleManager.isPlay, 3000);
+		Assert.True(battle.battleManager.isWin);
+		for (int i = 0; i < 20 && Player.CurrentSceneName() == "Battle"; i++)
+		{
+			// A card won is shown by its player: a tap goes past it.
+			ServantCardGetPlayer card = battle.GetComponentInChildren<ServantCardGetPlayer>();
+			UIControlAction action = battle.skipButton.GetComponents<UIControlAction>().First(a => a.eventType == UIControl.UIControlEvent.TouchUpInside);
+			if (card != null)
+				card.Skip();
+			else if (!string.IsNullOrEmpty(action.methodName))
+				User.Press(battle, action.methodName, battle.skipButton);
+			Engine.RunUntil(() => false, 60);
+		}
+		Assert.NotEqual("Battle", Player.CurrentSceneName());
+	}
+
+	[Fact]
+	public void ABattleFeedIsFoughtWithASquad()
+	{
+		ReadyForBattleLogic ready = MeetBoss(10103);
+		LSHandler.FeedBattle feed = User.Field<LSHandler.FeedBattle>(ready, "_feedBattle");
+		Assert.Equal("71001", feed.idEnemy);
+		int servants = LSHandler.Inst.servants.Count;
+		long mp = LSHandler.Inst.user.iMPCur;
+		FightWithSquad(ready);
+		Assert.Equal("rst", LSUIHandler.Inst.battleData.turns[0].type);
+		Assert.Equal(mp - 1, LSHandler.Inst.user.iMPCur);
+		WinThrough();
+		Assert.False(LSHandler.Inst.feeds.ContainsKey(feed.uidFeed));
+		Assert.Equal(servants + 1, LSHandler.Inst.servants.Count);
+		BackHome();
+	}
+
+	[Fact]
+	public void ABossFeedIsFoughtWithAnAllianceAndItsRewardTaken()
+	{
+		ReadyForBattleLogic ready = MeetBoss(10102);
+		LSHandler.FeedBattle feed = User.Field<LSHandler.FeedBattle>(ready, "_feedBattle");
+		Assert.Equal(5, feed.enemyLevel);
+		List<long[]> alliance = LSUIHandler.Inst.clientData.alliance[0];
+		if (LSUIHandler.Inst.CountAllianceLine() == 0)
+			alliance[0][0] = LSHandler.Inst.servants.Keys.First();
+		User.Press(ready, "TouchAllianceSelectButton", (UIButton)null);
+		Select(User.Field<UITableView>(ready, "mainTableView"), 0);
+		GameFixture.WaitFor("Battle");
+		// The boss fell in this fight: its reward was taken with it (the boss's card).
+		Assert.Contains(LSUIHandler.Inst.battleData.rewards, r => r.category == "feed" && r.type == "Servant");
+		WinThrough();
+		Assert.False(LSHandler.Inst.feeds.ContainsKey(feed.uidFeed));
+		BackHome();
+	}
+
+	[Fact]
+	public void TheBattleReportListsWhoFought()
+	{
+		ReadyForBattleLogic ready = MeetBoss(10104);
+		LSHandler.FeedBattle feed = User.Field<LSHandler.FeedBattle>(ready, "_feedBattle");
+		FightWithSquad(ready);
+		BattleLogic battle = GameFixture.Screen<BattleLogic>();
+		GameFixture.Until(() => !battle.battleManager.isPlay, 3000);
+		Assert.False(battle.battleManager.isWin);
+		for (int i = 0; i < 20 && Player.CurrentSceneName() == "Battle"; i++)
+		{
+			UIControlAction action = battle.skipButton.GetComponents<UIControlAction>().First(a => a.eventType == UIControl.UIControlEvent.TouchUpInside);
+			if (!string.IsNullOrEmpty(action.methodName))
+				User.Press(battle, action.methodName, battle.skipButton);
+			Engine.RunUntil(() => false, 60);
+		}
+		GameFixture.WaitFor("ReadyForBattle");
+		ready = GameFixture.Screen<ReadyForBattleLogic>();
+		User.Press(ready, "TouchBattleReportButton", (UIButton)null);
+		GameFixture.Until(() => User.Field<System.Collections.IList>(ready, "_battleReportList").Count > 0);
+		var report = (ReadyForBattleLogic.BattleReport)User.Field<System.Collections.IList>(ready, "_battleReportList")[0];
+		Assert.Equal(LSHandler.Inst.user.uidUser, report.uidFriend);
+		Assert.True(report.totalDamage > 0);
+		Assert.Equal(feed.enemyMaxHP - report.totalDamage, feed.enemyCurrentHP);
+		BackHome();
+	}
+
+	[Fact]
+	public void TheBossLevelIsLoweredForCrystals()
+	{
+		ReachSpot(10104);
+		if (LSHandler.Inst.user.iCrystal < 1)
+		{
+			FinishExploration(10101);
+			BackHome();
+		}
+		ReadyForBattleLogic ready = MeetBoss(10104);
+		LSHandler.FeedBattle feed = User.Field<LSHandler.FeedBattle>(ready, "_feedBattle");
+		int crystals = LSHandler.Inst.user.iCrystal;
+		User.Press(ready, "TouchShowLvDownButton", (UIButton)null);
+		User.Press(ready, "TouchDownLvButton", (UIButton)null);
+		AnswerAlert(0);
+		GameFixture.Until(() => feed.enemyLevel == GameSetting.Inst.BossChangedLv);
+		Assert.Equal(crystals - GameSetting.Inst.BossChangedLvCostCrystal, LSHandler.Inst.user.iCrystal);
+		Assert.Equal(GameSetting.Inst.BossChangedLv.ToString(), User.Field<UIImageLabel>(ready, "currentLvImageLabel").text);
+		BackHome();
+	}
+
+	[Fact]
+	public void ABattleFeedIsGivenUp()
+	{
+		ReadyForBattleLogic ready = MeetBoss(10103);
+		LSHandler.FeedBattle feed = User.Field<LSHandler.FeedBattle>(ready, "_feedBattle");
+		User.Press(ready, "TouchRemoveButton", (UIButton)null);
+		GameFixture.Until(() => !LSHandler.Inst.feeds.ContainsKey(feed.uidFeed));
+		GameFixture.Until(() => Player.CurrentSceneName() != "ReadyForBattle");
+		BackHome();
+	}
+
+	[Fact]
+	public void ABattleWithNoSquadIsNotFought()
+	{
+		ReadyForBattleLogic ready = MeetBoss(10103);
+		long[] squad = LSUIHandler.Inst.clientData.squads[0];
+		long[] kept = (long[])squad.Clone();
+		for (int i = 0; i < squad.Length; i++)
+			squad[i] = 0;
+		User.Press(ready, "TouchTeamSelectButton", (UIButton)null);
+		Select(User.Field<UITableView>(ready, "mainTableView"), 0);
+		Engine.RunUntil(() => false, 60);
+		Assert.Equal("ReadyForBattle", Player.CurrentSceneName());
+		kept.CopyTo(squad, 0);
+		User.Press(ready, "TouchRemoveButton", (UIButton)null);
+		BackHome();
+	}
 }
