@@ -109,25 +109,24 @@ namespace GameServer
 			AddReward(rewards, category, type, value);
 		}
 
+		// Items are kept by their id (the client's items are keyed so).
 		void GiveItem(Call c, long idItem, long count)
 		{
-			foreach (KeyValuePair<string, object> entry in Records(c, "Item"))
-			{
-				var item = (Dictionary<string, object>)entry.Value;
-				if (Int(item, "idItem") == idItem)
-				{
-					SetRecord(c, "Item", long.Parse(entry.Key), new Dictionary<string, object> { { "iCount", Int(item, "iCount") + count } });
-					return;
-				}
-			}
-			AddRecord(c, "Item", "uidItem", new Dictionary<string, object> { { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", count } });
+			Dictionary<string, object> item = Record(c, "Item", idItem);
+			if (item == null)
+				Records(c, "Item")[idItem.ToString()] = item = new Dictionary<string, object> { { "uidItem", idItem }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0 } };
+			item["iCount"] = Int(item, "iCount") + count;
+			c.Push("evtItem", idItem, item);
 		}
 
-		long GiveServant(Call c, long idServant)
+		// A servant card at a level (up to its rarity's top level) with that level's experience.
+		long GiveServant(Call c, long idServant, long level = 1)
 		{
+			level = Math.Max(1, Math.Min(level, MaxLevel(idServant)));
+			Dictionary<string, object> exp = Row("ServantEXP", "LV", level);
 			return (long)AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
 			{
-				{ "uidUser", c.account.uid }, { "idServant", idServant }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
+				{ "uidUser", c.account.uid }, { "idServant", idServant }, { "iFusion", 0 }, { "iLV", level }, { "iEXP", exp == null ? 0 : Int(exp, "EXP") }, { "iSkillLV", 1 },
 			});
 		}
 
@@ -298,16 +297,24 @@ namespace GameServer
 			return data;
 		}
 
-		// A servant's HP or ATK at its level, between the type's Card_<stat>_Min and _Max over the
-		// levels of its rarity (the ServantLV sheet).
-		static long ServantStat(Dictionary<string, object> servant, string stat)
+		// The top level of a servant's rarity (the ServantLV sheet).
+		static long MaxLevel(long idServant)
 		{
-			long idServant = Int(servant, "idServant");
 			Dictionary<string, object> type = Row("ServantType", "ID", idServant / 10 * 10);
 			long maxLevel = 1;
 			foreach (Dictionary<string, object> row in Data.Sheet("ServantLV"))
 				if (Int(row, "Rarity") == Int(type, "Card_Rarity"))
 					maxLevel = Math.Max(maxLevel, Int(row, "LevelMax"));
+			return maxLevel;
+		}
+
+		// A servant's HP or ATK at its level, between the type's Card_<stat>_Min and _Max over the
+		// levels of its rarity.
+		static long ServantStat(Dictionary<string, object> servant, string stat)
+		{
+			long idServant = Int(servant, "idServant");
+			Dictionary<string, object> type = Row("ServantType", "ID", idServant / 10 * 10);
+			long maxLevel = MaxLevel(idServant);
 			long min = Int(type, "Card_" + stat + "_Min"), max = Int(type, "Card_" + stat + "_Max");
 			return maxLevel <= 1 ? min : min + (max - min) * (Int(servant, "iLV") - 1) / (maxLevel - 1);
 		}
@@ -425,8 +432,8 @@ namespace GameServer
 				ClearSpot(c, Row("Spot", "ID", Int(data, "idSpot")));
 			if (won && Int(data, "iLV") == 0)
 			{
-				// An enemy without a boss level gives its card at once and the feed is over.
-				AddReward(rewards, "feed", "Servant", GiveServant(c, Int(enemy, "ServantID")));
+				// An enemy without a boss level joins as a card (at its level) and the feed is over.
+				AddReward(rewards, "feed", "Servant", GiveServant(c, Int(enemy, "ServantID"), Int(enemy, "Level")));
 				RemoveRecord(c, "Feed", c.Long(0));
 			}
 			else
@@ -500,7 +507,7 @@ namespace GameServer
 				if (Int(data, "idFeed") == 2)
 					GiveReward(c, rewards, "feed", "Item", Int(data, "idItem"), Int(data, "iCount"));
 				else if (Int(data, "idFeed") == 3 && Int(data, "iState") == 4 && Int(data, "iAttackHP") > 0 && Int(data, "iLV") != 0)
-					AddReward(rewards, "feed", "Servant", GiveServant(c, Int(Row("Enemy", "ID", data["idEnemy"]), "ServantID")));
+					AddReward(rewards, "feed", "Servant", GiveServant(c, Int(Row("Enemy", "ID", data["idEnemy"]), "ServantID"), Int(Row("Enemy", "ID", data["idEnemy"]), "Level")));
 				RemoveRecord(c, "Feed", uidFeed);
 			}
 			c.Push("evtRewards", rewards);
@@ -517,6 +524,79 @@ namespace GameServer
 				RemoveRecord(c, "Feed", uidFeed);
 			}
 			return null;
+		}
+
+		// subStoryClear(idSubStory): a side story in service opens once the user holds each servant
+		// it names at its top level (the ServantLV sheet for its rarity).
+		string Ch_subStoryClear(Call c)
+		{
+			Dictionary<string, object> story = Row("SubStory", "ID", c.Long(0));
+			if (story == null || Int(story, "OnService") == 0)
+				return "SUBSTORY_INVALID";
+			if (Record(c, "SubStory", c.Long(0)) != null)
+				return "SUBSTORY_ALREADY";
+			for (int i = 0; i < 5; i++)
+			{
+				long idServant = Int(story, "ServantID_" + i);
+				if (idServant == 0)
+					continue;
+				bool held = false;
+				foreach (object servant in Records(c, "Servant").Values)
+				{
+					var s = (Dictionary<string, object>)servant;
+					if (Int(s, "idServant") == idServant && Int(s, "iLV") >= MaxLevel(idServant))
+						held = true;
+				}
+				if (!held)
+					return "SUBSTORY_CONDITION";
+			}
+			Records(c, "SubStory")[c.Long(0).ToString()] = new Dictionary<string, object> { { "uidUser", c.account.uid }, { "idSubStory", c.Long(0) }, { "uidSubStory", ++_lastUid } };
+			c.Push("evtSubStory", c.Long(0), Record(c, "SubStory", c.Long(0)));
+			return null;
+		}
+
+		// collectClear(idCollect): a collection mission whose conditions are met and whose servants
+		// the user holds at their top level gives its reward (ClearRwd_Type, ClearRwd_Value) once.
+		string Ch_collectClear(Call c)
+		{
+			Dictionary<string, object> mission = Row("CollectMission", "ID", c.Long(0));
+			if (mission == null)
+				return "COLLECT_INVALID";
+			if (Record(c, "Collect", c.Long(0)) != null)
+				return "COLLECT_ALREADY";
+			for (int i = 0; i < 3; i++)
+			{
+				long idServant = Int(mission, "ServantID_" + i);
+				if (idServant == 0)
+					continue;
+				bool held = false;
+				foreach (object servant in Records(c, "Servant").Values)
+				{
+					var s = (Dictionary<string, object>)servant;
+					if (Int(s, "idServant") / 10 * 10 == idServant && Int(s, "iLV") >= MaxLevel(idServant))
+						held = true;
+				}
+				if (!held)
+					return "COLLECT_CONDITION";
+			}
+			var rewards = new List<object>();
+			string type = Convert.ToString(mission["ClearRwd_Type"]).Replace("Feed", "");
+			string[] value = Convert.ToString(mission["ClearRwd_Value"]).Split(',');
+			if (type == "Servant")
+				AddReward(rewards, "collectClear", type, GiveServant(c, long.Parse(value[0])));
+			else
+				GiveReward(c, rewards, "collectClear", type, long.Parse(value[0]), value.Length > 1 ? long.Parse(value[1]) : 1);
+			Records(c, "Collect")[c.Long(0).ToString()] = new Dictionary<string, object> { { "idCollect", c.Long(0) }, { "uidCollect", ++_lastUid } };
+			c.Push("evtCollect", c.Long(0), Record(c, "Collect", c.Long(0)));
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// mileageRank(slot, count): the ranking of the running mileage event; with no event the
+		// user has no mileage to rank.
+		string Ch_mileageRank(Call c)
+		{
+			return "MILEAGE_EMPTY";
 		}
 
 		// The user's spot is cleared: the next spot opens, or the last one counts a repeat.

@@ -27,6 +27,14 @@ public static partial class Player
 		t.prefabs["ReadyForBattleLogic.readyForBattleAllianceCellPrefab"] = new[] { "UITableViewReadyForBattleAllianceCell" };
 		t.prefabs["ReadyForBattleLogic.battleReportCellPrefab"] = new[] { "UITableViewBattleReportCell" };
 		t.prefabs["ScenarioAnimationPlayer._animatorList"] = new[] { "ScequenceAnimator", "OverlapAnimator" };
+		t.prefabs["StoryListLogic._storyListCellPrefab"] = new[] { "UITableViewStoryListCell" };
+		t.prefabs["StoryListLogic._storyTitleCellPrefab"] = new[] { "UITableViewTitleCell" };
+		t.prefabs["StoryListLogic._IntroMovieCellPrefab"] = new[] { "UITableViewIntroMovieCell" };
+		t.prefabs["StoryListLogic._voiceEntryListCellPrefab"] = new[] { "UITableViewServantVoiceEntryPopupCell" };
+		t.prefabs["SubStoryListLogic._subStoryListCellPrefab"] = new[] { "UITableViewSubStoryListCell" };
+		t.prefabs["SubStoryListLogic._collectionListCellPrefab"] = new[] { "UITableViewServantPopupCollectionCell" };
+		t.prefabs["SubStoryListLogic._voiceEntryListCellPrefab"] = new[] { "UITableViewServantVoiceEntryPopupCell" };
+		t.prefabs["CollectMissionLogic.collectMissionCellPrefab"] = new[] { "UITableViewCollectMissionCell" };
 		return t;
 	}
 }

@@ -15,11 +15,19 @@ public class BattleTests
 			BackHome();
 		if (!LSHandler.Inst.IsTutorialComplete())
 			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
+		if (LSHandler.Inst.user.idExploreSpot != 0)
+		{
+			User.Press(User.Field<MapSpotsExploringState>(OpenMap(), "mapSpotsExploreState"), "TouchCompleteAndCancelButton", (UIButton)null);
+			AnswerAlert(0);
+			GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0);
+			BackHome();
+		}
 	}
 
 	// A row of a table pressed, as a touch on its cell does.
 	static void Select(UITableView table, int index)
 	{
+		GameFixture.Until(() => !User.Field<bool>(SceneManager.Inst, "_isLoadingScene"));
 		UITableView.CellInformation shown = table.showCells.FirstOrDefault(c => c.index == index);
 		GameObject cell = shown != null ? shown.cellObject : table.makeCellDelegate(table, index);
 		table.selectCellDelegate(table, index, cell.GetComponent<UITableViewCell>());
@@ -132,16 +140,15 @@ public class BattleTests
 	[Fact]
 	public void ExplorationEndsWithTheSpotsRewards()
 	{
-		long uidServant = LSHandler.Inst.servants.Keys.First();
-		int exp = LSHandler.Inst.servants[uidServant].iEXP;
+		Dictionary<long, int> exps = LSHandler.Inst.servants.ToDictionary(s => s.Key, s => s.Value.iEXP);
 		MapSpotsExploringState exploring = Explore(10101, 0);
-		Assert.Contains(LSHandler.Inst.explores.Values, e => e.uidServant == uidServant);
+		long uidServant = LSHandler.Inst.explores.Values.Single().uidServant;
 		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0, 2000);
 		MapSpotsRewordPopUp popup = User.Field<UIView>(exploring, "RewordPopUp").GetComponent<MapSpotsRewordPopUp>();
 		GameFixture.Until(() => popup.gameObject.activeInHierarchy);
 		Assert.Contains(LSUIHandler.Inst.rewards, r => r.type == "Item" && r.values[0] == "71001");
 		Assert.Contains(LSHandler.Inst.items.Values, i => i.idItem == 71001);
-		Assert.True(LSHandler.Inst.servants[uidServant].iEXP > exp);
+		Assert.True(LSHandler.Inst.servants[uidServant].iEXP > exps[uidServant]);
 		Assert.Empty(LSHandler.Inst.explores);
 		User.Press(popup, "TouchCloseButton", (UITapGestureRecognizer)null);
 		BackHome();
@@ -276,6 +283,136 @@ public class BattleTests
 			Engine.RunUntil(() => false, 60);
 		}
 		Assert.NotEqual("Battle", Player.CurrentSceneName());
+		if (Player.CurrentSceneName() == "StoryPlayer")
+			ReadStory();
+	}
+
+	// The story shown read to its end, a tap a line.
+	static void ReadStory()
+	{
+		ScenarioManager story = User.Field<ScenarioManager>(GameFixture.Screen<StoryPlayerLogic>(), "_scenarioManager");
+		for (int i = 0; i < 50 && Player.CurrentSceneName() == "StoryPlayer"; i++)
+		{
+			User.Press(story, "TapNextView", (UITapGestureRecognizer)null);
+			Engine.RunUntil(() => false, 30);
+		}
+		Assert.NotEqual("StoryPlayer", Player.CurrentSceneName());
+	}
+
+	static string StoryLine(ScenarioManager story)
+	{
+		return User.Field<_Datatable.StoryText>(story, "_currentStoryText").Text;
+	}
+
+	static LibraryLogic OpenLibrary()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(6) /* HomeMenu.Library */);
+		GameFixture.WaitFor("Library");
+		return GameFixture.Screen<LibraryLogic>();
+	}
+
+	[Fact]
+	public void TheLibraryMenuOpensItsScreens()
+	{
+		LibraryLogic library = OpenLibrary();
+		foreach (var menu in new[] { (0, "Album"), (1, "CollectMission"), (2, "StoryList"), (3, "SubStoryList") })
+		{
+			User.Press(library, "TouchLibraryButton", User.Button(menu.Item1));
+			GameFixture.WaitFor(menu.Item2);
+			SceneManager.Inst.BackSceneAsync();
+			GameFixture.WaitFor("Library");
+		}
+		User.Press(library, "TouchBackButton", (UIButton)null);
+		GameFixture.WaitFor("Home");
+	}
+
+	[Fact]
+	public void TheLibraryRankingWithNoMileageIsRefused()
+	{
+		LibraryLogic library = OpenLibrary();
+		User.Press(library, "TouchLibraryButton", User.Button(5));
+		GameFixture.Until(() => Alert() != null);
+		Assert.Equal(string.Format(DatatableManager.GetUIText(UIText.RANKING_ALERT_EMPTY_MYRANK), LSHandler.Inst.user.sName), Alert().titleLabel.text);
+		AnswerAlert(0);
+		Assert.Equal("Library", Player.CurrentSceneName());
+		BackHome();
+	}
+
+	[Fact]
+	public void AStoryOfTheListIsPlayedLineByLineAndSkipped()
+	{
+		ReachSpot(10104);
+		Assert.Equal(200000, LSHandler.Inst.clientData.storyID);
+		OpenLibrary();
+		User.Press(GameFixture.Screen<LibraryLogic>(), "TouchLibraryButton", User.Button(2));
+		GameFixture.WaitFor("StoryList");
+		StoryListLogic list = GameFixture.Screen<StoryListLogic>();
+		UITableView table = User.Field<UITableView>(list, "_storyListTableView");
+		int row = Enumerable.Range(0, table.countOfCellDelegate(table)).First(i => table.makeCellDelegate(table, i).GetComponent<UITableViewStoryListCell>() != null);
+		Select(table, row);
+		GameFixture.WaitFor("StoryPlayer");
+		ScenarioManager story = User.Field<ScenarioManager>(GameFixture.Screen<StoryPlayerLogic>(), "_scenarioManager");
+		Assert.Equal("The crossing", StoryLine(story));
+		User.Press(story, "TapNextView", (UITapGestureRecognizer)null);
+		Assert.Equal("The road is open again.", StoryLine(story));
+		User.Press(story, "TouchSkipButton", (UIButton)null);
+		GameFixture.WaitFor("StoryList");
+		BackHome();
+	}
+
+	// The side stories, the first one opened (unlocked once) and played.
+	static ScenarioManager PlaySideStory()
+	{
+		OpenLibrary();
+		User.Press(GameFixture.Screen<LibraryLogic>(), "TouchLibraryButton", User.Button(3));
+		GameFixture.WaitFor("SubStoryList");
+		SubStoryListLogic list = GameFixture.Screen<SubStoryListLogic>();
+		UITableView table = User.Field<UITableView>(list, "_subStoryListTableView");
+		if (!LSHandler.Inst.substorys.ContainsKey(1))
+		{
+			Select(table, 0);
+			GameFixture.Until(() => LSHandler.Inst.substorys.ContainsKey(1));
+			GameFixture.Until(() => table.showCells.Count == 0 || table.showCells[0].cellObject.GetComponent<UITableViewSubStoryListCell>().getCellState == UITableViewSubStoryListCell.CellState.OPEN);
+		}
+		Select(table, 0);
+		GameFixture.WaitFor("StoryPlayer");
+		return User.Field<ScenarioManager>(GameFixture.Screen<StoryPlayerLogic>(), "_scenarioManager");
+	}
+
+	[Fact]
+	public void ASideStoryIsUnlockedPlayedAndGoesToItsScene()
+	{
+		ScenarioManager story = PlaySideStory();
+		Assert.True(LSHandler.Inst.substorys.ContainsKey(1));
+		Assert.Equal("A quiet afternoon in the library.", StoryLine(story));
+		User.Press(story, "TapNextView", (UITapGestureRecognizer)null);
+		User.Press(story, "TapNextView", (UITapGestureRecognizer)null);
+		GameFixture.WaitFor("Library");
+		BackHome();
+	}
+
+	[Fact]
+	public void AStoryIsLeftByTheBackButton()
+	{
+		PlaySideStory();
+		User.Field<SceneManager.BackButtonDelegateMethod>(SceneManager.Inst, "_backButtonDelegate")();
+		GameFixture.WaitFor("SubStoryList");
+		BackHome();
+	}
+
+	[Fact]
+	public void ASideStoryWhoseServantsAreMissingStaysClosed()
+	{
+		OpenLibrary();
+		User.Press(GameFixture.Screen<LibraryLogic>(), "TouchLibraryButton", User.Button(3));
+		GameFixture.WaitFor("SubStoryList");
+		SubStoryListLogic list = GameFixture.Screen<SubStoryListLogic>();
+		Select(User.Field<UITableView>(list, "_subStoryListTableView"), 1);
+		Engine.RunUntil(() => false, 30);
+		Assert.False(LSHandler.Inst.substorys.ContainsKey(2));
+		Assert.Equal(new System.Collections.Generic.List<int> { 10003000 }, User.Field<List<int>>(list, "_collectionList"));
+		Assert.Equal("SubStoryList", Player.CurrentSceneName());
+		BackHome();
 	}
 
 	[Fact]
@@ -387,6 +524,63 @@ public class BattleTests
 		Assert.Equal("ReadyForBattle", Player.CurrentSceneName());
 		kept.CopyTo(squad, 0);
 		User.Press(ready, "TouchRemoveButton", (UIButton)null);
+		BackHome();
+	}
+
+	[Fact]
+	public void ABattleIsSkippedToItsResultWithTheExperienceGained()
+	{
+		FightWithSquad(MeetBoss(10103));
+		BattleLogic battle = GameFixture.Screen<BattleLogic>();
+		GameFixture.Until(() => User.Field<object>(battle.battleManager, "_currentState").ToString() == "UserAttack", 600);
+		UIControlAction action = battle.skipButton.GetComponents<UIControlAction>().First(a => a.eventType == UIControl.UIControlEvent.TouchUpInside);
+		Assert.Equal("TouchBattleSkip", action.methodName);
+		User.Press(battle, action.methodName, battle.skipButton);
+		Assert.Equal("Skip", User.Field<object>(battle.battleManager, "_currentState").ToString());
+		GameFixture.Until(() => !battle.battleManager.isPlay, 600);
+		Assert.True(battle.battleManager.isWin);
+		Assert.Contains(User.Field<List<int>>(battle, "gainExpList"), exp => exp > 0);
+		WinThrough();
+		BackHome();
+	}
+
+	static UITableViewCollectMissionCell MissionCell(CollectMissionLogic missions, int idMission)
+	{
+		UITableView table = User.Field<UITableView>(missions, "collectMissionTableView");
+		int row = User.Field<List<CollectMissionData>>(missions, "dataList").FindIndex(d => d.collectMission.ID == idMission);
+		return table.makeCellDelegate(table, row).GetComponent<UITableViewCollectMissionCell>();
+	}
+
+	static CollectMissionLogic OpenCollectMissions()
+	{
+		OpenLibrary();
+		User.Press(GameFixture.Screen<LibraryLogic>(), "TouchLibraryButton", User.Button(1));
+		GameFixture.WaitFor("CollectMission");
+		return GameFixture.Screen<CollectMissionLogic>();
+	}
+
+	[Fact]
+	public void ACollectionMissionOfServantsHeldIsClaimed()
+	{
+		ReachSpot(10104);
+		Assert.Contains(LSHandler.Inst.servants.Values, s => s.idServant == 71001000);
+		int crystals = LSHandler.Inst.user.iCrystal;
+		CollectMissionLogic missions = OpenCollectMissions();
+		Assert.Equal(CollectMissionState.ACTIVE, User.Field<List<CollectMissionData>>(missions, "dataList").First(d => d.collectMission.ID == 1).collectMissionState);
+		User.Press(MissionCell(missions, 1), "TouchGetRewardButton", User.Button(0));
+		GameFixture.Until(() => LSHandler.Inst.collects.ContainsKey(1));
+		Assert.Equal(crystals + 5, LSHandler.Inst.user.iCrystal);
+		GameFixture.Until(() => User.Field<List<CollectMissionData>>(missions, "dataList").First(d => d.collectMission.ID == 1).collectMissionState == CollectMissionState.CLEAR);
+		BackHome();
+	}
+
+	[Fact]
+	public void ACollectionMissionOfServantsMissingIsNotClaimed()
+	{
+		CollectMissionLogic missions = OpenCollectMissions();
+		User.Press(MissionCell(missions, 2), "TouchGetRewardButton", User.Button(0));
+		AnswerAlert(0);
+		Assert.False(LSHandler.Inst.collects.ContainsKey(2));
 		BackHome();
 	}
 }
