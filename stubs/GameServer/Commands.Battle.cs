@@ -592,6 +592,38 @@ namespace GameServer
 			return null;
 		}
 
+		// servantBookSet(uidServants): the servants met go into the user's servant book (a bit at
+		// each one's ServantArousal IDX, sServantBook).
+		string Ch_servantBookSet(Call c)
+		{
+			return SetBook(c, "sServantBook", "ServantArousal", 1);
+		}
+
+		// servantMaxLvSet(uidServants): the servants raised to their top level go into the top
+		// level book (a bit at each one's ServantType IDX, sServantMaxLv).
+		string Ch_servantMaxLvSet(Call c)
+		{
+			return SetBook(c, "sServantMaxLv", "ServantType", 10);
+		}
+
+		string SetBook(Call c, string field, string sheet, long typeOf)
+		{
+			byte[] book = Convert.FromBase64String(Convert.ToString(c.account.user.ContainsKey(field) ? c.account.user[field] : ""));
+			foreach (long uidServant in Longs(c.args[1]))
+			{
+				Dictionary<string, object> servant = Record(c, "Servant", uidServant);
+				if (servant == null)
+					return "SERVANT_INVALID";
+				Dictionary<string, object> row = Row(sheet, "ID", Int(servant, "idServant") / typeOf * typeOf);
+				long idx = Int(row, "IDX");
+				if (book.Length <= idx / 8)
+					Array.Resize(ref book, (int)(idx / 8) + 1);
+				book[idx / 8] |= (byte)(1 << (int)(idx % 8));
+			}
+			SetUser(c, new Dictionary<string, object> { { field, Convert.ToBase64String(book) } });
+			return null;
+		}
+
 		// mileageRank(slot, count): the ranking of the running mileage event; with no event the
 		// user has no mileage to rank.
 		string Ch_mileageRank(Call c)

@@ -35,6 +35,8 @@ public static partial class Player
 		t.prefabs["SubStoryListLogic._collectionListCellPrefab"] = new[] { "UITableViewServantPopupCollectionCell" };
 		t.prefabs["SubStoryListLogic._voiceEntryListCellPrefab"] = new[] { "UITableViewServantVoiceEntryPopupCell" };
 		t.prefabs["CollectMissionLogic.collectMissionCellPrefab"] = new[] { "UITableViewCollectMissionCell" };
+		t.prefabs["AlbumLogic.albumTableViewCellPrefab"] = new[] { "UITableViewAlbumCell" };
+		t.prefabs["AlbumLogic.titleTableViewCellPrefab"] = new[] { "UITableViewTitleCell" };
 		return t;
 	}
 }

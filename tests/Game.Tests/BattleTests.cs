@@ -583,4 +583,65 @@ public class BattleTests
 		Assert.False(LSHandler.Inst.collects.ContainsKey(2));
 		BackHome();
 	}
+
+	// The album's entry of a servant (the cell of its row).
+	static AlbumCell AlbumEntry(AlbumLogic album, int idServant)
+	{
+		UITableView table = User.Field<UITableView>(album, "albumTableView");
+		System.Collections.IList rows = User.Field<System.Collections.IList>(album, "albumDataList");
+		for (int i = 0; i < rows.Count; i++)
+		{
+			UITableViewAlbumCell cell = table.makeCellDelegate(table, i).GetComponent<UITableViewAlbumCell>();
+			if (cell == null)
+				continue;
+			foreach (AlbumCell entry in User.Field<List<AlbumCell>>(cell, "albumCellList"))
+				if (entry.gameObject.activeSelf && User.Field<__Datatable.Servant>(entry, "servant")?.ID == idServant)
+					return entry;
+		}
+		return null;
+	}
+
+	static AlbumLogic OpenAlbum()
+	{
+		OpenLibrary();
+		User.Press(GameFixture.Screen<LibraryLogic>(), "TouchLibraryButton", User.Button(0));
+		GameFixture.WaitFor("Album");
+		return GameFixture.Screen<AlbumLogic>();
+	}
+
+	[Fact]
+	public void TheAlbumShowsAServantMetWithItsCardsInfoAndVoice()
+	{
+		AlbumLogic album = OpenAlbum();
+		User.Press(album, "TouchConfirmButton", 0, (int)PopupSorter.ALBUM_RARITY, FilterRightCheckButton.CheckBoxState.Asc);
+		Assert.Contains(User.Field<System.Collections.IList>(album, "albumDataList").Cast<object>(), d => d.GetType().GetField("type").GetValue(d).ToString() == "Title");
+		AlbumCell entry = AlbumEntry(album, 10001000);
+		Assert.True(User.Field<bool>(entry, "isOpen"));
+		User.Press(entry, "TouchAlbumCell", (UITapGestureRecognizer)null);
+		GameFixture.WaitFor("AlbumDetail");
+		AlbumDetailLogic detail = GameFixture.Screen<AlbumDetailLogic>();
+		Assert.False(User.Field<List<UIButton>>(detail, "bookmarkButtonList")[0].isDisabled);
+		User.Press(detail, "TouchBookMark", User.Button(0));
+		UIView info = User.Field<UIView>(detail, "InformationView");
+		float x = info.transform.localPosition.x;
+		User.Press(detail, "TouchMoreButton", (UIButton)null);
+		GameFixture.Until(() => info.transform.localPosition.x != x);
+		User.Press(detail, "TouchVoiceButton", (UIButton)null);
+		Assert.Equal("Pleased to meet you.", User.Field<UILabel>(detail, "subTitleLabel").text);
+		User.Press(detail, "TouchBackButton");
+		GameFixture.WaitFor("Album");
+		BackHome();
+	}
+
+	[Fact]
+	public void AServantNotMetStaysClosedInTheAlbum()
+	{
+		AlbumLogic album = OpenAlbum();
+		AlbumCell entry = AlbumEntry(album, 10003000);
+		Assert.False(User.Field<bool>(entry, "isOpen"));
+		User.Press(entry, "TouchAlbumCell", (UITapGestureRecognizer)null);
+		Engine.RunUntil(() => false, 30);
+		Assert.Equal("Album", Player.CurrentSceneName());
+		BackHome();
+	}
 }
