@@ -631,6 +631,89 @@ namespace GameServer
 			return "MILEAGE_EMPTY";
 		}
 
+		// The action points: what has come back since the last sync, up to the maximum.
+		static long CurrentAP(Call c)
+		{
+			double regen = double.Parse(Data.Setting("APRegenSec"), CultureInfo.InvariantCulture) * 1000;
+			long max = UserInt(c, "iAPMax"), ap = UserInt(c, "iAP");
+			return ap >= max ? ap : Math.Min(max, ap + (long)((Now - UserInt(c, "iAPSync")) / regen));
+		}
+
+		// lesson(idLesson, iGrade): one play of the lesson's grade at the user's level in it, for
+		// its Cost_AP (LessonContents); the AP spent is the user's experience. After RepeatCount
+		// plays the level goes up; past the grade's MaxLevel the grade is complete: its reward
+		// (RWD_Complete_Type, RWD_Complete_ID) and the next grade.
+		string Ch_lesson(Call c)
+		{
+			long idLesson = c.Long(0), grade = c.Long(1);
+			Dictionary<string, object> sub = null;
+			foreach (Dictionary<string, object> row in Data.Sheet("LessonSubList"))
+				if (Int(row, "LessonType") == idLesson && Int(row, "Grade") == grade)
+					sub = row;
+			if (sub == null || Row("LessonType", "ID", idLesson) == null)
+				return "LESSON_INVALID";
+			Dictionary<string, object> lesson = Record(c, "Lesson", idLesson);
+			if (lesson == null)
+				Records(c, "Lesson")[idLesson.ToString()] = lesson = new Dictionary<string, object>
+				{
+					{ "uidLesson", ++_lastUid }, { "uidUser", c.account.uid }, { "idLesson", idLesson }, { "iKey", 0 }, { "iGrade", 1 }, { "iLV", 1 }, { "iRepeat", 0 },
+				};
+			if (grade > Int(lesson, "iGrade"))
+				return "LESSON_INVALID";
+			long level = grade < Int(lesson, "iGrade") ? Int(sub, "MaxLevel") : Int(lesson, "iLV");
+			Dictionary<string, object> contents = null;
+			foreach (Dictionary<string, object> row in Data.Sheet("LessonContents"))
+				if (Int(row, "LessonType") == idLesson && Int(row, "Grade") == grade && Int(row, "Level") == level)
+					contents = row;
+			if (contents == null)
+				return "LESSON_INVALID";
+			long cost = Int(contents, "Cost_AP"), ap = CurrentAP(c);
+			if (ap < cost)
+				return "AP_LACK";
+
+			var rewards = new List<object>();
+			var user = new Dictionary<string, object> { { "iAP", ap - cost }, { "iAPSync", Now } };
+			long exp = UserInt(c, "iEXP") + cost, lv = UserInt(c, "iLV");
+			foreach (Dictionary<string, object> row in Data.Sheet("PlayerEXP"))
+				if (Int(row, "EXP") <= exp && Int(row, "LV") > lv)
+					lv = Int(row, "LV");
+			user["iEXP"] = exp;
+			AddReward(rewards, "lesson", "EXP", cost);
+			if (lv > UserInt(c, "iLV"))
+			{
+				user["iLV"] = lv;
+				AddReward(rewards, "lesson", "LV", lv);
+			}
+			SetUser(c, user);
+
+			if (grade == Int(lesson, "iGrade"))
+			{
+				lesson["iRepeat"] = Int(lesson, "iRepeat") + 1;
+				if (Int(lesson, "iRepeat") >= Int(contents, "RepeatCount"))
+				{
+					lesson["iRepeat"] = 0;
+					lesson["iLV"] = Int(lesson, "iLV") + 1;
+					if (Int(lesson, "iLV") > Int(sub, "MaxLevel"))
+					{
+						lesson["iLV"] = 1;
+						lesson["iGrade"] = grade + 1;
+						string type = Convert.ToString(sub["RWD_Complete_Type"]);
+						string[] value = Convert.ToString(sub["RWD_Complete_ID"]).Split(',');
+						if (type == "Servant")
+							AddReward(rewards, "lessonComplete", type, GiveServant(c, long.Parse(value[0])));
+						else if (type.Length > 0)
+							GiveReward(c, rewards, "lessonComplete", type, long.Parse(value[0]), value.Length > 1 ? long.Parse(value[1]) : 1);
+						AddReward(rewards, "lesson", "LessonGrade", grade + 1);
+					}
+				}
+				c.Push("evtLesson", idLesson, lesson);
+			}
+			c.Push("evtRewards", rewards);
+			// Action points come back by this server's clock: the client sets its own by it again.
+			c.Push("ntfSyncTime", Now, 0);
+			return null;
+		}
+
 		// The user's spot is cleared: the next spot opens, or the last one counts a repeat.
 		void ClearSpot(Call c, Dictionary<string, object> spot)
 		{

@@ -4,6 +4,7 @@ public static partial class Player
 	static Table BattleTable()
 	{
 		var t = new Table();
+		t.logicNames["SelectLesson"] = "LessonSceneSubLogic";
 		t.prefabs["MapSpotsLogic.MapSpotsZoneObjectPrefab"] = new[] { "UIView", "MapSpotsZoneObject" };
 		t.prefabs["MapSpotsChapterLogic.ChapterCellPrefab"] = new[] { "MapSpotsChapterCell" };
 		t.prefabs["MapSpotsChapterLogic.ChapterTitleCellPrefab"] = new[] { "UITableViewTitleCell" };
@@ -37,6 +38,10 @@ public static partial class Player
 		t.prefabs["CollectMissionLogic.collectMissionCellPrefab"] = new[] { "UITableViewCollectMissionCell" };
 		t.prefabs["AlbumLogic.albumTableViewCellPrefab"] = new[] { "UITableViewAlbumCell" };
 		t.prefabs["AlbumLogic.titleTableViewCellPrefab"] = new[] { "UITableViewTitleCell" };
+		t.prefabs["Lesson/UIViewContainer._viewList"] = new[] { "UITableViewMenuButtonCell" };
+		t.prefabs["LessonSceneSubLogic.subjectLessonCellPrefab"] = new[] { "UITableViewSubjectLessonCell" };
+		t.prefabs["LessonPlayer._itemPopupView"] = new[] { "UIView" };
+		t.prefabs["PlayLesson/ItemPopupView.mainView"] = new[] { "^" };
 		return t;
 	}
 }

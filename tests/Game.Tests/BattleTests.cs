@@ -644,4 +644,93 @@ public class BattleTests
 		Assert.Equal("Album", Player.CurrentSceneName());
 		BackHome();
 	}
+
+	static LessonSceneSubLogic OpenLessonGrades()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(3) /* HomeMenu.Class */);
+		GameFixture.WaitFor("Lesson");
+		User.Press(GameFixture.Screen<LessonSceneLogic>(), "TouchLessonButton", User.Button(71));
+		GameFixture.WaitFor("SelectLesson");
+		return GameFixture.Screen<LessonSceneSubLogic>();
+	}
+
+	static List<int> LessonRows(LessonSceneSubLogic grades)
+	{
+		return User.Field<List<LessonListDataType>>(grades, "dataList").Select(d => d.idLesson).ToList();
+	}
+
+	// The lesson of the user's grade, open and ready to play.
+	static PlayLessonLogic OpenCurrentLesson()
+	{
+		LessonSceneSubLogic grades = OpenLessonGrades();
+		int grade = LSHandler.Inst.GetLesson(71).iGrade;
+		int idLessonSub = Datatable.Inst.dtLessonSubList.Values.Where(l => l.LessonType == 71 && l.Grade <= grade).Max(l => l.ID);
+		Select(User.Field<UITableView>(grades, "lessonTableView"), LessonRows(grades).IndexOf(idLessonSub));
+		GameFixture.WaitFor("PlayLesson");
+		PlayLessonLogic play = GameFixture.Screen<PlayLessonLogic>();
+		GameFixture.Until(() => User.Field<bool>(play, "_isEnablePlayLesson"));
+		return play;
+	}
+
+	[Fact]
+	public void LessonsListTheirKindsAndTheGradesReached()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(3) /* HomeMenu.Class */);
+		GameFixture.WaitFor("Lesson");
+		UIViewContainer kinds = User.Field<UIViewContainer>(GameFixture.Screen<LessonSceneLogic>(), "viewContainer");
+		Assert.Equal("Magic basics", User.Field<UIButton>(kinds.GetShowView(0), "_menuButton").GetTitle(UIControl.UIControlState.Normal));
+		BackHome();
+
+		LessonSceneSubLogic grades = OpenLessonGrades();
+		List<int> rows = LessonRows(grades);
+		Assert.Contains(7101, rows);
+		// A grade above the user's is not listed.
+		Assert.Equal(LSHandler.Inst.GetLesson(71).iGrade >= 2, rows.Contains(7102));
+		BackHome();
+	}
+
+	[Fact]
+	public void ALessonGradeIsPlayed()
+	{
+		PlayLessonLogic play = OpenCurrentLesson();
+		LSHandler.Lesson lesson = LSHandler.Inst.GetLesson(71);
+		int progress = lesson.iGrade * 100 + lesson.iLV * 10 + lesson.iRepeat;
+		long ap = LSHandler.Inst.user.iAPCur;
+		long exp = LSHandler.Inst.user.iEXP;
+		User.Press(play, "TouchPlayButton", (UIButton)null);
+		GameFixture.Until(() => lesson.iGrade * 100 + lesson.iLV * 10 + lesson.iRepeat != progress);
+		Assert.Equal(ap - 1, LSHandler.Inst.user.iAPCur);
+		Assert.Equal(exp + 1, LSHandler.Inst.user.iEXP);
+		GameFixture.Until(() => Player.CurrentSceneName() != "PlayLesson" || User.Field<bool>(play, "_isEnablePlayLesson"), 900);
+		BackHome();
+	}
+
+	[Fact]
+	public void AutoPlayPlaysTheGradeToItsEnd()
+	{
+		PlayLessonLogic play = OpenCurrentLesson();
+		int grade = LSHandler.Inst.GetLesson(71).iGrade;
+		int crystals = LSHandler.Inst.user.iCrystal;
+		User.Press(play, "TouchAutoPlayButton", (UIButton)null);
+		// The grade's lines are played until it is complete: its reward shows, then the grades again.
+		for (int i = 0; i < 20 && LSHandler.Inst.GetLesson(71).iGrade == grade; i++)
+		{
+			Engine.RunUntil(() => LSHandler.Inst.GetLesson(71).iGrade != grade || User.Field<ItemPopupView>(User.Field<LessonPlayer>(play, "lessonPlayer"), "_itemPopupView").isShow, 300);
+			ItemPopupView shown = User.Field<ItemPopupView>(User.Field<LessonPlayer>(play, "lessonPlayer"), "_itemPopupView");
+			if (shown.isShow)
+				shown.Hide();
+		}
+		Assert.Equal(grade + 1, LSHandler.Inst.GetLesson(71).iGrade);
+		if (grade == 1)
+			Assert.Equal(crystals + 3, LSHandler.Inst.user.iCrystal);
+		for (int i = 0; i < 10 && Player.CurrentSceneName() == "PlayLesson"; i++)
+		{
+			ItemPopupView shown = User.Field<ItemPopupView>(User.Field<LessonPlayer>(play, "lessonPlayer"), "_itemPopupView");
+			if (shown.isShow)
+				shown.Hide();
+			Engine.RunUntil(() => false, 60);
+		}
+		GameFixture.WaitFor("SelectLesson");
+		BackHome();
+	}
 }
