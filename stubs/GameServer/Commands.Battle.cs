@@ -714,6 +714,129 @@ namespace GameServer
 			return null;
 		}
 
+		// The forest's line of servants of a type (1 crystal, 2 gold), front first.
+		List<long> FondLine(Call c, long type)
+		{
+			var line = new List<long>();
+			foreach (KeyValuePair<string, object> entry in Records(c, "FondForest"))
+				if (Int((Dictionary<string, object>)entry.Value, "iType") == type)
+					line.Add(long.Parse(entry.Key));
+			line.Sort();
+			return line;
+		}
+
+		// Takes count of an item, or returns false when the user holds fewer.
+		bool TakeItem(Call c, long idItem, long count)
+		{
+			Dictionary<string, object> item = Record(c, "Item", idItem);
+			if (item == null || Int(item, "iCount") < count)
+				return false;
+			GiveItem(c, idItem, -count);
+			return true;
+		}
+
+		// Pays a price of the forest's sheet ("Crystal", "Gold" or "Item").
+		string Pay(Call c, string type, long value, long count)
+		{
+			string field = type == "Crystal" ? "iCrystal_google" : type == "Gold" ? "iGold" : null;
+			if (field == null)
+				return type == "Item" && TakeItem(c, value, count) ? null : "ITEM_LACK";
+			if (UserInt(c, field) < count)
+				return type.ToUpperInvariant() + "_LACK";
+			SetUser(c, new Dictionary<string, object> { { field, UserInt(c, field) - count } });
+			return null;
+		}
+
+		// fondForestRefresh(iType): a new line of servants, free once Renew_sec has passed since the
+		// last free one, else for the Renew price (FondForestPrice). The line: for each FondForest
+		// group, its first FondReward servant, with its sFond_min fondness.
+		string Ch_fondForestRefresh(Call c)
+		{
+			long type = c.Long(0);
+			Dictionary<string, object> price = Row("FondForestPrice", "TypeID", type);
+			if (price == null)
+				return "FOND_INVALID";
+			string timeField = type == 1 ? "iFondTime_Crystal" : "iFondTime_Gold";
+			if (Now - UserInt(c, timeField) >= Int(price, "Renew_sec") * 1000)
+				SetUser(c, new Dictionary<string, object> { { timeField, Now } });
+			else
+			{
+				string error = Pay(c, Convert.ToString(price["Renew_PriceType"]), Int(price, "Renew_PriceValue"), Int(price, "Renew_PriceCount"));
+				if (error != null)
+					return error;
+			}
+			foreach (long uid in FondLine(c, type))
+				RemoveRecord(c, "FondForest", uid);
+			var groups = new List<Dictionary<string, object>>(Data.Sheet("FondForest"));
+			groups.Sort((x, y) => Int(x, "ID").CompareTo(Int(y, "ID")));
+			foreach (Dictionary<string, object> group in groups)
+				foreach (Dictionary<string, object> reward in Data.Sheet("FondReward"))
+					if (Int(reward, "NumGroup") == Int(group, "NumGroup"))
+					{
+						AddRecord(c, "FondForest", "uidFondForest", new Dictionary<string, object>
+						{
+							{ "uidUser", c.account.uid }, { "idFondReward", Int(reward, "ID") }, { "iCombo", 0 }, { "iFond", Int(reward, "sFond_min") }, { "iType", type },
+						});
+						break;
+					}
+			return null;
+		}
+
+		// fondForestCheck(level, iType, stackCombo, letterType): a letter (Price_<letterType>) sent
+		// to the servant in front, whose fondness grows by the RWD_Fond of the level reached
+		// (RWD_FondPrimium with the golden letter); the cupid combo adds up to
+		// FondForestMaxCupidCombo. A servant whose fondness reaches Fond_Max joins as a card and
+		// leaves the line.
+		string Ch_fondForestCheck(Call c)
+		{
+			long level = c.Long(0), type = c.Long(1), combo = c.Long(2), letter = c.Long(3);
+			Dictionary<string, object> price = Row("FondForestPrice", "TypeID", type);
+			List<long> line = FondLine(c, type);
+			if (price == null || line.Count == 0)
+				return "FOND_INVALID";
+			string error = Pay(c, Convert.ToString(price["Price_" + letter + "_Type"]), Int(price, "Price_" + letter + "_Value"), Int(price, "Price_" + letter + "_Count"));
+			if (error != null)
+				return error;
+			Dictionary<string, object> game = null;
+			foreach (Dictionary<string, object> row in Data.Sheet("FondForestMiniGame"))
+				if (Int(row, "HitNum") <= level && (game == null || Int(row, "HitNum") > Int(game, "HitNum")))
+					game = row;
+			Dictionary<string, object> front = Record(c, "FondForest", line[0]);
+			Dictionary<string, object> reward = Row("FondReward", "ID", Int(front, "idFondReward"));
+			long fond = Int(front, "iFond") + (game == null ? 0 : Int(game, letter == 1 ? "RWD_FondPrimium" : "RWD_Fond"));
+			long maxCombo = long.Parse(Data.Setting("FondForestMaxCupidCombo"));
+			var rewards = new List<object>();
+			if (fond >= Int(reward, "Fond_Max"))
+			{
+				AddReward(rewards, "fondForestCheck", "Servant", GiveServant(c, Int(reward, "Servant_ID")));
+				RemoveRecord(c, "FondForest", line[0]);
+			}
+			else
+				SetRecord(c, "FondForest", line[0], new Dictionary<string, object> { { "iFond", fond }, { "iCombo", Math.Min(maxCombo, Int(front, "iCombo") + combo) } });
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// itemUse(idItem) of a forest bomb: the servant in front of a line of two or more leaves it
+		// (a bomb whose Value is 1 always hits; a weaker one misses).
+		string Ch_itemUse(Call c)
+		{
+			Dictionary<string, object> item = Row("Item", "ID", c.Long(0));
+			if (item == null || Int(item, "Type") != 15)
+				return "ITEM_INVALID";
+			var line = new List<long>();
+			foreach (string key in Records(c, "FondForest").Keys)
+				line.Add(long.Parse(key));
+			line.Sort();
+			if (line.Count < 2)
+				return "FONDBOMB_COUNT_INVALID";
+			if (!TakeItem(c, c.Long(0), 1))
+				return "ITEM_LACK";
+			if (Convert.ToDouble(item["Value"], CultureInfo.InvariantCulture) >= 1)
+				RemoveRecord(c, "FondForest", line[0]);
+			return null;
+		}
+
 		// The user's spot is cleared: the next spot opens, or the last one counts a repeat.
 		void ClearSpot(Call c, Dictionary<string, object> spot)
 		{

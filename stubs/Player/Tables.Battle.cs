@@ -42,6 +42,8 @@ public static partial class Player
 		t.prefabs["LessonSceneSubLogic.subjectLessonCellPrefab"] = new[] { "UITableViewSubjectLessonCell" };
 		t.prefabs["LessonPlayer._itemPopupView"] = new[] { "UIView" };
 		t.prefabs["PlayLesson/ItemPopupView.mainView"] = new[] { "^" };
+		t.prefabs["FondForestLogic._bombPopup"] = new[] { "UIView" };
+		t.prefabs["FondForestBombPopup._thisView"] = new[] { "^" };
 		return t;
 	}
 }

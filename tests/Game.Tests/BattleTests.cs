@@ -733,4 +733,109 @@ public class BattleTests
 		GameFixture.WaitFor("SelectLesson");
 		BackHome();
 	}
+
+	static FondForestLogic OpenForest()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(8) /* HomeMenu.FondForest */);
+		GameFixture.WaitFor("FondForest");
+		FondForestLogic forest = GameFixture.Screen<FondForestLogic>();
+		GameFixture.Until(() => User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf == false);
+		return forest;
+	}
+
+	static List<LSHandler.FondForest> ForestLine()
+	{
+		return LSHandler.Inst.fondForests.Values.Where(f => f.iType == (int)FondForestType.Crystal).OrderBy(f => f.uidFondForest).ToList();
+	}
+
+	// The forest open with a line of servants, the new line made when there is none.
+	static FondForestLogic OpenForestWithALine()
+	{
+		FondForestLogic forest = OpenForest();
+		if (ForestLine().Count < 2)
+		{
+			User.Press(forest, "TouchRefreshButton", (UIButton)null);
+			GameFixture.Until(() => ForestLine().Count == 2);
+			GameFixture.Until(() => User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf == false);
+		}
+		return forest;
+	}
+
+	[Fact]
+	public void TheForestLineIsRefreshed()
+	{
+		FondForestLogic forest = OpenForest();
+		int crystals = LSHandler.Inst.user.iCrystal;
+		bool free = LSHandler.Inst.user.isFreeCrystalFondForestRefresh;
+		if (!free && crystals < 1)
+		{
+			BackHome();
+			FinishExploration(10101);
+			BackHome();
+			forest = OpenForest();
+			crystals = LSHandler.Inst.user.iCrystal;
+		}
+		long before = LSHandler.Inst.fondForests.Count == 0 ? 0 : LSHandler.Inst.fondForests.Keys.Max();
+		User.Press(forest, "TouchRefreshButton", (UIButton)null);
+		GameFixture.Until(() => ForestLine().Count == 2 && ForestLine()[0].uidFondForest > before);
+		Assert.Equal(new[] { 10002000, 10003000 }, ForestLine().Select(f => f.idServant));
+		Assert.Equal(free ? crystals : crystals - 1, LSHandler.Inst.user.iCrystal);
+		Assert.False(LSHandler.Inst.user.isFreeCrystalFondForestRefresh);
+		GameFixture.Until(() => User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf == false);
+		BackHome();
+	}
+
+	[Fact]
+	public void ALetterIsSentInTheForestGame()
+	{
+		if (LSHandler.Inst.GetItemCount(71001) < 1)
+		{
+			FinishExploration(10101);
+			BackHome();
+		}
+		FondForestLogic forest = OpenForestWithALine();
+		int letters = LSHandler.Inst.GetItemCount(71001);
+		FondForestGame game = User.Field<FondForestGame>(forest, "_game");
+		User.Press(forest, "TouchStartGameButton", (UIButton)null);
+		GameFixture.Until(() => game.isGaming);
+		// The bar is stopped where the gauge is not: the game ends and the letter goes.
+		User.Press(forest, "TouchHitGameButton", (UIButton)null);
+		Assert.False(game.isGaming);
+		GameFixture.Until(() => LSHandler.Inst.GetItemCount(71001) == letters - 1);
+		GameFixture.Until(() => User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf == false, 900);
+		Assert.Equal(2, ForestLine().Count);
+		BackHome();
+	}
+
+	[Fact]
+	public void ABombSendsTheServantInFrontAway()
+	{
+		if (LSHandler.Inst.GetItemCount(71004) < 1)
+		{
+			MeetBoss(10102);
+			BackHome();
+		}
+		FondForestLogic forest = OpenForestWithALine();
+		int bombs = LSHandler.Inst.GetItemCount(71004);
+		long front = ForestLine()[0].uidFondForest;
+		User.Press(forest, "TouchBombButton", (UIButton)null);
+		FondForestBombPopup popup = User.Field<FondForestBombPopup>(forest, "_bombPopup");
+		GameFixture.Until(() => !User.Field<UIView>(popup, "_thisView").isAnimationPlaying);
+		User.Press(popup, "TouchBombItem", User.Button(0));
+		GameFixture.Until(() => !LSHandler.Inst.fondForests.ContainsKey(front));
+		Assert.Equal(bombs - 1, LSHandler.Inst.GetItemCount(71004));
+		BackHome();
+	}
+
+	[Fact]
+	public void TheGoldenLetterIsRefusedWhenNoneIsHeld()
+	{
+		FondForestLogic forest = OpenForestWithALine();
+		User.Press(forest, "TouchLetterChange", User.Button(0));
+		User.Press(forest, "TouchStartGameButton", (UIButton)null);
+		AnswerAlert(0);
+		Assert.False(User.Field<FondForestGame>(forest, "_game").isGaming);
+		User.Press(forest, "TouchLetterChange", User.Button(0));
+		BackHome();
+	}
 }
