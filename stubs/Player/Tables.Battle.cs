@@ -4,6 +4,46 @@ public static partial class Player
 	static Table BattleTable()
 	{
 		var t = new Table();
+		t.logicNames["SelectLesson"] = "LessonSceneSubLogic";
+		t.prefabs["MapSpotsLogic.MapSpotsZoneObjectPrefab"] = new[] { "UIView", "MapSpotsZoneObject" };
+		t.prefabs["MapSpotsChapterLogic.ChapterCellPrefab"] = new[] { "MapSpotsChapterCell" };
+		t.prefabs["MapSpotsChapterLogic.ChapterTitleCellPrefab"] = new[] { "UITableViewTitleCell" };
+		t.prefabs["MapSpotsExploringState.mapSpotsLogic"] = new[] { "^" };
+		t.prefabs["MapSpotsExploringState.RewordPopUp"] = new[] { "/", "MapSpotsRewordPopUp" };
+		t.prefabs["MapSpotsRewordPopUp.BattleLWF"] = new[] { "/" };
+		t.prefabs["MapSpotsBattleLWF.RewordPopUp"] = new[] { "=RewordPopUp" };
+		t.prefabs["BattleRewardItem.rewardItemView"] = new[] { "UIView" };
+		t.prefabs["MapSpotsExploringState.backgroundServantThumbnail"] = new[] { "UIView" };
+		t.prefabs["MapSpotsExploringState.foregroundServantThumbnail"] = new[] { "UIView" };
+		t.prefabs["ListSpotsLogic.ListSpotsCellPrefab"] = new[] { "UITableViewListSpotsCell" };
+		t.prefabs["ItemPopupView.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
+		t.prefabs["ServantsLogic.servantsTableVIewCellPrefab"] = new[] { "UITableViewServantsCell" };
+		t.prefabs["ServantsLogic.servantPopup"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.ServantsPopUpTableView"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.PopUpTitleLabel"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.PopupBackgroundImageView"] = new[] { "+" };
+		t.prefabs["ServantsPopupLogic.ServantPopUpCellPrefab"] = new[] { "UITableViewServantsPopupCell" };
+		t.prefabs["ServantsPopupLogic.BuyExploreSlotCellPrefab"] = new[] { "UITableViewBuyExploreSlotCell" };
+		t.prefabs["ReadyForBattleLogic.readyForBattleTeamCellPrefab"] = new[] { "UITableViewReadyForBattleTeamCell" };
+		t.prefabs["ReadyForBattleLogic.readyForBattleAllianceCellPrefab"] = new[] { "UITableViewReadyForBattleAllianceCell" };
+		t.prefabs["ReadyForBattleLogic.battleReportCellPrefab"] = new[] { "UITableViewBattleReportCell" };
+		t.prefabs["ScenarioAnimationPlayer._animatorList"] = new[] { "ScequenceAnimator", "OverlapAnimator" };
+		t.prefabs["StoryListLogic._storyListCellPrefab"] = new[] { "UITableViewStoryListCell" };
+		t.prefabs["StoryListLogic._storyTitleCellPrefab"] = new[] { "UITableViewTitleCell" };
+		t.prefabs["StoryListLogic._IntroMovieCellPrefab"] = new[] { "UITableViewIntroMovieCell" };
+		t.prefabs["StoryListLogic._voiceEntryListCellPrefab"] = new[] { "UITableViewServantVoiceEntryPopupCell" };
+		t.prefabs["SubStoryListLogic._subStoryListCellPrefab"] = new[] { "UITableViewSubStoryListCell" };
+		t.prefabs["SubStoryListLogic._collectionListCellPrefab"] = new[] { "UITableViewServantPopupCollectionCell" };
+		t.prefabs["SubStoryListLogic._voiceEntryListCellPrefab"] = new[] { "UITableViewServantVoiceEntryPopupCell" };
+		t.prefabs["CollectMissionLogic.collectMissionCellPrefab"] = new[] { "UITableViewCollectMissionCell" };
+		t.prefabs["AlbumLogic.albumTableViewCellPrefab"] = new[] { "UITableViewAlbumCell" };
+		t.prefabs["AlbumLogic.titleTableViewCellPrefab"] = new[] { "UITableViewTitleCell" };
+		t.prefabs["Lesson/UIViewContainer._viewList"] = new[] { "UITableViewMenuButtonCell" };
+		t.prefabs["LessonSceneSubLogic.subjectLessonCellPrefab"] = new[] { "UITableViewSubjectLessonCell" };
+		t.prefabs["LessonPlayer._itemPopupView"] = new[] { "UIView" };
+		t.prefabs["PlayLesson/ItemPopupView.mainView"] = new[] { "^" };
+		t.prefabs["FondForestLogic._bombPopup"] = new[] { "UIView" };
+		t.prefabs["FondForestBombPopup._thisView"] = new[] { "^" };
 		return t;
 	}
 }
