@@ -4,6 +4,8 @@ public static partial class Player
 	static Table PvpTable()
 	{
 		var t = new Table();
+		t.logicNames["AlterSidianClassList"] = "AlterSidianClassLogic";
+		t.objects["PVPMain"] = new[] { "DarkBravatiaRewardScreen" };
 		return t;
 	}
 }

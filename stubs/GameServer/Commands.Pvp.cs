@@ -1,0 +1,256 @@
+// Part of the game server stand-in: the PVP (alter-sidian) commands. Units are the records
+// "AlterSidian" (key idServant), classes "AlterSidianClass" (key uid), the deck "AlterSidianDeck"
+// (key 0), opponents "AlterSidianEnemy" (key uid), season results "AlterSidianRP" (key season).
+// Packs open to their plainest contents: the least amounts and the first candidates, in order.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		/// <summary>An account's records of that collection (made on first use), for the tests.</summary>
+		public Dictionary<string, object> Records(long uid, string collection)
+		{
+			lock (_lock)
+				return Records(_accounts[uid], collection);
+		}
+
+		static Dictionary<string, object> Records(Account account, string collection)
+		{
+			Dictionary<string, object> records;
+			if (!account.records.TryGetValue(collection, out records))
+				account.records[collection] = records = new Dictionary<string, object>();
+			return records;
+		}
+
+		static long N(object value) { return value == null ? 0 : Convert.ToInt64(value); }
+
+		static Dictionary<string, object> Row(string sheet, string column, object value)
+		{
+			return Data.Sheet(sheet).FirstOrDefault(r => Convert.ToString(r[column]) == Convert.ToString(value));
+		}
+
+		static long PvpSetting(string key)
+		{
+			Dictionary<string, object> row = Row("PvPSetting", "Key", key);
+			return row == null ? 0 : (long)Convert.ToDouble(row["Value"]);
+		}
+
+		static long Stat(Account account, string field)
+		{
+			object value;
+			return account.user.TryGetValue(field, out value) ? N(value) : 0;
+		}
+
+		// The day number the client counts in (serverOffsetTimeDay), and the season: its week.
+		static long Today { get { return (Now / 1000 * 1000 + (long)(Convert.ToDouble(Data.Setting("TimeOffsetHour")) * 3600000)) / 86400000; } }
+
+		static long Season { get { return (Today - PvpSetting("PvP_Season_Start")) / 7; } }
+
+		static void Put(Call c, string collection, object key, Dictionary<string, object> record)
+		{
+			Records(c.account, collection)[key.ToString()] = record;
+			c.Push("evt" + collection, key, record);
+		}
+
+		static Dictionary<string, object> Get(Call c, string collection, object key)
+		{
+			object record;
+			return Records(c.account, collection).TryGetValue(key.ToString(), out record) ? (Dictionary<string, object>)record : null;
+		}
+
+		static void SetFlag(Call c, string name, long value)
+		{
+			Put(c, "Flag", name, new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } });
+		}
+
+		static long Flag(Account account, string name)
+		{
+			object flag;
+			return Records(account, "Flag").TryGetValue(name, out flag) ? N(((IDictionary)flag)["iValue"]) : 0;
+		}
+
+		// Takes an amount of a currency (a user field) when the user holds it, and pushes the rest.
+		static bool Pay(Call c, string field, long amount)
+		{
+			if (Stat(c.account, field) < amount)
+				return false;
+			if (amount != 0)
+				SetUser(c, new Dictionary<string, object> { { field, Stat(c.account, field) - amount } });
+			return true;
+		}
+
+		static string PriceField(string priceType)
+		{
+			switch (priceType)
+			{
+				case "Gold": return "iGold";
+				case "DarkCrystal": return "iDarkCrystal";
+				case "DarkEther": return "iDarkEther";
+			}
+			return null;
+		}
+
+		static long ApMax(long level)
+		{
+			return PvpSetting("PvPServant_Ap_Max_Base") + PvpSetting("PvPServant_Ap_Max_Up") * (level / PvpSetting("PvPServant_Ap_Max_Up_Level"));
+		}
+
+		// A unit's AP as the client counts it: full again on a new day.
+		static long Ap(Dictionary<string, object> unit)
+		{
+			return N(unit["iAPSync"]) < Today ? ApMax(N(unit["iLV"])) : N(unit["iAP"]);
+		}
+
+		Dictionary<string, object> NewClass(Call c, long idClass, long owner)
+		{
+			Dictionary<string, object> row = Row("PvPServantClass", "ID", idClass);
+			long uid = ++_lastUid;
+			var record = new Dictionary<string, object>
+			{
+				{ "uidAlterSidianClass", uid }, { "uidUser", c.account.uid }, { "idClass", idClass }, { "idServant", owner }, { "iLV", 1 }, { "iEXP", 0 },
+				{ "iEnchantLV", 0 }, { "iEnchantMileage", 0 }, { "idBasicSkill", N(row["BasicSkillID"]) }, { "idSpecialSkill", N(row["SpecialSkillID"]) },
+			};
+			Put(c, "AlterSidianClass", uid, record);
+			return record;
+		}
+
+		// Adds unit cards: a new unit, or more cards towards the next level of one the user has.
+		void AddUnit(Call c, long idServant, long count)
+		{
+			Dictionary<string, object> unit = Get(c, "AlterSidian", idServant);
+			if (unit == null)
+				unit = new Dictionary<string, object>
+				{
+					{ "uidAlterSidian", ++_lastUid }, { "uidUser", c.account.uid }, { "idServant", idServant }, { "iLV", 1 }, { "iCount", 0 },
+					{ "iAlter", 0 }, { "iAP", 0 }, { "iAPSync", 0 }, { "uidAlterSidianClass", 0 },
+				};
+			unit["iCount"] = N(unit["iCount"]) + count;
+			Put(c, "AlterSidian", idServant, unit);
+		}
+
+		// The candidates of a pack's filter, from PvPPackSummon, in order; a fixed id stands alone.
+		static List<long> Candidates(long fixedID, string filter, string rewardType)
+		{
+			if (fixedID != 0)
+				return new List<long> { fixedID };
+			return Data.Sheet("PvPPackSummon").Where(r => (string)r["Filter"] == filter && (string)r["RewardType"] == rewardType).Select(r => N(r["RewardID"])).ToList();
+		}
+
+		// Opens a pack: adds its contents to the account and lists them as rewards of that category.
+		void OpenPack(Call c, long idPack, string category, List<object> rewards)
+		{
+			Dictionary<string, object> pack = Row("PvPPack", "ID", idPack);
+			var currencies = new[] { new[] { "DarkCrystalMin", "iDarkCrystal", "DarkCrystal" }, new[] { "DarkEtherMin", "iDarkEther", "DarkEther" }, new[] { "GoldMin", "iGold", "Gold" } };
+			foreach (string[] currency in currencies)
+			{
+				long amount = N(pack[currency[0]]);
+				if (amount <= 0)
+					continue;
+				SetUser(c, new Dictionary<string, object> { { currency[1], Stat(c.account, currency[1]) + amount } });
+				rewards.Add(new List<object> { category, currency[2], amount });
+			}
+			List<long> units = Candidates(N(pack["ServantID"]), (string)pack["PackFilterServant"], "AlterSidian");
+			for (int i = 0; i < N(pack["ServantQty"]) && units.Count > 0; i++)
+			{
+				AddUnit(c, units[i % units.Count], 1);
+				rewards.Add(new List<object> { category, "AlterSidian", units[i % units.Count], 1 });
+			}
+			List<long> classes = Candidates(N(pack["ClassID"]), (string)pack["PackFilterClass"], "AlterSidianClass");
+			for (int i = 0; i < N(pack["ClassQty"]) && classes.Count > 0; i++)
+			{
+				Dictionary<string, object> made = NewClass(c, classes[i % classes.Count], 0);
+				rewards.Add(new List<object> { category, "AlterSidianClass", classes[i % classes.Count], made["uidAlterSidianClass"] });
+			}
+		}
+
+		// alterSidianReward(type): the reward of a first visit (type 0), once: the first pack.
+		string Ch_alterSidianReward(Call c)
+		{
+			string flag = "alterSidian_reward_" + c.Long(0);
+			if (Flag(c.account, flag) != 0)
+				return "ALTERSIDIAN_REWARD_ALREADY";
+			Dictionary<string, object> pack = Data.Sheet("PvPPack").OrderBy(r => N(r["ID"])).FirstOrDefault();
+			if (pack == null)
+				return "INVALID_PARAM";
+			var rewards = new List<object>();
+			OpenPack(c, N(pack["ID"]), flag + "_" + N(pack["ID"]), rewards);
+			c.Push("evtRewards", rewards);
+			SetFlag(c, flag, 1);
+			return null;
+		}
+
+		// alterSidianRPGetSeason()
+		string Ch_alterSidianRPGetSeason(Call c)
+		{
+			c.Push("evtAlterSidianRPGetSeason", Season);
+			return null;
+		}
+
+		// The opponent record of a bot player (PvPEnemyBotPlayer): its units from PvPEnemyServant.
+		Dictionary<string, object> BotEnemy(Call c, Dictionary<string, object> bot)
+		{
+			var units = new Dictionary<string, object>();
+			var deck = new List<object>();
+			for (int slot = 1; slot <= 6; slot++)
+			{
+				long type = N(bot["EnemyServantType_Slot" + slot]);
+				Dictionary<string, object> servant = type == 0 ? null : Row("PvPEnemyServant", "Type", type);
+				if (servant == null)
+				{
+					deck.Add(0);
+					continue;
+				}
+				long id = N(servant["PvPServantID"]);
+				deck.Add(id);
+				units[id.ToString()] = new Dictionary<string, object>
+				{
+					{ "idServant", id }, { "iLV", N(servant["LV"]) }, { "iCount", 0 }, { "iAlter", 0 }, { "iAP", ApMax(N(servant["LV"])) }, { "iAPSync", Today }, { "uidAlterSidianClass", 0 },
+				};
+			}
+			var data = new Dictionary<string, object>
+			{
+				{ "servantID", N(bot["ServantID"]) }, { "sName", "Bot " + N(bot["ID"]) }, { "iScore", N(bot["PvPScore"]) }, { "iWin", 0 }, { "iLose", 0 }, { "iBattleCount", 0 },
+				{ "alterSidian", units }, { "alterSidianClass", new Dictionary<string, object>() },
+				{ "alterSidianDeck", new Dictionary<string, object> { { "0", new Dictionary<string, object> { { "iKey", 0 }, { "sDeck", Json.Write(deck) }, { "iBP", 0 } } } } },
+			};
+			return new Dictionary<string, object>
+			{
+				{ "uidAlterSidianEnemy", ++_lastUid }, { "uidUser", 0 }, { "sData", Json.Write(data) }, { "iDate", Now }, { "sType", "bot" }, { "iBattle", 0 },
+			};
+		}
+
+		// alterSidianPvPEnemyRefresh(type): free (1) once an interval, for dark crystals (2), a new
+		// season (3) or the first time (4). The opponents are the bot players in service, first ones first.
+		string Ch_alterSidianPvPEnemyRefresh(Call c)
+		{
+			long type = c.Long(0);
+			long freeAt = Flag(c.account, "alterSidian_refresh_free");
+			if (type == 1 && freeAt != 0 && Now - freeAt <= PvpSetting("PvPBattleList_Free_Reset_Sec") * 1000)
+				return "ALTERSIDIAN_REFRESH_NOT_FREE";
+			if (type == 2 && !Pay(c, "iDarkCrystal", PvpSetting("PvPBattleList_Reset_DarkCrystalPrice")))
+				return "NOT_ENOUGH_DARKCRYSTAL";
+			if (type < 1 || type > 4)
+				return "INVALID_PARAM";
+			var enemies = new Dictionary<string, object>();
+			foreach (string key in Records(c.account, "AlterSidianEnemy").Keys)
+				enemies[key] = null;
+			Records(c.account, "AlterSidianEnemy").Clear();
+			foreach (Dictionary<string, object> bot in Data.Sheet("PvPEnemyBotPlayer").Where(r => N(r["OnService"]) != 0).Take((int)PvpSetting("PvPBattleList_Amount")))
+			{
+				Dictionary<string, object> enemy = BotEnemy(c, bot);
+				Records(c.account, "AlterSidianEnemy")[enemy["uidAlterSidianEnemy"].ToString()] = enemy;
+				enemies[enemy["uidAlterSidianEnemy"].ToString()] = enemy;
+			}
+			c.Push("evtAlterSidianEnemys", enemies);
+			if (type == 1)
+				SetFlag(c, "alterSidian_refresh_free", Now);
+			if (type == 4)
+				SetFlag(c, "alterSidian_refresh_first", Now);
+			return null;
+		}
+	}
+}
