@@ -18,6 +18,13 @@ namespace GameServer
 				return Records(_accounts[uid], collection);
 		}
 
+		/// <summary>An account's user record, for the tests.</summary>
+		public Dictionary<string, object> UserRecord(long uid)
+		{
+			lock (_lock)
+				return _accounts[uid].user;
+		}
+
 		static Dictionary<string, object> Records(Account account, string collection)
 		{
 			Dictionary<string, object> records;
@@ -250,6 +257,80 @@ namespace GameServer
 				SetFlag(c, "alterSidian_refresh_free", Now);
 			if (type == 4)
 				SetFlag(c, "alterSidian_refresh_first", Now);
+			return null;
+		}
+
+		// alterSidianSetDeck(0, [six unit ids, 0 for an empty place]): the user's own units, each once.
+		string Ch_alterSidianSetDeck(Call c)
+		{
+			var ids = ((IList)c.args[2]).Cast<object>().Select(N).ToList();
+			if (ids.Count != 6 || ids.Any(id => id != 0 && Get(c, "AlterSidian", id) == null) || ids.Where(id => id != 0).Distinct().Count() != ids.Count(id => id != 0))
+				return "INVALID_PARAM";
+			Put(c, "AlterSidianDeck", c.Long(0), new Dictionary<string, object>
+			{
+				{ "uidAlterSidianDeck", c.account.uid }, { "iKey", c.Long(0) }, { "sDeck", Json.Write(ids) }, { "iBP", ids.Where(id => id != 0).Sum(id => Bp(c, Get(c, "AlterSidian", id))) },
+			});
+			return null;
+		}
+
+		// A unit's battle power as the client counts it (PVPActor.BP): its stats, its level's and its class's.
+		static long Bp(Call c, Dictionary<string, object> unit)
+		{
+			Dictionary<string, object> info = Row("PvPServantInfo", "ServantID", unit["idServant"]);
+			Dictionary<string, object> owned = N(unit["uidAlterSidianClass"]) == 0 ? null : Get(c, "AlterSidianClass", unit["uidAlterSidianClass"]);
+			Dictionary<string, object> cls = Row("PvPServantClass", "ID", owned == null ? PvpSetting("PvPServantClass_Basic") : owned["idClass"]);
+			long lv = N(unit["iLV"]), classLv = owned == null ? 0 : N(owned["iLV"]);
+			var stats = new Dictionary<string, double>();
+			double bp = 0;
+			foreach (string stat in new[] { "Atk_Spd", "Luk", "Hit_Rate", "Dg_Rate", "Ph_Atk", "Mg_Atk", "Ph_Def", "Mg_Def", "HP" })
+			{
+				stats[stat] = Convert.ToDouble(Row("PvPServantStat", "ID", info["CharStatBaseID"])[stat]) + Convert.ToDouble(Row("PvPServantStat", "ID", info["CharStatUpID"])[stat]) * lv
+					+ Convert.ToDouble(Row("PvPServantStat", "ID", cls["ClassStatBaseID"])[stat]) + Convert.ToDouble(Row("PvPServantStat", "ID", cls["ClassStatUpID"])[stat]) * classLv;
+				bp += (long)(Convert.ToDouble(Row("PvPSetting", "Key", "BP_Rate_" + stat)["Value"]) * stats[stat]);
+			}
+			Dictionary<string, object> special = owned == null ? null : Row("PvPServantSkill", "ID", owned["idSpecialSkill"]);
+			if (special != null)
+				bp += (long)(Convert.ToDouble(Row("PvPSetting", "Key", "BP_Rate_SpecialSkill_Atk")["Value"]) * (N(special["Ph_Skill_Atk"]) + (long)(stats["Ph_Atk"] * Convert.ToDouble(special["Ph_Atk_Coeff"]))
+					+ N(special["Mg_Skill_Atk"]) + (long)(stats["Mg_Atk"] * Convert.ToDouble(special["Mg_Atk_Coeff"]))));
+			return (long)bp;
+		}
+
+		// alterSidianAP(idServant): a full AP for dark crystals (PvPServant_Ap_Cost a point).
+		string Ch_alterSidianAP(Call c)
+		{
+			Dictionary<string, object> unit = Get(c, "AlterSidian", c.Long(0));
+			if (unit == null)
+				return "INVALID_PARAM";
+			long max = ApMax(N(unit["iLV"]));
+			if (!Pay(c, "iDarkCrystal", PvpSetting("PvPServant_Ap_Cost") * max))
+				return "NOT_ENOUGH_DARKCRYSTAL";
+			unit["iAP"] = max;
+			unit["iAPSync"] = Today;
+			Put(c, "AlterSidian", c.Long(0), unit);
+			return null;
+		}
+
+		// alterSidianBattleStart(uidEnemy): an opponent not yet fought, a deck whose units each have
+		// AP; each spends one, and the opponent is marked fought.
+		string Ch_alterSidianBattleStart(Call c)
+		{
+			Dictionary<string, object> enemy = Get(c, "AlterSidianEnemy", c.Long(0));
+			Dictionary<string, object> deck = Get(c, "AlterSidianDeck", 0);
+			if (enemy == null || N(enemy["iBattle"]) != 0)
+				return "ALTERSIDIAN_ENEMY_INVALID";
+			var units = deck == null ? new List<Dictionary<string, object>>() : ((IList)Json.Parse((string)deck["sDeck"])).Cast<object>().Where(id => N(id) != 0).Select(id => Get(c, "AlterSidian", id)).ToList();
+			if (units.Count == 0)
+				return "ALTERSIDIAN_DECK_EMPTY";
+			if (units.Any(u => Ap(u) <= 0))
+				return "ALTERSIDIAN_AP_NOT_ENOUGH";
+			foreach (Dictionary<string, object> unit in units)
+			{
+				unit["iAP"] = Ap(unit) - 1;
+				unit["iAPSync"] = Today;
+				Put(c, "AlterSidian", unit["idServant"], unit);
+			}
+			enemy["iBattle"] = 1;
+			Put(c, "AlterSidianEnemy", c.Long(0), enemy);
 			return null;
 		}
 	}

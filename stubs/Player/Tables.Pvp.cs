@@ -6,6 +6,7 @@ public static partial class Player
 		var t = new Table();
 		t.logicNames["AlterSidianClassList"] = "AlterSidianClassLogic";
 		t.objects["PVPMain"] = new[] { "DarkBravatiaRewardScreen" };
+		t.objects["BattleLobby"] = new[] { "TouchBlockForPopUp" };
 		return t;
 	}
 }

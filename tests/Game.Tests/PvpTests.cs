@@ -28,6 +28,7 @@ public class PvpTests : IDisposable
 	public void Dispose()
 	{
 		Debug.Logged -= Logged;
+		System.IO.File.AppendAllLines("/tmp/pvp-log.txt", _log);
 		Assert.False(_log.Any(l => l.StartsWith("Exception")), string.Join("\n", _log));
 	}
 
@@ -79,6 +80,160 @@ public class PvpTests : IDisposable
 		return main;
 	}
 
+	// The user as the tutorial leaves one: the first servant leads (the lobby shows the leader).
+	// The start's account has none yet (its initServant sets no leader): it is set here.
+	void Leader()
+	{
+		if (LSHandler.Inst.user.idLeaderServant != 0) return;
+		long uid = LSHandler.Inst.servants.Keys.Min();
+		_game.Server.UserRecord(LSHandler.Inst.user.uidUser)["uidLeader"] = uid;
+		LSHandler.Inst.user.uidLeader = uid;
+	}
+
+	// PVPMain -> the battle lobby (the season, and the first opponents on the first entry).
+	BattleLobbyLogic Lobby()
+	{
+		Leader();
+		User.Press(PvpMain(), "Click_BattleLobby");
+		GameFixture.WaitFor("BattleLobby");
+		BattleLobbyLogic lobby = GameFixture.Screen<BattleLobbyLogic>();
+		GameFixture.Until(() => User.Field<List<EnemyTeamUI>>(lobby, "m_EnemyList").Count > 0);
+		return lobby;
+	}
+
+	static List<int> Deck { get { return LSHandler.m_MyPVPData.m_DecInfos[0].Deck; } }
+
+	// The lobby's back button: PVPMain again (with the season asked again), then Home.
+	static void LobbyBack(BattleLobbyLogic lobby)
+	{
+		User.Press(lobby, "Click_BackButton");
+		GameFixture.WaitFor("PVPMain");
+		Home();
+	}
+
+	[Fact]
+	public void BattleLobbyOpensWithTheSeasonAndTheOpponents()
+	{
+		BattleLobbyLogic lobby = Lobby();
+		Assert.True(LSHandler.Inst.m_PVPSeasonID > 0);
+		Assert.True(LSHandler.Inst.flags.ContainsKey("alterSidian_refresh_first"));
+		Assert.Equal(3, LSHandler.m_PVPEnemys.Count);
+		Assert.Equal(3, User.Field<List<EnemyTeamUI>>(lobby, "m_EnemyList").Count);
+		LobbyBack(lobby);
+	}
+
+	[Fact]
+	public void BattleLobbyAutoFillsAndClearsTheDeck()
+	{
+		BattleLobbyLogic lobby = Lobby();
+		AutoDeck(lobby);
+		Assert.Equal(3, Deck.Count(id => id != 0));
+		Assert.True(LSHandler.m_MyPVPData.m_DecInfos[0].iBP > 0);
+		ClearDeck(lobby);
+		LobbyBack(lobby);
+	}
+
+	[Fact]
+	public void BattleLobbyPlacesAUnitChosenInTheSelectList()
+	{
+		BattleLobbyLogic lobby = Lobby();
+		ClearDeck(lobby);
+		// The team's second place, then the unit the select list offers, placed there.
+		PvpLobbyTeamUI team = User.Field<PvpLobbyTeamUI>(lobby, "m_MyTeamUI");
+		User.Press(team.m_PvpCharacterInfos[1], "On_Click_TeamMember");
+		PvpActorSelectUI select = PvpActorSelectUI.mThis;
+		Pvp_LobbyCharacterInfo chosen = select.SelectActor;
+		Assert.NotNull(chosen);
+		User.Press(select, "OnClick_Batch");
+		GameFixture.Until(() => Deck[1] == chosen.Actor.idServant);
+		Assert.Equal(1, Deck.Count(id => id != 0));
+		Assert.Equal(chosen.Actor, team.m_PvpCharacterInfos[1].Actor);
+		LobbyBack(lobby);
+	}
+
+	static string ConfirmText { get { return User.Field<STText>(PVPConfirmWindow.mThis, "m_DescText").text; } }
+
+	static bool ConfirmShown { get { return User.Field<TweenUIAnimator>(PVPConfirmWindow.mThis, "m_Ani").IsShow; } }
+
+	// A unit that has fought its AP out today, on the server and in the client's copy.
+	void SpendAp(PVPActor actor)
+	{
+		var unit = (Dictionary<string, object>)_game.Server.Records(LSHandler.Inst.user.uidUser, "AlterSidian")[actor.idServant.ToString()];
+		unit["iAP"] = 0L;
+		unit["iAPSync"] = LSHandler.Inst.serverOffsetTimeDay;
+		actor.iAP = 0;
+		actor.iAPSync = LSHandler.Inst.serverOffsetTimeDay;
+	}
+
+	static void ClearDeck(BattleLobbyLogic lobby)
+	{
+		User.Press(lobby, "OnClick_ClearMyTeam");
+		GameFixture.Until(() => LSHandler.m_MyPVPData.m_DecInfos.ContainsKey(0) && Deck.All(id => id == 0));
+	}
+
+	static void AutoDeck(BattleLobbyLogic lobby)
+	{
+		ClearDeck(lobby);
+		User.Press(lobby, "OnClick_AutoBatch");
+		GameFixture.Until(() => LSHandler.m_MyPVPData.m_DecInfos.ContainsKey(0) && Deck.Count(id => id != 0) > 0);
+	}
+
+	[Fact]
+	public void BattleLobbyRefreshesTheOpponentList()
+	{
+		BattleLobbyLogic lobby = Lobby();
+		var before = LSHandler.m_PVPEnemys.Keys.ToList();
+		int darkCrystal = LSHandler.Inst.user.iDarkCrystal;
+		bool free = !LSHandler.Inst.flags.ContainsKey("alterSidian_refresh_free");
+		User.Press(lobby, "OnClick_EnemyListRefresh");
+		if (!free)
+		{
+			// Not free again within the hour: the dark-crystal price is asked first.
+			Assert.True(ConfirmShown);
+			User.Press(PVPConfirmWindow.mThis, "OnClck_OK");
+		}
+		GameFixture.Until(() => !LSHandler.m_PVPEnemys.Keys.Intersect(before).Any());
+		Assert.Equal(3, User.Field<List<EnemyTeamUI>>(lobby, "m_EnemyList").Count);
+		Assert.Equal(darkCrystal - (free ? 0 : PvPSetting.Inst.PvPBattleList_Reset_DarkCrystalPrice), LSHandler.Inst.user.iDarkCrystal);
+		Assert.True(LSHandler.Inst.flags.ContainsKey("alterSidian_refresh_free"));
+		LobbyBack(lobby);
+	}
+
+	[Fact]
+	public void BattleLobbyChargesTheApOfAPlacedUnit()
+	{
+		BattleLobbyLogic lobby = Lobby();
+		AutoDeck(lobby);
+		PvpLobbyTeamUI team = User.Field<PvpLobbyTeamUI>(lobby, "m_MyTeamUI");
+		Pvp_LobbyCharacterInfo placed = team.m_PvpCharacterInfos[0];
+		SpendAp(placed.Actor);
+		int cost = PvPSetting.Inst.PvPServant_Ap_Cost * placed.Actor.AP_MAX;
+		int darkCrystal = LSHandler.Inst.user.iDarkCrystal;
+		// A placed unit with no AP: charge it (or take it off the team).
+		User.Press(placed, "On_Click_TeamMember");
+		Assert.True(ConfirmShown);
+		User.Press(PVPConfirmWindow.mThis, "OnClck_OK");
+		GameFixture.Until(() => placed.Actor.AP == placed.Actor.AP_MAX);
+		Assert.Equal(darkCrystal - cost, LSHandler.Inst.user.iDarkCrystal);
+		LobbyBack(lobby);
+	}
+
+	[Fact]
+	public void BattleLobbyWillNotStartWithAnEmptyDeck()
+	{
+		BattleLobbyLogic lobby = Lobby();
+		ClearDeck(lobby);
+		EnemyTeamUI enemy = User.Field<List<EnemyTeamUI>>(lobby, "m_EnemyList").First(e => e.PVPData.IsBattleEnable());
+		User.Press(enemy, "OnClickBattle");
+		Assert.True(ConfirmShown);
+		Assert.Equal(DatatableManager.GetUIText(UIText.PVP_INCLUDE_NO_AP_SIDIAN_TEXT), ConfirmText);
+		User.Press(PVPConfirmWindow.mThis, "OnClck_OK");
+		for (int i = 0; i < 30; i++) Engine.Step();
+		Assert.Equal("BattleLobby", Player.CurrentSceneName());
+		Assert.True(enemy.PVPData.IsBattleEnable());
+		LobbyBack(lobby);
+	}
+
 	[Fact]
 	public void PvpMainGivesTheFirstVisitRewardOnce()
 	{
@@ -103,12 +258,26 @@ static class PvpScenes
 {
 	static readonly Dictionary<string, string[][]> Objects = new Dictionary<string, string[][]>
 	{
+		{ "BattleLobby", new[] { Screen("PvpActorSelectUI"), Screen("AlterSidianInfoDetailUI"), Screen("PVPConfirmWindow") } },
 	};
+
+	static string[] Screen(string name) { return new[] { name, "TweenUIAnimator" }; }
 
 	static readonly Dictionary<string, string[]> Companions = new Dictionary<string, string[]>
 	{
 		{ "VScrollView", new[] { "ScrollRect" } },
+		{ "Pvp_LobbyCharacterInfo", new[] { "PvpTumbnailFrameUI" } },
 	};
+
+	// Lists of a fixed length: objects (each told its index in that field), or blank art.
+	static readonly Dictionary<string, Tuple<int, string>> Lists = new Dictionary<string, Tuple<int, string>>
+	{
+		{ "PvpLobbyTeamUI.m_PvpCharacterInfos", Tuple.Create(6, "m_PlaceIndex") },
+		{ "Pvp_LobbyCharacterInfo.m_PlaceSprites", Tuple.Create(6, (string)null) },
+	};
+
+	// Prefabs the screens load by path (their pools), which carry the same.
+	static readonly string[] Loaded = { "MonoPoolObjects/Pvp_LobbyCharacterInfo", "MonoPoolObjects/EnemyTeamUI" };
 
 	static readonly Dictionary<string, string[]> FieldComponents = new Dictionary<string, string[]>
 	{
@@ -147,12 +316,27 @@ static class PvpScenes
 				Engine.ActivatePlaceholder(go);
 			}
 		Patch(root);
+		foreach (string path in Loaded)
+			Patch((GameObject)Resources.Load<UnityEngine.Object>(path));
+	}
+
+	static bool Is(Component c, string typeName)
+	{
+		for (Type t = c.GetType(); t != null; t = t.BaseType)
+			if (t.Name == typeName) return true;
+		return false;
 	}
 
 	static void Add(GameObject go, string component)
 	{
 		Type t = Type(component);
-		if (go.GetComponent(t) == null) go.AddComponent(t);
+		if (go.GetComponent(t) != null) return;
+		var before = new HashSet<Transform>(go.transform.Cast<Transform>());
+		go.AddComponent(t);
+		// Its fields get placeholders, as the scene's objects got theirs.
+		Engine.FillPlaceholder(go);
+		foreach (Transform child in go.transform.Cast<Transform>().ToArray())
+			if (!before.Contains(child)) Engine.ActivatePlaceholder(child.gameObject);
 		if (go.GetComponent(t) is UnityEngine.UI.ScrollRect scroll && scroll.viewport == null)
 			scroll.viewport = new GameObject("viewport", typeof(RectTransform)).GetComponent<RectTransform>();
 	}
@@ -164,10 +348,30 @@ static class PvpScenes
 			if (c == null) continue;
 			if (Companions.TryGetValue(c.GetType().Name, out string[] companions))
 				foreach (string companion in companions) Add(c.gameObject, companion);
+			foreach (var e in Lists)
+			{
+				string[] f = e.Key.Split('.');
+				if (!Is(c, f[0])) continue;
+				FieldInfo field = c.GetType().GetField(f[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				var list = (System.Collections.IList)field.GetValue(c);
+				Type et = field.FieldType.GetGenericArguments()[0];
+				if (typeof(Component).IsAssignableFrom(et))
+				{
+					while (list.Count > e.Value.Item1)
+					{
+						UnityEngine.Object.DestroyImmediate(((Component)list[list.Count - 1]).gameObject);
+						list.RemoveAt(list.Count - 1);
+					}
+					for (int i = 0; i < list.Count; i++)
+						et.GetField(e.Value.Item2).SetValue(list[i], i);
+				}
+				else
+					while (list.Count < e.Value.Item1) list.Add(Activator.CreateInstance(et, true));
+			}
 			foreach (var e in FieldComponents)
 			{
 				string[] f = e.Key.Split('.');
-				if (c.GetType().Name != f[0]) continue;
+				if (!Is(c, f[0])) continue;
 				FieldInfo field = c.GetType().GetField(f[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f[1].IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 				{
