@@ -333,5 +333,124 @@ namespace GameServer
 			Put(c, "AlterSidianEnemy", c.Long(0), enemy);
 			return null;
 		}
+
+		// The account's result record of a season (made at the basic score on first use).
+		Dictionary<string, object> SeasonResult(Call c, long season)
+		{
+			return Get(c, "AlterSidianRP", season) ?? new Dictionary<string, object>
+			{
+				{ "uidAlterSidianRP", ++_lastUid }, { "uidUser", c.account.uid }, { "iDate", season }, { "iScore", PvpSetting("PvP_Score_Basic") },
+				{ "iWin", 0 }, { "iLose", 0 }, { "iBattleCount", 0 }, { "iReward", 0 },
+			};
+		}
+
+		// Opens the packs of a reward row ("id" or "id,id") as "alterSidianPackUse_<id>" rewards.
+		void OpenPacks(Call c, string packs, List<object> rewards)
+		{
+			foreach (string id in packs.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				OpenPack(c, long.Parse(id), "alterSidianPackUse_" + id.Trim(), rewards);
+		}
+
+		// alterSidianBattle(uidEnemy, result 1 won / 0 lost / 2 gave up, log): the season's score
+		// moves by the Elo rule the data sets (PvPRank_Elo_K); a win, up to the daily count, opens
+		// the opponent type's win packs (PvPWinRwd: 1 bots, 2 users).
+		string Ch_alterSidianBattle(Call c)
+		{
+			Dictionary<string, object> enemy = Get(c, "AlterSidianEnemy", c.Long(0));
+			if (enemy == null || N(enemy["iBattle"]) != 1)
+				return "ALTERSIDIAN_ENEMY_INVALID";
+			bool won = c.Long(1) == 1;
+			Dictionary<string, object> result = SeasonResult(c, Season);
+			long score = N(result["iScore"]);
+			long enemyScore = N(((IDictionary)Json.Parse((string)enemy["sData"]))["iScore"]);
+			double expected = 1 / (1 + Math.Pow(10, (enemyScore - score) / 400.0));
+			long delta = (long)Math.Round(PvpSetting("PvPRank_Elo_K") * ((won ? 1 : 0) - expected));
+			result["iScore"] = Math.Max(0, score + delta);
+			result["iBattleCount"] = N(result["iBattleCount"]) + 1;
+			result[won ? "iWin" : "iLose"] = N(result[won ? "iWin" : "iLose"]) + 1;
+			var rewards = new List<object> { new List<object> { "alterSidianBattle", "AlterSidianScore", delta } };
+			long count = Flag(c.account, "alterSidian_battle_date") == Today ? Flag(c.account, "alterSidian_battle_max") : 0;
+			Dictionary<string, object> win = Row("PvPWinRwd", "EnemyType", (string)enemy["sType"] == "bot" ? 1 : 2);
+			if (won && win != null && count < PvpSetting("PvPWinRwd_DailyMax"))
+			{
+				OpenPacks(c, Convert.ToString(win["PackID"]), rewards);
+				SetFlag(c, "alterSidian_battle_date", Today);
+				SetFlag(c, "alterSidian_battle_max", count + 1);
+			}
+			enemy["iBattle"] = 2;
+			Put(c, "AlterSidianEnemy", c.Long(0), enemy);
+			Put(c, "AlterSidianRP", Season, result);
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// The results of a season, best score first, as the rank list entries.
+		List<KeyValuePair<Account, Dictionary<string, object>>> Ranking(long season)
+		{
+			return _accounts.Values.Select(a => new KeyValuePair<Account, Dictionary<string, object>>(a, (Dictionary<string, object>)(Records(a, "AlterSidianRP").TryGetValue(season.ToString(), out object r) ? r : null)))
+				.Where(e => e.Value != null).OrderByDescending(e => N(e.Value["iScore"])).ThenBy(e => e.Key.uid).ToList();
+		}
+
+		// A ranked user as the rank list shows one: the leader, the name and the deck's units.
+		static Dictionary<string, object> RankedUser(Account a)
+		{
+			object leader;
+			Dictionary<string, object> servant = Records(a, "Servant").TryGetValue(Convert.ToString(a.user.TryGetValue("uidLeader", out leader) ? leader : 0), out object sv) ? (Dictionary<string, object>)sv : null;
+			return new Dictionary<string, object>
+			{
+				{ "uidUser", a.uid }, { "servantID", servant == null ? 0 : N(servant["idServant"]) }, { "sName", a.user["sName"] },
+				{ "alterSidian", Records(a, "AlterSidian") }, { "alterSidianClass", Records(a, "AlterSidianClass") }, { "alterSidianDeck", Records(a, "AlterSidianDeck") },
+			};
+		}
+
+		// alterSidianRPRank(start, count): a page of this season's ranking; start -1 asks for the
+		// user's own place (ALTERSIDIANRP_RANK_EMPTY before a first battle). A new season with no
+		// results yet lists the season before.
+		string Ch_alterSidianRPRank(Call c)
+		{
+			long season = Season;
+			List<KeyValuePair<Account, Dictionary<string, object>>> ranking = Ranking(season);
+			if (ranking.Count == 0 && c.Long(0) != -1)
+				ranking = Ranking(--season);
+			int start = (int)c.Long(0), count = (int)c.Long(1);
+			if (start == -1)
+			{
+				start = ranking.FindIndex(e => e.Key == c.account);
+				if (start == -1)
+					return "ALTERSIDIANRP_RANK_EMPTY";
+			}
+			var ranks = new List<object>();
+			var users = new List<object>();
+			foreach (KeyValuePair<Account, Dictionary<string, object>> e in ranking.Skip(start).Take(count))
+			{
+				ranks.Add(new Dictionary<string, object>
+				{
+					{ "rank", ranking.IndexOf(e) + 1 }, { "score", e.Value["iScore"] }, { "user", e.Key.uid }, { "win", e.Value["iWin"] }, { "lose", e.Value["iLose"] }, { "battleCount", e.Value["iBattleCount"] },
+				});
+				users.Add(RankedUser(e.Key));
+			}
+			c.Push("evtAlterSidianRPRank", new Dictionary<string, object> { { "first", start }, { "season", season }, { "more", start + count < ranking.Count }, { "ranks", ranks }, { "users", users } });
+			return null;
+		}
+
+		// alterSidianRPReward(): the reward of the user's place in the season before, once, after
+		// the battles the data asks for (PvPRankReward_ReqBattleNum).
+		string Ch_alterSidianRPReward(Call c)
+		{
+			long season = Season - 1;
+			Dictionary<string, object> result = Get(c, "AlterSidianRP", season);
+			if (result == null || N(result["iReward"]) != 0 || N(result["iBattleCount"]) < PvpSetting("PvPRankReward_ReqBattleNum"))
+				return "ALTERSIDIANRP_REWARD_NONE";
+			int rank = Ranking(season).FindIndex(e => e.Key == c.account) + 1;
+			Dictionary<string, object> row = Data.Sheet("PvPRankRwd").FirstOrDefault(r => N(r["RankRangeHigh"]) <= rank && rank <= N(r["RankRangeLow"]));
+			if (row == null)
+				return "ALTERSIDIANRP_REWARD_NONE";
+			var rewards = new List<object>();
+			OpenPacks(c, Convert.ToString(row["PackID"]), rewards);
+			result["iReward"] = 1;
+			Put(c, "AlterSidianRP", season, result);
+			c.Push("evtRewards", rewards);
+			return null;
+		}
 	}
 }

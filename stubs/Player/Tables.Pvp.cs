@@ -7,6 +7,7 @@ public static partial class Player
 		t.logicNames["AlterSidianClassList"] = "AlterSidianClassLogic";
 		t.objects["PVPMain"] = new[] { "DarkBravatiaRewardScreen" };
 		t.objects["BattleLobby"] = new[] { "TouchBlockForPopUp" };
+		t.objects["BattlePVP"] = new[] { "PvpPauseWindow", "BattleElapseTimeText", "DarkBravatiaRewardScreen", "PVPBattleOptionButtonGroup" };
 		return t;
 	}
 }

@@ -234,6 +234,142 @@ public class PvpTests : IDisposable
 		LobbyBack(lobby);
 	}
 
+	// An opponent not yet fought (the list refreshed when all are).
+	static EnemyTeamUI Opponent(BattleLobbyLogic lobby)
+	{
+		if (!LSHandler.m_PVPEnemys.Values.Any(e => e.IsBattleEnable()))
+		{
+			var before = LSHandler.m_PVPEnemys.Keys.ToList();
+			User.Press(lobby, "OnClick_EnemyListRefresh");
+			if (ConfirmShown) User.Press(PVPConfirmWindow.mThis, "OnClck_OK");
+			GameFixture.Until(() => !LSHandler.m_PVPEnemys.Keys.Intersect(before).Any());
+		}
+		return User.Field<List<EnemyTeamUI>>(lobby, "m_EnemyList").First(e => e.PVPData.IsBattleEnable());
+	}
+
+	// The lobby, a full deck, and the battle against an opponent started.
+	BattlePVPLogic Battle()
+	{
+		BattleLobbyLogic lobby = Lobby();
+		AutoDeck(lobby);
+		EnemyTeamUI enemy = Opponent(lobby);
+		User.Press(enemy, "OnClickBattle");
+		// Past the day's rewarded battles, the lobby asks whether to fight on.
+		if (ConfirmShown) User.Press(PVPConfirmWindow.mThis, "OnClck_OK");
+		GameFixture.WaitFor("BattlePVP");
+		return GameFixture.Screen<BattlePVPLogic>();
+	}
+
+	static LSHandler.AlterSidianRP SeasonResult
+	{
+		get
+		{
+			LSHandler.AlterSidianRP rp;
+			return LSHandler.Inst.m_AlterSidianRP.TryGetValue(LSHandler.Inst.m_PVPSeasonID, out rp) ? rp : null;
+		}
+	}
+
+	static bool Shown(Component popup) { return User.Field<TweenUIAnimator>(popup, "m_Ani").IsShow; }
+
+	// The result popup, then each reward pack's screen, then the lobby again.
+	static void BattleResult()
+	{
+		User.Press(PVPBattleResultPopup.mThis, "OnClick_OK");
+		while (Player.CurrentSceneName() == "BattlePVP")
+		{
+			Engine.Step();
+			if (DarkBravatiaRewardScreen.mThis != null && DarkBravatiaRewardScreen.mThis.gameObject.activeSelf && !User.Field<bool>(DarkBravatiaRewardScreen.mThis, "isPlay"))
+				User.Press(DarkBravatiaRewardScreen.mThis, "On_Touch");
+		}
+		GameFixture.WaitFor("BattleLobby");
+	}
+
+	[Fact]
+	public void BattlePvpPlaysAWholeBattleAndSendsItsResult()
+	{
+		LSHandler.AlterSidianRP before = SeasonResult;
+		int battles = before == null ? 0 : before.iBattleCount, wins = before == null ? 0 : before.iWin;
+		int score = before == null ? PvPSetting.Inst.PvP_Score_Basic : before.iScore;
+		LSHandler.Flag date, count;
+		bool rewarded = !LSHandler.Inst.flags.TryGetValue("alterSidian_battle_date", out date) || date.iValue != LSHandler.Inst.serverOffsetTimeDay
+			|| !LSHandler.Inst.flags.TryGetValue("alterSidian_battle_max", out count) || count.iValue < PvPSetting.Inst.PvPWinRwd_DailyMax;
+		BattlePVPLogic battle = Battle();
+		List<PVPActor> team = Deck.Where(id => id != 0).Select(id => LSHandler.m_MyPVPData.m_AlterSidians[id]).ToList();
+		Assert.Equal(3, team.Count);
+		// The client simulates the battle itself, to the end and the result popup: three units
+		// against the bot's one win it.
+		GameFixture.Until(() => PVPBattleResultPopup.mThis != null && Shown(PVPBattleResultPopup.mThis), 9000);
+		Assert.True(User.Field<GameObject>(battle, "m_WinObject").activeSelf);
+		Assert.False(User.Field<GameObject>(battle, "m_LoseObject").activeSelf);
+		Assert.Equal(battles + 1, SeasonResult.iBattleCount);
+		Assert.Equal(wins + 1, SeasonResult.iWin);
+		Assert.True(battle.m_ScoreDelta > 0);
+		Assert.Equal(score + battle.m_ScoreDelta, SeasonResult.iScore);
+		Assert.All(team, a => Assert.True(a.AP < a.AP_MAX));
+		// The day's first win opens the win pack (PvPWinRwd), shown after the result.
+		if (rewarded)
+			Assert.NotEmpty(BattlePVPLogic.m_PackRewards);
+		BattleResult();
+		LobbyBack(GameFixture.Screen<BattleLobbyLogic>());
+	}
+
+	// The battle under way: the cards are out and their clocks run.
+	static void Fighting(BattlePVPLogic battle)
+	{
+		GameFixture.Until(() => battle.BattleStarted && User.Field<bool>(battle, "m_IsEnableUpdateBattleTime"), 600);
+	}
+
+	[Fact]
+	public void BattlePvpPausesResumesAndGivesUp()
+	{
+		LSHandler.AlterSidianRP before = SeasonResult;
+		int losses = before == null ? 0 : before.iLose;
+		BattlePVPLogic battle = Battle();
+		Fighting(battle);
+		PVPBattleOptionButtonGroup options = Find<PVPBattleOptionButtonGroup>();
+		User.Press(options, "OnClick_PauseButton");
+		Assert.True(battle.IsPause);
+		Assert.True(PvpPauseWindow.mThis.gameObject.activeSelf);
+		Engine.Step();
+		Assert.Equal(0f, battle.BattleDelataTime);
+		User.Press(PvpPauseWindow.mThis, "OnClick_Resume");
+		Assert.False(battle.IsPause);
+		Assert.False(PvpPauseWindow.mThis.gameObject.activeSelf);
+		// Paused again, the user gives the battle up: it ends lost.
+		User.Press(options, "OnClick_PauseButton");
+		User.Press(PvpPauseWindow.mThis, "OnClick_Giveup");
+		Assert.Equal(DatatableManager.GetUIText(UIText.PVP_GIVE_UP_CONFIRM), ConfirmText);
+		User.Press(PVPConfirmWindow.mThis, "OnClck_OK");
+		GameFixture.Until(() => Shown(PVPBattleResultPopup.mThis), 3000);
+		Assert.True(User.Field<GameObject>(battle, "m_LoseObject").activeSelf);
+		Assert.Equal(losses + 1, SeasonResult.iLose);
+		BattleResult();
+		LobbyBack(GameFixture.Screen<BattleLobbyLogic>());
+	}
+
+	[Fact]
+	public void BattlePvpOptionsSetTheSpeedAndTheAutoSkill()
+	{
+		BattlePVPLogic battle = Battle();
+		Fighting(battle);
+		PVPBattleOptionButtonGroup options = Find<PVPBattleOptionButtonGroup>();
+		User.Press(options, "OnClick_NormalButton");
+		Assert.True(LSHandler.Inst.clientData.PVP_Fast_Mode);
+		Assert.Equal(PvPSetting.Inst.PvPBattle_Quick_Mode_Double_Speed, battle.BattleTimeScale);
+		User.Press(options, "OnClick_FastButton");
+		Assert.False(LSHandler.Inst.clientData.PVP_Fast_Mode);
+		Assert.Equal(1f, battle.BattleTimeScale);
+		ImageCheckButton autoSkill = User.Field<ImageCheckButton>(battle, "m_AutoSkillCheck");
+		bool auto = LSHandler.Inst.clientData.AutoSkill;
+		User.Press(autoSkill, "OnClick");
+		Assert.Equal(!auto, LSHandler.Inst.clientData.AutoSkill);
+		User.Press(autoSkill, "OnClick");
+		Assert.Equal(auto, LSHandler.Inst.clientData.AutoSkill);
+		GameFixture.Until(() => Shown(PVPBattleResultPopup.mThis), 9000);
+		BattleResult();
+		LobbyBack(GameFixture.Screen<BattleLobbyLogic>());
+	}
+
 	[Fact]
 	public void PvpMainGivesTheFirstVisitRewardOnce()
 	{
@@ -259,6 +395,7 @@ static class PvpScenes
 	static readonly Dictionary<string, string[][]> Objects = new Dictionary<string, string[][]>
 	{
 		{ "BattleLobby", new[] { Screen("PvpActorSelectUI"), Screen("AlterSidianInfoDetailUI"), Screen("PVPConfirmWindow") } },
+		{ "BattlePVP", new[] { new[] { "PvpButtonCanvas" }, Screen("PVPBattleResultPopup"), Screen("PVPConfirmWindow"), new[] { "PVPSkillDirectionImage" } } },
 	};
 
 	static string[] Screen(string name) { return new[] { name, "TweenUIAnimator" }; }
@@ -274,10 +411,14 @@ static class PvpScenes
 	{
 		{ "PvpLobbyTeamUI.m_PvpCharacterInfos", Tuple.Create(6, "m_PlaceIndex") },
 		{ "Pvp_LobbyCharacterInfo.m_PlaceSprites", Tuple.Create(6, (string)null) },
+		{ "TeamPositions.m_Positions", Tuple.Create(6, (string)null) },
 	};
 
+	// Objects the scene holds hidden until its code shows them.
+	static readonly string[] Hidden = { "BattlePVPLogic.m_WinObject", "BattlePVPLogic.m_LoseObject" };
+
 	// Prefabs the screens load by path (their pools), which carry the same.
-	static readonly string[] Loaded = { "MonoPoolObjects/Pvp_LobbyCharacterInfo", "MonoPoolObjects/EnemyTeamUI" };
+	static readonly string[] Loaded = { "MonoPoolObjects/Pvp_LobbyCharacterInfo", "MonoPoolObjects/EnemyTeamUI", "MonoPoolObjects/PVPCardForBattle" };
 
 	static readonly Dictionary<string, string[]> FieldComponents = new Dictionary<string, string[]>
 	{
@@ -311,6 +452,11 @@ static class PvpScenes
 				var types = new List<Type> { typeof(RectTransform) };
 				types.AddRange(components.Select(Type));
 				GameObject go = Engine.NewPlaceholder(components[0], root.transform, types.ToArray());
+				// Its animators are on RectTransforms too.
+				foreach (Component c in go.GetComponents<Component>())
+					foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+						if (f.FieldType == typeof(TweenUIAnimator) && f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
+							f.SetValue(c, Engine.NewPlaceholder(f.Name, go.transform, typeof(RectTransform), typeof(TweenUIAnimator)).GetComponent<TweenUIAnimator>());
 				Engine.FinishPlaceholder(go, false);
 				Patch(go);
 				Engine.ActivatePlaceholder(go);
@@ -346,15 +492,34 @@ static class PvpScenes
 		foreach (Component c in tree.GetComponentsInChildren<Component>(true).ToArray())
 		{
 			if (c == null) continue;
+			// A graphic with no material of its own shows the default one (the engine stand-in's
+			// Graphic.material is null then: engine fix requested).
+			if (c is UnityEngine.UI.Graphic g && g.material == null)
+				g.material = (Material)Activator.CreateInstance(typeof(Material), true);
+			// A Transform field refers to an object of the scene: the engine stand-in leaves it null
+			// (engine fix requested); it gets one here.
+			if (!(c is Transform))
+				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if (f.FieldType == typeof(Transform) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(HideInInspector)) && (Transform)f.GetValue(c) == null)
+					{
+						GameObject child = Engine.NewPlaceholder(f.Name, c.transform, typeof(RectTransform));
+						Engine.FinishPlaceholder(child, true);
+						f.SetValue(c, child.transform);
+					}
 			if (Companions.TryGetValue(c.GetType().Name, out string[] companions))
 				foreach (string companion in companions) Add(c.gameObject, companion);
+			foreach (string h in Hidden)
+			{
+				string[] f = h.Split('.');
+				if (Is(c, f[0])) ((GameObject)c.GetType().GetField(f[1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(c)).SetActive(false);
+			}
 			foreach (var e in Lists)
 			{
 				string[] f = e.Key.Split('.');
 				if (!Is(c, f[0])) continue;
 				FieldInfo field = c.GetType().GetField(f[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				var list = (System.Collections.IList)field.GetValue(c);
-				Type et = field.FieldType.GetGenericArguments()[0];
+				Type et = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
+				var list = new List<object>(((System.Collections.IEnumerable)field.GetValue(c)).Cast<object>());
 				if (typeof(Component).IsAssignableFrom(et))
 				{
 					while (list.Count > e.Value.Item1)
@@ -362,11 +527,29 @@ static class PvpScenes
 						UnityEngine.Object.DestroyImmediate(((Component)list[list.Count - 1]).gameObject);
 						list.RemoveAt(list.Count - 1);
 					}
-					for (int i = 0; i < list.Count; i++)
+					while (list.Count < e.Value.Item1)
+					{
+						GameObject child = Engine.NewPlaceholder(f[1] + list.Count, c.transform, et);
+						Engine.FinishPlaceholder(child, true);
+						list.Add(child.GetComponent(et));
+					}
+					for (int i = 0; e.Value.Item2 != null && i < list.Count; i++)
 						et.GetField(e.Value.Item2).SetValue(list[i], i);
 				}
 				else
 					while (list.Count < e.Value.Item1) list.Add(Activator.CreateInstance(et, true));
+				if (field.FieldType.IsArray)
+				{
+					Array a = Array.CreateInstance(et, list.Count);
+					for (int i = 0; i < list.Count; i++) a.SetValue(list[i], i);
+					field.SetValue(c, a);
+				}
+				else
+				{
+					var l = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
+					foreach (object o in list) l.Add(o);
+					field.SetValue(c, l);
+				}
 			}
 			foreach (var e in FieldComponents)
 			{
