@@ -391,14 +391,16 @@ namespace GameServer
 				.Where(e => e.Value != null).OrderByDescending(e => N(e.Value["iScore"])).ThenBy(e => e.Key.uid).ToList();
 		}
 
-		// A ranked user as the rank list shows one: the leader, the name and the deck's units.
+		// A ranked user as the rank list shows one: the leader (or the first servant), the name and
+		// the deck's units.
 		static Dictionary<string, object> RankedUser(Account a)
 		{
-			object leader;
-			Dictionary<string, object> servant = Records(a, "Servant").TryGetValue(Convert.ToString(a.user.TryGetValue("uidLeader", out leader) ? leader : 0), out object sv) ? (Dictionary<string, object>)sv : null;
+			object leader, servant;
+			if (!Records(a, "Servant").TryGetValue(Convert.ToString(a.user.TryGetValue("uidLeader", out leader) ? leader : 0), out servant))
+				servant = Records(a, "Servant").Values.FirstOrDefault();
 			return new Dictionary<string, object>
 			{
-				{ "uidUser", a.uid }, { "servantID", servant == null ? 0 : N(servant["idServant"]) }, { "sName", a.user["sName"] },
+				{ "uidUser", a.uid }, { "servantID", servant == null ? 0 : N(((IDictionary)servant)["idServant"]) }, { "sName", a.user["sName"] },
 				{ "alterSidian", Records(a, "AlterSidian") }, { "alterSidianClass", Records(a, "AlterSidianClass") }, { "alterSidianDeck", Records(a, "AlterSidianDeck") },
 			};
 		}

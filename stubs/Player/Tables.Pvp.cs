@@ -8,6 +8,7 @@ public static partial class Player
 		t.objects["PVPMain"] = new[] { "DarkBravatiaRewardScreen" };
 		t.objects["BattleLobby"] = new[] { "TouchBlockForPopUp" };
 		t.objects["BattlePVP"] = new[] { "PvpPauseWindow", "BattleElapseTimeText", "DarkBravatiaRewardScreen", "PVPBattleOptionButtonGroup" };
+		t.objects["PVPRanking"] = new[] { "PackListPopup", "DarkBravatiaRewardScreen" };
 		return t;
 	}
 }

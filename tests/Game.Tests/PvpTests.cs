@@ -370,6 +370,137 @@ public class PvpTests : IDisposable
 		LobbyBack(GameFixture.Screen<BattleLobbyLogic>());
 	}
 
+	// Other players, through the game server's own protocol: each signs up, takes the first
+	// servant and the first-visit units, fights a bot and so holds a place in the season's ranking.
+	static int _rivals;
+
+	static void Rivals(int count)
+	{
+		using (var http = new System.Net.Http.HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + (int)Global.cfg.GetNumber("serverPort", 0) + "/") })
+		{
+			System.Text.Json.JsonElement Send(string path, object body)
+			{
+				var content = new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(body));
+				string text = http.PostAsync(path, content).Result.Content.ReadAsStringAsync().Result;
+				System.Text.Json.JsonElement reply = System.Text.Json.JsonDocument.Parse(text).RootElement;
+				Assert.Equal(System.Text.Json.JsonValueKind.Null, reply.GetProperty("error").ValueKind);
+				return reply;
+			}
+			System.Text.Json.JsonElement Event(System.Text.Json.JsonElement reply, string name)
+			{
+				return reply.GetProperty("events").EnumerateArray().First(e => e[0].GetString() == name);
+			}
+			for (; _rivals < count; _rivals++)
+			{
+				var signup = Event(Send("se", new { args = new object[] { "signup", "rival-" + _rivals, "pw", "Rival " + _rivals, "" } }), "evtSignup");
+				long uid = signup[1].GetInt64();
+				string token = Event(Send("se", new { args = new object[] { "login", uid, "pw", "rival-" + _rivals, 1000 } }), "evtLogin")[2].GetString();
+				string ch = Send("ch", new { }).GetProperty("result").GetString();
+				Send("ch", new { ch, args = new object[] { "uid", uid } });
+				Send("ch", new { ch, args = new object[] { "join", token, "google", "rival-" + _rivals, 0 } });
+				Send("ch", new { ch, args = new object[] { "initServant", 0 } });
+				Send("ch", new { ch, args = new object[] { "alterSidianReward", 0 } });
+				Send("ch", new { ch, args = new object[] { "alterSidianSetDeck", 0, new[] { 10001000, 0, 0, 0, 0, 0 } } });
+				var enemies = Event(Send("ch", new { ch, args = new object[] { "alterSidianPvPEnemyRefresh", 4 } }), "evtAlterSidianEnemys")[1];
+				long enemy = long.Parse(enemies.EnumerateObject().First().Name);
+				Send("ch", new { ch, args = new object[] { "alterSidianBattleStart", enemy } });
+				Send("ch", new { ch, args = new object[] { "alterSidianBattle", enemy, _rivals % 2, "log" } });
+			}
+		}
+	}
+
+	// PVPMain -> the ranking, by way of the lobby, whose back button tells the season.
+	PVPRankingSceneLogic Ranking()
+	{
+		User.Press(Lobby(), "Click_BackButton");
+		GameFixture.WaitFor("PVPMain");
+		User.Press(GameFixture.Screen<PVPMainSceneLogic>(), "Click_Ranking");
+		GameFixture.WaitFor("PVPRanking");
+		return GameFixture.Screen<PVPRankingSceneLogic>();
+	}
+
+	static List<RankListItem> Rows(PVPRankingSceneLogic ranking)
+	{
+		return User.Field<Transform>(ranking, "m_ListRoot").Cast<Transform>().Select(t => t.GetComponent<RankListItem>()).Where(r => r != null && r.gameObject.activeSelf).ToList();
+	}
+
+	static void RankingBack(PVPRankingSceneLogic ranking)
+	{
+		User.Press(ranking, "OnClick_Back");
+		GameFixture.WaitFor("PVPMain");
+		Home();
+	}
+
+	[Fact]
+	public void PvpRankingPagesThroughTheSeason()
+	{
+		Rivals(7);
+		PVPRankingSceneLogic ranking = Ranking();
+		Assert.Equal(0, PVPRankingSceneLogic.CurrentStartIndex);
+		Assert.Equal(PVPRankingSceneLogic.ListViewItemCount, Rows(ranking).Count);
+		Assert.Equal(1, PVPRankingSceneLogic.m_RankListData.rankInfo.ranks[0].rank);
+		Assert.True(User.Field<STButton>(ranking, "m_NextBtn").gameObject.activeSelf);
+		User.Press(ranking, "OnClick_NextRank");
+		GameFixture.Until(() => PVPRankingSceneLogic.CurrentStartIndex == PVPRankingSceneLogic.ListViewItemCount);
+		Assert.Equal(PVPRankingSceneLogic.ListViewItemCount + 1, PVPRankingSceneLogic.m_RankListData.rankInfo.ranks[0].rank);
+		Assert.Equal(PVPRankingSceneLogic.m_RankListData.rankInfo.ranks.Count, Rows(ranking).Count);
+		Assert.True(User.Field<STButton>(ranking, "m_PrevBtn").gameObject.activeSelf);
+		User.Press(ranking, "OnClick_PrevRank");
+		GameFixture.Until(() => PVPRankingSceneLogic.CurrentStartIndex == 0);
+		Assert.Equal(1, PVPRankingSceneLogic.m_RankListData.rankInfo.ranks[0].rank);
+		RankingBack(ranking);
+	}
+
+	// The user's result of the season before, as a user who fought then has one.
+	void LastSeasonResult()
+	{
+		long season = LSHandler.Inst.m_PVPSeasonID - 1;
+		var results = _game.Server.Records(LSHandler.Inst.user.uidUser, "AlterSidianRP");
+		if (!results.ContainsKey(season.ToString()))
+			results[season.ToString()] = new Dictionary<string, object>
+			{
+				{ "uidAlterSidianRP", 1L }, { "uidUser", LSHandler.Inst.user.uidUser }, { "iDate", season }, { "iScore", 1100L }, { "iWin", 3L }, { "iLose", 1L }, { "iBattleCount", 4L }, { "iReward", 0L },
+			};
+	}
+
+	// The rank reward popup's get button, and the reward screens it brings.
+	static void GetRankReward()
+	{
+		User.Press(PVPRankRewardPopup.mThis, "OnClick_GetReward");
+		GameFixture.Until(() => User.Field<STButton>(PVPRankRewardPopup.mThis, "m_MyRewardGetButton").interactable || DarkBravatiaRewardScreen.mThis.gameObject.activeSelf);
+		while (!User.Field<STButton>(PVPRankRewardPopup.mThis, "m_MyRewardGetButton").interactable)
+		{
+			Engine.Step();
+			if (DarkBravatiaRewardScreen.mThis.gameObject.activeSelf && !User.Field<bool>(DarkBravatiaRewardScreen.mThis, "isPlay"))
+				User.Press(DarkBravatiaRewardScreen.mThis, "On_Touch");
+		}
+	}
+
+	[Fact]
+	public void PvpRankingGivesTheLastSeasonsRankRewardOnce()
+	{
+		PVPRankingSceneLogic ranking = Ranking();
+		LastSeasonResult();
+		long season = LSHandler.Inst.m_PVPSeasonID - 1;
+		User.Press(ranking, "OnClick_RankRwd");
+		Assert.True(Shown(PVPRankRewardPopup.mThis));
+		int gold = (int)LSHandler.Inst.user.iGold;
+		bool taken = LSHandler.Inst.m_AlterSidianRP.ContainsKey(season) && LSHandler.Inst.m_AlterSidianRP[season].iReward != 0;
+		if (!taken)
+		{
+			GetRankReward();
+			Assert.Equal(1, LSHandler.Inst.m_AlterSidianRP[season].iReward);
+			Assert.Equal(gold + Datatable.Inst.dtPvPPack[3].GoldMin, (int)LSHandler.Inst.user.iGold);
+			gold = (int)LSHandler.Inst.user.iGold;
+		}
+		// Asked again, the server gives nothing more.
+		GetRankReward();
+		Assert.Equal(gold, (int)LSHandler.Inst.user.iGold);
+		Assert.Empty(BattlePVPLogic.m_PackRewards);
+		User.Press(PVPRankRewardPopup.mThis, "OnClick_Close");
+		RankingBack(ranking);
+	}
+
 	[Fact]
 	public void PvpMainGivesTheFirstVisitRewardOnce()
 	{
@@ -395,6 +526,7 @@ static class PvpScenes
 	static readonly Dictionary<string, string[][]> Objects = new Dictionary<string, string[][]>
 	{
 		{ "BattleLobby", new[] { Screen("PvpActorSelectUI"), Screen("AlterSidianInfoDetailUI"), Screen("PVPConfirmWindow") } },
+		{ "PVPRanking", new[] { Screen("PVPRankRewardPopup") } },
 		{ "BattlePVP", new[] { new[] { "PvpButtonCanvas" }, Screen("PVPBattleResultPopup"), Screen("PVPConfirmWindow"), new[] { "PVPSkillDirectionImage" } } },
 	};
 
@@ -412,13 +544,16 @@ static class PvpScenes
 		{ "PvpLobbyTeamUI.m_PvpCharacterInfos", Tuple.Create(6, "m_PlaceIndex") },
 		{ "Pvp_LobbyCharacterInfo.m_PlaceSprites", Tuple.Create(6, (string)null) },
 		{ "TeamPositions.m_Positions", Tuple.Create(6, (string)null) },
+		{ "RankListItem.m_BackImageSources", Tuple.Create(2, (string)null) },
+		{ "RankListItem.m_RankImageSource", Tuple.Create(3, (string)null) },
 	};
 
 	// Objects the scene holds hidden until its code shows them.
 	static readonly string[] Hidden = { "BattlePVPLogic.m_WinObject", "BattlePVPLogic.m_LoseObject" };
 
 	// Prefabs the screens load by path (their pools), which carry the same.
-	static readonly string[] Loaded = { "MonoPoolObjects/Pvp_LobbyCharacterInfo", "MonoPoolObjects/EnemyTeamUI", "MonoPoolObjects/PVPCardForBattle" };
+	static readonly string[] Loaded = { "MonoPoolObjects/Pvp_LobbyCharacterInfo", "MonoPoolObjects/EnemyTeamUI", "MonoPoolObjects/PVPCardForBattle", "MonoPoolObjects/RankListItem",
+		"MonoPoolObjects/PVPRankRewardListItem", "MonoPoolObjects/RankRewardPackItem" };
 
 	static readonly Dictionary<string, string[]> FieldComponents = new Dictionary<string, string[]>
 	{
