@@ -454,5 +454,180 @@ namespace GameServer
 			c.Push("evtRewards", rewards);
 			return null;
 		}
+
+		// alterSidianLVUP(idServant): the next level, for the cards and the dark ether its row asks.
+		string Ch_alterSidianLVUP(Call c)
+		{
+			Dictionary<string, object> unit = Get(c, "AlterSidian", c.Long(0));
+			Dictionary<string, object> level = unit == null ? null : Row("PvPServantLV", "LV", unit["iLV"]);
+			if (level == null || N(level["ReqCardCount"]) < 0)
+				return "ALTERSIDIAN_MAX_LEVEL";
+			if (N(unit["iCount"]) < N(level["ReqCardCount"]))
+				return "ALTERSIDIAN_CARD_NOT_ENOUGH";
+			if (!Pay(c, "iDarkEther", N(level["PriceDarkEther"])))
+				return "NOT_ENOUGH_DARKETHER";
+			unit["iCount"] = N(unit["iCount"]) - N(level["ReqCardCount"]);
+			unit["iLV"] = N(unit["iLV"]) + 1;
+			Put(c, "AlterSidian", c.Long(0), unit);
+			return null;
+		}
+
+		static Dictionary<string, object> ClassLevel(Dictionary<string, object> owned)
+		{
+			long rarity = N(Row("PvPServantClass", "ID", owned["idClass"])["Rarity"]);
+			return Data.Sheet("PvPServantClassLV").FirstOrDefault(r => N(r["Rarity"]) == rarity && N(r["LV"]) == N(owned["iLV"]));
+		}
+
+		// alterSidianClassUP(uidClass, "LV"): the class's next level, for the rest of the dark ether
+		// its row asks, once its enchant level is reached.
+		string Ch_alterSidianClassUP(Call c)
+		{
+			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(0));
+			Dictionary<string, object> level = owned == null ? null : ClassLevel(owned);
+			if (level == null || N(level["PriceDarkEther"]) < 0)
+				return "ALTERSIDIAN_CLASS_MAX_LEVEL";
+			if (N(owned["iEnchantLV"]) < N(level["ReqClassEnchantLV"]))
+				return "ALTERSIDIAN_CLASS_ENCHANT_NOT_ENOUGH";
+			if (!Pay(c, "iDarkEther", Math.Max(0, N(level["PriceDarkEther"]) - N(owned["iEXP"]))))
+				return "NOT_ENOUGH_DARKETHER";
+			owned["iLV"] = N(owned["iLV"]) + 1;
+			owned["iEXP"] = 0;
+			Put(c, "AlterSidianClass", c.Long(0), owned);
+			return null;
+		}
+
+		// alterSidianSetClass(idServant, uidClass): the unit takes the class; the class it had is
+		// free again. Changing from a class of its own costs dark crystals; from the basic one, nothing.
+		string Ch_alterSidianSetClass(Call c)
+		{
+			Dictionary<string, object> unit = Get(c, "AlterSidian", c.Long(0));
+			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(1));
+			if (unit == null || owned == null || N(owned["idServant"]) != 0)
+				return "INVALID_PARAM";
+			Dictionary<string, object> old = N(unit["uidAlterSidianClass"]) == 0 ? null : Get(c, "AlterSidianClass", unit["uidAlterSidianClass"]);
+			if (old != null && !Pay(c, "iDarkCrystal", PvpSetting("PvPServantClass_Change_DarkCrystal")))
+				return "NOT_ENOUGH_DARKCRYSTAL";
+			if (old != null)
+			{
+				old["idServant"] = 0;
+				Put(c, "AlterSidianClass", old["uidAlterSidianClass"], old);
+			}
+			owned["idServant"] = c.Long(0);
+			Put(c, "AlterSidianClass", c.Long(1), owned);
+			unit["uidAlterSidianClass"] = c.Long(1);
+			Put(c, "AlterSidian", c.Long(0), unit);
+			return null;
+		}
+
+		// alterSidianEnchant(uidClass, [uidClass...]): free classes of the same group are spent for
+		// gold (PriceGold each); the chance they add (SuccessProb each) or a full mileage raises the
+		// enchant level, else the mileage grows.
+		string Ch_alterSidianEnchant(Call c)
+		{
+			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(0));
+			var materials = ((IList)c.args[2]).Cast<object>().Select(uid => Get(c, "AlterSidianClass", uid)).ToList();
+			if (owned == null || materials.Count == 0 || materials.Any(m => m == null || m == owned || N(m["idServant"]) != 0
+				|| N(Row("PvPServantClass", "ID", m["idClass"])["Group"]) != N(Row("PvPServantClass", "ID", owned["idClass"])["Group"])))
+				return "INVALID_PARAM";
+			long rarity = N(Row("PvPServantClass", "ID", owned["idClass"])["Rarity"]);
+			Dictionary<string, object> level = Data.Sheet("PvPServantClassEnchantLV").FirstOrDefault(r => N(r["Rarity"]) == rarity && N(r["LV"]) == N(owned["iEnchantLV"]));
+			if (level == null)
+				return "ALTERSIDIAN_ENCHANT_MAX";
+			if (!Pay(c, "iGold", N(level["PriceGold"]) * materials.Count))
+				return "NOT_ENOUGH_GOLD";
+			foreach (Dictionary<string, object> m in materials)
+			{
+				Records(c.account, "AlterSidianClass").Remove(m["uidAlterSidianClass"].ToString());
+				c.Push("evtAlterSidianClass", m["uidAlterSidianClass"], null);
+			}
+			long mileage = N(owned["iEnchantMileage"]) + materials.Count;
+			if (Convert.ToDouble(level["SuccessProb"]) * materials.Count >= 1 || mileage >= N(level["MileageMax"]))
+			{
+				owned["iEnchantLV"] = N(owned["iEnchantLV"]) + 1;
+				owned["iEnchantMileage"] = 0;
+			}
+			else
+				owned["iEnchantMileage"] = mileage;
+			Put(c, "AlterSidianClass", c.Long(0), owned);
+			return null;
+		}
+
+		// alterSidianClassSkillLVUP(uidClass, "special"): the special skill's next level, for gold.
+		string Ch_alterSidianClassSkillLVUP(Call c)
+		{
+			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(0));
+			Dictionary<string, object> skill = owned == null ? null : Row("PvPServantSkill", "ID", owned["idSpecialSkill"]);
+			if (skill == null || N(skill["NextLevelID"]) == 0)
+				return "ALTERSIDIAN_SKILL_MAX_LEVEL";
+			if (N(owned["iLV"]) < N(skill["ReqClassLV"]))
+				return "ALTERSIDIAN_CLASS_LV_NOT_ENOUGH";
+			if (!Pay(c, "iGold", N(skill["NextLevelUpGoldCost"])))
+				return "NOT_ENOUGH_GOLD";
+			owned["idSpecialSkill"] = N(skill["NextLevelID"]);
+			Put(c, "AlterSidianClass", c.Long(0), owned);
+			return null;
+		}
+
+		// alterSidianClassSlotUP(): more class slots (PvPServantClass_Add_Unit) for dark crystals, up to the most.
+		string Ch_alterSidianClassSlotUP(Call c)
+		{
+			long slots = Stat(c.account, "iAlterSidianClassSlot");
+			if (PvpSetting("PvPServantClass_Max") + slots >= PvpSetting("PvPServantClass_AddMax"))
+				return "ALTERSIDIAN_CLASS_SLOT_MAX";
+			if (!Pay(c, "iDarkCrystal", PvpSetting("PvPServantClass_Add_DarkCrystal")))
+				return "NOT_ENOUGH_DARKCRYSTAL";
+			SetUser(c, new Dictionary<string, object> { { "iAlterSidianClassSlot", slots + PvpSetting("PvPServantClass_Add_Unit") } });
+			return null;
+		}
+
+		// alterSidianPackShop(idShop[, uidServant]): a shop row bought at its price. Packs (type 1)
+		// and class packs (3) open PackQty times; a unit summon (2) makes the row's unit an alter
+		// sidian, from a servant of the user's at its full level.
+		string Ch_alterSidianPackShop(Call c)
+		{
+			Dictionary<string, object> shop = Row("PvPPackShop", "ID", c.Long(0));
+			if (shop == null)
+				return "INVALID_PARAM";
+			long type = N(shop["Type"]);
+			if (type == 3 && Records(c.account, "AlterSidianClass").Count + N(shop["PackQty"]) > PvpSetting("PvPServantClass_Max") + Stat(c.account, "iAlterSidianClassSlot"))
+				return "ALTERSIDIAN_CLASS_FULL";
+			Dictionary<string, object> unit = Get(c, "AlterSidian", shop["ServantID"]);
+			if (type == 2 && (c.args.Count < 3 || (unit != null && N(unit["iAlter"]) != 0) || !Records(c.account, "Servant").ContainsKey(c.String(1))))
+				return "ALTERSIDIAN_SUMMON_INVALID";
+			string price = PriceField((string)shop["PriceType"]);
+			if (price == null || !Pay(c, price, N(shop["PriceValue"])))
+				return "NOT_ENOUGH_" + ((string)shop["PriceType"]).ToUpperInvariant();
+			var rewards = new List<object>();
+			if (type == 2)
+			{
+				AddUnit(c, N(shop["ServantID"]), 0);
+				unit = Get(c, "AlterSidian", shop["ServantID"]);
+				unit["iAlter"] = 1;
+				Put(c, "AlterSidian", unit["idServant"], unit);
+				rewards.Add(new List<object> { "alterSidianPackShop_" + c.Long(0), "AlterSidian", unit["idServant"], 0 });
+			}
+			else
+				for (int i = 0; i < N(shop["PackQty"]); i++)
+					OpenPack(c, N(shop["PackID"]), "alterSidianPackShop_" + N(shop["PackID"]), rewards);
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// alterSidianPurchase(units): dark crystals (DarkCrystal_Purchase_Unit a unit) for crystals
+		// (DarkCrystal_Purchase_Unit_Price a unit), up to the day's most.
+		string Ch_alterSidianPurchase(Call c)
+		{
+			long units = c.Long(0);
+			long bought = Flag(c.account, "alterSidian_purchase_date") == Today ? Flag(c.account, "alterSidian_purchase_max") : 0;
+			long darkCrystal = units * PvpSetting("DarkCrystal_Purchase_Unit");
+			if (units <= 0 || bought + darkCrystal > PvpSetting("DarkCrystal_Purchase_DailyMax"))
+				return "ALTERSIDIAN_PURCHASE_MAX";
+			if (!Pay(c, "iCrystal_google", units * PvpSetting("DarkCrystal_Purchase_Unit_Price")))
+				return "NOT_ENOUGH_CRYSTAL";
+			SetUser(c, new Dictionary<string, object> { { "iDarkCrystal", Stat(c.account, "iDarkCrystal") + darkCrystal } });
+			SetFlag(c, "alterSidian_purchase_date", Today);
+			SetFlag(c, "alterSidian_purchase_max", bought + darkCrystal);
+			return null;
+		}
 	}
 }

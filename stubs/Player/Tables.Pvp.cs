@@ -9,6 +9,7 @@ public static partial class Player
 		t.objects["BattleLobby"] = new[] { "TouchBlockForPopUp" };
 		t.objects["BattlePVP"] = new[] { "PvpPauseWindow", "BattleElapseTimeText", "DarkBravatiaRewardScreen", "PVPBattleOptionButtonGroup" };
 		t.objects["PVPRanking"] = new[] { "PackListPopup", "DarkBravatiaRewardScreen" };
+		t.objects["DarkBravatiaSummon"] = new[] { "TouchBlockForPopUp" };
 		return t;
 	}
 }

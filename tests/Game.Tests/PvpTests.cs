@@ -501,6 +501,123 @@ public class PvpTests : IDisposable
 		RankingBack(ranking);
 	}
 
+	static DarkBravatiaSummonLogic Summon()
+	{
+		User.Press(PvpMain(), "Click_BattleSummon");
+		GameFixture.WaitFor("DarkBravatiaSummon");
+		return GameFixture.Screen<DarkBravatiaSummonLogic>();
+	}
+
+	static void SummonBack(DarkBravatiaSummonLogic summon)
+	{
+		User.Press(summon, "TouchBackButton");
+		GameFixture.WaitFor("PVPMain");
+		Home();
+	}
+
+	static PackSlot Pack(DarkBravatiaSummonLogic summon, int shop)
+	{
+		return summon.packScrollView.panelObj.GetComponentsInChildren<PackSlot>().First(p => User.Field<_Datatable.PvPPackShop>(p, "_pvppackShop")?.ID == shop);
+	}
+
+	// The reward screen of what was given, touched away once its slots are in.
+	static List<LSHandler.Reward> Rewards()
+	{
+		GameFixture.Until(() => DarkBravatiaRewardScreen.mThis.gameObject.activeSelf && !User.Field<bool>(DarkBravatiaRewardScreen.mThis, "isPlay"));
+		var shown = new List<LSHandler.Reward>(User.Field<List<LSHandler.Reward>>(DarkBravatiaRewardScreen.mThis, "_rewards"));
+		User.Press(DarkBravatiaRewardScreen.mThis, "On_Touch");
+		return shown;
+	}
+
+	[Fact]
+	public void DarkBravatiaSummonBuysAPackAndShowsWhatItGave()
+	{
+		DarkBravatiaSummonLogic summon = Summon();
+		_Datatable.PvPPackShop shop = Datatable.Inst.dtPvPPackShop[1];
+		_Datatable.PvPPack pack = Datatable.Inst.dtPvPPack[shop.PackID];
+		int darkCrystal = LSHandler.Inst.user.iDarkCrystal;
+		var cards = LSHandler.m_MyPVPData.m_AlterSidians.Values.ToDictionary(a => a.idServant, a => a.iCount);
+		User.Press(Pack(summon, 1), "TouchSummon");
+		Alert(0);
+		List<LSHandler.Reward> shown = Rewards();
+		Assert.Equal(3, shown.Count(r => r.type == "AlterSidian"));
+		Assert.Equal(darkCrystal - shop.PriceValue + pack.DarkCrystalMin, LSHandler.Inst.user.iDarkCrystal);
+		foreach (LSHandler.Reward r in shown.Where(r => r.type == "AlterSidian"))
+			Assert.Equal(cards[int.Parse(r.values[0])] + 1, LSHandler.m_MyPVPData.m_AlterSidians[int.Parse(r.values[0])].iCount);
+		SummonBack(summon);
+	}
+
+	[Fact]
+	public void DarkBravatiaSummonBuysAClassPack()
+	{
+		DarkBravatiaSummonLogic summon = Summon();
+		int classes = LSHandler.m_MyPVPData.m_AlterSidianClasses.Count;
+		User.Press(Pack(summon, 2), "TouchSummon");
+		Alert(0);
+		List<LSHandler.Reward> shown = Rewards();
+		Assert.Equal("AlterSidianClass", Assert.Single(shown).type);
+		Assert.Equal(classes + 1, LSHandler.m_MyPVPData.m_AlterSidianClasses.Count);
+		Assert.Contains(LSHandler.m_MyPVPData.m_AlterSidianClasses.Values, c => c.idClass == 1001 && c.idServant == 0);
+		SummonBack(summon);
+	}
+
+	[Fact]
+	public void DarkBravatiaSummonListsAPacksContents()
+	{
+		DarkBravatiaSummonLogic summon = Summon();
+		User.Press(Pack(summon, 1), "ShowSummonListPopup");
+		Assert.True(PackListPopup.mThis.gameObject.activeSelf);
+		Assert.Equal(3, PackListPopup.mThis.scrollView.panelObj.GetComponentsInChildren<PackListItem>().Length);
+		User.Press(PackListPopup.mThis, "ClickPopup");
+		SummonBack(summon);
+	}
+
+	// A servant of the user's at its full level, as one who raised it has (the servants screens' work).
+	void FullLevel(LSHandler.Servant servant)
+	{
+		servant.iLV = servant.fullMaxLevel;
+		((Dictionary<string, object>)_game.Server.Records(LSHandler.Inst.user.uidUser, "Servant")[servant.uidServant.ToString()])["iLV"] = (long)servant.iLV;
+	}
+
+	static PvpSummonListItem AlterSummon(DarkBravatiaSummonLogic summon, Func<int, bool> servant)
+	{
+		return summon.alterScrollView.panelObj.GetComponentsInChildren<PvpSummonListItem>().First(i => servant(i.GetPvpPackShop().ServantID));
+	}
+
+	[Fact]
+	public void DarkBravatiaSummonMakesAnAlterSidianOfAFullLevelServant()
+	{
+		LSHandler.Servant servant = LSHandler.Inst.servants.Values.First();
+		FullLevel(servant);
+		DarkBravatiaSummonLogic summon = Summon();
+		PvpSummonListItem item = AlterSummon(summon, id => id == servant.idServant);
+		long gold = LSHandler.Inst.user.iGold;
+		User.Press(item, "TouchShowInfoPopup");
+		User.Press(AlterManageUI.m_this_manage, "TouchSummonButton");
+		Alert(0);
+		GameFixture.Until(() => LSHandler.m_MyPVPData.m_AlterSidians[servant.idServant].iAlter != 0);
+		Alert(0);
+		Assert.Equal(gold - item.GetPvpPackShop().PriceValue, LSHandler.Inst.user.iGold);
+		Assert.DoesNotContain(summon.alterScrollView.panelObj.GetComponentsInChildren<PvpSummonListItem>(), i => i.GetPvpPackShop().ServantID == servant.idServant);
+		SummonBack(summon);
+	}
+
+	[Fact]
+	public void DarkBravatiaSummonRefusesAUnitWithNoServantAtFullLevel()
+	{
+		DarkBravatiaSummonLogic summon = Summon();
+		PvpSummonListItem item = AlterSummon(summon, id => !LSHandler.Inst.servants.Values.Any(s => s.idServant == id));
+		long gold = LSHandler.Inst.user.iGold;
+		User.Press(item, "TouchShowInfoPopup");
+		User.Press(AlterManageUI.m_this_manage, "TouchSummonButton");
+		GameFixture.Until(() => Find<UIAlertView>() != null);
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTERSUMMON_NOT_ENOUGHT_SIDIAN_CONDITION), Find<UIAlertView>().titleLabel.text);
+		Alert(0);
+		Assert.Equal(0, LSHandler.m_MyPVPData.m_AlterSidians[item.GetPvpPackShop().ServantID].iAlter);
+		Assert.Equal(gold, LSHandler.Inst.user.iGold);
+		SummonBack(summon);
+	}
+
 	[Fact]
 	public void PvpMainGivesTheFirstVisitRewardOnce()
 	{
@@ -527,6 +644,7 @@ static class PvpScenes
 	{
 		{ "BattleLobby", new[] { Screen("PvpActorSelectUI"), Screen("AlterSidianInfoDetailUI"), Screen("PVPConfirmWindow") } },
 		{ "PVPRanking", new[] { Screen("PVPRankRewardPopup") } },
+		{ "DarkBravatiaSummon", new[] { Screen("AlterManageUI") } },
 		{ "BattlePVP", new[] { new[] { "PvpButtonCanvas" }, Screen("PVPBattleResultPopup"), Screen("PVPConfirmWindow"), new[] { "PVPSkillDirectionImage" } } },
 	};
 
@@ -560,6 +678,13 @@ static class PvpScenes
 		{ "VScrollView.panelObj", new[] { "GridLayoutGroup" } },
 		{ "DarkBravatiaRewardScreen.smallRewardSlotPrefab", new[] { "PackSmallRewardSlot" } },
 		{ "DarkBravatiaRewardScreen.bigRewardSlotPrefab", new[] { "PackBigRewardSlot" } },
+		{ "DarkBravatiaSummonLogic.packListItemPrefab", new[] { "PackSlot", "Image", "CanvasGroup" } },
+		{ "PackListPopup.itemPrefab", new[] { "PackListItem" } },
+		{ "DarkBravatiaSummonLogic.pvpSummonListItemPrefab", new[] { "PvpSummonListItem" } },
+		{ "AlterSidianListLogic.alterSidianListItemPrefab", new[] { "AlterSidianInfoSlot" } },
+		{ "AlterSidianClassLogic.classListItemPrefab", new[] { "AlterSidianClassSlot" } },
+		{ "AlterManageUI.enchantClassSlotPreFab", new[] { "AlterSidianClassSlot" } },
+		{ "AlterManageUI.summonButton", new[] { "Text" } },
 	};
 
 	static Action<string> _inner;
@@ -693,10 +818,14 @@ static class PvpScenes
 				FieldInfo field = c.GetType().GetField(f[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f[1].IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 				{
+					// The game's components first, their fields filled; the engine's after (an Image
+					// on the prefab itself would keep its Image fields from being filled).
 					var types = new List<Type> { typeof(RectTransform) };
-					types.AddRange(e.Value.Select(Type));
+					types.AddRange(e.Value.Select(Type).Where(t => t.Assembly != typeof(GameObject).Assembly));
 					GameObject prefab = Engine.NewPlaceholder(f[1], null, types.ToArray());
 					Engine.FinishPlaceholder(prefab, false);
+					foreach (Type t in e.Value.Select(Type).Where(t => t.Assembly == typeof(GameObject).Assembly))
+						prefab.AddComponent(t);
 					Patch(prefab);
 					field.SetValue(c, prefab);
 				}
