@@ -10,6 +10,8 @@ public static partial class Player
 		t.objects["BattlePVP"] = new[] { "PvpPauseWindow", "BattleElapseTimeText", "DarkBravatiaRewardScreen", "PVPBattleOptionButtonGroup" };
 		t.objects["PVPRanking"] = new[] { "PackListPopup", "DarkBravatiaRewardScreen" };
 		t.objects["DarkBravatiaSummon"] = new[] { "TouchBlockForPopUp" };
+		t.objects["AlterSidianList"] = new[] { "TouchBlockForPopUp" };
+		t.objects["AlterSidianClassList"] = new[] { "TouchBlockForPopUp" };
 		return t;
 	}
 }

@@ -618,6 +618,207 @@ public class PvpTests : IDisposable
 		SummonBack(summon);
 	}
 
+	static AlterSidianListLogic AlterList()
+	{
+		User.Press(PvpMain(), "Click_BattleAlterSidianList");
+		GameFixture.WaitFor("AlterSidianList");
+		return GameFixture.Screen<AlterSidianListLogic>();
+	}
+
+	// A unit's slot in the list, touched: the manage popup for it.
+	static AlterManageUI Manage(AlterSidianListLogic list, PVPActor actor)
+	{
+		AlterSidianInfoSlot slot = list.alterSidianScrollView.panelObj.GetComponentsInChildren<AlterSidianInfoSlot>().First(s => User.Field<PVPActor>(s, "_pvpActor").idServant == actor.idServant);
+		User.Press(slot, "TouchSlot");
+		Assert.True(TouchBlockForPopUp.mThis.Block);
+		return AlterManageUI.m_this_manage;
+	}
+
+	static void AlterListBack(AlterSidianListLogic list)
+	{
+		User.Press(AlterManageUI.m_this_manage, "HidePopup");
+		Assert.False(TouchBlockForPopUp.mThis.Block);
+		User.Press(list, "TouchBackButton");
+		GameFixture.WaitFor("PVPMain");
+		Home();
+	}
+
+	static string AlertText { get { return Find<UIAlertView>().titleLabel.text; } }
+
+	// A class no unit has taken, bought in the summon screen when there is none.
+	static PVPClass FreeClass()
+	{
+		if (!LSHandler.m_MyPVPData.m_AlterSidianClasses.Values.Any(c => c.idServant == 0))
+		{
+			DarkBravatiaSummonLogic summon = Summon();
+			User.Press(Pack(summon, 2), "TouchSummon");
+			Alert(0);
+			Rewards();
+			SummonBack(summon);
+		}
+		return LSHandler.m_MyPVPData.m_AlterSidianClasses.Values.First(c => c.idServant == 0);
+	}
+
+	// The manage popup's class tab, its change tab, a free class picked and the change confirmed.
+	static void SetClass(AlterManageUI manage, PVPClass pvpClass)
+	{
+		User.Press(manage, "TouchClassManageTap");
+		User.Press(manage, "TouchShowChangeJobButton");
+		AlterSidianClassSlot slot = manage.ChangeClassScrollView.panelObj.GetComponentsInChildren<AlterSidianClassSlot>().First(s => s.PvpClass == pvpClass);
+		User.Press(slot, "TouchSlot");
+		Assert.True(slot.IsPick);
+		User.Press(manage, "TouchChangeClassButton");
+		Alert(0);
+		GameFixture.Until(() => pvpClass.idServant != 0);
+		Alert(0);
+	}
+
+	// A unit with a class of its own (one given a class through the manage popup when none has).
+	static PVPActor EquippedUnit()
+	{
+		PVPActor actor = LSHandler.m_MyPVPData.m_AlterSidians.Values.FirstOrDefault(a => a.uidAlterSidianClass != 0);
+		if (actor != null) return actor;
+		PVPClass pvpClass = FreeClass();
+		AlterSidianListLogic list = AlterList();
+		actor = LSHandler.m_MyPVPData.m_AlterSidians.Values.First();
+		SetClass(Manage(list, actor), pvpClass);
+		AlterListBack(list);
+		return actor;
+	}
+
+	[Fact]
+	public void AlterSidianListLevelsAUnitUp()
+	{
+		AlterSidianListLogic list = AlterList();
+		PVPActor actor = LSHandler.m_MyPVPData.m_AlterSidians.Values.First(a => !a.isMaxLevel && a.iCount >= a.CARD_MAX);
+		int level = actor.iLV, cards = actor.iCount, etherBefore = LSHandler.Inst.user.iDarkEther;
+		_Datatable.PvPServantLV row = Datatable.Inst.dtPvPServantLV[level];
+		AlterManageUI manage = Manage(list, actor);
+		User.Press(manage, "TouchCharactorLevelUp");
+		GameFixture.Until(() => actor.iLV == level + 1);
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTERSIDIAN_LEVEL_UP_SUCCESS), AlertText);
+		Alert(0);
+		Assert.Equal(cards - row.ReqCardCount, actor.iCount);
+		Assert.Equal(etherBefore - row.PriceDarkEther, LSHandler.Inst.user.iDarkEther);
+		AlterListBack(list);
+	}
+
+	[Fact]
+	public void AlterSidianListWillNotLevelUpWithoutTheCards()
+	{
+		AlterSidianListLogic list = AlterList();
+		PVPActor actor = LSHandler.m_MyPVPData.m_AlterSidians.Values.First();
+		AlterManageUI manage = Manage(list, actor);
+		// Levelled while its cards last; then the check refuses, and nothing is asked of the server.
+		for (int i = 0; i < 10 && actor.iCount >= actor.CARD_MAX && !actor.isMaxLevel; i++)
+		{
+			int level = actor.iLV;
+			User.Press(manage, "TouchCharactorLevelUp");
+			GameFixture.Until(() => actor.iLV == level + 1);
+			Alert(0);
+		}
+		int before = actor.iLV, ether = LSHandler.Inst.user.iDarkEther;
+		User.Press(manage, "TouchCharactorLevelUp");
+		Assert.Equal(DatatableManager.GetUIText(UIText.DARKLUSSID_EXP_NOT_ENOUGH), AlertText);
+		Alert(0);
+		Assert.Equal(before, actor.iLV);
+		Assert.Equal(ether, LSHandler.Inst.user.iDarkEther);
+		AlterListBack(list);
+	}
+
+	[Fact]
+	public void AlterManageUISetsAUnitsClass()
+	{
+		PVPClass pvpClass = FreeClass();
+		AlterSidianListLogic list = AlterList();
+		PVPActor actor = LSHandler.m_MyPVPData.m_AlterSidians.Values.FirstOrDefault(a => a.uidAlterSidianClass == 0) ?? LSHandler.m_MyPVPData.m_AlterSidians.Values.First();
+		SetClass(Manage(list, actor), pvpClass);
+		Assert.Equal(pvpClass.uidAlterSidianClass, actor.uidAlterSidianClass);
+		Assert.Equal(actor.idServant, pvpClass.idServant);
+		Assert.Same(pvpClass, actor.Class);
+		AlterListBack(list);
+	}
+
+	[Fact]
+	public void AlterManageUIRaisesAClassLevel()
+	{
+		PVPActor actor = EquippedUnit();
+		PVPClass pvpClass = actor.Class;
+		int level = pvpClass.iLV, ether = LSHandler.Inst.user.iDarkEther;
+		int price = Datatable.Inst.dtPvPServantClassLV[DarkBravatiaHelper.GetClassLvKey(pvpClass)].PriceDarkEther - pvpClass.iEXP;
+		AlterSidianListLogic list = AlterList();
+		AlterManageUI manage = Manage(list, actor);
+		User.Press(manage, "TouchClassManageTap");
+		User.Press(manage, "TouchClassLevelUp");
+		GameFixture.Until(() => pvpClass.iLV == level + 1);
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTERSIDIAN_CLASS_LV_UP_SUCCESS), AlertText);
+		Alert(0);
+		Assert.Equal(ether - price, LSHandler.Inst.user.iDarkEther);
+		AlterListBack(list);
+	}
+
+	[Fact]
+	public void AlterManageUIWillNotRaiseTheBasicClass()
+	{
+		AlterSidianListLogic list = AlterList();
+		PVPActor actor = LSHandler.m_MyPVPData.m_AlterSidians.Values.FirstOrDefault(a => a.uidAlterSidianClass == 0);
+		if (actor != null)
+		{
+			AlterManageUI manage = Manage(list, actor);
+			User.Press(manage, "TouchClassManageTap");
+			User.Press(manage, "TouchClassLevelUp");
+			Assert.Equal(DatatableManager.GetUIText(UIText.ALTERSIDIAN_CLASS_STUDENT_NOT_CLASS_LEVELUP), AlertText);
+			Alert(0);
+			Assert.Equal(0, actor.uidAlterSidianClass);
+		}
+		AlterListBack(list);
+	}
+
+	[Fact]
+	public void AlterManageUIEnchantsAClassWithAnother()
+	{
+		PVPActor actor = EquippedUnit();
+		PVPClass material = FreeClass();
+		PVPClass pvpClass = actor.Class;
+		int enchant = pvpClass.iEnchantLV;
+		long gold = LSHandler.Inst.user.iGold;
+		int price = Datatable.Inst.dtPvPServantClassEnchantLV[DarkBravatiaHelper.GetEnchantClassKeyId(pvpClass)].PriceGold;
+		AlterSidianListLogic list = AlterList();
+		AlterManageUI manage = Manage(list, actor);
+		User.Press(manage, "TouchClassManageTap");
+		User.Press(manage, "TouchEnchantShowButton");
+		// Nothing picked: the popup asks for a class first.
+		User.Press(manage, "TouchEnchantButton");
+		Assert.Equal(DatatableManager.GetUIText(UIText.ENCHANT_CLASS_NO_SELECT), AlertText);
+		Alert(0);
+		AlterSidianClassSlot slot = manage.EnchantScrollView.panelObj.GetComponentsInChildren<AlterSidianClassSlot>().First(s => s.PvpClass == material);
+		User.Press(slot, "TouchSlot");
+		User.Press(manage, "TouchEnchantButton");
+		GameFixture.Until(() => pvpClass.iEnchantLV == enchant + 1);
+		Assert.False(LSHandler.m_MyPVPData.m_AlterSidianClasses.ContainsKey(material.uidAlterSidianClass));
+		Assert.Equal(gold - price, LSHandler.Inst.user.iGold);
+		Assert.True(manage.alterSidianEnchantResultPopup.gameObject.activeSelf);
+		AlterListBack(list);
+	}
+
+	[Fact]
+	public void AlterManageUIRaisesAClassSkill()
+	{
+		PVPActor actor = EquippedUnit();
+		PVPClass pvpClass = actor.Class;
+		_Datatable.PvPServantSkill skill = Datatable.Inst.dtPvPServantSkill[pvpClass.idSpecialSkill];
+		long gold = LSHandler.Inst.user.iGold;
+		AlterSidianListLogic list = AlterList();
+		AlterManageUI manage = Manage(list, actor);
+		User.Press(manage, "TouchClassManageTap");
+		User.Press(manage, "TouchClassSkillLevelUp");
+		GameFixture.Until(() => pvpClass.idSpecialSkill == skill.NextLevelID);
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTERSIDIAN_CLASS_SKILL_LEVEL_LV), AlertText);
+		Alert(0);
+		Assert.Equal(gold - skill.NextLevelUpGoldCost, LSHandler.Inst.user.iGold);
+		AlterListBack(list);
+	}
+
 	[Fact]
 	public void PvpMainGivesTheFirstVisitRewardOnce()
 	{
@@ -645,6 +846,8 @@ static class PvpScenes
 		{ "BattleLobby", new[] { Screen("PvpActorSelectUI"), Screen("AlterSidianInfoDetailUI"), Screen("PVPConfirmWindow") } },
 		{ "PVPRanking", new[] { Screen("PVPRankRewardPopup") } },
 		{ "DarkBravatiaSummon", new[] { Screen("AlterManageUI") } },
+		{ "AlterSidianList", new[] { Screen("AlterManageUI") } },
+		{ "AlterSidianClassList", new[] { Screen("AlterManageUI") } },
 		{ "BattlePVP", new[] { new[] { "PvpButtonCanvas" }, Screen("PVPBattleResultPopup"), Screen("PVPConfirmWindow"), new[] { "PVPSkillDirectionImage" } } },
 	};
 
@@ -654,6 +857,7 @@ static class PvpScenes
 	{
 		{ "VScrollView", new[] { "ScrollRect" } },
 		{ "Pvp_LobbyCharacterInfo", new[] { "PvpTumbnailFrameUI" } },
+		{ "AlterSidianList_CharacterInfo", new[] { "PvpTumbnailFrameUI" } },
 	};
 
 	// Lists of a fixed length: objects (each told its index in that field), or blank art.
@@ -685,6 +889,7 @@ static class PvpScenes
 		{ "AlterSidianClassLogic.classListItemPrefab", new[] { "AlterSidianClassSlot" } },
 		{ "AlterManageUI.enchantClassSlotPreFab", new[] { "AlterSidianClassSlot" } },
 		{ "AlterManageUI.summonButton", new[] { "Text" } },
+		{ "AlterSidianEnchantResultPopup.enchantResultClassSlotPrefab", new[] { "AlterSidianEnchantResultSlot" } },
 	};
 
 	static Action<string> _inner;
@@ -766,6 +971,13 @@ static class PvpScenes
 						Engine.FinishPlaceholder(child, true);
 						f.SetValue(c, child.transform);
 					}
+			// A button's target graphic is its own image, as the scene sets it (the engine
+			// stand-in keeps targetGraphic as a plain property, never filled).
+			if (c is UnityEngine.UI.Selectable selectable && selectable.targetGraphic == null)
+			{
+				Add(c.gameObject, "Image");
+				selectable.targetGraphic = c.GetComponent<UnityEngine.UI.Image>();
+			}
 			if (Companions.TryGetValue(c.GetType().Name, out string[] companions))
 				foreach (string companion in companions) Add(c.gameObject, companion);
 			foreach (string h in Hidden)
