@@ -6,7 +6,7 @@ public static partial class Player
 		var t = new Table();
 		t.logicNames["AlterSidianClassList"] = "AlterSidianClassLogic";
 		t.objects["PVPMain"] = new[] { "DarkBravatiaRewardScreen" };
-		t.objects["BattleLobby"] = new[] { "TouchBlockForPopUp" };
+		t.objects["BattleLobby"] = new[] { "TouchBlockForPopUp", "PvpActorSelectUI" };
 		t.objects["BattlePVP"] = new[] { "PvpPauseWindow", "BattleElapseTimeText", "DarkBravatiaRewardScreen", "PVPBattleOptionButtonGroup" };
 		t.objects["PVPRanking"] = new[] { "PackListPopup", "DarkBravatiaRewardScreen" };
 		t.objects["DarkBravatiaSummon"] = new[] { "TouchBlockForPopUp" };

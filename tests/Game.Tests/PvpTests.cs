@@ -28,7 +28,6 @@ public class PvpTests : IDisposable
 	public void Dispose()
 	{
 		Debug.Logged -= Logged;
-		System.IO.File.AppendAllLines("/tmp/pvp-log.txt", _log);
 		Assert.False(_log.Any(l => l.StartsWith("Exception")), string.Join("\n", _log));
 	}
 
@@ -819,6 +818,134 @@ public class PvpTests : IDisposable
 		AlterListBack(list);
 	}
 
+	static AlterSidianClassLogic ClassList()
+	{
+		User.Press(PvpMain(), "Click_AlterSidianClassList");
+		GameFixture.WaitFor("AlterSidianClassList");
+		return GameFixture.Screen<AlterSidianClassLogic>();
+	}
+
+	static void ClassListBack(AlterSidianClassLogic list)
+	{
+		User.Press(list, "TouchBackButton");
+		GameFixture.WaitFor("PVPMain");
+		Home();
+	}
+
+	[Fact]
+	public void AlterSidianClassListListsTheClassesAndEnchantsOne()
+	{
+		PVPClass material = FreeClass();
+		AlterSidianClassLogic list = ClassList();
+		Assert.Equal(LSHandler.m_MyPVPData.m_AlterSidianClasses.Count, list.alterSidianListScrollView.panelObj.GetComponentsInChildren<AlterSidianClassSlot>().Length);
+		Assert.Equal(SUtil.Format("{0} / {1}", LSHandler.m_MyPVPData.m_AlterSidianClasses.Count, LSHandler.Inst.user.AlterClassMaxCount), list.slotCountText.text);
+		// A class of the list, enchanted there with a free class of its group.
+		PVPClass target = LSHandler.m_MyPVPData.m_AlterSidianClasses.Values.FirstOrDefault(c => c != material && c.idServant == 0);
+		if (target == null)
+		{
+			ClassListBack(list);
+			Summon();
+			DarkBravatiaSummonLogic summon = GameFixture.Screen<DarkBravatiaSummonLogic>();
+			User.Press(Pack(summon, 2), "TouchSummon");
+			Alert(0);
+			Rewards();
+			SummonBack(summon);
+			target = LSHandler.m_MyPVPData.m_AlterSidianClasses.Values.First(c => c != material && c.idServant == 0);
+			list = ClassList();
+		}
+		int enchant = target.iEnchantLV;
+		User.Press(list.alterSidianListScrollView.panelObj.GetComponentsInChildren<AlterSidianClassSlot>().First(s => s.PvpClass == target), "TouchSlot");
+		AlterManageUI manage = AlterManageUI.m_this_manage;
+		User.Press(manage.EnchantScrollView.panelObj.GetComponentsInChildren<AlterSidianClassSlot>().First(s => s.PvpClass == material), "TouchSlot");
+		User.Press(manage, "TouchEnchantButton");
+		GameFixture.Until(() => target.iEnchantLV == enchant + 1);
+		Assert.False(LSHandler.m_MyPVPData.m_AlterSidianClasses.ContainsKey(material.uidAlterSidianClass));
+		User.Press(manage, "HidePopup");
+		ClassListBack(list);
+	}
+
+	[Fact]
+	public void AlterSidianClassListBuysAClassSlot()
+	{
+		AlterSidianClassLogic list = ClassList();
+		int slots = LSHandler.Inst.user.AlterClassMaxCount, darkCrystal = LSHandler.Inst.user.iDarkCrystal;
+		User.Press(list, "TouchChargeSlot");
+		Alert(0);
+		GameFixture.Until(() => LSHandler.Inst.user.AlterClassMaxCount == slots + PvPSetting.Inst.PvPServantClass_Add_Unit);
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTERSIDIAN_CLASS_SLOT_ADD_SUCCES), AlertText);
+		Alert(0);
+		Assert.Equal(darkCrystal - PvPSetting.Inst.PvPServantClass_Add_DarkCrystal, LSHandler.Inst.user.iDarkCrystal);
+		Assert.EndsWith("/ " + LSHandler.Inst.user.AlterClassMaxCount, list.slotCountText.text);
+		ClassListBack(list);
+	}
+
+	[Fact]
+	public void AlterSidianClassListStopsAtTheMostSlots()
+	{
+		AlterSidianClassLogic list = ClassList();
+		while (LSHandler.Inst.user.AlterClassMaxCount < PvPSetting.Inst.PvPServantClass_AddMax)
+		{
+			int slots = LSHandler.Inst.user.AlterClassMaxCount;
+			User.Press(list, "TouchChargeSlot");
+			Alert(0);
+			GameFixture.Until(() => LSHandler.Inst.user.AlterClassMaxCount > slots);
+			Alert(0);
+		}
+		int darkCrystal = LSHandler.Inst.user.iDarkCrystal;
+		User.Press(list, "TouchChargeSlot");
+		Assert.Equal(DatatableManager.GetUIText(UIText.ALTERSIDIAN_CLASS_SLOT_ADD_MAX), AlertText);
+		Alert(0);
+		Assert.Equal(PvPSetting.Inst.PvPServantClass_AddMax, LSHandler.Inst.user.AlterClassMaxCount);
+		Assert.Equal(darkCrystal, LSHandler.Inst.user.iDarkCrystal);
+		ClassListBack(list);
+	}
+
+	// The user's crystals (bought in the shop, which answers unpaid here), on the server and in the client.
+	void Crystals(int count)
+	{
+		_game.Server.UserRecord(LSHandler.Inst.user.uidUser)["iCrystal_google"] = (long)count;
+		LSHandler.Inst.user.iCrystal_google = count;
+	}
+
+	[Fact]
+	public void TopBarBuysDarkCrystalsWithCrystals()
+	{
+		PvpMain();
+		LSHandler.Flag date;
+		bool boughtToday = LSHandler.Inst.flags.TryGetValue("alterSidian_purchase_date", out date) && date.iValue == LSHandler.Inst.GetServerTimeDay();
+		Crystals(PvPSetting.Inst.DarkCrystal_Purchase_Unit_Price);
+		int darkCrystal = LSHandler.Inst.user.iDarkCrystal;
+		User.Press(TopBar.Inst, "TouchChargeDarkCrystal", User.Button(0));
+		Assert.True(TopBar.Inst.darkCrystalPurchasePopup.thisView.gameObject.activeSelf);
+		User.Press(TopBar.Inst.darkCrystalPurchasePopup, "TouchPruchaseButton", User.Button(0));
+		Alert(0);
+		if (!boughtToday)
+		{
+			GameFixture.Until(() => LSHandler.Inst.user.iDarkCrystal == darkCrystal + PvPSetting.Inst.DarkCrystal_Purchase_Unit);
+			Assert.Equal(0, LSHandler.Inst.user.iCrystal);
+		}
+		// The day's most bought: the server refuses more.
+		else
+			GameFixture.Until(() => Find<UIAlertView>() != null && AlertText == "ALTERSIDIAN_PURCHASE_MAX");
+		Alert(0);
+		Home();
+	}
+
+	[Fact]
+	public void TopBarBuysNoDarkCrystalsWithoutCrystals()
+	{
+		PvpMain();
+		Crystals(0);
+		int darkCrystal = LSHandler.Inst.user.iDarkCrystal;
+		User.Press(TopBar.Inst, "TouchChargeDarkCrystal", User.Button(0));
+		Assert.Equal("0", TopBar.Inst.darkCrystalPurchasePopup.itemCountLabel.text);
+		User.Press(TopBar.Inst.darkCrystalPurchasePopup, "TouchPruchaseButton", User.Button(0));
+		Assert.Null(Find<UIAlertView>());
+		for (int i = 0; i < 30; i++) Engine.Step();
+		Assert.Equal(darkCrystal, LSHandler.Inst.user.iDarkCrystal);
+		Home();
+	}
+
 	[Fact]
 	public void PvpMainGivesTheFirstVisitRewardOnce()
 	{
@@ -892,6 +1019,8 @@ static class PvpScenes
 		{ "AlterSidianEnchantResultPopup.enchantResultClassSlotPrefab", new[] { "AlterSidianEnchantResultSlot" } },
 	};
 
+	static readonly string[] Scenes = { "PVPMain", "BattleLobby", "BattlePVP", "PVPRanking", "AlterSidianList", "AlterSidianClassList", "DarkBravatiaSummon" };
+
 	static Action<string> _inner;
 
 	public static void Install()
@@ -899,6 +1028,11 @@ static class PvpScenes
 		if (_inner != null) return;
 		_inner = Engine.SceneBuilder;
 		Engine.SceneBuilder = Build;
+		// The top bar's dark-crystal popup stands ready, its view hidden until shown (the start's
+		// "popups start hidden" hides the holder itself, so its labels never wake).
+		DarkCrystalPurchasePopup popup = TopBar.Inst.darkCrystalPurchasePopup;
+		popup.thisView.gameObject.SetActive(false);
+		popup.gameObject.SetActive(true);
 	}
 
 	static Type Type(string name)
@@ -909,11 +1043,15 @@ static class PvpScenes
 	static void Build(string name)
 	{
 		_inner(name);
+		if (!Scenes.Contains(name)) return;
 		GameObject root = Engine.AllObjects().LastOrDefault(o => o.name == name && o.GetComponent<SceneLogic>() != null);
 		if (root == null) return;
 		if (Objects.TryGetValue(name, out string[][] objects))
 			foreach (string[] components in objects)
 			{
+				// The start's one-component object of that name gives way to the whole one.
+				Transform single = root.transform.Find(components[0]);
+				if (single != null) UnityEngine.Object.DestroyImmediate(single.gameObject);
 				var types = new List<Type> { typeof(RectTransform) };
 				types.AddRange(components.Select(Type));
 				GameObject go = Engine.NewPlaceholder(components[0], root.transform, types.ToArray());
