@@ -112,13 +112,14 @@ namespace GameServer
 			return N(unit["iAPSync"]) < Today ? ApMax(N(unit["iLV"])) : N(unit["iAP"]);
 		}
 
-		Dictionary<string, object> NewClass(Call c, long idClass, long owner)
+		// A new class, free (no unit has it yet), at its first level and skills.
+		Dictionary<string, object> NewClass(Call c, long idClass)
 		{
 			Dictionary<string, object> row = Row("PvPServantClass", "ID", idClass);
 			long uid = ++_lastUid;
 			var record = new Dictionary<string, object>
 			{
-				{ "uidAlterSidianClass", uid }, { "uidUser", c.account.uid }, { "idClass", idClass }, { "idServant", owner }, { "iLV", 1 }, { "iEXP", 0 },
+				{ "uidAlterSidianClass", uid }, { "uidUser", c.account.uid }, { "idClass", idClass }, { "idServant", 0 }, { "iLV", 1 }, { "iEXP", 0 },
 				{ "iEnchantLV", 0 }, { "iEnchantMileage", 0 }, { "idBasicSkill", N(row["BasicSkillID"]) }, { "idSpecialSkill", N(row["SpecialSkillID"]) },
 			};
 			Put(c, "AlterSidianClass", uid, record);
@@ -169,7 +170,7 @@ namespace GameServer
 			List<long> classes = Candidates(N(pack["ClassID"]), (string)pack["PackFilterClass"], "AlterSidianClass");
 			for (int i = 0; i < N(pack["ClassQty"]) && classes.Count > 0; i++)
 			{
-				Dictionary<string, object> made = NewClass(c, classes[i % classes.Count], 0);
+				Dictionary<string, object> made = NewClass(c, classes[i % classes.Count]);
 				rewards.Add(new List<object> { category, "AlterSidianClass", classes[i % classes.Count], made["uidAlterSidianClass"] });
 			}
 		}
@@ -236,12 +237,12 @@ namespace GameServer
 		{
 			long type = c.Long(0);
 			long freeAt = Flag(c.account, "alterSidian_refresh_free");
+			if (type < 1 || type > 4)
+				return "INVALID_PARAM";
 			if (type == 1 && freeAt != 0 && Now - freeAt <= PvpSetting("PvPBattleList_Free_Reset_Sec") * 1000)
 				return "ALTERSIDIAN_REFRESH_NOT_FREE";
 			if (type == 2 && !Pay(c, "iDarkCrystal", PvpSetting("PvPBattleList_Reset_DarkCrystalPrice")))
 				return "NOT_ENOUGH_DARKCRYSTAL";
-			if (type < 1 || type > 4)
-				return "INVALID_PARAM";
 			var enemies = new Dictionary<string, object>();
 			foreach (string key in Records(c.account, "AlterSidianEnemy").Keys)
 				enemies[key] = null;
@@ -266,9 +267,10 @@ namespace GameServer
 			var ids = ((IList)c.args[2]).Cast<object>().Select(N).ToList();
 			if (ids.Count != 6 || ids.Any(id => id != 0 && Get(c, "AlterSidian", id) == null) || ids.Where(id => id != 0).Distinct().Count() != ids.Count(id => id != 0))
 				return "INVALID_PARAM";
+			Dictionary<string, object> deck = Get(c, "AlterSidianDeck", c.Long(0));
 			Put(c, "AlterSidianDeck", c.Long(0), new Dictionary<string, object>
 			{
-				{ "uidAlterSidianDeck", c.account.uid }, { "iKey", c.Long(0) }, { "sDeck", Json.Write(ids) }, { "iBP", ids.Where(id => id != 0).Sum(id => Bp(c, Get(c, "AlterSidian", id))) },
+				{ "uidAlterSidianDeck", deck == null ? ++_lastUid : deck["uidAlterSidianDeck"] }, { "iKey", c.Long(0) }, { "sDeck", Json.Write(ids) }, { "iBP", ids.Where(id => id != 0).Sum(id => Bp(c, Get(c, "AlterSidian", id))) },
 			});
 			return null;
 		}
