@@ -123,6 +123,7 @@ namespace GameServer
 			c.Push("evtUser", 0, account.user);
 			foreach (string name in Collections)
 				c.Push("evt" + name + "s", account.records[name]);
+			PushSchedules(c);
 			return null;
 		}
 

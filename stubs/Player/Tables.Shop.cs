@@ -4,6 +4,19 @@ public static partial class Player
 	static Table ShopTable()
 	{
 		var t = new Table();
+		t.objects["ShopMain"] = new[] { "MenuButtonLeftTime" };
+		t.objects["CrystalCharge"] = new[] { "ShopIncentive" };
+		t.prefabs["ServantShopLogic.servantShopCellPrefab"] = new[] { "UITableViewServantShopCell" };
+		t.prefabs["ItemShopLogic.itemShopCellPrefab"] = new[] { "UITableViewItemShopCell" };
+		t.prefabs["CrystalChargeLogic.crystalChargeCellPrefab"] = new[] { "UITableViewCrystalChargeCell" };
+		t.prefabs["GoldChargeLogic.goldChargeCellPrefab"] = new[] { "UITableViewGoldChargeCell" };
+		t.prefabs["MonthlyPayLogic.MonthlyPayCellPrefab"] = new[] { "UITableViewMonthlyPayCell" };
+		t.prefabs["PackageShopLogic.LevelUpPakageVIewCellPrefab"] = new[] { "UITableViewLevelPackageCell" };
+		t.prefabs["PackageShopLogic.PackageCellPrefab"] = new[] { "UITableViewPackageShopCell" };
+		t.prefabs["DisplayRewardListPopup.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
+		t.prefabs["IncentiveRewardListPopup.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
+		t.prefabs["ServantShopItemInfoPopup.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
+		t.prefabs["ItemPopupView.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
 		return t;
 	}
 }
