@@ -209,6 +209,12 @@ public class ShopTests : IDisposable
 		Assert.Equal("IAP", User.Field<_Datatable.HomePopup>(popup, "_data").LeftButton_Type);
 		Assert.Equal("103", User.Field<_Datatable.HomePopup>(popup, "_data").LeftButton_Value);
 		Assert.Equal(Text(UIText.HOME_POPUP_IAP_BUY_BUTTON, ShopUtil.GetPriceString(103)), User.Field<UIButton>(popup, "_leftTextButton").GetTitle(UIControl.UIControlState.Normal));
+		long passEnd = Me.iMonthlyPayEnd;
+		User.Press(popup, "TouchLeftButton", User.Field<UIButton>(popup, "_leftTextButton"));
+		Answer(UIText.HOME_POPUP_IAP_BUY_POPUP);
+		Engine.RunUntil(() => false, 30);
+		Assert.Equal(passEnd, Me.iMonthlyPayEnd);
+		Assert.True(view.gameObject.activeSelf);
 		User.Press(popup, "TouchRightButton", User.Field<UIButton>(popup, "_rightButton"));
 		GameFixture.Until(() => !view.gameObject.activeSelf);
 		BackHome();
@@ -586,5 +592,47 @@ public class ShopTests : IDisposable
 		Assert.True(User.Field<UIButton>(cell, "showDetailButton").isDisabled);
 		BackHome();
 	}
-}
 
+	[Fact]
+	public void HomeEventPackagePopupSellsTheEventPackage()
+	{
+		long uid = 9001;
+		_game.Server.Schedule("evtEventPackageSchedule", new Dictionary<string, object>
+		{
+			{ "uidEventPackageSchedule", uid }, { "idEventPackage", 1 }, { "bActive", 1 }, { "start", Now - 3600000 }, { "finish", Now + 86400000 },
+		});
+		try
+		{
+			Rejoin();
+			HomeSceneLogic home = GameFixture.Screen<HomeSceneLogic>();
+			// The popup's object is a view of its own (it shows itself through its UIView) and is
+			// active in the Home scene; the placeholder has neither.
+			PackagePopup popup = InScene(User.Field<PackagePopup>(home, "eventPackagePopup"));
+			if (popup.GetComponent<UIView>() == null)
+				popup.gameObject.AddComponent<UIView>();
+			// Home's popup chain ends with its event-package step (ElectionPopup is handed it).
+			User.Press(home, "EventPackagePopup");
+			Shown(popup.GetComponent<UIView>());
+			EventPackage lite = User.Field<EventPackage>(popup, "litePackage");
+			Assert.Equal(Datatable.Inst.dtEventPackage[1].PackageTitle, User.Field<UILabel>(lite, "packageTitle").text);
+			UIButton buy = User.Field<UIButton>(lite, "purchaseButton");
+			Assert.Equal(Text(UIText.HOME_POPUP_IAP_BUY_BUTTON, ShopUtil.GetPriceString(108)), buy.GetTitle(UIControl.UIControlState.Normal));
+
+			int crystals = Me.iCrystal;
+			User.Press(lite, "TouchPurChaseButton");
+			PayFor(UIText.HOME_POPUP_IAP_BUY_POPUP, () => LSHandler.Inst.flags.ContainsKey("eventPackage_" + uid));
+			PurchaseSucceeded();
+			Answer(UIText.SHOP_ALERT_CRYSTALCHARGE_SUCCESS);
+			Assert.Equal(crystals + 300, Me.iCrystal);
+			Assert.True(buy.isDisabled);
+			Assert.Equal(Text(UIText.EVENTPACKAGE_PURCHASE_ALREADY), buy.GetTitle(UIControl.UIControlState.Disabled));
+			User.Press(popup, "TouchCloseButton", User.Button(0));
+			GameFixture.Until(() => !popup.gameObject.activeSelf);
+		}
+		finally
+		{
+			_game.Server.Schedule("evtEventPackageSchedule");
+			Rejoin();
+		}
+	}
+}
