@@ -45,8 +45,11 @@ public class ShopTests : IDisposable
 			UnityEngine.Object.Destroy(alert.gameObject);
 		if (Player.CurrentSceneName() != "Home")
 			BackHome();
-		LSHandler.Inst.clientData.tutorialStep = _tutorialStep;
-		TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
+		if (LSHandler.Inst.clientData.tutorialStep != _tutorialStep)
+		{
+			TutorialManager.Inst.SaveStep(_tutorialStep);
+			TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
+		}
 	}
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
