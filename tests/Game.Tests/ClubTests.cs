@@ -1,0 +1,253 @@
+// Club jobs, from Home through the screens' own handlers. The other players (a club leader, a
+// second member) are accounts a test makes on the server stand-in through its HTTP protocol, as
+// a client session does (Peer); what only play earns (a level, the club charter from the
+// atelier, student council points) is given by the stand-in's test-side Server.Give. Each test
+// starts and ends at Home with the tester in no club.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+
+[Collection("Game")]
+public class ClubTests : IDisposable
+{
+	const int Camp = 5, Charter = 91001;
+	readonly GameFixture _game;
+
+	readonly Action<string> _build = Engine.SceneBuilder;
+	readonly List<string> _exceptions = new List<string>();
+
+	public ClubTests(GameFixture game)
+	{
+		_game = game;
+		Debug.Logged += Logged;
+		Engine.SceneBuilder = name =>
+		{
+			_build(name);
+			if (name.Contains("Club") || name == "StudentCouncilReward")
+				foreach (Scene scene in UnityEngine.Object.FindObjectsOfType<Scene>().Where(sc => sc.name == name)) Reveal(scene.sceneLogic);
+		};
+		LeaveClub();
+	}
+
+	void Logged(LogType type, string text)
+	{
+		if (type == LogType.Exception) _exceptions.Add(text);
+	}
+
+	public void Dispose()
+	{
+		Engine.SceneBuilder = _build;
+		Debug.Logged -= Logged;
+		Assert.Empty(_exceptions);
+		while (Alert() != null) Answer(0);
+		LeaveClub();
+		if (Player.CurrentSceneName() != "Home") SceneManager.Inst.LoadSceneAsync_Single("Home");
+		GameFixture.WaitFor("Home");
+	}
+
+	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
+
+	// ---- helpers -----------------------------------------------------------------------------
+
+	/// <summary>A second player: a client session on the server stand-in over its HTTP protocol.</summary>
+	class Peer
+	{
+		static readonly HttpClient Http = new HttpClient();
+		static int _count;
+		readonly string _base = "http://127.0.0.1:" + (int)Global.cfg.GetNumber("serverPort", 0) + "/";
+		readonly string _channel;
+		public readonly long uid;
+		public readonly string name;
+		public JsonElement events;
+
+		public Peer(string prefix)
+		{
+			name = prefix + (++_count);
+			string pw = "pw-" + name;
+			Send("se", null, "signup", "udid-" + name, pw, name, name + "@example.com");
+			uid = Event("evtSignup")[1].GetInt64();
+			Send("se", null, "login", uid, pw, "udid-" + name, 1000);
+			string token = Event("evtLogin")[2].GetString();
+			_channel = Post("ch", "{}").GetProperty("result").GetString();
+			Send("ch", _channel, "uid", uid);
+			Assert.Null(Send("ch", _channel, "join", token, "google", "udid-" + name, 0));
+		}
+
+		JsonElement Post(string path, string body)
+		{
+			HttpResponseMessage r = Http.PostAsync(_base + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
+			return JsonDocument.Parse(r.Content.ReadAsStringAsync().Result).RootElement;
+		}
+
+		string Send(string path, string channel, params object[] args)
+		{
+			var body = new Dictionary<string, object> { { "args", args } };
+			if (channel != null) body["ch"] = channel;
+			JsonElement reply = Post(path, JsonSerializer.Serialize(body));
+			events = reply.GetProperty("events");
+			JsonElement error = reply.GetProperty("error");
+			return error.ValueKind == JsonValueKind.Null ? null : error.GetString();
+		}
+
+		/// <summary>A request on the session; the error code, or null on success.</summary>
+		public string Do(params object[] args) { return Send("ch", _channel, args); }
+
+		/// <summary>The last push of that name of the last reply ([name, args...]).</summary>
+		public JsonElement Event(string evt)
+		{
+			return events.EnumerateArray().Last(e => e[0].GetString() == evt);
+		}
+
+		/// <summary>Opens a club of its own; its uidGuild.</summary>
+		public long Lead(GameServer.Server server, string club)
+		{
+			server.Give(uid, 10, Charter, 1);
+			Assert.Null(Do("guildCreate", club));
+			return Event("evtUser")[2].GetProperty("uidGuild").GetInt64();
+		}
+	}
+
+	static UIAlertView Alert()
+	{
+		return UnityEngine.Object.FindObjectsOfType<UIAlertView>().LastOrDefault(a => a.gameObject.activeInHierarchy);
+	}
+
+	static string AlertText() { return Alert().titleLabel.text; }
+
+	static string Text(UIText id) { return DatatableManager.GetUIText(id); }
+
+	/// <summary>Presses a button of the alert shown (0 confirm, 1 cancel) and waits until it has gone.</summary>
+	static void Answer(int index)
+	{
+		UIAlertView alert = Alert();
+		// The engine stand-in builds components with no parameterless constructor (the alert's
+		// UIControlAction) without their coroutine list; mended here until the engine does.
+		foreach (MonoBehaviour mb in alert.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			var f = typeof(MonoBehaviour).GetField("_coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			if (f.GetValue(mb) == null) f.SetValue(mb, Activator.CreateInstance(f.FieldType));
+		}
+		User.Press(alert, "TouchAlertButton", alert.buttonList[index]);
+		GameFixture.Until(() => alert == null || !alert.gameObject.activeInHierarchy);
+	}
+
+	static void Frames(int n) { Engine.RunUntil(() => false, n); }
+
+	/// <summary>Runs a second of frames: a reply is applied in the frame after its request.</summary>
+	static void Settle() { Frames(30); }
+
+	static T Popup<T>(SceneLogic screen, string field) where T : Component { return User.Field<T>(screen, field); }
+
+	/// <summary>
+	/// A screen's popups as its scene file holds them: the popup's script on an active object,
+	/// its view hidden until shown (the engine's placeholder convention hides any object named as
+	/// a popup, script and all).
+	/// </summary>
+	static void Reveal(Component owner)
+	{
+		for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+			{
+				var popup = f.GetValue(owner) as MonoBehaviour;
+				if (popup == null || popup is UIView || popup.gameObject.activeSelf || popup.GetType().Name.IndexOf("popup", StringComparison.OrdinalIgnoreCase) < 0) continue;
+				popup.gameObject.SetActive(true);
+				Reveal(popup);
+			}
+	}
+
+	/// <summary>The tester leaves any club, as the club screens' requests do (set-up, not a job).</summary>
+	void LeaveClub()
+	{
+		if (Me.uidGuild == 0) return;
+		Wait(cb => LSHandler.Inst.doGuildInfoDetail(Me.uidGuild, cb));
+		if (Me.iGuildClass == 1)
+		{
+			foreach (LSHandler.GuildFriend f in LSHandler.Inst.guildInfoDetails[Me.uidGuild].users.ToArray())
+				if (f.info.uidFriend != Me.uidUser) Assert.Null(Wait(cb => LSHandler.Inst.doGuildKickOut(f.info.uidFriend, "bye", cb)));
+			Assert.Null(Wait(cb => LSHandler.Inst.doGuildDelete(cb)));
+		}
+		else Assert.Null(Wait(cb => LSHandler.Inst.doGuildDropOut(cb)));
+		Assert.Equal(0, Me.uidGuild);
+	}
+
+	static object Wait(Action<Action<object>> send)
+	{
+		object result = "no reply";
+		bool done = false;
+		send(r => { result = r; done = true; });
+		GameFixture.Until(() => done);
+		return result;
+	}
+
+	/// <summary>The tester as leader of a club of its own, made through the club requests (set-up).</summary>
+	void LeadClub(string name)
+	{
+		_game.Server.Give(Me.uidUser, 10, Charter, 1);
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildCreate(name, cb)));
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInfoDetail(Me.uidGuild, cb)));
+	}
+
+	/// <summary>Waits for the screen, as the user sees it once its replies are in.</summary>
+	static void Arrive(string scene)
+	{
+		GameFixture.WaitFor(scene);
+		Settle();
+	}
+
+	static void ToScene(string scene, Action press)
+	{
+		press();
+		Arrive(scene);
+	}
+
+	static ClubMenuLogic OpenClubMenu()
+	{
+		ToScene("ClubMenu", () => User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(Camp)));
+		Assert.Null(Alert());
+		return GameFixture.Screen<ClubMenuLogic>();
+	}
+
+	// ---- ClubMenu ----------------------------------------------------------------------------
+
+	[Fact]
+	public void ClubMenuCreatesAClubWithTheCharter()
+	{
+		_game.Server.Give(Me.uidUser, 10, Charter, 1);
+		ClubMenuLogic menu = OpenClubMenu();
+		Assert.Equal(10, Me.iLV);
+
+		User.Press(menu, "TouchClubMenuButton", User.Button(0));
+		ClubMakingPopupLogic making = Popup<ClubMakingPopupLogic>(menu, "clubMakingPopupLogic");
+		User.Field<UILabel>(making, "NamingLabel").text = "Founders";
+		User.Press(making, "TouchClubMakingButton", User.Button(0));
+		Arrive("ClubMine");
+
+		Assert.NotEqual(0, Me.uidGuild);
+		Assert.Equal(1, Me.iGuildClass);
+		Assert.Equal("Founders", LSHandler.Inst.guildInfoDetails[Me.uidGuild].guild.sName);
+		Assert.Equal(0, LSHandler.Inst.GetItemCount(Charter));
+	}
+
+	[Fact]
+	public void ClubMenuRefusesAClubNameTooShort()
+	{
+		_game.Server.Give(Me.uidUser, 10, Charter, 1);
+		ClubMenuLogic menu = OpenClubMenu();
+
+		User.Press(menu, "TouchClubMenuButton", User.Button(0));
+		ClubMakingPopupLogic making = Popup<ClubMakingPopupLogic>(menu, "clubMakingPopupLogic");
+		User.Field<UILabel>(making, "NamingLabel").text = "AB";
+		User.Press(making, "TouchClubMakingButton", User.Button(0));
+		Settle();
+
+		Assert.Equal(Text(UIText.CLUB_MAKING_NAMING_COUNT_CONDITION), AlertText());
+		Answer(0);
+		Assert.Equal(0, Me.uidGuild);
+		Assert.Equal("ClubMenu", Player.CurrentSceneName());
+	}
+}
