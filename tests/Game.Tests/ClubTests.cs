@@ -29,7 +29,16 @@ public class ClubTests : IDisposable
 		{
 			_build(name);
 			if (name.Contains("Club") || name == "StudentCouncilReward")
-				foreach (Scene scene in UnityEngine.Object.FindObjectsOfType<Scene>().Where(sc => sc.name == name)) Reveal(scene.sceneLogic);
+				foreach (Scene scene in UnityEngine.Object.FindObjectsOfType<Scene>().Where(sc => sc.name == name))
+				{
+					Reveal(scene.sceneLogic);
+					foreach (var cell in Cells.Where(c => c[0] == name))
+					{
+						GameObject prefab = User.Field<GameObject>(scene.sceneLogic, cell[1]);
+						prefab.AddComponent(Type.GetType(cell[2] + ", Game"));
+						Engine.FillPlaceholder(prefab);
+					}
+				}
 		};
 		LeaveClub();
 	}
@@ -41,14 +50,21 @@ public class ClubTests : IDisposable
 
 	public void Dispose()
 	{
-		Engine.SceneBuilder = _build;
-		Debug.Logged -= Logged;
-		Assert.Empty(_exceptions);
 		while (Alert() != null) Answer(0);
 		LeaveClub();
 		if (Player.CurrentSceneName() != "Home") SceneManager.Inst.LoadSceneAsync_Single("Home");
 		GameFixture.WaitFor("Home");
+		Engine.SceneBuilder = _build;
+		Debug.Logged -= Logged;
+		Assert.Empty(_exceptions);
 	}
+
+	// The cells of the scenes' tables, as their scene files give them: scene, prefab field, the
+	// cell's component (the engine's placeholder convention reads it from the field's name).
+	static readonly string[][] Cells =
+	{
+		new[] { "ClubRankReward", "clubRewardCellPrefab", "UITableViewClubRankRewardCell" },
+	};
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
 
@@ -132,6 +148,7 @@ public class ClubTests : IDisposable
 			var f = typeof(MonoBehaviour).GetField("_coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 			if (f.GetValue(mb) == null) f.SetValue(mb, Activator.CreateInstance(f.FieldType));
 		}
+		GameFixture.Until(() => !User.Field<bool>(alert, "_isAnimation"));
 		User.Press(alert, "TouchAlertButton", alert.buttonList[index]);
 		GameFixture.Until(() => alert == null || !alert.gameObject.activeInHierarchy);
 	}
@@ -160,9 +177,15 @@ public class ClubTests : IDisposable
 			}
 	}
 
-	/// <summary>The tester leaves any club, as the club screens' requests do (set-up, not a job).</summary>
+	/// <summary>
+	/// The tester refuses any invitation and leaves any club, as the club screens' requests do
+	/// (set-up, not a job).
+	/// </summary>
 	void LeaveClub()
 	{
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteList(cb)));
+		long[] invitations = LSHandler.Inst.guildInviteList.Select(i => i.guild.uidGuild).ToArray();
+		if (invitations.Length > 0) Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteRefuse(invitations, cb)));
 		if (Me.uidGuild == 0) return;
 		Wait(cb => LSHandler.Inst.doGuildInfoDetail(Me.uidGuild, cb));
 		if (Me.iGuildClass == 1)
@@ -249,5 +272,58 @@ public class ClubTests : IDisposable
 		Answer(0);
 		Assert.Equal(0, Me.uidGuild);
 		Assert.Equal("ClubMenu", Player.CurrentSceneName());
+	}
+
+	[Fact]
+	public void ClubMenuCountsTheInvitations()
+	{
+		var leader = new Peer("Leader");
+		long club = leader.Lead(_game.Server, "Inviters");
+		Assert.Null(leader.Do("guildInviteReq", Me.uidUser));
+
+		ClubMenuLogic menu = OpenClubMenu();
+		Assert.True(User.Field<GameObject>(menu, "RequestedClubCountView").activeSelf);
+		Assert.Equal("1", User.Field<UIImageLabel>(menu, "RequestedClubCountLabel").text);
+		Assert.Equal(club, LSHandler.Inst.guildInviteList.Single().guild.uidGuild);
+		Assert.Equal(leader.name, LSHandler.Inst.guildInviteList.Single().master.sName);
+	}
+
+	[Fact]
+	public void ClubMenuShowsNoCountWithoutInvitations()
+	{
+		ClubMenuLogic menu = OpenClubMenu();
+		Assert.Empty(LSHandler.Inst.guildInviteList);
+		Assert.False(User.Field<GameObject>(menu, "RequestedClubCountView").activeSelf);
+	}
+
+	[Fact]
+	public void ClubMenuTellsOfTheRaidBossOnceThenOpensIt()
+	{
+		LSHandler.Inst.clientData.raidBossPopupFlag = false;
+		Assert.Null(Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
+		ClubMenuLogic menu = OpenClubMenu();
+
+		User.Press(menu, "TouchClubMenuButton", User.Button(3));
+		Assert.Equal(Text(UIText.CLUB_RAID_BOSS_NO_CLUB_MEMBER_POPUP_TITLE), AlertText());
+		Answer(0);
+		Arrive("ClubRaidBoss");
+		Assert.True(LSHandler.Inst.clientData.raidBossPopupFlag);
+
+		SceneManager.Inst.BackSceneAsync();
+		Arrive("ClubMenu");
+		User.Press(GameFixture.Screen<ClubMenuLogic>(), "TouchClubMenuButton", User.Button(3));
+		Assert.Null(Alert());
+		Arrive("ClubRaidBoss");
+	}
+
+	[Fact]
+	public void ClubMenuOpensTheRankRewardsOfNoClub()
+	{
+		ClubMenuLogic menu = OpenClubMenu();
+		ToScene("ClubRankReward", () => User.Press(menu, "TouchRankRewardButton", User.Button(0)));
+		ClubRankRewardLogic reward = GameFixture.Screen<ClubRankRewardLogic>();
+		Assert.True(User.Field<GameObject>(reward, "noClubGameObject").activeSelf);
+		Assert.False(User.Field<GameObject>(reward, "getRewardButton").activeSelf);
+		Assert.Equal(Datatable.Inst.dtClubRank.Count, User.Field<UITableView>(reward, "clubRewardTableView").countOfCellDelegate(null));
 	}
 }
