@@ -55,11 +55,24 @@ namespace GameServer
 					_councilPoints[uid] = CouncilPoint(a) + councilPoint;
 					call.Push("evtStudentCouncilPoint", new Dictionary<string, object> { { "iPoint", _councilPoints[uid] } });
 				}
-				if (!_pending.ContainsKey(uid))
-					_pending[uid] = new List<object[]>();
 				foreach (IList e in (IList)call.Reply(null)["events"])
-					_pending[uid].Add(e.Cast<object>().ToArray());
+					Pending(a).Add(e.Cast<object>().ToArray());
 			}
+		}
+
+		List<object[]> Pending(Account a)
+		{
+			if (!_pending.ContainsKey(a.uid))
+				_pending[a.uid] = new List<object[]>();
+			return _pending[a.uid];
+		}
+
+		// Sets fields of another player's user record; that player's next club request pushes them.
+		void SetOther(Account a, Dictionary<string, object> fields)
+		{
+			foreach (KeyValuePair<string, object> field in fields)
+				a.user[field.Key] = field.Value;
+			Pending(a).Add(new object[] { "evtUser", 0, fields });
 		}
 
 		void Flush(Call c)
@@ -148,12 +161,6 @@ namespace GameServer
 			return new Dictionary<string, object> { { "guild", Info(club) }, { "users", users } };
 		}
 
-		void SetClub(Account a, long uidGuild, int guildClass)
-		{
-			a.user["uidGuild"] = uidGuild;
-			a.user["iGuildClass"] = guildClass;
-		}
-
 		void Log(Club club, Account a, string type, string d0 = "", string d1 = "")
 		{
 			club.log.Insert(0, new Dictionary<string, object>
@@ -162,9 +169,14 @@ namespace GameServer
 			});
 		}
 
-		void Join(Club club, Account a)
+		// A player joins as a student; the caller's record is pushed now, another's on its next request.
+		void Join(Call c, Club club, Account a)
 		{
-			SetClub(a, Get(club.guild, "uidGuild"), Student);
+			var fields = new Dictionary<string, object> { { "uidGuild", Get(club.guild, "uidGuild") }, { "iGuildClass", Student } };
+			if (a == c.account)
+				SetUser(c, fields);
+			else
+				SetOther(a, fields);
 			club.members.Add(a.uid);
 			club.points[a.uid] = 0;
 			foreach (Club other in _clubs.Values)
@@ -175,9 +187,13 @@ namespace GameServer
 			Log(club, a, "guildJoin", Text(a.user, "sName"));
 		}
 
-		void Leave(Club club, Account a)
+		void Leave(Call c, Club club, Account a)
 		{
-			SetClub(a, 0, 0);
+			var fields = new Dictionary<string, object> { { "uidGuild", 0 }, { "iGuildClass", 0 } };
+			if (a == c.account)
+				SetUser(c, fields);
+			else
+				SetOther(a, fields);
 			club.members.Remove(a.uid);
 			club.points.Remove(a.uid);
 		}
@@ -259,10 +275,12 @@ namespace GameServer
 		{
 			long key = ++_lastUid;
 			long idServant = Get((Dictionary<string, object>)Friend(from)["leader"], "idServant");
-			to.records["Msg"][key.ToString()] = new Dictionary<string, object>
+			var msg = new Dictionary<string, object>
 			{
 				{ "uidMsg", key }, { "iDate", Now }, { "uidSender", from.uid }, { "idServant", idServant }, { "sName", Text(from.user, "sName") }, { "sMsg", text },
 			};
+			to.records["Msg"][key.ToString()] = msg;
+			Pending(to).Add(new object[] { "evtMsg", key, msg });
 		}
 
 		// guildCreate(name): the club opening item is spent.
@@ -425,7 +443,7 @@ namespace GameServer
 				return "ALREADY_GUILD";
 			if (club.members.Count >= ClubSetting("ClubMemberMax"))
 				return "GUILD_MEMBER_FULL";
-			Join(club, a);
+			Join(c, club, a);
 			return null;
 		}
 
@@ -491,8 +509,7 @@ namespace GameServer
 				return "INVALID_GUILD";
 			if (club.members.Count >= ClubSetting("ClubMemberMax"))
 				return "GUILD_MEMBER_FULL";
-			Join(club, c.account);
-			c.Push("evtUser", 0, new Dictionary<string, object> { { "uidGuild", c.account.user["uidGuild"] }, { "iGuildClass", Student } });
+			Join(c, club, c.account);
 			return null;
 		}
 
@@ -535,9 +552,8 @@ namespace GameServer
 				return "INVALID_GUILD";
 			if (ClassOf(c.account) == Leader)
 				return "GUILD_LEADER_CANT_DROPOUT";
-			Leave(club, c.account);
+			Leave(c, club, c.account);
 			Log(club, c.account, "guildDropOut", Text(c.account.user, "sName"));
-			c.Push("evtUser", 0, new Dictionary<string, object> { { "uidGuild", 0 }, { "iGuildClass", 0 } });
 			return null;
 		}
 
@@ -551,7 +567,7 @@ namespace GameServer
 			Account a = Member(club, c.Long(0));
 			if (a == null || a == c.account || ClassOf(a) <= ClassOf(c.account))
 				return "GUILD_NO_AUTHORITY";
-			Leave(club, a);
+			Leave(c, club, a);
 			SendMessage(c.account, a, c.String(1));
 			Log(club, c.account, "guildKickOut", Text(a.user, "sName"));
 			return null;
@@ -582,7 +598,7 @@ namespace GameServer
 			if (a == null || a == c.account)
 				return "INVALID_PARAM";
 			SetUser(c, new Dictionary<string, object> { { "iGuildClass", ClassOf(a) } });
-			a.user["iGuildClass"] = Leader;
+			SetOther(a, new Dictionary<string, object> { { "iGuildClass", Leader } });
 			club.guild["uidUser"] = a.uid;
 			Log(club, c.account, "guildLeader", Text(a.user, "sName"));
 			return null;
@@ -600,7 +616,7 @@ namespace GameServer
 				return "INVALID_PARAM";
 			if (club.members.Count(m => ClassOf(_accounts[m]) == Manager) >= ClubSetting("ClubManagerMaxCount"))
 				return "GUILD_MANAGER_FULL";
-			a.user["iGuildClass"] = Manager;
+			SetOther(a, new Dictionary<string, object> { { "iGuildClass", Manager } });
 			Log(club, c.account, "guildManager", Text(a.user, "sName"));
 			c.Push("evtGuildInfoDetail", Detail(club));
 			return null;
@@ -616,7 +632,7 @@ namespace GameServer
 			Account a = Member(club, c.Long(0));
 			if (a == null || ClassOf(a) != Manager)
 				return "INVALID_PARAM";
-			a.user["iGuildClass"] = Student;
+			SetOther(a, new Dictionary<string, object> { { "iGuildClass", Student } });
 			Log(club, c.account, "guildManagerKickOut", Text(a.user, "sName"));
 			c.Push("evtGuildInfoDetail", Detail(club));
 			return null;

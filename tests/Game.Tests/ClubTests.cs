@@ -222,6 +222,22 @@ public class ClubTests : IDisposable
 		Settle();
 	}
 
+	/// <summary>The tester as a student of a club the peer opens, through the invitation requests (set-up).</summary>
+	long JoinClubOf(Peer leader, string club)
+	{
+		long uidGuild = leader.Lead(_game.Server, club);
+		Assert.Null(leader.Do("guildInviteReq", Me.uidUser));
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteAccept(uidGuild, cb)));
+		Assert.Equal(uidGuild, Me.uidGuild);
+		return uidGuild;
+	}
+
+	/// <summary>The club name the screen's club information shows.</summary>
+	static string ClubNameShown()
+	{
+		return User.Field<UILabel>(User.Field<ClubInformation>(User.Screen, "clubInformation"), "ClubNameLabel").text;
+	}
+
 	static void ToScene(string scene, Action press)
 	{
 		press();
@@ -325,5 +341,46 @@ public class ClubTests : IDisposable
 		Assert.True(User.Field<GameObject>(reward, "noClubGameObject").activeSelf);
 		Assert.False(User.Field<GameObject>(reward, "getRewardButton").activeSelf);
 		Assert.Equal(Datatable.Inst.dtClubRank.Count, User.Field<UITableView>(reward, "clubRewardTableView").countOfCellDelegate(null));
+	}
+
+	// ---- ClubMenuMember ----------------------------------------------------------------------
+
+	static ClubMenuMemberLogic OpenClubMenuMember()
+	{
+		ToScene("ClubMenuMember", () => User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(Camp)));
+		Assert.Null(Alert());
+		return GameFixture.Screen<ClubMenuMemberLogic>();
+	}
+
+	[Fact]
+	public void ClubMenuMemberOpensMyClubAndTheRaidBoss()
+	{
+		var leader = new Peer("Leader");
+		long club = JoinClubOf(leader, "Members");
+		ClubMenuMemberLogic menu = OpenClubMenuMember();
+		Assert.Equal(2, LSHandler.Inst.guildInfoDetails[club].users.Count);
+
+		ToScene("ClubMine", () => User.Press(menu, "TouchClubMenuButton", User.Button(0)));
+		Assert.Equal("Members", ClubNameShown());
+		SceneManager.Inst.BackSceneAsync();
+		Arrive("ClubMenuMember");
+		ToScene("ClubRaidBoss", () => User.Press(GameFixture.Screen<ClubMenuMemberLogic>(), "TouchClubMenuButton", User.Button(1)));
+	}
+
+	[Fact]
+	public void ClubMenuMemberSendsADismissedMemberToTheClubMenu()
+	{
+		var leader = new Peer("Leader");
+		long club = JoinClubOf(leader, "Dismissers");
+		Assert.Null(leader.Do("guildKickOut", Me.uidUser, "Goodbye"));
+		ClubMenuMemberLogic menu = OpenClubMenuMember();
+		Assert.Equal(0, Me.uidGuild);
+		Assert.Contains(LSHandler.Inst.messages.Values, m => m.sMsg == "Goodbye" && m.uidSender == leader.uid);
+
+		User.Press(menu, "TouchClubMenuButton", User.Button(0));
+		Arrive("ClubMine");
+		Assert.Equal(Text(UIText.CLUB_MENU_NOTEXIST_CLUBINFO), AlertText());
+		Answer(0);
+		Arrive("ClubMenu");
 	}
 }
