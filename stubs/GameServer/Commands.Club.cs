@@ -25,7 +25,7 @@ namespace GameServer
 		const int Leader = 1, Manager = 2, Student = 3;
 
 		readonly Dictionary<long, Club> _clubs = new Dictionary<long, Club>();
-		// Points gained today by kind ("enter", "write"), by account, day and kind.
+		// How often an account gained points of a kind ("enter", "write") in a club on a day.
 		readonly Dictionary<string, long> _gains = new Dictionary<string, long>();
 		// Student council points of accounts in no club.
 		readonly Dictionary<long, long> _councilPoints = new Dictionary<long, long>();
@@ -215,7 +215,7 @@ namespace GameServer
 		// Adds club points of a kind (enter, write) up to its daily limit, and pushes the gain.
 		void Gain(Call c, Club club, string kind, int point, int dailyLimit)
 		{
-			string key = c.account.uid + ":" + Day + ":" + kind;
+			string key = c.account.uid + ":" + Get(club.guild, "uidGuild") + ":" + Day + ":" + kind;
 			long count;
 			_gains.TryGetValue(key, out count);
 			if (point <= 0 || count >= dailyLimit)

@@ -207,12 +207,20 @@ public class ClubTests : IDisposable
 		return result;
 	}
 
-	/// <summary>The tester as leader of a club of its own, made through the club requests (set-up).</summary>
-	void LeadClub(string name)
+	/// <summary>
+	/// The tester as leader of a club of its own with these members, made through the club
+	/// requests (set-up); the screens fetch the club's details.
+	/// </summary>
+	long LeadClub(string name, params Peer[] members)
 	{
 		_game.Server.Give(Me.uidUser, 10, Charter, 1);
 		Assert.Null(Wait(cb => LSHandler.Inst.doGuildCreate(name, cb)));
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInfoDetail(Me.uidGuild, cb)));
+		foreach (Peer member in members)
+		{
+			Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteReq(member.uid, cb)));
+			Assert.Null(member.Do("guildInviteAccept", Me.uidGuild));
+		}
+		return Me.uidGuild;
 	}
 
 	/// <summary>Waits for the screen, as the user sees it once its replies are in.</summary>
@@ -382,5 +390,81 @@ public class ClubTests : IDisposable
 		Assert.Equal(Text(UIText.CLUB_MENU_NOTEXIST_CLUBINFO), AlertText());
 		Answer(0);
 		Arrive("ClubMenu");
+	}
+
+	// ---- ClubMine ----------------------------------------------------------------------------
+
+	static ClubMineLogic OpenClubMine()
+	{
+		ClubMenuMemberLogic menu = OpenClubMenuMember();
+		ToScene("ClubMine", () => User.Press(menu, "TouchClubMenuButton", User.Button(0)));
+		return GameFixture.Screen<ClubMineLogic>();
+	}
+
+	[Fact]
+	public void ClubMineShowsTheClubItsMembersAndTheDaysEnterPoint()
+	{
+		var member = new Peer("Member");
+		LeadClub("Miners", member);
+		ClubMineLogic mine = OpenClubMine();
+
+		Assert.Equal("Miners", ClubNameShown());
+		UITableView members = User.Field<UITableView>(mine, "membersTableView");
+		Assert.Equal(2, members.countOfCellDelegate(members));
+		ClubPointPopupLogic point = User.Field<ClubPointPopupLogic>(mine, "clubPointPopupLogic");
+		Assert.True(User.Field<UIView>(point, "PopUpView").gameObject.activeInHierarchy);
+		Assert.Equal(ClubSetting.Inst.ClubPoint_Enter, Me.iGuildPointSum);
+		Assert.Equal(ClubSetting.Inst.ClubPoint_Enter.ToString(), User.Field<UILabel>(point, "TotalPointLabel").text);
+
+		int row = Enumerable.Range(0, 2).First(i => User.Field<System.Collections.Generic.List<LSHandler.GuildFriend>>(mine, "dataList")[i].info.uidFriend == member.uid);
+		members.selectCellDelegate(members, row, null);
+		UserInformation profile = User.Field<UserInformation>(mine, "userInformation");
+		Assert.True(profile.gameObject.activeInHierarchy);
+		Assert.Equal(member.name, User.Field<UILabel>(User.Field<UserNameRollingView>(profile, "userNameRollingView"), "nameLabel").text);
+	}
+
+	[Fact]
+	public void ClubMineGivesNoSecondEnterPointTheSameDay()
+	{
+		LeadClub("Returners");
+		OpenClubMine();
+		SceneManager.Inst.BackSceneAsync();
+		Arrive("ClubMenuMember");
+		ToScene("ClubMine", () => User.Press(GameFixture.Screen<ClubMenuMemberLogic>(), "TouchClubMenuButton", User.Button(0)));
+
+		Assert.Equal(0, Me.iGuildPoint);
+		Assert.Equal(ClubSetting.Inst.ClubPoint_Enter, Me.iGuildPointSum);
+	}
+
+	[Fact]
+	public void ClubMineSendsAMessageToAllMembers()
+	{
+		var member = new Peer("Member");
+		LeadClub("Writers", member);
+		ClubMineLogic mine = OpenClubMine();
+
+		User.Press(mine, "TouchMessageButton", User.Button(0));
+		SendMessagePopUpView send = User.Field<SendMessagePopUpView>(mine, "sendMessagePopUpView");
+		User.Field<ScrollableLabelView>(send, "messageLabelView").text = "Meeting at noon";
+		User.Press(send, "TouchSendButton", User.Button(0));
+		Settle();
+		Assert.Equal(Text(UIText.USER_INFO_MESSAGE_SUCCESS), AlertText());
+		Answer(0);
+
+		member.Do("guildInviteList");
+		Assert.Equal("Meeting at noon", member.Event("evtMsg")[2].GetProperty("sMsg").GetString());
+	}
+
+	[Fact]
+	public void ClubMineSendsNoMessageInAClubOfOne()
+	{
+		LeadClub("Loners");
+		ClubMineLogic mine = OpenClubMine();
+		long sent = Me.iMsgDate;
+
+		User.Press(mine, "TouchMessageButton", User.Button(0));
+		Assert.Equal(Text(UIText.SERVER_ERROR_GUILD_MESSAGE), AlertText());
+		Answer(0);
+		Assert.Equal(sent, Me.iMsgDate);
 	}
 }
