@@ -4,6 +4,8 @@ public static partial class Player
 	static Table ClubTable()
 	{
 		var t = new Table();
+		// The club settings are the club tab of the managing screen (its TouchClubSettingButton()).
+		t.logicNames["ClubSetting"] = "ClubManagingLogic";
 		return t;
 	}
 }

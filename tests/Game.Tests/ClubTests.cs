@@ -34,7 +34,10 @@ public class ClubTests : IDisposable
 					Reveal(scene.sceneLogic);
 					foreach (var cell in Cells.Where(c => c[0] == name))
 					{
-						GameObject prefab = User.Field<GameObject>(scene.sceneLogic, cell[1]);
+						object owner = scene.sceneLogic;
+						string[] path = cell[1].Split('.');
+						foreach (string field in path.Take(path.Length - 1)) owner = User.Field<object>(owner, field);
+						GameObject prefab = User.Field<GameObject>(owner, path.Last());
 						prefab.AddComponent(Type.GetType(cell[2] + ", Game"));
 						Engine.FillPlaceholder(prefab);
 					}
@@ -59,11 +62,16 @@ public class ClubTests : IDisposable
 		Assert.Empty(_exceptions);
 	}
 
-	// The cells of the scenes' tables, as their scene files give them: scene, prefab field, the
-	// cell's component (the engine's placeholder convention reads it from the field's name).
+	// The cells of the scenes' tables, as their scene files give them: scene, prefab field (from
+	// the scene's logic), the cell's component (the engine's placeholder convention reads it from
+	// the field's name).
 	static readonly string[][] Cells =
 	{
 		new[] { "ClubRankReward", "clubRewardCellPrefab", "UITableViewClubRankRewardCell" },
+		new[] { "ClubManaging", "emblemsPopupLogic.emblemsCellPrefab", "UITableViewEmblemsCell" },
+		new[] { "ClubSetting", "emblemsPopupLogic.emblemsCellPrefab", "UITableViewEmblemsCell" },
+		new[] { "ClubBoard", "nextMoreClubBoardCellPrefab", "UITableViewCell" },
+		new[] { "ClubBoard", "prevMoreClubBoardCellPrefab", "UITableViewCell" },
 	};
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
@@ -161,19 +169,21 @@ public class ClubTests : IDisposable
 	static T Popup<T>(SceneLogic screen, string field) where T : Component { return User.Field<T>(screen, field); }
 
 	/// <summary>
-	/// A screen's popups as its scene file holds them: the popup's script on an active object,
-	/// its view hidden until shown (the engine's placeholder convention hides any object named as
-	/// a popup, script and all).
+	/// A screen's popups as its scene file holds them: the popup's script on an active object with
+	/// its parts, only its view (a plain UIView) hidden until shown. The engine's placeholder
+	/// convention hides any object named as a popup: script, labels and tables alike.
 	/// </summary>
 	static void Reveal(Component owner)
 	{
 		for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
 			{
-				var popup = f.GetValue(owner) as MonoBehaviour;
-				if (popup == null || popup is UIView || popup.gameObject.activeSelf || popup.GetType().Name.IndexOf("popup", StringComparison.OrdinalIgnoreCase) < 0) continue;
-				popup.gameObject.SetActive(true);
-				Reveal(popup);
+				var part = f.GetValue(owner) as MonoBehaviour;
+				if (part == null || part.GetType() == typeof(UIView) || part.gameObject.activeSelf) continue;
+				bool script = part.GetType().Name.IndexOf("popup", StringComparison.OrdinalIgnoreCase) >= 0;
+				if (!script && (owner is SceneLogic || f.Name.IndexOf("popup", StringComparison.OrdinalIgnoreCase) < 0)) continue;
+				part.gameObject.SetActive(true);
+				if (script) Reveal(part);
 			}
 	}
 
@@ -466,5 +476,250 @@ public class ClubTests : IDisposable
 		Assert.Equal(Text(UIText.SERVER_ERROR_GUILD_MESSAGE), AlertText());
 		Answer(0);
 		Assert.Equal(sent, Me.iMsgDate);
+	}
+
+	// ---- ClubManaging and ClubSetting --------------------------------------------------------
+
+	static ClubManagingLogic OpenClubManaging()
+	{
+		ClubMineLogic mine = OpenClubMine();
+		ToScene("ClubManaging", () => User.Press(mine, "TouchLeftRoundButton", User.Button(0)));
+		return GameFixture.Screen<ClubManagingLogic>();
+	}
+
+	static LSHandler.GuildInfo MyClubInfo { get { return LSHandler.Inst.guildInfoDetails[Me.uidGuild].guild; } }
+
+	static void Rename(ClubManagingLogic managing, string name, Action open)
+	{
+		open();
+		ClubNamingPopup naming = User.Field<ClubNamingPopup>(managing, "clubNamingPopup");
+		User.Field<UILabel>(naming, "nameLabel").text = name;
+		User.Press(naming, "TouchChangeButton", User.Button(0));
+		Settle();
+	}
+
+	[Fact]
+	public void ClubManagingRenamesTheClub()
+	{
+		LeadClub("Oldname");
+		ClubManagingLogic managing = OpenClubManaging();
+		Rename(managing, "Newname", () => User.Press(managing, "TouchClubManagingButton", User.Button(0)));
+
+		Assert.Null(Alert());
+		Assert.Equal("Newname", MyClubInfo.sName);
+		Assert.Equal("Newname", ClubNameShown());
+	}
+
+	[Fact]
+	public void ClubManagingRefusesAFilteredName()
+	{
+		LeadClub("Oldname");
+		ClubManagingLogic managing = OpenClubManaging();
+		Rename(managing, "forbidden", () => User.Press(managing, "TouchClubManagingButton", User.Button(0)));
+
+		Assert.Equal(Text(UIText.CLUB_SETTING_NAMING_DESC), AlertText());
+		Answer(0);
+		Assert.Equal("Oldname", MyClubInfo.sName);
+	}
+
+	[Fact]
+	public void ClubManagingSetsTheEmblem()
+	{
+		LeadClub("Emblems");
+		ClubManagingLogic managing = OpenClubManaging();
+		User.Press(managing, "TouchClubManagingButton", User.Button(1));
+		Settle();
+		UITableView emblems = User.Field<UITableView>(User.Field<EmblemsPopupLogic>(managing, "emblemsPopupLogic"), "emblemsPopupTableView");
+		GameObject row = emblems.makeCellDelegate(emblems, 0);
+		User.Press(row.GetComponent<UITableViewEmblemsCell>(), "TouchEmblemButton", User.Button(1));
+		Settle();
+
+		Assert.Equal(91102, MyClubInfo.idMark);
+	}
+
+	[Fact]
+	public void ClubManagingKeepsTheClubTabForTheLeader()
+	{
+		JoinClubOf(new Peer("Leader"), "Students");
+		ClubManagingLogic managing = OpenClubManaging();
+		ClubTapButtons taps = User.Field<ClubTapButtons>(managing, "tapButtons");
+		User.Press(taps, "TouchClubButton", User.Button(0));
+
+		Assert.Equal(ClubSettingTapType.Member, LSUIHandler.Inst.clubSettingTapType);
+		Assert.True(User.Field<UIButton>(taps, "clubButton").isDisabled);
+	}
+
+	[Fact]
+	public void ClubManagingSetsTheLeastPointsOnItsDay()
+	{
+		LeadClub("Hurdles");
+		ClubManagingLogic managing = OpenClubManaging();
+		int day = ClubSetting.Inst.ClubMinPointSettingDay;
+		ClubSetting.Inst.ClubMinPointSettingDay = LSHandler.Inst.serverDayOfWeek;
+		try
+		{
+			User.Press(managing, "TouchClubManagingButton", User.Button(2));
+			ClubMinPointSettingPopup popup = User.Field<ClubMinPointSettingPopup>(managing, "minPointSettingPopup");
+			User.Field<UILabel>(popup, "pointLabel").text = "1";
+			User.Press(popup, "TouchChangeButton", User.Button(0));
+			Settle();
+		}
+		finally { ClubSetting.Inst.ClubMinPointSettingDay = day; }
+
+		Assert.Equal(Text(UIText.CLUB_MINPOINT_SETTING_POPUP_SUCCESS), AlertText());
+		Answer(0);
+		Assert.Equal(1, MyClubInfo.iRewardHurdleMin);
+	}
+
+	[Fact]
+	public void ClubManagingSetsNoLeastPointsOnAnotherDay()
+	{
+		LeadClub("Hurdles");
+		ClubManagingLogic managing = OpenClubManaging();
+		int day = ClubSetting.Inst.ClubMinPointSettingDay;
+		ClubSetting.Inst.ClubMinPointSettingDay = (LSHandler.Inst.serverDayOfWeek + 1) % 7;
+		string dayName = Text(ClubSetting.Inst.ClubMinPointSettingDay == 0 ? UIText.CLUB_MINPOINT_SETTING_POPUP_SUN : UIText.CLUB_MINPOINT_SETTING_POPUP_MON + (ClubSetting.Inst.ClubMinPointSettingDay - 1));
+		try { User.Press(managing, "TouchClubManagingButton", User.Button(2)); }
+		finally { ClubSetting.Inst.ClubMinPointSettingDay = day; }
+
+		Assert.Equal(LSUIHandler.Inst.StringBuilderAppendFormat(Text(UIText.CLUB_MINPOINT_SETTING_POPUP_NOT_SUBMIT_DAY), dayName), AlertText());
+		Answer(0);
+		Assert.Equal(0, MyClubInfo.iRewardHurdleMin);
+	}
+
+	static void WriteGreeting(ClubManagingLogic managing, string text)
+	{
+		User.Press(managing, "TouchJoinManagingButton", User.Button(0));
+		Assert.True(User.Field<UIView>(managing, "inputView").gameObject.activeSelf);
+		User.Field<ScrollableLabelView>(managing, "inputLabelView").text = text;
+		User.Press(managing, "TouchInputViewButton", User.Button((int)BottomButtonMakerIndex.OK));
+		Settle();
+	}
+
+	[Fact]
+	public void ClubManagingWritesTheGreeting()
+	{
+		LeadClub("Greeters");
+		ClubManagingLogic managing = OpenClubManaging();
+		WriteGreeting(managing, "Welcome, all");
+
+		Assert.Equal(Text(UIText.CLUB_BOARD_WRITE_SUCCESS), AlertText());
+		Answer(0);
+		Assert.Equal("Welcome, all", MyClubInfo.sGreeting);
+		Assert.False(User.Field<UIView>(managing, "inputView").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ClubManagingRefusesAFilteredGreeting()
+	{
+		LeadClub("Greeters");
+		ClubManagingLogic managing = OpenClubManaging();
+		WriteGreeting(managing, "a forbidden word");
+
+		Assert.Equal(Text(UIText.USER_INFO_CHANGE_FILTER_REJECT), AlertText());
+		Answer(0);
+		Assert.Equal(string.Empty, MyClubInfo.sGreeting ?? string.Empty);
+	}
+
+	[Fact]
+	public void ClubManagingCountsTheApplicantsAndOpensTheirList()
+	{
+		var applicant = new Peer("Applicant");
+		long club = LeadClub("Wanted");
+		Assert.Null(applicant.Do("guildApplyReq", club));
+		ClubManagingLogic managing = OpenClubManaging();
+
+		Assert.True(User.Field<GameObject>(managing, "requestedMemberView").activeSelf);
+		Assert.Equal("1", User.Field<UIImageLabel>(managing, "requestedMemberCountImageLabel").text);
+		ToScene("ClubMember", () => User.Press(managing, "TouchJoinManagingButton", User.Button(2)));
+		Assert.Equal(ClubMemberLogic.MemberType.MemberType_Applicant, LSUIHandler.Inst.memberType);
+		Assert.Equal(applicant.uid, LSHandler.Inst.guildApplyList.Single().user.uidFriend);
+	}
+
+	[Fact]
+	public void ClubManagingOpensInviteMembersManagersAndLog()
+	{
+		LeadClub("Managers");
+		ClubManagingLogic managing = OpenClubManaging();
+		ToScene("ClubInvite", () => User.Press(managing, "TouchJoinManagingButton", User.Button(1)));
+		SceneManager.Inst.BackSceneAsync();
+		Arrive("ClubManaging");
+
+		ToScene("ClubMember", () => User.Press(GameFixture.Screen<ClubManagingLogic>(), "TouchMemberManagingButton", User.Button(0)));
+		Assert.Equal(UserInformation.ManageType.Member, LSUIHandler.Inst.manageType);
+		SceneManager.Inst.BackSceneAsync();
+		Arrive("ClubManaging");
+
+		ToScene("ClubMember", () => User.Press(GameFixture.Screen<ClubManagingLogic>(), "TouchMemberManagingButton", User.Button(1)));
+		Assert.Equal(UserInformation.ManageType.Manager, LSUIHandler.Inst.manageType);
+		SceneManager.Inst.BackSceneAsync();
+		Arrive("ClubManaging");
+
+		ToScene("ClubBoard", () => User.Press(GameFixture.Screen<ClubManagingLogic>(), "TouchMemberManagingButton", User.Button(2)));
+		Assert.Equal(ClubBoardLogic.SceneType.Log, LSUIHandler.Inst.boardType);
+		Assert.Equal("guildCreate", LSHandler.Inst.guildLogList.Last().sType);
+	}
+
+	[Fact]
+	public void ClubManagingDissolvesTheClubOfItsLeaderAlone()
+	{
+		LeadClub("Closers");
+		ClubManagingLogic managing = OpenClubManaging();
+		User.Press(managing, "TouchMemberManagingButton", User.Button(3));
+		Assert.Equal(Text(UIText.CLUB_MANAGING_ALERT_CLOSING), AlertText());
+		Answer(0);
+		Arrive("ClubMenu");
+
+		Assert.Equal(0, Me.uidGuild);
+		Assert.Equal(0, Me.iGuildClass);
+	}
+
+	[Fact]
+	public void ClubManagingLetsAMemberLeave()
+	{
+		var leader = new Peer("Leader");
+		long club = JoinClubOf(leader, "Leavers");
+		ClubManagingLogic managing = OpenClubManaging();
+		User.Press(managing, "TouchMemberManagingButton", User.Button(3));
+		Assert.Equal(Text(UIText.CLUB_MANAGING_ALERT_DROPOUT), AlertText());
+		Answer(0);
+		Arrive("ClubMenu");
+
+		Assert.Equal(0, Me.uidGuild);
+		leader.Do("guildInfoDetail", club);
+		Assert.Equal(1, leader.Event("evtGuildInfoDetail")[1].GetProperty("users").GetArrayLength());
+	}
+
+	[Fact]
+	public void ClubManagingKeepsTheLeaderOfAClubWithMembers()
+	{
+		LeadClub("Keepers", new Peer("Member"));
+		ClubManagingLogic managing = OpenClubManaging();
+		User.Press(managing, "TouchMemberManagingButton", User.Button(3));
+
+		Assert.Equal(Text(UIText.CLUB_MANAGING_CANT_CLOSING_EXIST_MEMBER), AlertText());
+		Answer(0);
+		Assert.NotEqual(0, Me.uidGuild);
+		Assert.Equal("ClubManaging", Player.CurrentSceneName());
+	}
+
+	[Fact]
+	public void ClubSettingOpensFromClubManagingAndRenamesTheClub()
+	{
+		LeadClub("Settings");
+		ClubManagingLogic managing = OpenClubManaging();
+		User.Press(User.Field<ClubTapButtons>(managing, "tapButtons"), "TouchClubButton", User.Button(0));
+		ToScene("ClubSetting", () => User.Press(managing, "TouchClubSettingButton"));
+		ClubManagingLogic setting = GameFixture.Screen<ClubManagingLogic>();
+		Assert.Equal(ClubSettingTapType.Club, LSUIHandler.Inst.clubSettingTapType);
+
+		Rename(setting, "Renamed", () => User.Press(setting, "TouchClubSettingButton", User.Button((int)ClubSettingViewMarker.ClubName)));
+		Assert.Equal("Renamed", MyClubInfo.sName);
+		User.Press(setting, "TouchClubSettingButton", User.Button((int)ClubSettingViewMarker.EmblemHistory));
+		Settle();
+		UITableView emblems = User.Field<UITableView>(User.Field<EmblemsPopupLogic>(setting, "emblemsPopupLogic"), "emblemsPopupTableView");
+		User.Press(emblems.makeCellDelegate(emblems, 0).GetComponent<UITableViewEmblemsCell>(), "TouchEmblemButton", User.Button(0));
+		Settle();
+		Assert.Equal(91101, MyClubInfo.idMark);
 	}
 }
