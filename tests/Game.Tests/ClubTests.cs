@@ -32,14 +32,14 @@ public class ClubTests : IDisposable
 				foreach (Scene scene in UnityEngine.Object.FindObjectsOfType<Scene>().Where(sc => sc.name == name))
 				{
 					Reveal(scene.sceneLogic);
-					foreach (var cell in Cells.Where(c => c[0] == name))
+					foreach (var part in Parts.Where(c => c[0] == name))
 					{
 						object owner = scene.sceneLogic;
-						string[] path = cell[1].Split('.');
-						foreach (string field in path.Take(path.Length - 1)) owner = User.Field<object>(owner, field);
-						GameObject prefab = User.Field<GameObject>(owner, path.Last());
-						prefab.AddComponent(Type.GetType(cell[2] + ", Game"));
-						Engine.FillPlaceholder(prefab);
+						foreach (string field in part[1].Split('.')) owner = User.Field<object>(owner, field);
+						GameObject go = owner as GameObject ?? ((Component)owner).gameObject;
+						go.AddComponent(Type.GetType(part[2] + ", Game"));
+						Engine.FillPlaceholder(go);
+						if (owner is Component) go.SetActive(true);
 					}
 				}
 		};
@@ -62,16 +62,18 @@ public class ClubTests : IDisposable
 		Assert.Empty(_exceptions);
 	}
 
-	// The cells of the scenes' tables, as their scene files give them: scene, prefab field (from
-	// the scene's logic), the cell's component (the engine's placeholder convention reads it from
-	// the field's name).
-	static readonly string[][] Cells =
+	// Parts of the scenes as their scene files give them, where the engine's placeholder
+	// convention cannot tell: scene, field (a path from the scene's logic) and a component its
+	// object carries too. A prefab field (a table's cell, named by the field) gets its cell's
+	// component; a popup script in the scene, its view on its own object.
+	static readonly string[][] Parts =
 	{
 		new[] { "ClubRankReward", "clubRewardCellPrefab", "UITableViewClubRankRewardCell" },
 		new[] { "ClubManaging", "emblemsPopupLogic.emblemsCellPrefab", "UITableViewEmblemsCell" },
 		new[] { "ClubSetting", "emblemsPopupLogic.emblemsCellPrefab", "UITableViewEmblemsCell" },
 		new[] { "ClubBoard", "nextMoreClubBoardCellPrefab", "UITableViewCell" },
 		new[] { "ClubBoard", "prevMoreClubBoardCellPrefab", "UITableViewCell" },
+		new[] { "ClubMember", "userInformation.clubDismissPopupView", "UIView" },
 	};
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
@@ -721,5 +723,162 @@ public class ClubTests : IDisposable
 		User.Press(emblems.makeCellDelegate(emblems, 0).GetComponent<UITableViewEmblemsCell>(), "TouchEmblemButton", User.Button(0));
 		Settle();
 		Assert.Equal(91101, MyClubInfo.idMark);
+	}
+
+	// ---- ClubMember --------------------------------------------------------------------------
+
+	static ClubMemberLogic OpenClubMember(int joinButton, int memberButton)
+	{
+		ClubManagingLogic managing = OpenClubManaging();
+		if (joinButton >= 0) ToScene("ClubMember", () => User.Press(managing, "TouchJoinManagingButton", User.Button(joinButton)));
+		else ToScene("ClubMember", () => User.Press(managing, "TouchMemberManagingButton", User.Button(memberButton)));
+		return GameFixture.Screen<ClubMemberLogic>();
+	}
+
+	/// <summary>Touches the row of the player in the screen's list; the profile popup shows.</summary>
+	static UserInformation Profile(ClubMemberLogic screen, long uid)
+	{
+		UITableView table = User.Field<UITableView>(screen, "membersTableView");
+		var applicants = User.Field<List<LSHandler.GuildApply>>(screen, "applicantList");
+		var members = User.Field<List<LSHandler.GuildFriend>>(screen, "memberList");
+		int row = LSUIHandler.Inst.memberType == ClubMemberLogic.MemberType.MemberType_Applicant
+			? applicants.FindIndex(a => a.user.uidFriend == uid) : members.FindIndex(m => m.info.uidFriend == uid);
+		Assert.True(row >= 0);
+		table.selectCellDelegate(table, row, null);
+		Settle();
+		return User.Field<UserInformation>(screen, "userInformation");
+	}
+
+	static List<UserInformation.ButtonType> Buttons(UserInformation profile)
+	{
+		return User.Field<List<UIButton>>(profile, "menuButtons").Where(b => b.gameObject.activeSelf).Select(b => (UserInformation.ButtonType)b.marker).ToList();
+	}
+
+	static void PressProfile(UserInformation profile, UserInformation.ButtonType button)
+	{
+		User.Press(profile, "TouchMenuButton", User.Field<List<UIButton>>(profile, "menuButtons").First(b => b.gameObject.activeSelf && b.marker == (int)button));
+		Settle();
+	}
+
+	static List<LSHandler.GuildFriend> Members { get { return LSHandler.Inst.guildInfoDetails[Me.uidGuild].users; } }
+
+	[Fact]
+	public void ClubMemberRejectsAllApplicants()
+	{
+		var first = new Peer("Applicant");
+		var second = new Peer("Applicant");
+		long club = LeadClub("Choosers");
+		Assert.Null(first.Do("guildApplyReq", club));
+		Assert.Null(second.Do("guildApplyReq", club));
+		ClubMemberLogic member = OpenClubMember(2, -1);
+		Assert.Equal(2, User.Field<List<LSHandler.GuildApply>>(member, "applicantList").Count);
+
+		User.Press(member, "TouchRejectAllButton", User.Button(0));
+		Settle();
+		Assert.Empty(User.Field<List<LSHandler.GuildApply>>(member, "applicantList"));
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildApplyList(cb)));
+		Assert.Empty(LSHandler.Inst.guildApplyList);
+	}
+
+	[Fact]
+	public void ClubMemberAcceptsAnApplicant()
+	{
+		var applicant = new Peer("Applicant");
+		long club = LeadClub("Accepters");
+		Assert.Null(applicant.Do("guildApplyReq", club));
+		ClubMemberLogic member = OpenClubMember(2, -1);
+		UserInformation profile = Profile(member, applicant.uid);
+		Assert.Equal(new[] { UserInformation.ButtonType.ClubJoinAccept, UserInformation.ButtonType.ClubJoinReject }, Buttons(profile));
+
+		PressProfile(profile, UserInformation.ButtonType.ClubJoinAccept);
+		Assert.Empty(User.Field<List<LSHandler.GuildApply>>(member, "applicantList"));
+		Assert.Contains(Members, m => m.info.uidFriend == applicant.uid);
+		applicant.Do("guildInviteList");
+		Assert.Equal(club, applicant.Event("evtUser")[2].GetProperty("uidGuild").GetInt64());
+	}
+
+	[Fact]
+	public void ClubMemberRejectsAnApplicant()
+	{
+		var applicant = new Peer("Applicant");
+		long club = LeadClub("Rejecters");
+		Assert.Null(applicant.Do("guildApplyReq", club));
+		ClubMemberLogic member = OpenClubMember(2, -1);
+		PressProfile(Profile(member, applicant.uid), UserInformation.ButtonType.ClubJoinReject);
+
+		Assert.Empty(User.Field<List<LSHandler.GuildApply>>(member, "applicantList"));
+		Assert.DoesNotContain(Members, m => m.info.uidFriend == applicant.uid);
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildApplyList(cb)));
+		Assert.Empty(LSHandler.Inst.guildApplyList);
+	}
+
+	[Fact]
+	public void ClubMemberDismissesAMember()
+	{
+		var peer = new Peer("Member");
+		LeadClub("Dismissers", peer);
+		ClubMemberLogic member = OpenClubMember(-1, 0);
+		UserInformation profile = Profile(member, peer.uid);
+		Assert.Equal(new[] { UserInformation.ButtonType.ClubPassLeader, UserInformation.ButtonType.ClubDismiss }, Buttons(profile));
+
+		PressProfile(profile, UserInformation.ButtonType.ClubDismiss);
+		ClubDismissPopupView dismiss = User.Field<ClubDismissPopupView>(profile, "clubDismissPopupView");
+		User.Field<ScrollableLabelView>(dismiss, "messageLabelView").text = "Thank you";
+		User.Press(dismiss, "TouchConfirmButton", User.Button(0));
+		Settle();
+
+		Assert.DoesNotContain(User.Field<List<LSHandler.GuildFriend>>(member, "memberList"), m => m.info.uidFriend == peer.uid);
+		Assert.DoesNotContain(Members, m => m.info.uidFriend == peer.uid);
+		peer.Do("guildInviteList");
+		Assert.Equal(0, peer.Event("evtUser")[2].GetProperty("uidGuild").GetInt64());
+		Assert.Equal("Thank you", peer.Event("evtMsg")[2].GetProperty("sMsg").GetString());
+	}
+
+	[Fact]
+	public void ClubMemberPassesTheLead()
+	{
+		var peer = new Peer("Member");
+		LeadClub("Passers", peer);
+		ClubMemberLogic member = OpenClubMember(-1, 0);
+		PressProfile(Profile(member, peer.uid), UserInformation.ButtonType.ClubPassLeader);
+		Assert.Equal(Text(UIText.USER_INFO_CLUB_PASS_LEADER_CONFIRM), AlertText());
+		Answer(0);
+		Arrive("ClubManaging");
+
+		Assert.Equal(3, Me.iGuildClass);
+		Assert.Equal(peer.uid, MyClubInfo.master.uidFriend);
+	}
+
+	[Fact]
+	public void ClubMemberMakesAndUnmakesAManager()
+	{
+		var peer = new Peer("Member");
+		LeadClub("Managers", peer);
+		ClubMemberLogic member = OpenClubMember(-1, 1);
+		UserInformation profile = Profile(member, peer.uid);
+		Assert.Equal(new[] { UserInformation.ButtonType.ClubRegisteManager }, Buttons(profile));
+		PressProfile(profile, UserInformation.ButtonType.ClubRegisteManager);
+		Answer(0);
+		Settle();
+		Assert.Equal(2, Members.Single(m => m.info.uidFriend == peer.uid).iGuildClass);
+
+		profile = Profile(member, peer.uid);
+		Assert.Equal(new[] { UserInformation.ButtonType.ClubDeregisteManager }, Buttons(profile));
+		PressProfile(profile, UserInformation.ButtonType.ClubDeregisteManager);
+		Answer(0);
+		Settle();
+		Assert.Equal(3, Members.Single(m => m.info.uidFriend == peer.uid).iGuildClass);
+	}
+
+	[Fact]
+	public void ClubMemberGivesAManagerNoHandOnTheLeader()
+	{
+		var leader = new Peer("Leader");
+		JoinClubOf(leader, "Ranks");
+		Assert.Null(leader.Do("guildManager", Me.uidUser));
+		ClubMemberLogic member = OpenClubMember(-1, 0);
+		Assert.Equal(2, Me.iGuildClass);
+
+		Assert.Empty(Buttons(Profile(member, leader.uid)));
 	}
 }
