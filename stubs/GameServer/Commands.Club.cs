@@ -33,11 +33,11 @@ namespace GameServer
 		readonly Dictionary<long, List<object[]>> _pending = new Dictionary<long, List<object[]>>();
 
 		/// <summary>
-		/// Test-side: what play earns and no request sets (a level, items the atelier makes,
-		/// student council points from lessons), given to an account; its next club request
-		/// carries the change to its client.
+		/// Test-side: what play earns and no request sets (a level, items the atelier makes, club
+		/// points, or student council points out of a club), given to an account; its next club
+		/// request carries the change to its client.
 		/// </summary>
-		public void Give(long uid, int level, int idItem = 0, int count = 0, long councilPoint = 0)
+		public void Give(long uid, int level, int idItem = 0, int count = 0, long point = 0)
 		{
 			lock (_lock)
 			{
@@ -50,9 +50,15 @@ namespace GameServer
 				}
 				if (idItem != 0)
 					AddItem(call, idItem, count);
-				if (councilPoint != 0)
+				Club club;
+				if (point != 0 && _clubs.TryGetValue(Get(a.user, "uidGuild"), out club))
 				{
-					_councilPoints[uid] = CouncilPoint(a) + councilPoint;
+					club.points[uid] += point;
+					call.Push("evtGuildPoint", point);
+				}
+				else if (point != 0)
+				{
+					_councilPoints[uid] = CouncilPoint(a) + point;
 					call.Push("evtStudentCouncilPoint", new Dictionary<string, object> { { "iPoint", _councilPoints[uid] } });
 				}
 				foreach (IList e in (IList)call.Reply(null)["events"])
@@ -469,7 +475,7 @@ namespace GameServer
 			return null;
 		}
 
-		// guildInviteRecommand(): players in no club, the caller's club may invite.
+		// guildInviteRecommand(): players in no club the caller's club may invite, the last seen first.
 		string Ch_guildInviteRecommand(Call c)
 		{
 			string error;
@@ -477,7 +483,7 @@ namespace GameServer
 			if (club == null)
 				return error;
 			var list = _accounts.Values.Where(a => a != c.account && Get(a.user, "uidGuild") == 0 && !club.invited.Contains(a.uid))
-				.Take(ClubSetting("ClubInviteMax_User")).Select(a => (object)Friend(a)).ToList();
+				.OrderByDescending(a => Get(a.user, "iLastLogin")).Take(ClubSetting("ClubInviteMax_User")).Select(a => (object)Friend(a)).ToList();
 			c.Push("evtGuildInviteRecommand", list);
 			return null;
 		}

@@ -74,6 +74,8 @@ public class ClubTests : IDisposable
 		new[] { "ClubBoard", "nextMoreClubBoardCellPrefab", "UITableViewCell" },
 		new[] { "ClubBoard", "prevMoreClubBoardCellPrefab", "UITableViewCell" },
 		new[] { "ClubMember", "userInformation.clubDismissPopupView", "UIView" },
+		new[] { "ClubHelp", "noticeTableVIewCellPrefab", "UITableViewNoticeCell" },
+		new[] { "ClubRankReward", "bonusRewardListPopup.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
 	};
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
@@ -880,5 +882,283 @@ public class ClubTests : IDisposable
 		Assert.Equal(2, Me.iGuildClass);
 
 		Assert.Empty(Buttons(Profile(member, leader.uid)));
+	}
+
+	// ---- ClubInvite --------------------------------------------------------------------------
+
+	static ClubInviteLogic OpenClubInvite()
+	{
+		ClubManagingLogic managing = OpenClubManaging();
+		ToScene("ClubInvite", () => User.Press(managing, "TouchJoinManagingButton", User.Button(1)));
+		return GameFixture.Screen<ClubInviteLogic>();
+	}
+
+	static UserInformation InviteProfile(ClubInviteLogic invite, long uid)
+	{
+		UITableView table = User.Field<UITableView>(invite, "clubMembersTableView");
+		int row = User.Field<List<LSHandler.GuildFriend>>(invite, "dataList").FindIndex(f => f.info.uidFriend == uid);
+		Assert.True(row >= 0);
+		table.selectCellDelegate(table, row, null);
+		Settle();
+		return User.Field<UserInformation>(invite, "userInformation");
+	}
+
+	[Fact]
+	public void ClubInviteInvitesARecommendedPlayer()
+	{
+		var player = new Peer("Player");
+		long club = LeadClub("Hosts");
+		ClubInviteLogic invite = OpenClubInvite();
+		UserInformation profile = InviteProfile(invite, player.uid);
+		Assert.Contains(UserInformation.ButtonType.ClubInvite, Buttons(profile));
+		PressProfile(profile, UserInformation.ButtonType.ClubInvite);
+
+		player.Do("guildInviteList");
+		Assert.Equal(club, player.Event("evtGuildInvite")[1][0].GetProperty("guild").GetProperty("uidGuild").GetInt64());
+	}
+
+	[Fact]
+	public void ClubInviteFindsAPlayerByUID()
+	{
+		var player = new Peer("Player");
+		long club = LeadClub("Finders");
+		ClubInviteLogic invite = OpenClubInvite();
+		User.Field<UILabel>(invite, "UIDLabel").text = LSHandler.ConvertUIDUser(player.uid).ToString();
+		User.Press(invite, "TouchSearchButton", User.Button(0));
+		Settle();
+		Assert.Equal(player.uid, User.Field<List<LSHandler.GuildFriend>>(invite, "dataList").Single().info.uidFriend);
+
+		PressProfile(InviteProfile(invite, player.uid), UserInformation.ButtonType.ClubInvite);
+		player.Do("guildInviteList");
+		Assert.Equal(club, player.Event("evtGuildInvite")[1][0].GetProperty("guild").GetProperty("uidGuild").GetInt64());
+	}
+
+	[Fact]
+	public void ClubInviteFindsNoOneByAnUnknownUID()
+	{
+		LeadClub("Finders");
+		ClubInviteLogic invite = OpenClubInvite();
+		User.Field<UILabel>(invite, "UIDLabel").text = "123456789";
+		User.Press(invite, "TouchSearchButton", User.Button(0));
+		Settle();
+
+		Assert.Equal(Text(UIText.CLUB_INVITE_NOT_FOUND), AlertText());
+		Answer(0);
+	}
+
+	// ---- ClubBoard ---------------------------------------------------------------------------
+
+	static ClubBoardLogic OpenClubBoard()
+	{
+		ClubMineLogic mine = OpenClubMine();
+		ToScene("ClubBoard", () => User.Press(mine, "TouchInformationButton", User.Button(0)));
+		return GameFixture.Screen<ClubBoardLogic>();
+	}
+
+	static ClubBoardPopupLogic BoardPopup(ClubBoardLogic board) { return User.Field<ClubBoardPopupLogic>(board, "clubBoardPopupLogic"); }
+
+	static void Write(ClubBoardLogic board, string text)
+	{
+		User.Press(board, "TouchWriteBoardButton", User.Button(0));
+		User.Field<ScrollableLabelView>(BoardPopup(board), "ClubBoardContentsLabelView").text = text;
+		User.Press(BoardPopup(board), "TouchPopupButton", User.Button(0));
+		Settle();
+	}
+
+	/// <summary>Touches the post's row (after the "newer posts" row); its popup shows.</summary>
+	static void OpenPost(ClubBoardLogic board, string text)
+	{
+		UITableView table = User.Field<UITableView>(board, "boardTableView");
+		int row = User.Field<List<LSHandler.GuildBoard>>(board, "dataList").FindIndex(p => p.sContent == text);
+		Assert.True(row > 0);
+		table.selectCellDelegate(table, row, null);
+		Settle();
+	}
+
+	[Fact]
+	public void ClubBoardWritesAPostForTheDaysPoint()
+	{
+		LeadClub("Posters");
+		ClubBoardLogic board = OpenClubBoard();
+		long before = Me.iGuildPointSum;
+		Write(board, "First post");
+
+		ClubPointPopupLogic point = User.Field<ClubPointPopupLogic>(BoardPopup(board), "clubPointPopupLogic");
+		User.Press(point, "TouchPopUpButton", User.Button(0));
+		Settle();
+		Assert.Equal(before + ClubSetting.Inst.ClubPoint_Write, Me.iGuildPointSum);
+		Assert.Contains(User.Field<List<LSHandler.GuildBoard>>(board, "dataList"), p => p.sContent == "First post" && p.sName == Me.sName);
+	}
+
+	[Fact]
+	public void ClubBoardRefusesAnEmptyPost()
+	{
+		LeadClub("Posters");
+		ClubBoardLogic board = OpenClubBoard();
+		Write(board, string.Empty);
+
+		Assert.Equal(Text(UIText.CLUB_BOARD_WRITE_NO_CONTENTS), AlertText());
+		Answer(0);
+		Assert.Empty(LSHandler.Inst.guildBoardList);
+	}
+
+	[Fact]
+	public void ClubBoardDeletesMyPost()
+	{
+		LeadClub("Deleters");
+		ClubBoardLogic board = OpenClubBoard();
+		Write(board, "Soon gone");
+		User.Press(User.Field<ClubPointPopupLogic>(BoardPopup(board), "clubPointPopupLogic"), "TouchPopUpButton", User.Button(0));
+		Settle();
+
+		OpenPost(board, "Soon gone");
+		Assert.Equal(1, User.Field<UIButton>(BoardPopup(board), "LeftButton").marker);
+		User.Press(BoardPopup(board), "TouchPopupButton", User.Button(1));
+		Settle();
+		Assert.DoesNotContain(LSHandler.Inst.guildBoardList, p => p.sContent == "Soon gone");
+	}
+
+	[Fact]
+	public void ClubBoardDeletesNoPostOfAnother()
+	{
+		var member = new Peer("Member");
+		long club = LeadClub("Keepers", member);
+		Assert.Null(member.Do("guildBoardWrite", " ", "Mine to keep"));
+		ClubBoardLogic board = OpenClubBoard();
+
+		OpenPost(board, "Mine to keep");
+		Assert.False(User.Field<UIButton>(BoardPopup(board), "LeftButton").gameObject.activeSelf);
+		User.Press(BoardPopup(board), "TouchPopupButton", User.Button(1));
+		Settle();
+		Assert.Contains(LSHandler.Inst.guildBoardList, p => p.sContent == "Mine to keep");
+	}
+
+	[Fact]
+	public void ClubBoardSetsTheNotice()
+	{
+		LeadClub("Noticers");
+		ClubBoardLogic board = OpenClubBoard();
+		User.Press(board, "TapNoticeLabel", (UITapGestureRecognizer)null);
+		User.Field<ScrollableLabelView>(BoardPopup(board), "ClubBoardContentsLabelView").text = "Meet on Friday";
+		User.Press(BoardPopup(board), "TouchPopupButton", User.Button(2));
+		Settle();
+
+		Assert.Equal("Meet on Friday", MyClubInfo.sNotice);
+		Assert.Equal("Meet on Friday", User.Field<UILabel>(board, "noticeLabel").text);
+	}
+
+	[Fact]
+	public void ClubBoardLetsOnlyTheLeaderSetTheNotice()
+	{
+		JoinClubOf(new Peer("Leader"), "Readers");
+		ClubBoardLogic board = OpenClubBoard();
+		User.Press(board, "TapNoticeLabel", (UITapGestureRecognizer)null);
+
+		Assert.False(User.Field<UIView>(BoardPopup(board), "PopUpView").gameObject.activeSelf);
+		Assert.Equal(Text(UIText.CLUB_BOARD_DEFAULT_NOTICE), User.Field<UILabel>(board, "noticeLabel").text);
+	}
+
+	// ---- ClubHelp ----------------------------------------------------------------------------
+
+	[Fact]
+	public void ClubHelpListsTheHelpAndShowsOne()
+	{
+		LeadClub("Helpers");
+		ClubManagingLogic managing = OpenClubManaging();
+		ToScene("ClubHelp", () => User.Press(managing, "TouchHelpButton", User.Button(0)));
+		ClubHelpLogic help = GameFixture.Screen<ClubHelpLogic>();
+		var rows = User.Field<List<NoticeLogic.NoticeData>>(help, "dataList");
+		Assert.Equal(Datatable.Inst.dtClubHelpText.Values.Where(h => h.Type == (int)ClubHelpType.Help).Select(h => h.Title), rows.Select(r => r.title));
+
+		UITableView table = User.Field<UITableView>(help, "noticeTableView");
+		table.selectCellDelegate(table, 0, null);
+		Settle();
+		NoticePopupLogic popup = User.Field<NoticePopupLogic>(help, "noticePopupLogic");
+		Assert.Equal(rows[0].title, User.Field<UILabel>(popup, "PopUpTitleLabel").text);
+	}
+
+	[Fact]
+	public void ClubHelpListsOnlyTheHintsFromTheRankRewards()
+	{
+		LeadClub("Hinters");
+		ClubMineLogic mine = OpenClubMine();
+		ToScene("ClubRankReward", () => User.Press(mine, "TouchRankRewardButton", User.Button(0)));
+		ToScene("ClubHelp", () => User.Press(GameFixture.Screen<ClubRankRewardLogic>(), "TouchHintButton", User.Button(0)));
+
+		var rows = User.Field<List<NoticeLogic.NoticeData>>(GameFixture.Screen<ClubHelpLogic>(), "dataList");
+		Assert.Equal(Datatable.Inst.dtClubHelpText.Values.Where(h => h.Type == (int)ClubHelpType.Hint).Select(h => h.Title), rows.Select(r => r.title));
+		Assert.DoesNotContain(rows, r => Datatable.Inst.dtClubHelpText.Values.Any(h => h.Type == (int)ClubHelpType.Help && h.Title == r.title));
+	}
+
+	// ---- ClubRankReward ----------------------------------------------------------------------
+
+	static ClubRankRewardLogic OpenClubRankReward()
+	{
+		ClubMineLogic mine = OpenClubMine();
+		ToScene("ClubRankReward", () => User.Press(mine, "TouchRankRewardButton", User.Button(0)));
+		return GameFixture.Screen<ClubRankRewardLogic>();
+	}
+
+	/// <summary>Runs the press on the weekday the club rewards are given (ClubRwdDay), or the day after.</summary>
+	static void OnRewardDay(bool rewardDay, Action press)
+	{
+		int day = ClubSetting.Inst.ClubRwdDay;
+		ClubSetting.Inst.ClubRwdDay = (LSHandler.Inst.serverDayOfWeek + (rewardDay ? 0 : 6)) % 7;
+		try
+		{
+			press();
+			Settle();
+		}
+		finally { ClubSetting.Inst.ClubRwdDay = day; }
+	}
+
+	[Fact]
+	public void ClubRankRewardGivesTheWeeksRewardOnceOnItsDay()
+	{
+		LeadClub("Rankers");
+		ClubRankRewardLogic reward = OpenClubRankReward();
+		long gold = Me.iGold;
+		OnRewardDay(true, () => User.Press(reward, "TouchGetRewardButton", User.Button(0)));
+
+		Assert.Null(Alert());
+		Assert.Equal(gold + 100, Me.iGold);
+		Assert.True(User.Field<UIView>(User.Field<BattleRewardItem>(reward, "battleRewardItem"), "rewardItemView").gameObject.activeSelf);
+
+		OnRewardDay(true, () => User.Press(reward, "TouchGetRewardButton", User.Button(0)));
+		Assert.Equal(Text(UIText.CLUB_RANKREWARD_ALREADY_GET_REWARD), AlertText());
+		Answer(0);
+		Assert.Equal(gold + 100, Me.iGold);
+	}
+
+	[Fact]
+	public void ClubRankRewardGivesNoRewardOnAnotherDay()
+	{
+		LeadClub("Rankers");
+		ClubRankRewardLogic reward = OpenClubRankReward();
+		long gold = Me.iGold;
+		OnRewardDay(false, () => User.Press(reward, "TouchGetRewardButton", User.Button(0)));
+
+		Assert.Equal(Text(UIText.CLUB_RANKREWARD_CANT_GET_REWARD), AlertText());
+		Answer(0);
+		Assert.Equal(gold, Me.iGold);
+	}
+
+	[Fact]
+	public void ClubRankRewardGivesTheBonusCircleRewardOncePerDay()
+	{
+		LeadClub("Circlers");
+		_game.Server.Give(Me.uidUser, 0, 0, 0, ClubSetting.Inst.BonusCircleRwdPointMin);
+		ClubRankRewardLogic reward = OpenClubRankReward();
+		long gold = Me.iGold;
+		OnRewardDay(true, () => User.Press(reward, "TouchGetBonusCircleReward"));
+
+		Assert.Null(Alert());
+		Assert.Equal(gold + 50, Me.iGold);
+		Assert.True(User.Field<UIView>(User.Field<ItemPopupView>(reward, "bonusRewardListPopup"), "mainView").gameObject.activeSelf);
+
+		OnRewardDay(true, () => User.Press(reward, "TouchGetBonusCircleReward"));
+		Assert.Equal(Text(UIText.CLUB_RANKREWARD_ALREADY_GET_REWARD), AlertText());
+		Answer(0);
+		Assert.Equal(gold + 50, Me.iGold);
 	}
 }
