@@ -541,12 +541,12 @@ namespace GameServer
 			return null;
 		}
 
-		// guildApplyRecommand(): clubs with room for one more.
+		// guildApplyRecommand(): clubs with room for one more, the newest first.
 		string Ch_guildApplyRecommand(Call c)
 		{
 			MyClub(c);
 			c.Push("evtGuildApplyRecommand", _clubs.Values.Where(club => club.members.Count < ClubSetting("ClubMemberMax"))
-				.Take(ClubSetting("ClubApplyMax_Guild")).Select(club => (object)Info(club)).ToList());
+				.OrderByDescending(club => Get(club.guild, "uidGuild")).Take(ClubSetting("ClubApplyMax_Guild")).Select(club => (object)Info(club)).ToList());
 			return null;
 		}
 

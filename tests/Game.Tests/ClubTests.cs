@@ -76,6 +76,8 @@ public class ClubTests : IDisposable
 		new[] { "ClubMember", "userInformation.clubDismissPopupView", "UIView" },
 		new[] { "ClubHelp", "noticeTableVIewCellPrefab", "UITableViewNoticeCell" },
 		new[] { "ClubRankReward", "bonusRewardListPopup.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
+		new[] { "StudentCouncilReward", "itemPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
+		new[] { "StudentCouncilReward", "clubRewardPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
 	};
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
@@ -1160,5 +1162,191 @@ public class ClubTests : IDisposable
 		Assert.Equal(Text(UIText.CLUB_RANKREWARD_ALREADY_GET_REWARD), AlertText());
 		Answer(0);
 		Assert.Equal(gold + 50, Me.iGold);
+	}
+
+	// ---- ClubSearch, ClubRequest and ClubInformation ------------------------------------------
+
+	static ClubSearchLogic OpenClubSearch()
+	{
+		ClubMenuLogic menu = OpenClubMenu();
+		ToScene("ClubSearch", () => User.Press(menu, "TouchClubMenuButton", User.Button(1)));
+		return GameFixture.Screen<ClubSearchLogic>();
+	}
+
+	static ClubRequestLogic OpenClubRequest()
+	{
+		ClubMenuLogic menu = OpenClubMenu();
+		ToScene("ClubRequest", () => User.Press(menu, "TouchClubMenuButton", User.Button(2)));
+		return GameFixture.Screen<ClubRequestLogic>();
+	}
+
+	static void SelectRow(Component screen, string table, int row)
+	{
+		UITableView view = User.Field<UITableView>(screen, table);
+		view.selectCellDelegate(view, row, null);
+		Settle();
+	}
+
+	[Fact]
+	public void ClubSearchRecommendsAndFindsClubsAndTheTesterApplies()
+	{
+		var leader = new Peer("Leader");
+		long club = leader.Lead(_game.Server, "Seekable" + leader.uid);
+		ClubSearchLogic search = OpenClubSearch();
+		Assert.Equal(club, LSHandler.Inst.guildApplyRecommand.First().uidGuild);
+
+		User.Field<UILabel>(search, "nameLabel").text = "Seekable" + leader.uid;
+		User.Press(search, "TouchSearchButton", User.Button(0));
+		Settle();
+		Assert.Equal(club, LSHandler.Inst.guildApplyRecommand.Single().uidGuild);
+
+		SelectRow(search, "clubTableView", 0);
+		Arrive("ClubInformation");
+		ClubInformationLogic information = GameFixture.Screen<ClubInformationLogic>();
+		Assert.Equal("Seekable" + leader.uid, ClubNameShown());
+		Assert.True(User.Field<List<UIButton>>(information, "buttonGroup")[1].gameObject.activeSelf);
+		User.Press(information, "TouchInformationButton", User.Button(1));
+		Settle();
+		Assert.Null(leader.Do("guildApplyList"));
+		Assert.Equal(Me.uidUser, leader.Event("evtGuildApply")[1][0].GetProperty("user").GetProperty("uidFriend").GetInt64());
+		Answer(0);
+	}
+
+	[Fact]
+	public void ClubInformationRefusesASecondApplication()
+	{
+		var leader = new Peer("Leader");
+		long club = leader.Lead(_game.Server, "Twice" + leader.uid);
+		ClubSearchLogic search = OpenClubSearch();
+		User.Field<UILabel>(search, "nameLabel").text = "Twice" + leader.uid;
+		User.Press(search, "TouchSearchButton", User.Button(0));
+		Settle();
+		SelectRow(search, "clubTableView", 0);
+		Arrive("ClubInformation");
+		User.Press(User.Screen, "TouchInformationButton", User.Button(1));
+		Settle();
+		Answer(0);
+
+		User.Press(User.Screen, "TouchInformationButton", User.Button(1));
+		Settle();
+		Assert.Equal("ALREADY_GUILD_APPLY", AlertText());
+		Answer(0);
+		Assert.Equal(0, Me.uidGuild);
+	}
+
+	[Fact]
+	public void ClubRequestAcceptsAnInvitation()
+	{
+		var leader = new Peer("Leader");
+		long club = leader.Lead(_game.Server, "Welcomers");
+		Assert.Null(leader.Do("guildInviteReq", Me.uidUser));
+		ClubRequestLogic request = OpenClubRequest();
+		Assert.Equal(club, LSHandler.Inst.guildInviteList.Single().guild.uidGuild);
+
+		SelectRow(request, "clubTableView", 0);
+		Arrive("ClubInformation");
+		ClubInformationLogic information = GameFixture.Screen<ClubInformationLogic>();
+		Assert.True(User.Field<List<UIButton>>(information, "buttonGroup")[0].gameObject.activeSelf);
+		User.Press(information, "TouchInformationButton", User.Button(0));
+		Settle();
+		Answer(0);
+		Arrive("ClubMine");
+
+		Assert.Equal(club, Me.uidGuild);
+		Assert.Equal(3, Me.iGuildClass);
+		Assert.Contains(LSHandler.Inst.guildInfoDetails[club].users, m => m.info.uidFriend == Me.uidUser);
+	}
+
+	[Fact]
+	public void ClubRequestRefusesOneInvitationThenAll()
+	{
+		var first = new Peer("Leader");
+		var second = new Peer("Leader");
+		first.Lead(_game.Server, "Refused");
+		second.Lead(_game.Server, "AlsoRefused");
+		Assert.Null(first.Do("guildInviteReq", Me.uidUser));
+		Assert.Null(second.Do("guildInviteReq", Me.uidUser));
+		ClubRequestLogic request = OpenClubRequest();
+		Assert.Equal(2, LSHandler.Inst.guildInviteList.Count);
+
+		SelectRow(request, "clubTableView", 0);
+		Arrive("ClubInformation");
+		User.Press(User.Screen, "TouchInformationButton", User.Button(2));
+		Arrive("ClubRequest");
+		Assert.Single(LSHandler.Inst.guildInviteList);
+
+		User.Press(GameFixture.Screen<ClubRequestLogic>(), "TouchRejectAllButton", User.Button(0));
+		Settle();
+		Assert.Empty(LSHandler.Inst.guildInviteList);
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteList(cb)));
+		Assert.Empty(LSHandler.Inst.guildInviteList);
+		Assert.Equal(0, Me.uidGuild);
+	}
+
+	[Fact]
+	public void ClubInformationTellsOfAnInvitationFromAClosedClub()
+	{
+		var leader = new Peer("Leader");
+		leader.Lead(_game.Server, "Closing");
+		Assert.Null(leader.Do("guildInviteReq", Me.uidUser));
+		ClubRequestLogic request = OpenClubRequest();
+		SelectRow(request, "clubTableView", 0);
+		Arrive("ClubInformation");
+		Assert.Null(leader.Do("guildDelete"));
+
+		User.Press(User.Screen, "TouchInformationButton", User.Button(0));
+		Settle();
+		Assert.Equal(Text(UIText.CLUB_MENU_INVALIDCLUB), AlertText());
+		Answer(0);
+		Assert.Equal(0, Me.uidGuild);
+	}
+
+	// ---- StudentCouncilReward ------------------------------------------------------------------
+
+	static void SetFirstCouncilRewardTaken(bool taken)
+	{
+		int bit = 1 << (int)TutorialManager.Sub_Type.StudentCouncilPoint;
+		LSHandler.Inst.clientData.tutorialSubValue = taken ? LSHandler.Inst.clientData.tutorialSubValue | bit : LSHandler.Inst.clientData.tutorialSubValue & ~bit;
+		Assert.Null(Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
+	}
+
+	static StudentCouncilRewardLogic OpenStudentCouncilReward()
+	{
+		ClubMenuLogic menu = OpenClubMenu();
+		ToScene("StudentCouncilReward", () => User.Press(menu, "TouchClubMenuButton", User.Button(4)));
+		return GameFixture.Screen<StudentCouncilRewardLogic>();
+	}
+
+	[Fact]
+	public void StudentCouncilRewardGivesTheFirstReward()
+	{
+		SetFirstCouncilRewardTaken(false);
+		_game.Server.Give(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilFirstRwdPoint);
+		StudentCouncilRewardLogic council = OpenStudentCouncilReward();
+		Assert.True(Me.iGuildPointSum >= ClubSetting.Inst.StudentCouncilFirstRwdPoint);
+		User.Press(council, "TouchRewardListButton", User.Button(0));
+		Settle();
+		long gold = Me.iGold;
+
+		User.Press(council, "TouchGetRewardButton", User.Button(0));
+		Settle();
+		Assert.Null(Alert());
+		Assert.Equal(gold + 20, Me.iGold);
+		Assert.True(TutorialManager.Inst.IsAlreadyRecivedStudentCouncilFirstReward());
+		Assert.True(User.Field<UIView>(User.Field<ItemPopupView>(council, "itemPopupView"), "mainView").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void StudentCouncilRewardGivesNoLaterRewardBeforeItsDay()
+	{
+		SetFirstCouncilRewardTaken(true);
+		_game.Server.Give(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilRwdPointMin);
+		StudentCouncilRewardLogic council = OpenStudentCouncilReward();
+		long gold = Me.iGold;
+		OnRewardDay(false, () => User.Press(council, "TouchGetRewardButton", User.Button(0)));
+
+		Assert.Equal(Text(UIText.NOT_TODAY_STUDENT_COUNCIL_REWARD_DAY), AlertText());
+		Answer(0);
+		Assert.Equal(gold, Me.iGold);
 	}
 }
