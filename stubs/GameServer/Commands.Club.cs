@@ -20,6 +20,15 @@ namespace GameServer
 			public readonly List<long> invited = new List<long>();
 			public readonly List<Dictionary<string, object>> board = new List<Dictionary<string, object>>();
 			public readonly List<Dictionary<string, object>> log = new List<Dictionary<string, object>>();
+			public readonly List<Raid> raids = new List<Raid>();
+		}
+
+		// A raid boss the club summoned: its record (evtRaid) and the battle all members fight.
+		class Raid
+		{
+			public Dictionary<string, object> raid;
+			public Dictionary<string, object> battle;
+			public Dictionary<string, object> data;
 		}
 
 		const int Leader = 1, Manager = 2, Student = 3;
@@ -29,15 +38,15 @@ namespace GameServer
 		readonly Dictionary<string, long> _gains = new Dictionary<string, long>();
 		// Student council points of accounts in no club.
 		readonly Dictionary<long, long> _councilPoints = new Dictionary<long, long>();
-		// Pushes for an account that its next club request carries (see Give).
+		// Pushes for an account that its next club request carries (see Earn).
 		readonly Dictionary<long, List<object[]>> _pending = new Dictionary<long, List<object[]>>();
 
 		/// <summary>
 		/// Test-side: what play earns and no request sets (a level, items the atelier makes, club
-		/// points, or student council points out of a club), given to an account; its next club
-		/// request carries the change to its client.
+		/// points, or student council points out of a club, battle points), given to an account;
+		/// its next club request carries the change to its client.
 		/// </summary>
-		public void Give(long uid, int level, int idItem = 0, int count = 0, long point = 0)
+		public void Earn(long uid, int level, int idItem = 0, int count = 0, long point = 0, long mp = 0)
 		{
 			lock (_lock)
 			{
@@ -49,9 +58,16 @@ namespace GameServer
 					call.Push("evtUser", 0, new Dictionary<string, object> { { "iLV", level } });
 				}
 				if (idItem != 0)
-					AddItem(call, idItem, count);
+					ChangeItem(call, idItem, count);
+				if (mp > 0)
+				{
+					var fields = new Dictionary<string, object> { { "iMP", mp }, { "iMPMax", mp }, { "iMPSync", Now } };
+					foreach (KeyValuePair<string, object> field in fields)
+						a.user[field.Key] = field.Value;
+					call.Push("evtUser", 0, fields);
+				}
 				Club club;
-				if (point != 0 && _clubs.TryGetValue(Get(a.user, "uidGuild"), out club))
+				if (point != 0 && _clubs.TryGetValue(Value(a.user, "uidGuild"), out club))
 				{
 					club.points[uid] += point;
 					call.Push("evtGuildPoint", point);
@@ -91,7 +107,7 @@ namespace GameServer
 				c.Push((string)e[0], e.Skip(1).ToArray());
 		}
 
-		static long Get(Dictionary<string, object> record, string field)
+		static long Value(Dictionary<string, object> record, string field)
 		{
 			object v;
 			return record.TryGetValue(field, out v) && v != null ? Convert.ToInt64(v) : 0;
@@ -120,17 +136,17 @@ namespace GameServer
 			return _councilPoints.TryGetValue(a.uid, out p) ? p : 0;
 		}
 
-		// The club of the caller (flushing what Give left for it), or null.
+		// The club of the caller (flushing what Earn left for it), or null.
 		Club MyClub(Call c)
 		{
 			Flush(c);
 			Club club;
-			return _clubs.TryGetValue(Get(c.account.user, "uidGuild"), out club) ? club : null;
+			return _clubs.TryGetValue(Value(c.account.user, "uidGuild"), out club) ? club : null;
 		}
 
 		static int ClassOf(Account a)
 		{
-			return (int)Get(a.user, "iGuildClass");
+			return (int)Value(a.user, "iGuildClass");
 		}
 
 		// A player as the client's Friend record shows one.
@@ -138,16 +154,16 @@ namespace GameServer
 		{
 			var leader = new Dictionary<string, object> { { "idServant", 0 }, { "iLV", 0 } };
 			object servant;
-			if (a.records["Servant"].TryGetValue(Get(a.user, "uidLeader").ToString(), out servant))
+			if (a.records["Servant"].TryGetValue(Value(a.user, "uidLeader").ToString(), out servant))
 			{
-				leader["idServant"] = Get((Dictionary<string, object>)servant, "idServant");
-				leader["iLV"] = Get((Dictionary<string, object>)servant, "iLV");
+				leader["idServant"] = Value((Dictionary<string, object>)servant, "idServant");
+				leader["iLV"] = Value((Dictionary<string, object>)servant, "iLV");
 			}
 			return new Dictionary<string, object>
 			{
-				{ "uidFriend", a.uid }, { "sName", Text(a.user, "sName") }, { "iLastLogin", Get(a.user, "iLastLogin") },
-				{ "sGreeting", Text(a.user, "sGreeting") }, { "iLV", Get(a.user, "iLV") }, { "uidGuild", Get(a.user, "uidGuild") },
-				{ "iGuildClass", Get(a.user, "iGuildClass") }, { "idTrophyItem", Get(a.user, "idTrophyItem") }, { "leader", leader },
+				{ "uidFriend", a.uid }, { "sName", Text(a.user, "sName") }, { "iLastLogin", Value(a.user, "iLastLogin") },
+				{ "sGreeting", Text(a.user, "sGreeting") }, { "iLV", Value(a.user, "iLV") }, { "uidGuild", Value(a.user, "uidGuild") },
+				{ "iGuildClass", Value(a.user, "iGuildClass") }, { "idTrophyItem", Value(a.user, "idTrophyItem") }, { "leader", leader },
 			};
 		}
 
@@ -157,7 +173,7 @@ namespace GameServer
 			var info = new Dictionary<string, object>(club.guild);
 			info["iMember"] = club.members.Count;
 			info["iPoint"] = club.points.Values.Sum();
-			info["master"] = Friend(_accounts[Get(club.guild, "uidUser")]);
+			info["master"] = Friend(_accounts[Value(club.guild, "uidUser")]);
 			return info;
 		}
 
@@ -178,7 +194,7 @@ namespace GameServer
 		// A player joins as a student; the caller's record is pushed now, another's on its next request.
 		void Join(Call c, Club club, Account a)
 		{
-			var fields = new Dictionary<string, object> { { "uidGuild", Get(club.guild, "uidGuild") }, { "iGuildClass", Student } };
+			var fields = new Dictionary<string, object> { { "uidGuild", Value(club.guild, "uidGuild") }, { "iGuildClass", Student } };
 			if (a == c.account)
 				SetUser(c, fields);
 			else
@@ -193,6 +209,7 @@ namespace GameServer
 			Log(club, a, "guildJoin", Text(a.user, "sName"));
 		}
 
+		// A player leaves the club, and the club's raid feeds leave the player.
 		void Leave(Call c, Club club, Account a)
 		{
 			var fields = new Dictionary<string, object> { { "uidGuild", 0 }, { "iGuildClass", 0 } };
@@ -200,6 +217,15 @@ namespace GameServer
 				SetUser(c, fields);
 			else
 				SetOther(a, fields);
+			foreach (Raid raid in club.raids)
+				foreach (var feed in a.records["Feed"].Where(r => Value((Dictionary<string, object>)r.Value, "uidBattle") == Value(raid.battle, "uidBattle")).ToList())
+				{
+					a.records["Feed"].Remove(feed.Key);
+					if (a == c.account)
+						c.Push("evtFeed", long.Parse(feed.Key), null);
+					else
+						Pending(a).Add(new object[] { "evtFeed", long.Parse(feed.Key), null });
+				}
 			club.members.Remove(a.uid);
 			club.points.Remove(a.uid);
 		}
@@ -221,7 +247,7 @@ namespace GameServer
 		// Adds club points of a kind (enter, write) up to its daily limit, and pushes the gain.
 		void Gain(Call c, Club club, string kind, int point, int dailyLimit)
 		{
-			string key = c.account.uid + ":" + Get(club.guild, "uidGuild") + ":" + Day + ":" + kind;
+			string key = c.account.uid + ":" + Value(club.guild, "uidGuild") + ":" + Day + ":" + kind;
 			long count;
 			_gains.TryGetValue(key, out count);
 			if (point <= 0 || count >= dailyLimit)
@@ -231,56 +257,59 @@ namespace GameServer
 			c.Push("evtGuildPoint", point);
 		}
 
-		void AddItem(Call c, int idItem, long count)
+		// Items are kept by their id, as the client looks them up; none left, the record goes.
+		void ChangeItem(Call c, int idItem, long count)
 		{
-			foreach (KeyValuePair<string, object> r in c.account.records["Item"])
+			object found;
+			var item = c.account.records["Item"].TryGetValue(idItem.ToString(), out found) ? (Dictionary<string, object>)found
+				: new Dictionary<string, object> { { "uidItem", (long)idItem }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
+			item["iCount"] = Value(item, "iCount") + count;
+			if (Value(item, "iCount") <= 0)
 			{
-				var item = (Dictionary<string, object>)r.Value;
-				if (Get(item, "idItem") != idItem)
-					continue;
-				item["iCount"] = Get(item, "iCount") + count;
-				c.Push("evtItem", long.Parse(r.Key), item);
+				c.account.records["Item"].Remove(idItem.ToString());
+				c.Push("evtItem", (long)idItem, null);
 				return;
 			}
-			AddRecord(c, "Item", "uidItem", new Dictionary<string, object> { { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", count } });
+			c.account.records["Item"][idItem.ToString()] = item;
+			c.Push("evtItem", (long)idItem, item);
 		}
 
 		// A reward of a data sheet row (RwdType, RwdValue, its least quantity), given and listed.
-		void Reward(Call c, string category, Dictionary<string, object> row, List<object> rewards)
+		void RowReward(Call c, string category, Dictionary<string, object> row, List<object> rewards)
 		{
 			string type = Text(row, "RwdType");
 			long value = long.Parse(Text(row, "RwdValue"));
-			long count = Get(row, "RwdQt_Min");
+			long count = Value(row, "RwdQt_Min");
 			switch (type)
 			{
 				case "Item":
-					AddItem(c, (int)value, count);
+					ChangeItem(c, (int)value, count);
 					rewards.Add(new List<object> { category, type, value, count });
 					break;
 				case "Gold":
-					SetUser(c, new Dictionary<string, object> { { "iGold", Get(c.account.user, "iGold") + value * Math.Max(count, 1) } });
+					SetUser(c, new Dictionary<string, object> { { "iGold", Value(c.account.user, "iGold") + value * Math.Max(count, 1) } });
 					rewards.Add(new List<object> { category, type, value * Math.Max(count, 1) });
 					break;
 			}
 		}
 
-		void SetFlag(Call c, string name, long value)
+		void SetDayFlag(Call c, string name, long value)
 		{
 			var flag = new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } };
 			c.account.records["Flag"][name] = flag;
 			c.Push("evtFlag", name, flag);
 		}
 
-		static long Flag(Account a, string name)
+		static long DayFlag(Account a, string name)
 		{
 			object flag;
-			return a.records["Flag"].TryGetValue(name, out flag) ? Get((Dictionary<string, object>)flag, "iValue") : -1;
+			return a.records["Flag"].TryGetValue(name, out flag) ? Value((Dictionary<string, object>)flag, "iValue") : -1;
 		}
 
 		void SendMessage(Account from, Account to, string text)
 		{
 			long key = ++_lastUid;
-			long idServant = Get((Dictionary<string, object>)Friend(from)["leader"], "idServant");
+			long idServant = Value((Dictionary<string, object>)Friend(from)["leader"], "idServant");
 			var msg = new Dictionary<string, object>
 			{
 				{ "uidMsg", key }, { "iDate", Now }, { "uidSender", from.uid }, { "idServant", idServant }, { "sName", Text(from.user, "sName") }, { "sMsg", text },
@@ -295,10 +324,10 @@ namespace GameServer
 			if (MyClub(c) != null)
 				return "ALREADY_GUILD";
 			int idItem = ClubSetting("ClubOpenItemID");
-			var item = c.account.records["Item"].Values.Cast<Dictionary<string, object>>().FirstOrDefault(i => Get(i, "idItem") == idItem && Get(i, "iCount") > 0);
+			var item = c.account.records["Item"].Values.Cast<Dictionary<string, object>>().FirstOrDefault(i => Value(i, "idItem") == idItem && Value(i, "iCount") > 0);
 			if (item == null)
 				return "NOT_ENOUGH_ITEM";
-			AddItem(c, idItem, -1);
+			ChangeItem(c, idItem, -1);
 			long uidGuild = ++_lastUid;
 			var club = new Club();
 			club.guild = new Dictionary<string, object>
@@ -445,7 +474,7 @@ namespace GameServer
 				return "INVALID_PARAM";
 			Account a = _accounts[c.Long(0)];
 			club.applicants.Remove(a.uid);
-			if (Get(a.user, "uidGuild") != 0)
+			if (Value(a.user, "uidGuild") != 0)
 				return "ALREADY_GUILD";
 			if (club.members.Count >= ClubSetting("ClubMemberMax"))
 				return "GUILD_MEMBER_FULL";
@@ -470,7 +499,7 @@ namespace GameServer
 		{
 			MyClub(c);
 			var list = _clubs.Values.Where(club => club.invited.Contains(c.account.uid))
-				.Select(club => (object)new Dictionary<string, object> { { "guild", Info(club) }, { "master", Friend(_accounts[Get(club.guild, "uidUser")]) } }).ToList();
+				.Select(club => (object)new Dictionary<string, object> { { "guild", Info(club) }, { "master", Friend(_accounts[Value(club.guild, "uidUser")]) } }).ToList();
 			c.Push("evtGuildInvite", list);
 			return null;
 		}
@@ -482,8 +511,8 @@ namespace GameServer
 			Club club = Staff(c, Manager, out error);
 			if (club == null)
 				return error;
-			var list = _accounts.Values.Where(a => a != c.account && Get(a.user, "uidGuild") == 0 && !club.invited.Contains(a.uid))
-				.OrderByDescending(a => Get(a.user, "iLastLogin")).Take(ClubSetting("ClubInviteMax_User")).Select(a => (object)Friend(a)).ToList();
+			var list = _accounts.Values.Where(a => a != c.account && Value(a.user, "uidGuild") == 0 && !club.invited.Contains(a.uid))
+				.OrderByDescending(a => Value(a.user, "iLastLogin")).Take(ClubSetting("ClubInviteMax_User")).Select(a => (object)Friend(a)).ToList();
 			c.Push("evtGuildInviteRecommand", list);
 			return null;
 		}
@@ -498,7 +527,7 @@ namespace GameServer
 			Account a;
 			if (!_accounts.TryGetValue(c.Long(0), out a))
 				return "USER_INVALID";
-			if (Get(a.user, "uidGuild") != 0)
+			if (Value(a.user, "uidGuild") != 0)
 				return "ALREADY_GUILD";
 			if (!club.invited.Contains(a.uid))
 				club.invited.Add(a.uid);
@@ -546,7 +575,7 @@ namespace GameServer
 		{
 			MyClub(c);
 			c.Push("evtGuildApplyRecommand", _clubs.Values.Where(club => club.members.Count < ClubSetting("ClubMemberMax"))
-				.OrderByDescending(club => Get(club.guild, "uidGuild")).Take(ClubSetting("ClubApplyMax_Guild")).Select(club => (object)Info(club)).ToList());
+				.OrderByDescending(club => Value(club.guild, "uidGuild")).Take(ClubSetting("ClubApplyMax_Guild")).Select(club => (object)Info(club)).ToList());
 			return null;
 		}
 
@@ -588,8 +617,8 @@ namespace GameServer
 				return error;
 			if (club.members.Count > 1)
 				return "GUILD_MEMBER_EXIST";
-			_clubs.Remove(Get(club.guild, "uidGuild"));
-			SetUser(c, new Dictionary<string, object> { { "uidGuild", 0 }, { "iGuildClass", 0 } });
+			_clubs.Remove(Value(club.guild, "uidGuild"));
+			Leave(c, club, c.account);
 			return null;
 		}
 
@@ -661,7 +690,7 @@ namespace GameServer
 		// ("prev") or newer than it ("next").
 		static List<object> Page(List<Dictionary<string, object>> list, string key, long anchor, string direction, int count)
 		{
-			int at = list.FindIndex(r => Get(r, key) == anchor);
+			int at = list.FindIndex(r => Value(r, key) == anchor);
 			if (anchor == 0)
 				return list.Take(count).Cast<object>().ToList();
 			if (at < 0)
@@ -712,8 +741,8 @@ namespace GameServer
 			Club club = MyClub(c);
 			if (club == null)
 				return "INVALID_GUILD";
-			int at = club.board.FindIndex(r => Get(r, "uidGuildBoard") == c.Long(0));
-			if (at < 0 || Get(club.board[at], "uidUser") != c.account.uid)
+			int at = club.board.FindIndex(r => Value(r, "uidGuildBoard") == c.Long(0));
+			if (at < 0 || Value(club.board[at], "uidUser") != c.account.uid)
 				return "INVALID_PARAM";
 			club.board.RemoveAt(at);
 			return null;
@@ -726,15 +755,15 @@ namespace GameServer
 			Club club = MyClub(c);
 			if (club == null)
 				return "INVALID_GUILD";
-			if (Flag(c.account, "guildPointReward") == Day)
+			if (DayFlag(c.account, "guildPointReward") == Day)
 				return "ALREADY_GUILD_REWARD";
-			SetFlag(c, "guildPointReward", Day);
+			SetDayFlag(c, "guildPointReward", Day);
 			var rewards = new List<object>();
 			long clubPoint = club.points.Values.Sum();
-			var rank = Data.Sheet("ClubRank").FirstOrDefault(r => Get(r, "RankRange_Min") <= clubPoint && clubPoint <= Get(r, "RankRange_Max"));
-			if (rank != null && club.points[c.account.uid] >= Get(club.guild, "iRewardHurdleMin"))
-				foreach (var row in Data.Sheet("ClubRankRwd").Where(r => Get(r, "ClubRankRwdID") == Get(rank, "ClubRankRwdID")))
-					Reward(c, "guildPointReward", row, rewards);
+			var rank = Data.Sheet("ClubRank").FirstOrDefault(r => Value(r, "RankRange_Min") <= clubPoint && clubPoint <= Value(r, "RankRange_Max"));
+			if (rank != null && club.points[c.account.uid] >= Value(club.guild, "iRewardHurdleMin"))
+				foreach (var row in Data.Sheet("ClubRankRwd").Where(r => Value(r, "ClubRankRwdID") == Value(rank, "ClubRankRwdID")))
+					RowReward(c, "guildPointReward", row, rewards);
 			c.Push("evtRewards", rewards);
 			return null;
 		}
@@ -746,26 +775,270 @@ namespace GameServer
 			Club club = MyClub(c);
 			bool first = c.args.Count > 1 && c.Long(0) == 1;
 			string flag = first ? "studentCouncilFirstReward" : "guildBonusCircleReward";
-			if (first ? Flag(c.account, flag) >= 0 : Flag(c.account, flag) == Day)
+			if (first ? DayFlag(c.account, flag) >= 0 : DayFlag(c.account, flag) == Day)
 				return "ALREADY_GUILD_BONUS_REWARD";
 			int type = club != null ? 0 : first ? 2 : 1;
 			int min = ClubSetting(club != null ? "BonusCircleRwdPointMin" : first ? "StudentCouncilFirstRwdPoint" : "StudentCouncilRwdPointMin");
 			long points = club != null ? club.points[c.account.uid] : CouncilPoint(c.account);
 			if (points < min)
 				return "NOT_ENOUGH_GUILD_POINT";
-			SetFlag(c, flag, Day);
+			SetDayFlag(c, flag, Day);
 			var rewards = new List<object>();
-			foreach (var row in Data.Sheet("ClubCircleRwdList").Where(r => Get(r, "BonusRWDType") == type))
-				Reward(c, "guildBonusCircleReward", row, rewards);
+			foreach (var row in Data.Sheet("ClubCircleRwdList").Where(r => Value(r, "BonusRWDType") == type))
+				RowReward(c, "guildBonusCircleReward", row, rewards);
 			c.Push("evtRewards", rewards);
 			return null;
 		}
 
-		// guildRaidFeed(): the raid feeds of the caller's club.
+		// guildRaidFeed(): the raid feeds of the caller's club, each member's own feed of each raid.
 		string Ch_guildRaidFeed(Call c)
 		{
-			MyClub(c);
+			Club club = MyClub(c);
+			if (club != null)
+				foreach (Raid raid in club.raids)
+					RaidFeed(c, raid);
 			return null;
+		}
+
+		static Dictionary<string, object> SheetRow(string sheet, string key, object value)
+		{
+			return Data.Sheet(sheet).FirstOrDefault(r => Convert.ToString(r[key]) == Convert.ToString(value));
+		}
+
+		// The caller's feed of a raid (made when missing), pushed with the raid's battle.
+		Dictionary<string, object> RaidFeed(Call c, Raid raid)
+		{
+			long uidBattle = Value(raid.battle, "uidBattle");
+			c.account.records["Battle"][uidBattle.ToString()] = raid.battle;
+			c.Push("evtBattle", uidBattle, raid.battle);
+			foreach (KeyValuePair<string, object> r in c.account.records["Feed"])
+			{
+				var feed = (Dictionary<string, object>)r.Value;
+				if (Value(feed, "uidBattle") != uidBattle)
+					continue;
+				c.Push("evtFeed", long.Parse(r.Key), feed);
+				return feed;
+			}
+			var data = new Dictionary<string, object>(raid.data) { { "iCount", 0 }, { "iAttackHP", 0 } };
+			long key = (long)AddRecord(c, "Feed", "uidFeed", new Dictionary<string, object>
+			{
+				{ "uidUser", c.account.uid }, { "idFeed", 3 }, { "iState", 2 }, { "iStart", Value(raid.raid, "iStart") }, { "iExpire", Value(raid.battle, "iExpire") },
+				{ "uidBattle", uidBattle }, { "sData", Json.Write(data) },
+			});
+			return (Dictionary<string, object>)c.account.records["Feed"][key.ToString()];
+		}
+
+		// guildRaidSummon(idRaidList, level): a summon stone (an item of type 18 whose Value names
+		// the boss list row, 0 any) calls up the row's boss (the first one for any) at that level
+		// (its HP by the Boss sheet row of the boss's type and level) for RaidBattleExpireSec.
+		string Ch_guildRaidSummon(Call c)
+		{
+			Club club = MyClub(c);
+			if (club == null)
+				return "INVALID_GUILD";
+			long id = c.Long(0), level = c.Long(1);
+			var stone = c.account.records["Item"].Values.Cast<Dictionary<string, object>>().FirstOrDefault(i =>
+			{
+				var row = SheetRow("Item", "ID", Value(i, "idItem"));
+				return Value(i, "iCount") > 0 && row != null && Value(row, "Type") == 18 && Convert.ToInt64(row["Value"]) == id;
+			});
+			var list = Data.Sheet("RaidList").FirstOrDefault(r => id == 0 || Value(r, "ID") == id);
+			var enemy = list == null ? null : SheetRow("Enemy", "ID", list["EnemyID"]);
+			var boss = enemy == null ? null : Data.Sheet("Boss").FirstOrDefault(r => Value(r, "Type") == Value(enemy, "BossType") && Value(r, "LV") == level);
+			if (stone == null)
+				return "NOT_ENOUGH_ITEM";
+			if (boss == null)
+				return "INVALID_PARAM";
+			ChangeItem(c, (int)Value(stone, "idItem"), -1);
+			long uidRaid = ++_lastUid, uidBattle = ++_lastUid;
+			long expire = Now + (long)(double.Parse(Data.Setting("RaidBattleExpireSec")) * 1000);
+			var raid = new Raid();
+			raid.raid = new Dictionary<string, object>
+			{
+				{ "uidRaid", uidRaid }, { "idEnemy", enemy["ID"] }, { "iLv", level }, { "iStatus", 0 }, { "iCnt", 0 }, { "uidRaidGuild", Value(club.guild, "uidGuild") }, { "iStart", Now },
+			};
+			raid.battle = new Dictionary<string, object>
+			{
+				{ "uidBattle", uidBattle }, { "iLeftHP", (long)(Value(enemy, "HP") * Convert.ToDouble(boss["IncRatio_HP"])) }, { "iExpire", expire },
+				{ "attacks", new List<object>() }, { "friends", new List<object>() },
+			};
+			raid.data = new Dictionary<string, object>
+			{
+				{ "raid", uidRaid }, { "idEnemy", enemy["ID"] }, { "iLV", level }, { "idServant", Value(enemy, "ServantID") }, { "uidMember", c.account.uid },
+			};
+			club.raids.Add(raid);
+			c.Push("evtRaid", uidRaid, raid.raid);
+			RaidFeed(c, raid);
+			return null;
+		}
+
+		// A servant's ATK or HP at its level, between its card's least and most (Card_<stat>_Min,
+		// _Max) over the levels of its rarity (ServantLV).
+		static long RaidServantStat(Dictionary<string, object> servant, string stat)
+		{
+			var type = SheetRow("ServantType", "ID", Value(servant, "idServant") / 10 * 10);
+			long maxLevel = Data.Sheet("ServantLV").Where(r => Value(r, "Rarity") == Value(type, "Card_Rarity")).Select(r => Value(r, "LevelMax")).DefaultIfEmpty(1).Max();
+			long min = Value(type, "Card_" + stat + "_Min"), max = Value(type, "Card_" + stat + "_Max");
+			return maxLevel <= 1 ? min : min + (max - min) * (Value(servant, "iLV") - 1) / (maxLevel - 1);
+		}
+
+		// feedBattleRaid(uidFeed, [uidServants, ...], crystal): the raid team attacks the club's
+		// raid boss, free up to RaidBattleAvailable times, then for RaidBattleCostCrystal crystals.
+		// As a battle feed's fight: "rst", then the squads' attacks ("atk") and the boss's ("dmg")
+		// in turn until one side has no HP; the damage stays with the raid's battle, which every
+		// member fights, and a fallen boss ends every member's feed.
+		string Ch_feedBattleRaid(Call c)
+		{
+			Club club = MyClub(c);
+			if (club == null)
+				return "INVALID_GUILD";
+			object record;
+			if (!c.account.records["Feed"].TryGetValue(c.Long(0).ToString(), out record))
+				return "FEED_INVALID";
+			var feed = (Dictionary<string, object>)record;
+			var data = (Dictionary<string, object>)Json.Parse(Text(feed, "sData"));
+			Raid raid = club.raids.FirstOrDefault(r => Value(r.raid, "uidRaid") == Value(data, "raid"));
+			if (raid == null)
+				return "FEED_INVALID";
+			if (Value(raid.battle, "iLeftHP") <= 0 || Value(raid.battle, "iExpire") <= Now)
+				return "BATTLE_DONE";
+			var rows = new List<List<Dictionary<string, object>>>();
+			foreach (IList squad in (IList)c.args[2])
+			{
+				var row = new List<Dictionary<string, object>>();
+				foreach (object uid in squad)
+				{
+					object servant;
+					if (!c.account.records["Servant"].TryGetValue(Convert.ToString(uid), out servant))
+						return "SERVANT_INVALID";
+					row.Add((Dictionary<string, object>)servant);
+				}
+				if (row.Count > 0)
+					rows.Add(row);
+			}
+			if (rows.Count == 0)
+				return "SERVANT_INVALID";
+			var enemy = SheetRow("Enemy", "ID", data["idEnemy"]);
+			var boss = Data.Sheet("Boss").First(r => Value(r, "Type") == Value(enemy, "BossType") && Value(r, "LV") == Value(data, "iLV"));
+			long cost = Value(boss, "MPCost");
+			double regen = double.Parse(Data.Setting("MPRegenSec")) * 1000;
+			long mpMax = Value(c.account.user, "iMPMax"), mp = Value(c.account.user, "iMP");
+			mp = mp >= mpMax ? mp : Math.Min(mpMax, mp + (long)((Now - Value(c.account.user, "iMPSync")) / regen));
+			if (mp < cost)
+				return "MP_LACK";
+			var user = new Dictionary<string, object> { { "iMP", mp - cost }, { "iMPSync", Now }, { "iLastBattle", Now } };
+			if (c.Long(2) == 1)
+			{
+				long crystals = long.Parse(Data.Setting("RaidBattleCostCrystal"));
+				if (Value(c.account.user, "iCrystal_google") < crystals)
+					return "CRYSTAL_LACK";
+				user["iCrystal_google"] = Value(c.account.user, "iCrystal_google") - crystals;
+			}
+			else if (Value(data, "iCount") >= long.Parse(Data.Setting("RaidBattleAvailable")))
+				return "RAID_ENTER_LIMIT";
+			SetUser(c, user);
+
+			long enemyHP = Value(raid.battle, "iLeftHP"), teamHP = rows.Sum(row => row.Sum(s => RaidServantStat(s, "HP")));
+			var turns = new List<object> { new Dictionary<string, object> { { "type", "rst" }, { "enhp", enemyHP }, { "hp", teamHP }, { "atks", new List<object>() } } };
+			long damage = 0;
+			for (int front = 0; enemyHP > 0 && teamHP > 0; front = (front + 1) % rows.Count)
+			{
+				long strike = Math.Min(rows[front].Sum(s => RaidServantStat(s, "ATK")), enemyHP);
+				var atks = rows[front].Select(s => (object)new Dictionary<string, object> { { "sid", 0 }, { "atk", RaidServantStat(s, "ATK") }, { "skl", 0 }, { "hp", 0 } }).ToList();
+				enemyHP -= strike;
+				damage += strike;
+				turns.Add(new Dictionary<string, object> { { "type", "atk" }, { "enhp", -strike }, { "hp", 0 }, { "atks", atks } });
+				if (enemyHP <= 0)
+					break;
+				long hit = Math.Min(Value(enemy, "ATK"), teamHP);
+				teamHP -= hit;
+				turns.Add(new Dictionary<string, object> { { "type", "dmg" }, { "enhp", 0 }, { "hp", -hit }, { "reduce", 0 }, { "atks", new List<object>() } });
+			}
+
+			raid.battle["iLeftHP"] = enemyHP;
+			var attacks = (List<object>)raid.battle["attacks"];
+			var attack = attacks.Cast<Dictionary<string, object>>().FirstOrDefault(a => Value(a, "uidUser") == c.account.uid);
+			if (attack == null)
+			{
+				attacks.Add(attack = new Dictionary<string, object> { { "uidUser", c.account.uid }, { "iAttackHP", 0L } });
+				((List<object>)raid.battle["friends"]).Add(Friend(c.account));
+				raid.raid["iCnt"] = attacks.Count;
+			}
+			attack["iAttackHP"] = Value(attack, "iAttackHP") + damage;
+			c.Push("evtBattle", Value(raid.battle, "uidBattle"), raid.battle);
+			data["iCount"] = Value(data, "iCount") + 1;
+			data["iAttackHP"] = Value(data, "iAttackHP") + damage;
+			feed["sData"] = Json.Write(data);
+			if (enemyHP <= 0)
+			{
+				raid.raid["iStatus"] = 3;
+				foreach (long m in club.members)
+					foreach (KeyValuePair<string, object> r in _accounts[m].records["Feed"])
+					{
+						var other = (Dictionary<string, object>)r.Value;
+						if (Value(other, "uidBattle") != Value(raid.battle, "uidBattle"))
+							continue;
+						other["iState"] = 4;
+						if (m != c.account.uid)
+							Pending(_accounts[m]).Add(new object[] { "evtFeed", long.Parse(r.Key), other });
+					}
+			}
+			c.Push("evtFeed", c.Long(0), feed);
+			c.Push("evtTurns", turns);
+			c.Push("evtRewards", new List<object>());
+			return null;
+		}
+
+		// battleLog(uidBattle): the battle's record with who fought it (a raid's, shared by the club).
+		string Ch_battleLog(Call c)
+		{
+			object battle;
+			if (!c.account.records["Battle"].TryGetValue(c.Long(0).ToString(), out battle))
+				return "BATTLE_INVALID";
+			c.Push("evtBattle", c.Long(0), battle);
+			return null;
+		}
+
+		// feedReward(uidFeed or [uidFeed, ...]): takes what the raid feeds hold and removes them.
+		string Ch_feedReward(Call c)
+		{
+			var rewards = new List<object>();
+			foreach (object uidFeed in c.args[1] as IList ?? new List<object> { c.args[1] })
+			{
+				object feed;
+				if (!c.account.records["Feed"].TryGetValue(Convert.ToString(uidFeed), out feed))
+					return "FEED_INVALID";
+				RaidFeedReward(c, (Dictionary<string, object>)feed, rewards);
+				c.account.records["Feed"].Remove(Convert.ToString(uidFeed));
+				c.Push("evtFeed", Convert.ToInt64(uidFeed), null);
+			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// A raid feed whose boss fell in a fight the user was in: the boss's card and the reward of
+		// the user's place by damage (the Raid sheet row of the level: RWD_1st, _2nd, _3rd for the
+		// rest).
+		void RaidFeedReward(Call c, Dictionary<string, object> feed, List<object> rewards)
+		{
+			var data = (Dictionary<string, object>)Json.Parse(Text(feed, "sData"));
+			object battle;
+			if (!data.ContainsKey("raid") || Value(feed, "iState") != 4 || Value(data, "iAttackHP") <= 0 || !c.account.records["Battle"].TryGetValue(Value(feed, "uidBattle").ToString(), out battle))
+				return;
+			var attacks = ((List<object>)((Dictionary<string, object>)battle)["attacks"]).Cast<Dictionary<string, object>>();
+			int place = attacks.Count(a => Value(a, "iAttackHP") > Value(data, "iAttackHP"));
+			long uidServant = (long)AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
+			{
+				{ "uidUser", c.account.uid }, { "idServant", Value(data, "idServant") }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
+			});
+			rewards.Add(new List<object> { "feedReward", "Servant", uidServant });
+			var row = SheetRow("Raid", "RaidLV", Value(data, "iLV"));
+			string rank = new[] { "1st", "2nd", "3rd" }[Math.Min(place, 2)];
+			if (row != null)
+				RowReward(c, "feedReward", new Dictionary<string, object>
+				{
+					{ "RwdType", row["RWD_" + rank + "_Type"] }, { "RwdValue", row["RWD_" + rank + "_Value"] }, { "RwdQt_Min", 1 },
+				}, rewards);
 		}
 
 		// clientDataSet(json): the client's own data, kept as it sends it.

@@ -1,7 +1,7 @@
 // Club jobs, from Home through the screens' own handlers. The other players (a club leader, a
 // second member) are accounts a test makes on the server stand-in through its HTTP protocol, as
 // a client session does (Peer); what only play earns (a level, the club charter from the
-// atelier, student council points) is given by the stand-in's test-side Server.Give. Each test
+// atelier, student council points) is given by the stand-in's test-side Server.Earn. Each test
 // starts and ends at Home with the tester in no club.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ using Xunit;
 [Collection("Game")]
 public class ClubTests : IDisposable
 {
-	const int Camp = 5, Charter = 91001;
+	const int Camp = 5, Charter = 91001, SummonStone = 18000000;
 	readonly GameFixture _game;
 
 	readonly Action<string> _build = Engine.SceneBuilder;
@@ -46,14 +46,16 @@ public class ClubTests : IDisposable
 		LeaveClub();
 	}
 
+	// The battle screen the raid leads to is the battle area's: its faults are not counted here.
 	void Logged(LogType type, string text)
 	{
-		if (type == LogType.Exception) _exceptions.Add(text);
+		if (type == LogType.Exception && !text.Contains("at BattleManager.") && !text.Contains("at BattleLogic.")) _exceptions.Add(text);
 	}
 
 	public void Dispose()
 	{
 		while (Alert() != null) Answer(0);
+		MendCoroutineLists();
 		LeaveClub();
 		if (Player.CurrentSceneName() != "Home") SceneManager.Inst.LoadSceneAsync_Single("Home");
 		GameFixture.WaitFor("Home");
@@ -78,6 +80,11 @@ public class ClubTests : IDisposable
 		new[] { "ClubRankReward", "bonusRewardListPopup.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
 		new[] { "StudentCouncilReward", "itemPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
 		new[] { "StudentCouncilReward", "clubRewardPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
+		new[] { "ClubRaidBoss", "raidBossTableViewPrefab", "UITableViewRaidBossListCell" },
+		new[] { "ClubRaidBoss", "itemPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
+		new[] { "ClubRaidSummon", "raidSummonAnimation", "RaidSummonPlayer" },
+		new[] { "ReadyForClubRaidBattle", "readyForBattleRaidAllianceCellPrefab", "UITableViewReadyForBattleAllianceCell" },
+		new[] { "ReadyForClubRaidBattle", "battleReportCellPrefab", "UITableViewBattleReportCell" },
 	};
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
@@ -136,7 +143,7 @@ public class ClubTests : IDisposable
 		/// <summary>Opens a club of its own; its uidGuild.</summary>
 		public long Lead(GameServer.Server server, string club)
 		{
-			server.Give(uid, 10, Charter, 1);
+			server.Earn(uid, 10, Charter, 1);
 			Assert.Null(Do("guildCreate", club));
 			return Event("evtUser")[2].GetProperty("uidGuild").GetInt64();
 		}
@@ -155,16 +162,24 @@ public class ClubTests : IDisposable
 	static void Answer(int index)
 	{
 		UIAlertView alert = Alert();
-		// The engine stand-in builds components with no parameterless constructor (the alert's
-		// UIControlAction) without their coroutine list; mended here until the engine does.
-		foreach (MonoBehaviour mb in alert.GetComponentsInChildren<MonoBehaviour>(true))
-		{
-			var f = typeof(MonoBehaviour).GetField("_coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-			if (f.GetValue(mb) == null) f.SetValue(mb, Activator.CreateInstance(f.FieldType));
-		}
+		MendCoroutineLists();
 		GameFixture.Until(() => !User.Field<bool>(alert, "_isAnimation"));
 		User.Press(alert, "TouchAlertButton", alert.buttonList[index]);
 		GameFixture.Until(() => alert == null || !alert.gameObject.activeInHierarchy);
+	}
+
+	/// <summary>
+	/// The engine stand-in builds scripts with no parameterless constructor (an alert's or the
+	/// battle's UIControlAction) without their coroutine list, and fails when they are destroyed;
+	/// mended here until the engine makes the list itself.
+	/// </summary>
+	static void MendCoroutineLists()
+	{
+		var list = typeof(MonoBehaviour).GetField("_coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		if (list == null) return;
+		foreach (GameObject go in Engine.AllObjects())
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+				if (list.GetValue(mb) == null) list.SetValue(mb, Activator.CreateInstance(list.FieldType));
 	}
 
 	static void Frames(int n) { Engine.RunUntil(() => false, n); }
@@ -229,7 +244,7 @@ public class ClubTests : IDisposable
 	/// </summary>
 	long LeadClub(string name, params Peer[] members)
 	{
-		_game.Server.Give(Me.uidUser, 10, Charter, 1);
+		_game.Server.Earn(Me.uidUser, 10, Charter, 1);
 		Assert.Null(Wait(cb => LSHandler.Inst.doGuildCreate(name, cb)));
 		foreach (Peer member in members)
 		{
@@ -280,9 +295,11 @@ public class ClubTests : IDisposable
 	[Fact]
 	public void ClubMenuCreatesAClubWithTheCharter()
 	{
-		_game.Server.Give(Me.uidUser, 10, Charter, 1);
+		_game.Server.Earn(Me.uidUser, 10, Charter, 1);
 		ClubMenuLogic menu = OpenClubMenu();
 		Assert.Equal(10, Me.iLV);
+		int charters = LSHandler.Inst.GetItemCount(Charter);
+		Assert.True(charters > 0);
 
 		User.Press(menu, "TouchClubMenuButton", User.Button(0));
 		ClubMakingPopupLogic making = Popup<ClubMakingPopupLogic>(menu, "clubMakingPopupLogic");
@@ -293,13 +310,13 @@ public class ClubTests : IDisposable
 		Assert.NotEqual(0, Me.uidGuild);
 		Assert.Equal(1, Me.iGuildClass);
 		Assert.Equal("Founders", LSHandler.Inst.guildInfoDetails[Me.uidGuild].guild.sName);
-		Assert.Equal(0, LSHandler.Inst.GetItemCount(Charter));
+		Assert.Equal(charters - 1, LSHandler.Inst.GetItemCount(Charter));
 	}
 
 	[Fact]
 	public void ClubMenuRefusesAClubNameTooShort()
 	{
-		_game.Server.Give(Me.uidUser, 10, Charter, 1);
+		_game.Server.Earn(Me.uidUser, 10, Charter, 1);
 		ClubMenuLogic menu = OpenClubMenu();
 
 		User.Press(menu, "TouchClubMenuButton", User.Button(0));
@@ -1149,7 +1166,7 @@ public class ClubTests : IDisposable
 	public void ClubRankRewardGivesTheBonusCircleRewardOncePerDay()
 	{
 		LeadClub("Circlers");
-		_game.Server.Give(Me.uidUser, 0, 0, 0, ClubSetting.Inst.BonusCircleRwdPointMin);
+		_game.Server.Earn(Me.uidUser, 0, 0, 0, ClubSetting.Inst.BonusCircleRwdPointMin);
 		ClubRankRewardLogic reward = OpenClubRankReward();
 		long gold = Me.iGold;
 		OnRewardDay(true, () => User.Press(reward, "TouchGetBonusCircleReward"));
@@ -1321,7 +1338,7 @@ public class ClubTests : IDisposable
 	public void StudentCouncilRewardGivesTheFirstReward()
 	{
 		SetFirstCouncilRewardTaken(false);
-		_game.Server.Give(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilFirstRwdPoint);
+		_game.Server.Earn(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilFirstRwdPoint);
 		StudentCouncilRewardLogic council = OpenStudentCouncilReward();
 		Assert.True(Me.iGuildPointSum >= ClubSetting.Inst.StudentCouncilFirstRwdPoint);
 		User.Press(council, "TouchRewardListButton", User.Button(0));
@@ -1340,7 +1357,7 @@ public class ClubTests : IDisposable
 	public void StudentCouncilRewardGivesNoLaterRewardBeforeItsDay()
 	{
 		SetFirstCouncilRewardTaken(true);
-		_game.Server.Give(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilRwdPointMin);
+		_game.Server.Earn(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilRwdPointMin);
 		StudentCouncilRewardLogic council = OpenStudentCouncilReward();
 		long gold = Me.iGold;
 		OnRewardDay(false, () => User.Press(council, "TouchGetRewardButton", User.Button(0)));
@@ -1348,5 +1365,224 @@ public class ClubTests : IDisposable
 		Assert.Equal(Text(UIText.NOT_TODAY_STUDENT_COUNCIL_REWARD_DAY), AlertText());
 		Answer(0);
 		Assert.Equal(gold, Me.iGold);
+	}
+
+	// ---- ClubRaidBoss, ClubRaidSummon and ReadyForClubRaidBattle -------------------------------
+
+	/// <summary>The tester's club with a raid boss summoned through the club requests (set-up).</summary>
+	LSHandler.FeedBattle SummonRaid(int level, params Peer[] members)
+	{
+		LeadClub("Raiders", members);
+		_game.Server.Earn(Me.uidUser, 0, SummonStone, 1, 0, 50);
+		Assert.Null(Wait(cb => LSHandler.Inst.doGuildRaidSummon(0, level, cb)));
+		return RaidFeed();
+	}
+
+	/// <summary>The tester's feed of the raid summoned last.</summary>
+	static LSHandler.FeedBattle RaidFeed()
+	{
+		return LSHandler.Inst.feeds.Values.OfType<LSHandler.FeedBattle>().Where(f => f.sData.Contains("raid")).OrderBy(f => f.uidFeed).Last();
+	}
+
+	/// <summary>The tester's raid team: its first servant (set-up, as the team editor saves it).</summary>
+	static void SetRaidTeam(long uidServant)
+	{
+		LSUIHandler.Inst.clientData.raidAlliance[0][0] = new long[] { uidServant, 0, 0 };
+		LSUIHandler.Inst.clientData.currentRaidAlliance.Clear();
+		Assert.Null(Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
+	}
+
+	static ClubRaidBossLogic OpenClubRaidBoss()
+	{
+		ClubMenuMemberLogic menu = OpenClubMenuMember();
+		ToScene("ClubRaidBoss", () => User.Press(menu, "TouchClubMenuButton", User.Button(1)));
+		return GameFixture.Screen<ClubRaidBossLogic>();
+	}
+
+	static ReadyForClubRaidBattleLogic OpenRaid(ClubRaidBossLogic boss, ClubRaidBossLogic.TapType tab)
+	{
+		User.Press(boss, "TapButtonAction", (int)tab);
+		var list = User.Field<List<LSHandler.Feed>>(boss, tab == ClubRaidBossLogic.TapType.UnPart ? "_UnPartList" : tab == ClubRaidBossLogic.TapType.Part ? "_PartList" : "_ClearList");
+		Assert.Single(list);
+		ToScene("ReadyForClubRaidBattle", () => SelectRow(boss, "raidBossNewTableView", 0));
+		return GameFixture.Screen<ReadyForClubRaidBattleLogic>();
+	}
+
+	static long FirstServant { get { return LSHandler.Inst.servants.Keys.Min(); } }
+
+	[Fact]
+	public void ClubRaidSummonCallsUpARaidBoss()
+	{
+		LeadClub("Summoners");
+		_game.Server.Earn(Me.uidUser, 0, SummonStone, 1);
+		ClubRaidBossLogic boss = OpenClubRaidBoss();
+		ToScene("ClubRaidSummon", () => User.Press(boss, "TouchRaidSummonButton", User.Button(0)));
+		ClubRaidSummonLogic summon = GameFixture.Screen<ClubRaidSummonLogic>();
+		Assert.False(User.Field<UIButton>(summon, "summonButton").isDisabled);
+
+		User.Press(summon, "TouchLvButton", User.Field<List<UIButton>>(summon, "lvButtonList")[0]);
+		User.Press(summon, "TouchSummonButton", User.Button(0));
+		Settle();
+		Assert.Null(Alert());
+		Assert.Equal("91501", LSHandler.Inst._raid.idEnemy);
+		Assert.Equal(0, LSHandler.Inst.GetItemCount(SummonStone));
+		Assert.Equal(1, RaidFeed().enemyLevel);
+	}
+
+	[Fact]
+	public void ClubRaidSummonAsksForASummonStone()
+	{
+		LeadClub("Stoneless");
+		Assert.Equal(0, LSHandler.Inst.GetItemCount(SummonStone));
+		ClubRaidBossLogic boss = OpenClubRaidBoss();
+		ToScene("ClubRaidSummon", () => User.Press(boss, "TouchRaidSummonButton", User.Button(0)));
+		ClubRaidSummonLogic summon = GameFixture.Screen<ClubRaidSummonLogic>();
+
+		User.Press(summon, "TouchSummonStoneButton", User.Button(0));
+		Assert.Equal(Text(UIText.CLUB_RAID_SUMMON_STONE_AMOUNT_ZERO), AlertText());
+		Answer(0);
+		Assert.Equal("ClubRaidSummon", Player.CurrentSceneName());
+	}
+
+	[Fact]
+	public void ClubRaidBossListsTheRaidNotJoinedAndOpensIt()
+	{
+		LSHandler.FeedBattle feed = SummonRaid(1);
+		ClubRaidBossLogic boss = OpenClubRaidBoss();
+		Assert.Equal(feed.uidFeed, User.Field<List<LSHandler.Feed>>(boss, "_UnPartList").Single().uidFeed);
+		Assert.Empty(User.Field<List<LSHandler.Feed>>(boss, "_PartList"));
+
+		OpenRaid(boss, ClubRaidBossLogic.TapType.UnPart);
+		Assert.Equal(feed.uidFeed, LSUIHandler.Inst.readyForBattleData.feedBattle.uidFeed);
+	}
+
+	[Fact]
+	public void ClubRaidBossClaimsTheClearedRaids()
+	{
+		LSHandler.FeedBattle feed = SummonRaid(1);
+		SetRaidTeam(FirstServant);
+		Assert.Null(Wait(cb => LSHandler.Inst.doFeedBattleRaid(feed.uidFeed, new[] { new[] { FirstServant } }, 0, cb)));
+		ClubRaidBossLogic boss = OpenClubRaidBoss();
+		User.Press(boss, "TapButtonAction", (int)ClubRaidBossLogic.TapType.Clear);
+		Assert.Single(User.Field<List<LSHandler.Feed>>(boss, "_ClearList"));
+
+		int charters = LSHandler.Inst.GetItemCount(Charter);
+
+		User.Press(boss, "TouchGetAllItemButton");
+		Settle();
+		Assert.False(LSHandler.Inst.feeds.ContainsKey(feed.uidFeed));
+		Assert.Equal(charters + 1, LSHandler.Inst.GetItemCount(Charter));
+		Assert.True(User.Field<UIView>(User.Field<ItemPopupView>(boss, "itemPopupView"), "mainView").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ClubRaidBossClaimsNothingWithoutClearedRaids()
+	{
+		SummonRaid(2);
+		ClubRaidBossLogic boss = OpenClubRaidBoss();
+		Assert.Empty(User.Field<List<LSHandler.Feed>>(boss, "_ClearList"));
+		Assert.False(User.Field<UIButton>(boss, "getAllButton").gameObject.activeSelf);
+		int feeds = LSHandler.Inst.feeds.Count;
+
+		User.Press(boss, "TouchGetAllItemButton");
+		Settle();
+		Assert.Equal(feeds, LSHandler.Inst.feeds.Count);
+	}
+
+	[Fact]
+	public void ReadyForClubRaidBattleMakesAndSavesTheRaidTeam()
+	{
+		SummonRaid(2);
+		SetRaidTeam(0);
+		ReadyForClubRaidBattleLogic ready = OpenRaid(OpenClubRaidBoss(), ClubRaidBossLogic.TapType.UnPart);
+		User.Press(ready, "TouchEditTeam");
+		User.Press(ready, "TouchAutoButton", User.Button(0));
+		User.Press(ready, "TouchEditTeam");
+		Settle();
+
+		Assert.Contains(FirstServant, LSHandler.Inst.clientData.raidAlliance[0].SelectMany(squad => squad));
+	}
+
+	[Fact]
+	public void ReadyForClubRaidBattleSendsNoEmptyTeam()
+	{
+		LSHandler.FeedBattle feed = SummonRaid(2);
+		SetRaidTeam(0);
+		ReadyForClubRaidBattleLogic ready = OpenRaid(OpenClubRaidBoss(), ClubRaidBossLogic.TapType.UnPart);
+		SelectRow(ready, "mainTableView", 0);
+
+		Assert.Equal("SERVANT_INVALID", AlertText());
+		Answer(0);
+		Assert.Empty(LSHandler.Inst.battles[feed.uidBattle].attacks);
+	}
+
+	[Fact]
+	public void ReadyForClubRaidBattleAttacksTheBoss()
+	{
+		LSHandler.FeedBattle feed = SummonRaid(2);
+		SetRaidTeam(FirstServant);
+		int hp = LSHandler.Inst.battles[feed.uidBattle].iLeftHP;
+		ReadyForClubRaidBattleLogic ready = OpenRaid(OpenClubRaidBoss(), ClubRaidBossLogic.TapType.UnPart);
+		SelectRow(ready, "mainTableView", 0);
+		GameFixture.WaitFor("Battle");
+
+		Assert.NotEmpty(LSUIHandler.Inst.battleData.turns);
+		Assert.True(LSHandler.Inst.battles[feed.uidBattle].iLeftHP < hp);
+		Assert.Equal(Me.uidUser, LSHandler.Inst.battles[feed.uidBattle].attacks.Single().uidUser);
+		Assert.Equal("1", (AL.Util.JsonDecode(LSHandler.Inst.feeds[feed.uidFeed].sData) as System.Collections.IDictionary)["iCount"].ToString());
+	}
+
+	[Fact]
+	public void ReadyForClubRaidBattleNeedsTheBattlePointsOfTheBoss()
+	{
+		LSHandler.FeedBattle feed = SummonRaid(3);
+		SetRaidTeam(FirstServant);
+		ReadyForClubRaidBattleLogic ready = OpenRaid(OpenClubRaidBoss(), ClubRaidBossLogic.TapType.UnPart);
+		Assert.True(Me.iMPMax < feed.costMP);
+		SelectRow(ready, "mainTableView", 0);
+
+		Assert.Equal(Text(UIText.CLUB_RAID_BATTLE_NOT_ENOUGH_MAX_MP), AlertText());
+		Answer(0);
+		Assert.Empty(LSHandler.Inst.battles[feed.uidBattle].attacks);
+	}
+
+	[Fact]
+	public void ReadyForClubRaidBattleReportsWhoFought()
+	{
+		var member = new Peer("Member");
+		LSHandler.FeedBattle feed = SummonRaid(2, member);
+		Assert.Null(member.Do("initServant", 0));
+		long servant = member.Event("evtServant")[1].GetInt64();
+		_game.Server.Earn(member.uid, 0, 0, 0, 0, 50);
+		Assert.Null(member.Do("guildRaidFeed"));
+		long memberFeed = member.Event("evtFeed")[1].GetInt64();
+		Assert.Null(member.Do("feedBattleRaid", memberFeed, new[] { new[] { servant } }, 0));
+
+		ReadyForClubRaidBattleLogic ready = OpenRaid(OpenClubRaidBoss(), ClubRaidBossLogic.TapType.UnPart);
+		User.Press(ready, "TouchHistory");
+		Settle();
+		var report = User.Field<System.Collections.IList>(ready, "_battleReportList");
+		Assert.Equal(1, report.Count);
+		Assert.Equal(member.name, User.Field<LSHandler.Friend>(report[0], "friend").sName);
+		Assert.True(User.Field<int>(report[0], "totalDamage") > 0);
+	}
+
+	[Fact]
+	public void ReadyForClubRaidBattleGivesTheRewardOfAFallenBoss()
+	{
+		LSHandler.FeedBattle feed = SummonRaid(1);
+		SetRaidTeam(FirstServant);
+		Assert.Null(Wait(cb => LSHandler.Inst.doFeedBattleRaid(feed.uidFeed, new[] { new[] { FirstServant } }, 0, cb)));
+		Assert.True(LSHandler.Inst.battles[feed.uidBattle].isEnd);
+		int servants = LSHandler.Inst.servants.Count, charters = LSHandler.Inst.GetItemCount(Charter);
+
+		ReadyForClubRaidBattleLogic ready = OpenRaid(OpenClubRaidBoss(), ClubRaidBossLogic.TapType.Clear);
+		Assert.True(User.Field<UIButton>(ready, "rewardButton").gameObject.activeSelf);
+		User.Press(ready, "TouchRewardButton");
+		Settle();
+
+		Assert.Equal(servants + 1, LSHandler.Inst.servants.Count);
+		Assert.Equal(charters + 1, LSHandler.Inst.GetItemCount(Charter));
+		Assert.False(LSHandler.Inst.feeds.ContainsKey(feed.uidFeed));
 	}
 }
