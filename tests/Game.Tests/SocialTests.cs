@@ -88,6 +88,86 @@ public class SocialTests
 		return GameFixture.Screen<T>();
 	}
 
+	// An alert with that text, once it is up.
+	static UIAlertView Alert(string text)
+	{
+		UIAlertView alert = null;
+		GameFixture.Until(() => (alert = UnityEngine.Object.FindObjectsOfType<UIAlertView>().FirstOrDefault(a => a.titleLabel.text == text && !User.Field<bool>(a, "_isAnimation"))) != null);
+		return alert;
+	}
+
+	static UIAlertView Alert(UIText text) { return Alert(DatatableManager.GetUIText(text)); }
+
+	// Presses an alert's button (0: confirm) and waits until it has gone.
+	static void Answer(UIAlertView alert, int index = 0)
+	{
+		User.Press(alert, "TouchAlertButton", alert.buttonList[index]);
+		GameFixture.Until(() => alert == null);
+	}
+
+	// Presses the profile popup's menu button that shows that request.
+	static void PressProfileButton(UserInformation info, UserInformation.ButtonType type)
+	{
+		GameFixture.Until(() => info.gameObject.activeSelf);
+		UIButton button = User.Field<List<UIButton>>(info, "menuButtons").First(b => b.gameObject.activeSelf && b.marker == (int)type);
+		User.Press(info, "TouchMenuButton", button);
+	}
+
+	// Friends made through the friend requests of both players (Tester asks, the peer accepts).
+	static Peer NewFriend()
+	{
+		var peer = new Peer();
+		object result = "no reply";
+		LSHandler.Inst.doFriendRequest(peer.uid, (r) => { result = r; });
+		GameFixture.Until(() => result as string != "no reply");
+		Assert.Null(result);
+		Assert.Null(peer.Send("friendAccept", TesterUid));
+		return peer;
+	}
+
+	// Tester ends a friendship (or a request) through its client, so no test leaves friends behind.
+	static void Unfriend(Peer peer)
+	{
+		if (!LSHandler.Inst.friends.ContainsKey(peer.uid)) return;
+		object result = "no reply";
+		LSHandler.Inst.doFriendDismiss(peer.uid, (r) => { result = r; });
+		GameFixture.Until(() => result as string != "no reply");
+		Assert.Null(result);
+	}
+
+	// Tester deletes the messages from that peer through its client.
+	static void DeleteMessages(Peer peer)
+	{
+		long[] uids = LSHandler.Inst.messages.Values.Where(m => m.uidSender == peer.uid).Select(m => m.uidMsg).ToArray();
+		if (uids.Length == 0) return;
+		object result = "no reply";
+		LSHandler.Inst.doDelMsg(uids, (r) => { result = r; });
+		GameFixture.Until(() => result as string != "no reply");
+		Assert.Null(result);
+	}
+
+	static FriendListLogic OpenFriendList(int marker)
+	{
+		FriendMainLogic main = Open<FriendMainLogic>(FriendMenu, "FriendMain");
+		User.Press(main, "TouchFriendButton", User.Button(marker));
+		GameFixture.WaitFor("FriendList");
+		return GameFixture.Screen<FriendListLogic>();
+	}
+
+	static void SelectFriend(FriendListLogic list, long uid)
+	{
+		int index = User.Field<List<LSHandler.Friend>>(list, "_friendList").FindIndex(f => f.uidFriend == uid);
+		Assert.True(index >= 0);
+		User.Press(list, "SelectCell", list.friendListTableView, index, (UITableViewCell)null);
+	}
+
+	// From a screen two steps from Home, back to Home.
+	static void BackHome()
+	{
+		SceneManager.Inst.BackSceneAsync(2);
+		GameFixture.WaitFor("Home");
+	}
+
 	const int FriendMenu = 3, MateMenu = 7;
 
 	[Fact]
@@ -108,5 +188,126 @@ public class SocialTests
 
 		User.Press(main, "TouchBackButton", (UIButton)null);
 		GameFixture.WaitFor("Home");
+		Unfriend(peer);
+		DeleteMessages(peer);
+	}
+
+	[Fact]
+	public void FriendListAcceptsAReceivedRequestFromTheProfile()
+	{
+		var peer = new Peer();
+		Assert.Null(peer.Send("friendRequest", TesterUid));
+		Rejoin();
+
+		FriendListLogic list = OpenFriendList(1);
+		SelectFriend(list, peer.uid);
+		UserInformation info = User.Field<UserInformation>(list, "userInformation");
+		Assert.Equal("1", User.Field<UILabel>(info, "levelLabel").text);
+		PressProfileButton(info, UserInformation.ButtonType.FriendAccept);
+
+		GameFixture.Until(() => !User.Field<List<LSHandler.Friend>>(list, "_friendList").Any(f => f.uidFriend == peer.uid));
+		Assert.Equal(1, LSHandler.Inst.friends[peer.uid].iTrust);
+		Unfriend(peer);
+		BackHome();
+	}
+
+	[Fact]
+	public void FriendListDismissesAFriend()
+	{
+		Peer peer = NewFriend();
+		Rejoin();
+
+		FriendListLogic list = OpenFriendList(0);
+		SelectFriend(list, peer.uid);
+		PressProfileButton(User.Field<UserInformation>(list, "userInformation"), UserInformation.ButtonType.FriendDismiss);
+		Answer(Alert(UIText.USER_INFO_FRIEND_CONFIRM_REMOVE));
+
+		GameFixture.Until(() => !User.Field<List<LSHandler.Friend>>(list, "_friendList").Any(f => f.uidFriend == peer.uid));
+		Assert.False(LSHandler.Inst.friends.ContainsKey(peer.uid));
+		BackHome();
+	}
+
+	[Fact]
+	public void FriendListSortsFriendsByLastLogin()
+	{
+		Peer[] peers = { NewFriend(), NewFriend() };
+		Rejoin();
+
+		FriendListLogic list = OpenFriendList(0);
+		User.Press(list, "TouchFilterButton", list.filterButton);
+		User.Press(list.filterAndSorterPopup, "TouchSorterButton", User.Button((int)PopupSorter.FRIEND_LASTLOGIN));
+		User.Press(list.filterAndSorterPopup, "TouchConfirmButton", list.filterAndSorterPopup.confirmButton);
+
+		Assert.Equal((int)PopupSorter.FRIEND_LASTLOGIN, LSUIHandler.Inst.sceneSortData.friendList);
+		Assert.Equal(FilterRightCheckButton.CheckBoxState.Des, LSUIHandler.Inst.sceneSortData.friendListState);
+		List<long> logins = User.Field<List<LSHandler.Friend>>(list, "_friendList").Select(f => f.iLastLogin).ToList();
+		Assert.Equal(logins.OrderByDescending(t => t), logins);
+		Assert.True(logins.IndexOf(LSHandler.Inst.friends[peers[1].uid].iLastLogin) < logins.IndexOf(LSHandler.Inst.friends[peers[0].uid].iLastLogin));
+		foreach (Peer peer in peers) Unfriend(peer);
+		BackHome();
+	}
+
+	[Fact]
+	public void FriendListRefusesToAcceptBeyondTheFriendLimit()
+	{
+		var peers = new List<Peer>();
+		for (int i = LSHandler.Inst.CountOfFriend(); i < LSHandler.Inst.user.FriendMaxCount; i++) peers.Add(NewFriend());
+		var asking = new Peer();
+		Assert.Null(asking.Send("friendRequest", TesterUid));
+		peers.Add(asking);
+		Rejoin();
+
+		FriendListLogic list = OpenFriendList(1);
+		SelectFriend(list, asking.uid);
+		PressProfileButton(User.Field<UserInformation>(list, "userInformation"), UserInformation.ButtonType.FriendAccept);
+		Answer(Alert(UIText.FRIEND_MAX_ACCEPT_FRIEND_MESSAGE));
+
+		Assert.Equal(0, LSHandler.Inst.friends[asking.uid].iTrust);
+		foreach (Peer peer in peers) Unfriend(peer);
+		BackHome();
+	}
+
+	// FriendSearch: the user types a UID on the number pad's input view and searches.
+	static FriendSearchLogic Search(long clientUid)
+	{
+		FriendMainLogic main = Open<FriendMainLogic>(FriendMenu, "FriendMain");
+		User.Press(main, "TouchFriendButton", User.Button(2));
+		GameFixture.WaitFor("FriendSearch");
+		FriendSearchLogic search = GameFixture.Screen<FriendSearchLogic>();
+		User.Press(search, "TouchTextInputButton", (UIButton)null);
+		User.Field<UILabel>(search, "inputLabel").text = clientUid.ToString();
+		User.Press(search, "TouchInputViewButton", User.Button(0));
+		User.Press(search, "TouchSearchButton", (UIButton)null);
+		return search;
+	}
+
+	[Fact]
+	public void FriendSearchFindsAPlayerByUidAndSendsARequest()
+	{
+		var peer = new Peer();
+		FriendSearchLogic search = Search(peer.clientUid);
+		GameFixture.Until(() => User.Field<List<LSHandler.Friend>>(search, "_friendList") != null);
+		LSHandler.Friend found = Assert.Single(User.Field<List<LSHandler.Friend>>(search, "_friendList"));
+		Assert.Equal(peer.name, found.sName);
+
+		User.Press(search, "SelectCell", (UITableView)null, 0, (UITableViewCell)null);
+		UserInformation info = User.Field<UserInformation>(search, "userInformation");
+		PressProfileButton(info, UserInformation.ButtonType.FriendRequest);
+		GameFixture.Until(() => !info.gameObject.activeSelf);
+
+		// The request has reached the peer: it can accept it.
+		Assert.Null(peer.Send("friendAccept", TesterUid));
+		Assert.Null(peer.Send("friendDismiss", TesterUid));
+		BackHome();
+	}
+
+	[Fact]
+	public void FriendSearchTellsOfAnUnknownUid()
+	{
+		var peer = new Peer();
+		FriendSearchLogic search = Search(LSHandler.ConvertUIDUser(peer.uid + 1000000));
+		Answer(Alert(UIText.FRIEND_SEARCH_NOT_FOUND));
+		Assert.Empty(LSHandler.Inst.friendInfos);
+		BackHome();
 	}
 }
