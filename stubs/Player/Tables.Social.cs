@@ -7,6 +7,10 @@ public static partial class Player
 		t.prefabs["FriendListLogic.friendListPrefab"] = new[] { "FriendTableViewCell" };
 		t.prefabs["FriendSearchLogic.friendPrefab"] = new[] { "FriendTableViewCell" };
 		t.prefabs["MessageSceneLogic.messageCellPrefab"] = new[] { "MessageTableViewCell" };
+		// Popups whose view (thisView) hides and shows, on objects that are there from the start.
+		t.prefabs["MessageSceneLogic.showMessagePopupView"] = new[] { "+" };
+		t.prefabs["ShowMessagePopUpView.sendMessagePopupView"] = new[] { "+" };
+		t.prefabs["UserInformation.sendMessagePopUpView"] = new[] { "+" };
 		return t;
 	}
 }

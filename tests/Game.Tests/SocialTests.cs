@@ -22,6 +22,7 @@ public class SocialTests
 		public readonly long uid;
 		public readonly string name;
 		readonly string _ch;
+		readonly string _token;
 
 		public Peer()
 		{
@@ -31,7 +32,14 @@ public class SocialTests
 			JsonElement[] login = Event(Post("se", null, "login", uid, pw, "peer-device", 1000), "evtLogin");
 			_ch = Post("ch", null).GetProperty("result").GetString();
 			Post("ch", _ch, "uid", uid);
-			Send("join", login[2].GetString(), "google", "peer-device", 0);
+			_token = login[2].GetString();
+			Join();
+		}
+
+		/// <summary>Joins the session again; the records the server pushes, by event name.</summary>
+		public Dictionary<string, JsonElement> Join()
+		{
+			return Post("ch", _ch, "join", _token, "google", "peer-device", 0).GetProperty("events").EnumerateArray().ToDictionary(e => e[0].GetString(), e => e[1]);
 		}
 
 		/// <summary>The UID players see (user.clientUidUser).</summary>
@@ -59,6 +67,16 @@ public class SocialTests
 			foreach (JsonElement e in reply.GetProperty("events").EnumerateArray())
 				if (e[0].GetString() == name) return e.EnumerateArray().ToArray();
 			throw new InvalidOperationException("no " + name + " in " + reply);
+		}
+	}
+
+	// Each test starts at Home, even when one before it stopped half-way.
+	public SocialTests()
+	{
+		if (Player.CurrentSceneName() != "Home")
+		{
+			SceneManager.Inst.LoadSceneAsync_Single("Home");
+			GameFixture.WaitFor("Home");
 		}
 	}
 
@@ -309,5 +327,139 @@ public class SocialTests
 		Answer(Alert(UIText.FRIEND_SEARCH_NOT_FOUND));
 		Assert.Empty(LSHandler.Inst.friendInfos);
 		BackHome();
+	}
+
+	static MessageSceneLogic OpenMessages()
+	{
+		FriendMainLogic main = Open<FriendMainLogic>(FriendMenu, "FriendMain");
+		User.Press(main, "TouchFriendButton", User.Button(3));
+		GameFixture.WaitFor("Message");
+		return GameFixture.Screen<MessageSceneLogic>();
+	}
+
+	// The cell that shows the message from that peer, once the list shows it.
+	static MessageTableViewCell MessageCell(MessageSceneLogic screen, Peer peer, out int index)
+	{
+		int i = -1;
+		GameFixture.Until(() => (i = User.Field<List<LSHandler.Message>>(screen, "_messageList").FindIndex(m => m.uidSender == peer.uid)) >= 0);
+		UITableView table = User.Field<UITableView>(screen, "messageTableView");
+		UITableView.CellInformation cell = null;
+		GameFixture.Until(() => (cell = table.showCells.FirstOrDefault(c => c.index == i)) != null);
+		index = i;
+		return cell.cellObject.GetComponent<MessageTableViewCell>();
+	}
+
+	static ShowMessagePopUpView ReadMessage(MessageSceneLogic screen, Peer peer)
+	{
+		int index;
+		MessageTableViewCell cell = MessageCell(screen, peer, out index);
+		User.Press(screen, "SelectOfCell", User.Field<UITableView>(screen, "messageTableView"), index, (UITableViewCell)cell);
+		return User.Field<ShowMessagePopUpView>(screen, "showMessagePopupView");
+	}
+
+	// Types the reply in the send popup the reply button opens, and presses send.
+	static void Reply(ShowMessagePopUpView shown, string text)
+	{
+		UIButton reply = User.Field<UIButton>(shown, "replyButton");
+		Assert.False(reply.isDisabled);
+		User.Press(shown, "TouchReplyButton", reply);
+		SendMessagePopUpView send = User.Field<SendMessagePopUpView>(shown, "sendMessagePopupView");
+		User.Field<ScrollableLabelView>(send, "messageLabelView").text = text;
+		GameFixture.Until(() => !User.Field<UIButton>(send, "sendingButton").isDisabled);
+		User.Press(send, "TouchSendButton", User.Field<UIButton>(send, "sendingButton"));
+	}
+
+	[Fact]
+	public void MessageIsReadAndAnsweredByAReply()
+	{
+		Peer peer = NewFriend();
+		Assert.Null(peer.Send("sendMsg", TesterUid, "how are you"));
+		Rejoin();
+
+		MessageSceneLogic screen = OpenMessages();
+		ShowMessagePopUpView shown = ReadMessage(screen, peer);
+		LSHandler.Message message = LSHandler.Inst.messages.Values.Single(m => m.uidSender == peer.uid);
+		Assert.Equal("how are you", User.Field<ScrollableLabelView>(shown, "messageLabelView").text);
+		Assert.Contains(message.uidMsg, LSHandler.Inst.clientData.readMessageList);
+
+		Reply(shown, "fine, thanks");
+		Answer(Alert(UIText.USER_INFO_MESSAGE_SUCCESS));
+		Assert.NotEqual(0, LSHandler.Inst.user.iMsgDate);
+		Assert.Contains(peer.Join()["evtMsgs"].EnumerateObject(), m => m.Value.GetProperty("sMsg").GetString() == "fine, thanks" && m.Value.GetProperty("uidSender").GetInt64() == TesterUid);
+
+		BackHome();
+		Unfriend(peer);
+		DeleteMessages(peer);
+	}
+
+	[Fact]
+	public void MessageIsDeleted()
+	{
+		var peer = new Peer();
+		Assert.Null(peer.Send("sendMsg", TesterUid, "to be deleted"));
+		Rejoin();
+
+		MessageSceneLogic screen = OpenMessages();
+		ShowMessagePopUpView shown = ReadMessage(screen, peer);
+		User.Press(shown, "TouchDeleteButton", (UIButton)null);
+		Answer(Alert(UIText.USER_INFO_MESSAGE_DELETE_CONFIRM));
+
+		GameFixture.Until(() => !User.Field<List<LSHandler.Message>>(screen, "_messageList").Any(m => m.uidSender == peer.uid));
+		Assert.DoesNotContain(LSHandler.Inst.messages.Values, m => m.uidSender == peer.uid);
+		BackHome();
+	}
+
+	[Fact]
+	public void MessageShowsTheSendersProfile()
+	{
+		var peer = new Peer();
+		Assert.Null(peer.Send("sendMsg", TesterUid, "hello"));
+		Rejoin();
+
+		MessageSceneLogic screen = OpenMessages();
+		int index;
+		User.Press(MessageCell(screen, peer, out index), "TapServantThumbnail", (UITapGestureRecognizer)null);
+		UserInformation info = User.Field<UserInformation>(screen, "userInformation");
+		GameFixture.Until(() => LSHandler.Inst.friendInfos.ContainsKey(peer.uid));
+		Assert.Equal(peer.name, LSHandler.Inst.friendInfos[peer.uid].sName);
+		GameFixture.Until(() => User.Field<List<UIButton>>(info, "menuButtons").Any(b => b.gameObject.activeSelf && b.marker == (int)UserInformation.ButtonType.FriendRequest));
+
+		BackHome();
+		DeleteMessages(peer);
+	}
+
+	[Fact]
+	public void MessageReloadsWhenANewMessageArrives()
+	{
+		var peer = new Peer();
+		MessageSceneLogic screen = OpenMessages();
+		UIButton reload = User.Field<UIButton>(screen, "reloadButton");
+		Assert.Null(peer.Send("sendMsg", TesterUid, "just now"));
+		Rejoin();
+
+		GameFixture.Until(() => reload.gameObject.activeSelf);
+		Assert.DoesNotContain(User.Field<List<LSHandler.Message>>(screen, "_messageList"), m => m.uidSender == peer.uid);
+		User.Press(screen, "TouchReloadButton", reload);
+		Assert.Contains(User.Field<List<LSHandler.Message>>(screen, "_messageList"), m => m.uidSender == peer.uid);
+
+		BackHome();
+		DeleteMessages(peer);
+	}
+
+	[Fact]
+	public void MessageRefusesABlankReply()
+	{
+		Peer peer = NewFriend();
+		Assert.Null(peer.Send("sendMsg", TesterUid, "say something"));
+		Rejoin();
+
+		MessageSceneLogic screen = OpenMessages();
+		Reply(ReadMessage(screen, peer), "   ");
+		Answer(Alert(UIText.USER_INFO_MESSAGE_NULL_INPUT));
+		Assert.False(peer.Join()["evtMsgs"].EnumerateObject().Any());
+
+		BackHome();
+		Unfriend(peer);
+		DeleteMessages(peer);
 	}
 }
