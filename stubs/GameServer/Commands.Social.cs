@@ -127,5 +127,216 @@ namespace GameServer
 			c.account.user["sClientData"] = c.String(0);
 			return null;
 		}
+	
+
+		// For the tests, where no request of theirs can: sets a field of an account's user record
+		// (crystals a purchase would leave); the client gets it when it next joins.
+		public void SetUserField(long uid, string field, object value)
+		{
+			lock (_lock)
+				_accounts[uid].user[field] = value;
+		}
+
+		Dictionary<string, object> SocialRecords(Call c, string collection)
+		{
+			Dictionary<string, object> records;
+			if (!c.account.records.TryGetValue(collection, out records))
+				c.account.records[collection] = records = new Dictionary<string, object>();
+			return records;
+		}
+
+		static Dictionary<string, object> SocialRow(string sheet, string key, object value)
+		{
+			foreach (Dictionary<string, object> row in Data.Sheet(sheet))
+				if (Convert.ToString(row[key]) == Convert.ToString(value))
+					return row;
+			return null;
+		}
+
+		static long MateSetting(string key)
+		{
+			Dictionary<string, object> row = SocialRow("MateSetting", "Key", key);
+			return row == null ? 0 : Convert.ToInt64(row["Value"]);
+		}
+
+		long ItemCount(Call c, long idItem)
+		{
+			object item;
+			return SocialRecords(c, "Item").TryGetValue(idItem.ToString(), out item) ? Number((Dictionary<string, object>)item, "iCount") : 0;
+		}
+
+		// Adds count (negative to take) of an item; a record at no count goes.
+		void SocialAddItem(Call c, long idItem, long count)
+		{
+			Dictionary<string, object> items = SocialRecords(c, "Item");
+			object found;
+			var item = items.TryGetValue(idItem.ToString(), out found) ? (Dictionary<string, object>)found
+				: new Dictionary<string, object> { { "uidItem", ++_lastUid }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
+			item["iCount"] = Number(item, "iCount") + count;
+			if (Number(item, "iCount") <= 0)
+			{
+				items.Remove(idItem.ToString());
+				c.Push("evtItem", idItem, null);
+				return;
+			}
+			items[idItem.ToString()] = item;
+			c.Push("evtItem", idItem, item);
+		}
+
+		// Takes a price in crystals (false when there are too few).
+		bool PayCrystals(Call c, long price)
+		{
+			long crystals = Number(c.account.user, "iCrystal_google");
+			if (crystals < price)
+				return false;
+			if (price > 0)
+				SetUser(c, new Dictionary<string, object> { { "iCrystal_google", crystals - price } });
+			return true;
+		}
+
+		// Cookies (MateRewardItemId) for a mate's reaction or quest, told as a reward of that category.
+		void GiveCookies(Call c, string category, long count)
+		{
+			long cookie = MateSetting("MateRewardItemId");
+			SocialAddItem(c, cookie, count);
+			c.Push("evtRewards", new List<object> { new List<object> { category, "Item", cookie, count } });
+		}
+
+		// mateServantContract(idMate, type): a contract with the mate (1 free, 2 paid) for the days
+		// its contract item (FreeMateItem, PaidMateItem) gives; the item is used.
+		string Ch_mateServantContract(Call c)
+		{
+			Dictionary<string, object> mate = SocialRow("Mate", "ID", c.Long(0));
+			long idItem = MateSetting(c.Long(1) == 1 ? "FreeMateItem" : "PaidMateItem");
+			Dictionary<string, object> item = SocialRow("Item", "ID", idItem);
+			if (mate == null || Number(mate, "onService") == 0 || item == null)
+				return "INVALID_MATE_DATA";
+			if (ItemCount(c, idItem) < 1)
+				return "NOT_ENOUGH_ITEM";
+			SocialAddItem(c, idItem, -1);
+			var contract = new Dictionary<string, object>
+			{
+				{ "uidMateServant", ++_lastUid }, { "uidUser", c.account.uid }, { "idMate", c.Long(0) }, { "iType", c.Long(1) },
+				{ "iExpire", Now + (long)(Convert.ToDouble(item["Value"]) * 86400000) },
+			};
+			SocialRecords(c, "MateServant")[c.String(0)] = contract;
+			c.Push("evtMateServant", c.Long(0), contract);
+			return null;
+		}
+
+		// mateReaction(reactionId, idMate): the mate's reaction of the kind its MateReaction row names
+		// (CertainReactionType: 1 a line, with DialogueRewardCount cookies; 2 a quest; 3 the first
+		// of its rewards).
+		string Ch_mateReaction(Call c)
+		{
+			Dictionary<string, object> reaction = SocialRow("MateReaction", "ReactionID", c.Long(0));
+			if (reaction == null)
+				return "INVALID_MATE_REACTION_DATA";
+			if (!SocialRecords(c, "MateServant").ContainsKey(c.String(1)))
+				return "INVALID_MATE_DATA";
+			long type = Number(reaction, "CertainReactionType");
+			if (type == 3)
+				c.Push("evtMateReactionIdReward", Convert.ToInt64(Convert.ToString(reaction["ReactionId_Reward"]).Split(',')[0]));
+			else
+				c.Push("evtMateReactionType", type);
+			if (type == 1)
+				GiveCookies(c, "mateReaction", MateSetting("DialogueRewardCount"));
+			return null;
+		}
+
+		// mateQuestCreate(type, idMate, clearValue0, clearValue1): a quest on the board, which holds
+		// MatePerQuestBoard quests a mate.
+		string Ch_mateQuestCreate(Call c)
+		{
+			Dictionary<string, object> quests = SocialRecords(c, "MateQuest");
+			if (SocialRow("MateQuest", "Clear_Type", c.Long(0)) == null)
+				return "INVALID_MATE_QUEST_CREATE_DT";
+			if (quests.ContainsKey(c.String(0)))
+				return "INVALID_ALREADY_MATE_QUEST";
+			if (quests.Count >= SocialRecords(c, "MateServant").Count * MateSetting("MatePerQuestBoard"))
+				return "INVALID_MATE_QUEST_COUNT";
+			var quest = new Dictionary<string, object>
+			{
+				{ "uidMateQuest", ++_lastUid }, { "uidUser", c.account.uid }, { "idMate", c.Long(1) }, { "iType", c.Long(0) },
+				{ "iClearValue0", c.Long(2) }, { "iClearValue1", c.Long(3) }, { "iValue", 0 },
+			};
+			quests[c.String(0)] = quest;
+			c.Push("evtMateQuest", c.Long(0), quest);
+			return null;
+		}
+
+		// mateQuestClear(type): a quest done leaves the board for QuestRewardCount cookies.
+		string Ch_mateQuestClear(Call c)
+		{
+			object quest;
+			if (!SocialRecords(c, "MateQuest").TryGetValue(c.String(0), out quest) || Number((Dictionary<string, object>)quest, "iValue") < Number((Dictionary<string, object>)quest, "iClearValue0"))
+				return "INVALID_MATE_QUEST";
+			SocialRecords(c, "MateQuest").Remove(c.String(0));
+			c.Push("evtMateQuest", c.Long(0), null);
+			GiveCookies(c, "mateQuestClear", MateSetting("QuestRewardCount"));
+			return null;
+		}
+
+		// mateQuestRemove(type): a quest leaves the board for QuestDeletePrice crystals (told as a
+		// reward taken).
+		string Ch_mateQuestRemove(Call c)
+		{
+			if (!SocialRecords(c, "MateQuest").ContainsKey(c.String(0)))
+				return "INVALID_MATE_QUEST";
+			if (!PayCrystals(c, MateSetting("QuestDeletePrice")))
+				return "NOT_ENOUGH_CRYSTAL";
+			SocialRecords(c, "MateQuest").Remove(c.String(0));
+			c.Push("evtMateQuest", c.Long(0), null);
+			c.Push("evtRewards", new List<object> { new List<object> { "mateQuestRemove", "Crystal", -MateSetting("QuestDeletePrice") } });
+			return null;
+		}
+
+		// mateReward(idReward, idMate, payType): the buff of a MateReward row for its hours, paid in
+		// cookies (2: Price_Certain) or crystals (3: Price_Crystal).
+		string Ch_mateReward(Call c)
+		{
+			Dictionary<string, object> reward = SocialRow("MateReward", "ID", c.Long(0));
+			if (reward == null)
+				return "INVALID_MATE_REWARD_DATA";
+			long cookie = MateSetting("MateRewardItemId");
+			if (c.Long(2) == 2)
+			{
+				if (ItemCount(c, cookie) < Number(reward, "Price_Certain"))
+					return "NOT_ENOUGH_ITEM";
+				SocialAddItem(c, cookie, -Number(reward, "Price_Certain"));
+			}
+			else if (!PayCrystals(c, Number(reward, "Price_Crystal")))
+				return "NOT_ENOUGH_CRYSTAL";
+			string key = Convert.ToString(reward["Effect_ID"]);
+			var effect = new Dictionary<string, object>
+			{
+				{ "uidUser", c.account.uid }, { "idEffect", Number(reward, "Effect_ID") }, { "iFinish", Now + Number(reward, "BuffTime_Hour") * 3600000 },
+			};
+			SocialRecords(c, "Effect")[key] = effect;
+			c.Push("evtEffect", Number(reward, "Effect_ID"), effect);
+			return null;
+		}
+
+		// shopItem(id): an ItemShop row bought with crystals or gold.
+		string Ch_shopItem(Call c)
+		{
+			Dictionary<string, object> shop = SocialRow("ItemShop", "ID", c.Long(0));
+			if (shop == null || Number(shop, "OnService") != 1)
+				return "INVALID_PARAM";
+			if (Number(shop, "CurrencyType") == 1)
+			{
+				if (!PayCrystals(c, Number(shop, "Price_Crystal")))
+					return "NOT_ENOUGH_CRYSTAL";
+			}
+			else
+			{
+				long gold = Number(c.account.user, "iGold");
+				if (gold < Number(shop, "Price_Gold"))
+					return "NOT_ENOUGH_GOLD";
+				SetUser(c, new Dictionary<string, object> { { "iGold", gold - Number(shop, "Price_Gold") } });
+			}
+			SocialAddItem(c, Number(shop, "Item_ID"), Number(shop, "Item_Quantity"));
+			return null;
+		}
 	}
 }

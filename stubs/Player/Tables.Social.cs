@@ -11,6 +11,15 @@ public static partial class Player
 		t.prefabs["MessageSceneLogic.showMessagePopupView"] = new[] { "+" };
 		t.prefabs["ShowMessagePopUpView.sendMessagePopupView"] = new[] { "+" };
 		t.prefabs["UserInformation.sendMessagePopUpView"] = new[] { "+" };
+		t.prefabs["MateSettingSceneLogic.mateQuestTableViewCellPrefab"] = new[] { "UITableViewMateQuestCell" };
+		t.prefabs["MateSettingSceneLogic.cookieItemPrefab"] = new[] { "UIImageView" };
+		t.prefabs["Mate.cookieItemPrefab"] = new[] { "UIImageView" };
+		// Popups that show and hide their own view, set up (awake) in the scene from the start.
+		t.prefabs["Mate.mateQuestGenPopup"] = new[] { "UIView", "+" };
+		t.prefabs["Mate.mateActionBuffPopup"] = new[] { "UIView", "+" };
+		t.prefabs["BuffBoxManager.mateBuffDetailPopup"] = new[] { "UIView", "+" };
+		t.prefabs["MateApplicationButton.mateApplicationPopup"] = new[] { "UIView", "+" };
+		t.prefabs["MateApplicationSceneLogic.mateApplicationPopup"] = new[] { "UIView", "+" };
 		return t;
 	}
 }

@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class SocialTests
+public class SocialTests : IDisposable
 {
 	// Another player: a session of its own on the server stand-in.
 	class Peer
@@ -70,14 +70,38 @@ public class SocialTests
 		}
 	}
 
+	static GameServer.Server _server;
+
 	// Each test starts at Home, even when one before it stopped half-way.
-	public SocialTests()
+	public SocialTests(GameFixture fixture)
 	{
+		_server = fixture.Server;
 		if (Player.CurrentSceneName() != "Home")
 		{
 			SceneManager.Inst.LoadSceneAsync_Single("Home");
 			GameFixture.WaitFor("Home");
 		}
+	}
+
+	int _tutorialStep = -1;
+
+	public void Dispose()
+	{
+		if (_tutorialStep >= 0 && LSHandler.Inst.clientData.tutorialStep != _tutorialStep)
+		{
+			TutorialManager.Inst.SaveStep(_tutorialStep);
+			TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
+		}
+	}
+
+	// Mates come once the tutorial is over; its sheet has no lines here, so the test ends it as its
+	// last line would (and Dispose puts it back).
+	void TutorialDone()
+	{
+		_tutorialStep = LSHandler.Inst.clientData.tutorialStep;
+		if (!LSHandler.Inst.IsTutorialComplete())
+			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
+		Assert.False(TutorialManager.isProgress);
 	}
 
 	static long TesterUid { get { return LSHandler.Inst.user.uidUser; } }
@@ -461,5 +485,221 @@ public class SocialTests
 		BackHome();
 		Unfriend(peer);
 		DeleteMessages(peer);
+	}
+
+	// Sends one of the client's own requests and waits for its answer.
+	static void Request(Action<Action<object>> send)
+	{
+		object result = "no reply";
+		send((r) => { result = r; });
+		GameFixture.Until(() => result as string != "no reply");
+		Assert.Null(result);
+	}
+
+	// Crystals on Tester's account, as a purchase would leave them (the billing stand-in answers
+	// unpaid): set on the server stand-in, and the client joins again to hold them.
+	static void SetCrystals(int crystals)
+	{
+		_server.SetUserField(TesterUid, "iCrystal_google", (long)crystals);
+		Rejoin();
+		Assert.Equal(crystals, LSHandler.Inst.user.iCrystal);
+	}
+
+	static LSHandler.MateServant LiveMate()
+	{
+		return LSHandler.Inst.mateServants.Values.FirstOrDefault(m => m.iExpire > LSHandler.Inst.serverTime);
+	}
+
+	// A mate for Tester, by the requests the application popup sends (the free contract item, then
+	// the contract), when it has none.
+	static LSHandler.MateServant EnsureMate()
+	{
+		if (LiveMate() == null)
+		{
+			Request((cb) => LSHandler.Inst.doShopItem(MateSetting.Inst.FreeMateItemShopId, cb));
+			Request((cb) => LSHandler.Inst.doMateServantContract(1, 1, cb));
+		}
+		return LiveMate();
+	}
+
+	const int HelloQuest = 11;
+
+	// The mate's quest to say hello on the board (created by the request a mate's reaction sends).
+	static void EnsureQuest()
+	{
+		LSHandler.MateServant mate = EnsureMate();
+		if (!LSHandler.Inst.mateQuests.ContainsKey(HelloQuest))
+			Request((cb) => LSHandler.Inst.doMateQuestCreate(HelloQuest, mate.idMate, 0, 0, cb));
+	}
+
+	// The mate's line on screen, closed by a tap once it has shown.
+	static void CloseMateLine()
+	{
+		MateDialogueManager line = User.Field<MateDialogueManager>(Mate.Inst, "mateDialogueManager");
+		GameFixture.Until(() => line.gameObject.activeSelf && User.Field<object>(line, "_progressAnimateType").ToString() == "Idle");
+		User.Press(line, "TouchCloseMate", (UIButton)null);
+		GameFixture.Until(() => !line.gameObject.activeSelf);
+	}
+
+	static MateSettingSceneLogic OpenMate()
+	{
+		return Open<MateSettingSceneLogic>(MateMenu, "MateSetting");
+	}
+
+	// The cell of the quest on the mate's board.
+	static UITableViewMateQuestCell QuestCell(MateSettingSceneLogic screen, int type)
+	{
+		UITableView table = User.Field<UITableView>(screen, "mateQuestTableView");
+		UITableViewMateQuestCell cell = null;
+		GameFixture.Until(() => (cell = table.showCells.Select(c => c.cellObject.GetComponent<UITableViewMateQuestCell>()).FirstOrDefault(q => q.GetQuest().iType == type)) != null);
+		return cell;
+	}
+
+	[Fact]
+	public void MateApplicationBrowsesAndAppliesForAMate()
+	{
+		TutorialDone();
+		SetCrystals(10);
+		MateSettingSceneLogic setting = OpenMate();
+		User.Press(setting, "TouchGoMateApplication", (UIButton)null);
+		GameFixture.WaitFor("MateApplication");
+		MateApplicationSceneLogic application = GameFixture.Screen<MateApplicationSceneLogic>();
+		UILabel name = User.Field<UILabel>(application, "mateNameLabel");
+		List<_Datatable.Mate> mates = User.Field<List<_Datatable.Mate>>(application, "_mateList");
+		Assert.Equal(DatatableManager.GetServant(mates[2].ServantID).Name, name.text);
+
+		User.Press(application, "TouchMoveLeftMateList");
+		_Datatable.Mate shown = mates[1];
+		Assert.Equal(DatatableManager.GetServant(shown.ServantID).Name, name.text);
+		GameFixture.Until(() => !User.Field<bool>(application, "_isAnimation"));
+
+		MateApplicationButton apply = User.Field<MateApplicationButton>(application, "mateApplicationButton");
+		User.Press(apply, "TouchUpMateApplication", (UIButton)null);
+		MateApplicationPopup popup = User.Field<MateApplicationPopup>(apply, "mateApplicationPopup");
+		User.Press(popup, "TouchApplication", User.Button(2));
+		CloseMateLine();
+
+		Assert.Contains(LSHandler.Inst.mateServants.Values, m => m.idMate == shown.ID && m.iType == 2 && m.iExpire > LSHandler.Inst.serverTime);
+		Assert.Equal(0, LSHandler.Inst.user.iCrystal);
+		GameFixture.Until(() => !popup.gameObject.activeSelf);
+		BackHome();
+	}
+
+	[Fact]
+	public void MateApplicationRefusesALongContractWithoutCrystals()
+	{
+		TutorialDone();
+		SetCrystals(0);
+		MateSettingSceneLogic setting = OpenMate();
+		User.Press(setting, "TouchGoMateApplication", (UIButton)null);
+		GameFixture.WaitFor("MateApplication");
+		MateApplicationButton apply = User.Field<MateApplicationButton>(GameFixture.Screen<MateApplicationSceneLogic>(), "mateApplicationButton");
+		User.Press(apply, "TouchUpMateApplication", (UIButton)null);
+		User.Press(User.Field<MateApplicationPopup>(apply, "mateApplicationPopup"), "TouchApplication", User.Button(2));
+		Answer(Alert(UIText.CRYSTAL_NOT_ENOUGH_ONLY));
+
+		Assert.Equal(0, LSHandler.Inst.user.iCrystal);
+		BackHome();
+	}
+
+	[Fact]
+	public void MateSettingShowsTheMateWhoseReactionToACallIsAQuest()
+	{
+		TutorialDone();
+		LSHandler.MateServant mate = EnsureMate();
+		if (LSHandler.Inst.mateQuests.ContainsKey(HelloQuest))
+			Request((cb) => LSHandler.Inst.doMateQuestClear(HelloQuest, cb));
+		// An hour on: the call's cool time, kept in the client's data, has run out.
+		LSHandler.Inst.clientData.mateUserActionIdTimeDic.Remove(1);
+
+		MateSettingSceneLogic screen = OpenMate();
+		Assert.Equal(DatatableManager.GetServant(Datatable.Inst.dtMate[User.Field<List<LSHandler.MateServant>>(screen, "_mateList")[0].idMate].ServantID).Name, User.Field<UILabel>(screen, "mainViewNameLabel").text);
+		User.Press(screen, "TouchMateCall", (UIButton)null);
+		CloseMateLine();
+
+		Assert.True(LSHandler.Inst.mateQuests.ContainsKey(HelloQuest));
+		MateQuestGenPopup told = User.Field<MateQuestGenPopup>(Mate.Inst, "mateQuestGenPopup");
+		GameFixture.Until(() => User.Field<UILabel>(told, "questDescLabel").text.StartsWith(string.Format(Datatable.Inst.dtMateQuest[HelloQuest].MissionTitle, 0, "")));
+		Assert.Equal(HelloQuest, QuestCell(screen, HelloQuest).GetQuest().iType);
+		Assert.True(LSHandler.Inst.clientData.mateUserActionIdTimeDic[1] > LSHandler.Inst.serverTime);
+		Back();
+	}
+
+	[Fact]
+	public void MateSettingClearsADoneQuestForCookies()
+	{
+		TutorialDone();
+		EnsureQuest();
+		int cookies = LSHandler.Inst.GetItemCount(MateSetting.Inst.MateRewardItemId);
+		MateSettingSceneLogic screen = OpenMate();
+		UITableViewMateQuestCell cell = QuestCell(screen, HelloQuest);
+		UIButton reward = User.Field<UIButton>(cell, "questGetRewardButton");
+		Assert.True(reward.gameObject.activeSelf);
+		User.Press(cell, "TouchGetQuestReward", reward);
+		CloseMateLine();
+
+		Assert.False(LSHandler.Inst.mateQuests.ContainsKey(HelloQuest));
+		Assert.Equal(cookies + MateSetting.Inst.QuestRewardCount, LSHandler.Inst.GetItemCount(MateSetting.Inst.MateRewardItemId));
+		Assert.DoesNotContain(User.Field<List<LSHandler.MateQuest>>(screen, "_questList"), q => q.iType == HelloQuest);
+		Back();
+	}
+
+	[Fact]
+	public void MateSettingRemovesAQuestForACrystal()
+	{
+		TutorialDone();
+		EnsureQuest();
+		SetCrystals(MateSetting.Inst.QuestDeletePrice);
+		MateSettingSceneLogic screen = OpenMate();
+		UITableViewMateQuestCell cell = QuestCell(screen, HelloQuest);
+		User.Press(cell, "TouchDeleteQuest", User.Field<UIButton>(cell, "questDeleteButton"));
+		Answer(Alert(string.Format(DatatableManager.GetUIText(UIText.MATE_REMOVE_QUEST_NEED_GOLD), MateSetting.Inst.QuestDeletePrice)));
+
+		GameFixture.Until(() => !LSHandler.Inst.mateQuests.ContainsKey(HelloQuest));
+		Assert.Equal(0, LSHandler.Inst.user.iCrystal);
+		Assert.DoesNotContain(User.Field<List<LSHandler.MateQuest>>(screen, "_questList"), q => q.iType == HelloQuest);
+		Back();
+	}
+
+	[Fact]
+	public void MateSettingRefusesToRemoveAQuestWithoutCrystals()
+	{
+		TutorialDone();
+		EnsureQuest();
+		SetCrystals(0);
+		MateSettingSceneLogic screen = OpenMate();
+		UITableViewMateQuestCell cell = QuestCell(screen, HelloQuest);
+		User.Press(cell, "TouchDeleteQuest", User.Field<UIButton>(cell, "questDeleteButton"));
+		Answer(Alert(string.Format(DatatableManager.GetUIText(UIText.MATE_REMOVE_QUEST_NEED_GOLD), MateSetting.Inst.QuestDeletePrice)));
+		Answer(Alert(UIText.FOND_FOREST_NOT_ENOUGH_GOLD));
+
+		Assert.True(LSHandler.Inst.mateQuests.ContainsKey(HelloQuest));
+		Back();
+	}
+
+	[Fact]
+	public void MateSettingBuysABuffWithCookies()
+	{
+		TutorialDone();
+		const int boost = 61;
+		EnsureQuest();
+		Request((cb) => LSHandler.Inst.doMateQuestClear(HelloQuest, cb));
+		int cookies = LSHandler.Inst.GetItemCount(MateSetting.Inst.MateRewardItemId);
+		MateSettingSceneLogic screen = OpenMate();
+		BuffBoxManager buffs = User.Field<BuffBoxManager>(screen, "buffboxManager");
+		// The buff's slot in the box opens its detail.
+		User.Press(buffs, "ShowBuffDetailPopup", boost, (Action)null);
+		MateBuffDetailpopup detail = User.Field<MateBuffDetailpopup>(buffs, "mateBuffDetailPopup");
+		Assert.Equal(Datatable.Inst.dtMateReward[boost].Name, User.Field<UILabel>(detail, "buffNameLabel").text);
+		User.Press(detail, "TouchBuyCookieButton", User.Field<UIButton>(detail, "buyCookieButton"));
+		CloseMateLine();
+
+		MateActionBuffPopup active = Mate.Inst.mateActionBuffPopup;
+		GameFixture.Until(() => User.Field<UILabel>(active, "buffTitle").text == Datatable.Inst.dtMateReward[boost].Name);
+		Assert.True(LSHandler.Inst.effects[Datatable.Inst.dtMateReward[boost].Effect_ID].iFinish > LSHandler.Inst.serverTime);
+		Assert.Equal(cookies - Datatable.Inst.dtMateReward[boost].Price_Certain, LSHandler.Inst.GetItemCount(MateSetting.Inst.MateRewardItemId));
+		User.Press(active, "TouchCloseButton", (UIButton)null);
+		GameFixture.Until(() => !active.gameObject.activeSelf);
+		Back();
 	}
 }
