@@ -338,5 +338,181 @@ namespace GameServer
 			SocialAddItem(c, Number(shop, "Item_ID"), Number(shop, "Item_Quantity"));
 			return null;
 		}
+	
+
+		// ---- elections and the mileage ranking --------------------------------------------------
+
+		// Event schedules the operators publish, by kind (Election, Mileage): evt<Kind>Schedule.
+		readonly Dictionary<string, List<object>> _socialSchedules = new Dictionary<string, List<object>>();
+
+		List<object> SocialSchedules(string kind)
+		{
+			if (!_socialSchedules.ContainsKey(kind))
+				_socialSchedules[kind] = new List<object>();
+			return _socialSchedules[kind];
+		}
+
+		/// <summary>
+		/// The operators publish an event schedule of a kind (Election: uidElectionSchedule,
+		/// idElection, start, finish; Mileage: uidMileageSchedule, idMileage, start, finish); the
+		/// answer is the push the connected client gets at once (a reply's JSON, as its channel reads it).
+		/// </summary>
+		public string PublishSocialSchedule(string kind, Dictionary<string, object> schedule)
+		{
+			lock (_lock)
+			{
+				SocialSchedules(kind).Add(schedule);
+				var c = new Call(new List<object>());
+				c.Push("evt" + kind + "Schedule", SocialSchedules(kind));
+				return Json.Write(c.Reply(null));
+			}
+		}
+
+		/// <summary>
+		/// An account's points in a mileage event, as the battles of the event leave them; the
+		/// answer is the push its connected client gets at once.
+		/// </summary>
+		public string SetMileage(long uid, long idMileage, long score)
+		{
+			lock (_lock)
+			{
+				var c = new Call(new List<object>()) { account = _accounts[uid] };
+				var mileage = new Dictionary<string, object> { { "uidMileage", idMileage }, { "idMileage", idMileage }, { "iScore", score }, { "iRewardScore", score } };
+				SocialRecords(c, "Mileage")[idMileage.ToString()] = mileage;
+				c.Push("evtMileage", idMileage, mileage);
+				return Json.Write(c.Reply(null));
+			}
+		}
+
+		// The schedule of a kind whose window holds now, and the id (field) it is for; 0 for none.
+		long CurrentEvent(string kind, string field)
+		{
+			foreach (Dictionary<string, object> schedule in SocialSchedules(kind))
+				if (Number(schedule, "start") <= Now && Now < Number(schedule, "finish"))
+					return Number(schedule, field);
+			return 0;
+		}
+
+		// A page of a ranking (rank, value, user) from slot (-1: the page that holds this player),
+		// with the players as friend records.
+		Dictionary<string, object> RankPage(Call c, List<KeyValuePair<Account, long>> ranked, string valueName, int slot, int count)
+		{
+			if (slot < 0)
+				slot = Math.Max(0, ranked.FindIndex(r => r.Key == c.account)) / count * count;
+			var ranks = new List<object>();
+			var friends = new List<object>();
+			for (int i = slot; i < ranked.Count && i < slot + count; i++)
+			{
+				ranks.Add(new Dictionary<string, object> { { "rank", i + 1 }, { valueName, ranked[i].Value }, { "user", ranked[i].Key.uid } });
+				Dictionary<string, object> friend = FriendOf(c.account, ranked[i].Key.uid);
+				friends.Add(FriendRecord(ranked[i].Key, friend == null ? 0 : Number(friend, "iTrust")));
+			}
+			return new Dictionary<string, object> { { "first", slot }, { "more", slot + count < ranked.Count }, { "ranks", ranks }, { "friends", friends } };
+		}
+
+		// The votes of every player in an election for a servant, most first.
+		List<KeyValuePair<Account, long>> Voters(long idElection, long idServant)
+		{
+			var voters = new List<KeyValuePair<Account, long>>();
+			foreach (Account a in _accounts.Values)
+			{
+				Dictionary<string, object> votes;
+				if (!a.records.TryGetValue("Election", out votes))
+					continue;
+				foreach (Dictionary<string, object> vote in votes.Values)
+					if (Number(vote, "idElection") == idElection && Number(vote, "idServant") == idServant && Number(vote, "iVote") > 0)
+						voters.Add(new KeyValuePair<Account, long>(a, Number(vote, "iVote")));
+			}
+			voters.Sort((x, y) => y.Value != x.Value ? y.Value.CompareTo(x.Value) : x.Key.uid.CompareTo(y.Key.uid));
+			return voters;
+		}
+
+		// electionVote(idServant): all the player's tickets (the election's Item_ID) go to the
+		// servant in the election on now.
+		string Ch_electionVote(Call c)
+		{
+			long idElection = CurrentEvent("Election", "idElection");
+			Dictionary<string, object> election = SocialRow("Election", "ID", idElection);
+			if (election == null)
+				return "INVALID_ELECTION";
+			long tickets = ItemCount(c, Number(election, "Item_ID"));
+			if (tickets < 1)
+				return "NOT_ENOUGH_ITEM";
+			SocialAddItem(c, Number(election, "Item_ID"), -tickets);
+			Dictionary<string, object> votes = SocialRecords(c, "Election");
+			object found = null;
+			foreach (Dictionary<string, object> v in votes.Values)
+				if (Number(v, "idElection") == idElection && Number(v, "idServant") == c.Long(0))
+					found = v;
+			var vote = (Dictionary<string, object>)found ?? new Dictionary<string, object>
+			{
+				{ "uidElection", ++_lastUid }, { "idElection", idElection }, { "idServant", c.Long(0) }, { "iVote", 0L },
+			};
+			vote["iVote"] = Number(vote, "iVote") + tickets;
+			votes[Convert.ToString(vote["uidElection"])] = vote;
+			c.Push("evtElection", vote["uidElection"], vote);
+			return null;
+		}
+
+		// electionRank(idElection, type): the election's candidates (Servant_N_ID) by their votes.
+		string Ch_electionRank(Call c)
+		{
+			Dictionary<string, object> election = SocialRow("Election", "ID", c.Long(0));
+			if (election == null)
+				return "INVALID_ELECTION";
+			var totals = new List<KeyValuePair<long, long>>();
+			for (int i = 0; i < 6; i++)
+			{
+				long idServant = Number(election, "Servant_" + i + "_ID");
+				if (idServant == 0)
+					continue;
+				long total = 0;
+				foreach (KeyValuePair<Account, long> voter in Voters(c.Long(0), idServant))
+					total += voter.Value;
+				totals.Add(new KeyValuePair<long, long>(idServant, total));
+			}
+			totals.Sort((x, y) => y.Value.CompareTo(x.Value));
+			var ranks = new List<object>();
+			for (int i = 0; i < totals.Count; i++)
+				ranks.Add(new Dictionary<string, object> { { "rank", i + 1 }, { "iVote", totals[i].Value }, { "idServant", totals[i].Key } });
+			c.Push("evtElectionRank", new Dictionary<string, object> { { "idElection", c.Long(0) }, { "ranks", ranks } });
+			return null;
+		}
+
+		// electionServantRank(idServant, slot, count): a page of the servant's voters in the election on now.
+		string Ch_electionServantRank(Call c)
+		{
+			long idElection = CurrentEvent("Election", "idElection");
+			if (idElection == 0)
+				return "INVALID_ELECTION";
+			Dictionary<string, object> page = RankPage(c, Voters(idElection, c.Long(0)), "iVote", (int)c.Long(1), (int)c.Long(2));
+			page["idElection"] = idElection;
+			page["idServant"] = c.Long(0);
+			c.Push("evtElectionServantRank", page);
+			return null;
+		}
+
+		// mileageRank(slot, count): a page of the players by their points in the mileage event on now.
+		string Ch_mileageRank(Call c)
+		{
+			long idMileage = CurrentEvent("Mileage", "idMileage");
+			var ranked = new List<KeyValuePair<Account, long>>();
+			foreach (Account a in _accounts.Values)
+			{
+				Dictionary<string, object> mileages;
+				object mileage;
+				if (a.records.TryGetValue("Mileage", out mileages) && mileages.TryGetValue(idMileage.ToString(), out mileage) && Number((Dictionary<string, object>)mileage, "iScore") > 0)
+					ranked.Add(new KeyValuePair<Account, long>(a, Number((Dictionary<string, object>)mileage, "iScore")));
+			}
+			if (ranked.Count == 0)
+				return "MILEAGE_RANK_EMPTY";
+			if (!ranked.Exists(r => r.Key == c.account))
+				return "MILEAGE_EMPTY";
+			ranked.Sort((x, y) => y.Value != x.Value ? y.Value.CompareTo(x.Value) : x.Key.uid.CompareTo(y.Key.uid));
+			Dictionary<string, object> page = RankPage(c, ranked, "score", (int)c.Long(0), (int)c.Long(1));
+			page["mileage"] = idMileage;
+			c.Push("evtMileageRank", page);
+			return null;
+		}
 	}
 }

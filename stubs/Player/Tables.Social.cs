@@ -14,6 +14,13 @@ public static partial class Player
 		t.prefabs["MateSettingSceneLogic.mateQuestTableViewCellPrefab"] = new[] { "UITableViewMateQuestCell" };
 		t.prefabs["MateSettingSceneLogic.cookieItemPrefab"] = new[] { "UIImageView" };
 		t.prefabs["Mate.cookieItemPrefab"] = new[] { "UIImageView" };
+		t.prefabs["ElectionRankingLogic.electionRankingCellPrefab"] = new[] { "UITableViewElectionRankingCell" };
+		t.prefabs["ElectionRankingLogic.prevMoreRankingCellPrefab"] = new[] { "UITableViewMoreRankingCell" };
+		t.prefabs["ElectionRankingLogic.nextMoreRankingCellPrefab"] = new[] { "UITableViewMoreRankingCell" };
+		t.prefabs["RankingLogic.rankingCellPrefab"] = new[] { "UITableViewRankingCell" };
+		t.prefabs["RankingLogic.prevMoreRankingCellPrefab"] = new[] { "UITableViewMoreRankingCell" };
+		t.prefabs["RankingLogic.nextMoreRankingCellPrefab"] = new[] { "UITableViewMoreRankingCell" };
+		t.prefabs["MileageRewardLogic.rewardCellPrefab"] = new[] { "UITableViewMileageRewardCell" };
 		// Popups that show and hide their own view, set up (awake) in the scene from the start.
 		t.prefabs["Mate.mateQuestGenPopup"] = new[] { "UIView", "+" };
 		t.prefabs["Mate.mateActionBuffPopup"] = new[] { "UIView", "+" };

@@ -2,6 +2,7 @@
 // players are further accounts on the server stand-in, made and played by Peer: a small client
 // session of the test that speaks the server's HTTP protocol (signup, login, join, commands).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -203,10 +204,10 @@ public class SocialTests : IDisposable
 		User.Press(list, "SelectCell", list.friendListTableView, index, (UITableViewCell)null);
 	}
 
-	// From a screen two steps from Home, back to Home.
-	static void BackHome()
+	// From a screen that many steps from Home (two by default), back to Home.
+	static void BackHome(int steps = 2)
 	{
-		SceneManager.Inst.BackSceneAsync(2);
+		SceneManager.Inst.BackSceneAsync(steps);
 		GameFixture.WaitFor("Home");
 	}
 
@@ -701,5 +702,234 @@ public class SocialTests : IDisposable
 		User.Press(active, "TouchCloseButton", (UIButton)null);
 		GameFixture.Until(() => !active.gameObject.activeSelf);
 		Back();
+	}
+
+	// ---- elections and the mileage event -----------------------------------------------------
+
+	// What the server pushes of its own accord (an operators' publish) reaches the client as a
+	// reply on its channel does: the project's own channel code applies it.
+	class Channel : AL.MsgContext
+	{
+		public Channel() : base(null, LSHandler.Inst) { }
+
+		public void Deliver(string reply) { Apply((IDictionary)AL.Util.JsonDecode(reply)); }
+	}
+
+	static void Deliver(string pushed) { new Channel().Deliver(pushed); }
+
+	const long Day = 24L * 3600 * 1000;
+	const int VoteTicket = 96004;
+
+	// The operators open an election (the Election sheet's first) a day either side of now.
+	static void ElectionOn()
+	{
+		if (LSHandler.Inst.GetCurrentElectionSchedule() == null)
+			Deliver(_server.PublishSocialSchedule("Election", new Dictionary<string, object>
+			{
+				{ "uidElectionSchedule", 1 }, { "idElection", 1 }, { "start", LSHandler.Inst.serverTime - Day }, { "finish", LSHandler.Inst.serverTime + Day },
+			}));
+		Assert.NotNull(LSHandler.Inst.GetCurrentElectionSchedule());
+	}
+
+	// Vote tickets bought at the item shop (with crystals a purchase left).
+	static void BuyTickets(int count)
+	{
+		SetCrystals(count);
+		for (int i = 0; i < count; i++)
+			Request((cb) => LSHandler.Inst.doShopItem(VoteTicket, cb));
+	}
+
+	// A peer buys tickets at the item shop and votes them for the servant.
+	static void PeerVotes(Peer peer, int idServant, int tickets)
+	{
+		_server.SetUserField(peer.uid, "iCrystal_google", (long)tickets);
+		for (int i = 0; i < tickets; i++)
+			Assert.Null(peer.Send("shopItem", VoteTicket));
+		Assert.Null(peer.Send("electionVote", idServant));
+	}
+
+	const int LibraryMenu = 6;
+
+	static LibraryLogic OpenLibrary()
+	{
+		User.Press(GameFixture.Screen<HomeSceneLogic>(), "TouchHomeMenuButton", User.Button(LibraryMenu));
+		GameFixture.WaitFor("Library");
+		return GameFixture.Screen<LibraryLogic>();
+	}
+
+	static ElectionLogic OpenElection()
+	{
+		User.Press(OpenLibrary(), "TouchLibraryButton", User.Button(4));
+		GameFixture.WaitFor("Election");
+		return GameFixture.Screen<ElectionLogic>();
+	}
+
+	// The candidate's slot on the election screen, once the candidates show.
+	static CandidateSlot Candidate(ElectionLogic election, int idServant)
+	{
+		CandidateSlot slot = null;
+		GameFixture.Until(() => (slot = User.Field<List<CandidateSlot>>(election, "candidateSlotList").FirstOrDefault(s => User.Field<CandidateData>(s, "_data") != null && User.Field<CandidateData>(s, "_data").idServant == idServant)) != null);
+		return slot;
+	}
+
+	[Fact]
+	public void ElectionVotesWithTheTickets()
+	{
+		const int candidate = 10002000;
+		ElectionOn();
+		BuyTickets(2);
+		ElectionLogic election = OpenElection();
+		CandidateSlot slot = Candidate(election, candidate);
+		User.Press(slot, "TouchVoteButton", User.Field<UIButton>(slot, "VoteButton"));
+		string name = Datatable.Inst.dtServant[candidate].Name;
+		Answer(Alert(string.Format(DatatableManager.GetUIText(UIText.ELECTION_VOTE_READY_MESSAGE), name, 2)));
+		Answer(Alert(LSUIHandler.Inst.StringBuilderAppendFormat(DatatableManager.GetUIText(UIText.ELECTION_VOTE_RESULT_MESSAGE), name, 2)));
+
+		Assert.Equal(0, LSHandler.Inst.GetItemCount(VoteTicket));
+		Assert.Contains(LSHandler.Inst.elections.Values, e => e.idElection == 1 && e.idServant == candidate && e.iVote >= 2);
+		BackHome();
+	}
+
+	[Fact]
+	public void ElectionRefusesAVoteWithoutTickets()
+	{
+		const int candidate = 10001000;
+		ElectionOn();
+		Assert.Equal(0, LSHandler.Inst.GetItemCount(VoteTicket));
+		ElectionLogic election = OpenElection();
+		CandidateSlot slot = Candidate(election, candidate);
+		User.Press(slot, "TouchVoteButton", User.Field<UIButton>(slot, "VoteButton"));
+		Answer(Alert(LSUIHandler.Inst.StringBuilderAppendFormat(DatatableManager.GetUIText(UIText.ELECTION_VOTE_NOT_ENOUGH_MESSAGE), DatatableManager.GetItemName(VoteTicket))));
+
+		Assert.DoesNotContain(LSHandler.Inst.elections.Values, e => e.idServant == candidate);
+		BackHome();
+	}
+
+	[Fact]
+	public void ElectionRankingPagesTheVotersAndShowsMyRankAndAProfile()
+	{
+		const int candidate = 10003000;
+		ElectionOn();
+		var peers = new List<Peer>();
+		for (int i = 0; i < ElectionRankingLogic.cellCountPerPage + 1; i++)
+		{
+			peers.Add(new Peer());
+			PeerVotes(peers[i], candidate, 1);
+		}
+		BuyTickets(2);
+		Request((cb) => LSHandler.Inst.doElectionVote(candidate, cb));
+
+		ElectionLogic election = OpenElection();
+		CandidateSlot slot = Candidate(election, candidate);
+		User.Press(slot, "TouchRankButton", User.Field<UIButton>(slot, "RankButton"));
+		GameFixture.WaitFor("ElectionRanking");
+		ElectionRankingLogic ranking = GameFixture.Screen<ElectionRankingLogic>();
+		Assert.Equal("1", User.Field<UILabel>(ranking, "rankLabel").text);
+		Assert.Equal("2", User.Field<UILabel>(ranking, "voteLabel").text);
+
+		GameFixture.Until(() => User.Field<int>(ranking, "count") == ElectionRankingLogic.cellCountPerPage + 1);
+		Assert.True(User.Field<bool>(ranking, "needNextRankingCell"));
+		User.Press(ranking, "TouchNextRankingButton", (UIButton)null);
+		GameFixture.Until(() => User.Field<bool>(ranking, "needPrevRankingCell"));
+		Assert.Equal(ElectionRankingLogic.cellCountPerPage, LSHandler.Inst.electionServantRank.first);
+		Assert.Equal(2, LSHandler.Inst.electionServantRank.ranks.Count);
+
+		User.Press(ranking, "SelectCell", (UITableView)null, 1, (UITableViewCell)null);
+		UserInformation info = User.Field<UserInformation>(ranking, "userInformation");
+		LSHandler.Friend shown = User.Field<LSHandler.Friend>(info, "_friend");
+		Assert.Equal(LSHandler.Inst.electionServantRank.ranks[0].user, shown.uidFriend);
+		Assert.Contains(peers, p => p.uid == shown.uidFriend);
+		BackHome(3);
+	}
+
+	const int Rally = 1;
+
+	// The operators open a mileage event (the Mileage sheet's first) a day either side of now.
+	static void MileageOn()
+	{
+		if (LSHandler.Inst.GetCurrentMileageSchedule() == null)
+			Deliver(_server.PublishSocialSchedule("Mileage", new Dictionary<string, object>
+			{
+				{ "uidMileageSchedule", 1 }, { "idMileage", Rally }, { "start", LSHandler.Inst.serverTime - Day }, { "finish", LSHandler.Inst.serverTime + Day },
+			}));
+		Assert.NotNull(LSHandler.Inst.GetCurrentMileageSchedule());
+	}
+
+	static MileageRewardLogic OpenMileage()
+	{
+		User.Press(OpenLibrary(), "TouchLibraryButton", User.Button(5));
+		GameFixture.WaitFor("MileageReward");
+		return GameFixture.Screen<MileageRewardLogic>();
+	}
+
+	[Fact]
+	public void MileageRewardShowsMyPointsRankAndNextReward()
+	{
+		MileageOn();
+		Deliver(_server.SetMileage(TesterUid, Rally, 30));
+		MileageRewardLogic mileage = OpenMileage();
+		MyMileageInformation mine = User.Field<MyMileageInformation>(mileage, "myMileageInformation");
+		Assert.Equal("30", User.Field<UILabel>(mine, "pointLabel").text);
+		UILabel rank = User.Field<UILabel>(mine, "rankLabel");
+		GameFixture.Until(() => rank.text != string.Empty);
+		Assert.Equal(LSHandler.Inst.mileageRank.ranks.Single(r => r.user == TesterUid).rank.ToString(), rank.text);
+		_Datatable.MileageRwd next = Datatable.Inst.dtMileageRwd.Values.Where(r => r.AccPoint > 30).OrderBy(r => r.AccPoint).First();
+		Assert.Equal(next.RwdName, User.Field<UILabel>(mine, "nextRewardNameLabel").text);
+		Assert.Equal((next.AccPoint - 30).ToString(), User.Field<UILabel>(mine, "remainPointLabel").text);
+
+		User.Press(mileage, "TouchRankingButton", (UIButton)null);
+		GameFixture.WaitFor("Ranking");
+		BackHome(3);
+	}
+
+	[Fact]
+	public void RankingPagesFromMyRankToTheHonorsAndShowsAProfile()
+	{
+		MileageOn();
+		var peers = new List<Peer>();
+		for (int i = 0; i < RankingLogic.cellCountPerPage + 3; i++)
+		{
+			peers.Add(new Peer());
+			_server.SetMileage(peers[i].uid, Rally, 1000 - i);
+		}
+		Deliver(_server.SetMileage(TesterUid, Rally, 1));
+		User.Press(OpenMileage(), "TouchRankingButton", (UIButton)null);
+		GameFixture.WaitFor("Ranking");
+		RankingLogic ranking = GameFixture.Screen<RankingLogic>();
+
+		// My rank: the page that holds me, after everyone with more points.
+		LSHandler.MileageRank.Rank me = LSHandler.Inst.mileageRank.ranks.Single(r => r.user == TesterUid);
+		Assert.True(me.rank > peers.Count);
+		Assert.True(User.Field<bool>(ranking, "needPrevRankingCell"));
+
+		User.Press(ranking, "TouchHonorRankingButton", (UIButton)null);
+		GameFixture.Until(() => LSHandler.Inst.mileageRank.first == 0);
+		Assert.Equal(RankingLogic.cellCountPerPage, LSHandler.Inst.mileageRank.ranks.Count);
+		Assert.Equal(1, LSHandler.Inst.mileageRank.ranks[0].rank);
+		Assert.True(User.Field<bool>(ranking, "needNextRankingCell"));
+
+		User.Press(ranking, "TouchNextRankingButton", (UIButton)null);
+		GameFixture.Until(() => LSHandler.Inst.mileageRank.first == RankingLogic.cellCountPerPage);
+
+		User.Press(ranking, "TouchMyRankingButton", (UIButton)null);
+		GameFixture.Until(() => LSHandler.Inst.mileageRank.ranks.Any(r => r.user == TesterUid));
+
+		User.Press(ranking, "SelectCell", (UITableView)null, 1, (UITableViewCell)null);
+		LSHandler.Friend shown = User.Field<LSHandler.Friend>(User.Field<UserInformation>(ranking, "userInformation"), "_friend");
+		Assert.Equal(LSHandler.Inst.mileageRank.ranks[0].user, shown.uidFriend);
+		BackHome(3);
+	}
+
+	[Fact]
+	public void RankingTellsOfNoPointsOfMine()
+	{
+		MileageOn();
+		var peer = new Peer();
+		_server.SetMileage(peer.uid, Rally, 10);
+		Deliver(_server.SetMileage(TesterUid, Rally, 0));
+		User.Press(OpenMileage(), "TouchRankingButton", (UIButton)null);
+		Answer(Alert(string.Format(DatatableManager.GetUIText(UIText.RANKING_ALERT_EMPTY_MYRANK), LSHandler.Inst.user.sName)));
+		Assert.Equal("MileageReward", Player.CurrentSceneName());
+		BackHome();
 	}
 }
