@@ -111,10 +111,7 @@ public class SocialTests : IDisposable
 	// after login), and so gets what other players sent it meanwhile.
 	static void Rejoin()
 	{
-		object result = "no reply";
-		LSHandler.Inst.doJoin((r) => { result = r; });
-		GameFixture.Until(() => result as string != "no reply");
-		Assert.Null(result);
+		Request((cb) => LSHandler.Inst.doJoin(cb));
 		Global.Inst.loadState = Global.LoadState.OK;
 	}
 
@@ -160,10 +157,7 @@ public class SocialTests : IDisposable
 	static Peer NewFriend()
 	{
 		var peer = new Peer();
-		object result = "no reply";
-		LSHandler.Inst.doFriendRequest(peer.uid, (r) => { result = r; });
-		GameFixture.Until(() => result as string != "no reply");
-		Assert.Null(result);
+		Request((cb) => LSHandler.Inst.doFriendRequest(peer.uid, cb));
 		Assert.Null(peer.Send("friendAccept", TesterUid));
 		return peer;
 	}
@@ -171,22 +165,16 @@ public class SocialTests : IDisposable
 	// Tester ends a friendship (or a request) through its client, so no test leaves friends behind.
 	static void Unfriend(Peer peer)
 	{
-		if (!LSHandler.Inst.friends.ContainsKey(peer.uid)) return;
-		object result = "no reply";
-		LSHandler.Inst.doFriendDismiss(peer.uid, (r) => { result = r; });
-		GameFixture.Until(() => result as string != "no reply");
-		Assert.Null(result);
+		if (LSHandler.Inst.friends.ContainsKey(peer.uid))
+			Request((cb) => LSHandler.Inst.doFriendDismiss(peer.uid, cb));
 	}
 
 	// Tester deletes the messages from that peer through its client.
 	static void DeleteMessages(Peer peer)
 	{
 		long[] uids = LSHandler.Inst.messages.Values.Where(m => m.uidSender == peer.uid).Select(m => m.uidMsg).ToArray();
-		if (uids.Length == 0) return;
-		object result = "no reply";
-		LSHandler.Inst.doDelMsg(uids, (r) => { result = r; });
-		GameFixture.Until(() => result as string != "no reply");
-		Assert.Null(result);
+		if (uids.Length > 0)
+			Request((cb) => LSHandler.Inst.doDelMsg(uids, cb));
 	}
 
 	static FriendListLogic OpenFriendList(int marker)
