@@ -8,7 +8,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		static long Number(Dictionary<string, object> record, string key)
+		static long SocialNumber(Dictionary<string, object> record, string key)
 		{
 			object value;
 			return record.TryGetValue(key, out value) && value != null ? Convert.ToInt64(value) : 0;
@@ -19,10 +19,10 @@ namespace GameServer
 		{
 			var leader = new Dictionary<string, object> { { "idServant", 0 }, { "iLV", 0 } };
 			object servant;
-			if (a.records["Servant"].TryGetValue(Number(a.user, "uidLeader").ToString(), out servant))
+			if (a.records["Servant"].TryGetValue(SocialNumber(a.user, "uidLeader").ToString(), out servant))
 			{
-				leader["idServant"] = Number((Dictionary<string, object>)servant, "idServant");
-				leader["iLV"] = Number((Dictionary<string, object>)servant, "iLV");
+				leader["idServant"] = SocialNumber((Dictionary<string, object>)servant, "idServant");
+				leader["iLV"] = SocialNumber((Dictionary<string, object>)servant, "iLV");
 			}
 			object name, greeting;
 			a.user.TryGetValue("sName", out name);
@@ -30,8 +30,8 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "uidFriend", a.uid }, { "iTrust", trust }, { "sName", name }, { "sGreeting", greeting ?? string.Empty },
-				{ "iLV", Number(a.user, "iLV") }, { "iLastLogin", Number(a.user, "iLastLogin") }, { "uidGuild", Number(a.user, "uidGuild") },
-				{ "iGuildClass", Number(a.user, "iGuildClass") }, { "idTrophyItem", Number(a.user, "idTrophyItem") }, { "leader", leader },
+				{ "iLV", SocialNumber(a.user, "iLV") }, { "iLastLogin", SocialNumber(a.user, "iLastLogin") }, { "uidGuild", SocialNumber(a.user, "uidGuild") },
+				{ "iGuildClass", SocialNumber(a.user, "iGuildClass") }, { "idTrophyItem", SocialNumber(a.user, "idTrophyItem") }, { "leader", leader },
 			};
 		}
 
@@ -48,7 +48,7 @@ namespace GameServer
 			if (_accounts.TryGetValue(c.Long(0), out other))
 			{
 				Dictionary<string, object> friend = FriendOf(c.account, other.uid);
-				c.Push("evtFriendInfo", other.uid, FriendRecord(other, friend == null ? 0 : Number(friend, "iTrust")));
+				c.Push("evtFriendInfo", other.uid, FriendRecord(other, friend == null ? 0 : SocialNumber(friend, "iTrust")));
 			}
 			return null;
 		}
@@ -159,10 +159,10 @@ namespace GameServer
 			return row == null ? 0 : Convert.ToInt64(row["Value"]);
 		}
 
-		long ItemCount(Call c, long idItem)
+		long SocialItemCount(Call c, long idItem)
 		{
 			object item;
-			return SocialRecords(c, "Item").TryGetValue(idItem.ToString(), out item) ? Number((Dictionary<string, object>)item, "iCount") : 0;
+			return SocialRecords(c, "Item").TryGetValue(idItem.ToString(), out item) ? SocialNumber((Dictionary<string, object>)item, "iCount") : 0;
 		}
 
 		// Adds count (negative to take) of an item; a record at no count goes.
@@ -172,8 +172,8 @@ namespace GameServer
 			object found;
 			var item = items.TryGetValue(idItem.ToString(), out found) ? (Dictionary<string, object>)found
 				: new Dictionary<string, object> { { "uidItem", ++_lastUid }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
-			item["iCount"] = Number(item, "iCount") + count;
-			if (Number(item, "iCount") <= 0)
+			item["iCount"] = SocialNumber(item, "iCount") + count;
+			if (SocialNumber(item, "iCount") <= 0)
 			{
 				items.Remove(idItem.ToString());
 				c.Push("evtItem", idItem, null);
@@ -186,7 +186,7 @@ namespace GameServer
 		// Takes a price in crystals (false when there are too few).
 		bool PayCrystals(Call c, long price)
 		{
-			long crystals = Number(c.account.user, "iCrystal_google");
+			long crystals = SocialNumber(c.account.user, "iCrystal_google");
 			if (crystals < price)
 				return false;
 			if (price > 0)
@@ -209,9 +209,9 @@ namespace GameServer
 			Dictionary<string, object> mate = SocialRow("Mate", "ID", c.Long(0));
 			long idItem = MateSetting(c.Long(1) == 1 ? "FreeMateItem" : "PaidMateItem");
 			Dictionary<string, object> item = SocialRow("Item", "ID", idItem);
-			if (mate == null || Number(mate, "onService") == 0 || item == null)
+			if (mate == null || SocialNumber(mate, "onService") == 0 || item == null)
 				return "INVALID_MATE_DATA";
-			if (ItemCount(c, idItem) < 1)
+			if (SocialItemCount(c, idItem) < 1)
 				return "NOT_ENOUGH_ITEM";
 			SocialAddItem(c, idItem, -1);
 			var contract = new Dictionary<string, object>
@@ -234,7 +234,7 @@ namespace GameServer
 				return "INVALID_MATE_REACTION_DATA";
 			if (!SocialRecords(c, "MateServant").ContainsKey(c.String(1)))
 				return "INVALID_MATE_DATA";
-			long type = Number(reaction, "CertainReactionType");
+			long type = SocialNumber(reaction, "CertainReactionType");
 			if (type == 3)
 				c.Push("evtMateReactionIdReward", Convert.ToInt64(Convert.ToString(reaction["ReactionId_Reward"]).Split(',')[0]));
 			else
@@ -269,7 +269,7 @@ namespace GameServer
 		string Ch_mateQuestClear(Call c)
 		{
 			object quest;
-			if (!SocialRecords(c, "MateQuest").TryGetValue(c.String(0), out quest) || Number((Dictionary<string, object>)quest, "iValue") < Number((Dictionary<string, object>)quest, "iClearValue0"))
+			if (!SocialRecords(c, "MateQuest").TryGetValue(c.String(0), out quest) || SocialNumber((Dictionary<string, object>)quest, "iValue") < SocialNumber((Dictionary<string, object>)quest, "iClearValue0"))
 				return "INVALID_MATE_QUEST";
 			SocialRecords(c, "MateQuest").Remove(c.String(0));
 			c.Push("evtMateQuest", c.Long(0), null);
@@ -301,19 +301,19 @@ namespace GameServer
 			long cookie = MateSetting("MateRewardItemId");
 			if (c.Long(2) == 2)
 			{
-				if (ItemCount(c, cookie) < Number(reward, "Price_Certain"))
+				if (SocialItemCount(c, cookie) < SocialNumber(reward, "Price_Certain"))
 					return "NOT_ENOUGH_ITEM";
-				SocialAddItem(c, cookie, -Number(reward, "Price_Certain"));
+				SocialAddItem(c, cookie, -SocialNumber(reward, "Price_Certain"));
 			}
-			else if (!PayCrystals(c, Number(reward, "Price_Crystal")))
+			else if (!PayCrystals(c, SocialNumber(reward, "Price_Crystal")))
 				return "NOT_ENOUGH_CRYSTAL";
 			string key = Convert.ToString(reward["Effect_ID"]);
 			var effect = new Dictionary<string, object>
 			{
-				{ "uidUser", c.account.uid }, { "idEffect", Number(reward, "Effect_ID") }, { "iFinish", Now + Number(reward, "BuffTime_Hour") * 3600000 },
+				{ "uidUser", c.account.uid }, { "idEffect", SocialNumber(reward, "Effect_ID") }, { "iFinish", Now + SocialNumber(reward, "BuffTime_Hour") * 3600000 },
 			};
 			SocialRecords(c, "Effect")[key] = effect;
-			c.Push("evtEffect", Number(reward, "Effect_ID"), effect);
+			c.Push("evtEffect", SocialNumber(reward, "Effect_ID"), effect);
 			return null;
 		}
 
@@ -321,21 +321,21 @@ namespace GameServer
 		string Ch_shopItem(Call c)
 		{
 			Dictionary<string, object> shop = SocialRow("ItemShop", "ID", c.Long(0));
-			if (shop == null || Number(shop, "OnService") != 1)
+			if (shop == null || SocialNumber(shop, "OnService") != 1)
 				return "INVALID_PARAM";
-			if (Number(shop, "CurrencyType") == 1)
+			if (SocialNumber(shop, "CurrencyType") == 1)
 			{
-				if (!PayCrystals(c, Number(shop, "Price_Crystal")))
+				if (!PayCrystals(c, SocialNumber(shop, "Price_Crystal")))
 					return "NOT_ENOUGH_CRYSTAL";
 			}
 			else
 			{
-				long gold = Number(c.account.user, "iGold");
-				if (gold < Number(shop, "Price_Gold"))
+				long gold = SocialNumber(c.account.user, "iGold");
+				if (gold < SocialNumber(shop, "Price_Gold"))
 					return "NOT_ENOUGH_GOLD";
-				SetUser(c, new Dictionary<string, object> { { "iGold", gold - Number(shop, "Price_Gold") } });
+				SetUser(c, new Dictionary<string, object> { { "iGold", gold - SocialNumber(shop, "Price_Gold") } });
 			}
-			SocialAddItem(c, Number(shop, "Item_ID"), Number(shop, "Item_Quantity"));
+			SocialAddItem(c, SocialNumber(shop, "Item_ID"), SocialNumber(shop, "Item_Quantity"));
 			return null;
 		}
 	
@@ -388,8 +388,8 @@ namespace GameServer
 		long CurrentEvent(string kind, string field)
 		{
 			foreach (Dictionary<string, object> schedule in SocialSchedules(kind))
-				if (Number(schedule, "start") <= Now && Now < Number(schedule, "finish"))
-					return Number(schedule, field);
+				if (SocialNumber(schedule, "start") <= Now && Now < SocialNumber(schedule, "finish"))
+					return SocialNumber(schedule, field);
 			return 0;
 		}
 
@@ -405,7 +405,7 @@ namespace GameServer
 			{
 				ranks.Add(new Dictionary<string, object> { { "rank", i + 1 }, { valueName, ranked[i].Value }, { "user", ranked[i].Key.uid } });
 				Dictionary<string, object> friend = FriendOf(c.account, ranked[i].Key.uid);
-				friends.Add(FriendRecord(ranked[i].Key, friend == null ? 0 : Number(friend, "iTrust")));
+				friends.Add(FriendRecord(ranked[i].Key, friend == null ? 0 : SocialNumber(friend, "iTrust")));
 			}
 			return new Dictionary<string, object> { { "first", slot }, { "more", slot + count < ranked.Count }, { "ranks", ranks }, { "friends", friends } };
 		}
@@ -420,8 +420,8 @@ namespace GameServer
 				if (!a.records.TryGetValue("Election", out votes))
 					continue;
 				foreach (Dictionary<string, object> vote in votes.Values)
-					if (Number(vote, "idElection") == idElection && Number(vote, "idServant") == idServant && Number(vote, "iVote") > 0)
-						voters.Add(new KeyValuePair<Account, long>(a, Number(vote, "iVote")));
+					if (SocialNumber(vote, "idElection") == idElection && SocialNumber(vote, "idServant") == idServant && SocialNumber(vote, "iVote") > 0)
+						voters.Add(new KeyValuePair<Account, long>(a, SocialNumber(vote, "iVote")));
 			}
 			voters.Sort((x, y) => y.Value != x.Value ? y.Value.CompareTo(x.Value) : x.Key.uid.CompareTo(y.Key.uid));
 			return voters;
@@ -435,20 +435,20 @@ namespace GameServer
 			Dictionary<string, object> election = SocialRow("Election", "ID", idElection);
 			if (election == null)
 				return "INVALID_ELECTION";
-			long tickets = ItemCount(c, Number(election, "Item_ID"));
+			long tickets = SocialItemCount(c, SocialNumber(election, "Item_ID"));
 			if (tickets < 1)
 				return "NOT_ENOUGH_ITEM";
-			SocialAddItem(c, Number(election, "Item_ID"), -tickets);
+			SocialAddItem(c, SocialNumber(election, "Item_ID"), -tickets);
 			Dictionary<string, object> votes = SocialRecords(c, "Election");
 			object found = null;
 			foreach (Dictionary<string, object> v in votes.Values)
-				if (Number(v, "idElection") == idElection && Number(v, "idServant") == c.Long(0))
+				if (SocialNumber(v, "idElection") == idElection && SocialNumber(v, "idServant") == c.Long(0))
 					found = v;
 			var vote = (Dictionary<string, object>)found ?? new Dictionary<string, object>
 			{
 				{ "uidElection", ++_lastUid }, { "idElection", idElection }, { "idServant", c.Long(0) }, { "iVote", 0L },
 			};
-			vote["iVote"] = Number(vote, "iVote") + tickets;
+			vote["iVote"] = SocialNumber(vote, "iVote") + tickets;
 			votes[Convert.ToString(vote["uidElection"])] = vote;
 			c.Push("evtElection", vote["uidElection"], vote);
 			return null;
@@ -463,7 +463,7 @@ namespace GameServer
 			var totals = new List<KeyValuePair<long, long>>();
 			for (int i = 0; i < 6; i++)
 			{
-				long idServant = Number(election, "Servant_" + i + "_ID");
+				long idServant = SocialNumber(election, "Servant_" + i + "_ID");
 				if (idServant == 0)
 					continue;
 				long total = 0;
@@ -501,8 +501,8 @@ namespace GameServer
 			{
 				Dictionary<string, object> mileages;
 				object mileage;
-				if (a.records.TryGetValue("Mileage", out mileages) && mileages.TryGetValue(idMileage.ToString(), out mileage) && Number((Dictionary<string, object>)mileage, "iScore") > 0)
-					ranked.Add(new KeyValuePair<Account, long>(a, Number((Dictionary<string, object>)mileage, "iScore")));
+				if (a.records.TryGetValue("Mileage", out mileages) && mileages.TryGetValue(idMileage.ToString(), out mileage) && SocialNumber((Dictionary<string, object>)mileage, "iScore") > 0)
+					ranked.Add(new KeyValuePair<Account, long>(a, SocialNumber((Dictionary<string, object>)mileage, "iScore")));
 			}
 			if (ranked.Count == 0)
 				return "MILEAGE_RANK_EMPTY";
