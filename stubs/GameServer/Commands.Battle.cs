@@ -28,34 +28,6 @@ namespace GameServer
 			user["iAPSync"] = user["iMPSync"] = Now;
 		}
 
-		static long Int(Dictionary<string, object> row, string name)
-		{
-			object v;
-			return row.TryGetValue(name, out v) && v != null && !(v is string s && s.Length == 0) ? Convert.ToInt64(v, CultureInfo.InvariantCulture) : 0;
-		}
-
-		static Dictionary<string, object> Row(string sheet, string keyName, object key)
-		{
-			foreach (Dictionary<string, object> row in Data.Sheet(sheet))
-				if (Convert.ToString(row[keyName], CultureInfo.InvariantCulture) == Convert.ToString(key, CultureInfo.InvariantCulture))
-					return row;
-			return null;
-		}
-
-		static Dictionary<string, object> Records(Call c, string collection)
-		{
-			Dictionary<string, object> records;
-			if (!c.account.records.TryGetValue(collection, out records))
-				c.account.records[collection] = records = new Dictionary<string, object>();
-			return records;
-		}
-
-		static Dictionary<string, object> Record(Call c, string collection, long key)
-		{
-			object record;
-			return Records(c, collection).TryGetValue(key.ToString(), out record) ? (Dictionary<string, object>)record : null;
-		}
-
 		// Removes a record and tells the client (evt<Name>(key, null)).
 		static void RemoveRecord(Call c, string collection, long key)
 		{
@@ -70,19 +42,6 @@ namespace GameServer
 			foreach (KeyValuePair<string, object> field in fields)
 				record[field.Key] = field.Value;
 			c.Push("evt" + collection, key, record);
-		}
-
-		static long UserInt(Call c, string name)
-		{
-			return Int(c.account.user, name);
-		}
-
-		static long[] Longs(object list)
-		{
-			var values = new List<long>();
-			foreach (object v in (System.Collections.IList)list)
-				values.Add(Convert.ToInt64(v, CultureInfo.InvariantCulture));
-			return values.ToArray();
 		}
 
 		// A reward the client lists after the request: [category, type, values...].
@@ -102,32 +61,11 @@ namespace GameServer
 				case "Crystal": SetUser(c, new Dictionary<string, object> { { "iCrystal_google", UserInt(c, "iCrystal_google") + value } }); break;
 				case "Gold": SetUser(c, new Dictionary<string, object> { { "iGold", UserInt(c, "iGold") + value } }); break;
 				case "Ticket": SetUser(c, new Dictionary<string, object> { { "iTicket", UserInt(c, "iTicket") + value } }); break;
-				case "Item": GiveItem(c, value, count); AddReward(rewards, category, type, value, count); return;
-				case "Servant": AddReward(rewards, category, type, GiveServant(c, value)); return;
+				case "Item": AddItem(c, value, count); AddReward(rewards, category, type, value, count); return;
+				case "Servant": AddReward(rewards, category, type, NewServant(c, value)); return;
 				default: return;
 			}
 			AddReward(rewards, category, type, value);
-		}
-
-		// Items are kept by their id (the client's items are keyed so).
-		void GiveItem(Call c, long idItem, long count)
-		{
-			Dictionary<string, object> item = Record(c, "Item", idItem);
-			if (item == null)
-				Records(c, "Item")[idItem.ToString()] = item = new Dictionary<string, object> { { "uidItem", idItem }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0 } };
-			item["iCount"] = Int(item, "iCount") + count;
-			c.Push("evtItem", idItem, item);
-		}
-
-		// A servant card at a level (up to its rarity's top level) with that level's experience.
-		long GiveServant(Call c, long idServant, long level = 1)
-		{
-			level = Math.Max(1, Math.Min(level, MaxLevel(idServant)));
-			Dictionary<string, object> exp = Row("ServantEXP", "LV", level);
-			return (long)AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
-			{
-				{ "uidUser", c.account.uid }, { "idServant", idServant }, { "iFusion", 0 }, { "iLV", level }, { "iEXP", exp == null ? 0 : Int(exp, "EXP") }, { "iSkillLV", 1 },
-			});
 		}
 
 		// Adds experience to a servant; its level follows the ServantEXP sheet (the total a level
@@ -150,7 +88,7 @@ namespace GameServer
 		// exploration ends after the spot's time.
 		string Ch_explore(Call c)
 		{
-			long[] uidServants = Longs(c.args[1]);
+			long[] uidServants = OneOrMany(c.args[1]);
 			long idSpot = c.Long(1);
 			Dictionary<string, object> spot = Row("Spot", "ID", idSpot);
 			if (spot == null || !SpotReached(c, idSpot))
@@ -280,23 +218,6 @@ namespace GameServer
 			});
 		}
 
-		// clientDataSet(json): the client's own settings (teams, locks); it holds them already, so
-		// nothing is pushed back.
-		string Ch_clientDataSet(Call c)
-		{
-			c.account.user["sClientData"] = c.String(0);
-			return null;
-		}
-
-		// A feed's own fields (its record and the sData it carries).
-		static Dictionary<string, object> FeedData(Dictionary<string, object> feed)
-		{
-			var data = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
-			foreach (KeyValuePair<string, object> field in feed)
-				data[field.Key] = field.Value;
-			return data;
-		}
-
 		// The top level of a servant's rarity (the ServantLV sheet).
 		static long MaxLevel(long idServant)
 		{
@@ -319,26 +240,18 @@ namespace GameServer
 			return maxLevel <= 1 ? min : min + (max - min) * (Int(servant, "iLV") - 1) / (maxLevel - 1);
 		}
 
-		// The battle MP: what has come back since the last sync, up to the maximum.
-		static long CurrentMP(Call c)
-		{
-			double regen = double.Parse(Data.Setting("MPRegenSec"), CultureInfo.InvariantCulture) * 1000;
-			long max = UserInt(c, "iMPMax"), mp = UserInt(c, "iMP");
-			return mp >= max ? mp : Math.Min(max, mp + (long)((Now - UserInt(c, "iMPSync")) / regen));
-		}
-
 		static long[][] Squads(object list)
 		{
 			var squads = new List<long[]>();
 			foreach (object squad in (System.Collections.IList)list)
-				squads.Add(Longs(squad));
+				squads.Add(OneOrMany(squad));
 			return squads.ToArray();
 		}
 
 		// feedBattle(uidFeed, uidServants): one squad fights the feed's enemy.
 		string Ch_feedBattle(Call c)
 		{
-			return FeedBattle(c, new[] { Longs(c.args[2]) }, "BattleCostMPx1");
+			return FeedBattle(c, new[] { OneOrMany(c.args[2]) }, "BattleCostMPx1");
 		}
 
 		// feedBattle9(uidFeed, [uidServants, ...]): an alliance of up to three squads.
@@ -380,7 +293,7 @@ namespace GameServer
 				return "SERVANT_INVALID";
 			Dictionary<string, object> enemy = Row("Enemy", "ID", data["idEnemy"]);
 			long cost = (long)Math.Ceiling(Int(enemy, "MPCost") * double.Parse(Data.Setting(costSetting), CultureInfo.InvariantCulture));
-			long mp = CurrentMP(c);
+			long mp = Points(c, "MP");
 			if (mp < cost)
 				return "MP_LACK";
 			SetUser(c, new Dictionary<string, object> { { "iMP", mp - cost }, { "iMPSync", Now }, { "iLastBattle", Now } });
@@ -418,7 +331,7 @@ namespace GameServer
 			attacks.Add(new Dictionary<string, object> { { "uidUser", c.account.uid }, { "iAttackHP", damage } });
 			Records(c, "Battle")[uidBattle.ToString()] = battle = new Dictionary<string, object>
 			{
-				{ "uidBattle", uidBattle }, { "iLeftHP", enemyHP }, { "iExpire", 0 }, { "attacks", attacks }, { "friends", new List<object> { Me(c) } },
+				{ "uidBattle", uidBattle }, { "iLeftHP", enemyHP }, { "iExpire", 0 }, { "attacks", attacks }, { "friends", new List<object> { FriendRecord(c.account, 0) } },
 			};
 			c.Push("evtBattle", uidBattle, battle);
 
@@ -433,7 +346,7 @@ namespace GameServer
 			if (won && Int(data, "iLV") == 0)
 			{
 				// An enemy without a boss level joins as a card (at its level) and the feed is over.
-				AddReward(rewards, "feed", "Servant", GiveServant(c, Int(enemy, "ServantID"), Int(enemy, "Level")));
+				AddReward(rewards, "feed", "Servant", NewServant(c, Int(enemy, "ServantID"), Int(enemy, "Level")));
 				RemoveRecord(c, "Feed", c.Long(0));
 			}
 			else
@@ -447,26 +360,6 @@ namespace GameServer
 			c.Push("evtRewards", rewards);
 			// Battle points come back by this server's clock: the client sets its own by it again.
 			c.Push("ntfSyncTime", Now, 0);
-			return null;
-		}
-
-		// The user as the client lists a friend (battle reports).
-		static Dictionary<string, object> Me(Call c)
-		{
-			return new Dictionary<string, object>
-			{
-				{ "uidFriend", c.account.uid }, { "sName", c.account.user["sName"] }, { "iLV", UserInt(c, "iLV") }, { "iLastLogin", UserInt(c, "iLastLogin") },
-				{ "leader", new Dictionary<string, object> { { "idServant", 0 }, { "iLV", 0 } } },
-			};
-		}
-
-		// battleLog(uidBattle): the battle's record with who fought it.
-		string Ch_battleLog(Call c)
-		{
-			Dictionary<string, object> battle = Record(c, "Battle", c.Long(0));
-			if (battle == null)
-				return "BATTLE_INVALID";
-			c.Push("evtBattle", c.Long(0), battle);
 			return null;
 		}
 
@@ -484,45 +377,6 @@ namespace GameServer
 			var sData = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
 			sData["iLV"] = long.Parse(Data.Setting("BossChangedLv"));
 			SetRecord(c, "Feed", c.Long(0), new Dictionary<string, object> { { "sData", Json.Write(sData) } });
-			return null;
-		}
-
-		static long[] OneOrMany(object arg)
-		{
-			return arg is System.Collections.IList ? Longs(arg) : new[] { Convert.ToInt64(arg, CultureInfo.InvariantCulture) };
-		}
-
-		// feedReward(uidFeed or uidFeeds): takes what the feeds hold and removes them: an item
-		// feed's item; a battle feed whose boss (with a level) fell in a fight the user was in, the
-		// boss's card.
-		string Ch_feedReward(Call c)
-		{
-			var rewards = new List<object>();
-			foreach (long uidFeed in OneOrMany(c.args[1]))
-			{
-				Dictionary<string, object> feed = Record(c, "Feed", uidFeed);
-				if (feed == null)
-					return "FEED_INVALID";
-				Dictionary<string, object> data = FeedData(feed);
-				if (Int(data, "idFeed") == 2)
-					GiveReward(c, rewards, "feed", "Item", Int(data, "idItem"), Int(data, "iCount"));
-				else if (Int(data, "idFeed") == 3 && Int(data, "iState") == 4 && Int(data, "iAttackHP") > 0 && Int(data, "iLV") != 0)
-					AddReward(rewards, "feed", "Servant", GiveServant(c, Int(Row("Enemy", "ID", data["idEnemy"]), "ServantID"), Int(Row("Enemy", "ID", data["idEnemy"]), "Level")));
-				RemoveRecord(c, "Feed", uidFeed);
-			}
-			c.Push("evtRewards", rewards);
-			return null;
-		}
-
-		// feedRemove(uidFeed or uidFeeds): the feeds are dropped (a battle given up).
-		string Ch_feedRemove(Call c)
-		{
-			foreach (long uidFeed in OneOrMany(c.args[1]))
-			{
-				if (Record(c, "Feed", uidFeed) == null)
-					return "FEED_INVALID";
-				RemoveRecord(c, "Feed", uidFeed);
-			}
 			return null;
 		}
 
@@ -583,7 +437,7 @@ namespace GameServer
 			string type = Convert.ToString(mission["ClearRwd_Type"]).Replace("Feed", "");
 			string[] value = Convert.ToString(mission["ClearRwd_Value"]).Split(',');
 			if (type == "Servant")
-				AddReward(rewards, "collectClear", type, GiveServant(c, long.Parse(value[0])));
+				AddReward(rewards, "collectClear", type, NewServant(c, long.Parse(value[0])));
 			else
 				GiveReward(c, rewards, "collectClear", type, long.Parse(value[0]), value.Length > 1 ? long.Parse(value[1]) : 1);
 			Records(c, "Collect")[c.Long(0).ToString()] = new Dictionary<string, object> { { "idCollect", c.Long(0) }, { "uidCollect", ++_lastUid } };
@@ -609,7 +463,7 @@ namespace GameServer
 		string SetBook(Call c, string field, string sheet, long typeOf)
 		{
 			byte[] book = Convert.FromBase64String(Convert.ToString(c.account.user.ContainsKey(field) ? c.account.user[field] : ""));
-			foreach (long uidServant in Longs(c.args[1]))
+			foreach (long uidServant in OneOrMany(c.args[1]))
 			{
 				Dictionary<string, object> servant = Record(c, "Servant", uidServant);
 				if (servant == null)
@@ -622,21 +476,6 @@ namespace GameServer
 			}
 			SetUser(c, new Dictionary<string, object> { { field, Convert.ToBase64String(book) } });
 			return null;
-		}
-
-		// mileageRank(slot, count): the ranking of the running mileage event; with no event the
-		// user has no mileage to rank.
-		string Ch_mileageRank(Call c)
-		{
-			return "MILEAGE_EMPTY";
-		}
-
-		// The action points: what has come back since the last sync, up to the maximum.
-		static long CurrentAP(Call c)
-		{
-			double regen = double.Parse(Data.Setting("APRegenSec"), CultureInfo.InvariantCulture) * 1000;
-			long max = UserInt(c, "iAPMax"), ap = UserInt(c, "iAP");
-			return ap >= max ? ap : Math.Min(max, ap + (long)((Now - UserInt(c, "iAPSync")) / regen));
 		}
 
 		// lesson(idLesson, iGrade): one play of the lesson's grade at the user's level in it, for
@@ -667,7 +506,7 @@ namespace GameServer
 					contents = row;
 			if (contents == null)
 				return "LESSON_INVALID";
-			long cost = Int(contents, "Cost_AP"), ap = CurrentAP(c);
+			long cost = Int(contents, "Cost_AP"), ap = Points(c, "AP");
 			if (ap < cost)
 				return "AP_LACK";
 
@@ -700,7 +539,7 @@ namespace GameServer
 						string type = Convert.ToString(sub["RWD_Complete_Type"]);
 						string[] value = Convert.ToString(sub["RWD_Complete_ID"]).Split(',');
 						if (type == "Servant")
-							AddReward(rewards, "lessonComplete", type, GiveServant(c, long.Parse(value[0])));
+							AddReward(rewards, "lessonComplete", type, NewServant(c, long.Parse(value[0])));
 						else if (type.Length > 0)
 							GiveReward(c, rewards, "lessonComplete", type, long.Parse(value[0]), value.Length > 1 ? long.Parse(value[1]) : 1);
 						AddReward(rewards, "lesson", "LessonGrade", grade + 1);
@@ -731,12 +570,12 @@ namespace GameServer
 			Dictionary<string, object> item = Record(c, "Item", idItem);
 			if (item == null || Int(item, "iCount") < count)
 				return false;
-			GiveItem(c, idItem, -count);
+			AddItem(c, idItem, -count);
 			return true;
 		}
 
 		// Pays a price of the forest's sheet ("Crystal", "Gold" or "Item").
-		string Pay(Call c, string type, long value, long count)
+		string PayForest(Call c, string type, long value, long count)
 		{
 			string field = type == "Crystal" ? "iCrystal_google" : type == "Gold" ? "iGold" : null;
 			if (field == null)
@@ -761,7 +600,7 @@ namespace GameServer
 				SetUser(c, new Dictionary<string, object> { { timeField, Now } });
 			else
 			{
-				string error = Pay(c, Convert.ToString(price["Renew_PriceType"]), Int(price, "Renew_PriceValue"), Int(price, "Renew_PriceCount"));
+				string error = PayForest(c, Convert.ToString(price["Renew_PriceType"]), Int(price, "Renew_PriceValue"), Int(price, "Renew_PriceCount"));
 				if (error != null)
 					return error;
 			}
@@ -794,7 +633,7 @@ namespace GameServer
 			List<long> line = FondLine(c, type);
 			if (price == null || line.Count == 0)
 				return "FOND_INVALID";
-			string error = Pay(c, Convert.ToString(price["Price_" + letter + "_Type"]), Int(price, "Price_" + letter + "_Value"), Int(price, "Price_" + letter + "_Count"));
+			string error = PayForest(c, Convert.ToString(price["Price_" + letter + "_Type"]), Int(price, "Price_" + letter + "_Value"), Int(price, "Price_" + letter + "_Count"));
 			if (error != null)
 				return error;
 			Dictionary<string, object> game = null;
@@ -808,7 +647,7 @@ namespace GameServer
 			var rewards = new List<object>();
 			if (fond >= Int(reward, "Fond_Max"))
 			{
-				AddReward(rewards, "fondForestCheck", "Servant", GiveServant(c, Int(reward, "Servant_ID")));
+				AddReward(rewards, "fondForestCheck", "Servant", NewServant(c, Int(reward, "Servant_ID")));
 				RemoveRecord(c, "FondForest", line[0]);
 			}
 			else
@@ -817,20 +656,17 @@ namespace GameServer
 			return null;
 		}
 
-		// itemUse(idItem) of a forest bomb: the servant in front of a line of two or more leaves it
-		// (a bomb whose Value is 1 always hits; a weaker one misses).
-		string Ch_itemUse(Call c)
+		// A forest bomb: the servant in front of a line of two or more leaves it (a bomb whose Value
+		// is 1 always hits; a weaker one misses).
+		string UseBomb(Call c, Dictionary<string, object> item)
 		{
-			Dictionary<string, object> item = Row("Item", "ID", c.Long(0));
-			if (item == null || Int(item, "Type") != 15)
-				return "ITEM_INVALID";
 			var line = new List<long>();
 			foreach (string key in Records(c, "FondForest").Keys)
 				line.Add(long.Parse(key));
 			line.Sort();
 			if (line.Count < 2)
 				return "FONDBOMB_COUNT_INVALID";
-			if (!TakeItem(c, c.Long(0), 1))
+			if (!TakeItem(c, Int(item, "ID"), 1))
 				return "ITEM_LACK";
 			if (Convert.ToDouble(item["Value"], CultureInfo.InvariantCulture) >= 1)
 				RemoveRecord(c, "FondForest", line[0]);

@@ -58,7 +58,7 @@ namespace GameServer
 					call.Push("evtUser", 0, new Dictionary<string, object> { { "iLV", level } });
 				}
 				if (idItem != 0)
-					ChangeItem(call, idItem, count);
+					AddItem(call, idItem, count);
 				if (mp > 0)
 				{
 					var fields = new Dictionary<string, object> { { "iMP", mp }, { "iMPMax", mp }, { "iMPSync", Now } };
@@ -67,7 +67,7 @@ namespace GameServer
 					call.Push("evtUser", 0, fields);
 				}
 				Club club;
-				if (point != 0 && _clubs.TryGetValue(Value(a.user, "uidGuild"), out club))
+				if (point != 0 && _clubs.TryGetValue(Int(a.user, "uidGuild"), out club))
 				{
 					club.points[uid] += point;
 					call.Push("evtGuildPoint", point);
@@ -107,12 +107,6 @@ namespace GameServer
 				c.Push((string)e[0], e.Skip(1).ToArray());
 		}
 
-		static long Value(Dictionary<string, object> record, string field)
-		{
-			object v;
-			return record.TryGetValue(field, out v) && v != null ? Convert.ToInt64(v) : 0;
-		}
-
 		static string Text(Dictionary<string, object> record, string field)
 		{
 			object v;
@@ -127,9 +121,6 @@ namespace GameServer
 			return 0;
 		}
 
-		// The day number and weekday the client reckons by (serverOffsetTimeDay, serverDayOfWeek).
-		static long Day { get { return (Now + (long)(double.Parse(Data.Setting("TimeOffsetHour") ?? "0") * 3600000)) / 86400000L; } }
-
 		long CouncilPoint(Account a)
 		{
 			long p;
@@ -141,30 +132,12 @@ namespace GameServer
 		{
 			Flush(c);
 			Club club;
-			return _clubs.TryGetValue(Value(c.account.user, "uidGuild"), out club) ? club : null;
+			return _clubs.TryGetValue(Int(c.account.user, "uidGuild"), out club) ? club : null;
 		}
 
 		static int ClassOf(Account a)
 		{
-			return (int)Value(a.user, "iGuildClass");
-		}
-
-		// A player as the client's Friend record shows one.
-		Dictionary<string, object> Friend(Account a)
-		{
-			var leader = new Dictionary<string, object> { { "idServant", 0 }, { "iLV", 0 } };
-			object servant;
-			if (a.records["Servant"].TryGetValue(Value(a.user, "uidLeader").ToString(), out servant))
-			{
-				leader["idServant"] = Value((Dictionary<string, object>)servant, "idServant");
-				leader["iLV"] = Value((Dictionary<string, object>)servant, "iLV");
-			}
-			return new Dictionary<string, object>
-			{
-				{ "uidFriend", a.uid }, { "sName", Text(a.user, "sName") }, { "iLastLogin", Value(a.user, "iLastLogin") },
-				{ "sGreeting", Text(a.user, "sGreeting") }, { "iLV", Value(a.user, "iLV") }, { "uidGuild", Value(a.user, "uidGuild") },
-				{ "iGuildClass", Value(a.user, "iGuildClass") }, { "idTrophyItem", Value(a.user, "idTrophyItem") }, { "leader", leader },
-			};
+			return (int)Int(a.user, "iGuildClass");
 		}
 
 		// The club record with its leader (GuildInfo), its count of members and their points.
@@ -173,13 +146,13 @@ namespace GameServer
 			var info = new Dictionary<string, object>(club.guild);
 			info["iMember"] = club.members.Count;
 			info["iPoint"] = club.points.Values.Sum();
-			info["master"] = Friend(_accounts[Value(club.guild, "uidUser")]);
+			info["master"] = FriendRecord(_accounts[Int(club.guild, "uidUser")], 0);
 			return info;
 		}
 
 		Dictionary<string, object> Detail(Club club)
 		{
-			var users = club.members.Select(m => (object)new Dictionary<string, object> { { "iPoint", club.points[m] }, { "info", Friend(_accounts[m]) } }).ToList();
+			var users = club.members.Select(m => (object)new Dictionary<string, object> { { "iPoint", club.points[m] }, { "info", FriendRecord(_accounts[m], 0) } }).ToList();
 			return new Dictionary<string, object> { { "guild", Info(club) }, { "users", users } };
 		}
 
@@ -194,7 +167,7 @@ namespace GameServer
 		// A player joins as a student; the caller's record is pushed now, another's on its next request.
 		void Join(Call c, Club club, Account a)
 		{
-			var fields = new Dictionary<string, object> { { "uidGuild", Value(club.guild, "uidGuild") }, { "iGuildClass", Student } };
+			var fields = new Dictionary<string, object> { { "uidGuild", Int(club.guild, "uidGuild") }, { "iGuildClass", Student } };
 			if (a == c.account)
 				SetUser(c, fields);
 			else
@@ -218,7 +191,7 @@ namespace GameServer
 			else
 				SetOther(a, fields);
 			foreach (Raid raid in club.raids)
-				foreach (var feed in a.records["Feed"].Where(r => Value((Dictionary<string, object>)r.Value, "uidBattle") == Value(raid.battle, "uidBattle")).ToList())
+				foreach (var feed in a.records["Feed"].Where(r => Int((Dictionary<string, object>)r.Value, "uidBattle") == Int(raid.battle, "uidBattle")).ToList())
 				{
 					a.records["Feed"].Remove(feed.Key);
 					if (a == c.account)
@@ -247,7 +220,7 @@ namespace GameServer
 		// Adds club points of a kind (enter, write) up to its daily limit, and pushes the gain.
 		void Gain(Call c, Club club, string kind, int point, int dailyLimit)
 		{
-			string key = c.account.uid + ":" + Value(club.guild, "uidGuild") + ":" + Day + ":" + kind;
+			string key = c.account.uid + ":" + Int(club.guild, "uidGuild") + ":" + Today + ":" + kind;
 			long count;
 			_gains.TryGetValue(key, out count);
 			if (point <= 0 || count >= dailyLimit)
@@ -257,59 +230,35 @@ namespace GameServer
 			c.Push("evtGuildPoint", point);
 		}
 
-		// Items are kept by their id, as the client looks them up; none left, the record goes.
-		void ChangeItem(Call c, int idItem, long count)
-		{
-			object found;
-			var item = c.account.records["Item"].TryGetValue(idItem.ToString(), out found) ? (Dictionary<string, object>)found
-				: new Dictionary<string, object> { { "uidItem", (long)idItem }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
-			item["iCount"] = Value(item, "iCount") + count;
-			if (Value(item, "iCount") <= 0)
-			{
-				c.account.records["Item"].Remove(idItem.ToString());
-				c.Push("evtItem", (long)idItem, null);
-				return;
-			}
-			c.account.records["Item"][idItem.ToString()] = item;
-			c.Push("evtItem", (long)idItem, item);
-		}
-
 		// A reward of a data sheet row (RwdType, RwdValue, its least quantity), given and listed.
 		void RowReward(Call c, string category, Dictionary<string, object> row, List<object> rewards)
 		{
 			string type = Text(row, "RwdType");
 			long value = long.Parse(Text(row, "RwdValue"));
-			long count = Value(row, "RwdQt_Min");
+			long count = Int(row, "RwdQt_Min");
 			switch (type)
 			{
 				case "Item":
-					ChangeItem(c, (int)value, count);
+					AddItem(c, (int)value, count);
 					rewards.Add(new List<object> { category, type, value, count });
 					break;
 				case "Gold":
-					SetUser(c, new Dictionary<string, object> { { "iGold", Value(c.account.user, "iGold") + value * Math.Max(count, 1) } });
+					SetUser(c, new Dictionary<string, object> { { "iGold", Int(c.account.user, "iGold") + value * Math.Max(count, 1) } });
 					rewards.Add(new List<object> { category, type, value * Math.Max(count, 1) });
 					break;
 			}
 		}
 
-		void SetDayFlag(Call c, string name, long value)
-		{
-			var flag = new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } };
-			c.account.records["Flag"][name] = flag;
-			c.Push("evtFlag", name, flag);
-		}
-
 		static long DayFlag(Account a, string name)
 		{
 			object flag;
-			return a.records["Flag"].TryGetValue(name, out flag) ? Value((Dictionary<string, object>)flag, "iValue") : -1;
+			return a.records["Flag"].TryGetValue(name, out flag) ? Int((Dictionary<string, object>)flag, "iValue") : -1;
 		}
 
 		void SendMessage(Account from, Account to, string text)
 		{
 			long key = ++_lastUid;
-			long idServant = Value((Dictionary<string, object>)Friend(from)["leader"], "idServant");
+			long idServant = Int((Dictionary<string, object>)FriendRecord(from, 0)["leader"], "idServant");
 			var msg = new Dictionary<string, object>
 			{
 				{ "uidMsg", key }, { "iDate", Now }, { "uidSender", from.uid }, { "idServant", idServant }, { "sName", Text(from.user, "sName") }, { "sMsg", text },
@@ -324,10 +273,10 @@ namespace GameServer
 			if (MyClub(c) != null)
 				return "ALREADY_GUILD";
 			int idItem = ClubSetting("ClubOpenItemID");
-			var item = c.account.records["Item"].Values.Cast<Dictionary<string, object>>().FirstOrDefault(i => Value(i, "idItem") == idItem && Value(i, "iCount") > 0);
+			var item = c.account.records["Item"].Values.Cast<Dictionary<string, object>>().FirstOrDefault(i => Int(i, "idItem") == idItem && Int(i, "iCount") > 0);
 			if (item == null)
 				return "NOT_ENOUGH_ITEM";
-			ChangeItem(c, idItem, -1);
+			AddItem(c, idItem, -1);
 			long uidGuild = ++_lastUid;
 			var club = new Club();
 			club.guild = new Dictionary<string, object>
@@ -443,7 +392,7 @@ namespace GameServer
 			Club club = Staff(c, Manager, out error);
 			if (club == null)
 				return error;
-			c.Push("evtGuildApply", club.applicants.Select(u => (object)new Dictionary<string, object> { { "user", Friend(_accounts[u]) } }).ToList());
+			c.Push("evtGuildApply", club.applicants.Select(u => (object)new Dictionary<string, object> { { "user", FriendRecord(_accounts[u], 0) } }).ToList());
 			return null;
 		}
 
@@ -474,7 +423,7 @@ namespace GameServer
 				return "INVALID_PARAM";
 			Account a = _accounts[c.Long(0)];
 			club.applicants.Remove(a.uid);
-			if (Value(a.user, "uidGuild") != 0)
+			if (Int(a.user, "uidGuild") != 0)
 				return "ALREADY_GUILD";
 			if (club.members.Count >= ClubSetting("ClubMemberMax"))
 				return "GUILD_MEMBER_FULL";
@@ -499,7 +448,7 @@ namespace GameServer
 		{
 			MyClub(c);
 			var list = _clubs.Values.Where(club => club.invited.Contains(c.account.uid))
-				.Select(club => (object)new Dictionary<string, object> { { "guild", Info(club) }, { "master", Friend(_accounts[Value(club.guild, "uidUser")]) } }).ToList();
+				.Select(club => (object)new Dictionary<string, object> { { "guild", Info(club) }, { "master", FriendRecord(_accounts[Int(club.guild, "uidUser")], 0) } }).ToList();
 			c.Push("evtGuildInvite", list);
 			return null;
 		}
@@ -511,8 +460,8 @@ namespace GameServer
 			Club club = Staff(c, Manager, out error);
 			if (club == null)
 				return error;
-			var list = _accounts.Values.Where(a => a != c.account && Value(a.user, "uidGuild") == 0 && !club.invited.Contains(a.uid))
-				.OrderByDescending(a => Value(a.user, "iLastLogin")).Take(ClubSetting("ClubInviteMax_User")).Select(a => (object)Friend(a)).ToList();
+			var list = _accounts.Values.Where(a => a != c.account && Int(a.user, "uidGuild") == 0 && !club.invited.Contains(a.uid))
+				.OrderByDescending(a => Int(a.user, "iLastLogin")).Take(ClubSetting("ClubInviteMax_User")).Select(a => (object)FriendRecord(a, 0)).ToList();
 			c.Push("evtGuildInviteRecommand", list);
 			return null;
 		}
@@ -527,7 +476,7 @@ namespace GameServer
 			Account a;
 			if (!_accounts.TryGetValue(c.Long(0), out a))
 				return "USER_INVALID";
-			if (Value(a.user, "uidGuild") != 0)
+			if (Int(a.user, "uidGuild") != 0)
 				return "ALREADY_GUILD";
 			if (!club.invited.Contains(a.uid))
 				club.invited.Add(a.uid);
@@ -575,7 +524,7 @@ namespace GameServer
 		{
 			MyClub(c);
 			c.Push("evtGuildApplyRecommand", _clubs.Values.Where(club => club.members.Count < ClubSetting("ClubMemberMax"))
-				.OrderByDescending(club => Value(club.guild, "uidGuild")).Take(ClubSetting("ClubApplyMax_Guild")).Select(club => (object)Info(club)).ToList());
+				.OrderByDescending(club => Int(club.guild, "uidGuild")).Take(ClubSetting("ClubApplyMax_Guild")).Select(club => (object)Info(club)).ToList());
 			return null;
 		}
 
@@ -617,7 +566,7 @@ namespace GameServer
 				return error;
 			if (club.members.Count > 1)
 				return "GUILD_MEMBER_EXIST";
-			_clubs.Remove(Value(club.guild, "uidGuild"));
+			_clubs.Remove(Int(club.guild, "uidGuild"));
 			Leave(c, club, c.account);
 			return null;
 		}
@@ -690,7 +639,7 @@ namespace GameServer
 		// ("prev") or newer than it ("next").
 		static List<object> Page(List<Dictionary<string, object>> list, string key, long anchor, string direction, int count)
 		{
-			int at = list.FindIndex(r => Value(r, key) == anchor);
+			int at = list.FindIndex(r => Int(r, key) == anchor);
 			if (anchor == 0)
 				return list.Take(count).Cast<object>().ToList();
 			if (at < 0)
@@ -729,7 +678,7 @@ namespace GameServer
 			club.board.Insert(0, new Dictionary<string, object>
 			{
 				{ "uidGuildBoard", ++_lastUid }, { "uidUser", c.account.uid }, { "sName", Text(c.account.user, "sName") },
-				{ "idServant", ((Dictionary<string, object>)Friend(c.account)["leader"])["idServant"] }, { "sTitle", c.String(0) }, { "sContent", c.String(1) }, { "dCreate", Now },
+				{ "idServant", ((Dictionary<string, object>)FriendRecord(c.account, 0)["leader"])["idServant"] }, { "sTitle", c.String(0) }, { "sContent", c.String(1) }, { "dCreate", Now },
 			});
 			Gain(c, club, "write", ClubSetting("ClubPoint_Write"), ClubSetting("ClubPoint_Write_DailyLimit"));
 			return null;
@@ -741,8 +690,8 @@ namespace GameServer
 			Club club = MyClub(c);
 			if (club == null)
 				return "INVALID_GUILD";
-			int at = club.board.FindIndex(r => Value(r, "uidGuildBoard") == c.Long(0));
-			if (at < 0 || Value(club.board[at], "uidUser") != c.account.uid)
+			int at = club.board.FindIndex(r => Int(r, "uidGuildBoard") == c.Long(0));
+			if (at < 0 || Int(club.board[at], "uidUser") != c.account.uid)
 				return "INVALID_PARAM";
 			club.board.RemoveAt(at);
 			return null;
@@ -755,14 +704,14 @@ namespace GameServer
 			Club club = MyClub(c);
 			if (club == null)
 				return "INVALID_GUILD";
-			if (DayFlag(c.account, "guildPointReward") == Day)
+			if (DayFlag(c.account, "guildPointReward") == Today)
 				return "ALREADY_GUILD_REWARD";
-			SetDayFlag(c, "guildPointReward", Day);
+			SetFlag(c, "guildPointReward", Today);
 			var rewards = new List<object>();
 			long clubPoint = club.points.Values.Sum();
-			var rank = Data.Sheet("ClubRank").FirstOrDefault(r => Value(r, "RankRange_Min") <= clubPoint && clubPoint <= Value(r, "RankRange_Max"));
-			if (rank != null && club.points[c.account.uid] >= Value(club.guild, "iRewardHurdleMin"))
-				foreach (var row in Data.Sheet("ClubRankRwd").Where(r => Value(r, "ClubRankRwdID") == Value(rank, "ClubRankRwdID")))
+			var rank = Data.Sheet("ClubRank").FirstOrDefault(r => Int(r, "RankRange_Min") <= clubPoint && clubPoint <= Int(r, "RankRange_Max"));
+			if (rank != null && club.points[c.account.uid] >= Int(club.guild, "iRewardHurdleMin"))
+				foreach (var row in Data.Sheet("ClubRankRwd").Where(r => Int(r, "ClubRankRwdID") == Int(rank, "ClubRankRwdID")))
 					RowReward(c, "guildPointReward", row, rewards);
 			c.Push("evtRewards", rewards);
 			return null;
@@ -775,16 +724,16 @@ namespace GameServer
 			Club club = MyClub(c);
 			bool first = c.args.Count > 1 && c.Long(0) == 1;
 			string flag = first ? "studentCouncilFirstReward" : "guildBonusCircleReward";
-			if (first ? DayFlag(c.account, flag) >= 0 : DayFlag(c.account, flag) == Day)
+			if (first ? DayFlag(c.account, flag) >= 0 : DayFlag(c.account, flag) == Today)
 				return "ALREADY_GUILD_BONUS_REWARD";
 			int type = club != null ? 0 : first ? 2 : 1;
 			int min = ClubSetting(club != null ? "BonusCircleRwdPointMin" : first ? "StudentCouncilFirstRwdPoint" : "StudentCouncilRwdPointMin");
 			long points = club != null ? club.points[c.account.uid] : CouncilPoint(c.account);
 			if (points < min)
 				return "NOT_ENOUGH_GUILD_POINT";
-			SetDayFlag(c, flag, Day);
+			SetFlag(c, flag, Today);
 			var rewards = new List<object>();
-			foreach (var row in Data.Sheet("ClubCircleRwdList").Where(r => Value(r, "BonusRWDType") == type))
+			foreach (var row in Data.Sheet("ClubCircleRwdList").Where(r => Int(r, "BonusRWDType") == type))
 				RowReward(c, "guildBonusCircleReward", row, rewards);
 			c.Push("evtRewards", rewards);
 			return null;
@@ -800,21 +749,16 @@ namespace GameServer
 			return null;
 		}
 
-		static Dictionary<string, object> SheetRow(string sheet, string key, object value)
-		{
-			return Data.Sheet(sheet).FirstOrDefault(r => Convert.ToString(r[key]) == Convert.ToString(value));
-		}
-
 		// The caller's feed of a raid (made when missing), pushed with the raid's battle.
 		Dictionary<string, object> RaidFeed(Call c, Raid raid)
 		{
-			long uidBattle = Value(raid.battle, "uidBattle");
+			long uidBattle = Int(raid.battle, "uidBattle");
 			c.account.records["Battle"][uidBattle.ToString()] = raid.battle;
 			c.Push("evtBattle", uidBattle, raid.battle);
 			foreach (KeyValuePair<string, object> r in c.account.records["Feed"])
 			{
 				var feed = (Dictionary<string, object>)r.Value;
-				if (Value(feed, "uidBattle") != uidBattle)
+				if (Int(feed, "uidBattle") != uidBattle)
 					continue;
 				c.Push("evtFeed", long.Parse(r.Key), feed);
 				return feed;
@@ -822,7 +766,7 @@ namespace GameServer
 			var data = new Dictionary<string, object>(raid.data) { { "iCount", 0 }, { "iAttackHP", 0 } };
 			long key = (long)AddRecord(c, "Feed", "uidFeed", new Dictionary<string, object>
 			{
-				{ "uidUser", c.account.uid }, { "idFeed", 3 }, { "iState", 2 }, { "iStart", Value(raid.raid, "iStart") }, { "iExpire", Value(raid.battle, "iExpire") },
+				{ "uidUser", c.account.uid }, { "idFeed", 3 }, { "iState", 2 }, { "iStart", Int(raid.raid, "iStart") }, { "iExpire", Int(raid.battle, "iExpire") },
 				{ "uidBattle", uidBattle }, { "sData", Json.Write(data) },
 			});
 			return (Dictionary<string, object>)c.account.records["Feed"][key.ToString()];
@@ -839,47 +783,37 @@ namespace GameServer
 			long id = c.Long(0), level = c.Long(1);
 			var stone = c.account.records["Item"].Values.Cast<Dictionary<string, object>>().FirstOrDefault(i =>
 			{
-				var row = SheetRow("Item", "ID", Value(i, "idItem"));
-				return Value(i, "iCount") > 0 && row != null && Value(row, "Type") == 18 && Convert.ToInt64(row["Value"]) == id;
+				var row = Row("Item", "ID", Int(i, "idItem"));
+				return Int(i, "iCount") > 0 && row != null && Int(row, "Type") == 18 && Convert.ToInt64(row["Value"]) == id;
 			});
-			var list = Data.Sheet("RaidList").FirstOrDefault(r => id == 0 || Value(r, "ID") == id);
-			var enemy = list == null ? null : SheetRow("Enemy", "ID", list["EnemyID"]);
-			var boss = enemy == null ? null : Data.Sheet("Boss").FirstOrDefault(r => Value(r, "Type") == Value(enemy, "BossType") && Value(r, "LV") == level);
+			var list = Data.Sheet("RaidList").FirstOrDefault(r => id == 0 || Int(r, "ID") == id);
+			var enemy = list == null ? null : Row("Enemy", "ID", list["EnemyID"]);
+			var boss = enemy == null ? null : Data.Sheet("Boss").FirstOrDefault(r => Int(r, "Type") == Int(enemy, "BossType") && Int(r, "LV") == level);
 			if (stone == null)
 				return "NOT_ENOUGH_ITEM";
 			if (boss == null)
 				return "INVALID_PARAM";
-			ChangeItem(c, (int)Value(stone, "idItem"), -1);
+			AddItem(c, (int)Int(stone, "idItem"), -1);
 			long uidRaid = ++_lastUid, uidBattle = ++_lastUid;
 			long expire = Now + (long)(double.Parse(Data.Setting("RaidBattleExpireSec")) * 1000);
 			var raid = new Raid();
 			raid.raid = new Dictionary<string, object>
 			{
-				{ "uidRaid", uidRaid }, { "idEnemy", enemy["ID"] }, { "iLv", level }, { "iStatus", 0 }, { "iCnt", 0 }, { "uidRaidGuild", Value(club.guild, "uidGuild") }, { "iStart", Now },
+				{ "uidRaid", uidRaid }, { "idEnemy", enemy["ID"] }, { "iLv", level }, { "iStatus", 0 }, { "iCnt", 0 }, { "uidRaidGuild", Int(club.guild, "uidGuild") }, { "iStart", Now },
 			};
 			raid.battle = new Dictionary<string, object>
 			{
-				{ "uidBattle", uidBattle }, { "iLeftHP", (long)(Value(enemy, "HP") * Convert.ToDouble(boss["IncRatio_HP"])) }, { "iExpire", expire },
+				{ "uidBattle", uidBattle }, { "iLeftHP", (long)(Int(enemy, "HP") * Convert.ToDouble(boss["IncRatio_HP"])) }, { "iExpire", expire },
 				{ "attacks", new List<object>() }, { "friends", new List<object>() },
 			};
 			raid.data = new Dictionary<string, object>
 			{
-				{ "raid", uidRaid }, { "idEnemy", enemy["ID"] }, { "iLV", level }, { "idServant", Value(enemy, "ServantID") }, { "uidMember", c.account.uid },
+				{ "raid", uidRaid }, { "idEnemy", enemy["ID"] }, { "iLV", level }, { "idServant", Int(enemy, "ServantID") }, { "uidMember", c.account.uid },
 			};
 			club.raids.Add(raid);
 			c.Push("evtRaid", uidRaid, raid.raid);
 			RaidFeed(c, raid);
 			return null;
-		}
-
-		// A servant's ATK or HP at its level, between its card's least and most (Card_<stat>_Min,
-		// _Max) over the levels of its rarity (ServantLV).
-		static long RaidServantStat(Dictionary<string, object> servant, string stat)
-		{
-			var type = SheetRow("ServantType", "ID", Value(servant, "idServant") / 10 * 10);
-			long maxLevel = Data.Sheet("ServantLV").Where(r => Value(r, "Rarity") == Value(type, "Card_Rarity")).Select(r => Value(r, "LevelMax")).DefaultIfEmpty(1).Max();
-			long min = Value(type, "Card_" + stat + "_Min"), max = Value(type, "Card_" + stat + "_Max");
-			return maxLevel <= 1 ? min : min + (max - min) * (Value(servant, "iLV") - 1) / (maxLevel - 1);
 		}
 
 		// feedBattleRaid(uidFeed, [uidServants, ...], crystal): the raid team attacks the club's
@@ -897,10 +831,10 @@ namespace GameServer
 				return "FEED_INVALID";
 			var feed = (Dictionary<string, object>)record;
 			var data = (Dictionary<string, object>)Json.Parse(Text(feed, "sData"));
-			Raid raid = club.raids.FirstOrDefault(r => Value(r.raid, "uidRaid") == Value(data, "raid"));
+			Raid raid = club.raids.FirstOrDefault(r => Int(r.raid, "uidRaid") == Int(data, "raid"));
 			if (raid == null)
 				return "FEED_INVALID";
-			if (Value(raid.battle, "iLeftHP") <= 0 || Value(raid.battle, "iExpire") <= Now)
+			if (Int(raid.battle, "iLeftHP") <= 0 || Int(raid.battle, "iExpire") <= Now)
 				return "BATTLE_DONE";
 			var rows = new List<List<Dictionary<string, object>>>();
 			foreach (IList squad in (IList)c.args[2])
@@ -918,56 +852,54 @@ namespace GameServer
 			}
 			if (rows.Count == 0)
 				return "SERVANT_INVALID";
-			var enemy = SheetRow("Enemy", "ID", data["idEnemy"]);
-			var boss = Data.Sheet("Boss").First(r => Value(r, "Type") == Value(enemy, "BossType") && Value(r, "LV") == Value(data, "iLV"));
-			long cost = Value(boss, "MPCost");
-			double regen = double.Parse(Data.Setting("MPRegenSec")) * 1000;
-			long mpMax = Value(c.account.user, "iMPMax"), mp = Value(c.account.user, "iMP");
-			mp = mp >= mpMax ? mp : Math.Min(mpMax, mp + (long)((Now - Value(c.account.user, "iMPSync")) / regen));
+			var enemy = Row("Enemy", "ID", data["idEnemy"]);
+			var boss = Data.Sheet("Boss").First(r => Int(r, "Type") == Int(enemy, "BossType") && Int(r, "LV") == Int(data, "iLV"));
+			long cost = Int(boss, "MPCost");
+			long mp = Points(c, "MP");
 			if (mp < cost)
 				return "MP_LACK";
 			var user = new Dictionary<string, object> { { "iMP", mp - cost }, { "iMPSync", Now }, { "iLastBattle", Now } };
 			if (c.Long(2) == 1)
 			{
 				long crystals = long.Parse(Data.Setting("RaidBattleCostCrystal"));
-				if (Value(c.account.user, "iCrystal_google") < crystals)
+				if (Int(c.account.user, "iCrystal_google") < crystals)
 					return "CRYSTAL_LACK";
-				user["iCrystal_google"] = Value(c.account.user, "iCrystal_google") - crystals;
+				user["iCrystal_google"] = Int(c.account.user, "iCrystal_google") - crystals;
 			}
-			else if (Value(data, "iCount") >= long.Parse(Data.Setting("RaidBattleAvailable")))
+			else if (Int(data, "iCount") >= long.Parse(Data.Setting("RaidBattleAvailable")))
 				return "RAID_ENTER_LIMIT";
 			SetUser(c, user);
 
-			long enemyHP = Value(raid.battle, "iLeftHP"), teamHP = rows.Sum(row => row.Sum(s => RaidServantStat(s, "HP")));
+			long enemyHP = Int(raid.battle, "iLeftHP"), teamHP = rows.Sum(row => row.Sum(s => ServantStat(s, "HP")));
 			var turns = new List<object> { new Dictionary<string, object> { { "type", "rst" }, { "enhp", enemyHP }, { "hp", teamHP }, { "atks", new List<object>() } } };
 			long damage = 0;
 			for (int front = 0; enemyHP > 0 && teamHP > 0; front = (front + 1) % rows.Count)
 			{
-				long strike = Math.Min(rows[front].Sum(s => RaidServantStat(s, "ATK")), enemyHP);
-				var atks = rows[front].Select(s => (object)new Dictionary<string, object> { { "sid", 0 }, { "atk", RaidServantStat(s, "ATK") }, { "skl", 0 }, { "hp", 0 } }).ToList();
+				long strike = Math.Min(rows[front].Sum(s => ServantStat(s, "ATK")), enemyHP);
+				var atks = rows[front].Select(s => (object)new Dictionary<string, object> { { "sid", 0 }, { "atk", ServantStat(s, "ATK") }, { "skl", 0 }, { "hp", 0 } }).ToList();
 				enemyHP -= strike;
 				damage += strike;
 				turns.Add(new Dictionary<string, object> { { "type", "atk" }, { "enhp", -strike }, { "hp", 0 }, { "atks", atks } });
 				if (enemyHP <= 0)
 					break;
-				long hit = Math.Min(Value(enemy, "ATK"), teamHP);
+				long hit = Math.Min(Int(enemy, "ATK"), teamHP);
 				teamHP -= hit;
 				turns.Add(new Dictionary<string, object> { { "type", "dmg" }, { "enhp", 0 }, { "hp", -hit }, { "reduce", 0 }, { "atks", new List<object>() } });
 			}
 
 			raid.battle["iLeftHP"] = enemyHP;
 			var attacks = (List<object>)raid.battle["attacks"];
-			var attack = attacks.Cast<Dictionary<string, object>>().FirstOrDefault(a => Value(a, "uidUser") == c.account.uid);
+			var attack = attacks.Cast<Dictionary<string, object>>().FirstOrDefault(a => Int(a, "uidUser") == c.account.uid);
 			if (attack == null)
 			{
 				attacks.Add(attack = new Dictionary<string, object> { { "uidUser", c.account.uid }, { "iAttackHP", 0L } });
-				((List<object>)raid.battle["friends"]).Add(Friend(c.account));
+				((List<object>)raid.battle["friends"]).Add(FriendRecord(c.account, 0));
 				raid.raid["iCnt"] = attacks.Count;
 			}
-			attack["iAttackHP"] = Value(attack, "iAttackHP") + damage;
-			c.Push("evtBattle", Value(raid.battle, "uidBattle"), raid.battle);
-			data["iCount"] = Value(data, "iCount") + 1;
-			data["iAttackHP"] = Value(data, "iAttackHP") + damage;
+			attack["iAttackHP"] = Int(attack, "iAttackHP") + damage;
+			c.Push("evtBattle", Int(raid.battle, "uidBattle"), raid.battle);
+			data["iCount"] = Int(data, "iCount") + 1;
+			data["iAttackHP"] = Int(data, "iAttackHP") + damage;
 			feed["sData"] = Json.Write(data);
 			if (enemyHP <= 0)
 			{
@@ -976,7 +908,7 @@ namespace GameServer
 					foreach (KeyValuePair<string, object> r in _accounts[m].records["Feed"])
 					{
 						var other = (Dictionary<string, object>)r.Value;
-						if (Value(other, "uidBattle") != Value(raid.battle, "uidBattle"))
+						if (Int(other, "uidBattle") != Int(raid.battle, "uidBattle"))
 							continue;
 						other["iState"] = 4;
 						if (m != c.account.uid)
@@ -989,50 +921,19 @@ namespace GameServer
 			return null;
 		}
 
-		// battleLog(uidBattle): the battle's record with who fought it (a raid's, shared by the club).
-		string Ch_battleLog(Call c)
-		{
-			object battle;
-			if (!c.account.records["Battle"].TryGetValue(c.Long(0).ToString(), out battle))
-				return "BATTLE_INVALID";
-			c.Push("evtBattle", c.Long(0), battle);
-			return null;
-		}
-
-		// feedReward(uidFeed or [uidFeed, ...]): takes what the raid feeds hold and removes them.
-		string Ch_feedReward(Call c)
-		{
-			var rewards = new List<object>();
-			foreach (object uidFeed in c.args[1] as IList ?? new List<object> { c.args[1] })
-			{
-				object feed;
-				if (!c.account.records["Feed"].TryGetValue(Convert.ToString(uidFeed), out feed))
-					return "FEED_INVALID";
-				RaidFeedReward(c, (Dictionary<string, object>)feed, rewards);
-				c.account.records["Feed"].Remove(Convert.ToString(uidFeed));
-				c.Push("evtFeed", Convert.ToInt64(uidFeed), null);
-			}
-			c.Push("evtRewards", rewards);
-			return null;
-		}
-
 		// A raid feed whose boss fell in a fight the user was in: the boss's card and the reward of
 		// the user's place by damage (the Raid sheet row of the level: RWD_1st, _2nd, _3rd for the
 		// rest).
-		void RaidFeedReward(Call c, Dictionary<string, object> feed, List<object> rewards)
+		void RaidFeedReward(Call c, Dictionary<string, object> data, List<object> rewards)
 		{
-			var data = (Dictionary<string, object>)Json.Parse(Text(feed, "sData"));
-			object battle;
-			if (!data.ContainsKey("raid") || Value(feed, "iState") != 4 || Value(data, "iAttackHP") <= 0 || !c.account.records["Battle"].TryGetValue(Value(feed, "uidBattle").ToString(), out battle))
+			Dictionary<string, object> battle = Record(c, "Battle", Int(data, "uidBattle"));
+			if (Int(data, "iState") != 4 || Int(data, "iAttackHP") <= 0 || battle == null)
 				return;
-			var attacks = ((List<object>)((Dictionary<string, object>)battle)["attacks"]).Cast<Dictionary<string, object>>();
-			int place = attacks.Count(a => Value(a, "iAttackHP") > Value(data, "iAttackHP"));
-			long uidServant = (long)AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
-			{
-				{ "uidUser", c.account.uid }, { "idServant", Value(data, "idServant") }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
-			});
+			var attacks = ((List<object>)battle["attacks"]).Cast<Dictionary<string, object>>();
+			int place = attacks.Count(a => Int(a, "iAttackHP") > Int(data, "iAttackHP"));
+			long uidServant = NewServant(c, Int(data, "idServant"));
 			rewards.Add(new List<object> { "feedReward", "Servant", uidServant });
-			var row = SheetRow("Raid", "RaidLV", Value(data, "iLV"));
+			var row = Row("Raid", "RaidLV", Int(data, "iLV"));
 			string rank = new[] { "1st", "2nd", "3rd" }[Math.Min(place, 2)];
 			if (row != null)
 				RowReward(c, "feedReward", new Dictionary<string, object>
@@ -1041,20 +942,5 @@ namespace GameServer
 				}, rewards);
 		}
 
-		// clientDataSet(json): the client's own data, kept as it sends it.
-		string Ch_clientDataSet(Call c)
-		{
-			c.account.user["sClientData"] = c.String(0);
-			return null;
-		}
-
-		// friendInfo(uidUser): a player's profile, when there is one.
-		string Ch_friendInfo(Call c)
-		{
-			Account a;
-			if (_accounts.TryGetValue(c.Long(0), out a))
-				c.Push("evtFriendInfo", a.uid, Friend(a));
-			return null;
-		}
 	}
 }

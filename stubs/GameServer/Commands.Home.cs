@@ -17,8 +17,6 @@ namespace GameServer
 		readonly HashSet<string> _couponsUsed = new HashSet<string>();
 		// Present codes (fbCode): code -> the servant it gives.
 		readonly Dictionary<string, long> _presentCodes = new Dictionary<string, long>();
-		// Event schedules by kind (VeronicaTeatime, Election, EventPackage, Mileage): evt<Kind>Schedule.
-		readonly Dictionary<string, List<object>> _homeSchedules = new Dictionary<string, List<object>>();
 
 		// The push of one call as the client's channel reads a reply.
 		static string HomePushed(Call c)
@@ -26,14 +24,7 @@ namespace GameServer
 			return Json.Write(c.Reply(null));
 		}
 
-		static long HomeLong(Dictionary<string, object> record, string field)
-		{
-			object v;
-			return record.TryGetValue(field, out v) && v != null ? Convert.ToInt64(v) : 0;
-		}
 
-		// The day number the client reckons by (serverOffsetTimeDay).
-		static long HomeDay { get { return (Now + (long)(double.Parse(Data.Setting("TimeOffsetHour") ?? "0") * 3600000)) / 86400000L; } }
 
 		// Gives a reward as the data sheets write it (type Gold, Crystal, Ticket: an amount; Item: "id,count";
 		// Servant: an id) and lists it for evtRewards as [category, type, values...].
@@ -46,36 +37,20 @@ namespace GameServer
 				case "Crystal":
 				case "Ticket":
 					string field = type == "Gold" ? "iGold" : type == "Crystal" ? "iCrystal_google" : "iTicket";
-					SetUser(c, new Dictionary<string, object> { { field, HomeLong(c.account.user, field) + long.Parse(v[0]) } });
+					SetUser(c, new Dictionary<string, object> { { field, Int(c.account.user, field) + long.Parse(v[0]) } });
 					rewards.Add(new List<object> { category, type, long.Parse(v[0]) });
 					break;
 				case "Item":
 					long idItem = long.Parse(v[0]), count = v.Length > 1 ? long.Parse(v[1]) : 1;
-					HomeAddItem(c, idItem, count);
+					AddItem(c, idItem, count);
 					rewards.Add(new List<object> { category, type, idItem, count });
 					break;
 				case "Servant":
-					object uid = AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
-					{
-						{ "uidUser", c.account.uid }, { "idServant", long.Parse(v[0]) }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
-					});
-					rewards.Add(new List<object> { category, type, uid });
+					rewards.Add(new List<object> { category, type, NewServant(c, long.Parse(v[0])) });
 					break;
 			}
 		}
 
-		// The account's items are kept by their id (the client's items are keyed so).
-		void HomeAddItem(Call c, long idItem, long count)
-		{
-			object found;
-			Dictionary<string, object> item;
-			if (c.account.records["Item"].TryGetValue(idItem.ToString(), out found))
-				item = (Dictionary<string, object>)found;
-			else
-				c.account.records["Item"][idItem.ToString()] = item = new Dictionary<string, object> { { "uidItem", ++_lastUid }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
-			item["iCount"] = HomeLong(item, "iCount") + count;
-			c.Push("evtItem", idItem, item);
-		}
 
 		// ---- the operators' side ------------------------------------------------------------------
 
@@ -131,37 +106,24 @@ namespace GameServer
 		{
 			lock (_lock)
 			{
-				HomeSchedules(kind).Add(schedule);
+				Schedules("evt" + kind + "Schedule").Add(schedule);
 				var c = new Call(new List<object>());
-				c.Push("evt" + kind + "Schedule", HomeSchedules(kind));
+				c.Push("evt" + kind + "Schedule", Schedules("evt" + kind + "Schedule"));
 				return HomePushed(c);
 			}
 		}
 
-		List<object> HomeSchedules(string kind)
-		{
-			if (!_homeSchedules.ContainsKey(kind))
-				_homeSchedules[kind] = new List<object>();
-			return _homeSchedules[kind];
-		}
 
 		// The schedule of a kind whose field has that value and whose time window holds now (with the
 		// days after its finish that it grants).
 		Dictionary<string, object> HomeSchedule(string kind, string field, long value, long daysAfter = 0)
 		{
-			foreach (Dictionary<string, object> s in HomeSchedules(kind))
-				if (HomeLong(s, field) == value && HomeLong(s, "start") <= Now && Now <= HomeLong(s, "finish") + daysAfter * 86400000L)
+			foreach (Dictionary<string, object> s in Schedules("evt" + kind + "Schedule"))
+				if (Int(s, field) == value && Int(s, "start") <= Now && Now <= Int(s, "finish") + daysAfter * 86400000L)
 					return s;
 			return null;
 		}
 
-		// A collection the account holds that join does not send.
-		static Dictionary<string, object> HomeRecords(Call c, string collection)
-		{
-			if (!c.account.records.ContainsKey(collection))
-				c.account.records[collection] = new Dictionary<string, object>();
-			return c.account.records[collection];
-		}
 
 		/// <summary>
 		/// A feed the operators send to an account (idFeed: 2 item, 6 notice, 8 goods ...), its own
@@ -196,64 +158,8 @@ namespace GameServer
 	
 		// ---- Feed ---------------------------------------------------------------------------------
 
-		static List<long> HomeKeys(object arg)
-		{
-			var keys = new List<long>();
-			if (arg is System.Collections.IList)
-				foreach (object k in (System.Collections.IList)arg)
-					keys.Add(Convert.ToInt64(k));
-			else
-				keys.Add(Convert.ToInt64(arg));
-			return keys;
-		}
 
-		// feedReward(uidFeed or uidFeeds): takes what each feed holds and removes it: an item feed's
-		// item; a notice or goods feed's gold, crystals, tickets, item or servant (its type, iCount,
-		// idItem, idServant).
-		string Ch_feedReward(Call c)
-		{
-			var rewards = new List<object>();
-			foreach (long uidFeed in HomeKeys(c.args[1]))
-			{
-				object found;
-				if (!c.account.records["Feed"].TryGetValue(uidFeed.ToString(), out found))
-					return "FEED_INVALID";
-				var feed = (Dictionary<string, object>)found;
-				var data = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
-				string type = data.ContainsKey("type") ? Convert.ToString(data["type"]) : null;
-				switch (HomeLong(feed, "idFeed"))
-				{
-					case 2:
-						HomeGive(c, rewards, "feed", "Item", HomeLong(data, "idItem") + "," + HomeLong(data, "iCount"));
-						break;
-					case 6:
-					case 8:
-						if (type == "Item")
-							HomeGive(c, rewards, "feed", type, HomeLong(data, "idItem") + "," + HomeLong(data, "iCount"));
-						else if (type == "Servant")
-							HomeGive(c, rewards, "feed", type, HomeLong(data, "idServant").ToString());
-						else if (type != null)
-							HomeGive(c, rewards, "feed", type, HomeLong(data, "iCount").ToString());
-						break;
-				}
-				c.account.records["Feed"].Remove(uidFeed.ToString());
-				c.Push("evtFeed", uidFeed, null);
-			}
-			c.Push("evtRewards", rewards);
-			return null;
-		}
 
-		// feedRemove(uidFeed or uidFeeds): the feeds are dropped.
-		string Ch_feedRemove(Call c)
-		{
-			foreach (long uidFeed in HomeKeys(c.args[1]))
-			{
-				if (!c.account.records["Feed"].Remove(uidFeed.ToString()))
-					return "FEED_INVALID";
-				c.Push("evtFeed", uidFeed, null);
-			}
-			return null;
-		}
 
 		// feedCustom(sData, iExpire): a feed the client makes (a popup's, the video ad's), as sent.
 		string Ch_feedCustom(Call c)
@@ -264,12 +170,6 @@ namespace GameServer
 
 		// ---- Home ---------------------------------------------------------------------------------
 
-		// clientDataSet(json): the client's own data (tutorial step, settings), kept as it sends it.
-		string Ch_clientDataSet(Call c)
-		{
-			c.account.user["sClientData"] = c.String(0);
-			return null;
-		}
 
 		// dailyReward(): the first of a day counts the day: the days of this month and the days in
 		// a row; it gives the DailyReward rows of both (Days: that day of the month; Sequence: the
@@ -277,19 +177,19 @@ namespace GameServer
 		string Ch_dailyReward(Call c)
 		{
 			var rewards = new List<object>();
-			long today = HomeDay, last = HomeLong(c.account.user, "iLoginKey");
+			long today = Today, last = Int(c.account.user, "iLoginKey");
 			if (last != today)
 			{
 				DateTime lastDate = new DateTime(1970, 1, 1).AddDays(last), todayDate = new DateTime(1970, 1, 1).AddDays(today);
-				long days = last != 0 && lastDate.Year == todayDate.Year && lastDate.Month == todayDate.Month ? HomeLong(c.account.user, "iLoginDays") + 1 : 1;
-				long seq = last == today - 1 ? HomeLong(c.account.user, "iLoginSeq") + 1 : 1;
+				long days = last != 0 && lastDate.Year == todayDate.Year && lastDate.Month == todayDate.Month ? Int(c.account.user, "iLoginDays") + 1 : 1;
+				long seq = last == today - 1 ? Int(c.account.user, "iLoginSeq") + 1 : 1;
 				SetUser(c, new Dictionary<string, object> { { "iLoginKey", today }, { "iLoginDays", days }, { "iLoginSeq", seq } });
 				Dictionary<string, object> daysRow = null, seqRow = null;
 				foreach (Dictionary<string, object> row in Data.Sheet("DailyReward"))
 				{
-					if ((string)row["Type"] == "Days" && HomeLong(row, "Value") == days)
+					if ((string)row["Type"] == "Days" && Int(row, "Value") == days)
 						daysRow = row;
-					if ((string)row["Type"] == "Sequence" && HomeLong(row, "Value") <= seq && (seqRow == null || HomeLong(row, "Value") > HomeLong(seqRow, "Value")))
+					if ((string)row["Type"] == "Sequence" && Int(row, "Value") <= seq && (seqRow == null || Int(row, "Value") > Int(seqRow, "Value")))
 						seqRow = row;
 				}
 				foreach (Dictionary<string, object> row in new[] { daysRow, seqRow })
@@ -305,19 +205,19 @@ namespace GameServer
 		// group) counts the days taken.
 		string Ch_veronicaTeatimeReward(Call c)
 		{
-			long group = c.Long(0), today = HomeDay;
-			Dictionary<string, object> records = HomeRecords(c, "VeronicaTeatime"), teatime = null;
+			long group = c.Long(0), today = Today;
+			Dictionary<string, object> records = Records(c, "VeronicaTeatime"), teatime = null;
 			object found;
 			if (records.TryGetValue(group.ToString(), out found))
 				teatime = (Dictionary<string, object>)found;
 			Dictionary<string, object> schedule = HomeSchedule("VeronicaTeatime", "iGroup", group, teatime == null ? 0 : 1);
 			if (schedule == null)
 				return "INVALID_TEATIME";
-			if (teatime != null && HomeLong(teatime, "iRewardKey") == today)
+			if (teatime != null && Int(teatime, "iRewardKey") == today)
 				return "ALREADY_TEATIME_REWARD";
-			long day = teatime == null ? 1 : HomeLong(teatime, "iRewardDay") + 1;
-			Dictionary<string, object> row = Data.Sheet("VeronicaTeatimeReward").Find((r) => HomeLong(r, "Group") == group && HomeLong(r, "Day") == day);
-			if (row == null || day > HomeLong(schedule, "iPeriod"))
+			long day = teatime == null ? 1 : Int(teatime, "iRewardDay") + 1;
+			Dictionary<string, object> row = Data.Sheet("VeronicaTeatimeReward").Find((r) => Int(r, "Group") == group && Int(r, "Day") == day);
+			if (row == null || day > Int(schedule, "iPeriod"))
 				return "INVALID_TEATIME";
 			if (teatime == null)
 			{
@@ -338,9 +238,8 @@ namespace GameServer
 		// JJRouletteReward keeps the time it was taken.
 		string Ch_JJRouletteReward(Call c)
 		{
-			object flag;
-			if (c.account.records["Flag"].TryGetValue("JJRouletteReward", out flag)
-				&& Now < HomeLong((Dictionary<string, object>)flag, "iValue") + long.Parse(Data.Setting("JJRouletteRefreshHour")) * 3600000L)
+			Dictionary<string, object> flag = Record(c, "Flag", "JJRouletteReward");
+			if (flag != null && Now < Int(flag, "iValue") + long.Parse(Data.Setting("JJRouletteRefreshHour")) * 3600000L)
 				return "ALREADY_JJROULETTE";
 			List<Dictionary<string, object>> rows = Data.Sheet("JJRouletteReward");
 			if (rows.Count == 0)
@@ -349,9 +248,7 @@ namespace GameServer
 			string type = (string)row["RwdType"];
 			var rewards = new List<object>();
 			HomeGive(c, rewards, "JJRouletteReward", type, type == "Item" ? row["RwdValue"] + "," + row["RwdQt"] : type == "Servant" ? (string)row["RwdValue"] : Convert.ToString(row["RwdQt"]));
-			var record = new Dictionary<string, object> { { "sFlag", "JJRouletteReward" }, { "iValue", Now } };
-			c.account.records["Flag"]["JJRouletteReward"] = record;
-			c.Push("evtFlag", "JJRouletteReward", record);
+			SetFlag(c, "JJRouletteReward", Now);
 			c.Push("evtRewards", rewards);
 			return null;
 		}
@@ -411,7 +308,7 @@ namespace GameServer
 		string Ch_fbCode(Call c)
 		{
 			long idServant;
-			if (!_presentCodes.TryGetValue(c.String(0), out idServant) || HomeLong(c.account.user, "uidFbPresent") != 0)
+			if (!_presentCodes.TryGetValue(c.String(0), out idServant) || Int(c.account.user, "uidFbPresent") != 0)
 				return "FB_CODE_INVALID";
 			var rewards = new List<object>();
 			HomeGive(c, rewards, "fbCode", "Servant", idServant.ToString());
@@ -422,91 +319,22 @@ namespace GameServer
 	
 		// ---- TopBar and BottomBar -----------------------------------------------------------------
 
-		static long HomePvpSetting(string key)
-		{
-			foreach (Dictionary<string, object> row in Data.Sheet("PvPSetting"))
-				if ((string)row["Key"] == key)
-					return Convert.ToInt64(Convert.ToDouble(row["Value"]));
-			return 0;
-		}
 
-		void HomeFlag(Call c, string name, long value)
-		{
-			var flag = new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } };
-			c.account.records["Flag"][name] = flag;
-			c.Push("evtFlag", name, flag);
-		}
 
-		// alterSidianPurchase(units): dark crystals (DarkCrystal_Purchase_Unit each unit) for
-		// crystals (DarkCrystal_Purchase_Unit_Price each unit), up to DarkCrystal_Purchase_DailyMax a
-		// day (the flags alterSidian_purchase_date and _max keep the day and what it bought).
-		string Ch_alterSidianPurchase(Call c)
-		{
-			long units = c.Long(0), today = HomeDay;
-			object date, max;
-			long bought = c.account.records["Flag"].TryGetValue("alterSidian_purchase_date", out date) && HomeLong((Dictionary<string, object>)date, "iValue") == today
-				&& c.account.records["Flag"].TryGetValue("alterSidian_purchase_max", out max) ? HomeLong((Dictionary<string, object>)max, "iValue") : 0;
-			long dark = units * HomePvpSetting("DarkCrystal_Purchase_Unit"), price = units * HomePvpSetting("DarkCrystal_Purchase_Unit_Price");
-			if (units <= 0 || bought + dark > HomePvpSetting("DarkCrystal_Purchase_DailyMax"))
-				return "ALTERSIDIAN_PURCHASE_MAX";
-			if (HomeLong(c.account.user, "iCrystal_google") < price)
-				return "NOT_ENOUGH_CRYSTAL";
-			SetUser(c, new Dictionary<string, object>
-			{
-				{ "iCrystal_google", HomeLong(c.account.user, "iCrystal_google") - price }, { "iDarkCrystal", HomeLong(c.account.user, "iDarkCrystal") + dark },
-			});
-			HomeFlag(c, "alterSidian_purchase_date", today);
-			HomeFlag(c, "alterSidian_purchase_max", bought + dark);
-			return null;
-		}
 	
-		// Action (AP) or battle (MP) points now: those at the last sync, and one a regen span since,
-		// up to the most.
-		static long HomePoints(Call c, string kind)
-		{
-			long max = HomeLong(c.account.user, "i" + kind + "Max"), points = HomeLong(c.account.user, "i" + kind);
-			double span = double.Parse(Data.Setting(kind + "RegenSec") ?? "0") * 1000;
-			if (points < max && span > 0)
-				points = Math.Min(max, points + (long)((Now - HomeLong(c.account.user, "i" + kind + "Sync")) / span));
-			return points;
-		}
 
-		// itemUse(idItem): uses one of the item: a point drink (Effect 2/3 a share of the most, 4/5 an
-		// amount, its Value) restores action (AP) or battle (MP) points up to the most.
-		string Ch_itemUse(Call c)
+		// A point drink (Effect 2/3 a share of the most, 4/5 an amount, its Value) restores action
+		// (AP) or battle (MP) points up to the most.
+		string UseDrink(Call c, Dictionary<string, object> row)
 		{
-			long idItem = c.Long(0);
-			Dictionary<string, object> row = Data.Sheet("Item").Find((r) => HomeLong(r, "ID") == idItem);
-			object owned;
-			if (row == null || !c.account.records["Item"].TryGetValue(idItem.ToString(), out owned) || HomeLong((Dictionary<string, object>)owned, "iCount") <= 0)
-				return "ITEM_NOT_FOUND";
-			long effect = HomeLong(row, "Effect");
-			if (effect < 2 || effect > 5)
-				return "ITEM_NOT_USABLE";
+			long effect = Int(row, "Effect");
 			string kind = effect % 2 == 0 ? "AP" : "MP";
-			long max = HomeLong(c.account.user, "i" + kind + "Max"), value = (long)Convert.ToDouble(row["Value"]);
+			long max = Int(c.account.user, "i" + kind + "Max"), value = (long)Convert.ToDouble(row["Value"]);
 			long gain = effect <= 3 ? max * value / 100 : value;
-			SetUser(c, new Dictionary<string, object> { { "i" + kind, Math.Min(max, HomePoints(c, kind) + gain) }, { "i" + kind + "Sync", Now } });
-			var item = (Dictionary<string, object>)owned;
-			item["iCount"] = HomeLong(item, "iCount") - 1;
-			c.Push("evtItem", idItem, item);
+			SetUser(c, new Dictionary<string, object> { { "i" + kind, Math.Min(max, Points(c, kind) + gain) }, { "i" + kind + "Sync", Now } });
+			AddItem(c, Int(row, "ID"), -1);
 			return null;
 		}
 
-		// shopItem(idItemShop): buys the ItemShop row's items for its crystals or gold.
-		string Ch_shopItem(Call c)
-		{
-			Dictionary<string, object> row = Data.Sheet("ItemShop").Find((r) => HomeLong(r, "ID") == c.Long(0));
-			if (row == null || HomeLong(row, "OnService") == 0)
-				return "ITEMSHOP_INVALID";
-			long crystal = HomeLong(row, "Price_Crystal"), gold = HomeLong(row, "Price_Gold");
-			if (HomeLong(c.account.user, "iCrystal_google") < crystal)
-				return "NOT_ENOUGH_CRYSTAL";
-			if (HomeLong(c.account.user, "iGold") < gold)
-				return "NOT_ENOUGH_GOLD";
-			SetUser(c, new Dictionary<string, object> { { "iCrystal_google", HomeLong(c.account.user, "iCrystal_google") - crystal }, { "iGold", HomeLong(c.account.user, "iGold") - gold } });
-			HomeAddItem(c, HomeLong(row, "Item_ID"), HomeLong(row, "Item_Quantity"));
-			return null;
-		}
 	}
 }

@@ -25,35 +25,11 @@ namespace GameServer
 				return _accounts[uid].user;
 		}
 
-		static Dictionary<string, object> Records(Account account, string collection)
-		{
-			Dictionary<string, object> records;
-			if (!account.records.TryGetValue(collection, out records))
-				account.records[collection] = records = new Dictionary<string, object>();
-			return records;
-		}
-
-		static long N(object value) { return value == null ? 0 : Convert.ToInt64(value); }
-
-		static Dictionary<string, object> Row(string sheet, string column, object value)
-		{
-			return Data.Sheet(sheet).FirstOrDefault(r => Convert.ToString(r[column]) == Convert.ToString(value));
-		}
-
 		static long PvpSetting(string key)
 		{
 			Dictionary<string, object> row = Row("PvPSetting", "Key", key);
 			return row == null ? 0 : (long)Convert.ToDouble(row["Value"]);
 		}
-
-		static long Stat(Account account, string field)
-		{
-			object value;
-			return account.user.TryGetValue(field, out value) ? N(value) : 0;
-		}
-
-		// The day number the client counts in (serverOffsetTimeDay), and the season: its week.
-		static long Today { get { return (Now / 1000 * 1000 + (long)(Convert.ToDouble(Data.Setting("TimeOffsetHour")) * 3600000)) / 86400000; } }
 
 		static long Season { get { return (Today - PvpSetting("PvP_Season_Start")) / 7; } }
 
@@ -63,42 +39,10 @@ namespace GameServer
 			c.Push("evt" + collection, key, record);
 		}
 
-		static Dictionary<string, object> Get(Call c, string collection, object key)
-		{
-			object record;
-			return Records(c.account, collection).TryGetValue(key.ToString(), out record) ? (Dictionary<string, object>)record : null;
-		}
-
-		static void SetFlag(Call c, string name, long value)
-		{
-			Put(c, "Flag", name, new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } });
-		}
-
 		static long Flag(Account account, string name)
 		{
 			object flag;
-			return Records(account, "Flag").TryGetValue(name, out flag) ? N(((IDictionary)flag)["iValue"]) : 0;
-		}
-
-		// Takes an amount of a currency (a user field) when the user holds it, and pushes the rest.
-		static bool Pay(Call c, string field, long amount)
-		{
-			if (Stat(c.account, field) < amount)
-				return false;
-			if (amount != 0)
-				SetUser(c, new Dictionary<string, object> { { field, Stat(c.account, field) - amount } });
-			return true;
-		}
-
-		static string PriceField(string priceType)
-		{
-			switch (priceType)
-			{
-				case "Gold": return "iGold";
-				case "DarkCrystal": return "iDarkCrystal";
-				case "DarkEther": return "iDarkEther";
-			}
-			return null;
+			return Records(account, "Flag").TryGetValue(name, out flag) ? Num(((IDictionary)flag)["iValue"]) : 0;
 		}
 
 		static long ApMax(long level)
@@ -109,7 +53,7 @@ namespace GameServer
 		// A unit's AP as the client counts it: full again on a new day.
 		static long Ap(Dictionary<string, object> unit)
 		{
-			return N(unit["iAPSync"]) < Today ? ApMax(N(unit["iLV"])) : N(unit["iAP"]);
+			return Num(unit["iAPSync"]) < Today ? ApMax(Num(unit["iLV"])) : Num(unit["iAP"]);
 		}
 
 		// A new class, free (no unit has it yet), at its first level and skills.
@@ -120,7 +64,7 @@ namespace GameServer
 			var record = new Dictionary<string, object>
 			{
 				{ "uidAlterSidianClass", uid }, { "uidUser", c.account.uid }, { "idClass", idClass }, { "idServant", 0 }, { "iLV", 1 }, { "iEXP", 0 },
-				{ "iEnchantLV", 0 }, { "iEnchantMileage", 0 }, { "idBasicSkill", N(row["BasicSkillID"]) }, { "idSpecialSkill", N(row["SpecialSkillID"]) },
+				{ "iEnchantLV", 0 }, { "iEnchantMileage", 0 }, { "idBasicSkill", Num(row["BasicSkillID"]) }, { "idSpecialSkill", Num(row["SpecialSkillID"]) },
 			};
 			Put(c, "AlterSidianClass", uid, record);
 			return record;
@@ -129,14 +73,14 @@ namespace GameServer
 		// Adds unit cards: a new unit, or more cards towards the next level of one the user has.
 		void AddUnit(Call c, long idServant, long count)
 		{
-			Dictionary<string, object> unit = Get(c, "AlterSidian", idServant);
+			Dictionary<string, object> unit = Record(c, "AlterSidian", idServant);
 			if (unit == null)
 				unit = new Dictionary<string, object>
 				{
 					{ "uidAlterSidian", ++_lastUid }, { "uidUser", c.account.uid }, { "idServant", idServant }, { "iLV", 1 }, { "iCount", 0 },
 					{ "iAlter", 0 }, { "iAP", 0 }, { "iAPSync", 0 }, { "uidAlterSidianClass", 0 },
 				};
-			unit["iCount"] = N(unit["iCount"]) + count;
+			unit["iCount"] = Num(unit["iCount"]) + count;
 			Put(c, "AlterSidian", idServant, unit);
 		}
 
@@ -145,7 +89,7 @@ namespace GameServer
 		{
 			if (fixedID != 0)
 				return new List<long> { fixedID };
-			return Data.Sheet("PvPPackSummon").Where(r => (string)r["Filter"] == filter && (string)r["RewardType"] == rewardType).Select(r => N(r["RewardID"])).ToList();
+			return Data.Sheet("PvPPackSummon").Where(r => (string)r["Filter"] == filter && (string)r["RewardType"] == rewardType).Select(r => Num(r["RewardID"])).ToList();
 		}
 
 		// Opens a pack: adds its contents to the account and lists them as rewards of that category.
@@ -155,20 +99,20 @@ namespace GameServer
 			var currencies = new[] { new[] { "DarkCrystalMin", "iDarkCrystal", "DarkCrystal" }, new[] { "DarkEtherMin", "iDarkEther", "DarkEther" }, new[] { "GoldMin", "iGold", "Gold" } };
 			foreach (string[] currency in currencies)
 			{
-				long amount = N(pack[currency[0]]);
+				long amount = Num(pack[currency[0]]);
 				if (amount <= 0)
 					continue;
-				SetUser(c, new Dictionary<string, object> { { currency[1], Stat(c.account, currency[1]) + amount } });
+				SetUser(c, new Dictionary<string, object> { { currency[1], UserInt(c, currency[1]) + amount } });
 				rewards.Add(new List<object> { category, currency[2], amount });
 			}
-			List<long> units = Candidates(N(pack["ServantID"]), (string)pack["PackFilterServant"], "AlterSidian");
-			for (int i = 0; i < N(pack["ServantQty"]) && units.Count > 0; i++)
+			List<long> units = Candidates(Num(pack["ServantID"]), (string)pack["PackFilterServant"], "AlterSidian");
+			for (int i = 0; i < Num(pack["ServantQty"]) && units.Count > 0; i++)
 			{
 				AddUnit(c, units[i % units.Count], 1);
 				rewards.Add(new List<object> { category, "AlterSidian", units[i % units.Count], 1 });
 			}
-			List<long> classes = Candidates(N(pack["ClassID"]), (string)pack["PackFilterClass"], "AlterSidianClass");
-			for (int i = 0; i < N(pack["ClassQty"]) && classes.Count > 0; i++)
+			List<long> classes = Candidates(Num(pack["ClassID"]), (string)pack["PackFilterClass"], "AlterSidianClass");
+			for (int i = 0; i < Num(pack["ClassQty"]) && classes.Count > 0; i++)
 			{
 				Dictionary<string, object> made = NewClass(c, classes[i % classes.Count]);
 				rewards.Add(new List<object> { category, "AlterSidianClass", classes[i % classes.Count], made["uidAlterSidianClass"] });
@@ -181,11 +125,11 @@ namespace GameServer
 			string flag = "alterSidian_reward_" + c.Long(0);
 			if (Flag(c.account, flag) != 0)
 				return "ALTERSIDIAN_REWARD_ALREADY";
-			Dictionary<string, object> pack = Data.Sheet("PvPPack").OrderBy(r => N(r["ID"])).FirstOrDefault();
+			Dictionary<string, object> pack = Data.Sheet("PvPPack").OrderBy(r => Num(r["ID"])).FirstOrDefault();
 			if (pack == null)
 				return "INVALID_PARAM";
 			var rewards = new List<object>();
-			OpenPack(c, N(pack["ID"]), flag + "_" + N(pack["ID"]), rewards);
+			OpenPack(c, Num(pack["ID"]), flag + "_" + Num(pack["ID"]), rewards);
 			c.Push("evtRewards", rewards);
 			SetFlag(c, flag, 1);
 			return null;
@@ -205,23 +149,23 @@ namespace GameServer
 			var deck = new List<object>();
 			for (int slot = 1; slot <= 6; slot++)
 			{
-				long type = N(bot["EnemyServantType_Slot" + slot]);
+				long type = Num(bot["EnemyServantType_Slot" + slot]);
 				Dictionary<string, object> servant = type == 0 ? null : Row("PvPEnemyServant", "Type", type);
 				if (servant == null)
 				{
 					deck.Add(0);
 					continue;
 				}
-				long id = N(servant["PvPServantID"]);
+				long id = Num(servant["PvPServantID"]);
 				deck.Add(id);
 				units[id.ToString()] = new Dictionary<string, object>
 				{
-					{ "idServant", id }, { "iLV", N(servant["LV"]) }, { "iCount", 0 }, { "iAlter", 0 }, { "iAP", ApMax(N(servant["LV"])) }, { "iAPSync", Today }, { "uidAlterSidianClass", 0 },
+					{ "idServant", id }, { "iLV", Num(servant["LV"]) }, { "iCount", 0 }, { "iAlter", 0 }, { "iAP", ApMax(Num(servant["LV"])) }, { "iAPSync", Today }, { "uidAlterSidianClass", 0 },
 				};
 			}
 			var data = new Dictionary<string, object>
 			{
-				{ "servantID", N(bot["ServantID"]) }, { "sName", "Bot " + N(bot["ID"]) }, { "iScore", N(bot["PvPScore"]) }, { "iWin", 0 }, { "iLose", 0 }, { "iBattleCount", 0 },
+				{ "servantID", Num(bot["ServantID"]) }, { "sName", "Bot " + Num(bot["ID"]) }, { "iScore", Num(bot["PvPScore"]) }, { "iWin", 0 }, { "iLose", 0 }, { "iBattleCount", 0 },
 				{ "alterSidian", units }, { "alterSidianClass", new Dictionary<string, object>() },
 				{ "alterSidianDeck", new Dictionary<string, object> { { "0", new Dictionary<string, object> { { "iKey", 0 }, { "sDeck", Json.Write(deck) }, { "iBP", 0 } } } } },
 			};
@@ -247,7 +191,7 @@ namespace GameServer
 			foreach (string key in Records(c.account, "AlterSidianEnemy").Keys)
 				enemies[key] = null;
 			Records(c.account, "AlterSidianEnemy").Clear();
-			foreach (Dictionary<string, object> bot in Data.Sheet("PvPEnemyBotPlayer").Where(r => N(r["OnService"]) != 0).Take((int)PvpSetting("PvPBattleList_Amount")))
+			foreach (Dictionary<string, object> bot in Data.Sheet("PvPEnemyBotPlayer").Where(r => Num(r["OnService"]) != 0).Take((int)PvpSetting("PvPBattleList_Amount")))
 			{
 				Dictionary<string, object> enemy = BotEnemy(c, bot);
 				Records(c.account, "AlterSidianEnemy")[enemy["uidAlterSidianEnemy"].ToString()] = enemy;
@@ -264,13 +208,13 @@ namespace GameServer
 		// alterSidianSetDeck(0, [six unit ids, 0 for an empty place]): the user's own units, each once.
 		string Ch_alterSidianSetDeck(Call c)
 		{
-			var ids = ((IList)c.args[2]).Cast<object>().Select(N).ToList();
-			if (ids.Count != 6 || ids.Any(id => id != 0 && Get(c, "AlterSidian", id) == null) || ids.Where(id => id != 0).Distinct().Count() != ids.Count(id => id != 0))
+			var ids = ((IList)c.args[2]).Cast<object>().Select(Num).ToList();
+			if (ids.Count != 6 || ids.Any(id => id != 0 && Record(c, "AlterSidian", id) == null) || ids.Where(id => id != 0).Distinct().Count() != ids.Count(id => id != 0))
 				return "INVALID_PARAM";
-			Dictionary<string, object> deck = Get(c, "AlterSidianDeck", c.Long(0));
+			Dictionary<string, object> deck = Record(c, "AlterSidianDeck", c.Long(0));
 			Put(c, "AlterSidianDeck", c.Long(0), new Dictionary<string, object>
 			{
-				{ "uidAlterSidianDeck", deck == null ? ++_lastUid : deck["uidAlterSidianDeck"] }, { "iKey", c.Long(0) }, { "sDeck", Json.Write(ids) }, { "iBP", ids.Where(id => id != 0).Sum(id => Bp(c, Get(c, "AlterSidian", id))) },
+				{ "uidAlterSidianDeck", deck == null ? ++_lastUid : deck["uidAlterSidianDeck"] }, { "iKey", c.Long(0) }, { "sDeck", Json.Write(ids) }, { "iBP", ids.Where(id => id != 0).Sum(id => Bp(c, Record(c, "AlterSidian", id))) },
 			});
 			return null;
 		}
@@ -279,9 +223,9 @@ namespace GameServer
 		static long Bp(Call c, Dictionary<string, object> unit)
 		{
 			Dictionary<string, object> info = Row("PvPServantInfo", "ServantID", unit["idServant"]);
-			Dictionary<string, object> owned = N(unit["uidAlterSidianClass"]) == 0 ? null : Get(c, "AlterSidianClass", unit["uidAlterSidianClass"]);
+			Dictionary<string, object> owned = Num(unit["uidAlterSidianClass"]) == 0 ? null : Record(c, "AlterSidianClass", unit["uidAlterSidianClass"]);
 			Dictionary<string, object> cls = Row("PvPServantClass", "ID", owned == null ? PvpSetting("PvPServantClass_Basic") : owned["idClass"]);
-			long lv = N(unit["iLV"]), classLv = owned == null ? 0 : N(owned["iLV"]);
+			long lv = Num(unit["iLV"]), classLv = owned == null ? 0 : Num(owned["iLV"]);
 			var stats = new Dictionary<string, double>();
 			double bp = 0;
 			foreach (string stat in new[] { "Atk_Spd", "Luk", "Hit_Rate", "Dg_Rate", "Ph_Atk", "Mg_Atk", "Ph_Def", "Mg_Def", "HP" })
@@ -292,18 +236,18 @@ namespace GameServer
 			}
 			Dictionary<string, object> special = owned == null ? null : Row("PvPServantSkill", "ID", owned["idSpecialSkill"]);
 			if (special != null)
-				bp += (long)(Convert.ToDouble(Row("PvPSetting", "Key", "BP_Rate_SpecialSkill_Atk")["Value"]) * (N(special["Ph_Skill_Atk"]) + (long)(stats["Ph_Atk"] * Convert.ToDouble(special["Ph_Atk_Coeff"]))
-					+ N(special["Mg_Skill_Atk"]) + (long)(stats["Mg_Atk"] * Convert.ToDouble(special["Mg_Atk_Coeff"]))));
+				bp += (long)(Convert.ToDouble(Row("PvPSetting", "Key", "BP_Rate_SpecialSkill_Atk")["Value"]) * (Num(special["Ph_Skill_Atk"]) + (long)(stats["Ph_Atk"] * Convert.ToDouble(special["Ph_Atk_Coeff"]))
+					+ Num(special["Mg_Skill_Atk"]) + (long)(stats["Mg_Atk"] * Convert.ToDouble(special["Mg_Atk_Coeff"]))));
 			return (long)bp;
 		}
 
 		// alterSidianAP(idServant): a full AP for dark crystals (PvPServant_Ap_Cost a point).
 		string Ch_alterSidianAP(Call c)
 		{
-			Dictionary<string, object> unit = Get(c, "AlterSidian", c.Long(0));
+			Dictionary<string, object> unit = Record(c, "AlterSidian", c.Long(0));
 			if (unit == null)
 				return "INVALID_PARAM";
-			long max = ApMax(N(unit["iLV"]));
+			long max = ApMax(Num(unit["iLV"]));
 			if (!Pay(c, "iDarkCrystal", PvpSetting("PvPServant_Ap_Cost") * max))
 				return "NOT_ENOUGH_DARKCRYSTAL";
 			unit["iAP"] = max;
@@ -316,11 +260,11 @@ namespace GameServer
 		// AP; each spends one, and the opponent is marked fought.
 		string Ch_alterSidianBattleStart(Call c)
 		{
-			Dictionary<string, object> enemy = Get(c, "AlterSidianEnemy", c.Long(0));
-			Dictionary<string, object> deck = Get(c, "AlterSidianDeck", 0);
-			if (enemy == null || N(enemy["iBattle"]) != 0)
+			Dictionary<string, object> enemy = Record(c, "AlterSidianEnemy", c.Long(0));
+			Dictionary<string, object> deck = Record(c, "AlterSidianDeck", 0);
+			if (enemy == null || Num(enemy["iBattle"]) != 0)
 				return "ALTERSIDIAN_ENEMY_INVALID";
-			var units = deck == null ? new List<Dictionary<string, object>>() : ((IList)Json.Parse((string)deck["sDeck"])).Cast<object>().Where(id => N(id) != 0).Select(id => Get(c, "AlterSidian", id)).ToList();
+			var units = deck == null ? new List<Dictionary<string, object>>() : ((IList)Json.Parse((string)deck["sDeck"])).Cast<object>().Where(id => Num(id) != 0).Select(id => Record(c, "AlterSidian", id)).ToList();
 			if (units.Count == 0)
 				return "ALTERSIDIAN_DECK_EMPTY";
 			if (units.Any(u => Ap(u) <= 0))
@@ -339,7 +283,7 @@ namespace GameServer
 		// The account's result record of a season (made at the basic score on first use).
 		Dictionary<string, object> SeasonResult(Call c, long season)
 		{
-			return Get(c, "AlterSidianRP", season) ?? new Dictionary<string, object>
+			return Record(c, "AlterSidianRP", season) ?? new Dictionary<string, object>
 			{
 				{ "uidAlterSidianRP", ++_lastUid }, { "uidUser", c.account.uid }, { "iDate", season }, { "iScore", PvpSetting("PvP_Score_Basic") },
 				{ "iWin", 0 }, { "iLose", 0 }, { "iBattleCount", 0 }, { "iReward", 0 },
@@ -358,18 +302,18 @@ namespace GameServer
 		// the opponent type's win packs (PvPWinRwd: 1 bots, 2 users).
 		string Ch_alterSidianBattle(Call c)
 		{
-			Dictionary<string, object> enemy = Get(c, "AlterSidianEnemy", c.Long(0));
-			if (enemy == null || N(enemy["iBattle"]) != 1)
+			Dictionary<string, object> enemy = Record(c, "AlterSidianEnemy", c.Long(0));
+			if (enemy == null || Num(enemy["iBattle"]) != 1)
 				return "ALTERSIDIAN_ENEMY_INVALID";
 			bool won = c.Long(1) == 1;
 			Dictionary<string, object> result = SeasonResult(c, Season);
-			long score = N(result["iScore"]);
-			long enemyScore = N(((IDictionary)Json.Parse((string)enemy["sData"]))["iScore"]);
+			long score = Num(result["iScore"]);
+			long enemyScore = Num(((IDictionary)Json.Parse((string)enemy["sData"]))["iScore"]);
 			double expected = 1 / (1 + Math.Pow(10, (enemyScore - score) / 400.0));
 			long delta = (long)Math.Round(PvpSetting("PvPRank_Elo_K") * ((won ? 1 : 0) - expected));
 			result["iScore"] = Math.Max(0, score + delta);
-			result["iBattleCount"] = N(result["iBattleCount"]) + 1;
-			result[won ? "iWin" : "iLose"] = N(result[won ? "iWin" : "iLose"]) + 1;
+			result["iBattleCount"] = Num(result["iBattleCount"]) + 1;
+			result[won ? "iWin" : "iLose"] = Num(result[won ? "iWin" : "iLose"]) + 1;
 			var rewards = new List<object> { new List<object> { "alterSidianBattle", "AlterSidianScore", delta } };
 			long count = Flag(c.account, "alterSidian_battle_date") == Today ? Flag(c.account, "alterSidian_battle_max") : 0;
 			Dictionary<string, object> win = Row("PvPWinRwd", "EnemyType", (string)enemy["sType"] == "bot" ? 1 : 2);
@@ -390,7 +334,7 @@ namespace GameServer
 		List<KeyValuePair<Account, Dictionary<string, object>>> Ranking(long season)
 		{
 			return _accounts.Values.Select(a => new KeyValuePair<Account, Dictionary<string, object>>(a, (Dictionary<string, object>)(Records(a, "AlterSidianRP").TryGetValue(season.ToString(), out object r) ? r : null)))
-				.Where(e => e.Value != null).OrderByDescending(e => N(e.Value["iScore"])).ThenBy(e => e.Key.uid).ToList();
+				.Where(e => e.Value != null).OrderByDescending(e => Num(e.Value["iScore"])).ThenBy(e => e.Key.uid).ToList();
 		}
 
 		// A ranked user as the rank list shows one: the leader (or the first servant), the name and
@@ -402,7 +346,7 @@ namespace GameServer
 				servant = Records(a, "Servant").Values.FirstOrDefault();
 			return new Dictionary<string, object>
 			{
-				{ "uidUser", a.uid }, { "servantID", servant == null ? 0 : N(((IDictionary)servant)["idServant"]) }, { "sName", a.user["sName"] },
+				{ "uidUser", a.uid }, { "servantID", servant == null ? 0 : Num(((IDictionary)servant)["idServant"]) }, { "sName", a.user["sName"] },
 				{ "alterSidian", Records(a, "AlterSidian") }, { "alterSidianClass", Records(a, "AlterSidianClass") }, { "alterSidianDeck", Records(a, "AlterSidianDeck") },
 			};
 		}
@@ -442,11 +386,11 @@ namespace GameServer
 		string Ch_alterSidianRPReward(Call c)
 		{
 			long season = Season - 1;
-			Dictionary<string, object> result = Get(c, "AlterSidianRP", season);
-			if (result == null || N(result["iReward"]) != 0 || N(result["iBattleCount"]) < PvpSetting("PvPRankReward_ReqBattleNum"))
+			Dictionary<string, object> result = Record(c, "AlterSidianRP", season);
+			if (result == null || Num(result["iReward"]) != 0 || Num(result["iBattleCount"]) < PvpSetting("PvPRankReward_ReqBattleNum"))
 				return "ALTERSIDIANRP_REWARD_NONE";
 			int rank = Ranking(season).FindIndex(e => e.Key == c.account) + 1;
-			Dictionary<string, object> row = Data.Sheet("PvPRankRwd").FirstOrDefault(r => N(r["RankRangeHigh"]) <= rank && rank <= N(r["RankRangeLow"]));
+			Dictionary<string, object> row = Data.Sheet("PvPRankRwd").FirstOrDefault(r => Num(r["RankRangeHigh"]) <= rank && rank <= Num(r["RankRangeLow"]));
 			if (row == null)
 				return "ALTERSIDIANRP_REWARD_NONE";
 			var rewards = new List<object>();
@@ -460,39 +404,39 @@ namespace GameServer
 		// alterSidianLVUP(idServant): the next level, for the cards and the dark ether its row asks.
 		string Ch_alterSidianLVUP(Call c)
 		{
-			Dictionary<string, object> unit = Get(c, "AlterSidian", c.Long(0));
+			Dictionary<string, object> unit = Record(c, "AlterSidian", c.Long(0));
 			Dictionary<string, object> level = unit == null ? null : Row("PvPServantLV", "LV", unit["iLV"]);
-			if (level == null || N(level["ReqCardCount"]) < 0)
+			if (level == null || Num(level["ReqCardCount"]) < 0)
 				return "ALTERSIDIAN_MAX_LEVEL";
-			if (N(unit["iCount"]) < N(level["ReqCardCount"]))
+			if (Num(unit["iCount"]) < Num(level["ReqCardCount"]))
 				return "ALTERSIDIAN_CARD_NOT_ENOUGH";
-			if (!Pay(c, "iDarkEther", N(level["PriceDarkEther"])))
+			if (!Pay(c, "iDarkEther", Num(level["PriceDarkEther"])))
 				return "NOT_ENOUGH_DARKETHER";
-			unit["iCount"] = N(unit["iCount"]) - N(level["ReqCardCount"]);
-			unit["iLV"] = N(unit["iLV"]) + 1;
+			unit["iCount"] = Num(unit["iCount"]) - Num(level["ReqCardCount"]);
+			unit["iLV"] = Num(unit["iLV"]) + 1;
 			Put(c, "AlterSidian", c.Long(0), unit);
 			return null;
 		}
 
 		static Dictionary<string, object> ClassLevel(Dictionary<string, object> owned)
 		{
-			long rarity = N(Row("PvPServantClass", "ID", owned["idClass"])["Rarity"]);
-			return Data.Sheet("PvPServantClassLV").FirstOrDefault(r => N(r["Rarity"]) == rarity && N(r["LV"]) == N(owned["iLV"]));
+			long rarity = Num(Row("PvPServantClass", "ID", owned["idClass"])["Rarity"]);
+			return Data.Sheet("PvPServantClassLV").FirstOrDefault(r => Num(r["Rarity"]) == rarity && Num(r["LV"]) == Num(owned["iLV"]));
 		}
 
 		// alterSidianClassUP(uidClass, "LV"): the class's next level, for the rest of the dark ether
 		// its row asks, once its enchant level is reached.
 		string Ch_alterSidianClassUP(Call c)
 		{
-			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(0));
+			Dictionary<string, object> owned = Record(c, "AlterSidianClass", c.Long(0));
 			Dictionary<string, object> level = owned == null ? null : ClassLevel(owned);
-			if (level == null || N(level["PriceDarkEther"]) < 0)
+			if (level == null || Num(level["PriceDarkEther"]) < 0)
 				return "ALTERSIDIAN_CLASS_MAX_LEVEL";
-			if (N(owned["iEnchantLV"]) < N(level["ReqClassEnchantLV"]))
+			if (Num(owned["iEnchantLV"]) < Num(level["ReqClassEnchantLV"]))
 				return "ALTERSIDIAN_CLASS_ENCHANT_NOT_ENOUGH";
-			if (!Pay(c, "iDarkEther", Math.Max(0, N(level["PriceDarkEther"]) - N(owned["iEXP"]))))
+			if (!Pay(c, "iDarkEther", Math.Max(0, Num(level["PriceDarkEther"]) - Num(owned["iEXP"]))))
 				return "NOT_ENOUGH_DARKETHER";
-			owned["iLV"] = N(owned["iLV"]) + 1;
+			owned["iLV"] = Num(owned["iLV"]) + 1;
 			owned["iEXP"] = 0;
 			Put(c, "AlterSidianClass", c.Long(0), owned);
 			return null;
@@ -502,11 +446,11 @@ namespace GameServer
 		// free again. Changing from a class of its own costs dark crystals; from the basic one, nothing.
 		string Ch_alterSidianSetClass(Call c)
 		{
-			Dictionary<string, object> unit = Get(c, "AlterSidian", c.Long(0));
-			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(1));
-			if (unit == null || owned == null || N(owned["idServant"]) != 0)
+			Dictionary<string, object> unit = Record(c, "AlterSidian", c.Long(0));
+			Dictionary<string, object> owned = Record(c, "AlterSidianClass", c.Long(1));
+			if (unit == null || owned == null || Num(owned["idServant"]) != 0)
 				return "INVALID_PARAM";
-			Dictionary<string, object> old = N(unit["uidAlterSidianClass"]) == 0 ? null : Get(c, "AlterSidianClass", unit["uidAlterSidianClass"]);
+			Dictionary<string, object> old = Num(unit["uidAlterSidianClass"]) == 0 ? null : Record(c, "AlterSidianClass", unit["uidAlterSidianClass"]);
 			if (old != null && !Pay(c, "iDarkCrystal", PvpSetting("PvPServantClass_Change_DarkCrystal")))
 				return "NOT_ENOUGH_DARKCRYSTAL";
 			if (old != null)
@@ -526,26 +470,26 @@ namespace GameServer
 		// enchant level, else the mileage grows.
 		string Ch_alterSidianEnchant(Call c)
 		{
-			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(0));
-			var materials = ((IList)c.args[2]).Cast<object>().Select(uid => Get(c, "AlterSidianClass", uid)).ToList();
-			if (owned == null || materials.Count == 0 || materials.Any(m => m == null || m == owned || N(m["idServant"]) != 0
-				|| N(Row("PvPServantClass", "ID", m["idClass"])["Group"]) != N(Row("PvPServantClass", "ID", owned["idClass"])["Group"])))
+			Dictionary<string, object> owned = Record(c, "AlterSidianClass", c.Long(0));
+			var materials = ((IList)c.args[2]).Cast<object>().Select(uid => Record(c, "AlterSidianClass", uid)).ToList();
+			if (owned == null || materials.Count == 0 || materials.Any(m => m == null || m == owned || Num(m["idServant"]) != 0
+				|| Num(Row("PvPServantClass", "ID", m["idClass"])["Group"]) != Num(Row("PvPServantClass", "ID", owned["idClass"])["Group"])))
 				return "INVALID_PARAM";
-			long rarity = N(Row("PvPServantClass", "ID", owned["idClass"])["Rarity"]);
-			Dictionary<string, object> level = Data.Sheet("PvPServantClassEnchantLV").FirstOrDefault(r => N(r["Rarity"]) == rarity && N(r["LV"]) == N(owned["iEnchantLV"]));
+			long rarity = Num(Row("PvPServantClass", "ID", owned["idClass"])["Rarity"]);
+			Dictionary<string, object> level = Data.Sheet("PvPServantClassEnchantLV").FirstOrDefault(r => Num(r["Rarity"]) == rarity && Num(r["LV"]) == Num(owned["iEnchantLV"]));
 			if (level == null)
 				return "ALTERSIDIAN_ENCHANT_MAX";
-			if (!Pay(c, "iGold", N(level["PriceGold"]) * materials.Count))
+			if (!Pay(c, "iGold", Num(level["PriceGold"]) * materials.Count))
 				return "NOT_ENOUGH_GOLD";
 			foreach (Dictionary<string, object> m in materials)
 			{
 				Records(c.account, "AlterSidianClass").Remove(m["uidAlterSidianClass"].ToString());
 				c.Push("evtAlterSidianClass", m["uidAlterSidianClass"], null);
 			}
-			long mileage = N(owned["iEnchantMileage"]) + materials.Count;
-			if (Convert.ToDouble(level["SuccessProb"]) * materials.Count >= 1 || mileage >= N(level["MileageMax"]))
+			long mileage = Num(owned["iEnchantMileage"]) + materials.Count;
+			if (Convert.ToDouble(level["SuccessProb"]) * materials.Count >= 1 || mileage >= Num(level["MileageMax"]))
 			{
-				owned["iEnchantLV"] = N(owned["iEnchantLV"]) + 1;
+				owned["iEnchantLV"] = Num(owned["iEnchantLV"]) + 1;
 				owned["iEnchantMileage"] = 0;
 			}
 			else
@@ -557,15 +501,15 @@ namespace GameServer
 		// alterSidianClassSkillLVUP(uidClass, "special"): the special skill's next level, for gold.
 		string Ch_alterSidianClassSkillLVUP(Call c)
 		{
-			Dictionary<string, object> owned = Get(c, "AlterSidianClass", c.Long(0));
+			Dictionary<string, object> owned = Record(c, "AlterSidianClass", c.Long(0));
 			Dictionary<string, object> skill = owned == null ? null : Row("PvPServantSkill", "ID", owned["idSpecialSkill"]);
-			if (skill == null || N(skill["NextLevelID"]) == 0)
+			if (skill == null || Num(skill["NextLevelID"]) == 0)
 				return "ALTERSIDIAN_SKILL_MAX_LEVEL";
-			if (N(owned["iLV"]) < N(skill["ReqClassLV"]))
+			if (Num(owned["iLV"]) < Num(skill["ReqClassLV"]))
 				return "ALTERSIDIAN_CLASS_LV_NOT_ENOUGH";
-			if (!Pay(c, "iGold", N(skill["NextLevelUpGoldCost"])))
+			if (!Pay(c, "iGold", Num(skill["NextLevelUpGoldCost"])))
 				return "NOT_ENOUGH_GOLD";
-			owned["idSpecialSkill"] = N(skill["NextLevelID"]);
+			owned["idSpecialSkill"] = Num(skill["NextLevelID"]);
 			Put(c, "AlterSidianClass", c.Long(0), owned);
 			return null;
 		}
@@ -573,7 +517,7 @@ namespace GameServer
 		// alterSidianClassSlotUP(): more class slots (PvPServantClass_Add_Unit) for dark crystals, up to the most.
 		string Ch_alterSidianClassSlotUP(Call c)
 		{
-			long slots = Stat(c.account, "iAlterSidianClassSlot");
+			long slots = UserInt(c, "iAlterSidianClassSlot");
 			if (PvpSetting("PvPServantClass_Max") + slots >= PvpSetting("PvPServantClass_AddMax"))
 				return "ALTERSIDIAN_CLASS_SLOT_MAX";
 			if (!Pay(c, "iDarkCrystal", PvpSetting("PvPServantClass_Add_DarkCrystal")))
@@ -590,46 +534,30 @@ namespace GameServer
 			Dictionary<string, object> shop = Row("PvPPackShop", "ID", c.Long(0));
 			if (shop == null)
 				return "INVALID_PARAM";
-			long type = N(shop["Type"]);
-			if (type == 3 && Records(c.account, "AlterSidianClass").Count + N(shop["PackQty"]) > PvpSetting("PvPServantClass_Max") + Stat(c.account, "iAlterSidianClassSlot"))
+			long type = Num(shop["Type"]);
+			if (type == 3 && Records(c.account, "AlterSidianClass").Count + Num(shop["PackQty"]) > PvpSetting("PvPServantClass_Max") + UserInt(c, "iAlterSidianClassSlot"))
 				return "ALTERSIDIAN_CLASS_FULL";
-			Dictionary<string, object> unit = Get(c, "AlterSidian", shop["ServantID"]);
-			if (type == 2 && (c.args.Count < 3 || (unit != null && N(unit["iAlter"]) != 0) || !Records(c.account, "Servant").ContainsKey(c.String(1))))
+			Dictionary<string, object> unit = Record(c, "AlterSidian", shop["ServantID"]);
+			if (type == 2 && (c.args.Count < 3 || (unit != null && Num(unit["iAlter"]) != 0) || !Records(c.account, "Servant").ContainsKey(c.String(1))))
 				return "ALTERSIDIAN_SUMMON_INVALID";
 			string price = PriceField((string)shop["PriceType"]);
-			if (price == null || !Pay(c, price, N(shop["PriceValue"])))
+			if (price == null || !Pay(c, price, Num(shop["PriceValue"])))
 				return "NOT_ENOUGH_" + ((string)shop["PriceType"]).ToUpperInvariant();
 			var rewards = new List<object>();
 			if (type == 2)
 			{
-				AddUnit(c, N(shop["ServantID"]), 0);
-				unit = Get(c, "AlterSidian", shop["ServantID"]);
+				AddUnit(c, Num(shop["ServantID"]), 0);
+				unit = Record(c, "AlterSidian", shop["ServantID"]);
 				unit["iAlter"] = 1;
 				Put(c, "AlterSidian", unit["idServant"], unit);
 				rewards.Add(new List<object> { "alterSidianPackShop_" + c.Long(0), "AlterSidian", unit["idServant"], 0 });
 			}
 			else
-				for (int i = 0; i < N(shop["PackQty"]); i++)
-					OpenPack(c, N(shop["PackID"]), "alterSidianPackShop_" + N(shop["PackID"]), rewards);
+				for (int i = 0; i < Num(shop["PackQty"]); i++)
+					OpenPack(c, Num(shop["PackID"]), "alterSidianPackShop_" + Num(shop["PackID"]), rewards);
 			c.Push("evtRewards", rewards);
 			return null;
 		}
 
-		// alterSidianPurchase(units): dark crystals (DarkCrystal_Purchase_Unit a unit) for crystals
-		// (DarkCrystal_Purchase_Unit_Price a unit), up to the day's most.
-		string Ch_alterSidianPurchase(Call c)
-		{
-			long units = c.Long(0);
-			long bought = Flag(c.account, "alterSidian_purchase_date") == Today ? Flag(c.account, "alterSidian_purchase_max") : 0;
-			long darkCrystal = units * PvpSetting("DarkCrystal_Purchase_Unit");
-			if (units <= 0 || bought + darkCrystal > PvpSetting("DarkCrystal_Purchase_DailyMax"))
-				return "ALTERSIDIAN_PURCHASE_MAX";
-			if (!Pay(c, "iCrystal_google", units * PvpSetting("DarkCrystal_Purchase_Unit_Price")))
-				return "NOT_ENOUGH_CRYSTAL";
-			SetUser(c, new Dictionary<string, object> { { "iDarkCrystal", Stat(c.account, "iDarkCrystal") + darkCrystal } });
-			SetFlag(c, "alterSidian_purchase_date", Today);
-			SetFlag(c, "alterSidian_purchase_max", bought + darkCrystal);
-			return null;
-		}
 	}
 }

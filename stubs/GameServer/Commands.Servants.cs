@@ -27,7 +27,11 @@ namespace GameServer
 		public Dictionary<string, object> GrantItem(long uid, int idItem, long count)
 		{
 			lock (_lock)
-				return AddItem(_accounts[uid], idItem, count);
+			{
+				var c = new Call(new List<object>()) { account = _accounts[uid] };
+				AddItem(c, idItem, count);
+				return Record(c, "Item", idItem);
+			}
 		}
 
 		public void GrantUser(long uid, string field, object value)
@@ -43,14 +47,6 @@ namespace GameServer
 				return collection == null ? (IDictionary)_accounts[uid].user : _accounts[uid].records[collection];
 		}
 
-		// clientDataSet(json): the client's own settings (teams, locks), pushed back as the user
-		// record's sClientData.
-		string Ch_clientDataSet(Call c)
-		{
-			SetUser(c, new Dictionary<string, object> { { "sClientData", c.String(0) } });
-			return null;
-		}
-
 		// leaderSet(uidServant, iLeaderType): the leader and which of its type's images leads.
 		string Ch_leaderSet(Call c)
 		{
@@ -58,15 +54,6 @@ namespace GameServer
 				return "SERVANT_NOT_FOUND";
 			SetUser(c, new Dictionary<string, object> { { "uidLeader", c.Long(0) }, { "iLeaderType", c.Long(1) } });
 			return null;
-		}
-
-		// A list argument (uids) as numbers.
-		static List<long> Longs(Call c, int i)
-		{
-			var list = new List<long>();
-			foreach (object o in (IList)c.args[i + 1])
-				list.Add(Convert.ToInt64(o));
-			return list;
 		}
 
 		// A servant record of the account, or null.
@@ -94,8 +81,8 @@ namespace GameServer
 		string Ch_fusion(Call c)
 		{
 			Dictionary<string, object> target = Servant(c, c.Long(0));
-			List<long> materials = Longs(c, 1);
-			if (target == null || materials.Count == 0)
+			long[] materials = OneOrMany(c.args[2]);
+			if (target == null || materials.Length == 0)
 				return "INVALID_PARAM";
 			long fusion = Convert.ToInt64(target["iFusion"]);
 			foreach (long uid in materials)
@@ -103,7 +90,7 @@ namespace GameServer
 				Dictionary<string, object> material = Servant(c, uid);
 				if (material == null || uid == c.Long(0))
 					return "SERVANT_NOT_FOUND";
-				if (UserLong(c, "uidLeader") == uid)
+				if (UserInt(c, "uidLeader") == uid)
 					return "SERVANT_LEADER";
 				fusion += Convert.ToInt64(material["iFusion"]);
 			}
@@ -120,47 +107,6 @@ namespace GameServer
 			c.Push("evtServant", c.Long(0), target);
 			c.Push("evtRewards", new List<object> { new List<object> { "fusion", "ServantFusion", c.Long(0), added } });
 			return null;
-		}
-
-		// An item count of the account changed by delta; the record (keyed by the item's id, as
-		// the client keeps them), or null once none is left.
-		static Dictionary<string, object> AddItem(Account account, long idItem, long delta)
-		{
-			Dictionary<string, object> items = account.records["Item"];
-			object found;
-			var item = items.TryGetValue(idItem.ToString(), out found) ? (Dictionary<string, object>)found
-				: new Dictionary<string, object> { { "uidItem", idItem }, { "uidUser", account.uid }, { "idItem", idItem }, { "iCount", 0L } };
-			item["iCount"] = Convert.ToInt64(item["iCount"]) + delta;
-			if (Convert.ToInt64(item["iCount"]) <= 0)
-			{
-				items.Remove(idItem.ToString());
-				return null;
-			}
-			items[idItem.ToString()] = item;
-			return item;
-		}
-
-		static long ItemCount(Call c, long idItem)
-		{
-			object item;
-			return c.account.records["Item"].TryGetValue(idItem.ToString(), out item) ? Convert.ToInt64(((Dictionary<string, object>)item)["iCount"]) : 0;
-		}
-
-		static void PushItem(Call c, long idItem, long delta)
-		{
-			c.Push("evtItem", idItem, AddItem(c.account, idItem, delta));
-		}
-
-		static long UserLong(Call c, string field)
-		{
-			object value;
-			return c.account.user.TryGetValue(field, out value) ? Convert.ToInt64(value) : 0;
-		}
-
-		// A row of a sheet by its ID column.
-		static Dictionary<string, object> Row(string sheet, string idColumn, long id)
-		{
-			return Data.Sheet(sheet).Find(row => Convert.ToInt64(row[idColumn]) == id);
 		}
 
 		// skillUp(uidServant, bTutorial): one skill level more for the SkillUpCost row of the
@@ -182,10 +128,10 @@ namespace GameServer
 			long idItem = Convert.ToInt64(cost["Cost_Item"]), gold = Convert.ToInt64(cost["Cost_Gold"]);
 			if (ItemCount(c, idItem) < 1)
 				return "ITEM_NOT_ENOUGH";
-			if (UserLong(c, "iGold") < gold)
+			if (UserInt(c, "iGold") < gold)
 				return "GOLD_NOT_ENOUGH";
-			PushItem(c, idItem, -1);
-			SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") - gold } });
+			AddItem(c, idItem, -1);
+			SetUser(c, new Dictionary<string, object> { { "iGold", UserInt(c, "iGold") - gold } });
 			servant["iSkillLV"] = grade + 1;
 			c.Push("evtServant", c.Long(0), servant);
 			return null;
@@ -195,11 +141,11 @@ namespace GameServer
 		// SellRewardItem ("id,count"), each times the servant's fusion count.
 		string Ch_servantDisposal(Call c)
 		{
-			List<long> uids = Longs(c, 0);
+			long[] uids = OneOrMany(c.args[1]);
 			foreach (long uid in uids)
 				if (Servant(c, uid) == null)
 					return "SERVANT_NOT_FOUND";
-				else if (UserLong(c, "uidLeader") == uid)
+				else if (UserInt(c, "uidLeader") == uid)
 					return "SERVANT_LEADER";
 			long gold = 0;
 			var items = new Dictionary<long, long>();
@@ -215,34 +161,14 @@ namespace GameServer
 				RemoveServant(c, uid);
 			}
 			var rewards = new List<object> { new List<object> { "servantDisposal", "Gold", gold } };
-			SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") + gold } });
+			SetUser(c, new Dictionary<string, object> { { "iGold", UserInt(c, "iGold") + gold } });
 			foreach (KeyValuePair<long, long> item in items)
 			{
-				PushItem(c, item.Key, item.Value);
+				AddItem(c, item.Key, item.Value);
 				rewards.Add(new List<object> { "servantDisposal", "Item", item.Key, item.Value });
 			}
 			c.Push("evtRewards", rewards);
 			return null;
-		}
-
-		// Adds a new servant of that id (first fusion, level 1) and pushes it.
-		object NewServant(Call c, long idServant)
-		{
-			return AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
-			{
-				{ "uidUser", c.account.uid }, { "idServant", idServant }, { "iFusion", 1 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
-			});
-		}
-
-		// Pays a price of a type the data names ("Gold", "Crystal") from the user record; false if
-		// short of it.
-		bool Pay(Call c, string type, long value)
-		{
-			string field = type == "Crystal" ? "iCrystal_google" : "i" + type;
-			if (UserLong(c, field) < value)
-				return false;
-			SetUser(c, new Dictionary<string, object> { { field, UserLong(c, field) - value } });
-			return true;
 		}
 
 		// servantChange(idServantChange, uidServant): the ServantChange row's material servant and
@@ -256,10 +182,10 @@ namespace GameServer
 			long idItem = Convert.ToInt64(change["MaterialItem_Id"]), items = Convert.ToInt64(change["MaterialItem_Value"]);
 			if (idItem != 0 && ItemCount(c, idItem) < items)
 				return "ITEM_NOT_ENOUGH";
-			if (!Pay(c, Convert.ToString(change["Price_Type"]), Convert.ToInt64(change["Price_Value"])))
+			if (!Pay(c, PriceField(Convert.ToString(change["Price_Type"])), Convert.ToInt64(change["Price_Value"])))
 				return "PRICE_NOT_ENOUGH";
 			if (idItem != 0)
-				PushItem(c, idItem, -items);
+				AddItem(c, idItem, -items);
 			RemoveServant(c, c.Long(1));
 			object uid = NewServant(c, long.Parse(Convert.ToString(change["RWD_Value"])));
 			c.Push("evtRewards", new List<object> { new List<object> { "servantChange", "Servant", uid } });
@@ -276,14 +202,14 @@ namespace GameServer
 		// the last level (AltarFull3).
 		string Ch_altarDevote(Call c)
 		{
-			List<long> uids = Longs(c, 0);
-			double energy = UserLong(c, "iAltarEnergy");
+			long[] uids = OneOrMany(c.args[1]);
+			double energy = UserInt(c, "iAltarEnergy");
 			foreach (long uid in uids)
 			{
 				Dictionary<string, object> servant = Servant(c, uid);
 				if (servant == null)
 					return "SERVANT_NOT_FOUND";
-				if (UserLong(c, "uidLeader") == uid)
+				if (UserInt(c, "uidLeader") == uid)
 					return "SERVANT_LEADER";
 				energy += Convert.ToInt64(ServantType(servant["idServant"])["BaseTSEnergy"]) * Convert.ToInt64(servant["iFusion"])
 					+ Convert.ToInt64(servant["iEXP"]) * Convert.ToDouble(Data.Setting("AddTSEnergyCoeff"), System.Globalization.CultureInfo.InvariantCulture);
@@ -294,42 +220,33 @@ namespace GameServer
 			return null;
 		}
 
-		// itemUse(idItem): a servant slot item (Effect 8) adds its Value to the user's servant
-		// slots, up to ServantAddMax servants in all; a summon stone (Effect 6) spends the altar
-		// energy of its level (Value: AltarFull1..3) and draws the first servant type of its
-		// AltarRarity (and Attribute, when it names one).
-		string Ch_itemUse(Call c)
+		// A summon stone spends the altar energy of its level (Value: AltarFull1..3) and draws the
+		// first servant type of its AltarRarity (and Attribute, when it names one).
+		string UseSummonStone(Call c, Dictionary<string, object> item)
 		{
-			Dictionary<string, object> item = Row("Item", "ID", c.Long(0));
-			if (item == null)
-				return "INVALID_PARAM";
-			if (ItemCount(c, c.Long(0)) < 1)
-				return "ITEM_NOT_ENOUGH";
-			if (Convert.ToInt64(item["Effect"]) == 8)
-				return UseServantSlot(c, item);
-			if (Convert.ToInt64(item["Effect"]) != 6)
-				return "INVALID_PARAM";
 			long cost = SettingLong("AltarFull" + Convert.ToInt64(item["Value"]));
-			if (UserLong(c, "iAltarEnergy") < cost)
+			if (UserInt(c, "iAltarEnergy") < cost)
 				return "ALTAR_ENERGY_NOT_ENOUGH";
 			long rarity = Convert.ToInt64(item["AltarRarity"]), attribute = Convert.ToInt64(item["Attribute"]);
 			Dictionary<string, object> type = Data.Sheet("ServantType").Find(row => Convert.ToInt64(row["Type"]) == 1
 				&& Convert.ToInt64(row["Card_Rarity"]) == rarity && (attribute == 0 || Convert.ToInt64(row["Attribute"]) == attribute));
 			if (type == null)
 				return "INVALID_PARAM";
-			PushItem(c, c.Long(0), -1);
-			SetUser(c, new Dictionary<string, object> { { "iAltarEnergy", UserLong(c, "iAltarEnergy") - cost } });
+			AddItem(c, Int(item, "ID"), -1);
+			SetUser(c, new Dictionary<string, object> { { "iAltarEnergy", UserInt(c, "iAltarEnergy") - cost } });
 			object uid = NewServant(c, Convert.ToInt64(type["ID"]));
 			c.Push("evtRewards", new List<object> { new List<object> { "itemUse", "Servant", uid } });
 			return null;
 		}
 
+		// A servant slot item adds its Value to the user's servant slots, up to ServantAddMax
+		// servants in all.
 		string UseServantSlot(Call c, Dictionary<string, object> item)
 		{
-			long slots = UserLong(c, "iServantSlot") + (long)Convert.ToDouble(item["Value"], System.Globalization.CultureInfo.InvariantCulture);
+			long slots = UserInt(c, "iServantSlot") + (long)Convert.ToDouble(item["Value"], System.Globalization.CultureInfo.InvariantCulture);
 			if (SettingLong("ServantMax") + slots > SettingLong("ServantAddMax"))
 				return "SERVANTSLOT_INVALID";
-			PushItem(c, Convert.ToInt64(item["ID"]), -1);
+			AddItem(c, Convert.ToInt64(item["ID"]), -1);
 			SetUser(c, new Dictionary<string, object> { { "iServantSlot", slots } });
 			return null;
 		}
@@ -347,17 +264,17 @@ namespace GameServer
 					return "ITEM_NOT_ENOUGH";
 			}
 			long gold = Convert.ToInt64(recipe["RequiredGold"]);
-			if (UserLong(c, "iGold") < gold)
+			if (UserInt(c, "iGold") < gold)
 				return "GOLD_NOT_ENOUGH";
 			for (int i = 0; i < 3; i++)
 			{
 				long id = Convert.ToInt64(recipe["Material_" + i + "_ID"]);
 				if (id != 0 && Convert.ToInt64(recipe["Material_" + i + "_Count"]) > 0)
-					PushItem(c, id, -Convert.ToInt64(recipe["Material_" + i + "_Count"]));
+					AddItem(c, id, -Convert.ToInt64(recipe["Material_" + i + "_Count"]));
 			}
 			if (gold > 0)
-				SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") - gold } });
-			PushItem(c, Convert.ToInt64(recipe["Item_ID"]), Convert.ToInt64(recipe["Item_Count"]));
+				SetUser(c, new Dictionary<string, object> { { "iGold", UserInt(c, "iGold") - gold } });
+			AddItem(c, Convert.ToInt64(recipe["Item_ID"]), Convert.ToInt64(recipe["Item_Count"]));
 			return null;
 		}
 
@@ -372,10 +289,10 @@ namespace GameServer
 			if (ItemCount(c, c.Long(0)) < count)
 				return "ITEM_NOT_ENOUGH";
 			long gold = Convert.ToInt64(item["PurifyGoldPrice"]) * count, ether = Convert.ToInt64(item["PurifyValue"]) * count;
-			if (UserLong(c, "iGold") < gold)
+			if (UserInt(c, "iGold") < gold)
 				return "GOLD_NOT_ENOUGH";
-			PushItem(c, c.Long(0), -count);
-			SetUser(c, new Dictionary<string, object> { { "iGold", UserLong(c, "iGold") - gold }, { "iEther", UserLong(c, "iEther") + ether } });
+			AddItem(c, c.Long(0), -count);
+			SetUser(c, new Dictionary<string, object> { { "iGold", UserInt(c, "iGold") - gold }, { "iEther", UserInt(c, "iEther") + ether } });
 			c.Push("evtRewards", new List<object> { new List<object> { "itemPurify", "Ether", ether } });
 			return null;
 		}
@@ -397,11 +314,11 @@ namespace GameServer
 			Dictionary<string, object> row = Data.Sheet("EtherSummonRwdList").Find(r => Convert.ToInt64(r["EtherSummonType"]) == c.Long(0));
 			if (row == null || Convert.ToString(row["RwdType"]) != "Item")
 				return "INVALID_PARAM";
-			if (UserLong(c, "iEther") < price)
+			if (UserInt(c, "iEther") < price)
 				return "ETHER_NOT_ENOUGH";
 			long idItem = long.Parse(Convert.ToString(row["RwdValue"])), count = Convert.ToInt64(row["RwdQt_Min"]);
-			SetUser(c, new Dictionary<string, object> { { "iEther", UserLong(c, "iEther") - price } });
-			PushItem(c, idItem, count);
+			SetUser(c, new Dictionary<string, object> { { "iEther", UserInt(c, "iEther") - price } });
+			AddItem(c, idItem, count);
 			c.Push("evtRewards", new List<object> { new List<object> { "etherSummon", "Item", idItem, count } });
 			return null;
 		}

@@ -23,6 +23,14 @@ namespace GameServer
 				_schedules[evt] = entries.ToList();
 		}
 
+		// A schedule's entries, an empty list kept for one not set yet.
+		List<Dictionary<string, object>> Schedules(string evt)
+		{
+			if (!_schedules.ContainsKey(evt))
+				_schedules[evt] = new List<Dictionary<string, object>>();
+			return _schedules[evt];
+		}
+
 		void PushSchedules(Call c)
 		{
 			foreach (KeyValuePair<string, List<Dictionary<string, object>>> s in _schedules)
@@ -39,67 +47,14 @@ namespace GameServer
 			return entries.Where(e => Num(e["start"]) <= now && now < Num(e["finish"]));
 		}
 
-		static long Num(object v)
-		{
-			return v == null || (v is string && (string)v == string.Empty) ? 0 : Convert.ToInt64(v, CultureInfo.InvariantCulture);
-		}
-
 		static IEnumerable<Dictionary<string, object>> Rows(string sheet, string column, object value)
 		{
 			return Data.Sheet(sheet).Where(r => Convert.ToString(r[column], CultureInfo.InvariantCulture) == Convert.ToString(value, CultureInfo.InvariantCulture));
 		}
 
-		static long UserNum(Call c, string key)
-		{
-			object v;
-			return c.account.user.TryGetValue(key, out v) ? Num(v) : 0;
-		}
-
-		Dictionary<string, object> Records(Call c, string collection)
-		{
-			Dictionary<string, object> records;
-			if (!c.account.records.TryGetValue(collection, out records))
-				c.account.records[collection] = records = new Dictionary<string, object>();
-			return records;
-		}
-
-		void SetFlag(Call c, string name, long value)
-		{
-			var flag = new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } };
-			Records(c, "Flag")[name] = flag;
-			c.Push("evtFlag", name, flag);
-		}
-
 		bool HasFlag(Call c, string name)
 		{
 			return Records(c, "Flag").ContainsKey(name);
-		}
-
-		// Adds count (negative to take) of an item; a record at no count goes.
-		void AddItem(Call c, long idItem, long count)
-		{
-			Dictionary<string, object> items = Records(c, "Item");
-			string key = idItem.ToString(CultureInfo.InvariantCulture);
-			object found;
-			var item = items.TryGetValue(key, out found) ? (Dictionary<string, object>)found
-				: new Dictionary<string, object> { { "uidItem", ++_lastUid }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
-			item["iCount"] = Num(item["iCount"]) + count;
-			if (Num(item["iCount"]) <= 0)
-			{
-				items.Remove(key);
-				c.Push("evtItem", idItem, null);
-				return;
-			}
-			items[key] = item;
-			c.Push("evtItem", idItem, item);
-		}
-
-		long AddServant(Call c, long idServant)
-		{
-			return (long)AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
-			{
-				{ "uidUser", c.account.uid }, { "idServant", idServant }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
-			});
 		}
 
 		// Gives a reward (Crystal, Gold, Ticket: count; Item: value is the item, count of it;
@@ -118,11 +73,11 @@ namespace GameServer
 					rewards.Add(new List<object> { category, type, Num(value), count });
 					return;
 				case "Servant":
-					rewards.Add(new List<object> { category, type, AddServant(c, Num(value)) });
+					rewards.Add(new List<object> { category, type, NewServant(c, Num(value)) });
 					return;
 				default: return;
 			}
-			user[field] = (user.ContainsKey(field) ? Num(user[field]) : UserNum(c, field)) + count;
+			user[field] = (user.ContainsKey(field) ? Num(user[field]) : UserInt(c, field)) + count;
 			rewards.Add(new List<object> { category, type, count });
 		}
 
@@ -160,7 +115,7 @@ namespace GameServer
 			string field = type == "Crystal" ? "iCrystal_google" : type == "Ticket" ? "iTicket" : type == "Gold" ? "iGold" : null;
 			if (field == null)
 				return "INVALID_PARAM";
-			long have = UserNum(c, field);
+			long have = UserInt(c, field);
 			if (have < price)
 				return "NOT_ENOUGH_" + type.ToUpperInvariant();
 			user[field] = have - price;
@@ -219,7 +174,7 @@ namespace GameServer
 			{
 				long today = (Now / 1000 * 1000 + (long)(double.Parse(Data.Setting("TimeOffsetHour") ?? "0", CultureInfo.InvariantCulture) * 3600000)) / 86400000;
 				user["iMonthlyPayID"] = Num(pass["ID"]);
-				user["iMonthlyPayEnd"] = Math.Max(UserNum(c, "iMonthlyPayEnd"), today) + Num(pass["DailyCount"]);
+				user["iMonthlyPayEnd"] = Math.Max(UserInt(c, "iMonthlyPayEnd"), today) + Num(pass["DailyCount"]);
 				GiveValue(c, "crystalCharge", (string)pass["Type_0"], (string)pass["Value_0"], user, rewards);
 			}
 
@@ -327,25 +282,14 @@ namespace GameServer
 			return null;
 		}
 
-		// itemUse(idItem): a period item starts (or lengthens) its effect by the item's Value in days.
-		string Ch_itemUse(Call c)
+		// A period item starts (or lengthens) its effect by the item's Value in days.
+		string UsePeriodItem(Call c, Dictionary<string, object> item)
 		{
-			return UseItem(c, c.Long(0));
-		}
-
-		string UseItem(Call c, long idItem)
-		{
-			Dictionary<string, object> item = Rows("Item", "ID", idItem).FirstOrDefault();
-			object held;
-			if (item == null || Num(item["bPeriod"]) == 0)
-				return "INVALID_PARAM";
-			if (!Records(c, "Item").TryGetValue(idItem.ToString(CultureInfo.InvariantCulture), out held) || Num(((Dictionary<string, object>)held)["iCount"]) < 1)
-				return "NOT_ENOUGH_ITEM";
+			long idItem = Num(item["ID"]);
 			AddItem(c, idItem, -1);
 			string key = Convert.ToString(item["Effect"], CultureInfo.InvariantCulture);
-			object found;
-			var effect = Records(c, "Effect").TryGetValue(key, out found) ? (Dictionary<string, object>)found
-				: new Dictionary<string, object> { { "uidUser", c.account.uid }, { "idEffect", Num(item["Effect"]) }, { "iFinish", 0L } };
+			Dictionary<string, object> effect = Record(c, "Effect", key)
+				?? new Dictionary<string, object> { { "uidUser", c.account.uid }, { "idEffect", Num(item["Effect"]) }, { "iFinish", 0L } };
 			effect["iFinish"] = Math.Max(Num(effect["iFinish"]), Now) + (long)(Convert.ToDouble(item["Value"], CultureInfo.InvariantCulture) * 86400000);
 			Records(c, "Effect")[key] = effect;
 			c.Push("evtEffect", Num(item["Effect"]), effect);
@@ -375,7 +319,7 @@ namespace GameServer
 			Dictionary<string, object> pack = Rows("LevelupPack", "ID", c.Long(0)).FirstOrDefault();
 			if (pack == null || !HasFlag(c, "levelupPack_" + pack["PackageShopID"]))
 				return "INVALID_PARAM";
-			if (UserNum(c, "iLV") < Num(pack["User_Lv"]))
+			if (UserInt(c, "iLV") < Num(pack["User_Lv"]))
 				return "NOT_ENOUGH_LEVEL";
 			Dictionary<string, object> got = Records(c, "LevelupPackReward");
 			string key = Convert.ToString(pack["ID"], CultureInfo.InvariantCulture);

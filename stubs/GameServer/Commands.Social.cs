@@ -8,21 +8,15 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		static long SocialNumber(Dictionary<string, object> record, string key)
-		{
-			object value;
-			return record.TryGetValue(key, out value) && value != null ? Convert.ToInt64(value) : 0;
-		}
-
 		// The player as another player sees it (LSHandler.Friend), with the trust the viewer gives.
 		Dictionary<string, object> FriendRecord(Account a, long trust)
 		{
 			var leader = new Dictionary<string, object> { { "idServant", 0 }, { "iLV", 0 } };
 			object servant;
-			if (a.records["Servant"].TryGetValue(SocialNumber(a.user, "uidLeader").ToString(), out servant))
+			if (a.records["Servant"].TryGetValue(Int(a.user, "uidLeader").ToString(), out servant))
 			{
-				leader["idServant"] = SocialNumber((Dictionary<string, object>)servant, "idServant");
-				leader["iLV"] = SocialNumber((Dictionary<string, object>)servant, "iLV");
+				leader["idServant"] = Int((Dictionary<string, object>)servant, "idServant");
+				leader["iLV"] = Int((Dictionary<string, object>)servant, "iLV");
 			}
 			object name, greeting;
 			a.user.TryGetValue("sName", out name);
@@ -30,8 +24,8 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "uidFriend", a.uid }, { "iTrust", trust }, { "sName", name }, { "sGreeting", greeting ?? string.Empty },
-				{ "iLV", SocialNumber(a.user, "iLV") }, { "iLastLogin", SocialNumber(a.user, "iLastLogin") }, { "uidGuild", SocialNumber(a.user, "uidGuild") },
-				{ "iGuildClass", SocialNumber(a.user, "iGuildClass") }, { "idTrophyItem", SocialNumber(a.user, "idTrophyItem") }, { "leader", leader },
+				{ "iLV", Int(a.user, "iLV") }, { "iLastLogin", Int(a.user, "iLastLogin") }, { "uidGuild", Int(a.user, "uidGuild") },
+				{ "iGuildClass", Int(a.user, "iGuildClass") }, { "idTrophyItem", Int(a.user, "idTrophyItem") }, { "leader", leader },
 			};
 		}
 
@@ -48,7 +42,7 @@ namespace GameServer
 			if (_accounts.TryGetValue(c.Long(0), out other))
 			{
 				Dictionary<string, object> friend = FriendOf(c.account, other.uid);
-				c.Push("evtFriendInfo", other.uid, FriendRecord(other, friend == null ? 0 : SocialNumber(friend, "iTrust")));
+				c.Push("evtFriendInfo", other.uid, FriendRecord(other, friend == null ? 0 : Int(friend, "iTrust")));
 			}
 			return null;
 		}
@@ -121,12 +115,6 @@ namespace GameServer
 			return null;
 		}
 
-		// clientDataSet(json): the client's own settings, kept as the user's sClientData.
-		string Ch_clientDataSet(Call c)
-		{
-			c.account.user["sClientData"] = c.String(0);
-			return null;
-		}
 	
 
 		// For the tests, where no request of theirs can: sets a field of an account's user record
@@ -137,56 +125,16 @@ namespace GameServer
 				_accounts[uid].user[field] = value;
 		}
 
-		Dictionary<string, object> SocialRecords(Call c, string collection)
-		{
-			Dictionary<string, object> records;
-			if (!c.account.records.TryGetValue(collection, out records))
-				c.account.records[collection] = records = new Dictionary<string, object>();
-			return records;
-		}
-
-		static Dictionary<string, object> SocialRow(string sheet, string key, object value)
-		{
-			foreach (Dictionary<string, object> row in Data.Sheet(sheet))
-				if (Convert.ToString(row[key]) == Convert.ToString(value))
-					return row;
-			return null;
-		}
-
 		static long MateSetting(string key)
 		{
-			Dictionary<string, object> row = SocialRow("MateSetting", "Key", key);
+			Dictionary<string, object> row = Row("MateSetting", "Key", key);
 			return row == null ? 0 : Convert.ToInt64(row["Value"]);
-		}
-
-		long SocialItemCount(Call c, long idItem)
-		{
-			object item;
-			return SocialRecords(c, "Item").TryGetValue(idItem.ToString(), out item) ? SocialNumber((Dictionary<string, object>)item, "iCount") : 0;
-		}
-
-		// Adds count (negative to take) of an item; a record at no count goes.
-		void SocialAddItem(Call c, long idItem, long count)
-		{
-			Dictionary<string, object> items = SocialRecords(c, "Item");
-			object found;
-			var item = items.TryGetValue(idItem.ToString(), out found) ? (Dictionary<string, object>)found
-				: new Dictionary<string, object> { { "uidItem", ++_lastUid }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
-			item["iCount"] = SocialNumber(item, "iCount") + count;
-			if (SocialNumber(item, "iCount") <= 0)
-			{
-				items.Remove(idItem.ToString());
-				c.Push("evtItem", idItem, null);
-				return;
-			}
-			items[idItem.ToString()] = item;
-			c.Push("evtItem", idItem, item);
 		}
 
 		// Takes a price in crystals (false when there are too few).
 		bool PayCrystals(Call c, long price)
 		{
-			long crystals = SocialNumber(c.account.user, "iCrystal_google");
+			long crystals = Int(c.account.user, "iCrystal_google");
 			if (crystals < price)
 				return false;
 			if (price > 0)
@@ -198,7 +146,7 @@ namespace GameServer
 		void GiveCookies(Call c, string category, long count)
 		{
 			long cookie = MateSetting("MateRewardItemId");
-			SocialAddItem(c, cookie, count);
+			AddItem(c, cookie, count);
 			c.Push("evtRewards", new List<object> { new List<object> { category, "Item", cookie, count } });
 		}
 
@@ -206,20 +154,20 @@ namespace GameServer
 		// its contract item (FreeMateItem, PaidMateItem) gives; the item is used.
 		string Ch_mateServantContract(Call c)
 		{
-			Dictionary<string, object> mate = SocialRow("Mate", "ID", c.Long(0));
+			Dictionary<string, object> mate = Row("Mate", "ID", c.Long(0));
 			long idItem = MateSetting(c.Long(1) == 1 ? "FreeMateItem" : "PaidMateItem");
-			Dictionary<string, object> item = SocialRow("Item", "ID", idItem);
-			if (mate == null || SocialNumber(mate, "onService") == 0 || item == null)
+			Dictionary<string, object> item = Row("Item", "ID", idItem);
+			if (mate == null || Int(mate, "onService") == 0 || item == null)
 				return "INVALID_MATE_DATA";
-			if (SocialItemCount(c, idItem) < 1)
+			if (ItemCount(c, idItem) < 1)
 				return "NOT_ENOUGH_ITEM";
-			SocialAddItem(c, idItem, -1);
+			AddItem(c, idItem, -1);
 			var contract = new Dictionary<string, object>
 			{
 				{ "uidMateServant", ++_lastUid }, { "uidUser", c.account.uid }, { "idMate", c.Long(0) }, { "iType", c.Long(1) },
 				{ "iExpire", Now + (long)(Convert.ToDouble(item["Value"]) * 86400000) },
 			};
-			SocialRecords(c, "MateServant")[c.String(0)] = contract;
+			Records(c, "MateServant")[c.String(0)] = contract;
 			c.Push("evtMateServant", c.Long(0), contract);
 			return null;
 		}
@@ -229,12 +177,12 @@ namespace GameServer
 		// of its rewards).
 		string Ch_mateReaction(Call c)
 		{
-			Dictionary<string, object> reaction = SocialRow("MateReaction", "ReactionID", c.Long(0));
+			Dictionary<string, object> reaction = Row("MateReaction", "ReactionID", c.Long(0));
 			if (reaction == null)
 				return "INVALID_MATE_REACTION_DATA";
-			if (!SocialRecords(c, "MateServant").ContainsKey(c.String(1)))
+			if (!Records(c, "MateServant").ContainsKey(c.String(1)))
 				return "INVALID_MATE_DATA";
-			long type = SocialNumber(reaction, "CertainReactionType");
+			long type = Int(reaction, "CertainReactionType");
 			if (type == 3)
 				c.Push("evtMateReactionIdReward", Convert.ToInt64(Convert.ToString(reaction["ReactionId_Reward"]).Split(',')[0]));
 			else
@@ -248,12 +196,12 @@ namespace GameServer
 		// MatePerQuestBoard quests a mate.
 		string Ch_mateQuestCreate(Call c)
 		{
-			Dictionary<string, object> quests = SocialRecords(c, "MateQuest");
-			if (SocialRow("MateQuest", "Clear_Type", c.Long(0)) == null)
+			Dictionary<string, object> quests = Records(c, "MateQuest");
+			if (Row("MateQuest", "Clear_Type", c.Long(0)) == null)
 				return "INVALID_MATE_QUEST_CREATE_DT";
 			if (quests.ContainsKey(c.String(0)))
 				return "INVALID_ALREADY_MATE_QUEST";
-			if (quests.Count >= SocialRecords(c, "MateServant").Count * MateSetting("MatePerQuestBoard"))
+			if (quests.Count >= Records(c, "MateServant").Count * MateSetting("MatePerQuestBoard"))
 				return "INVALID_MATE_QUEST_COUNT";
 			var quest = new Dictionary<string, object>
 			{
@@ -269,9 +217,9 @@ namespace GameServer
 		string Ch_mateQuestClear(Call c)
 		{
 			object quest;
-			if (!SocialRecords(c, "MateQuest").TryGetValue(c.String(0), out quest) || SocialNumber((Dictionary<string, object>)quest, "iValue") < SocialNumber((Dictionary<string, object>)quest, "iClearValue0"))
+			if (!Records(c, "MateQuest").TryGetValue(c.String(0), out quest) || Int((Dictionary<string, object>)quest, "iValue") < Int((Dictionary<string, object>)quest, "iClearValue0"))
 				return "INVALID_MATE_QUEST";
-			SocialRecords(c, "MateQuest").Remove(c.String(0));
+			Records(c, "MateQuest").Remove(c.String(0));
 			c.Push("evtMateQuest", c.Long(0), null);
 			GiveCookies(c, "mateQuestClear", MateSetting("QuestRewardCount"));
 			return null;
@@ -281,11 +229,11 @@ namespace GameServer
 		// reward taken).
 		string Ch_mateQuestRemove(Call c)
 		{
-			if (!SocialRecords(c, "MateQuest").ContainsKey(c.String(0)))
+			if (!Records(c, "MateQuest").ContainsKey(c.String(0)))
 				return "INVALID_MATE_QUEST";
 			if (!PayCrystals(c, MateSetting("QuestDeletePrice")))
 				return "NOT_ENOUGH_CRYSTAL";
-			SocialRecords(c, "MateQuest").Remove(c.String(0));
+			Records(c, "MateQuest").Remove(c.String(0));
 			c.Push("evtMateQuest", c.Long(0), null);
 			c.Push("evtRewards", new List<object> { new List<object> { "mateQuestRemove", "Crystal", -MateSetting("QuestDeletePrice") } });
 			return null;
@@ -295,62 +243,31 @@ namespace GameServer
 		// cookies (2: Price_Certain) or crystals (3: Price_Crystal).
 		string Ch_mateReward(Call c)
 		{
-			Dictionary<string, object> reward = SocialRow("MateReward", "ID", c.Long(0));
+			Dictionary<string, object> reward = Row("MateReward", "ID", c.Long(0));
 			if (reward == null)
 				return "INVALID_MATE_REWARD_DATA";
 			long cookie = MateSetting("MateRewardItemId");
 			if (c.Long(2) == 2)
 			{
-				if (SocialItemCount(c, cookie) < SocialNumber(reward, "Price_Certain"))
+				if (ItemCount(c, cookie) < Int(reward, "Price_Certain"))
 					return "NOT_ENOUGH_ITEM";
-				SocialAddItem(c, cookie, -SocialNumber(reward, "Price_Certain"));
+				AddItem(c, cookie, -Int(reward, "Price_Certain"));
 			}
-			else if (!PayCrystals(c, SocialNumber(reward, "Price_Crystal")))
+			else if (!PayCrystals(c, Int(reward, "Price_Crystal")))
 				return "NOT_ENOUGH_CRYSTAL";
 			string key = Convert.ToString(reward["Effect_ID"]);
 			var effect = new Dictionary<string, object>
 			{
-				{ "uidUser", c.account.uid }, { "idEffect", SocialNumber(reward, "Effect_ID") }, { "iFinish", Now + SocialNumber(reward, "BuffTime_Hour") * 3600000 },
+				{ "uidUser", c.account.uid }, { "idEffect", Int(reward, "Effect_ID") }, { "iFinish", Now + Int(reward, "BuffTime_Hour") * 3600000 },
 			};
-			SocialRecords(c, "Effect")[key] = effect;
-			c.Push("evtEffect", SocialNumber(reward, "Effect_ID"), effect);
+			Records(c, "Effect")[key] = effect;
+			c.Push("evtEffect", Int(reward, "Effect_ID"), effect);
 			return null;
 		}
 
-		// shopItem(id): an ItemShop row bought with crystals or gold.
-		string Ch_shopItem(Call c)
-		{
-			Dictionary<string, object> shop = SocialRow("ItemShop", "ID", c.Long(0));
-			if (shop == null || SocialNumber(shop, "OnService") != 1)
-				return "INVALID_PARAM";
-			if (SocialNumber(shop, "CurrencyType") == 1)
-			{
-				if (!PayCrystals(c, SocialNumber(shop, "Price_Crystal")))
-					return "NOT_ENOUGH_CRYSTAL";
-			}
-			else
-			{
-				long gold = SocialNumber(c.account.user, "iGold");
-				if (gold < SocialNumber(shop, "Price_Gold"))
-					return "NOT_ENOUGH_GOLD";
-				SetUser(c, new Dictionary<string, object> { { "iGold", gold - SocialNumber(shop, "Price_Gold") } });
-			}
-			SocialAddItem(c, SocialNumber(shop, "Item_ID"), SocialNumber(shop, "Item_Quantity"));
-			return null;
-		}
 	
 
 		// ---- elections and the mileage ranking --------------------------------------------------
-
-		// Event schedules the operators publish, by kind (Election, Mileage): evt<Kind>Schedule.
-		readonly Dictionary<string, List<object>> _socialSchedules = new Dictionary<string, List<object>>();
-
-		List<object> SocialSchedules(string kind)
-		{
-			if (!_socialSchedules.ContainsKey(kind))
-				_socialSchedules[kind] = new List<object>();
-			return _socialSchedules[kind];
-		}
 
 		/// <summary>
 		/// The operators publish an event schedule of a kind (Election: uidElectionSchedule,
@@ -361,9 +278,9 @@ namespace GameServer
 		{
 			lock (_lock)
 			{
-				SocialSchedules(kind).Add(schedule);
+				Schedules("evt" + kind + "Schedule").Add(schedule);
 				var c = new Call(new List<object>());
-				c.Push("evt" + kind + "Schedule", SocialSchedules(kind));
+				c.Push("evt" + kind + "Schedule", Schedules("evt" + kind + "Schedule"));
 				return Json.Write(c.Reply(null));
 			}
 		}
@@ -378,7 +295,7 @@ namespace GameServer
 			{
 				var c = new Call(new List<object>()) { account = _accounts[uid] };
 				var mileage = new Dictionary<string, object> { { "uidMileage", idMileage }, { "idMileage", idMileage }, { "iScore", score }, { "iRewardScore", score } };
-				SocialRecords(c, "Mileage")[idMileage.ToString()] = mileage;
+				Records(c, "Mileage")[idMileage.ToString()] = mileage;
 				c.Push("evtMileage", idMileage, mileage);
 				return Json.Write(c.Reply(null));
 			}
@@ -387,9 +304,9 @@ namespace GameServer
 		// The schedule of a kind whose window holds now, and the id (field) it is for; 0 for none.
 		long CurrentEvent(string kind, string field)
 		{
-			foreach (Dictionary<string, object> schedule in SocialSchedules(kind))
-				if (SocialNumber(schedule, "start") <= Now && Now < SocialNumber(schedule, "finish"))
-					return SocialNumber(schedule, field);
+			foreach (Dictionary<string, object> schedule in Schedules("evt" + kind + "Schedule"))
+				if (Int(schedule, "start") <= Now && Now < Int(schedule, "finish"))
+					return Int(schedule, field);
 			return 0;
 		}
 
@@ -405,7 +322,7 @@ namespace GameServer
 			{
 				ranks.Add(new Dictionary<string, object> { { "rank", i + 1 }, { valueName, ranked[i].Value }, { "user", ranked[i].Key.uid } });
 				Dictionary<string, object> friend = FriendOf(c.account, ranked[i].Key.uid);
-				friends.Add(FriendRecord(ranked[i].Key, friend == null ? 0 : SocialNumber(friend, "iTrust")));
+				friends.Add(FriendRecord(ranked[i].Key, friend == null ? 0 : Int(friend, "iTrust")));
 			}
 			return new Dictionary<string, object> { { "first", slot }, { "more", slot + count < ranked.Count }, { "ranks", ranks }, { "friends", friends } };
 		}
@@ -420,8 +337,8 @@ namespace GameServer
 				if (!a.records.TryGetValue("Election", out votes))
 					continue;
 				foreach (Dictionary<string, object> vote in votes.Values)
-					if (SocialNumber(vote, "idElection") == idElection && SocialNumber(vote, "idServant") == idServant && SocialNumber(vote, "iVote") > 0)
-						voters.Add(new KeyValuePair<Account, long>(a, SocialNumber(vote, "iVote")));
+					if (Int(vote, "idElection") == idElection && Int(vote, "idServant") == idServant && Int(vote, "iVote") > 0)
+						voters.Add(new KeyValuePair<Account, long>(a, Int(vote, "iVote")));
 			}
 			voters.Sort((x, y) => y.Value != x.Value ? y.Value.CompareTo(x.Value) : x.Key.uid.CompareTo(y.Key.uid));
 			return voters;
@@ -432,23 +349,23 @@ namespace GameServer
 		string Ch_electionVote(Call c)
 		{
 			long idElection = CurrentEvent("Election", "idElection");
-			Dictionary<string, object> election = SocialRow("Election", "ID", idElection);
+			Dictionary<string, object> election = Row("Election", "ID", idElection);
 			if (election == null)
 				return "INVALID_ELECTION";
-			long tickets = SocialItemCount(c, SocialNumber(election, "Item_ID"));
+			long tickets = ItemCount(c, Int(election, "Item_ID"));
 			if (tickets < 1)
 				return "NOT_ENOUGH_ITEM";
-			SocialAddItem(c, SocialNumber(election, "Item_ID"), -tickets);
-			Dictionary<string, object> votes = SocialRecords(c, "Election");
+			AddItem(c, Int(election, "Item_ID"), -tickets);
+			Dictionary<string, object> votes = Records(c, "Election");
 			object found = null;
 			foreach (Dictionary<string, object> v in votes.Values)
-				if (SocialNumber(v, "idElection") == idElection && SocialNumber(v, "idServant") == c.Long(0))
+				if (Int(v, "idElection") == idElection && Int(v, "idServant") == c.Long(0))
 					found = v;
 			var vote = (Dictionary<string, object>)found ?? new Dictionary<string, object>
 			{
 				{ "uidElection", ++_lastUid }, { "idElection", idElection }, { "idServant", c.Long(0) }, { "iVote", 0L },
 			};
-			vote["iVote"] = SocialNumber(vote, "iVote") + tickets;
+			vote["iVote"] = Int(vote, "iVote") + tickets;
 			votes[Convert.ToString(vote["uidElection"])] = vote;
 			c.Push("evtElection", vote["uidElection"], vote);
 			return null;
@@ -457,13 +374,13 @@ namespace GameServer
 		// electionRank(idElection, type): the election's candidates (Servant_N_ID) by their votes.
 		string Ch_electionRank(Call c)
 		{
-			Dictionary<string, object> election = SocialRow("Election", "ID", c.Long(0));
+			Dictionary<string, object> election = Row("Election", "ID", c.Long(0));
 			if (election == null)
 				return "INVALID_ELECTION";
 			var totals = new List<KeyValuePair<long, long>>();
 			for (int i = 0; i < 6; i++)
 			{
-				long idServant = SocialNumber(election, "Servant_" + i + "_ID");
+				long idServant = Int(election, "Servant_" + i + "_ID");
 				if (idServant == 0)
 					continue;
 				long total = 0;
@@ -501,8 +418,8 @@ namespace GameServer
 			{
 				Dictionary<string, object> mileages;
 				object mileage;
-				if (a.records.TryGetValue("Mileage", out mileages) && mileages.TryGetValue(idMileage.ToString(), out mileage) && SocialNumber((Dictionary<string, object>)mileage, "iScore") > 0)
-					ranked.Add(new KeyValuePair<Account, long>(a, SocialNumber((Dictionary<string, object>)mileage, "iScore")));
+				if (a.records.TryGetValue("Mileage", out mileages) && mileages.TryGetValue(idMileage.ToString(), out mileage) && Int((Dictionary<string, object>)mileage, "iScore") > 0)
+					ranked.Add(new KeyValuePair<Account, long>(a, Int((Dictionary<string, object>)mileage, "iScore")));
 			}
 			if (ranked.Count == 0)
 				return "MILEAGE_RANK_EMPTY";

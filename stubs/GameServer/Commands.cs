@@ -2,7 +2,10 @@
 // "sing-router" gateway, Se_x the session-less path (seRequest), Ch_x a session channel (the
 // account is joined for all but uid, syncTime and join). A method returns the error code, or
 // null on success, and pushes what changed through the client's evtXxx handlers.
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 namespace GameServer
@@ -10,7 +13,11 @@ namespace GameServer
 	public partial class Server
 	{
 		// The collections a new account starts with, empty; join sends each as evt<Name>s.
-		static readonly string[] Collections = { "Servant", "Item", "Recipe", "Friend", "Feed", "Battle", "Msg", "Effect", "Flag" };
+		static readonly string[] Collections =
+		{
+			"Servant", "Item", "Recipe", "Friend", "Feed", "Battle", "Msg", "Effect", "Flag", "CrystalIncentive", "LevelupPackReward",
+			"AlterSidian", "AlterSidianClass", "AlterSidianDeck", "AlterSidianEnemy", "AlterSidianRP", "MateServant", "MateQuest", "Mileage",
+		};
 
 		// The resource index: rows of [id, path, size]; none, so the client uses its own copies.
 		const string IndexID = "index";
@@ -123,7 +130,7 @@ namespace GameServer
 			account.user["iLastLogin"] = Now;
 			c.Push("evtUser", 0, account.user);
 			foreach (string name in Collections)
-				c.Push("evt" + name + "s", account.records[name]);
+				c.Push("evt" + name + "s", Records(account, name));
 			PushSchedules(c);
 			return null;
 		}
@@ -173,11 +180,257 @@ namespace GameServer
 			string id = Data.Setting("InitialServant_" + c.Long(0));
 			if (id == null)
 				return "INVALID_PARAM";
-			AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
-			{
-				{ "uidUser", c.account.uid }, { "idServant", long.Parse(id) }, { "iFusion", 0 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 },
-			});
+			long uid = NewServant(c, long.Parse(id));
+			if (UserInt(c, "uidLeader") == 0)
+				SetUser(c, new Dictionary<string, object> { { "uidLeader", uid } });
 			return null;
+		}
+
+		// ---- shared by the areas' commands ----------------------------------------------------------
+
+		// A number as the records and sheets hold it (null or empty is 0).
+		static long Num(object v)
+		{
+			return v == null || (v is string s && s.Length == 0) ? 0 : Convert.ToInt64(v, CultureInfo.InvariantCulture);
+		}
+
+		static long Int(Dictionary<string, object> record, string field)
+		{
+			object v;
+			return record != null && record.TryGetValue(field, out v) ? Num(v) : 0;
+		}
+
+		static long UserInt(Call c, string field)
+		{
+			return Int(c.account.user, field);
+		}
+
+		// A collection of an account (made on first use).
+		static Dictionary<string, object> Records(Account account, string collection)
+		{
+			Dictionary<string, object> records;
+			if (!account.records.TryGetValue(collection, out records))
+				account.records[collection] = records = new Dictionary<string, object>();
+			return records;
+		}
+
+		static Dictionary<string, object> Records(Call c, string collection)
+		{
+			return Records(c.account, collection);
+		}
+
+		static Dictionary<string, object> Record(Call c, string collection, object key)
+		{
+			object record;
+			return Records(c, collection).TryGetValue(Convert.ToString(key, CultureInfo.InvariantCulture), out record) ? (Dictionary<string, object>)record : null;
+		}
+
+		// The first row of a sheet whose column holds that value.
+		static Dictionary<string, object> Row(string sheet, string column, object value)
+		{
+			foreach (Dictionary<string, object> row in Data.Sheet(sheet))
+				if (Convert.ToString(row[column], CultureInfo.InvariantCulture) == Convert.ToString(value, CultureInfo.InvariantCulture))
+					return row;
+			return null;
+		}
+
+		// The day number the client reckons by (serverOffsetTimeDay).
+		static long Today { get { return (Now + (long)(double.Parse(Data.Setting("TimeOffsetHour") ?? "0", CultureInfo.InvariantCulture) * 3600000)) / 86400000L; } }
+
+		static void SetFlag(Call c, string name, long value)
+		{
+			var flag = new Dictionary<string, object> { { "sFlag", name }, { "iValue", value } };
+			Records(c, "Flag")[name] = flag;
+			c.Push("evtFlag", name, flag);
+		}
+
+		static long ItemCount(Call c, long idItem)
+		{
+			return Int(Record(c, "Item", idItem), "iCount");
+		}
+
+		// Adds count (negative to take) of an item, kept by its id as the client keeps items; a
+		// record at no count goes.
+		static void AddItem(Call c, long idItem, long count)
+		{
+			Dictionary<string, object> item = Record(c, "Item", idItem)
+				?? new Dictionary<string, object> { { "uidItem", idItem }, { "uidUser", c.account.uid }, { "idItem", idItem }, { "iCount", 0L } };
+			item["iCount"] = Int(item, "iCount") + count;
+			if (Int(item, "iCount") <= 0)
+			{
+				Records(c, "Item").Remove(idItem.ToString());
+				c.Push("evtItem", idItem, null);
+				return;
+			}
+			Records(c, "Item")[idItem.ToString()] = item;
+			c.Push("evtItem", idItem, item);
+		}
+
+		// A new servant card of that id at a level (up to its rarity's top level) with that level's
+		// experience; one card (fusion 1, where the ServantLV sheet starts).
+		long NewServant(Call c, long idServant, long level = 1)
+		{
+			level = Math.Max(1, Math.Min(level, MaxLevel(idServant)));
+			return (long)AddRecord(c, "Servant", "uidServant", new Dictionary<string, object>
+			{
+				{ "uidUser", c.account.uid }, { "idServant", idServant }, { "iFusion", 1 }, { "iLV", level }, { "iEXP", Int(Row("ServantEXP", "LV", level), "EXP") }, { "iSkillLV", 1 },
+			});
+		}
+
+		// The user field of a currency the data names.
+		static string PriceField(string priceType)
+		{
+			switch (priceType)
+			{
+				case "Crystal": return "iCrystal_google";
+				case "Gold": return "iGold";
+				case "DarkCrystal": return "iDarkCrystal";
+				case "DarkEther": return "iDarkEther";
+			}
+			return null;
+		}
+
+		// Takes an amount of a currency (a user field) when the user holds it, and pushes the rest.
+		static bool Pay(Call c, string field, long amount)
+		{
+			if (field == null || UserInt(c, field) < amount)
+				return false;
+			if (amount != 0)
+				SetUser(c, new Dictionary<string, object> { { field, UserInt(c, field) - amount } });
+			return true;
+		}
+
+		// Action (AP) or battle (MP) points now: those at the last sync, and one a regen span since,
+		// up to the most.
+		static long Points(Call c, string kind)
+		{
+			long max = Int(c.account.user, "i" + kind + "Max"), points = Int(c.account.user, "i" + kind);
+			double span = double.Parse(Data.Setting(kind + "RegenSec") ?? "0") * 1000;
+			if (points < max && span > 0)
+				points = Math.Min(max, points + (long)((Now - Int(c.account.user, "i" + kind + "Sync")) / span));
+			return points;
+		}
+
+		// One key or a list of them.
+		static long[] OneOrMany(object arg)
+		{
+			var keys = new List<long>();
+			foreach (object k in arg as IList ?? new[] { arg })
+				keys.Add(Num(k));
+			return keys.ToArray();
+		}
+
+		// clientDataSet(json): the client's own data (tutorial step, settings, teams, locks), pushed
+		// back as the user record's sClientData.
+		string Ch_clientDataSet(Call c)
+		{
+			SetUser(c, new Dictionary<string, object> { { "sClientData", c.String(0) } });
+			return null;
+		}
+
+		// A feed's own fields (its record and the sData it carries).
+		static Dictionary<string, object> FeedData(Dictionary<string, object> feed)
+		{
+			var data = (Dictionary<string, object>)Json.Parse(Convert.ToString(feed["sData"]));
+			foreach (KeyValuePair<string, object> field in feed)
+				data[field.Key] = field.Value;
+			return data;
+		}
+
+		// feedReward(uidFeed or uidFeeds): takes what each feed holds and removes it: an item feed's
+		// (2) item; a notice (6) or goods (8) feed's gold, crystals, tickets, item or servant (its
+		// type, iCount, idItem, idServant); a battle feed (3) whose boss fell in a fight the user was
+		// in: a club raid's boss card and place reward, another boss with a level its card.
+		string Ch_feedReward(Call c)
+		{
+			var rewards = new List<object>();
+			foreach (long uidFeed in OneOrMany(c.args[1]))
+			{
+				Dictionary<string, object> feed = Record(c, "Feed", uidFeed);
+				if (feed == null)
+					return "FEED_INVALID";
+				Dictionary<string, object> data = FeedData(feed);
+				string type = data.ContainsKey("type") ? Convert.ToString(data["type"]) : null;
+				switch (Int(data, "idFeed"))
+				{
+					case 2:
+						HomeGive(c, rewards, "feed", "Item", Int(data, "idItem") + "," + Int(data, "iCount"));
+						break;
+					case 3:
+						if (data.ContainsKey("raid"))
+							RaidFeedReward(c, data, rewards);
+						else if (Int(data, "iState") == 4 && Int(data, "iAttackHP") > 0 && Int(data, "iLV") != 0)
+							AddReward(rewards, "feed", "Servant", NewServant(c, Int(Row("Enemy", "ID", data["idEnemy"]), "ServantID"), Int(Row("Enemy", "ID", data["idEnemy"]), "Level")));
+						break;
+					case 6:
+					case 8:
+						if (type == "Item")
+							HomeGive(c, rewards, "feed", type, Int(data, "idItem") + "," + Int(data, "iCount"));
+						else if (type == "Servant")
+							HomeGive(c, rewards, "feed", type, Int(data, "idServant").ToString());
+						else if (type != null)
+							HomeGive(c, rewards, "feed", type, Int(data, "iCount").ToString());
+						break;
+				}
+				RemoveRecord(c, "Feed", uidFeed);
+			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// feedRemove(uidFeed or uidFeeds): the feeds are dropped (a battle given up).
+		string Ch_feedRemove(Call c)
+		{
+			foreach (long uidFeed in OneOrMany(c.args[1]))
+			{
+				if (Record(c, "Feed", uidFeed) == null)
+					return "FEED_INVALID";
+				RemoveRecord(c, "Feed", uidFeed);
+			}
+			return null;
+		}
+
+		// battleLog(uidBattle): the battle's record with who fought it (a club raid's is shared).
+		string Ch_battleLog(Call c)
+		{
+			Dictionary<string, object> battle = Record(c, "Battle", c.Long(0));
+			if (battle == null)
+				return "BATTLE_INVALID";
+			c.Push("evtBattle", c.Long(0), battle);
+			return null;
+		}
+
+		// itemUse(idItem): uses one of the item as its row says: a forest bomb (Type 15), a period
+		// item (bPeriod), a point drink (Effect 2 to 5), a summon stone (6), a servant slot item (8).
+		string Ch_itemUse(Call c)
+		{
+			return UseItem(c, c.Long(0));
+		}
+
+		string UseItem(Call c, long idItem)
+		{
+			Dictionary<string, object> item = Row("Item", "ID", idItem);
+			if (item == null)
+				return "INVALID_PARAM";
+			if (Int(item, "Type") == 15)
+				return UseBomb(c, item);
+			if (ItemCount(c, idItem) < 1)
+				return "ITEM_NOT_ENOUGH";
+			if (Int(item, "bPeriod") != 0)
+				return UsePeriodItem(c, item);
+			switch (Int(item, "Effect"))
+			{
+				case 2:
+				case 3:
+				case 4:
+				case 5:
+					return UseDrink(c, item);
+				case 6:
+					return UseSummonStone(c, item);
+				case 8:
+					return UseServantSlot(c, item);
+			}
+			return "ITEM_NOT_USABLE";
 		}
 	}
 }

@@ -34,8 +34,8 @@ public static partial class Player
 		foreach (Table t in tables)
 		{
 			foreach (var e in t.logicNames) all.logicNames[e.Key] = e.Value;
-			foreach (var e in t.objects) all.objects[e.Key] = e.Value;
-			foreach (var e in t.slots) all.slots[e.Key] = e.Value;
+			foreach (var e in t.objects) all.objects[e.Key] = all.objects.TryGetValue(e.Key, out var o) ? o.Concat(e.Value).ToArray() : e.Value;
+			foreach (var e in t.slots) all.slots[e.Key] = all.slots.TryGetValue(e.Key, out var l) ? l.Concat(e.Value).ToArray() : e.Value;
 			foreach (var e in t.prefabs) all.prefabs[e.Key] = e.Value;
 		}
 		return all;
@@ -55,7 +55,7 @@ public static partial class Player
 	static readonly string[] FirstSceneObjects =
 	{
 		"GameManager", "TopBar", "BottomBar", "Mate", "FontManager", "ALFacebookManager", "STGooglePlayGameServicesManager",
-		"STGameCenterManager", "STAppsFlyerManager", "STKochavaManager",
+		"STGameCenterManager", "STAppsFlyerManager", "STKochavaManager", "GameLocalNotificationManager",
 	};
 
 	// A list or array field of the scene's logic with that many elements, each carrying those

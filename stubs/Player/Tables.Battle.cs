@@ -16,7 +16,6 @@ public static partial class Player
 		t.prefabs["MapSpotsExploringState.backgroundServantThumbnail"] = new[] { "UIView" };
 		t.prefabs["MapSpotsExploringState.foregroundServantThumbnail"] = new[] { "UIView" };
 		t.prefabs["ListSpotsLogic.ListSpotsCellPrefab"] = new[] { "UITableViewListSpotsCell" };
-		t.prefabs["ItemPopupView.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
 		t.prefabs["ServantsLogic.servantsTableVIewCellPrefab"] = new[] { "UITableViewServantsCell" };
 		t.prefabs["ServantsLogic.servantPopup"] = new[] { "+" };
 		t.prefabs["ServantsPopupLogic.ServantsPopUpTableView"] = new[] { "+" };

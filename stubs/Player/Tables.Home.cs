@@ -17,6 +17,9 @@ public static partial class Player
 		t.prefabs["NoticeLogic.noticeTableVIewCellPrefab"] = new[] { "UITableViewNoticeCell" };
 		t.prefabs["HelpSceneLogic.feedPopupPrefab"] = new[] { "UITableViewFeedPopupCell" };
 		t.prefabs["RegainPopupView.regainPopupItemPrefab"] = new[] { "RegainPopupItemCell" };
+		// The attendance popups are views that show and hide themselves.
+		t.prefabs["HomeSceneLogic.dailyRewardDaysPopupView"] = new[] { "UIView" };
+		t.prefabs["HomeSceneLogic.dailyRewardSeqPopupView"] = new[] { "UIView" };
 		return t;
 	}
 }

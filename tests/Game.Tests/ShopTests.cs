@@ -402,7 +402,8 @@ public class ShopTests : IDisposable
 		BuyCrystals();
 		int crystals = Me.iCrystal;
 		ItemShopLogic shop = OpenShop<ItemShopLogic>(2, "ItemShop");
-		UITableViewItemShopCell cell = Row<UITableViewItemShopCell>(User.Field<UITableView>(shop, "itemShopTableView"), 0);
+		UITableView table = User.Field<UITableView>(shop, "itemShopTableView");
+		UITableViewItemShopCell cell = Enumerable.Range(0, 10).Select(i => Row<UITableViewItemShopCell>(table, i)).First(c => User.Field<_Datatable.ItemShop>(c, "m_Data").Item_ID == 7101);
 		User.Press(cell, "TouchShopButton", User.Button(0));
 		string name = Text(UIText.SHOP_ITEMSHOP_ITEM_NAME_FORMAT, Datatable.Inst.dtItem[7101].Name, 1);
 		Answer(Alert(Text(UIText.SHOP_ALERT_BUYITEM, name)));

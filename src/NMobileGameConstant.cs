@@ -1,4 +1,0 @@
-public static class NMobileGameConstant
-{
-	public const string result = "result";
-}
