@@ -12,6 +12,8 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
+		// A popup made hidden, not yet shown once (the engine wakes it as the scene file left it).
+		internal bool _waitsHidden;
 		internal bool _building;
 		Transform _transform;
 
@@ -99,12 +101,8 @@ namespace UnityEngine
 			Component c = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? (Component)Activator.CreateInstance(type, true)
 				: (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-			// The engine's own part of such a script (its base classes) is made all the same.
-			for (Type b = type.BaseType; c is MonoBehaviour made && made._coroutines == null && b != null; b = b.BaseType)
-				b.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(c, null);
 			c._gameObject = this;
 			_components.Add(c);
-			if (c is MonoBehaviour mb) Engine.Register(mb);
 			return c;
 		}
 

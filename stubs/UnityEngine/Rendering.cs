@@ -28,14 +28,16 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			_pixels = new Color[width * height];
 		}
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
+		// Blank (clear) until pixels are set; the array is made on first use.
+		Color[] Pixels { get { return _pixels ?? (_pixels = new Color[width * height]); } }
+
 		public void SetPixels(Color[] colors) { _pixels = (Color[])colors.Clone(); }
-		public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-		public Color GetPixel(int x, int y) { return _pixels[Math.Max(0, Math.Min(_pixels.Length - 1, y * width + x))]; }
+		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
+		public Color GetPixel(int x, int y) { return Pixels[Math.Max(0, Math.Min(Pixels.Length - 1, y * width + x))]; }
 		public void Apply() { }
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 		public void ReadPixels(Rect source, int destX, int destY) { }

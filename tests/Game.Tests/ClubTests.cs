@@ -55,7 +55,6 @@ public class ClubTests : IDisposable
 	public void Dispose()
 	{
 		while (Alert() != null) Answer(0);
-		MendCoroutineLists();
 		LeaveClub();
 		if (Player.CurrentSceneName() != "Home") SceneManager.Inst.LoadSceneAsync_Single("Home");
 		GameFixture.WaitFor("Home");
@@ -162,24 +161,9 @@ public class ClubTests : IDisposable
 	static void Answer(int index)
 	{
 		UIAlertView alert = Alert();
-		MendCoroutineLists();
 		GameFixture.Until(() => !User.Field<bool>(alert, "_isAnimation"));
 		User.Press(alert, "TouchAlertButton", alert.buttonList[index]);
 		GameFixture.Until(() => alert == null || !alert.gameObject.activeInHierarchy);
-	}
-
-	/// <summary>
-	/// The engine stand-in builds scripts with no parameterless constructor (an alert's or the
-	/// battle's UIControlAction) without their coroutine list, and fails when they are destroyed;
-	/// mended here until the engine makes the list itself.
-	/// </summary>
-	static void MendCoroutineLists()
-	{
-		var list = typeof(MonoBehaviour).GetField("_coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-		if (list == null) return;
-		foreach (GameObject go in Engine.AllObjects())
-			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-				if (list.GetValue(mb) == null) list.SetValue(mb, Activator.CreateInstance(list.FieldType));
 	}
 
 	static void Frames(int n) { Engine.RunUntil(() => false, n); }

@@ -42,19 +42,8 @@ public class PvpTests : IDisposable
 		GameFixture.Until(() => Find<UIAlertView>() != null);
 		UIAlertView alert = Engine.AllObjects().Select(o => o.GetComponent<UIAlertView>()).Last(c => c != null && c.gameObject.activeInHierarchy);
 		GameFixture.Until(() => !User.Field<bool>(alert, "_isAnimation"));
-		Uninitialized(alert.gameObject);
 		User.Press(alert, "TouchAlertButton", User.Button(button));
 		GameFixture.Until(() => !alert);
-	}
-
-	// UIControlAction has no parameterless constructor, and the engine stand-in makes it without
-	// one, so its base fields are unset and its destruction throws: they are set here (engine fix
-	// requested).
-	static void Uninitialized(GameObject go)
-	{
-		FieldInfo f = typeof(MonoBehaviour).GetField("_coroutines", BindingFlags.Instance | BindingFlags.NonPublic);
-		foreach (UIControlAction a in go.GetComponentsInChildren<UIControlAction>(true))
-			if (f.GetValue(a) == null) f.SetValue(a, new List<Coroutine>());
 	}
 
 	static void Home()

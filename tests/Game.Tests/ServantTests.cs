@@ -218,20 +218,8 @@ public class ServantTests : IDisposable
 		Settle();
 		UIAlertView alert = Alert();
 		Assert.NotNull(alert);
-		MendControlActions();
 		User.Press(alert, "TouchAlertButton", User.Button(button));
 		GameFixture.Until(() => UIAlertView.showAlertViewCount == 0);
-	}
-
-	// Engine stand-in fault (reported to the lead): a script made without its constructor
-	// (UIControlAction, which an alert adds to its buttons) has no coroutine list, and hiding it
-	// throws. Until the engine mends it, the alert's actions get their list here.
-	static void MendControlActions()
-	{
-		FieldInfo f = typeof(MonoBehaviour).GetField("_coroutines", BindingFlags.Instance | BindingFlags.NonPublic);
-		if (f == null) return;
-		foreach (UIControlAction a in UnityEngine.Object.FindObjectsOfType<UIControlAction>())
-			if (f.GetValue(a) == null) f.SetValue(a, new List<Coroutine>());
 	}
 
 	// Sends through a callback-taking request and runs frames until its answer.
