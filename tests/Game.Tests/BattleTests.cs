@@ -637,7 +637,7 @@ public class BattleTests
 	public void AServantNotMetStaysClosedInTheAlbum()
 	{
 		AlbumLogic album = OpenAlbum();
-		AlbumCell entry = AlbumEntry(album, 10003000);
+		AlbumCell entry = AlbumEntry(album, 10005000);
 		Assert.False(User.Field<bool>(entry, "isOpen"));
 		User.Press(entry, "TouchAlbumCell", (UITapGestureRecognizer)null);
 		Engine.RunUntil(() => false, 30);

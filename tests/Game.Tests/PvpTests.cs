@@ -594,7 +594,7 @@ public class PvpTests : IDisposable
 	public void DarkBravatiaSummonRefusesAUnitWithNoServantAtFullLevel()
 	{
 		DarkBravatiaSummonLogic summon = Summon();
-		PvpSummonListItem item = AlterSummon(summon, id => !LSHandler.Inst.servants.Values.Any(s => s.idServant == id));
+		PvpSummonListItem item = AlterSummon(summon, id => !DarkBravatiaHelper.CheckAlreadySummon(id) && !LSHandler.Inst.servants.Values.Any(s => s.idServant == id && s.iLV == s.fullMaxLevel));
 		long gold = LSHandler.Inst.user.iGold;
 		User.Press(item, "TouchShowInfoPopup");
 		User.Press(AlterManageUI.m_this_manage, "TouchSummonButton");
