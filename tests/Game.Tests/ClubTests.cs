@@ -18,31 +18,12 @@ public class ClubTests : IDisposable
 	const int Camp = 5, Charter = 91001, SummonStone = 18000000;
 	readonly GameFixture _game;
 
-	readonly Action<string> _build = Engine.SceneBuilder;
 	readonly List<string> _exceptions = new List<string>();
 
 	public ClubTests(GameFixture game)
 	{
 		_game = game;
 		Debug.Logged += Logged;
-		Engine.SceneBuilder = name =>
-		{
-			_build(name);
-			if (name.Contains("Club") || name == "StudentCouncilReward")
-				foreach (Scene scene in UnityEngine.Object.FindObjectsOfType<Scene>().Where(sc => sc.name == name))
-				{
-					Reveal(scene.sceneLogic);
-					foreach (var part in Parts.Where(c => c[0] == name))
-					{
-						object owner = scene.sceneLogic;
-						foreach (string field in part[1].Split('.')) owner = User.Field<object>(owner, field);
-						GameObject go = owner as GameObject ?? ((Component)owner).gameObject;
-						go.AddComponent(Type.GetType(part[2] + ", Game"));
-						Engine.FillPlaceholder(go);
-						if (owner is Component) go.SetActive(true);
-					}
-				}
-		};
 		LeaveClub();
 	}
 
@@ -58,33 +39,9 @@ public class ClubTests : IDisposable
 		LeaveClub();
 		if (Player.CurrentSceneName() != "Home") SceneManager.Inst.LoadSceneAsync_Single("Home");
 		GameFixture.WaitFor("Home");
-		Engine.SceneBuilder = _build;
 		Debug.Logged -= Logged;
 		Assert.Empty(_exceptions);
 	}
-
-	// Parts of the scenes as their scene files give them, where the engine's placeholder
-	// convention cannot tell: scene, field (a path from the scene's logic) and a component its
-	// object carries too. A prefab field (a table's cell, named by the field) gets its cell's
-	// component; a popup script in the scene, its view on its own object.
-	static readonly string[][] Parts =
-	{
-		new[] { "ClubRankReward", "clubRewardCellPrefab", "UITableViewClubRankRewardCell" },
-		new[] { "ClubManaging", "emblemsPopupLogic.emblemsCellPrefab", "UITableViewEmblemsCell" },
-		new[] { "ClubSetting", "emblemsPopupLogic.emblemsCellPrefab", "UITableViewEmblemsCell" },
-		new[] { "ClubBoard", "nextMoreClubBoardCellPrefab", "UITableViewCell" },
-		new[] { "ClubBoard", "prevMoreClubBoardCellPrefab", "UITableViewCell" },
-		new[] { "ClubMember", "userInformation.clubDismissPopupView", "UIView" },
-		new[] { "ClubHelp", "noticeTableVIewCellPrefab", "UITableViewNoticeCell" },
-		new[] { "ClubRankReward", "bonusRewardListPopup.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
-		new[] { "StudentCouncilReward", "itemPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
-		new[] { "StudentCouncilReward", "clubRewardPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
-		new[] { "ClubRaidBoss", "raidBossTableViewPrefab", "UITableViewRaidBossListCell" },
-		new[] { "ClubRaidBoss", "itemPopupView.itemTableViewCellPrefab", "UITableViewItemPopupCell" },
-		new[] { "ClubRaidSummon", "raidSummonAnimation", "RaidSummonPlayer" },
-		new[] { "ReadyForClubRaidBattle", "readyForBattleRaidAllianceCellPrefab", "UITableViewReadyForBattleAllianceCell" },
-		new[] { "ReadyForClubRaidBattle", "battleReportCellPrefab", "UITableViewBattleReportCell" },
-	};
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }
 
@@ -172,25 +129,6 @@ public class ClubTests : IDisposable
 	static void Settle() { Frames(30); }
 
 	static T Popup<T>(SceneLogic screen, string field) where T : Component { return User.Field<T>(screen, field); }
-
-	/// <summary>
-	/// A screen's popups as its scene file holds them: the popup's script on an active object with
-	/// its parts, only its view (a plain UIView) hidden until shown. The engine's placeholder
-	/// convention hides any object named as a popup: script, labels and tables alike.
-	/// </summary>
-	static void Reveal(Component owner)
-	{
-		for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-			foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-			{
-				var part = f.GetValue(owner) as MonoBehaviour;
-				if (part == null || part.GetType() == typeof(UIView) || part.gameObject.activeSelf) continue;
-				bool script = part.GetType().Name.IndexOf("popup", StringComparison.OrdinalIgnoreCase) >= 0;
-				if (!script && (owner is SceneLogic || f.Name.IndexOf("popup", StringComparison.OrdinalIgnoreCase) < 0)) continue;
-				part.gameObject.SetActive(true);
-				if (script) Reveal(part);
-			}
-	}
 
 	/// <summary>
 	/// The tester refuses any invitation and leaves any club, as the club screens' requests do
