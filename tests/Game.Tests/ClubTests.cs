@@ -27,10 +27,9 @@ public class ClubTests : IDisposable
 		LeaveClub();
 	}
 
-	// The battle screen the raid leads to is the battle area's: its faults are not counted here.
 	void Logged(LogType type, string text)
 	{
-		if (type == LogType.Exception && !text.Contains("at BattleManager.") && !text.Contains("at BattleLogic.")) _exceptions.Add(text);
+		if (type == LogType.Exception) _exceptions.Add(text);
 	}
 
 	public void Dispose()
