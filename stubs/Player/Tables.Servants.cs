@@ -11,6 +11,24 @@ public static partial class Player
 		// The brag popup animates its own view (PopupManager.ShowSNSPopup); a container view, since
 		// a plain UIView on the root would keep the placeholder from filling its UIView fields.
 		t.prefabs["prefab/ui/SNSPopup"] = new[] { "UIViewContainer" };
+		// The lists' cell prefabs, whose field names do not say the cell's kind.
+		foreach (string logic in new[] { "ServantsLogic", "FusionServantsSelectLogic", "FusionServantsFusionLogic", "SellServantsLogic", "SkillUPSelectLogic", "ChargeLogic" })
+			t.prefabs[logic + ".servantsTableVIewCellPrefab"] = new[] { "UITableViewServantsCell" };
+		t.prefabs["ReplaceServantsLogic.servantsTableVIewCellPrefab"] = new[] { "UITableViewReplaceServantsCell" };
+		t.prefabs["ServantChangeLogic.servantChangeTableVIewCellPrefab"] = new[] { "UITableViewServantChangeCell" };
+		t.prefabs["ListTeamLogic.listTeamTableVIewCellPrefab"] = new[] { "UITableViewListTeamCell" };
+		t.prefabs["ListTeamLogic.listAllianceTableVIewCellPrefab"] = new[] { "UITableViewAllianceCell" };
+		t.prefabs["AtelierSceneLogic.recipeCellPrefab"] = new[] { "UITableViewRecipeCell" };
+		t.prefabs["MyItemLogic.myItemCellPrefab"] = new[] { "UITableViewMyItemCell" };
+		t.prefabs["ServantsPopupLogic.SellServantPopupCellPrefab"] = new[] { "UITableViewSellServantsPopupCell" };
+		// The servants popup's holder and title are shown; only its view waits hidden.
+		t.prefabs["SellServantsLogic.servantsPopupLogic"] = new[] { "ServantsPopupLogic", "+" };
+		t.prefabs["ChargeLogic.servantsPopupLogic"] = new[] { "ServantsPopupLogic", "+" };
+		t.prefabs["ServantsPopupLogic.PopUpTitleLabel"] = new[] { "UILabel", "+" };
+		// The item detail's use button says its text in the user's language.
+		t.prefabs["DetailPopupView.useItemButton"] = new[] { "UIButton", "UILocalizationSetter" };
+		// The skill-up condition links back to its screen.
+		t.prefabs["SkillUPCondition.mainLogic"] = new[] { "^" };
 		return t;
 	}
 }

@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,38 +15,6 @@ public class ServantTests : IDisposable
 	readonly GameFixture _game;
 	readonly int _exceptions = Engine.ExceptionCount;
 	readonly int _tutorialStep = LSHandler.Inst.clientData.tutorialStep;
-
-	// What the scene files hold that the placeholder conventions cannot tell (reported, to move
-	// into the start's scene table once it has a kind for it): scene -> { component, field,
-	// value }, the value "prefab <Class>" (an asset carrying that component), "logic" (the
-	// scene's logic), "transform" (an object of the scene), "active" (the object the field holds,
-	// or with no field the component's own, is active in the scene), "woken" (the object the
-	// field holds, and all within it, woke with the scene and wait hidden), "material" (the
-	// material its image holds) or "add <Class>" (the object the field holds carries that
-	// component too).
-	static readonly Dictionary<string, string[][]> SceneFiles = new Dictionary<string, string[][]>
-	{
-		{ "Servants", new[] { new[] { "ServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
-		{ "ListTeam", new[] { new[] { "ListTeamLogic", "listTeamTableVIewCellPrefab", "prefab UITableViewListTeamCell" }, new[] { "ListTeamLogic", "listAllianceTableVIewCellPrefab", "prefab UITableViewAllianceCell" } } },
-		{ "FusionServantsSelect", new[] { new[] { "FusionServantsSelectLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
-		{ "FusionServantsFusion", new[] { new[] { "FusionServantsFusionLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
-		{ "SellServants", new[] { new[] { "SellServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" },
-			new[] { "ServantsPopupLogic", "", "active" }, new[] { "ServantsPopupLogic", "PopUpTitleLabel", "active" },
-			new[] { "ServantsPopupLogic", "PopUpView", "woken" }, new[] { "ServantsPopupLogic", "SellServantPopupCellPrefab", "prefab UITableViewSellServantsPopupCell" }, new[] { "ItemPopupView", "itemTableViewCellPrefab", "prefab UITableViewItemPopupCell" } } },
-		{ "SkillUPSelect", new[] { new[] { "SkillUPSelectLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" } } },
-		{ "SkillUP", new[] { new[] { "SkillUPCondition", "mainLogic", "logic" }, new[] { "SkillUPCondition", "BeforeTrans", "transform" } } },
-		{ "Altar", new[] { new[] { "AltarPlayer", "_cutoffMaterial", "material" } } },
-		{ "Charge", new[] { new[] { "ChargeLogic", "servantsTableVIewCellPrefab", "prefab UITableViewServantsCell" },
-			new[] { "ServantsPopupLogic", "", "active" }, new[] { "ServantsPopupLogic", "PopUpTitleLabel", "active" }, new[] { "ServantsPopupLogic", "PopUpView", "woken" } } },
-		{ "ServantChange", new[] { new[] { "ServantChangeLogic", "servantChangeTableVIewCellPrefab", "prefab UITableViewServantChangeCell" } } },
-		{ "ReplaceServants", new[] { new[] { "ReplaceServantsLogic", "servantsTableVIewCellPrefab", "prefab UITableViewReplaceServantsCell" } } },
-		{ "Atelier", new[] { new[] { "AtelierSceneLogic", "recipeCellPrefab", "prefab UITableViewRecipeCell" }, new[] { "AtelierSceneLogic", "itemDetailPopupView", "woken" },
-			new[] { "DetailPopupView", "useItemButton", "add UILocalizationSetter" } } },
-		{ "Purify", new[] { new[] { "PurifyLogic", "_PurifyRewardItem", "woken" } } },
-		{ "MyItem", new[] { new[] { "MyItemLogic", "myItemCellPrefab", "prefab UITableViewMyItemCell" }, new[] { "MyItemLogic", "itemDetailPopupView", "woken" },
-			new[] { "DetailPopupView", "useItemButton", "add UILocalizationSetter" } } },
-	};
-	static bool _hooked;
 
 	public ServantTests(GameFixture game)
 	{
@@ -62,52 +29,6 @@ public class ServantTests : IDisposable
 			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
 			Settle();
 		}
-		if (_hooked) return;
-		_hooked = true;
-		Action<string> build = Engine.SceneBuilder;
-		Engine.SceneBuilder = name =>
-		{
-			build(name);
-			string[][] entries;
-			if (!SceneFiles.TryGetValue(name, out entries)) return;
-			Component logic = (Component)UnityEngine.Object.FindObjectsOfType(Player.LogicType(name)).Last();
-			foreach (string[] e in entries)
-				foreach (Component c in logic.GetComponentsInChildren(Game.GetType(e[0]), true))
-				{
-					object value;
-					FieldInfo f = null;
-					for (Type t = c.GetType(); f == null && e[1] != ""; t = t.BaseType)
-						f = t.GetField(e[1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-					if (e[2] == "active" || e[2] == "woken")
-					{
-						GameObject held = f == null ? c.gameObject : ((Component)f.GetValue(c)).gameObject;
-						if (e[2] == "woken") Wake(held);
-						held.SetActive(true);
-						if (e[2] == "woken") held.SetActive(false);
-						continue;
-					}
-					if (e[2].StartsWith("add "))
-					{
-						((Component)f.GetValue(c)).gameObject.AddComponent(Game.GetType(e[2].Substring(4)));
-						continue;
-					}
-					if (e[2] == "logic") value = logic;
-					else if (e[2] == "material") value = new Material(Shader.Find("Standard"));
-					else if (e[2] == "transform")
-					{
-						GameObject go = Engine.NewPlaceholder(e[1], c.transform);
-						Engine.FinishPlaceholder(go, true);
-						value = go.transform;
-					}
-					else
-					{
-						GameObject prefab = Engine.NewPlaceholder(e[1], null, Game.GetType(e[2].Substring(7)));
-						Engine.FinishPlaceholder(prefab, false);
-						value = prefab;
-					}
-					f.SetValue(c, value);
-				}
-		};
 	}
 
 	public void Dispose()
@@ -116,18 +37,6 @@ public class ServantTests : IDisposable
 		TutorialManager.Inst.SaveStep(_tutorialStep);
 		TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
 		Settle();
-	}
-
-	static readonly Assembly Game = typeof(SceneLogic).Assembly;
-
-	// Wakes a hidden object and the hidden objects within it, then hides them again.
-	static void Wake(GameObject go)
-	{
-		bool hidden = !go.activeSelf;
-		go.SetActive(true);
-		foreach (Transform child in go.transform.Cast<Transform>().ToArray())
-			Wake(child.gameObject);
-		if (hidden) go.SetActive(false);
 	}
 
 	// ---- helpers ----------------------------------------------------------------------------
