@@ -559,5 +559,22 @@ namespace GameServer
 			return null;
 		}
 
+		// alterSidianPurchase(units): dark crystals (DarkCrystal_Purchase_Unit a unit) for crystals
+		// (DarkCrystal_Purchase_Unit_Price a unit), up to the day's most (the flags
+		// alterSidian_purchase_date and _max keep the day and what it bought).
+		string Ch_alterSidianPurchase(Call c)
+		{
+			long units = c.Long(0);
+			long bought = Flag(c.account, "alterSidian_purchase_date") == Today ? Flag(c.account, "alterSidian_purchase_max") : 0;
+			long darkCrystal = units * PvpSetting("DarkCrystal_Purchase_Unit");
+			if (units <= 0 || bought + darkCrystal > PvpSetting("DarkCrystal_Purchase_DailyMax"))
+				return "ALTERSIDIAN_PURCHASE_MAX";
+			if (!Pay(c, "iCrystal_google", units * PvpSetting("DarkCrystal_Purchase_Unit_Price")))
+				return "NOT_ENOUGH_CRYSTAL";
+			SetUser(c, new Dictionary<string, object> { { "iDarkCrystal", UserInt(c, "iDarkCrystal") + darkCrystal } });
+			SetFlag(c, "alterSidian_purchase_date", Today);
+			SetFlag(c, "alterSidian_purchase_max", bought + darkCrystal);
+			return null;
+		}
 	}
 }

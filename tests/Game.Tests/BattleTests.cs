@@ -332,7 +332,8 @@ public class BattleTests
 		LibraryLogic library = OpenLibrary();
 		User.Press(library, "TouchLibraryButton", User.Button(5));
 		GameFixture.Until(() => Alert() != null);
-		Assert.Equal(string.Format(DatatableManager.GetUIText(UIText.RANKING_ALERT_EMPTY_MYRANK), LSHandler.Inst.user.sName), Alert().titleLabel.text);
+		// No one has points in the mileage event yet.
+		Assert.Equal(DatatableManager.GetUIText(UIText.RANKING_ALERT_EMPTY_RANK), Alert().titleLabel.text);
 		AnswerAlert(0);
 		Assert.Equal("Library", Player.CurrentSceneName());
 		BackHome();
