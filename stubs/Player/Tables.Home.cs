@@ -20,6 +20,35 @@ public static partial class Player
 		// The attendance popups are views that show and hide themselves.
 		t.prefabs["HomeSceneLogic.dailyRewardDaysPopupView"] = new[] { "UIView" };
 		t.prefabs["HomeSceneLogic.dailyRewardSeqPopupView"] = new[] { "UIView" };
+		// So are Home's other popups, and the tea time's reward slots.
+		t.prefabs["HomeSceneLogic.teaTimePopupView"] = new[] { "UIView" };
+		t.prefabs["MissionMenuBar._teatimePopupView"] = new[] { "UIView" };
+		t.prefabs["HomeSceneLogic.jjRoulettePopup"] = new[] { "UIView" };
+		t.prefabs["HomeSceneLogic.electionPopup"] = new[] { "UIView" };
+		t.prefabs["HomeSceneLogic.eventPackagePopup"] = new[] { "UIView" };
+		t.prefabs["TeaTimePopupView.rewardView"] = new[] { "TeaTimeRewardSlot", "UIView" };
+		// The roulette's board links back to its popup.
+		t.prefabs["RouletteBoard.jjRoulettePopup"] = new[] { "^" };
+		// A reward item's holder is shown; its view inside waits hidden.
+		t.prefabs["TeaTimePopupView.itemPopup"] = new[] { "+" };
+		t.prefabs["RouletteBoard.itemPopup"] = new[] { "+" };
+		t.prefabs["Home/BattleRewardItem.rewardItemView"] = new[] { "-" };
+		// The bars' popups: their scripts on shown holders, their views waiting hidden.
+		t.prefabs["BottomBar.homePopup"] = new[] { "+" };
+		t.prefabs["HomePopup._thisView"] = new[] { "-" };
+		t.prefabs["TopBar.darkCrystalPurchasePopup"] = new[] { "+" };
+		t.prefabs["DarkCrystalPurchasePopup.thisView"] = new[] { "-" };
+		// The direct shop popup is its own view (its Hide does nothing while it is hidden).
+		t.prefabs["BottomBar.directShopPopup"] = new[] { "UIView" };
+		t.prefabs["DirectShopPopup._thisView"] = new[] { "^" };
+		// The notice popup's script on a shown holder (its view inside waits hidden).
+		t.prefabs["NoticeLogic.noticePopupLogic"] = new[] { "+" };
+		// The inquiry's e-mail input waits hidden.
+		t.prefabs["GameInquirySceneLogic.inputView"] = new[] { "-" };
+		// The settings' passcode popup carries its script; the language popup is its own view.
+		t.prefabs["GameSettingSceneLogic.changePasscodePopup"] = new[] { "ChangePasscode" };
+		t.prefabs["GameSettingSceneLogic.languageCountryPopup"] = new[] { "UIView" };
+		t.prefabs["GameSetting/LanguageCountryPopup._thisView"] = new[] { "^" };
 		return t;
 	}
 }

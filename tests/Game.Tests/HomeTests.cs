@@ -62,43 +62,10 @@ public class HomeTests
 		if (scene != null) GameFixture.WaitFor(scene);
 	}
 
-	// A popup's object carries a UIView beside its script, as the scene file has it (so do the
-	// slots it lists), and has been awake (its views set up) before it is hidden.
-	static T View<T>(T popup) where T : Component
-	{
-		if (popup.GetComponent<UIView>() != null) return popup;
-		popup.gameObject.AddComponent<UIView>();
-		foreach (System.Reflection.FieldInfo f in popup.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-			if (f.GetValue(popup) is IEnumerable slots && !(slots is string))
-				foreach (object slot in slots)
-					if (slot is MonoBehaviour c && !(c is UIView) && c.GetComponent<UIView>() == null) c.gameObject.AddComponent<UIView>();
-		Wake(popup.gameObject);
-		return popup;
-	}
-
-	// A holder the scene file shows, awake, with what waits hidden inside it.
-	static void ShowHolder(Component holder)
-	{
-		Wake(holder.gameObject);
-		holder.gameObject.SetActive(true);
-	}
-
-	// A reference the scene file sets that the placeholders leave empty: a script's link back to
-	// the popup that holds it.
-	static void Wire(Component target, string field, object value)
+	// A value the keyboard sets in a field of the screen's script.
+	static void Keyboard(Component target, string field, string value)
 	{
 		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-	}
-
-	// An object of the scene file that waits hidden has been awake before: wakes it and the hidden
-	// objects inside it, then hides them again.
-	static void Wake(GameObject go)
-	{
-		bool hidden = !go.activeSelf;
-		go.SetActive(true);
-		foreach (Transform child in go.transform.Cast<Transform>().ToArray())
-			if (!child.gameObject.activeSelf) Wake(child.gameObject);
-		if (hidden) go.SetActive(false);
 	}
 
 	// Home shows its own popups once the tutorial is over; its sheet has no lines here, so the
@@ -109,30 +76,11 @@ public class HomeTests
 		Assert.False(TutorialManager.isProgress);
 	}
 
-	// Walks to a scene whose objects are set up as its scene file has them (see View, Wake) once
-	// it is built.
-	static void Building(string scene, Action<Component> fix, Action walk)
-	{
-		Action<string> build = Engine.SceneBuilder;
-		Engine.SceneBuilder = (name) =>
-		{
-			build(name);
-			if (name == scene) fix(UnityEngine.Object.FindObjectsOfType(Player.LogicType(scene)).Cast<Component>().Last());
-		};
-		try { walk(); }
-		finally { Engine.SceneBuilder = build; }
-	}
-
-	// Home again, from a screen that asks nothing of it, built with its popups' views.
+	// Home again, from a screen that asks nothing of it.
 	static HomeSceneLogic HomeAgain()
 	{
 		SubMenu(5, "Notice");
-		Building("Home", (home) =>
-		{
-			foreach (string popup in new[] { "dailyRewardDaysPopupView", "dailyRewardSeqPopupView", "teaTimePopupView", "jjRoulettePopup", "electionPopup", "eventPackagePopup" })
-				View(User.Field<Component>(home, popup));
-			View(User.Field<TeaTimePopupView>(MenuBar(home), "_teatimePopupView"));
-		}, BackHome);
+		BackHome();
 		return AtHome();
 	}
 
@@ -142,7 +90,7 @@ public class HomeTests
 	// shows them on its way to the popups after them.
 	static void PassDailyReward(HomeSceneLogic home)
 	{
-		HomePopup help = HomePopupView();
+		HomePopup help = BottomBar.Inst.homePopup;
 		UIView view = User.Field<UIView>(help, "_thisView");
 		if (view.gameObject.activeSelf && !view.isAnimationPlaying)
 			User.Press(help, "TouchCenterButton", User.Button(0));
@@ -277,7 +225,7 @@ public class HomeTests
 		Assert.Equal(1, LSHandler.Inst.user.iLoginDays);
 
 		HomeSceneLogic home = AtHome();
-		DailyRewardDaysPopupView days = View(User.Field<DailyRewardDaysPopupView>(home, "dailyRewardDaysPopupView"));
+		DailyRewardDaysPopupView days = User.Field<DailyRewardDaysPopupView>(home, "dailyRewardDaysPopupView");
 		SubMenu(6, null);
 		GameFixture.Until(() => days.gameObject.activeSelf);
 		DailyRewardDaysSlot first = User.Field<DailyRewardDaysSlot[]>(days, "slots")[0];
@@ -310,9 +258,7 @@ public class HomeTests
 		GameFixture.Until(() => { PassDailyReward(home); return tea.gameObject.activeSelf; });
 		Engine.RunUntil(() => false, 30);
 		long gold = LSHandler.Inst.user.iGold;
-		// The reward item's holder is no popup of its own: its view inside is.
 		BattleRewardItem item = User.Field<BattleRewardItem>(tea, "itemPopup");
-		item.gameObject.SetActive(true);
 		User.Press(tea, "TouchButton", User.Field<UIButton>(tea, "popupButton"));
 		// The popup gives way to the reward's item view.
 		GameFixture.Until(() => LSHandler.Inst.teatimes.ContainsKey(1) && !tea.gameObject.activeSelf);
@@ -335,7 +281,7 @@ public class HomeTests
 		TakeTeaTime();
 		long gold = LSHandler.Inst.user.iGold;
 		MissionMenuBar bar = MenuBar(AtHome());
-		TeaTimePopupView tea = View(User.Field<TeaTimePopupView>(bar, "_teatimePopupView"));
+		TeaTimePopupView tea = User.Field<TeaTimePopupView>(bar, "_teatimePopupView");
 		User.Press(bar, "TouchSubMenu3Button", User.Button(0));
 		GameFixture.Until(() => tea.gameObject.activeSelf && !tea.GetComponent<UIView>().isAnimationPlaying);
 		UIButton button = User.Field<UIButton>(tea, "popupButton");
@@ -358,9 +304,7 @@ public class HomeTests
 		GameFixture.Until(() => { PassDailyReward(home); return roulette.gameObject.activeSelf; });
 		Engine.RunUntil(() => false, 30);
 		RouletteBoard board = User.Field<RouletteBoard>(roulette, "rouletteBoard");
-		Wire(board, "jjRoulettePopup", roulette);
 		BattleRewardItem item = User.Field<BattleRewardItem>(board, "itemPopup");
-		item.gameObject.SetActive(true);
 		long gold = LSHandler.Inst.user.iGold;
 		User.Press(board, "TouchStartRoulette", User.Button(0));
 		// The wheel stops at the prize: the popup gives way to the prize's item view.
@@ -554,8 +498,7 @@ public class HomeTests
 		_server.PublishNotice(new Dictionary<string, object> { { "sTitle", "Maintenance done" }, { "sContent", "Thank you for waiting." }, { "sUrl", "https://example.com/notice/1" }, { "start", Now - Day }, { "finish", Now + Day } });
 		_server.PublishNotice(new Dictionary<string, object> { { "sTitle", "Old event" }, { "sContent", "Over." }, { "sUrl", "" }, { "start", Now - 3 * Day }, { "finish", Now - Day } });
 		_server.PublishNotice(new Dictionary<string, object> { { "sTitle", "Next event" }, { "sContent", "Soon." }, { "sUrl", "" }, { "start", Now + Day }, { "finish", Now + 2 * Day } });
-		// The popup's script sits on a shown holder; its view inside waits hidden.
-		Building("Notice", (notice) => ShowHolder(User.Field<NoticePopupLogic>(notice, "noticePopupLogic")), () => SubMenu(5, "Notice"));
+		SubMenu(5, "Notice");
 		NoticeLogic logic = GameFixture.Screen<NoticeLogic>();
 		var list = User.Field<List<NoticeLogic.NoticeData>>(logic, "dataList");
 		GameFixture.Until(() => list.Count > 0);
@@ -687,25 +630,12 @@ public class HomeTests
 
 	// ---- GameSetting -------------------------------------------------------------------------
 
-	// The settings screen from the settings menu, built as its scene file has it: the passcode
-	// popup carries its script, the language popup is its own view.
+	// The settings screen from the settings menu.
 	static GameSettingSceneLogic GameSettings()
 	{
 		SettingMainLogic settings = Settings();
-		Building("GameSetting", (logic) =>
-		{
-			UIView passcode = User.Field<UIView>(logic, "changePasscodePopup");
-			passcode.gameObject.AddComponent<ChangePasscode>();
-			Engine.FillPlaceholder(passcode.gameObject);
-			Wake(passcode.gameObject);
-			LanguageCountryPopup language = User.Field<LanguageCountryPopup>(logic, "languageCountryPopup");
-			Wire(language, "_thisView", language.gameObject.AddComponent<UIView>());
-			Wake(language.gameObject);
-		}, () =>
-		{
-			User.Press(settings, "TouchGameSettingButton", (UIButton)null);
-			GameFixture.WaitFor("GameSetting");
-		});
+		User.Press(settings, "TouchGameSettingButton", (UIButton)null);
+		GameFixture.WaitFor("GameSetting");
 		return GameFixture.Screen<GameSettingSceneLogic>();
 	}
 
@@ -774,8 +704,8 @@ public class HomeTests
 		User.Press(logic, "TouchChangeButton", (UIButton)null);
 		ChangePasscode popup = User.Field<UIView>(logic, "changePasscodePopup").GetComponent<ChangePasscode>();
 		GameFixture.Until(() => popup.gameObject.activeSelf);
-		Wire(popup, "passcode1", first);
-		Wire(popup, "passcode2", second);
+		Keyboard(popup, "passcode1", first);
+		Keyboard(popup, "passcode2", second);
 		User.Press(popup, "TouchChangeButton", (UIButton)null);
 	}
 
@@ -850,15 +780,12 @@ public class HomeTests
 
 	// ---- GameInquiry -------------------------------------------------------------------------
 
-	// The inquiry screen, its e-mail input waiting hidden as the scene file has it.
+	// The inquiry screen from the settings menu.
 	static GameInquirySceneLogic Inquiry()
 	{
 		SettingMainLogic settings = Settings();
-		Building("GameInquiry", (logic) => User.Field<InputView>(logic, "inputView").gameObject.SetActive(false), () =>
-		{
-			User.Press(settings, "TouchGameInquiryButton", (UIButton)null);
-			GameFixture.WaitFor("GameInquiry");
-		});
+		User.Press(settings, "TouchGameInquiryButton", (UIButton)null);
+		GameFixture.WaitFor("GameInquiry");
 		return GameFixture.Screen<GameInquirySceneLogic>();
 	}
 
@@ -904,23 +831,10 @@ public class HomeTests
 
 	// ---- Help --------------------------------------------------------------------------------
 
-	// The bottom bar's home popup: its script on a shown holder, its view waiting hidden.
-	static HomePopup HomePopupView()
-	{
-		HomePopup popup = BottomBar.Inst.homePopup;
-		UIView view = User.Field<UIView>(popup, "_thisView");
-		if (!popup.gameObject.activeSelf)
-		{
-			ShowHolder(popup);
-			view.gameObject.SetActive(false);
-		}
-		return popup;
-	}
-
 	[Fact]
 	public void AHelpPopupSeenAtHomeIsListedInHelpAndOpensAgain()
 	{
-		HomePopup popup = HomePopupView();
+		HomePopup popup = BottomBar.Inst.homePopup;
 		UIView view = User.Field<UIView>(popup, "_thisView");
 		if (!LSHandler.Inst.clientData.homePopupList.Contains(2))
 		{
@@ -963,25 +877,13 @@ public class HomeTests
 		GameFixture.WaitFor("Home");
 	}
 
-	// The top bar's dark crystal purchase: its script on a shown holder, its view waiting hidden.
-	static DarkCrystalPurchasePopup DarkCrystalPopup()
-	{
-		DarkCrystalPurchasePopup popup = TopBar.Inst.darkCrystalPurchasePopup;
-		if (!popup.gameObject.activeSelf)
-		{
-			ShowHolder(popup);
-			popup.thisView.gameObject.SetActive(false);
-		}
-		return popup;
-	}
-
 	// Buys the day's dark crystals (the top bar's button), once a day.
 	void BuyDarkCrystals()
 	{
 		AtHome();
 		Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object> { { "iCrystal_google", LSHandler.Inst.user.iCrystal + 5 } }));
 		long crystals = LSHandler.Inst.user.iCrystal, dark = LSHandler.Inst.user.iDarkCrystal;
-		DarkCrystalPurchasePopup popup = DarkCrystalPopup();
+		DarkCrystalPurchasePopup popup = TopBar.Inst.darkCrystalPurchasePopup;
 		long bought = LSHandler.Inst.flags.ContainsKey("alterSidian_purchase_date") && LSHandler.Inst.flags["alterSidian_purchase_date"].iValue == LSHandler.Inst.GetServerTimeDay() ? LSHandler.Inst.flags["alterSidian_purchase_max"].iValue : 0;
 		if (bought < PvPSetting.Inst.DarkCrystal_Purchase_DailyMax)
 		{
@@ -1007,7 +909,7 @@ public class HomeTests
 	public void NoMoreDarkCrystalsThanTheDaysMostAreBought()
 	{
 		BuyDarkCrystals();
-		DarkCrystalPurchasePopup popup = DarkCrystalPopup();
+		DarkCrystalPurchasePopup popup = TopBar.Inst.darkCrystalPurchasePopup;
 		long crystals = LSHandler.Inst.user.iCrystal;
 		User.Press(TopBar.Inst, "TouchChargeDarkCrystal", (UIButton)null);
 		GameFixture.Until(() => popup.thisView.gameObject.activeSelf && !popup.thisView.isAnimationPlaying);
@@ -1031,14 +933,6 @@ public class HomeTests
 
 	static int Count(int idItem) { return LSHandler.Inst.GetItemCount(idItem); }
 
-	// The bottom bar's regain popup, its views awake before they are hidden.
-	static RegainPopupView Regain()
-	{
-		RegainPopupView regain = BottomBar.Inst.regainPopView;
-		if (!User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf) Wake(regain.gameObject);
-		return regain;
-	}
-
 	[Fact]
 	public void TheActionPointRegainBuysAndDrinksARegainItem()
 	{
@@ -1046,7 +940,7 @@ public class HomeTests
 		int drinks = Count(GameSetting.Inst.RegainAPItemList[0]);
 		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainAPItemShopID];
 		AtHome();
-		RegainPopupView regain = Regain();
+		RegainPopupView regain = BottomBar.Inst.regainPopView;
 		User.Press(BottomBar.Inst, "TouchAPButton", (UIButton)null);
 		Assert.True(User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
 		Assert.Equal(shop.Price_Crystal.ToString(), User.Field<UIImageLabel>(regain, "instantRegainCrystalLabel").text);
@@ -1064,7 +958,7 @@ public class HomeTests
 		SpendActionPoints(0);
 		int drink = GameSetting.Inst.RegainAPItemList[0];
 		AtHome();
-		RegainPopupView regain = Regain();
+		RegainPopupView regain = BottomBar.Inst.regainPopView;
 		User.Press(BottomBar.Inst, "TouchAPButton", (UIButton)null);
 		if (Count(drink) == 0)
 		{
@@ -1078,25 +972,13 @@ public class HomeTests
 		regain.Hide();
 	}
 
-	// The bottom bar's direct shop popup: its script on a shown holder, its view waiting hidden.
-	static DirectShopPopup DirectShop()
-	{
-		DirectShopPopup popup = BottomBar.Inst.directShopPopup;
-		if (!popup.gameObject.activeSelf)
-		{
-			ShowHolder(popup);
-			User.Field<UIView>(popup, "_thisView").gameObject.SetActive(false);
-		}
-		return popup;
-	}
-
 	[Fact]
 	public void TheDirectShopPopupBuysItsItem()
 	{
 		SpendActionPoints(30);
 		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
 		int before = Count(shop.Item_ID);
-		DirectShopPopup popup = DirectShop();
+		DirectShopPopup popup = BottomBar.Inst.directShopPopup;
 		bool? bought = null;
 		AtHome();
 		BottomBar.Inst.ShowDirectShopPopup(shop.ID, (isBuy) => bought = isBuy);
@@ -1115,7 +997,7 @@ public class HomeTests
 		SpendActionPoints(0);
 		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
 		int before = Count(shop.Item_ID);
-		DirectShopPopup popup = DirectShop();
+		DirectShopPopup popup = BottomBar.Inst.directShopPopup;
 		AtHome();
 		BottomBar.Inst.ShowDirectShopPopup(shop.ID, null);
 		User.Press(popup, "TouchBuyCrystalButton", (UIButton)null);
