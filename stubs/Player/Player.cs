@@ -45,7 +45,20 @@ public static partial class Player
 	{
 		foreach (var p in Tables.prefabs) Engine.PrefabComponents[p.Key] = p.Value;
 		Engine.SceneBuilder = BuildScene;
+		Engine.Filled = BlankFrames;
 		Engine.LoadNow("CI", false);
+	}
+
+	// A sprite animation's frames are art the scene file lists; missing art is blank: one blank
+	// frame of a tenth of a second, so that the animation ends (or loops) as it would.
+	static void BlankFrames(Component c)
+	{
+		if (c.GetType().Name != "UISpriteAnimation") return;
+		var names = (List<string>)c.GetType().GetField("tk2dTextureNameList").GetValue(c);
+		if (names == null || names.Count > 0) return;
+		names.Add(c.name);
+		((List<float>)c.GetType().GetField("timeList").GetValue(c)).Add(0.1f);
+		((List<float>)c.GetType().GetField("sumTimeList").GetValue(c)).Add(0.1f);
 	}
 
 	// The first scene also holds the GameManager object (its manager prefabs are placeholders by

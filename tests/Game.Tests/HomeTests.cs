@@ -478,11 +478,6 @@ public class HomeTests
 		UITableView table = User.Field<UITableView>(feed, "feedTableView");
 		// The list makes the cell as it scrolls into view.
 		GameObject cell = (GameObject)User.Press(feed, "MakeCell", table, index);
-		// The cell's failure animation, one frame of art as the prefab has it.
-		UISpriteAnimation fail = User.Field<UISpriteAnimation>(User.Field<UISpriteAnimationImageView>(cell.GetComponent<UITableViewFeedVideoADCell>(), "_adFailSpriteAnimationImageView"), "_spriteAnimation");
-		fail.tk2dTextureNameList.Add("feed_ad_fail");
-		fail.timeList.Add(0.1f);
-		fail.sumTimeList.Add(0.1f);
 		User.Press(feed, "SelectCell", table, index, cell.GetComponent<UITableViewCell>());
 		Assert.Equal(Text(UIText.FEED_VIDEOAD_FAIL_TITLE), Answer());
 		Assert.False(LSHandler.Inst.feeds.ContainsKey(video.uidFeed));
