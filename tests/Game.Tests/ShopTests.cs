@@ -119,14 +119,6 @@ public class ShopTests : IDisposable
 		return Row<UITableViewCrystalChargeCell>(User.Field<UITableView>(charge, "crystalChargeTableView"), User.Field<List<int>>(charge, "crystalChargeList").IndexOf(id));
 	}
 
-	// A popup the scene holds active, its view hidden until it shows (the placeholder scene keeps
-	// the popup's object hidden, as popups wait).
-	static T InScene<T>(T popup) where T : Component
-	{
-		popup.gameObject.SetActive(true);
-		return popup;
-	}
-
 	// The store takes the payment of what the confirm button buys; paid ends when done holds.
 	static void PayFor(UIText confirm, Func<bool> done)
 	{
@@ -177,7 +169,7 @@ public class ShopTests : IDisposable
 	// The bar's home popup (product and package offers), which shows its view (_thisView) itself.
 	static HomePopup ShowingHomePopup()
 	{
-		return InScene(BottomBar.Inst.homePopup);
+		return BottomBar.Inst.homePopup;
 	}
 
 	[Fact]
@@ -256,7 +248,7 @@ public class ShopTests : IDisposable
 		PackageType tab = (PackageType)Datatable.Inst.dtPackageShop[packageId].Type;
 		User.Press(packages, "TouchSwitchButton", User.Button((int)tab));
 		UITableViewPackageShopCell cell = PackageRow(packages, packageId);
-		DisplayRewardListPopup detail = InScene(User.Field<DisplayRewardListPopup>(packages, "displayRewardListPopup"));
+		DisplayRewardListPopup detail = User.Field<DisplayRewardListPopup>(packages, "displayRewardListPopup");
 		User.Press(cell, "TouchDetailButton");
 		Shown(User.Field<UIView>(detail, "mainView"));
 		Assert.Equal(DatatableManager.GetPackageDetailList(packageId).Count, User.Field<List<int>>(detail, "_idList").Count);
@@ -371,7 +363,7 @@ public class ShopTests : IDisposable
 	{
 		ServantShopLogic shop = OpenServantShop();
 		UITableViewServantShopCell cell = Row<UITableViewServantShopCell>(User.Field<UITableView>(shop, "servantShopTableView"), User.Field<List<int>>(shop, "servantShopList").IndexOf(1));
-		ServantShopItemInfoPopup info = InScene(User.Field<ServantShopItemInfoPopup>(shop, "m_ServantShipItemInfoPopup"));
+		ServantShopItemInfoPopup info = User.Field<ServantShopItemInfoPopup>(shop, "m_ServantShipItemInfoPopup");
 		User.Press(cell, "OnClickInformation", User.Button(0));
 		Shown(User.Field<UIView>(info, "mainView"));
 		Assert.Equal(new[] { DatatableManager.GetServantNameByID(10001000), DatatableManager.GetServantNameByID(10002000) },
@@ -609,11 +601,7 @@ public class ShopTests : IDisposable
 		{
 			Rejoin();
 			HomeSceneLogic home = GameFixture.Screen<HomeSceneLogic>();
-			// The popup's object is a view of its own (it shows itself through its UIView) and is
-			// active in the Home scene; the placeholder has neither.
-			PackagePopup popup = InScene(User.Field<PackagePopup>(home, "eventPackagePopup"));
-			if (popup.GetComponent<UIView>() == null)
-				popup.gameObject.AddComponent<UIView>();
+			PackagePopup popup = User.Field<PackagePopup>(home, "eventPackagePopup");
 			// Home's popup chain ends with its event-package step (ElectionPopup is handed it).
 			User.Press(home, "EventPackagePopup");
 			Shown(popup.GetComponent<UIView>());
