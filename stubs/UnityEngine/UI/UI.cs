@@ -10,7 +10,11 @@ namespace UnityEngine.UI
 	public abstract partial class Graphic : UIBehaviour
 	{
 		public virtual Color color { get; set; } = Color.white;
-		public virtual Material material { get; set; }
+		// With none of its own, a graphic shows the default one, shared as Unity's is.
+		static readonly Material s_DefaultMaterial = new Material();
+		Material _material;
+
+		public virtual Material material { get { return _material ?? s_DefaultMaterial; } set { _material = value; } }
 		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
@@ -139,8 +143,12 @@ namespace UnityEngine.UI
 
 	public partial class ScrollRect : UIBehaviour
 	{
-		public RectTransform content { get; set; }
-		public RectTransform viewport { get; set; }
+		// Serialized, as Unity's are: the scene's objects.
+		[SerializeField] RectTransform m_Content;
+		[SerializeField] RectTransform m_Viewport;
+
+		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public Vector2 normalizedPosition { get; set; }
