@@ -140,7 +140,23 @@ public class ServantShopLogic : LSSceneLogic
     {
         base.ShowAnimation(endOfShowAnimation, () => {
             servantShopTableView.Reload(true, false);
+            TransformPickedServant();
         });
+    }
+
+    // Back from ReplaceServants with the material of a transform row picked: the summon takes it.
+    private void TransformPickedServant()
+    {
+        long id, uidServant;
+        if (SceneManager.Inst.beforeSceneName != "ReplaceServants" || !LSUIHandler.Inst.dicSceneData.TryGetValue("ReplaceServants", out id) || !LSUIHandler.Inst.dicSeletedServantChange.TryGetValue(id, out uidServant))
+            return;
+        LSUIHandler.Inst.dicSeletedServantChange.Remove(id);
+        SSAlertView.ShowConfirmCancelAlertView(GetAlertString(Datatable.Inst.dtServantShop[(int)id], null),
+            delegate (UIAlertView alertView)
+            {
+                DoShopServant((int)id, uidServant);
+            },
+            null);
     }
 
     private void MakeServantCardShopPlayer()
@@ -394,13 +410,13 @@ public class ServantShopLogic : LSSceneLogic
         });
     }
 
-    private void DoShopServant(int id)
+    private void DoShopServant(int id, long uidServant = 0)
     {
         int oldTicket = LSHandler.Inst.user.iTicket;
         int oldMileage = LSHandler.Inst.user.iGatchaMileage;
 
         SceneManager.Inst.ShowLoadingView(0.3f);
-        LSHandler.Inst.doShopServant(id, 0, 0, (object shopServantResult) => {
+        Action<object> done = (object shopServantResult) => {
             SceneManager.Inst.HideLoadingView();
 
             if (shopServantResult == null)
@@ -451,7 +467,11 @@ public class ServantShopLogic : LSSceneLogic
             {
                 SSAlertView.ShowConfirmAlertView((string)shopServantResult, null);
             }
-        });
+        };
+        if (uidServant != 0)
+            LSHandler.Inst.doShopServantTransform(id, uidServant, done);
+        else
+            LSHandler.Inst.doShopServant(id, 0, 0, done);
     }
 
     private string GetAlertString(ServantShop data1, ServantShop1stPrice data2)

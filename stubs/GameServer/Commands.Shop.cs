@@ -227,6 +227,8 @@ namespace GameServer
 			var user = new Dictionary<string, object>();
 			var rewards = new List<object>();
 			string category = uidMaterial != 0 ? "servantChange" : "shopServant";
+			if (uidMaterial != 0 && (Num(shop["IsTransform"]) != 1 || !Records(c, "Servant").ContainsKey(uidMaterial.ToString(CultureInfo.InvariantCulture))))
+				return "SERVANT_INVALID";
 
 			if (free)
 			{
@@ -254,8 +256,7 @@ namespace GameServer
 				return "SHOP_SERVANT_INVALID";
 			if (uidMaterial != 0)
 			{
-				if (!c.account.records["Servant"].Remove(uidMaterial.ToString(CultureInfo.InvariantCulture)))
-					return "SERVANT_INVALID";
+				Records(c, "Servant").Remove(uidMaterial.ToString(CultureInfo.InvariantCulture));
 				c.Push("evtServant", uidMaterial, null);
 			}
 			Give(c, category, "Servant", Convert.ToString(drawn["ServantType_ID"], CultureInfo.InvariantCulture), 1, user, rewards);

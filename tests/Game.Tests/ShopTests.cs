@@ -388,6 +388,63 @@ public class ShopTests : IDisposable
 		BackHome();
 	}
 
+	// A servant of that id granted to Tester, pushed as the server pushes a servant record.
+	long GrantServant(int idServant)
+	{
+		var record = new Dictionary<string, object> { { "uidUser", Me.uidUser }, { "idServant", idServant }, { "iFusion", 1 }, { "iLV", 1 }, { "iEXP", 0 }, { "iSkillLV", 1 } };
+		long key = _game.Server.GrantServant(Me.uidUser, record);
+		LSHandler.Inst.evtServant(key, record);
+		return key;
+	}
+
+	// The transform row (4) of ServantShop: its list of the servants of its material rarity.
+	static ReplaceServantsLogic OpenTransform()
+	{
+		if (Me.iCrystal < Datatable.Inst.dtServantShop[4].Price_Value)
+			BuyCrystals();
+		SelectShop(OpenServantShop(), 4);
+		GameFixture.WaitFor("ReplaceServants");
+		return GameFixture.Screen<ReplaceServantsLogic>();
+	}
+
+	[Fact]
+	public void ServantShopTransformsThePickedServant()
+	{
+		long material = GrantServant(10001000);
+		ReplaceServantsLogic replace = OpenTransform();
+		int crystals = Me.iCrystal;
+		List<ServantsInfo> offered = User.Field<List<ServantsInfo>>(replace, "dataList");
+		UITableView table = User.Field<UITableView>(replace, "servantsTableView");
+		int index = offered.FindIndex(s => s.cardID == material);
+		table.selectCellDelegate(table, index, Row<UITableViewCell>(table, index));
+		GameFixture.WaitFor("ServantShop");
+		ServantShopLogic shop = GameFixture.Screen<ServantShopLogic>();
+		Answer(Alert(Text(UIText.SHOP_ALERT_BUYSERVANT_CRYSTAL, 50)));
+		WatchTheCards(shop);
+		Assert.False(LSHandler.Inst.servants.ContainsKey(material));
+		Assert.Equal(10003000, Summoned("servantChange").idServant);
+		Assert.Equal(crystals - 50, Me.iCrystal);
+		BackHome();
+	}
+
+	[Fact]
+	public void ServantShopTransformOffersOnlyServantsOfItsMaterialRarity()
+	{
+		long rare = GrantServant(10004000);
+		ReplaceServantsLogic replace = OpenTransform();
+		int crystals = Me.iCrystal;
+		List<ServantsInfo> offered = User.Field<List<ServantsInfo>>(replace, "dataList");
+		Assert.DoesNotContain(offered, s => s.cardID == rare);
+		Assert.All(offered, s => Assert.Equal(Datatable.Inst.dtServantShop[4].MaterialRarity, DatatableManager.GetServantRarityByID(s.ServantID)));
+		SceneManager.Inst.BackSceneAsync();
+		GameFixture.WaitFor("ServantShop");
+		Engine.RunUntil(() => false, 30);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIAlertView>());
+		Assert.True(LSHandler.Inst.servants.ContainsKey(rare));
+		Assert.Equal(crystals, Me.iCrystal);
+		BackHome();
+	}
+
 	[Fact]
 	public void ItemShopBuysAPotionAndUsesIt()
 	{
