@@ -164,6 +164,7 @@ public class HomeElectionPopup : MonoBehaviour {
 		if(!_showFlag)
 			return false;
 
+		_endElectionPopupDelegate = endElectionPopupDelegate;
 		AnimationEffect.PopupShowAnimation(this.GetComponent<UIView>(), () => {
 			switch(_popupType) {
 			case PopUpType.Start : 	

@@ -284,7 +284,8 @@ public class HomeSceneLogic : LSSceneLogic
 
 		CheckAndChageMissionRewardAlram();
 
-        electionPopup.DataLoad();
+        if (ElectionChecker())
+            electionPopup.DataLoad();
 
 		SetMateAlarm();
 
@@ -353,7 +354,7 @@ public class HomeSceneLogic : LSSceneLogic
 		ManageClientElectionData();
 		LSHandler.ElectionSchedule finalElectionSchedule = LSHandler.Inst.GetFinalElectionSchedule();
 
-		return true;
+		return finalElectionSchedule != null;
 	}
 
 	private void ManageClientElectionData()
@@ -480,7 +481,7 @@ public class HomeSceneLogic : LSSceneLogic
     {
         if (ElectionChecker())
         {
-            bool electionPopupCheck = electionPopup.ShowPopup();
+            bool electionPopupCheck = electionPopup.ShowPopup(endElectionPopupDelegate);
             if (electionPopupCheck)
             {
 

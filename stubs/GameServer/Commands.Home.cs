@@ -253,6 +253,110 @@ namespace GameServer
 			return null;
 		}
 	
+		// electionReward(idElectionPopup, idCandidate): the ElectionPopup row's attendance rewards, once a
+		// popup; the election reward record (by popup) keeps the candidate it was taken for.
+		string Ch_electionReward(Call c)
+		{
+			Dictionary<string, object> popup = Row("ElectionPopup", "ID", c.Long(0));
+			if (popup == null)
+				return "INVALID_ELECTION";
+			if (Record(c, "ElectionReward", c.Long(0)) != null)
+				return "ALREADY_ELECTION_REWARD";
+			var reward = new Dictionary<string, object> { { "idElection", Int(popup, "ElectionID") }, { "uidUser", c.account.uid }, { "iType", Int(popup, "PopupType") }, { "iReward", c.Long(1) } };
+			Records(c, "ElectionReward")[c.Long(0).ToString()] = reward;
+			c.Push("evtElectionReward", c.Long(0), reward);
+			var rewards = new List<object>();
+			for (int i = 0; i < 2; i++)
+			{
+				string type = (string)popup["AttentRwd_" + i + "_Type"];
+				if (!string.IsNullOrEmpty(type))
+					HomeGive(c, rewards, "electionReward", type, type == "Item" ? popup["AttentRwd_" + i + "_Value"] + "," + popup["AttentRwd_" + i + "_Qt"] : type == "Servant" ? (string)popup["AttentRwd_" + i + "_Value"] : Convert.ToString(popup["AttentRwd_" + i + "_Qt"]));
+			}
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// ---- Home: mission boards -------------------------------------------------------------------
+
+		// The user's normal board (iMission; GameSetting InitMissionBoard before the first).
+		static long MissionBoardNow(Call c)
+		{
+			long board = UserInt(c, "iMission");
+			return board != 0 ? board : long.Parse(Data.Setting("InitMissionBoard") ?? "0");
+		}
+
+		// The mission record of a board's slot mission (key "board_mission"), made at no progress.
+		static Dictionary<string, object> MissionOf(Call c, long idBoard, long idMission)
+		{
+			string key = idBoard + "_" + idMission;
+			Dictionary<string, object> mission = Record(c, "Mission", key);
+			if (mission == null)
+				Records(c, "Mission")[key] = mission = new Dictionary<string, object> { { "sKey", key }, { "idMission", idMission }, { "idMissionBoard", idBoard }, { "bReward", 0L }, { "iValue", 0L } };
+			return mission;
+		}
+
+		/// <summary>
+		/// Progress the game's play counts towards a mission of the account's normal board (the game
+		/// server's rule, which no request of these screens makes): the mission's value set.
+		/// </summary>
+		public string SetMissionValue(long uid, long idMission, long value)
+		{
+			lock (_lock)
+			{
+				var c = new Call(new List<object>()) { account = _accounts[uid] };
+				Dictionary<string, object> mission = MissionOf(c, MissionBoardNow(c), idMission);
+				mission["iValue"] = value;
+				c.Push("evtMission", mission["sKey"], mission);
+				return HomePushed(c);
+			}
+		}
+
+		// missionClear(sKey): a mission whose value has reached its MissionData Clear_Value_0 gives its
+		// ClearRwd, once.
+		string Ch_missionClear(Call c)
+		{
+			Dictionary<string, object> mission = Record(c, "Mission", c.String(0));
+			Dictionary<string, object> row = mission == null ? null : Row("MissionData", "ID", mission["idMission"]);
+			if (row == null)
+				return "INVALID_MISSION";
+			if (Int(mission, "bReward") != 0)
+				return "ALREADY_MISSION_REWARD";
+			if (Int(mission, "iValue") < Int(row, "Clear_Value_0"))
+				return "NOT_CLEAR_MISSION";
+			mission["bReward"] = 1L;
+			c.Push("evtMission", mission["sKey"], mission);
+			var rewards = new List<object>();
+			HomeGive(c, rewards, "missionClear", (string)row["ClearRwd_Type"], (string)row["ClearRwd_Value"]);
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
+		// missionBoardClear(idMissionBoard): the user's board whose eight missions are all rewarded
+		// gives its CompleteRWD, once, and the user moves on to its NextBoard.
+		string Ch_missionBoardClear(Call c)
+		{
+			long idBoard = c.Long(0);
+			Dictionary<string, object> row = Row("MissionBoard", "ID", idBoard);
+			if (row == null || idBoard != MissionBoardNow(c))
+				return "INVALID_MISSION";
+			if (Record(c, "MissionBoard", idBoard) != null)
+				return "ALREADY_MISSION_REWARD";
+			for (int i = 0; i < 8; i++)
+				if (Int(Record(c, "Mission", idBoard + "_" + Int(row, "MissionData_" + i)), "bReward") == 0)
+					return "NOT_CLEAR_MISSION";
+			var board = new Dictionary<string, object> { { "uidMissionBoard", ++_lastUid }, { "idMissionBoard", idBoard }, { "bReward", 1L } };
+			Records(c, "MissionBoard")[idBoard.ToString()] = board;
+			c.Push("evtMissionBoard", idBoard, board);
+			var rewards = new List<object>();
+			for (int i = 0; i < 3; i++)
+				if (!string.IsNullOrEmpty((string)row["CompleteRWD_Type_" + i]))
+					HomeGive(c, rewards, "missionBoardClear", (string)row["CompleteRWD_Type_" + i], (string)row["CompleteRWD_Value_" + i]);
+			if (Int(row, "NextBoard") > 0)
+				SetUser(c, new Dictionary<string, object> { { "iMission", Int(row, "NextBoard") } });
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
 		// ---- UserInformation, GameInquiry, GameSetting -----------------------------------------------
 
 		// nameSet(sName)

@@ -27,6 +27,14 @@ public static partial class Player
 		t.prefabs["HomeSceneLogic.electionPopup"] = new[] { "UIView" };
 		t.prefabs["HomeSceneLogic.eventPackagePopup"] = new[] { "UIView" };
 		t.prefabs["TeaTimePopupView.rewardView"] = new[] { "TeaTimeRewardSlot", "UIView" };
+		// The mission board waits hidden; its slots are copies of a slot prefab.
+		t.prefabs["MissionBoard._thisView"] = new[] { "-" };
+		t.prefabs["MissionBoard._slotPrefab"] = new[] { "MissionBoardSlot" };
+		// A reward list's own view, inside the election popup's view too.
+		t.prefabs["Home/ItemPopupView.mainView"] = new[] { "UIView" };
+		// The election popup's buttons link back to it and show its reward list.
+		t.prefabs["ElectionPopupButtonController.homeElectionPopup"] = new[] { "^" };
+		t.prefabs["ElectionPopupButtonController.itemPopupView"] = new[] { "=itemPopupView" };
 		// The roulette's board links back to its popup.
 		t.prefabs["RouletteBoard.jjRoulettePopup"] = new[] { "^" };
 		// A reward item's holder is shown; its view inside waits hidden.

@@ -376,6 +376,122 @@ public class HomeTests
 		Assert.False(popup.gameObject.activeSelf);
 	}
 
+	// ---- Home: election popup ---------------------------------------------------------------
+
+	// An election that ended yesterday: Home shows its result, once, after the day's other popups.
+	HomeElectionPopup ElectionAtHome()
+	{
+		if (LSHandler.Inst.GetFinalElectionSchedule() == null)
+			Deliver(_server.PublishSchedule("Election", new Dictionary<string, object>
+			{
+				{ "uidElectionSchedule", 1 }, { "idElection", 1 }, { "start", Now - 3 * Day }, { "finish", Now - Day },
+			}));
+		SpinRoulette();
+		HomeSceneLogic home = HomeAgain();
+		HomeElectionPopup popup = User.Field<HomeElectionPopup>(home, "electionPopup");
+		Engine.RunUntil(() => { PassDailyReward(home); return popup.gameObject.activeSelf; }, 300);
+		return popup;
+	}
+
+	static int ResultPopup { get { return DatatableManager.GetElectionPopupID(HomeElectionPopup.PopUpType.Result); } }
+
+	[Fact]
+	public void HomeShowsAnEndedElectionsResultAndGivesItsReward()
+	{
+		if (LSHandler.Inst.electionRewards.ContainsKey(ResultPopup)) return;
+		SpinRoulette();
+		long gold = LSHandler.Inst.user.iGold;
+		HomeElectionPopup popup = ElectionAtHome();
+		Assert.True(popup.gameObject.activeSelf);
+		GameFixture.Until(() => LSHandler.Inst.electionRewards.ContainsKey(ResultPopup));
+		// The ranking of the candidates; the first is shown as the winner.
+		Assert.Equal(3, User.Field<List<CandidateData>>(popup, "rankDataList").Count);
+		Assert.Equal(DatatableManager.GetServant(LSHandler.Inst.electionRank.ranks[0].idServant).Name, User.Field<UILabel>(popup, "nameLabel").text);
+		Assert.Equal(gold + Datatable.Inst.dtElectionPopup[ResultPopup].AttentRwd_0_Qt, LSHandler.Inst.user.iGold);
+		ItemPopupView items = User.Field<ItemPopupView>(popup, "itemPopupView");
+		GameFixture.Until(() => items.isShow && !User.Field<UIView>(items, "mainView").isAnimationPlaying);
+		User.Press(items, "TouchConfirmButton", (UIButton)null);
+
+		ElectionPopupButtonController buttons = User.Field<ElectionPopupButtonController>(popup, "electionPopupButtonController");
+		User.Press(buttons, "TouchElectionPopupButton", User.Field<UIButton>(buttons, "confirmButton"));
+		GameFixture.Until(() => !popup.gameObject.activeSelf);
+		Assert.Equal(ResultPopup, LSHandler.Inst.clientData.electionData[LSHandler.Inst.GetServerDateTime().Day]);
+	}
+
+	[Fact]
+	public void TheElectionResultIsNotShownAgainNorItsRewardGivenTwice()
+	{
+		HomeShowsAnEndedElectionsResultAndGivesItsReward();
+		long gold = LSHandler.Inst.user.iGold;
+		Assert.False(ElectionAtHome().gameObject.activeSelf);
+		string error = null;
+		LSHandler.Inst.doElectionReward(ResultPopup, LSHandler.Inst.electionRewards[ResultPopup].iReward, (e) => { error = (string)e ?? "none"; });
+		GameFixture.Until(() => error != null);
+		Assert.Equal("ALREADY_ELECTION_REWARD", error);
+		Assert.Equal(gold, LSHandler.Inst.user.iGold);
+	}
+
+	// ---- Home: mission board -----------------------------------------------------------------
+
+	static MissionBoard Board(MissionMenuBar bar) { return User.Field<MissionBoard>(bar, "_missionBoard"); }
+
+	static UIView Shown(UIView view)
+	{
+		GameFixture.Until(() => view.gameObject.activeSelf && !view.isAnimationPlaying);
+		return view;
+	}
+
+	// Confirms the reward popup the board shows.
+	static void TakeRewards(MissionBoard board)
+	{
+		ItemPopupView items = User.Field<ItemPopupView>(board, "_itemPopupView");
+		UIView view = Shown(User.Field<UIView>(items, "mainView"));
+		User.Press(items, "TouchConfirmButton", (UIButton)null);
+		GameFixture.Until(() => !view.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheNormalMissionBoardGivesEachDoneMissionsRewardThenTheBoards()
+	{
+		int idBoard = LSHandler.Inst.user.iMission == 0 ? GameSetting.Inst.InitMissionBoard : LSHandler.Inst.user.iMission;
+		_Datatable.MissionBoard row = Datatable.Inst.dtMissionBoard[idBoard];
+		// Play elsewhere has done the board's eight missions.
+		for (int i = 0; i < 8; i++)
+			Deliver(_server.SetMissionValue(LSHandler.Inst.user.uidUser, DatatableManager.GetIDMissionFormMissionBoard(idBoard, i), 1));
+		long gold = LSHandler.Inst.user.iGold;
+		MissionMenuBar bar = MenuBar(AtHome());
+		User.Press(bar, "TouchSubMenu2Button", User.Button(0));
+		MissionBoard board = Board(bar);
+		Shown(User.Field<UIView>(board, "_thisView"));
+		foreach (MissionBoardSlot slot in User.Field<List<MissionBoardSlot>>(board, "_missionBoardSlot"))
+		{
+			User.Press(slot, "TouchRewardButton", User.Field<UIButton>(slot, "_rewardButton"));
+			TakeRewards(board);
+		}
+		Assert.All(LSHandler.Inst.missions.Values.Where(m => m.idMissionBoard == idBoard), m => Assert.Equal(MissionState.AfterReward, m.state));
+		Assert.Equal(gold + 8 * 100, LSHandler.Inst.user.iGold);
+
+		UIButton get = User.Field<UIButton>(board, "_rewardGetButton");
+		GameFixture.Until(() => get.gameObject.activeSelf);
+		User.Press(board, "TouchReward", get);
+		TakeRewards(board);
+		Assert.True(LSHandler.Inst.missionBoards[idBoard].isReward);
+		Assert.Equal(gold + 8 * 100 + int.Parse(row.CompleteRWD_Value_0), LSHandler.Inst.user.iGold);
+		Assert.Equal(row.NextBoard, LSHandler.Inst.user.iMission);
+		User.Press(board, "TouchCloseButton", (UIButton)null);
+		GameFixture.Until(() => !User.Field<UIView>(board, "_thisView").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheEventMissionBoardWithNoEventMissionAlerts()
+	{
+		Assert.Equal(0, LSHandler.Inst.user.iLastEventMission);
+		MissionMenuBar bar = MenuBar(AtHome());
+		User.Press(bar, "TouchSubMenu1Button", User.Button(0));
+		Assert.Equal(Text(UIText.MISSION_NOT_FOUND_EVENT), Answer());
+		Assert.False(User.Field<UIView>(Board(bar), "_thisView").gameObject.activeSelf);
+	}
+
 	// ---- Feed --------------------------------------------------------------------------------
 
 	// A feed the operators send the user (a notice with gold, an item ...): the new feed's key.
