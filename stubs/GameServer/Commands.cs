@@ -16,7 +16,7 @@ namespace GameServer
 		static readonly string[] Collections =
 		{
 			"Servant", "Item", "Recipe", "Friend", "Feed", "Battle", "Msg", "Effect", "Flag", "CrystalIncentive", "LevelupPackReward",
-			"AlterSidian", "AlterSidianClass", "AlterSidianDeck", "AlterSidianEnemy", "AlterSidianRP", "MateServant", "MateQuest", "Mileage",
+			"AlterSidian", "AlterSidianClass", "AlterSidianDeck", "AlterSidianEnemy", "AlterSidianRP", "MateServant", "MateQuest", "Mileage", "Mission", "MissionBoard", "ElectionReward",
 		};
 
 		// The resource index: rows of [id, path, size]; none, so the client uses its own copies.
