@@ -45,7 +45,7 @@ public static partial class Player
 	{
 		foreach (var p in Tables.prefabs) Engine.PrefabComponents[p.Key] = p.Value;
 		Engine.SceneBuilder = BuildScene;
-		Engine.Filled = BlankFrames;
+		Engine.Filled = c => { BlankFrames(c); TitleLabel(c); };
 		Engine.LoadNow("CI", false);
 	}
 
@@ -59,6 +59,16 @@ public static partial class Player
 		names.Add(c.name);
 		((List<float>)c.GetType().GetField("timeList").GetValue(c)).Add(0.1f);
 		((List<float>)c.GetType().GetField("sumTimeList").GetValue(c)).Add(0.1f);
+	}
+
+	// A button that shows a title (isUsingLabel, a scene value the table sets) carries its title
+	// label in the scene file: a child label with the button's label marker.
+	static void TitleLabel(Component c)
+	{
+		if (c.GetType().Name != "UIButton" || !(bool)c.GetType().GetField("isUsingLabel").GetValue(c)) return;
+		GameObject label = Engine.NewPlaceholder("TitleLabel", c.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), Find("UILabel"));
+		Engine.FillPlaceholder(label);
+		Find("UIView").GetProperty("marker").SetValue(label.GetComponent(Find("UILabel")), c.GetType().GetField("_labelMarker", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c));
 	}
 
 	// The first scene also holds the GameManager object (its manager prefabs are placeholders by

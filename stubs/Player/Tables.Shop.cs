@@ -11,6 +11,8 @@ public static partial class Player
 		t.prefabs["CrystalChargeLogic.crystalChargeCellPrefab"] = new[] { "UITableViewCrystalChargeCell" };
 		t.prefabs["GoldChargeLogic.goldChargeCellPrefab"] = new[] { "UITableViewGoldChargeCell" };
 		t.prefabs["MonthlyPayLogic.MonthlyPayCellPrefab"] = new[] { "UITableViewMonthlyPayCell" };
+		// The pass's buy button shows its price on its title label.
+		t.prefabs["UITableViewMonthlyPayCell.CanBuyButton"] = new[] { "!isUsingLabel" };
 		t.prefabs["PackageShopLogic.LevelUpPakageVIewCellPrefab"] = new[] { "UITableViewLevelPackageCell" };
 		t.prefabs["PackageShopLogic.PackageCellPrefab"] = new[] { "UITableViewPackageShopCell" };
 		t.prefabs["DisplayRewardListPopup.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };

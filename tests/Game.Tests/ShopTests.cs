@@ -581,12 +581,6 @@ public class ShopTests : IDisposable
 	{
 		int crystals = Me.iCrystal;
 		MonthlyPayLogic shop = OpenShop<MonthlyPayLogic>(6, "MonthlyPay");
-		// The pass's buy button shows its price on its title label (a child label with the button's
-		// label marker, in the cell's prefab); the placeholder prefab's button has none.
-		UIButton buy = User.Field<UIButton>(User.Field<GameObject>(shop, "MonthlyPayCellPrefab").GetComponent<UITableViewMonthlyPayCell>(), "CanBuyButton");
-		GameObject title = Engine.NewPlaceholder("TitleLabel", buy.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(UILabel));
-		Engine.FillPlaceholder(title);
-		title.GetComponent<UILabel>().marker = User.Field<int>(buy, "_labelMarker");
 		UITableViewMonthlyPayCell pass = Row<UITableViewMonthlyPayCell>(User.Field<UITableView>(shop, "MonthlyPayTableView"), 0);
 		Assert.True(User.Field<UIButton>(pass, "CanBuyButton").gameObject.activeSelf);
 		User.Press(pass, "TouchShopButton", User.Button(0));
