@@ -101,7 +101,11 @@ namespace GameServer
 				_presentCodes[code] = idServant;
 		}
 
-		/// <summary>An event schedule of a kind (VeronicaTeatime, Election, EventPackage, Mileage).</summary>
+		/// <summary>
+		/// The operators publish an event schedule of a kind (VeronicaTeatime, EventPackage; Election:
+		/// uidElectionSchedule, idElection, start, finish; Mileage: uidMileageSchedule, idMileage, start,
+		/// finish); the answer is the push the connected client gets at once.
+		/// </summary>
 		public string PublishSchedule(string kind, Dictionary<string, object> schedule)
 		{
 			lock (_lock)

@@ -270,22 +270,6 @@ namespace GameServer
 		// ---- elections and the mileage ranking --------------------------------------------------
 
 		/// <summary>
-		/// The operators publish an event schedule of a kind (Election: uidElectionSchedule,
-		/// idElection, start, finish; Mileage: uidMileageSchedule, idMileage, start, finish); the
-		/// answer is the push the connected client gets at once (a reply's JSON, as its channel reads it).
-		/// </summary>
-		public string PublishSocialSchedule(string kind, Dictionary<string, object> schedule)
-		{
-			lock (_lock)
-			{
-				Schedules("evt" + kind + "Schedule").Add(schedule);
-				var c = new Call(new List<object>());
-				c.Push("evt" + kind + "Schedule", Schedules("evt" + kind + "Schedule"));
-				return Json.Write(c.Reply(null));
-			}
-		}
-
-		/// <summary>
 		/// An account's points in a mileage event, as the battles of the event leave them; the
 		/// answer is the push its connected client gets at once.
 		/// </summary>

@@ -712,7 +712,7 @@ public class SocialTests : IDisposable
 	static void ElectionOn()
 	{
 		if (LSHandler.Inst.GetCurrentElectionSchedule() == null)
-			Deliver(_server.PublishSocialSchedule("Election", new Dictionary<string, object>
+			Deliver(_server.PublishSchedule("Election", new Dictionary<string, object>
 			{
 				{ "uidElectionSchedule", 1 }, { "idElection", 1 }, { "start", LSHandler.Inst.serverTime - Day }, { "finish", LSHandler.Inst.serverTime + Day },
 			}));
@@ -836,7 +836,7 @@ public class SocialTests : IDisposable
 	static void MileageOn()
 	{
 		if (LSHandler.Inst.GetCurrentMileageSchedule() == null)
-			Deliver(_server.PublishSocialSchedule("Mileage", new Dictionary<string, object>
+			Deliver(_server.PublishSchedule("Mileage", new Dictionary<string, object>
 			{
 				{ "uidMileageSchedule", 1 }, { "idMileage", Rally }, { "start", LSHandler.Inst.serverTime - Day }, { "finish", LSHandler.Inst.serverTime + Day },
 			}));
