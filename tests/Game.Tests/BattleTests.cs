@@ -7,10 +7,21 @@ using Xunit;
 [Collection("Game")]
 public class BattleTests
 {
+	readonly GameServer.Server _server;
+
+	// What the server pushes of its own accord reaches the client as a reply on its channel does.
+	class Channel : AL.MsgContext
+	{
+		public Channel() : base(null, LSHandler.Inst) { }
+
+		public void Deliver(string reply) { Apply((System.Collections.IDictionary)AL.Util.JsonDecode(reply)); }
+	}
+
 	// Each test starts at Home (a failed one may have left another screen), the tutorial over:
 	// its sheet has no lines here, so it is ended as its last line would.
-	public BattleTests()
+	public BattleTests(GameFixture fixture)
 	{
+		_server = fixture.Server;
 		if (Player.CurrentSceneName() != "Home")
 			BackHome();
 		if (!LSHandler.Inst.IsTutorialComplete())
@@ -256,13 +267,14 @@ public class BattleTests
 
 	// The first squad sent to the fight; when it is empty the user's first servant is put in it,
 	// as the team screen ([servants]) saves a team.
-	static void FightWithSquad(ReadyForBattleLogic ready)
+	static void FightWithSquad(ReadyForBattleLogic ready, bool fought = true)
 	{
 		if (!LSUIHandler.Inst.clientData.squads[0].Any(uid => LSHandler.Inst.servants.ContainsKey(uid)))
 			LSUIHandler.Inst.clientData.squads[0][0] = LSHandler.Inst.servants.Keys.First();
 		User.Press(ready, "TouchTeamSelectButton", (UIButton)null);
 		Select(User.Field<UITableView>(ready, "mainTableView"), 0);
-		GameFixture.WaitFor("Battle");
+		if (fought)
+			GameFixture.WaitFor("Battle");
 	}
 
 	// The battle played out and its result screens skipped, as far as the screen it leads to.
@@ -430,6 +442,32 @@ public class BattleTests
 		WinThrough();
 		Assert.False(LSHandler.Inst.feeds.ContainsKey(feed.uidFeed));
 		Assert.Equal(servants + 1, LSHandler.Inst.servants.Count);
+		BackHome();
+	}
+
+	[Fact]
+	public void AFightShortOfMagicPointsOpensTheirRegainAndThenGoesOn()
+	{
+		ReadyForBattleLogic ready = MeetBoss(10103);
+		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
+		int crystals = LSHandler.Inst.user.iCrystal;
+		// The points spent elsewhere and crystals earned, as the server sets them.
+		new Channel().Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object>
+		{
+			{ "iMP", 0 }, { "iMPSync", LSHandler.Inst.serverTime }, { "iCrystal_google", LSHandler.Inst.user.iCrystal + shop.Price_Crystal },
+		}));
+		FightWithSquad(ready, false);
+		RegainPopupView regain = BottomBar.Inst.regainPopView;
+		Assert.True(User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
+		Assert.Equal(DatatableManager.GetUIText(UIText.REGAIN_POPUPVIEW_TITLE_MP), User.Field<UILabel>(regain, "titleLabel").text);
+		Assert.Equal("ReadyForBattle", Player.CurrentSceneName());
+		User.Press(regain, "TouchInstantRegainButton", (UIButton)null);
+		AnswerAlert(0);
+		GameFixture.Until(() => LSHandler.Inst.user.iMPCur >= 10);
+		regain.Hide();
+		Assert.Equal(crystals, LSHandler.Inst.user.iCrystal);
+		FightWithSquad(ready);
+		WinThrough();
 		BackHome();
 	}
 
