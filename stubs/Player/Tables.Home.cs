@@ -17,6 +17,8 @@ public static partial class Player
 		t.prefabs["NoticeLogic.noticeTableVIewCellPrefab"] = new[] { "UITableViewNoticeCell" };
 		t.prefabs["HelpSceneLogic.feedPopupPrefab"] = new[] { "UITableViewFeedPopupCell" };
 		t.prefabs["RegainPopupView.regainPopupItemPrefab"] = new[] { "RegainPopupItemCell" };
+		// The regain popup's view lies beside its script's object, which Show turns off again.
+		t.prefabs["RegainPopupView.regainPopupView"] = new[] { "/" };
 		// The attendance popups are views that show and hide themselves.
 		t.prefabs["HomeSceneLogic.dailyRewardDaysPopupView"] = new[] { "UIView" };
 		t.prefabs["HomeSceneLogic.dailyRewardSeqPopupView"] = new[] { "UIView" };

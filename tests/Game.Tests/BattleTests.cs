@@ -463,8 +463,7 @@ public class BattleTests
 		Assert.Equal("ReadyForBattle", Player.CurrentSceneName());
 		User.Press(regain, "TouchInstantRegainButton", (UIButton)null);
 		AnswerAlert(0);
-		GameFixture.Until(() => LSHandler.Inst.user.iMPCur >= 10);
-		regain.Hide();
+		GameFixture.Until(() => LSHandler.Inst.user.iMPCur >= 10 && !User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
 		Assert.Equal(crystals, LSHandler.Inst.user.iCrystal);
 		FightWithSquad(ready);
 		WinThrough();

@@ -1057,10 +1057,9 @@ public class HomeTests
 		Assert.Equal(shop.Price_Crystal.ToString(), User.Field<UIImageLabel>(regain, "instantRegainCrystalLabel").text);
 		User.Press(regain, "TouchInstantRegainButton", (UIButton)null);
 		Assert.Equal(LSUIHandler.Inst.StringBuilderAppendFormat(UIText.REGAIN_ALERT_INSTANT_AP, shop.Price_Crystal), Answer(0));
-		GameFixture.Until(() => LSHandler.Inst.user.iAPCur >= 15);
+		GameFixture.Until(() => LSHandler.Inst.user.iAPCur >= 15 && !User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
 		Assert.Equal(20 - shop.Price_Crystal, LSHandler.Inst.user.iCrystal);
 		Assert.Equal(drinks, Count(GameSetting.Inst.RegainAPItemList[0]));
-		regain.Hide();
 	}
 
 	[Fact]
@@ -1080,7 +1079,7 @@ public class HomeTests
 		Assert.Equal(Text(UIText.SHOP_ALERT_NOTENOUGHCRYSTAL), Answer(1));
 		Assert.Equal(5, LSHandler.Inst.user.iAPCur);
 		Assert.Equal("Home", Player.CurrentSceneName());
-		regain.Hide();
+		User.Press(regain, "TouchCloseButton", (UIButton)null);
 	}
 
 	[Fact]
