@@ -547,10 +547,26 @@ namespace GameServer
 				}
 				c.Push("evtLesson", idLesson, lesson);
 			}
+			long classmate = Classmate(c, idLesson);
+			if (classmate != 0)
+				AddReward(rewards, "lesson", "Friend", classmate);
 			c.Push("evtRewards", rewards);
 			// Action points come back by this server's clock: the client sets its own by it again.
 			c.Push("ntfSyncTime", Now, 0);
 			return null;
+		}
+
+		// A player met in the lesson: the lowest uid of the other players who hold a record of it and
+		// are not in the user's friends (nor ask to be); 0 when there is none.
+		long Classmate(Call c, long idLesson)
+		{
+			long classmate = 0;
+			Dictionary<string, object> lessons;
+			foreach (Account a in _accounts.Values)
+				if (a != c.account && (classmate == 0 || a.uid < classmate) && a.records.TryGetValue("Lesson", out lessons)
+					&& lessons.ContainsKey(idLesson.ToString()) && FriendOf(c.account, a.uid) == null)
+					classmate = a.uid;
+			return classmate;
 		}
 
 		// The forest's line of servants of a type (1 crystal, 2 gold), front first.

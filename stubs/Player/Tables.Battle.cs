@@ -41,6 +41,10 @@ public static partial class Player
 		t.prefabs["LessonSceneSubLogic.subjectLessonCellPrefab"] = new[] { "UITableViewSubjectLessonCell" };
 		t.prefabs["LessonPlayer._itemPopupView"] = new[] { "UIView" };
 		t.prefabs["PlayLesson/ItemPopupView.mainView"] = new[] { "^" };
+		// The lesson's animation sits on the player itself: its clip's event starts the rewards shown.
+		t.prefabs["PlayLessonLogic.lessonPlayer"] = new[] { "LessonPlayer", "Animation" };
+		t.prefabs["LessonPlayer._lessonAnimation"] = new[] { "=lessonPlayer" };
+		t.prefabs["AnimationClip/Lesson_Play01"] = new[] { "FireEvent", "Lesson_Play_GetAnimation" };
 		t.prefabs["FondForestLogic._bombPopup"] = new[] { "UIView" };
 		t.prefabs["FondForestBombPopup._thisView"] = new[] { "^" };
 		return t;

@@ -110,7 +110,33 @@ namespace UnityEngine
 		{
 			_playing = this[animation];
 			_playing._startedAt = Time.time;
+			_fired = false;
+			if (!_ticking.Contains(this)) _ticking.Add(this);
 			return true;
+		}
+
+		// A clip's events are art of the scene file: the start's table names them ("AnimationClip/<clip>":
+		// function and parameter, in pairs). They fire halfway through the clip, on the animated object.
+		bool _fired;
+		static readonly List<Animation> _ticking = new List<Animation>();
+
+		internal static void Tick()
+		{
+			foreach (Animation a in _ticking.ToArray())
+			{
+				if (!a || a._playing == null || a._fired) { _ticking.Remove(a); continue; }
+				if (!a.isActiveAndEnabled || Time.time - a._playing._startedAt < a._playing.length / 2f / Math.Max(0.0001f, Math.Abs(a._playing.speed))) continue;
+				a._fired = true;
+				if (!Engine.PrefabComponents.TryGetValue("AnimationClip/" + a._playing.name, out string[] events)) continue;
+				for (int i = 0; i + 1 < events.Length; i += 2)
+					foreach (MonoBehaviour mb in a.GetComponents<MonoBehaviour>())
+					{
+						System.Reflection.MethodInfo m = Engine.FindMethod(mb.GetType(), events[i], 1);
+						if (m == null) continue;
+						Type p = m.GetParameters()[0].ParameterType;
+						Engine.Send(mb, events[i], p.IsEnum ? Enum.Parse(p, events[i + 1]) : Convert.ChangeType(events[i + 1], p));
+					}
+			}
 		}
 
 		public bool Play(PlayMode mode) { return Play(); }

@@ -1,6 +1,9 @@
 // Map, battle, story, lesson and library jobs, from Home through the screens' own handlers.
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
@@ -770,6 +773,82 @@ public class BattleTests
 			Engine.RunUntil(() => false, 60);
 		}
 		GameFixture.WaitFor("SelectLesson");
+		BackHome();
+	}
+
+	// Another player: an account signed up over the server's HTTP protocol, with a session of its own.
+	class Peer
+	{
+		static readonly HttpClient Http = new HttpClient();
+		static int _count;
+
+		public readonly long uid;
+		public readonly string name;
+		readonly string _ch;
+
+		public Peer()
+		{
+			name = "Classmate" + (++_count);
+			string pw = "pass of " + name;
+			uid = Event(Post("se", null, "signup", "peer-device", pw, name, name + "@example.com"), "evtSignup")[1].GetInt64();
+			string token = Event(Post("se", null, "login", uid, pw, "peer-device", 1000), "evtLogin")[2].GetString();
+			_ch = Post("ch", null).GetProperty("result").GetString();
+			Post("ch", _ch, "uid", uid);
+			Assert.Null(Send("join", token, "google", "peer-device", 0));
+		}
+
+		/// <summary>Sends a command on the peer's session; its error code (null on success).</summary>
+		public string Send(params object[] args)
+		{
+			JsonElement error = Post("ch", _ch, args).GetProperty("error");
+			return error.ValueKind == JsonValueKind.Null ? null : error.GetString();
+		}
+
+		static JsonElement Post(string path, string ch, params object[] args)
+		{
+			var body = new Dictionary<string, object>();
+			if (ch != null) body["ch"] = ch;
+			if (path != "ch" || ch != null) body["args"] = args;
+			using (var content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json"))
+				return JsonDocument.Parse(Http.PostAsync(Global.cfg.GetString("gatewayURL", null) + path, content).Result.Content.ReadAsStringAsync().Result).RootElement.Clone();
+		}
+
+		static JsonElement[] Event(JsonElement reply, string name)
+		{
+			return reply.GetProperty("events").EnumerateArray().First(e => e[0].GetString() == name).EnumerateArray().ToArray();
+		}
+	}
+
+	[Fact]
+	public void AClassmateMetInALessonIsAskedToBeAFriend()
+	{
+		var classmate = new Peer();
+		Assert.Null(classmate.Send("initServant", 0));
+		Assert.Null(classmate.Send("greetingSet", "Hello from the back row"));
+		Assert.Null(classmate.Send("lesson", 71, 1));
+
+		PlayLessonLogic play = OpenCurrentLesson();
+		LessonPlayer player = User.Field<LessonPlayer>(play, "lessonPlayer");
+		PlayLessonFriendView view = User.Field<PlayLessonFriendView>(player, "_friendView");
+		User.Press(play, "TouchPlayButton", (UIButton)null);
+		// The play's other rewards show first; then the player met in it.
+		GameFixture.Until(() =>
+		{
+			ItemPopupView shown = User.Field<ItemPopupView>(player, "_itemPopupView");
+			if (shown.isShow)
+				shown.Hide();
+			return User.Field<bool>(view, "_isEnableTouch");
+		}, 900);
+		LSHandler.Friend info = LSHandler.Inst.friendInfos[classmate.uid];
+		Assert.Equal(10001000, info.leader.idServant);
+		Assert.Equal(classmate.name, User.Field<UILabel>(view.userNameRollingView, "nameLabel").text);
+		Assert.Equal("Hello from the back row", view.friendCommentLabel.text);
+		Assert.Equal("Lv. " + _server.UserRecord(classmate.uid)["iLV"], view.friendLvLabel.text);
+
+		User.Press(view, "TouchRequestFriendButton", (UIButton)null);
+		GameFixture.Until(() => !view.isShow);
+		Assert.True(_server.Records(classmate.uid, "Friend").ContainsKey(LSHandler.Inst.user.uidUser.ToString()));
+		GameFixture.Until(() => Player.CurrentSceneName() != "PlayLesson" || User.Field<bool>(play, "_isEnablePlayLesson"), 900);
 		BackHome();
 	}
 
