@@ -1,9 +1,6 @@
 // Map, battle, story, lesson and library jobs, from Home through the screens' own handlers.
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
@@ -11,14 +8,6 @@ using Xunit;
 public class BattleTests
 {
 	readonly GameServer.Server _server;
-
-	// What the server pushes of its own accord reaches the client as a reply on its channel does.
-	class Channel : AL.MsgContext
-	{
-		public Channel() : base(null, LSHandler.Inst) { }
-
-		public void Deliver(string reply) { Apply((System.Collections.IDictionary)AL.Util.JsonDecode(reply)); }
-	}
 
 	// Each test starts at Home (a failed one may have left another screen), the tutorial over:
 	// its sheet has no lines here, so it is ended as its last line would.
@@ -455,7 +444,7 @@ public class BattleTests
 		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
 		int crystals = LSHandler.Inst.user.iCrystal;
 		// The points spent elsewhere and crystals earned, as the server sets them.
-		new Channel().Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object>
+		GameFixture.Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object>
 		{
 			{ "iMP", 0 }, { "iMPSync", LSHandler.Inst.serverTime }, { "iCrystal_google", LSHandler.Inst.user.iCrystal + shop.Price_Crystal },
 		}));
@@ -773,49 +762,6 @@ public class BattleTests
 		}
 		GameFixture.WaitFor("SelectLesson");
 		BackHome();
-	}
-
-	// Another player: an account signed up over the server's HTTP protocol, with a session of its own.
-	class Peer
-	{
-		static readonly HttpClient Http = new HttpClient();
-		static int _count;
-
-		public readonly long uid;
-		public readonly string name;
-		readonly string _ch;
-
-		public Peer()
-		{
-			name = "Classmate" + (++_count);
-			string pw = "pass of " + name;
-			uid = Event(Post("se", null, "signup", "peer-device", pw, name, name + "@example.com"), "evtSignup")[1].GetInt64();
-			string token = Event(Post("se", null, "login", uid, pw, "peer-device", 1000), "evtLogin")[2].GetString();
-			_ch = Post("ch", null).GetProperty("result").GetString();
-			Post("ch", _ch, "uid", uid);
-			Assert.Null(Send("join", token, "google", "peer-device", 0));
-		}
-
-		/// <summary>Sends a command on the peer's session; its error code (null on success).</summary>
-		public string Send(params object[] args)
-		{
-			JsonElement error = Post("ch", _ch, args).GetProperty("error");
-			return error.ValueKind == JsonValueKind.Null ? null : error.GetString();
-		}
-
-		static JsonElement Post(string path, string ch, params object[] args)
-		{
-			var body = new Dictionary<string, object>();
-			if (ch != null) body["ch"] = ch;
-			if (path != "ch" || ch != null) body["args"] = args;
-			using (var content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json"))
-				return JsonDocument.Parse(Http.PostAsync(Global.cfg.GetString("gatewayURL", null) + path, content).Result.Content.ReadAsStringAsync().Result).RootElement.Clone();
-		}
-
-		static JsonElement[] Event(JsonElement reply, string name)
-		{
-			return reply.GetProperty("events").EnumerateArray().First(e => e[0].GetString() == name).EnumerateArray().ToArray();
-		}
 	}
 
 	[Fact]

@@ -135,28 +135,19 @@ public class ClubTests : IDisposable
 	/// </summary>
 	void LeaveClub()
 	{
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteList(cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildInviteList(cb)));
 		long[] invitations = LSHandler.Inst.guildInviteList.Select(i => i.guild.uidGuild).ToArray();
-		if (invitations.Length > 0) Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteRefuse(invitations, cb)));
+		if (invitations.Length > 0) Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildInviteRefuse(invitations, cb)));
 		if (Me.uidGuild == 0) return;
-		Wait(cb => LSHandler.Inst.doGuildInfoDetail(Me.uidGuild, cb));
+		GameFixture.Wait(cb => LSHandler.Inst.doGuildInfoDetail(Me.uidGuild, cb));
 		if (Me.iGuildClass == 1)
 		{
 			foreach (LSHandler.GuildFriend f in LSHandler.Inst.guildInfoDetails[Me.uidGuild].users.ToArray())
-				if (f.info.uidFriend != Me.uidUser) Assert.Null(Wait(cb => LSHandler.Inst.doGuildKickOut(f.info.uidFriend, "bye", cb)));
-			Assert.Null(Wait(cb => LSHandler.Inst.doGuildDelete(cb)));
+				if (f.info.uidFriend != Me.uidUser) Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildKickOut(f.info.uidFriend, "bye", cb)));
+			Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildDelete(cb)));
 		}
-		else Assert.Null(Wait(cb => LSHandler.Inst.doGuildDropOut(cb)));
+		else Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildDropOut(cb)));
 		Assert.Equal(0, Me.uidGuild);
-	}
-
-	static object Wait(Action<Action<object>> send)
-	{
-		object result = "no reply";
-		bool done = false;
-		send(r => { result = r; done = true; });
-		GameFixture.Until(() => done);
-		return result;
 	}
 
 	/// <summary>
@@ -166,10 +157,10 @@ public class ClubTests : IDisposable
 	long LeadClub(string name, params Peer[] members)
 	{
 		_game.Server.Earn(Me.uidUser, 10, Charter, 1);
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildCreate(name, cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildCreate(name, cb)));
 		foreach (Peer member in members)
 		{
-			Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteReq(member.uid, cb)));
+			Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildInviteReq(member.uid, cb)));
 			Assert.Null(member.Do("guildInviteAccept", Me.uidGuild));
 		}
 		return Me.uidGuild;
@@ -187,7 +178,7 @@ public class ClubTests : IDisposable
 	{
 		long uidGuild = leader.Lead(_game.Server, club);
 		Assert.Null(leader.Do("guildInviteReq", Me.uidUser));
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteAccept(uidGuild, cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildInviteAccept(uidGuild, cb)));
 		Assert.Equal(uidGuild, Me.uidGuild);
 		return uidGuild;
 	}
@@ -278,7 +269,7 @@ public class ClubTests : IDisposable
 	public void ClubMenuTellsOfTheRaidBossOnceThenOpensIt()
 	{
 		LSHandler.Inst.clientData.raidBossPopupFlag = false;
-		Assert.Null(Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
 		ClubMenuLogic menu = OpenClubMenu();
 
 		User.Press(menu, "TouchClubMenuButton", User.Button(3));
@@ -718,7 +709,7 @@ public class ClubTests : IDisposable
 		User.Press(member, "TouchRejectAllButton", User.Button(0));
 		Settle();
 		Assert.Empty(User.Field<List<LSHandler.GuildApply>>(member, "applicantList"));
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildApplyList(cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildApplyList(cb)));
 		Assert.Empty(LSHandler.Inst.guildApplyList);
 	}
 
@@ -750,7 +741,7 @@ public class ClubTests : IDisposable
 
 		Assert.Empty(User.Field<List<LSHandler.GuildApply>>(member, "applicantList"));
 		Assert.DoesNotContain(Members, m => m.info.uidFriend == applicant.uid);
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildApplyList(cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildApplyList(cb)));
 		Assert.Empty(LSHandler.Inst.guildApplyList);
 	}
 
@@ -1216,7 +1207,7 @@ public class ClubTests : IDisposable
 		User.Press(GameFixture.Screen<ClubRequestLogic>(), "TouchRejectAllButton", User.Button(0));
 		Settle();
 		Assert.Empty(LSHandler.Inst.guildInviteList);
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildInviteList(cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildInviteList(cb)));
 		Assert.Empty(LSHandler.Inst.guildInviteList);
 		Assert.Equal(0, Me.uidGuild);
 	}
@@ -1245,7 +1236,7 @@ public class ClubTests : IDisposable
 	{
 		int bit = 1 << (int)TutorialManager.Sub_Type.StudentCouncilPoint;
 		LSHandler.Inst.clientData.tutorialSubValue = taken ? LSHandler.Inst.clientData.tutorialSubValue | bit : LSHandler.Inst.clientData.tutorialSubValue & ~bit;
-		Assert.Null(Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
 	}
 
 	static StudentCouncilRewardLogic OpenStudentCouncilReward()
@@ -1295,7 +1286,7 @@ public class ClubTests : IDisposable
 	{
 		LeadClub("Raiders", members);
 		_game.Server.Earn(Me.uidUser, 0, SummonStone, 1, 0, 50);
-		Assert.Null(Wait(cb => LSHandler.Inst.doGuildRaidSummon(0, level, cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doGuildRaidSummon(0, level, cb)));
 		return RaidFeed();
 	}
 
@@ -1310,7 +1301,7 @@ public class ClubTests : IDisposable
 	{
 		LSUIHandler.Inst.clientData.raidAlliance[0][0] = new long[] { uidServant, 0, 0 };
 		LSUIHandler.Inst.clientData.currentRaidAlliance.Clear();
-		Assert.Null(Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
 	}
 
 	static ClubRaidBossLogic OpenClubRaidBoss()
@@ -1382,7 +1373,7 @@ public class ClubTests : IDisposable
 	{
 		LSHandler.FeedBattle feed = SummonRaid(1);
 		SetRaidTeam(FirstServant);
-		Assert.Null(Wait(cb => LSHandler.Inst.doFeedBattleRaid(feed.uidFeed, new[] { new[] { FirstServant } }, 0, cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doFeedBattleRaid(feed.uidFeed, new[] { new[] { FirstServant } }, 0, cb)));
 		ClubRaidBossLogic boss = OpenClubRaidBoss();
 		User.Press(boss, "TapButtonAction", (int)ClubRaidBossLogic.TapType.Clear);
 		Assert.Single(User.Field<List<LSHandler.Feed>>(boss, "_ClearList"));
@@ -1493,7 +1484,7 @@ public class ClubTests : IDisposable
 	{
 		LSHandler.FeedBattle feed = SummonRaid(1);
 		SetRaidTeam(FirstServant);
-		Assert.Null(Wait(cb => LSHandler.Inst.doFeedBattleRaid(feed.uidFeed, new[] { new[] { FirstServant } }, 0, cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doFeedBattleRaid(feed.uidFeed, new[] { new[] { FirstServant } }, 0, cb)));
 		Assert.True(LSHandler.Inst.battles[feed.uidBattle].isEnd);
 		int servants = LSHandler.Inst.servants.Count, charters = LSHandler.Inst.GetItemCount(Charter);
 

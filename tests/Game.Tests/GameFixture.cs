@@ -40,6 +40,27 @@ public class GameFixture : IDisposable
 	/// <summary>The logic of the screen shown now.</summary>
 	public static T Screen<T>() where T : SceneLogic { return Assert.IsType<T>(User.Screen); }
 
+	// What the server pushes of its own accord (an operators' publish) reaches the client as a
+	// reply on its channel does: the project's own channel code applies it.
+	class Channel : AL.MsgContext
+	{
+		public Channel() : base(null, LSHandler.Inst) { }
+
+		public void Deliver(string reply) { Apply((System.Collections.IDictionary)AL.Util.JsonDecode(reply)); }
+	}
+
+	public static void Deliver(string pushed) { new Channel().Deliver(pushed); }
+
+	/// <summary>Sends through a callback-taking request and runs frames until its answer.</summary>
+	public static object Wait(Action<Action<object>> send)
+	{
+		object result = "no reply";
+		bool done = false;
+		send(r => { result = r; done = true; });
+		Until(() => done);
+		return result;
+	}
+
 	/// <summary>Runs frames until the condition holds.</summary>
 	public static void Until(Func<bool> condition, int frames = 300)
 	{

@@ -18,16 +18,8 @@ public class HomeTests
 
 	// ---- the server's pushes -----------------------------------------------------------------
 
-	// What the server pushes of its own accord (an operator's publish or gift) reaches the client
-	// as a reply on its channel does: the project's own channel code applies it.
-	class Channel : AL.MsgContext
-	{
-		public Channel() : base(null, LSHandler.Inst) { }
 
-		public void Deliver(string reply) { Apply((IDictionary)AL.Util.JsonDecode(reply)); }
-	}
-
-	static void Deliver(string pushed) { new Channel().Deliver(pushed); }
+	static void Deliver(string pushed) { GameFixture.Deliver(pushed); }
 
 	static long Now { get { return LSHandler.Inst.serverTime; } }
 

@@ -131,16 +131,6 @@ public class ServantTests : IDisposable
 		GameFixture.Until(() => UIAlertView.showAlertViewCount == 0);
 	}
 
-	// Sends through a callback-taking request and runs frames until its answer.
-	static object Wait(Action<Action<object>> send)
-	{
-		object result = "no reply";
-		bool done = false;
-		send(r => { result = r; done = true; });
-		GameFixture.Until(() => done);
-		return result;
-	}
-
 	// ---- Dorm ---------------------------------------------------------------------------------
 
 	[Fact]
@@ -535,7 +525,7 @@ public class ServantTests : IDisposable
 	{
 		long baseUid = GrantServant(10002000);
 		long leaderUid = GrantServant(10002000);
-		Assert.Null(Wait(cb => LSHandler.Inst.doLeaderSet(leaderUid, 0, cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doLeaderSet(leaderUid, 0, cb)));
 		FusionServantsFusionLogic fusion = OpenFusion(baseUid);
 		Assert.Empty(User.Field<HashSet<long>>(fusion, "selectedServantSet"));
 		User.Press(fusion, "TouchFusionButton", User.Button(0));
@@ -598,7 +588,7 @@ public class ServantTests : IDisposable
 		GrantItem(2001, 2);
 		GrantUser("iGold", LSHandler.Inst.user.iGold + 300);
 		for (int i = 1; i < 3; i++)
-			Assert.Null(Wait(cb => LSHandler.Inst.doSkillUp(top, false, cb)));
+			Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doSkillUp(top, false, cb)));
 		SceneManager.Inst.BackSceneAsync();
 		GameFixture.WaitFor("SkillUPSelect");
 		Home();
@@ -862,7 +852,7 @@ public class ServantTests : IDisposable
 	public void ChargeOffersNoLeaderAndKeepsLockedServants()
 	{
 		long leader = GrantServant(10003000), locked = GrantServant(10003000);
-		Assert.Null(Wait(cb => LSHandler.Inst.doLeaderSet(leader, 0, cb)));
+		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doLeaderSet(leader, 0, cb)));
 		AltarSceneLogic altar = OpenAltar();
 		User.Press(altar, "TouchEnergyButton", User.Button(0));
 		GameFixture.WaitFor("Charge");
