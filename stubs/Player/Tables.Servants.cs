@@ -11,6 +11,10 @@ public static partial class Player
 		// The brag popup animates its own view (PopupManager.ShowSNSPopup); a container view, since
 		// a plain UIView on the root would keep the placeholder from filling its UIView fields.
 		t.prefabs["prefab/ui/SNSPopup"] = new[] { "UIViewContainer" };
+		// The ether summon's animation sits on the player itself: its clip's event shows the draw.
+		t.prefabs["prefab/animation/EtherSummon"] = new[] { "EtherSummonPlayer", "Animation" };
+		t.prefabs["EtherSummonPlayer._cardGetAnimation"] = new[] { "^" };
+		t.prefabs["AnimationClip/CardSummon01"] = new[] { "FireEvent", "CardGet_Show_StarClass" };
 		// The lists' cell prefabs, whose field names do not say the cell's kind.
 		foreach (string logic in new[] { "ServantsLogic", "FusionServantsSelectLogic", "FusionServantsFusionLogic", "SellServantsLogic", "SkillUPSelectLogic", "ChargeLogic" })
 			t.prefabs[logic + ".servantsTableVIewCellPrefab"] = new[] { "UITableViewServantsCell" };

@@ -1061,9 +1061,8 @@ public class ServantTests : IDisposable
 		Assert.Equal(0, LSHandler.Inst.user.iEther);
 
 		// The summon plays; at its clip's event the draw is shown.
-		EtherSummonPlayer player = User.Field<EtherSummonPlayer>(purify, "_servantCardGetPlayer");
-		player.SendMessage("FireEvent", SSAnimationEventer.EventType.CardGet_Show_StarClass);
 		PurifyRwdItem shown = User.Field<PurifyRwdItem>(purify, "_PurifyRewardItem");
+		GameFixture.Until(() => User.Field<UILabel>(shown, "itemNameLabel").text == LSUIHandler.ItemNameFormat(1001, 1, false));
 		Assert.Equal(LSUIHandler.ItemNameFormat(1001, 1, false), User.Field<UILabel>(shown, "itemNameLabel").text);
 		Assert.True(purify.NomalItemButton.isDisabled);
 		Settle();
