@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace GameServer
 {
@@ -240,6 +241,30 @@ namespace GameServer
 			return maxLevel <= 1 ? min : min + (max - min) * (Int(servant, "iLV") - 1) / (maxLevel - 1);
 		}
 
+		// The plainest battle of two sides: the squads strike in turn with their servants' ATK and
+		// the enemy strikes back with its ATK, until one side's HP is gone; the turns as the client's
+		// BattleManager replays them, the enemy's HP left and the damage dealt.
+		static List<object> Fight(List<List<Dictionary<string, object>>> rows, Dictionary<string, object> enemy, ref long enemyHP, out long damage)
+		{
+			long teamHP = rows.Sum(row => row.Sum(s => ServantStat(s, "HP")));
+			var turns = new List<object> { new Dictionary<string, object> { { "type", "rst" }, { "enhp", enemyHP }, { "hp", teamHP }, { "atks", new List<object>() } } };
+			damage = 0;
+			for (int front = 0; enemyHP > 0 && teamHP > 0; front = (front + 1) % rows.Count)
+			{
+				long strike = Math.Min(rows[front].Sum(s => ServantStat(s, "ATK")), enemyHP);
+				var atks = rows[front].Select(s => (object)new Dictionary<string, object> { { "sid", 0 }, { "atk", ServantStat(s, "ATK") }, { "skl", 0 }, { "hp", 0 } }).ToList();
+				enemyHP -= strike;
+				damage += strike;
+				turns.Add(new Dictionary<string, object> { { "type", "atk" }, { "enhp", -strike }, { "hp", 0 }, { "atks", atks } });
+				if (enemyHP <= 0)
+					break;
+				long hit = Math.Min(Int(enemy, "ATK"), teamHP);
+				teamHP -= hit;
+				turns.Add(new Dictionary<string, object> { { "type", "dmg" }, { "enhp", 0 }, { "hp", -hit }, { "reduce", 0 }, { "atks", new List<object>() } });
+			}
+			return turns;
+		}
+
 		static long[][] Squads(object list)
 		{
 			var squads = new List<long[]>();
@@ -299,32 +324,8 @@ namespace GameServer
 			SetUser(c, new Dictionary<string, object> { { "iMP", mp - cost }, { "iMPSync", Now }, { "iLastBattle", Now } });
 
 			long enemyHP = battle != null ? Int(battle, "iLeftHP") : Int(enemy, "HP");
-			long teamHP = 0;
-			foreach (List<Dictionary<string, object>> row in rows)
-				foreach (Dictionary<string, object> servant in row)
-					teamHP += ServantStat(servant, "HP");
-			var turns = new List<object> { new Dictionary<string, object> { { "type", "rst" }, { "enhp", enemyHP }, { "hp", teamHP }, { "atks", new List<object>() } } };
-			long damage = 0;
-			for (int front = 0; enemyHP > 0 && teamHP > 0; front = (front + 1) % rows.Count)
-			{
-				var atks = new List<object>();
-				long strike = 0;
-				foreach (Dictionary<string, object> servant in rows[front])
-				{
-					long atk = ServantStat(servant, "ATK");
-					strike += atk;
-					atks.Add(new Dictionary<string, object> { { "sid", 0 }, { "atk", atk }, { "skl", 0 }, { "hp", 0 } });
-				}
-				strike = Math.Min(strike, enemyHP);
-				enemyHP -= strike;
-				damage += strike;
-				turns.Add(new Dictionary<string, object> { { "type", "atk" }, { "enhp", -strike }, { "hp", 0 }, { "atks", atks } });
-				if (enemyHP <= 0)
-					break;
-				long hit = Math.Min(Int(enemy, "ATK"), teamHP);
-				teamHP -= hit;
-				turns.Add(new Dictionary<string, object> { { "type", "dmg" }, { "enhp", 0 }, { "hp", -hit }, { "reduce", 0 }, { "atks", new List<object>() } });
-			}
+			long damage;
+			List<object> turns = Fight(rows, enemy, ref enemyHP, out damage);
 
 			long uidBattle = battle != null ? Int(battle, "uidBattle") : ++_lastUid;
 			var attacks = battle != null ? (List<object>)battle["attacks"] : new List<object>();

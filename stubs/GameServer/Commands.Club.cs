@@ -870,22 +870,8 @@ namespace GameServer
 				return "RAID_ENTER_LIMIT";
 			SetUser(c, user);
 
-			long enemyHP = Int(raid.battle, "iLeftHP"), teamHP = rows.Sum(row => row.Sum(s => ServantStat(s, "HP")));
-			var turns = new List<object> { new Dictionary<string, object> { { "type", "rst" }, { "enhp", enemyHP }, { "hp", teamHP }, { "atks", new List<object>() } } };
-			long damage = 0;
-			for (int front = 0; enemyHP > 0 && teamHP > 0; front = (front + 1) % rows.Count)
-			{
-				long strike = Math.Min(rows[front].Sum(s => ServantStat(s, "ATK")), enemyHP);
-				var atks = rows[front].Select(s => (object)new Dictionary<string, object> { { "sid", 0 }, { "atk", ServantStat(s, "ATK") }, { "skl", 0 }, { "hp", 0 } }).ToList();
-				enemyHP -= strike;
-				damage += strike;
-				turns.Add(new Dictionary<string, object> { { "type", "atk" }, { "enhp", -strike }, { "hp", 0 }, { "atks", atks } });
-				if (enemyHP <= 0)
-					break;
-				long hit = Math.Min(Int(enemy, "ATK"), teamHP);
-				teamHP -= hit;
-				turns.Add(new Dictionary<string, object> { { "type", "dmg" }, { "enhp", 0 }, { "hp", -hit }, { "reduce", 0 }, { "atks", new List<object>() } });
-			}
+			long enemyHP = Int(raid.battle, "iLeftHP"), damage;
+			List<object> turns = Fight(rows, enemy, ref enemyHP, out damage);
 
 			raid.battle["iLeftHP"] = enemyHP;
 			var attacks = (List<object>)raid.battle["attacks"];
