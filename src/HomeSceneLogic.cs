@@ -284,8 +284,7 @@ public class HomeSceneLogic : LSSceneLogic
 
 		CheckAndChageMissionRewardAlram();
 
-        if (ElectionChecker())
-            electionPopup.DataLoad();
+        electionPopup.DataLoad();
 
 		SetMateAlarm();
 
