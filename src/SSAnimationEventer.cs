@@ -73,4 +73,10 @@ public class SSAnimationEventer : MonoBehaviour
 		Shop_CardShop_WhiteOut,
 		Shop_Ticket_Update
 	}
+
+	// A clip's event on this object, carried to the player script above it.
+	private void FireEvent(EventType eventType)
+	{
+		transform.parent.gameObject.SendMessageUpwards("FireEvent", eventType);
+	}
 }

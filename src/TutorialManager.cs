@@ -74,6 +74,7 @@ public class TutorialManager : MonoBehaviour
 	private bool _isSubTutorial = false;
 	private Sub_Type _subType;
 	private int _enteredTextID = 0;
+	private GameObject _opened = null;
 
 	void Awake()
 	{
@@ -179,10 +180,11 @@ public class TutorialManager : MonoBehaviour
 		if (_enteredTextID != line.ID)
 		{
 			_enteredTextID = line.ID;
-			if (action == Action_Open && _sceneObject != null)
+			// A line shown again (the servant select flips back to it) keeps the object it opened.
+			if (action == Action_Open && _sceneObject != null && !_opened)
 			{
-				GameObject opened = Instantiate(Resources.Load(argument)) as GameObject;
-				opened.transform.parent = _sceneObject.transform;
+				_opened = Instantiate(Resources.Load(argument)) as GameObject;
+				_opened.transform.parent = _sceneObject.transform;
 			}
 		}
 

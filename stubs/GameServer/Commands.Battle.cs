@@ -64,6 +64,7 @@ namespace GameServer
 				case "Ticket": SetUser(c, new Dictionary<string, object> { { "iTicket", UserInt(c, "iTicket") + value } }); break;
 				case "Item": AddItem(c, value, count); AddReward(rewards, category, type, value, count); return;
 				case "Servant": AddReward(rewards, category, type, NewServant(c, value)); return;
+				case "Battle": AddReward(rewards, category, type, AddBattleFeed(c, value.ToString(CultureInfo.InvariantCulture), 0, 0)); return;
 				default: return;
 			}
 			AddReward(rewards, category, type, value);

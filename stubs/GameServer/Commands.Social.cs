@@ -355,11 +355,12 @@ namespace GameServer
 			return null;
 		}
 
-		// electionRank(idElection, type): the election's candidates (Servant_N_ID) by their votes.
+		// electionRank(idElection, type): the election's candidates (Servant_N_ID) by their votes; an
+		// election that no schedule has held has none.
 		string Ch_electionRank(Call c)
 		{
 			Dictionary<string, object> election = Row("Election", "ID", c.Long(0));
-			if (election == null)
+			if (election == null || !Schedules("evtElectionSchedule").Exists(s => Int(s, "idElection") == c.Long(0)))
 				return "INVALID_ELECTION";
 			var totals = new List<KeyValuePair<long, long>>();
 			for (int i = 0; i < 6; i++)

@@ -186,6 +186,21 @@ namespace GameServer
 			return null;
 		}
 
+		// tutorialReward(step): the TutorialReward sheet's reward of a main tutorial step ("Type" and
+		// "value[,count]"), once.
+		string Ch_tutorialReward(Call c)
+		{
+			Dictionary<string, object> row = Row("TutorialReward", "ID", c.Long(0));
+			if (row == null || Record(c, "Flag", "tutorialReward" + c.Long(0)) != null)
+				return "INVALID_PARAM";
+			SetFlag(c, "tutorialReward" + c.Long(0), 1);
+			string[] value = Convert.ToString(row["RWD_ID"]).Split(',');
+			var rewards = new List<object>();
+			GiveReward(c, rewards, "tutorialReward", Convert.ToString(row["RWD_Type"]), long.Parse(value[0]), value.Length > 1 ? long.Parse(value[1]) : 1);
+			c.Push("evtRewards", rewards);
+			return null;
+		}
+
 		// ---- shared by the areas' commands ----------------------------------------------------------
 
 		// A number as the records and sheets hold it (null or empty is 0).

@@ -7,6 +7,10 @@ public static partial class Player
 		t.objects["ShopMain"] = new[] { "MenuButtonLeftTime" };
 		t.objects["CrystalCharge"] = new[] { "ShopIncentive" };
 		t.prefabs["ServantShopLogic.servantShopCellPrefab"] = new[] { "UITableViewServantShopCell" };
+		// The summon's animated cards: their clips show the brag button (and end a tutorial's wait).
+		t.prefabs["ServantCardShopPlayer._cardShopAnimation"] = new[] { "SSAnimationEventer" };
+		foreach (string clip in new[] { "Gacha01", "Gacha02", "Gacha03" })
+			t.prefabs["AnimationClip/" + clip] = new[] { "FireEvent", "SNS_Show_Brag_Button" };
 		t.prefabs["ItemShopLogic.itemShopCellPrefab"] = new[] { "UITableViewItemShopCell" };
 		t.prefabs["CrystalChargeLogic.crystalChargeCellPrefab"] = new[] { "UITableViewCrystalChargeCell" };
 		t.prefabs["GoldChargeLogic.goldChargeCellPrefab"] = new[] { "UITableViewGoldChargeCell" };

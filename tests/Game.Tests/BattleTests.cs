@@ -9,15 +9,12 @@ public class BattleTests
 {
 	readonly GameServer.Server _server;
 
-	// Each test starts at Home (a failed one may have left another screen), the tutorial over:
-	// its sheet has no lines here, so it is ended as its last line would.
+	// Each test starts at Home (a failed one may have left another screen).
 	public BattleTests(GameFixture fixture)
 	{
 		_server = fixture.Server;
 		if (Player.CurrentSceneName() != "Home")
 			BackHome();
-		if (!LSHandler.Inst.IsTutorialComplete())
-			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
 		if (LSHandler.Inst.user.idExploreSpot != 0)
 		{
 			User.Press(User.Field<MapSpotsExploringState>(OpenMap(), "mapSpotsExploreState"), "TouchCompleteAndCancelButton", (UIButton)null);

@@ -1232,13 +1232,6 @@ public class ClubTests : IDisposable
 
 	// ---- StudentCouncilReward ------------------------------------------------------------------
 
-	static void SetFirstCouncilRewardTaken(bool taken)
-	{
-		int bit = 1 << (int)TutorialManager.Sub_Type.StudentCouncilPoint;
-		LSHandler.Inst.clientData.tutorialSubValue = taken ? LSHandler.Inst.clientData.tutorialSubValue | bit : LSHandler.Inst.clientData.tutorialSubValue & ~bit;
-		Assert.Null(GameFixture.Wait(cb => LSHandler.Inst.doClientDataSet(cb)));
-	}
-
 	static StudentCouncilRewardLogic OpenStudentCouncilReward()
 	{
 		ClubMenuLogic menu = OpenClubMenu();
@@ -1246,10 +1239,11 @@ public class ClubTests : IDisposable
 		return GameFixture.Screen<StudentCouncilRewardLogic>();
 	}
 
+	// The first reward comes at once; those after it only on the reward day.
 	[Fact]
-	public void StudentCouncilRewardGivesTheFirstReward()
+	public void StudentCouncilRewardGivesTheFirstRewardThenNoLaterRewardBeforeItsDay()
 	{
-		SetFirstCouncilRewardTaken(false);
+		Assert.False(TutorialManager.Inst.IsAlreadyRecivedStudentCouncilFirstReward());
 		_game.Server.Earn(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilFirstRwdPoint);
 		StudentCouncilRewardLogic council = OpenStudentCouncilReward();
 		Assert.True(Me.iGuildPointSum >= ClubSetting.Inst.StudentCouncilFirstRwdPoint);
@@ -1263,15 +1257,12 @@ public class ClubTests : IDisposable
 		Assert.Equal(gold + 20, Me.iGold);
 		Assert.True(TutorialManager.Inst.IsAlreadyRecivedStudentCouncilFirstReward());
 		Assert.True(User.Field<UIView>(User.Field<ItemPopupView>(council, "itemPopupView"), "mainView").gameObject.activeSelf);
-	}
 
-	[Fact]
-	public void StudentCouncilRewardGivesNoLaterRewardBeforeItsDay()
-	{
-		SetFirstCouncilRewardTaken(true);
+		SceneManager.Inst.LoadSceneAsync_Single("Home");
+		GameFixture.WaitFor("Home");
 		_game.Server.Earn(Me.uidUser, 0, 0, 0, ClubSetting.Inst.StudentCouncilRwdPointMin);
-		StudentCouncilRewardLogic council = OpenStudentCouncilReward();
-		long gold = Me.iGold;
+		council = OpenStudentCouncilReward();
+		gold = Me.iGold;
 		OnRewardDay(false, () => User.Press(council, "TouchGetRewardButton", User.Button(0)));
 
 		Assert.Equal(Text(UIText.NOT_TODAY_STUDENT_COUNCIL_REWARD_DAY), AlertText());

@@ -1,6 +1,6 @@
 // The program started once for the job tests, as a new user would start it: the game server
-// stand-in on loopback, the first scene, terms, sign-up and the prologue, up to Home. Each job
-// test then walks from Home to its screen through the screens' own handlers.
+// stand-in on loopback, the first scene, terms, sign-up, the prologue and the main tutorial, up
+// to Home. Each job test then walks from Home to its screen through the screens' own handlers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,7 @@ public class GameFixture : IDisposable
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Server = GameServer.Server.Start((int)Global.cfg.GetNumber("serverPort", 0));
 		Player.Start();
-		Assert.True(Engine.RunUntil(() => { User.NewUser("Tester"); return Player.CurrentSceneName() == "Home"; }, 3000), "start-up did not reach Home");
+		Assert.True(Engine.RunUntil(() => { User.NewUser("Tester"); return Player.CurrentSceneName() == "Home" && LSHandler.Inst.IsTutorialComplete(); }, 6000), "start-up did not reach Home with the main tutorial over");
 	}
 
 	public void Dispose()
@@ -31,10 +31,15 @@ public class GameFixture : IDisposable
 		Engine.Reset();
 	}
 
-	/// <summary>Runs frames until the screen of that name is shown.</summary>
+	/// <summary>
+	/// Runs frames until the screen of that name is shown and open; a tutorial tip it opens with is
+	/// read (tapped), as a user does.
+	/// </summary>
 	public static void WaitFor(string scene, int frames = 600)
 	{
 		Assert.True(Engine.RunUntil(() => Player.CurrentSceneName() == scene, frames), "not at " + scene + " but " + Player.CurrentSceneName());
+		Engine.RunUntil(() => !User.Busy(), frames);
+		User.ReadTips();
 	}
 
 	/// <summary>The logic of the screen shown now.</summary>

@@ -60,14 +60,6 @@ public class HomeTests
 		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
 	}
 
-	// Home shows its own popups once the tutorial is over; its sheet has no lines here, so the
-	// test ends it as its last line would.
-	static void TutorialDone()
-	{
-		if (!LSHandler.Inst.IsTutorialComplete()) TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
-		Assert.False(TutorialManager.isProgress);
-	}
-
 	// Home again, from a screen that asks nothing of it.
 	static HomeSceneLogic HomeAgain()
 	{
@@ -148,6 +140,12 @@ public class HomeTests
 		for (int marker = 0; marker < scenes.Length; marker++)
 		{
 			if (scenes[marker] == null) continue;
+			// The servant shop opens on the shop menu until the shop's tip has been read there.
+			if (marker == 2 && (LSHandler.Inst.clientData.tutorialSubValue & 1 << (int)TutorialManager.Sub_Type.Shop) == 0)
+			{
+				SubMenu(marker, "ShopMain");
+				BackHome();
+			}
 			SubMenu(marker, scenes[marker]);
 			BackHome();
 		}
@@ -178,7 +176,6 @@ public class HomeTests
 	static void DailyRewardShown()
 	{
 		if (!LSUIHandler.Inst.isExistDailyReward) return;
-		TutorialDone();
 		HomeSceneLogic home = HomeAgain();
 		DailyRewardDaysPopupView days = User.Field<DailyRewardDaysPopupView>(home, "dailyRewardDaysPopupView");
 		GameFixture.Until(() => days.gameObject.activeSelf);
@@ -493,11 +490,9 @@ public class HomeTests
 		return LSHandler.Inst.feeds.Keys.Max();
 	}
 
-	// The feed screen through the bottom bar's feed button, with the tutorial over (it shows
-	// only the tutorial's feeds before).
+	// The feed screen through the bottom bar's feed button.
 	static FeedSceneLogic FeedScreen()
 	{
-		TutorialDone();
 		AtHome();
 		GameFixture.Until(() => User.Field<bool>(BottomBar.Inst, "_isShowComplete"));
 		User.Press(BottomBar.Inst, "TouchFeedButton", BottomBar.Inst.feedButton);

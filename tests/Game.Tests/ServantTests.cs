@@ -10,11 +10,10 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class ServantTests : IDisposable
+public class ServantTests
 {
 	readonly GameFixture _game;
 	readonly int _exceptions = Engine.ExceptionCount;
-	readonly int _tutorialStep = LSHandler.Inst.clientData.tutorialStep;
 
 	public ServantTests(GameFixture game)
 	{
@@ -22,21 +21,6 @@ public class ServantTests : IDisposable
 		// A test that failed half way left its screen: the next starts at Home all the same.
 		while (UIAlertView.showAlertViewCount > 0) AnswerAlert(0);
 		if (Player.CurrentSceneName() != "Home") Home();
-		// These jobs are an account's after the main tutorial; its sheet has no lines here, so
-		// the test ends it as its last line would (and Dispose puts it back).
-		if (!LSHandler.Inst.IsTutorialComplete())
-		{
-			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
-			Settle();
-		}
-	}
-
-	public void Dispose()
-	{
-		if (LSHandler.Inst.clientData.tutorialStep == _tutorialStep) return;
-		TutorialManager.Inst.SaveStep(_tutorialStep);
-		TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
-		Settle();
 	}
 
 	// ---- helpers ----------------------------------------------------------------------------

@@ -25,17 +25,10 @@ public class ShopTests : IDisposable
 	}
 
 	readonly GameFixture _game;
-	readonly int _tutorialStep;
 
-	// Tester has finished the main tutorial (its lines are not in the data sheets: its last step is
-	// saved as the tutorial's end saves it), so the shops are open as after it. Each test gives the
-	// tutorial state back as it ends.
 	public ShopTests(GameFixture game)
 	{
 		_game = game;
-		_tutorialStep = LSHandler.Inst.clientData.tutorialStep;
-		if (!LSHandler.Inst.IsTutorialComplete())
-			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
 	}
 
 	public void Dispose()
@@ -45,11 +38,6 @@ public class ShopTests : IDisposable
 			UnityEngine.Object.Destroy(alert.gameObject);
 		if (Player.CurrentSceneName() != "Home")
 			BackHome();
-		if (LSHandler.Inst.clientData.tutorialStep != _tutorialStep)
-		{
-			TutorialManager.Inst.SaveStep(_tutorialStep);
-			TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
-		}
 	}
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }

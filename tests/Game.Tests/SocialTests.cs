@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class SocialTests : IDisposable
+public class SocialTests
 {
 	static GameServer.Server _server;
 
@@ -23,27 +23,6 @@ public class SocialTests : IDisposable
 			SceneManager.Inst.LoadSceneAsync_Single("Home");
 			GameFixture.WaitFor("Home");
 		}
-	}
-
-	int _tutorialStep = -1;
-
-	public void Dispose()
-	{
-		if (_tutorialStep >= 0 && LSHandler.Inst.clientData.tutorialStep != _tutorialStep)
-		{
-			TutorialManager.Inst.SaveStep(_tutorialStep);
-			TutorialManager.isProgress = !LSHandler.Inst.IsTutorialComplete();
-		}
-	}
-
-	// Mates come once the tutorial is over; its sheet has no lines here, so the test ends it as its
-	// last line would (and Dispose puts it back).
-	void TutorialDone()
-	{
-		_tutorialStep = LSHandler.Inst.clientData.tutorialStep;
-		if (!LSHandler.Inst.IsTutorialComplete())
-			TutorialManager.Inst.SaveStep((int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE);
-		Assert.False(TutorialManager.isProgress);
 	}
 
 	static long TesterUid { get { return LSHandler.Inst.user.uidUser; } }
@@ -488,7 +467,6 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void MateApplicationBrowsesAndAppliesForAMate()
 	{
-		TutorialDone();
 		SetCrystals(10);
 		MateSettingSceneLogic setting = OpenMate();
 		User.Press(setting, "TouchGoMateApplication", (UIButton)null);
@@ -518,7 +496,6 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void MateApplicationRefusesALongContractWithoutCrystals()
 	{
-		TutorialDone();
 		SetCrystals(0);
 		MateSettingSceneLogic setting = OpenMate();
 		User.Press(setting, "TouchGoMateApplication", (UIButton)null);
@@ -535,7 +512,6 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void MateSettingShowsTheMateWhoseReactionToACallIsAQuest()
 	{
-		TutorialDone();
 		LSHandler.MateServant mate = EnsureMate();
 		if (LSHandler.Inst.mateQuests.ContainsKey(HelloQuest))
 			Request((cb) => LSHandler.Inst.doMateQuestClear(HelloQuest, cb));
@@ -558,7 +534,6 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void MateSettingClearsADoneQuestForCookies()
 	{
-		TutorialDone();
 		EnsureQuest();
 		int cookies = LSHandler.Inst.GetItemCount(MateSetting.Inst.MateRewardItemId);
 		MateSettingSceneLogic screen = OpenMate();
@@ -577,7 +552,6 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void MateSettingRemovesAQuestForACrystal()
 	{
-		TutorialDone();
 		EnsureQuest();
 		SetCrystals(MateSetting.Inst.QuestDeletePrice);
 		MateSettingSceneLogic screen = OpenMate();
@@ -594,7 +568,6 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void MateSettingRefusesToRemoveAQuestWithoutCrystals()
 	{
-		TutorialDone();
 		EnsureQuest();
 		SetCrystals(0);
 		MateSettingSceneLogic screen = OpenMate();
@@ -610,7 +583,6 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void MateSettingBuysABuffWithCookies()
 	{
-		TutorialDone();
 		const int boost = 61;
 		EnsureQuest();
 		Request((cb) => LSHandler.Inst.doMateQuestClear(HelloQuest, cb));

@@ -36,7 +36,7 @@ public class StartupTests : IDisposable
 	[Fact]
 	public void NewUserReachesHomeThenTheSavedAccountLogsInThroughIntro()
 	{
-		string first = Start("--frames", "2400", "--user", "Tester", "--dump");
+		string first = Start("--frames", "3000", "--user", "Tester", "--dump");
 		Assert.Contains("scene Provision", first);
 		Assert.Contains("scene StartMenu", first);
 		Assert.Contains("Home [Scene, HomeSceneLogic]", first);
