@@ -111,6 +111,12 @@ public class StartMenuLogic : LSSceneLogic
 		AnimationEffect.PopupHideAnimation(popups[ (int)index ], endOfAnimation);
 	}
 
+	// The invitation code, offered to a new account (TutorialManager.CheckAndStart).
+	public void ShowCodePopup()
+	{
+		ShowPopup(Popup.InputCode, null);
+	}
+
 	
 	void TouchMenuButton(UIButton button)
 	{

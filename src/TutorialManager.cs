@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using NewTutorial;
 
@@ -84,9 +85,9 @@ public class TutorialManager : MonoBehaviour
 	#region Start
 
 	/// <summary>
-	/// After sign-in: an account whose tutorial is over goes Home; a new account first plays the
-	/// prologue story (its lines give the first servant and go on to a scene); otherwise the main
-	/// tutorial goes on from its saved step, Home first.
+	/// After sign-in: an account whose tutorial is over goes Home; a new account is first offered
+	/// the invitation code, then plays the prologue story (its lines give the first servant and go
+	/// on to a scene); otherwise the main tutorial goes on from its saved step, Home first.
 	/// </summary>
 	public static void CheckAndStart()
 	{
@@ -107,8 +108,16 @@ public class TutorialManager : MonoBehaviour
 
 		isProgress = true;
 		int step = LSHandler.Inst.clientData.tutorialStep;
-		if (step == 0 && LSHandler.Inst.servants.Count == 0)
+		// The prologue is due until its partner (the first initial servant) is there.
+		if (step == 0 && !LSHandler.Inst.servants.Values.Any(servant => servant.idServant == GameSetting.Inst.InitialServant_0))
 		{
+			// The start menu first offers the invitation code, until one was given or passed over.
+			StartMenuLogic startMenu = SceneManager.Inst.currentScene.sceneLogic as StartMenuLogic;
+			if (startMenu != null && PlayerPrefs.GetInt(SkipCodeKey, 0) == 0)
+			{
+				startMenu.ShowCodePopup();
+				return;
+			}
 			LSUIHandler.Inst.storyTextID = PrologueStoryTextID;
 			SceneManager.Inst.LoadSceneAsync("StoryPlayer");
 			return;
@@ -129,7 +138,8 @@ public class TutorialManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Records that the invitation code step is over (a code was given or passed over).
+	/// Records that the invitation code step is over (a code was given or passed over): it is not
+	/// offered again.
 	/// </summary>
 	public static void SetSkipCode()
 	{

@@ -57,6 +57,7 @@ public static partial class Player
 		t.prefabs["GameInquirySceneLogic.inputView"] = new[] { "-" };
 		// The settings' passcode popup carries its script; the language popup is its own view.
 		t.prefabs["GameSettingSceneLogic.changePasscodePopup"] = new[] { "ChangePasscode" };
+		t.prefabs["ChangePasscode.passcode2Label"] = new[] { "!_marker=1" };
 		t.prefabs["GameSettingSceneLogic.languageCountryPopup"] = new[] { "UIView" };
 		t.prefabs["GameSetting/LanguageCountryPopup._thisView"] = new[] { "^" };
 		return t;

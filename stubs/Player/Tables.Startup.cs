@@ -5,6 +5,17 @@ public static partial class Player
 	{
 		var t = new Table();
 		t.objects["StartMenu"] = new[] { "FictionNotice" };
+		// The start menu's popups, by their index (StartMenuLogic.Popup); the input ones carry their
+		// keyboard scripts, which fill the screen's own labels (the UID popup's labels are its own).
+		t.prefabs["StartMenuLogic.popups"] = new[] { "SelectPopup", "InputNicknamePopup", "InputUIDPopup", "InputPasscodePopup", "InformationUIDPopup",
+			"Popup5", "InputCodePopup", "InformationVoicePopup", "ContinueFormPopup", "NonePopup" };
+		t.prefabs["StartMenu/InputNicknamePopup"] = new[] { "NicknameInputPopup" };
+		t.prefabs["StartMenu/InputUIDPopup"] = new[] { "ChangeUID" };
+		t.prefabs["StartMenu/InputCodePopup"] = new[] { "CodeInputPopup" };
+		t.prefabs["NicknameInputPopup.nicknameLabel"] = new[] { "=nicknameLabel" };
+		t.prefabs["NicknameInputPopup.emailLabel"] = new[] { "=emailLabel" };
+		t.prefabs["CodeInputPopup.codeLabel"] = new[] { "=codeLabel" };
+		t.prefabs["ChangeUID.passcodeLabel"] = new[] { "!_marker=1" };
 		t.slots["CI"] = new[] { new Slots { field = "_ciObjectList" } };
 		t.prefabs["Prefab/AlertViewManager"] = new[] { "UIView" };
 		// The tutorial's servant select: three slots, each a card image with its tap.

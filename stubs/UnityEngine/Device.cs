@@ -1,17 +1,22 @@
-// Stand-in for the device: keyboard, movies, vibration and system information. There is no
-// screen keyboard and no video player: a movie "plays" at once and returns.
+// Stand-in for the device: keyboard, movies, vibration and system information. The keyboard
+// draws nothing: it holds what is typed on it while it is open. There is no video player: a movie
+// "plays" at once and returns.
 namespace UnityEngine
 {
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
 
+	// The on-screen keyboard: the one opened last is shown (visible) until it is closed (active
+	// set false) or another opens; what is typed on it is its text.
 	public partial class TouchScreenKeyboard
 	{
+		static TouchScreenKeyboard _shown;
+
 		public string text { get; set; } = "";
-		public bool active { get; set; }
+		public bool active { get { return _shown == this; } set { if (value) _shown = this; else if (_shown == this) _shown = null; } }
 		public bool done { get; set; }
 		public bool wasCanceled { get; set; }
 		public static bool hideInput { get; set; }
-		public static bool visible { get { return false; } }
+		public static bool visible { get { return _shown != null; } }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
 		{

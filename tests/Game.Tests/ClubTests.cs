@@ -215,7 +215,7 @@ public class ClubTests : IDisposable
 
 		User.Press(menu, "TouchClubMenuButton", User.Button(0));
 		ClubMakingPopupLogic making = Popup<ClubMakingPopupLogic>(menu, "clubMakingPopupLogic");
-		User.Field<UILabel>(making, "NamingLabel").text = "Founders";
+		GameFixture.Type(making, "TouchNamingLabel", "Founders");
 		User.Press(making, "TouchClubMakingButton", User.Button(0));
 		Arrive("ClubMine");
 
@@ -233,14 +233,19 @@ public class ClubTests : IDisposable
 
 		User.Press(menu, "TouchClubMenuButton", User.Button(0));
 		ClubMakingPopupLogic making = Popup<ClubMakingPopupLogic>(menu, "clubMakingPopupLogic");
-		User.Field<UILabel>(making, "NamingLabel").text = "AB";
+		GameFixture.Type(making, "TouchNamingLabel", "AB");
 		User.Press(making, "TouchClubMakingButton", User.Button(0));
 		Settle();
 
 		Assert.Equal(Text(UIText.CLUB_MAKING_NAMING_COUNT_CONDITION), AlertText());
-		Answer(0);
+		while (Alert() != null) Answer(0);
 		Assert.Equal(0, Me.uidGuild);
 		Assert.Equal("ClubMenu", Player.CurrentSceneName());
+		// The keyboard opens again for a longer name; its Done closes it, and the rule is told again.
+		User.Done(making);
+		Settle();
+		Assert.Equal(Text(UIText.CLUB_MAKING_NAMING_COUNT_CONDITION), AlertText());
+		Answer(0);
 	}
 
 	[Fact]
@@ -390,7 +395,7 @@ public class ClubTests : IDisposable
 
 		User.Press(mine, "TouchMessageButton", User.Button(0));
 		SendMessagePopUpView send = User.Field<SendMessagePopUpView>(mine, "sendMessagePopUpView");
-		User.Field<ScrollableLabelView>(send, "messageLabelView").text = "Meeting at noon";
+		GameFixture.Type(User.Field<ScrollableLabelView>(send, "messageLabelView"), "TapInputLabel", "Meeting at noon");
 		User.Press(send, "TouchSendButton", User.Button(0));
 		Settle();
 		Assert.Equal(Text(UIText.USER_INFO_MESSAGE_SUCCESS), AlertText());
@@ -428,7 +433,7 @@ public class ClubTests : IDisposable
 	{
 		open();
 		ClubNamingPopup naming = User.Field<ClubNamingPopup>(managing, "clubNamingPopup");
-		User.Field<UILabel>(naming, "nameLabel").text = name;
+		GameFixture.Type(naming, "TapInputLabel", name);
 		User.Press(naming, "TouchChangeButton", User.Button(0));
 		Settle();
 	}
@@ -453,8 +458,10 @@ public class ClubTests : IDisposable
 		Rename(managing, "forbidden", () => User.Press(managing, "TouchClubManagingButton", User.Button(0)));
 
 		Assert.Equal(Text(UIText.CLUB_SETTING_NAMING_DESC), AlertText());
-		Answer(0);
+		while (Alert() != null) Answer(0);
 		Assert.Equal("Oldname", MyClubInfo.sName);
+		// The keyboard opens again for another name: cleared, its Done closes it.
+		GameFixture.Type(User.Field<ClubNamingPopup>(managing, "clubNamingPopup"), "TapInputLabel", "");
 	}
 
 	[Fact]
@@ -495,7 +502,7 @@ public class ClubTests : IDisposable
 		{
 			User.Press(managing, "TouchClubManagingButton", User.Button(2));
 			ClubMinPointSettingPopup popup = User.Field<ClubMinPointSettingPopup>(managing, "minPointSettingPopup");
-			User.Field<UILabel>(popup, "pointLabel").text = "1";
+			GameFixture.Type(popup, "TapInputLabel", "1");
 			User.Press(popup, "TouchChangeButton", User.Button(0));
 			Settle();
 		}
@@ -526,7 +533,7 @@ public class ClubTests : IDisposable
 	{
 		User.Press(managing, "TouchJoinManagingButton", User.Button(0));
 		Assert.True(User.Field<UIView>(managing, "inputView").gameObject.activeSelf);
-		User.Field<ScrollableLabelView>(managing, "inputLabelView").text = text;
+		GameFixture.Type(User.Field<ScrollableLabelView>(managing, "inputLabelView"), "TapInputLabel", text);
 		User.Press(managing, "TouchInputViewButton", User.Button((int)BottomButtonMakerIndex.OK));
 		Settle();
 	}
@@ -756,7 +763,7 @@ public class ClubTests : IDisposable
 
 		PressProfile(profile, UserInformation.ButtonType.ClubDismiss);
 		ClubDismissPopupView dismiss = User.Field<ClubDismissPopupView>(profile, "clubDismissPopupView");
-		User.Field<ScrollableLabelView>(dismiss, "messageLabelView").text = "Thank you";
+		GameFixture.Type(User.Field<ScrollableLabelView>(dismiss, "messageLabelView"), "TapInputLabel", "Thank you");
 		User.Press(dismiss, "TouchConfirmButton", User.Button(0));
 		Settle();
 
@@ -854,7 +861,7 @@ public class ClubTests : IDisposable
 		var player = new Peer("Player");
 		long club = LeadClub("Finders");
 		ClubInviteLogic invite = OpenClubInvite();
-		User.Field<UILabel>(invite, "UIDLabel").text = LSHandler.ConvertUIDUser(player.uid).ToString();
+		GameFixture.Type(invite, "TouchNamingLabel", LSHandler.ConvertUIDUser(player.uid).ToString());
 		User.Press(invite, "TouchSearchButton", User.Button(0));
 		Settle();
 		Assert.Equal(player.uid, User.Field<List<LSHandler.GuildFriend>>(invite, "dataList").Single().info.uidFriend);
@@ -869,7 +876,7 @@ public class ClubTests : IDisposable
 	{
 		LeadClub("Finders");
 		ClubInviteLogic invite = OpenClubInvite();
-		User.Field<UILabel>(invite, "UIDLabel").text = "123456789";
+		GameFixture.Type(invite, "TouchNamingLabel", "123456789");
 		User.Press(invite, "TouchSearchButton", User.Button(0));
 		Settle();
 
@@ -891,7 +898,7 @@ public class ClubTests : IDisposable
 	static void Write(ClubBoardLogic board, string text)
 	{
 		User.Press(board, "TouchWriteBoardButton", User.Button(0));
-		User.Field<ScrollableLabelView>(BoardPopup(board), "ClubBoardContentsLabelView").text = text;
+		GameFixture.Type(User.Field<ScrollableLabelView>(BoardPopup(board), "ClubBoardContentsLabelView"), "TapInputLabel", text);
 		User.Press(BoardPopup(board), "TouchPopupButton", User.Button(0));
 		Settle();
 	}
@@ -970,7 +977,7 @@ public class ClubTests : IDisposable
 		LeadClub("Noticers");
 		ClubBoardLogic board = OpenClubBoard();
 		User.Press(board, "TapNoticeLabel", (UITapGestureRecognizer)null);
-		User.Field<ScrollableLabelView>(BoardPopup(board), "ClubBoardContentsLabelView").text = "Meet on Friday";
+		GameFixture.Type(User.Field<ScrollableLabelView>(BoardPopup(board), "ClubBoardContentsLabelView"), "TapInputLabel", "Meet on Friday");
 		User.Press(BoardPopup(board), "TouchPopupButton", User.Button(2));
 		Settle();
 
@@ -1124,7 +1131,7 @@ public class ClubTests : IDisposable
 		ClubSearchLogic search = OpenClubSearch();
 		Assert.Equal(club, LSHandler.Inst.guildApplyRecommand.First().uidGuild);
 
-		User.Field<UILabel>(search, "nameLabel").text = "Seekable" + leader.uid;
+		GameFixture.Type(search, "TouchNamingLabel", "Seekable" + leader.uid);
 		User.Press(search, "TouchSearchButton", User.Button(0));
 		Settle();
 		Assert.Equal(club, LSHandler.Inst.guildApplyRecommand.Single().uidGuild);
@@ -1147,7 +1154,7 @@ public class ClubTests : IDisposable
 		var leader = new Peer("Leader");
 		long club = leader.Lead(_game.Server, "Twice" + leader.uid);
 		ClubSearchLogic search = OpenClubSearch();
-		User.Field<UILabel>(search, "nameLabel").text = "Twice" + leader.uid;
+		GameFixture.Type(search, "TouchNamingLabel", "Twice" + leader.uid);
 		User.Press(search, "TouchSearchButton", User.Button(0));
 		Settle();
 		SelectRow(search, "clubTableView", 0);

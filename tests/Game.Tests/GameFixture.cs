@@ -18,10 +18,7 @@ public class GameFixture : IDisposable
 
 	public GameFixture()
 	{
-		Engine.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Server = GameServer.Server.Start((int)Global.cfg.GetNumber("serverPort", 0));
-		Player.Start();
+		Server = StartDevice();
 		Assert.True(Engine.RunUntil(() => { User.NewUser("Tester"); return Player.CurrentSceneName() == "Home" && LSHandler.Inst.IsTutorialComplete(); }, 6000), "start-up did not reach Home with the main tutorial over");
 	}
 
@@ -29,6 +26,16 @@ public class GameFixture : IDisposable
 	{
 		Server.Stop();
 		Engine.Reset();
+	}
+
+	/// <summary>The program started on a device with an empty data folder, the server stand-in on loopback.</summary>
+	public static GameServer.Server StartDevice()
+	{
+		Engine.Reset();
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		GameServer.Server server = GameServer.Server.Start((int)Global.cfg.GetNumber("serverPort", 0));
+		Player.Start();
+		return server;
 	}
 
 	/// <summary>
@@ -40,6 +47,18 @@ public class GameFixture : IDisposable
 		Assert.True(Engine.RunUntil(() => Player.CurrentSceneName() == scene, frames), "not at " + scene + " but " + Player.CurrentSceneName());
 		Engine.RunUntil(() => !User.Busy(), frames);
 		User.ReadTips();
+	}
+
+	/// <summary>
+	/// Text typed on the keyboard that the screen's tap opens; a frame later the screen shows it,
+	/// and the keyboard's Done closes it.
+	/// </summary>
+	public static void Type(Component screen, string tapHandler, string text)
+	{
+		User.Type(screen, tapHandler, text);
+		Engine.RunUntil(() => false, 1);
+		User.Done(screen);
+		Engine.RunUntil(() => false, 1);
 	}
 
 	/// <summary>The logic of the screen shown now.</summary>

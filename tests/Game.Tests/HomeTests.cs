@@ -54,12 +54,6 @@ public class HomeTests
 		if (scene != null) GameFixture.WaitFor(scene);
 	}
 
-	// A value the keyboard sets in a field of the screen's script.
-	static void Keyboard(Component target, string field, string value)
-	{
-		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-	}
-
 	// Home again, from a screen that asks nothing of it.
 	static HomeSceneLogic HomeAgain()
 	{
@@ -615,11 +609,11 @@ public class HomeTests
 
 	// ---- UserInformation ---------------------------------------------------------------------
 
-	// Types into the profile's input view, as the keyboard does, and presses OK.
+	// Types into the profile's input view and presses OK.
 	static void EditProfile(UserInformation info, string button, string text)
 	{
 		User.Press(info, button, (UIButton)null);
-		User.Field<ScrollableLabelView>(info, "inputLabelView").text = text;
+		GameFixture.Type(User.Field<ScrollableLabelView>(info, "inputLabelView"), "TapInputLabel", text);
 		User.Press(info, "TouchInputViewButton", User.Button(0));
 	}
 
@@ -659,12 +653,10 @@ public class HomeTests
 		return GameFixture.Screen<SettingMainLogic>();
 	}
 
-	// Types a coupon code into the four labels, as the keyboard does, and confirms it.
+	// Types a coupon code (the screen shows it in four labels) and confirms it.
 	static void Coupon(SettingMainLogic settings, string code)
 	{
-		User.Press(settings, "TouchCouponButton", (UIButton)null);
-		UILabel[] labels = User.Field<UILabel[]>(settings, "_couponLabels");
-		for (int i = 0; i < 4; i++) labels[i].text = code.Length > i * 4 ? code.Substring(i * 4, Math.Min(4, code.Length - i * 4)) : "";
+		GameFixture.Type(settings, "TouchCouponButton", code);
 		User.Press(settings, "TouchCouponConfirmButton", (UIButton)null);
 	}
 
@@ -703,8 +695,7 @@ public class HomeTests
 		_server.PublishPresentCode("friend-present-1", 10002000);
 		SettingMainLogic settings = Settings();
 		Assert.Equal(0, LSHandler.Inst.user.uidFbPresent);
-		User.Press(settings, "TouchCodeButton", (UIButton)null);
-		User.Field<UILabel>(settings, "_codeLabel").text = "friend-present-1";
+		GameFixture.Type(settings, "TouchCodeButton", "friend-present-1");
 		User.Press(settings, "TouchCodeConfirmButton", (UIButton)null);
 		GameFixture.Until(() => LSHandler.Inst.user.uidFbPresent != 0);
 		Assert.Equal(10002000, LSHandler.Inst.servants[LSHandler.Inst.user.uidFbPresent].idServant);
@@ -719,7 +710,7 @@ public class HomeTests
 		User.Press(settings, "TouchCodeButton", (UIButton)null);
 		User.Press(settings, "TouchCodeConfirmButton", (UIButton)null);
 		Assert.Equal(Text(UIText.STARTMENU_ALERT_INVALIDCODE), Answer());
-		User.Field<UILabel>(settings, "_codeLabel").text = "no-such-code";
+		GameFixture.Type(settings, "TapCodeLabel", "no-such-code");
 		User.Press(settings, "TouchCodeConfirmButton", (UIButton)null);
 		Assert.Equal(Text(UIText.STARTMENU_ALERT_INVALIDCODE), Answer());
 		User.Press(settings, "TouchCodeCloseButton", (UIButton)null);
@@ -796,14 +787,14 @@ public class HomeTests
 		BackToHome(logic);
 	}
 
-	// Types the passcode twice into the popup, as the keyboard does, and presses change.
+	// Types the passcode twice into the popup and presses change.
 	static void Passcode(GameSettingSceneLogic logic, string first, string second)
 	{
 		User.Press(logic, "TouchChangeButton", (UIButton)null);
 		ChangePasscode popup = User.Field<UIView>(logic, "changePasscodePopup").GetComponent<ChangePasscode>();
 		GameFixture.Until(() => popup.gameObject.activeSelf);
-		Keyboard(popup, "passcode1", first);
-		Keyboard(popup, "passcode2", second);
+		GameFixture.Type(popup, "TappedPasscode1Background", first);
+		GameFixture.Type(popup, "TappedPasscode2Background", second);
 		User.Press(popup, "TouchChangeButton", (UIButton)null);
 	}
 

@@ -161,7 +161,7 @@ public class ServantTests
 		// Name search.
 		string name = Datatable.Inst.dtServant[10003000].Name;
 		User.Press(list, "TouchSearchFilterButton", User.Button(0));
-		User.Field<ScrollableLabelView>(list, "inputLabelView").text = name;
+		GameFixture.Type(User.Field<ScrollableLabelView>(list, "inputLabelView"), "TapInputLabel", name);
 		User.Press(list, "TouchInputViewButton", User.Button(0));
 		Assert.NotEmpty(shown());
 		Assert.All(shown(), s => Assert.Equal(name, s.servantName));
@@ -213,7 +213,7 @@ public class ServantTests
 		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");
 		int count = User.Field<List<ServantsInfo>>(list, "_showDataList").Count;
 		User.Press(list, "TouchSearchFilterButton", User.Button(0));
-		User.Field<ScrollableLabelView>(list, "inputLabelView").text = "no such name";
+		GameFixture.Type(User.Field<ScrollableLabelView>(list, "inputLabelView"), "TapInputLabel", "no such name");
 		User.Press(list, "TouchInputViewButton", User.Button(0));
 		Assert.Equal(DatatableManager.GetUIText(UIText.SERVANTS_SEARCH_EMPTY), Alert().titleLabel.text);
 		AnswerAlert(0);

@@ -225,8 +225,7 @@ public class SocialTests
 		User.Press(main, "TouchFriendButton", User.Button(2));
 		GameFixture.WaitFor("FriendSearch");
 		FriendSearchLogic search = GameFixture.Screen<FriendSearchLogic>();
-		User.Press(search, "TouchTextInputButton", (UIButton)null);
-		User.Field<UILabel>(search, "inputLabel").text = clientUid.ToString();
+		GameFixture.Type(search, "TouchTextInputButton", clientUid.ToString());
 		User.Press(search, "TouchInputViewButton", User.Button(0));
 		User.Press(search, "TouchSearchButton", (UIButton)null);
 		return search;
@@ -297,7 +296,7 @@ public class SocialTests
 		Assert.False(reply.isDisabled);
 		User.Press(shown, "TouchReplyButton", reply);
 		SendMessagePopUpView send = User.Field<SendMessagePopUpView>(shown, "sendMessagePopupView");
-		User.Field<ScrollableLabelView>(send, "messageLabelView").text = text;
+		GameFixture.Type(User.Field<ScrollableLabelView>(send, "messageLabelView"), "TapInputLabel", text);
 		GameFixture.Until(() => !User.Field<UIButton>(send, "sendingButton").isDisabled);
 		User.Press(send, "TouchSendButton", User.Field<UIButton>(send, "sendingButton"));
 	}

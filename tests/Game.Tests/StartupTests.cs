@@ -39,6 +39,8 @@ public class StartupTests : IDisposable
 		string first = Start("--frames", "3000", "--user", "Tester", "--dump");
 		Assert.Contains("scene Provision", first);
 		Assert.Contains("scene StartMenu", first);
+		// The invitation code offered after sign-up is passed over: the prologue follows.
+		Assert.Contains("scene StoryPlayer", first);
 		Assert.Contains("Home [Scene, HomeSceneLogic]", first);
 		Assert.EndsWith("scene: Home, user: Tester, level 1", first.Trim());
 		Assert.True(File.Exists(Path.Combine(_data, "private.json")));
