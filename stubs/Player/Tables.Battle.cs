@@ -47,6 +47,9 @@ public static partial class Player
 		t.prefabs["AnimationClip/Lesson_Play01"] = new[] { "FireEvent", "Lesson_Play_GetAnimation" };
 		t.prefabs["FondForestLogic._bombPopup"] = new[] { "UIView" };
 		t.prefabs["FondForestBombPopup._thisView"] = new[] { "^" };
+		// The letter game's bar runs between its ends at its speed; its gauges are of a size to hit.
+		t.prefabs["FondForestLogic._game"] = new[] { "!_minGameArea=-300", "!_maxGameArea=300", "!_gaugeSize=150", "!_speed=300" };
+		t.prefabs["FondForestServantListPopupView.itemTableViewCellPrefab"] = new[] { "UITableViewItemPopupCell" };
 		return t;
 	}
 }

@@ -29,6 +29,9 @@ public static partial class Player
 		t.prefabs["HomeSceneLogic.electionPopup"] = new[] { "UIView" };
 		t.prefabs["HomeSceneLogic.eventPackagePopup"] = new[] { "UIView" };
 		t.prefabs["TeaTimePopupView.rewardView"] = new[] { "TeaTimeRewardSlot", "UIView" };
+		// The attendance calendar stamps a day as it is received; the days-in-a-row popup's effect.
+		t.prefabs["DailyRewardDaysSlot.stampImage"] = new[] { "-" };
+		t.prefabs["DailyRewardSeqPopupView.randomEffect02Blings"] = new[] { "UIView" };
 		// The mission board waits hidden; its slots are copies of a slot prefab.
 		t.prefabs["MissionBoard._thisView"] = new[] { "-" };
 		t.prefabs["MissionBoard._slotPrefab"] = new[] { "MissionBoardSlot" };
@@ -39,9 +42,10 @@ public static partial class Player
 		t.prefabs["ElectionPopupButtonController.itemPopupView"] = new[] { "=itemPopupView" };
 		// The roulette's board links back to its popup.
 		t.prefabs["RouletteBoard.jjRoulettePopup"] = new[] { "^" };
-		// A reward item's holder is shown; its view inside waits hidden.
-		t.prefabs["TeaTimePopupView.itemPopup"] = new[] { "+" };
-		t.prefabs["RouletteBoard.itemPopup"] = new[] { "+" };
+		// A reward item's holder is shown, beside the popup that gives way to it; its view inside
+		// waits hidden.
+		t.prefabs["TeaTimePopupView.itemPopup"] = new[] { "+", "/" };
+		t.prefabs["RouletteBoard.itemPopup"] = new[] { "+", "/" };
 		t.prefabs["Home/BattleRewardItem.rewardItemView"] = new[] { "-" };
 		// The bars' popups: their scripts on shown holders, their views waiting hidden.
 		t.prefabs["BottomBar.homePopup"] = new[] { "+" };
@@ -60,6 +64,19 @@ public static partial class Player
 		t.prefabs["ChangePasscode.passcode2Label"] = new[] { "!_marker=1" };
 		t.prefabs["GameSettingSceneLogic.languageCountryPopup"] = new[] { "UIView" };
 		t.prefabs["GameSetting/LanguageCountryPopup._thisView"] = new[] { "^" };
+		// A list popup's script lies on a shown holder; its view inside waits hidden.
+		foreach (string field in new[] { "GameSettingSceneLogic.ChargeAlram_ListPopup", "GameSettingSceneLogic.GameAlram_ListPopup", "GameSettingSceneLogic.HelpAlram_ListPopup", "StoryListLogic._servantVoiceListPopup" })
+			t.prefabs[field] = new[] { "+" };
+		t.prefabs["ListPopup._thisView"] = new[] { "-" };
+		// So are the sort, leader, item detail and decomposition popups', wherever they lie.
+		foreach (string popup in new[] { "FilterAndSorterPopup", "SelectLeaderPopupLogic", "DetailPopupView", "DecompositionpopupView" })
+			t.prefabs[popup] = new[] { "+" };
+		t.prefabs["FilterAndSorterPopup.view"] = new[] { "-" };
+		t.prefabs["SelectLeaderPopupLogic.PopUpView"] = new[] { "-" };
+		t.prefabs["DetailPopupView.thisView"] = new[] { "-" };
+		t.prefabs["DecompositionpopupView.thisView"] = new[] { "-" };
+		// A list's rows stand a cell's height apart.
+		t.prefabs["UITableView"] = new[] { "!heightOfCell=100" };
 		return t;
 	}
 }

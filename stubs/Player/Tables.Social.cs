@@ -25,6 +25,9 @@ public static partial class Player
 		t.prefabs["Mate.mateQuestGenPopup"] = new[] { "UIView", "+" };
 		t.prefabs["Mate.mateActionBuffPopup"] = new[] { "UIView", "+" };
 		t.prefabs["BuffBoxManager.mateBuffDetailPopup"] = new[] { "UIView", "+" };
+		// The buff box's slots, each a buff's thumbnail that opens its detail.
+		t.prefabs["BuffBoxManager._periodIteSlot"] = new[] { "MatePeriodItemSlot" };
+		t.prefabs["MatePeriodItemSlot.buffThumbnail"] = new[] { "UIImageView", "UITapGestureRecognizer" };
 		t.prefabs["MateApplicationButton.mateApplicationPopup"] = new[] { "UIView", "+" };
 		t.prefabs["MateApplicationSceneLogic.mateApplicationPopup"] = new[] { "UIView", "+" };
 		return t;

@@ -845,6 +845,13 @@ public class BattleTests
 		BackHome();
 	}
 
+	// Whether the letter game's bar runs within a gauge (within that part of its width from its middle).
+	static bool InGauge(FondForestGame game, float part)
+	{
+		float bar = User.Field<Transform>(game, "_barTransform").localPosition.x;
+		return User.Field<UISlicedImageView[]>(game, "_gaugeImageViews").Any(g => g.gameObject.activeSelf && System.Math.Abs(bar - g.transform.localPosition.x) < g.width * part);
+	}
+
 	[Fact]
 	public void ALetterIsSentInTheForestGame()
 	{
@@ -858,12 +865,57 @@ public class BattleTests
 		FondForestGame game = User.Field<FondForestGame>(forest, "_game");
 		User.Press(forest, "TouchStartGameButton", (UIButton)null);
 		GameFixture.Until(() => game.isGaming);
-		// The bar is stopped where the gauge is not: the game ends and the letter goes.
+		// The bar is stopped where no gauge is: the game ends and the letter goes.
+		GameFixture.Until(() => !InGauge(game, 0.6f));
 		User.Press(forest, "TouchHitGameButton", (UIButton)null);
 		Assert.False(game.isGaming);
 		GameFixture.Until(() => LSHandler.Inst.GetItemCount(71001) == letters - 1);
 		GameFixture.Until(() => User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf == false, 900);
 		Assert.Equal(2, ForestLine().Count);
+		BackHome();
+	}
+
+	[Fact]
+	public void ALetterThatHitsWinsTheFrontServantsFavour()
+	{
+		if (LSHandler.Inst.GetItemCount(71001) < 1)
+		{
+			FinishExploration(10101);
+			BackHome();
+		}
+		FondForestLogic forest = OpenForestWithALine();
+		LSHandler.FondForest front = ForestLine()[0];
+		int fond = front.iFond;
+		FondForestGame game = User.Field<FondForestGame>(forest, "_game");
+		User.Press(forest, "TouchStartGameButton", (UIButton)null);
+		GameFixture.Until(() => game.isGaming);
+		// Tapped while the bar runs through a gauge: a hit, and the game goes on a level up.
+		GameFixture.Until(() => InGauge(game, 0.4f));
+		User.Press(forest, "TouchHitGameButton", (UIButton)null);
+		Assert.True(game.isGaming);
+		Assert.True(game.currentLevel >= 1);
+		// Then tapped beside the gauges: the game ends, and the letter carries the favour won.
+		GameFixture.Until(() => !InGauge(game, 0.6f) && !User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf);
+		User.Press(forest, "TouchHitGameButton", (UIButton)null);
+		Assert.False(game.isGaming);
+		GameFixture.Until(() => LSHandler.Inst.fondForests[front.uidFondForest].iFond >= fond + Datatable.Inst.dtFondForestMiniGame[1].RWD_Fond, 900);
+		GameFixture.Until(() => User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf == false, 900);
+		BackHome();
+	}
+
+	[Fact]
+	public void TheForestsServantListShowsTheServantsToWin()
+	{
+		FondForestLogic forest = OpenForest();
+		User.Press(forest, "TouchServantListButton", (UIButton)null);
+		FondForestServantListPopupView list = User.Field<FondForestServantListPopupView>(forest, "_servantListPopupView");
+		UIView view = User.Field<UIView>(list, "mainView");
+		GameFixture.UntilShown(view);
+		UITableView table = User.Field<UITableView>(list, "servantTableView");
+		Assert.True(table.countOfCellDelegate(table) > 0);
+		Assert.NotNull(table.makeCellDelegate(table, 0).GetComponent<UITableViewItemPopupCell>());
+		User.Press(list, "TouchConfirmButton", (UIButton)null);
+		GameFixture.Until(() => !view.gameObject.activeSelf);
 		BackHome();
 	}
 

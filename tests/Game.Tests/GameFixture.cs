@@ -85,6 +85,12 @@ public class GameFixture : IDisposable
 		return result;
 	}
 
+	/// <summary>Runs frames until the view shows, its show animation over.</summary>
+	public static void UntilShown(UIView view)
+	{
+		Until(() => view.gameObject.activeInHierarchy && !view.isAnimationPlaying);
+	}
+
 	/// <summary>Runs frames until the condition holds.</summary>
 	public static void Until(Func<bool> condition, int frames = 300)
 	{

@@ -211,8 +211,10 @@ public class HomeTests
 		DailyRewardDaysPopupView days = User.Field<DailyRewardDaysPopupView>(home, "dailyRewardDaysPopupView");
 		SubMenu(6, null);
 		GameFixture.Until(() => days.gameObject.activeSelf);
-		DailyRewardDaysSlot first = User.Field<DailyRewardDaysSlot[]>(days, "slots")[0];
-		Assert.True(User.Field<GameObject>(first, "stampImage").activeSelf);
+		// The calendar stamps the day received, and no day after it.
+		DailyRewardDaysSlot[] slots = User.Field<DailyRewardDaysSlot[]>(days, "slots");
+		Assert.True(User.Field<GameObject>(slots[0], "stampImage").activeSelf);
+		Assert.False(User.Field<GameObject>(slots[1], "stampImage").activeSelf);
 		Engine.RunUntil(() => false, 30);
 		User.Press(days, "TouchConfirmButton", (UIButton)null);
 		GameFixture.Until(() => !days.gameObject.activeSelf);
@@ -230,10 +232,21 @@ public class HomeTests
 			}));
 	}
 
-	// Home, after the tutorial, shows the tea time of the day: its button takes day 1's reward.
-	void TakeTeaTime()
+	// A reward's item view, shown in the popup's stead, tapped away.
+	static void TapReward(BattleRewardItem item)
 	{
-		if (LSHandler.Inst.teatimes.ContainsKey(1)) return;
+		UIView view = User.Field<UIView>(item, "rewardItemView");
+		GameFixture.UntilShown(view);
+		User.Press(item, "Hide", (UITapGestureRecognizer)null);
+		GameFixture.Until(() => !view.gameObject.activeSelf);
+	}
+
+	// Home, after the tutorial, shows the tea time of the day: its button takes day 1's reward,
+	// and the reward tapped, Home goes on with its popups: the roulette follows in the same visit.
+	// True when taken now.
+	bool TakeTeaTime()
+	{
+		if (LSHandler.Inst.teatimes.ContainsKey(1)) return false;
 		DailyRewardShown();
 		TeaTimeSchedule();
 		HomeSceneLogic home = HomeAgain();
@@ -246,7 +259,9 @@ public class HomeTests
 		// The popup gives way to the reward's item view.
 		GameFixture.Until(() => LSHandler.Inst.teatimes.ContainsKey(1) && !tea.gameObject.activeSelf);
 		Assert.Equal(gold + 500, LSHandler.Inst.user.iGold);
-		Assert.True(User.Field<UIView>(item, "rewardItemView").gameObject.activeSelf);
+		TapReward(item);
+		GameFixture.Until(() => User.Field<JJRoulettePopup>(home, "jjRoulettePopup").gameObject.activeSelf);
+		return true;
 	}
 
 	[Fact]
@@ -277,12 +292,12 @@ public class HomeTests
 
 	// ---- Home: roulette ----------------------------------------------------------------------
 
-	// After the tea time of the day, Home shows the roulette: its wheel stops at the prize.
-	void SpinRoulette()
+	// After the tea time of the day, Home shows the roulette: its wheel stops at the prize, and the
+	// prize tapped, Home goes on with its popups in the same visit. True when spun now.
+	bool SpinRoulette()
 	{
-		if (LSHandler.Inst.flags.ContainsKey("JJRouletteReward")) return;
-		TakeTeaTime();
-		HomeSceneLogic home = HomeAgain();
+		if (LSHandler.Inst.flags.ContainsKey("JJRouletteReward")) return false;
+		HomeSceneLogic home = TakeTeaTime() ? AtHome() : HomeAgain();
 		JJRoulettePopup roulette = User.Field<JJRoulettePopup>(home, "jjRoulettePopup");
 		GameFixture.Until(() => { PassDailyReward(home); return roulette.gameObject.activeSelf; });
 		Engine.RunUntil(() => false, 30);
@@ -294,7 +309,8 @@ public class HomeTests
 		GameFixture.Until(() => !roulette.gameObject.activeSelf, 900);
 		Assert.True(LSHandler.Inst.flags.ContainsKey("JJRouletteReward"));
 		Assert.Equal(gold + Datatable.Inst.dtJJRouletteReward[1].RwdQt, LSHandler.Inst.user.iGold);
-		Assert.True(User.Field<UIView>(item, "rewardItemView").gameObject.activeSelf);
+		TapReward(item);
+		return true;
 	}
 
 	[Fact]
@@ -324,8 +340,7 @@ public class HomeTests
 			{
 				{ "uidEventPackageSchedule", 1 }, { "idEventPackage", 1 }, { "bActive", 1 }, { "start", Now - Day }, { "finish", Now + Day },
 			}));
-		SpinRoulette();
-		HomeSceneLogic home = HomeAgain();
+		HomeSceneLogic home = SpinRoulette() ? AtHome() : HomeAgain();
 		Assert.True(User.Field<EventPackageButtonSetter>(home, "eventPackageButtonSetter").gameObject.activeSelf);
 		PackagePopup popup = User.Field<PackagePopup>(home, "eventPackagePopup");
 		Engine.RunUntil(() => { PassDailyReward(home); return popup.gameObject.activeSelf; }, 300);
@@ -369,8 +384,7 @@ public class HomeTests
 			{
 				{ "uidElectionSchedule", 1 }, { "idElection", 1 }, { "start", Now - 3 * Day }, { "finish", Now - Day },
 			}));
-		SpinRoulette();
-		HomeSceneLogic home = HomeAgain();
+		HomeSceneLogic home = SpinRoulette() ? AtHome() : HomeAgain();
 		HomeElectionPopup popup = User.Field<HomeElectionPopup>(home, "electionPopup");
 		Engine.RunUntil(() => { PassDailyReward(home); return popup.gameObject.activeSelf; }, 300);
 		return popup;
@@ -765,6 +779,28 @@ public class HomeTests
 			GameFixture.Until(() => LSUIHandler.Inst.gameSettingData.enableEventAlramPush == (marker == 0));
 			Assert.Equal(marker == 0 ? 1 : 0, LSHandler.Inst.user.iAlarmPush);
 		}
+		BackToHome(logic);
+	}
+
+	[Fact]
+	public void APushDetailListOpensAndSetsASwitchOnTheServer()
+	{
+		GameSettingSceneLogic logic = GameSettings();
+		User.Press(logic, "TouchDetail_GameAlram", (UIButton)null);
+		ListPopup list = User.Field<ListPopup>(logic, "GameAlram_ListPopup");
+		UIView view = User.Field<UIView>(list, "_thisView");
+		GameFixture.UntilShown(view);
+		Assert.Equal(Text(UIText.GAMESETTING_GAMEALRAM), User.Field<UILabel>(list, "_titleLabel").text);
+		Assert.Equal(4, list.tableView.countOfCellDelegate(list.tableView));
+
+		// The last row, messages received, is switched on the server.
+		bool before = LSUIHandler.Inst.gameSettingData.enable_Sub_MessageRecived;
+		UITableViewSubAlramCell row = list.tableView.makeCellDelegate(list.tableView, 3).GetComponent<UITableViewSubAlramCell>();
+		User.Press(row, "TouchToggleButton", User.Button(before ? 1 : 0));
+		GameFixture.Until(() => LSUIHandler.Inst.gameSettingData.enable_Sub_MessageRecived != before);
+		Assert.Equal(before ? 0 : 1, LSHandler.Inst.user.iAlarmMsg);
+		User.Press(list, "TouchPopupButton", (UIButton)null);
+		GameFixture.Until(() => !view.gameObject.activeSelf);
 		BackToHome(logic);
 	}
 

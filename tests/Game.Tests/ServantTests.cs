@@ -145,6 +145,7 @@ public class ServantTests
 		// Filter: attribute 2 only.
 		User.Press(list, "TouchFilterButton", User.Button(0));
 		FilterAndSorterPopup popup = User.Field<FilterAndSorterPopup>(list, "sortPopup");
+		Assert.True(popup.view.gameObject.activeInHierarchy);
 		User.Press(popup, "TouchFilterButton", User.Button((int)PopupFilter.Attribute_Flame));
 		User.Press(popup, "TouchConfirmButton", User.Button(0));
 		Assert.NotEmpty(shown());
@@ -381,7 +382,9 @@ public class ServantTests
 		GameFixture.WaitFor("ServantDetail");
 		Settle();
 		ServantDetailLogic detail = GameFixture.Screen<ServantDetailLogic>();
-		var thumbnails = User.Field<List<ServantThumbnail>>(User.Field<SelectLeaderPopupLogic>(detail, "selectLeaderPopup"), "servantThumbnailList");
+		SelectLeaderPopupLogic leader = User.Field<SelectLeaderPopupLogic>(detail, "selectLeaderPopup");
+		Assert.True(User.Field<UIView>(leader, "PopUpView").gameObject.activeInHierarchy);
+		var thumbnails = User.Field<List<ServantThumbnail>>(leader, "servantThumbnailList");
 
 		// The second image is this servant's own; the first, its type's base image.
 		Assert.Equal(10002001, LSUIHandler.Inst.clientData.currentSquadsImage[10002001]);
@@ -970,6 +973,7 @@ public class ServantTests
 		Assert.DoesNotContain(12001, held);
 
 		User.Press(items, "TouchItem", 6001);
+		Assert.True(items.itemDetailPopupView.thisView.gameObject.activeInHierarchy);
 		User.Press(items.itemDetailPopupView, "TouchUseButton", items.itemDetailPopupView.useItemButton);
 		GameFixture.Until(() => LSHandler.Inst.user.iServantSlot == slots + 5);
 		Assert.Equal(keys - 1, LSHandler.Inst.GetItemCount(6001));
@@ -979,6 +983,7 @@ public class ServantTests
 		User.Press(items, "TouchItem", 1001);
 		User.Press(items.itemDetailPopupView, "TouchUseButton", items.itemDetailPopupView.useItemButton);
 		DecompositionpopupView decompose = User.Field<DecompositionpopupView>(items.itemDetailPopupView, "itemDecompositionpopupView");
+		Assert.True(decompose.thisView.gameObject.activeInHierarchy);
 		User.Press(decompose, "TouchItemCountUp", decompose.itemcounUp);
 		User.Press(decompose, "TouchItemCountUpStop", decompose.itemcounUp);
 		Assert.Equal("2", decompose.itemCountLabel.text);

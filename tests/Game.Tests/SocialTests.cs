@@ -325,6 +325,24 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void TheNewestOfThreeMessagesIsOpened()
+	{
+		Peer[] peers = { NewFriend(), NewFriend(), NewFriend() };
+		for (int i = 0; i < peers.Length; i++)
+			Assert.Null(peers[i].Send("sendMsg", TesterUid, "message " + i));
+		Rejoin();
+
+		ShowMessagePopUpView shown = ReadMessage(OpenMessages(), peers[2]);
+		Assert.Equal("message 2", User.Field<ScrollableLabelView>(shown, "messageLabelView").text);
+		BackHome();
+		foreach (Peer peer in peers)
+		{
+			Unfriend(peer);
+			DeleteMessages(peer);
+		}
+	}
+
+	[Fact]
 	public void MessageIsDeleted()
 	{
 		var peer = new Peer();
@@ -588,8 +606,9 @@ public class SocialTests
 		int cookies = LSHandler.Inst.GetItemCount(MateSetting.Inst.MateRewardItemId);
 		MateSettingSceneLogic screen = OpenMate();
 		BuffBoxManager buffs = User.Field<BuffBoxManager>(screen, "buffboxManager");
-		// The buff's slot in the box opens its detail.
-		User.Press(buffs, "ShowBuffDetailPopup", boost, (Action)null);
+		// The buff's slot in the box, tapped, opens its detail.
+		UIImageView thumbnail = User.Field<List<UIView>>(buffs, "_periodIteSlot").Select(s => User.Field<UIImageView>(s.GetComponent<MatePeriodItemSlot>(), "buffThumbnail")).Single(t => t.marker == boost);
+		User.Press(thumbnail.GetComponentInParent<MatePeriodItemSlot>(), "TouchBuffThumbnailButton", thumbnail.GetComponent<UITapGestureRecognizer>());
 		MateBuffDetailpopup detail = User.Field<MateBuffDetailpopup>(buffs, "mateBuffDetailPopup");
 		Assert.Equal(Datatable.Inst.dtMateReward[boost].Name, User.Field<UILabel>(detail, "buffNameLabel").text);
 		User.Press(detail, "TouchBuyCookieButton", User.Field<UIButton>(detail, "buyCookieButton"));
