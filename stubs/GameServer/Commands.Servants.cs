@@ -251,6 +251,18 @@ namespace GameServer
 			return null;
 		}
 
+		// An explore slot item: one more servant may go exploring (by the item's Value), up to
+		// ExploreServantSlotMax.
+		string UseExploreSlot(Call c, Dictionary<string, object> item)
+		{
+			long slots = UserInt(c, "iExploreSlot") + (long)Convert.ToDouble(item["Value"], System.Globalization.CultureInfo.InvariantCulture);
+			if (slots > SettingLong("ExploreServantSlotMax"))
+				return "SERVANTSLOT_INVALID";
+			AddItem(c, Convert.ToInt64(item["ID"]), -1);
+			SetUser(c, new Dictionary<string, object> { { "iExploreSlot", slots } });
+			return null;
+		}
+
 		// produce(idRecipe, bTutorial): the Recipe row's materials and gold go for its item.
 		string Ch_produce(Call c)
 		{

@@ -444,6 +444,8 @@ namespace GameServer
 					return UseSummonStone(c, item);
 				case 8:
 					return UseServantSlot(c, item);
+				case 13:
+					return UseExploreSlot(c, item);
 			}
 			return "ITEM_NOT_USABLE";
 		}

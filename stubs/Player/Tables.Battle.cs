@@ -23,6 +23,7 @@ public static partial class Player
 		t.prefabs["ServantsPopupLogic.PopupBackgroundImageView"] = new[] { "+" };
 		t.prefabs["ServantsPopupLogic.ServantPopUpCellPrefab"] = new[] { "UITableViewServantsPopupCell" };
 		t.prefabs["ServantsPopupLogic.BuyExploreSlotCellPrefab"] = new[] { "UITableViewBuyExploreSlotCell" };
+		t.prefabs["ServantsPopupLogic.ServantPopupBlankCellPrefab"] = new[] { "UITableViewCell" };
 		t.prefabs["ReadyForBattleLogic.readyForBattleTeamCellPrefab"] = new[] { "UITableViewReadyForBattleTeamCell" };
 		t.prefabs["ReadyForBattleLogic.readyForBattleAllianceCellPrefab"] = new[] { "UITableViewReadyForBattleAllianceCell" };
 		t.prefabs["ReadyForBattleLogic.battleReportCellPrefab"] = new[] { "UITableViewBattleReportCell" };

@@ -24,7 +24,12 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+		// Every exception logged counts (Engine.ExceptionCount), whoever caught it.
+		public static void LogException(Exception exception)
+		{
+			Engine.ExceptionCount++;
+			Write(LogType.Exception, exception);
+		}
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }

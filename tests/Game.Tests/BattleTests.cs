@@ -5,9 +5,10 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class BattleTests
+public class BattleTests : System.IDisposable
 {
 	readonly GameServer.Server _server;
+	readonly int _exceptions = Engine.ExceptionCount;
 
 	// Each test starts at Home (a failed one may have left another screen).
 	public BattleTests(GameFixture fixture)
@@ -23,6 +24,8 @@ public class BattleTests
 			BackHome();
 		}
 	}
+
+	public void Dispose() { GameFixture.NoExceptionSince(_exceptions); }
 
 	// A row of a table pressed, as a touch on its cell does.
 	static void Select(UITableView table, int index)
@@ -109,6 +112,9 @@ public class BattleTests
 		UITableView table = User.Field<UITableView>(servants, "servantsTableView");
 		foreach (int row in servantRows)
 			Select(table, row);
+		// Fewer servants than the exploration slots: the right button goes on.
+		if (servantRows.Length < LSHandler.Inst.user.iExploreSlot)
+			User.Press(servants, "TouchRightButton", (UIButton)null);
 		ServantsPopupLogic popup = User.Field<ServantsPopupLogic>(servants, "servantPopup");
 		GameFixture.Until(() => User.Field<UIView>(popup, "PopUpView").gameObject.activeInHierarchy);
 		User.Press(popup, "TouchPopUpButton", User.Button(0));
@@ -199,6 +205,58 @@ public class BattleTests
 		AnswerAlert(0);
 		GameFixture.Until(() => LSHandler.Inst.user.idExploreSpot == 0);
 		BackHome();
+	}
+
+	// A spot's servants, as many as its exploration slots, picked: the servants popup offers
+	// another slot, whose buy button opens the bottom bar's direct shop popup for its key.
+	DirectShopPopup ExploreSlotOffered(int crystals)
+	{
+		GameFixture.Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object> { { "iCrystal_google", crystals } }));
+		ListSpotsLogic spots = OpenZone(OpenMap());
+		Select(User.Field<UITableView>(spots, "listSpotsTableView"), SpotRow(spots, 10101));
+		GameFixture.WaitFor("Servants");
+		ServantsLogic servants = GameFixture.Screen<ServantsLogic>();
+		for (int row = 0; row < LSHandler.Inst.user.iExploreSlot; row++)
+			Select(User.Field<UITableView>(servants, "servantsTableView"), row);
+		ServantsPopupLogic popup = User.Field<ServantsPopupLogic>(servants, "servantPopup");
+		GameFixture.Until(() => User.Field<UIView>(popup, "PopUpView").gameObject.activeInHierarchy);
+		UITableView table = User.Field<UITableView>(popup, "ServantsPopUpTableView");
+		int buy = User.Field<List<ServantsInfo>>(popup, "dataList").FindIndex(i => i.cellType == ServantsInfo.CellType.BuyExploreSlot);
+		User.Press(table.makeCellDelegate(table, buy).GetComponent<UITableViewBuyExploreSlotCell>(), "TouchBuySlotButton", User.Button(0));
+		DirectShopPopup shop = BottomBar.Inst.directShopPopup;
+		GameFixture.Until(() => User.Field<UIView>(shop, "_thisView").gameObject.activeInHierarchy);
+		return shop;
+	}
+
+	[Fact]
+	public void TheDirectShopPopupBuysAnotherExploreSlot()
+	{
+		DirectShopPopup shop = ExploreSlotOffered(30);
+		int slots = LSHandler.Inst.user.iExploreSlot;
+		User.Press(shop, "TouchBuyCrystalButton", (UIButton)null);
+		// The purchase confirmed, the key is used at once; its success told.
+		GameFixture.Until(() => Alert() != null && !User.Field<bool>(Alert(), "_isAnimation"));
+		User.Press(Alert(), "TouchAlertButton", User.Button(0));
+		GameFixture.Until(() => LSHandler.Inst.user.iExploreSlot == slots + 1);
+		Assert.Equal(30 - Datatable.Inst.dtItemShop[13001].Price_Crystal, LSHandler.Inst.user.iCrystal);
+		AnswerAlert(0);
+		BackHome();
+	}
+
+	[Fact]
+	public void TheDirectShopPopupRefusesAPurchaseWithoutTheCrystals()
+	{
+		int crystals = LSHandler.Inst.user.iCrystal;
+		DirectShopPopup shop = ExploreSlotOffered(0);
+		int slots = LSHandler.Inst.user.iExploreSlot;
+		User.Press(shop, "TouchBuyCrystalButton", (UIButton)null);
+		Assert.Equal(DatatableManager.GetUIText(UIText.SHOP_ALERT_NOTENOUGHCRYSTAL), Alert().titleLabel.text);
+		AnswerAlert(1);
+		Assert.Equal(slots, LSHandler.Inst.user.iExploreSlot);
+		User.Press(shop, "TouchCloseButton", (UIButton)null);
+		GameFixture.Until(() => !User.Field<UIView>(shop, "_thisView").gameObject.activeSelf);
+		BackHome();
+		GameFixture.Deliver(_server.GiveUser(LSHandler.Inst.user.uidUser, new Dictionary<string, object> { { "iCrystal_google", crystals } }));
 	}
 
 	[Fact]
@@ -940,13 +998,19 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheGoldenLetterIsRefusedWhenNoneIsHeld()
+	public void TheGoldenLetterIsOfferedInTheDirectShopWhenNoneIsHeld()
 	{
 		FondForestLogic forest = OpenForestWithALine();
 		User.Press(forest, "TouchLetterChange", User.Button(0));
 		User.Press(forest, "TouchStartGameButton", (UIButton)null);
-		AnswerAlert(0);
+		// The game waits for a letter: "buy now" offers the golden one in the direct shop.
+		AnswerAlert(1);
 		Assert.False(User.Field<FondForestGame>(forest, "_game").isGaming);
+		DirectShopPopup shop = BottomBar.Inst.directShopPopup;
+		GameFixture.Until(() => User.Field<UIView>(shop, "_thisView").gameObject.activeInHierarchy);
+		Assert.Equal(Datatable.Inst.dtItemShop[71003].Price_Crystal.ToString(), User.Field<UIImageLabel>(shop, "_priceCrystalImageLabel").text);
+		User.Press(shop, "TouchCloseButton", (UIButton)null);
+		GameFixture.Until(() => !User.Field<UIView>(shop, "_thisView").gameObject.activeSelf);
 		User.Press(forest, "TouchLetterChange", User.Button(0));
 		BackHome();
 	}

@@ -518,8 +518,10 @@ public class ClubTests : IDisposable
 	{
 		LeadClub("Hurdles");
 		ClubManagingLogic managing = OpenClubManaging();
+		// The data's day, unless it is today (then the next).
 		int day = ClubSetting.Inst.ClubMinPointSettingDay;
-		ClubSetting.Inst.ClubMinPointSettingDay = (LSHandler.Inst.serverDayOfWeek + 1) % 7;
+		if (day == LSHandler.Inst.serverDayOfWeek)
+			ClubSetting.Inst.ClubMinPointSettingDay = (day + 1) % 7;
 		string dayName = Text(ClubSetting.Inst.ClubMinPointSettingDay == 0 ? UIText.CLUB_MINPOINT_SETTING_POPUP_SUN : UIText.CLUB_MINPOINT_SETTING_POPUP_MON + (ClubSetting.Inst.ClubMinPointSettingDay - 1));
 		try { User.Press(managing, "TouchClubManagingButton", User.Button(2)); }
 		finally { ClubSetting.Inst.ClubMinPointSettingDay = day; }
@@ -1165,7 +1167,7 @@ public class ClubTests : IDisposable
 
 		User.Press(User.Screen, "TouchInformationButton", User.Button(1));
 		Settle();
-		Assert.Equal("ALREADY_GUILD_APPLY", AlertText());
+		Assert.Equal("You have already applied to this club.", AlertText());
 		Answer(0);
 		Assert.Equal(0, Me.uidGuild);
 	}
@@ -1421,7 +1423,7 @@ public class ClubTests : IDisposable
 		ReadyForClubRaidBattleLogic ready = OpenRaid(OpenClubRaidBoss(), ClubRaidBossLogic.TapType.UnPart);
 		SelectRow(ready, "mainTableView", 0);
 
-		Assert.Equal("SERVANT_INVALID", AlertText());
+		Assert.Equal("This servant cannot be used here.", AlertText());
 		Answer(0);
 		Assert.Empty(LSHandler.Inst.battles[feed.uidBattle].attacks);
 	}

@@ -85,6 +85,19 @@ public class GameFixture : IDisposable
 		return result;
 	}
 
+	static string _lastException;
+
+	static GameFixture()
+	{
+		Debug.Logged += (type, text) => { if (type == LogType.Exception) _lastException = text; };
+	}
+
+	/// <summary>No script has logged an exception since the count was taken (Engine.ExceptionCount).</summary>
+	public static void NoExceptionSince(int count)
+	{
+		Assert.True(Engine.ExceptionCount == count, (Engine.ExceptionCount - count) + " exception(s) logged, the last: " + _lastException);
+	}
+
 	/// <summary>Runs frames until the view shows, its show animation over.</summary>
 	public static void UntilShown(UIView view)
 	{

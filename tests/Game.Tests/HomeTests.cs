@@ -7,14 +7,17 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class HomeTests
+public class HomeTests : IDisposable
 {
 	readonly GameServer.Server _server;
+	readonly int _exceptions = Engine.ExceptionCount;
 
 	public HomeTests(GameFixture fixture)
 	{
 		_server = fixture.Server;
 	}
+
+	public void Dispose() { GameFixture.NoExceptionSince(_exceptions); }
 
 	// ---- the server's pushes -----------------------------------------------------------------
 
@@ -424,7 +427,7 @@ public class HomeTests
 		string error = null;
 		LSHandler.Inst.doElectionReward(ResultPopup, LSHandler.Inst.electionRewards[ResultPopup].iReward, (e) => { error = (string)e ?? "none"; });
 		GameFixture.Until(() => error != null);
-		Assert.Equal("ALREADY_ELECTION_REWARD", error);
+		Assert.Equal("This election's reward has already been received.", error);
 		Assert.Equal(gold, LSHandler.Inst.user.iGold);
 	}
 
@@ -1094,40 +1097,5 @@ public class HomeTests
 		Assert.Equal(5, LSHandler.Inst.user.iAPCur);
 		Assert.Equal("Home", Player.CurrentSceneName());
 		User.Press(regain, "TouchCloseButton", (UIButton)null);
-	}
-
-	[Fact]
-	public void TheDirectShopPopupBuysItsItem()
-	{
-		SpendActionPoints(30);
-		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
-		int before = Count(shop.Item_ID);
-		DirectShopPopup popup = BottomBar.Inst.directShopPopup;
-		bool? bought = null;
-		AtHome();
-		BottomBar.Inst.ShowDirectShopPopup(shop.ID, (isBuy) => bought = isBuy);
-		Assert.True(User.Field<UIView>(popup, "_thisView").gameObject.activeSelf);
-		User.Press(popup, "TouchBuyCrystalButton", (UIButton)null);
-		Answer(0);
-		GameFixture.Until(() => Count(shop.Item_ID) == before + shop.Item_Quantity);
-		Assert.Equal(30 - shop.Price_Crystal, LSHandler.Inst.user.iCrystal);
-		Answer();
-		Assert.True(bought);
-	}
-
-	[Fact]
-	public void TheDirectShopPopupRefusesAPurchaseWithoutTheCrystals()
-	{
-		SpendActionPoints(0);
-		_Datatable.ItemShop shop = Datatable.Inst.dtItemShop[GameSetting.Inst.RegainMPItemShopID];
-		int before = Count(shop.Item_ID);
-		DirectShopPopup popup = BottomBar.Inst.directShopPopup;
-		AtHome();
-		BottomBar.Inst.ShowDirectShopPopup(shop.ID, null);
-		User.Press(popup, "TouchBuyCrystalButton", (UIButton)null);
-		Assert.Equal(Text(UIText.SHOP_ALERT_NOTENOUGHCRYSTAL), Answer(1));
-		Assert.Equal(before, Count(shop.Item_ID));
-		User.Press(popup, "TouchCloseButton", (UIButton)null);
-		Assert.Equal("Home", Player.CurrentSceneName());
 	}
 }

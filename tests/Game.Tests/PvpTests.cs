@@ -512,6 +512,10 @@ public class PvpTests : IDisposable
 	{
 		GameFixture.Until(() => DarkBravatiaRewardScreen.mThis.gameObject.activeSelf && !User.Field<bool>(DarkBravatiaRewardScreen.mThis, "isPlay"));
 		var shown = new List<LSHandler.Reward>(User.Field<List<LSHandler.Reward>>(DarkBravatiaRewardScreen.mThis, "_rewards"));
+		// Each reward has its slot, with its icon.
+		RewardThumbnail_U[] icons = DarkBravatiaRewardScreen.mThis.GetComponentsInChildren<RewardThumbnail_U>();
+		Assert.Equal(shown.Count, icons.Length);
+		Assert.All(icons, icon => Assert.NotNull(User.Field<UnityEngine.UI.Image>(icon, "thumbnailIcon").sprite));
 		User.Press(DarkBravatiaRewardScreen.mThis, "On_Touch");
 		return shown;
 	}

@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class ServantTests
+public class ServantTests : IDisposable
 {
 	readonly GameFixture _game;
 	readonly int _exceptions = Engine.ExceptionCount;
@@ -22,6 +22,8 @@ public class ServantTests
 		while (UIAlertView.showAlertViewCount > 0) AnswerAlert(0);
 		if (Player.CurrentSceneName() != "Home") Home();
 	}
+
+	public void Dispose() { GameFixture.NoExceptionSince(_exceptions); }
 
 	// ---- helpers ----------------------------------------------------------------------------
 
@@ -63,13 +65,12 @@ public class ServantTests
 	// Runs a second of frames: show animations and list reloads end.
 	static void Settle() { Engine.RunUntil(() => false, 30); }
 
-	// Ends a test: back at Home, and no script threw on the way.
-	void Home()
+	// Ends a test: back at Home.
+	static void Home()
 	{
 		SceneManager.Inst.LoadSceneAsync_Single("Home");
 		GameFixture.WaitFor("Home");
 		Settle();
-		Assert.Equal(_exceptions, Engine.ExceptionCount);
 	}
 
 	IDictionary ServerUser { get { return _game.Server.Read(Uid, null); } }

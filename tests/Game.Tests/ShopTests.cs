@@ -25,6 +25,7 @@ public class ShopTests : IDisposable
 	}
 
 	readonly GameFixture _game;
+	readonly int _exceptions = Engine.ExceptionCount;
 
 	public ShopTests(GameFixture game)
 	{
@@ -38,6 +39,7 @@ public class ShopTests : IDisposable
 			UnityEngine.Object.Destroy(alert.gameObject);
 		if (Player.CurrentSceneName() != "Home")
 			BackHome();
+		GameFixture.NoExceptionSince(_exceptions);
 	}
 
 	static LSHandler.User Me { get { return LSHandler.Inst.user; } }

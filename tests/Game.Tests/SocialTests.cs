@@ -10,9 +10,10 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class SocialTests
+public class SocialTests : IDisposable
 {
 	static GameServer.Server _server;
+	readonly int _exceptions = Engine.ExceptionCount;
 
 	// Each test starts at Home, even when one before it stopped half-way.
 	public SocialTests(GameFixture fixture)
@@ -24,6 +25,8 @@ public class SocialTests
 			GameFixture.WaitFor("Home");
 		}
 	}
+
+	public void Dispose() { GameFixture.NoExceptionSince(_exceptions); }
 
 	static long TesterUid { get { return LSHandler.Inst.user.uidUser; } }
 

@@ -4,14 +4,17 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class TutorialTests
+public class TutorialTests : System.IDisposable
 {
 	readonly GameFixture _game;
+	readonly int _exceptions = Engine.ExceptionCount;
 
 	public TutorialTests(GameFixture game)
 	{
 		_game = game;
 	}
+
+	public void Dispose() { GameFixture.NoExceptionSince(_exceptions); }
 
 	static int Step(string clientData) { return System.Convert.ToInt32(((System.Collections.IDictionary)AL.Util.JsonDecode(clientData))["tutorialStep"]); }
 

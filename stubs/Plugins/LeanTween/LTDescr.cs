@@ -106,7 +106,6 @@ public class LTDescr
 		}
 		catch (Exception e)
 		{
-			Engine.ExceptionCount++;
 			Debug.LogException(e);
 		}
 	}
