@@ -7,6 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace GameServer
 {
@@ -122,6 +124,26 @@ namespace GameServer
 			return null;
 		}
 
+		/// <summary>The store's public key (SubjectPublicKeyInfo, base64) that signs its receipts; none, no receipt passes.</summary>
+		public string StoreKey { get; set; }
+
+		// Whether the store signed the receipt (SHA1 with RSA, base64) with the key the server knows.
+		bool StoreSigned(string receipt, string signature)
+		{
+			try
+			{
+				using (RSA store = RSA.Create())
+				{
+					store.ImportSubjectPublicKeyInfo(Convert.FromBase64String(StoreKey), out _);
+					return store.VerifyData(Encoding.UTF8.GetBytes(receipt), Convert.FromBase64String(signature), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+				}
+			}
+			catch (Exception e) when (e is FormatException || e is CryptographicException || e is ArgumentNullException)
+			{
+				return false;
+			}
+		}
+
 		// crystalCharge_google(receipt, signature)
 		string Ch_crystalCharge_google(Call c)
 		{
@@ -134,7 +156,7 @@ namespace GameServer
 			return Charge(c, "Google_FreezeProductID");
 		}
 
-		// The product the receipt names (a CrystalCharge row by its store product id): its crystals
+		// The product the receipt names, signed by the store (a CrystalCharge row by its store product id): its crystals
 		// (with the bonus window open now), gold and reward, a monthly pass, the packages sold under
 		// it, points of the crystal-purchase incentive, and the in-app product feed.
 		string Charge(Call c, string column)
@@ -147,7 +169,7 @@ namespace GameServer
 			catch (System.Text.Json.JsonException)
 			{
 			}
-			if (receipt == null || !(receipt.GetValueOrDefault("orderId") is string) || !(receipt.GetValueOrDefault("productId") is string))
+			if (receipt == null || !(receipt.GetValueOrDefault("orderId") is string) || !(receipt.GetValueOrDefault("productId") is string) || !StoreSigned(c.String(0), c.String(1)))
 				return "RECEIPT_INVALID";
 			Dictionary<string, object> product = Rows("CrystalCharge", column, receipt["productId"]).FirstOrDefault();
 			if (product == null)

@@ -34,6 +34,8 @@ public static class Program
 		// The game server stand-in, at the port the client's settings name (config/config.json).
 		// It keeps its accounts in the data folder too, so that a later start finds them.
 		GameServer.Server server = GameServer.Server.Start((int)Global.cfg.GetNumber("serverPort", 0), System.IO.Path.Combine(Application.persistentDataPath, "server.json"));
+		// The store's public key, which checks the receipts it signs (as the store's console gives it).
+		server.StoreKey = NativeInAppBilling.PublicKey;
 		Player.Start();
 		bool sceneAsked = false;
 		for (int i = 0; i < frames; i++)

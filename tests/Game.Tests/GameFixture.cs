@@ -34,6 +34,7 @@ public class GameFixture : IDisposable
 		Engine.Reset();
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		GameServer.Server server = GameServer.Server.Start((int)Global.cfg.GetNumber("serverPort", 0));
+		server.StoreKey = NativeInAppBilling.PublicKey;
 		Player.Start();
 		return server;
 	}

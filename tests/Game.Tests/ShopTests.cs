@@ -472,6 +472,22 @@ public class ShopTests : IDisposable
 	}
 
 	[Fact]
+	public void AReceiptTheStoreDidNotSignGrantsNothing()
+	{
+		int crystals = Me.iCrystal;
+		int feeds = LSHandler.Inst.feeds.Count;
+		// A receipt written by hand, unsigned or signed by no store, on each receipt command.
+		foreach (string signature in new[] { "", Convert.ToBase64String(new byte[256]) })
+		{
+			string receipt = "{\"orderId\":\"" + Guid.NewGuid().ToString("N") + "\",\"productId\":\"crystal_500\",\"purchaseTime\":1,\"purchaseState\":0}";
+			Assert.Equal("The purchase could not be confirmed.", GameFixture.Wait(cb => LSHandler.Inst.doCrystalCharge_Google(receipt, signature, cb)));
+			Assert.Equal("The purchase could not be confirmed.", GameFixture.Wait(cb => LSHandler.Inst.doCrystalCharge_Google_Freeze(receipt.Replace("crystal_500", "crystal_500_f"), signature, cb)));
+		}
+		Assert.Equal(crystals, Me.iCrystal);
+		Assert.Equal(feeds, LSHandler.Inst.feeds.Count);
+	}
+
+	[Fact]
 	public void CrystalChargeSellsAPackOfCrystals()
 	{
 		int crystals = Me.iCrystal;
