@@ -31,9 +31,7 @@ public class BattleTests : System.IDisposable
 	static void Select(UITableView table, int index)
 	{
 		GameFixture.Until(() => !User.Field<bool>(SceneManager.Inst, "_isLoadingScene"));
-		UITableView.CellInformation shown = table.showCells.FirstOrDefault(c => c.index == index);
-		GameObject cell = shown != null ? shown.cellObject : table.makeCellDelegate(table, index);
-		table.selectCellDelegate(table, index, cell.GetComponent<UITableViewCell>());
+		User.Select(table, index);
 	}
 
 	// The alert shown last; its button of that index pressed.
@@ -224,7 +222,7 @@ public class BattleTests : System.IDisposable
 		int buy = User.Field<List<ServantsInfo>>(popup, "dataList").FindIndex(i => i.cellType == ServantsInfo.CellType.BuyExploreSlot);
 		User.Press(table.makeCellDelegate(table, buy).GetComponent<UITableViewBuyExploreSlotCell>(), "TouchBuySlotButton", User.Button(0));
 		DirectShopPopup shop = BottomBar.Inst.directShopPopup;
-		GameFixture.Until(() => User.Field<UIView>(shop, "_thisView").gameObject.activeInHierarchy);
+		GameFixture.UntilShown(User.Field<UIView>(shop, "_thisView"));
 		return shop;
 	}
 
@@ -1007,7 +1005,7 @@ public class BattleTests : System.IDisposable
 		AnswerAlert(1);
 		Assert.False(User.Field<FondForestGame>(forest, "_game").isGaming);
 		DirectShopPopup shop = BottomBar.Inst.directShopPopup;
-		GameFixture.Until(() => User.Field<UIView>(shop, "_thisView").gameObject.activeInHierarchy);
+		GameFixture.UntilShown(User.Field<UIView>(shop, "_thisView"));
 		Assert.Equal(Datatable.Inst.dtItemShop[71003].Price_Crystal.ToString(), User.Field<UIImageLabel>(shop, "_priceCrystalImageLabel").text);
 		User.Press(shop, "TouchCloseButton", (UIButton)null);
 		GameFixture.Until(() => !User.Field<UIView>(shop, "_thisView").gameObject.activeSelf);

@@ -81,17 +81,7 @@ public class ServantTests : IDisposable
 		table.selectCellDelegate(table, index, Cell<UITableViewCell>(table, index));
 	}
 
-	// A gesture (tap, long press) on a view carrying that marker, as its recognizer reports it.
-	static T Gesture<T>(int marker) where T : UIGestureRecognizer
-	{
-		GameObject go = Engine.NewPlaceholder("gesture", null, typeof(T));
-		Engine.FinishPlaceholder(go, true);
-		T gesture = go.GetComponent<T>();
-		gesture.parentView.marker = marker;
-		return gesture;
-	}
-
-	static UITapGestureRecognizer Tap(int marker) { return Gesture<UITapGestureRecognizer>(marker); }
+	static UITapGestureRecognizer Tap(int marker) { return User.Gesture<UITapGestureRecognizer>(marker); }
 
 	// The cell a list shows for a row (a row out of the placeholder view's small sight gets its
 	// cell made, as scrolling to it would).
@@ -379,7 +369,7 @@ public class ServantTests : IDisposable
 		ListTeamLogic teams = OpenTeams();
 		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
 		teams = PickForSlot(teams, 0, 0, uid);
-		User.Press(SquadRow(teams, 0), "PressServantImage", Gesture<UILongPressGestureRecognizer>(0));
+		User.Press(SquadRow(teams, 0), "PressServantImage", User.Gesture<UILongPressGestureRecognizer>(0));
 		GameFixture.WaitFor("ServantDetail");
 		Settle();
 		ServantDetailLogic detail = GameFixture.Screen<ServantDetailLogic>();
@@ -408,7 +398,7 @@ public class ServantTests : IDisposable
 		ListTeamLogic teams = OpenTeams();
 		User.Press(teams, "TouchDeleteAllButton", User.Button(0));
 		teams = PickForSlot(teams, 0, 0, uid);
-		User.Press(SquadRow(teams, 0), "PressServantImage", Gesture<UILongPressGestureRecognizer>(0));
+		User.Press(SquadRow(teams, 0), "PressServantImage", User.Gesture<UILongPressGestureRecognizer>(0));
 		GameFixture.WaitFor("ServantDetail");
 		Settle();
 		ServantDetailLogic detail = GameFixture.Screen<ServantDetailLogic>();

@@ -97,12 +97,6 @@ public class ShopTests : IDisposable
 		return ((GameObject)User.Press(table, "MakeCellObject", index, UITableView.UITableAnimationDirection.None)).GetComponent<T>();
 	}
 
-	// A popup's view once its show animation has ended.
-	static void Shown(UIView view)
-	{
-		GameFixture.Until(() => view.gameObject.activeInHierarchy && !view.isAnimationPlaying);
-	}
-
 	// The row of a crystal pack in CrystalCharge's list.
 	static UITableViewCrystalChargeCell Pack(CrystalChargeLogic charge, int id)
 	{
@@ -190,7 +184,7 @@ public class ShopTests : IDisposable
 		HomePopup popup = ShowingHomePopup();
 		User.Press(main, "ShowMonthlyPayPopup");
 		UIView view = User.Field<UIView>(popup, "_thisView");
-		Shown(view);
+		GameFixture.UntilShown(view);
 		Assert.Equal("IAP", User.Field<_Datatable.HomePopup>(popup, "_data").LeftButton_Type);
 		Assert.Equal("103", User.Field<_Datatable.HomePopup>(popup, "_data").LeftButton_Value);
 		Assert.Equal(Text(UIText.HOME_POPUP_IAP_BUY_BUTTON, ShopUtil.GetPriceString(103)), User.Field<UIButton>(popup, "_leftTextButton").GetTitle(UIControl.UIControlState.Normal));
@@ -211,7 +205,7 @@ public class ShopTests : IDisposable
 	{
 		ItemPopupView items = BottomBar.Inst._ItemPopUpView;
 		UIView view = User.Field<UIView>(items, "mainView");
-		Shown(view);
+		GameFixture.UntilShown(view);
 		User.Press(items, "TouchConfirmButton", User.Button(0));
 		GameFixture.Until(() => !view.gameObject.activeSelf);
 	}
@@ -240,7 +234,7 @@ public class ShopTests : IDisposable
 		UITableViewPackageShopCell cell = PackageRow(packages, packageId);
 		DisplayRewardListPopup detail = User.Field<DisplayRewardListPopup>(packages, "displayRewardListPopup");
 		User.Press(cell, "TouchDetailButton");
-		Shown(User.Field<UIView>(detail, "mainView"));
+		GameFixture.UntilShown(User.Field<UIView>(detail, "mainView"));
 		Assert.Equal(DatatableManager.GetPackageDetailList(packageId).Count, User.Field<List<int>>(detail, "_idList").Count);
 		UIButton purchase = User.Field<UIButton>(detail, "purchaseButton");
 		Assert.Equal(Datatable.Inst.dtPackageShop[packageId].IAPID, purchase.marker);
@@ -355,7 +349,7 @@ public class ShopTests : IDisposable
 		UITableViewServantShopCell cell = Row<UITableViewServantShopCell>(User.Field<UITableView>(shop, "servantShopTableView"), User.Field<List<int>>(shop, "servantShopList").IndexOf(1));
 		ServantShopItemInfoPopup info = User.Field<ServantShopItemInfoPopup>(shop, "m_ServantShipItemInfoPopup");
 		User.Press(cell, "OnClickInformation", User.Button(0));
-		Shown(User.Field<UIView>(info, "mainView"));
+		GameFixture.UntilShown(User.Field<UIView>(info, "mainView"));
 		Assert.Equal(new[] { DatatableManager.GetServantNameByID(10001000), DatatableManager.GetServantNameByID(10002000) },
 			new[] { 0, 1 }.Select(i => User.Field<UILabel>(Row<UITableViewItemPopupCell>(User.Field<UITableView>(info, "itemTableView"), i), "itemNameLabel").text));
 		User.Press(info, "TouchConfirmButton", User.Button(0));
@@ -556,7 +550,7 @@ public class ShopTests : IDisposable
 
 		User.Press(board, "ShowIncentiveRewardList", User.Button(0));
 		IncentiveRewardListPopup list = User.Field<IncentiveRewardListPopup>(board, "incentiveRewardListPopup");
-		Shown(User.Field<UIView>(list, "mainView"));
+		GameFixture.UntilShown(User.Field<UIView>(list, "mainView"));
 		Assert.Equal(UITableViewItemPopupCell.IncentiveRewardState.Get, Row<UITableViewItemPopupCell>(User.Field<UITableView>(list, "itemTableView"), User.Field<List<int>>(list, "_idList").IndexOf(1)).getRewardState());
 		User.Press(list, "TouchResetButton", User.Button(0));
 		Answer(UIText.CRYSTALINCENTIVE_RESET_DESC);
@@ -661,7 +655,7 @@ public class ShopTests : IDisposable
 			PackagePopup popup = User.Field<PackagePopup>(home, "eventPackagePopup");
 			// Home's popup chain ends with its event-package step (ElectionPopup is handed it).
 			User.Press(home, "EventPackagePopup");
-			Shown(popup.GetComponent<UIView>());
+			GameFixture.UntilShown(popup.GetComponent<UIView>());
 			EventPackage lite = User.Field<EventPackage>(popup, "litePackage");
 			Assert.Equal(Datatable.Inst.dtEventPackage[1].PackageTitle, User.Field<UILabel>(lite, "packageTitle").text);
 			UIButton buy = User.Field<UIButton>(lite, "purchaseButton");
