@@ -908,15 +908,21 @@ public class BattleTests : System.IDisposable
 		return User.Field<UISlicedImageView[]>(game, "_gaugeImageViews").Any(g => g.gameObject.activeSelf && System.Math.Abs(bar - g.transform.localPosition.x) < g.width * part);
 	}
 
-	[Fact]
-	public void ALetterIsSentInTheForestGame()
+	// The forest with its line, a letter held (an exploration's, when there is none).
+	static FondForestLogic OpenForestWithALetter()
 	{
 		if (LSHandler.Inst.GetItemCount(71001) < 1)
 		{
 			FinishExploration(10101);
 			BackHome();
 		}
-		FondForestLogic forest = OpenForestWithALine();
+		return OpenForestWithALine();
+	}
+
+	[Fact]
+	public void ALetterIsSentInTheForestGame()
+	{
+		FondForestLogic forest = OpenForestWithALetter();
 		int letters = LSHandler.Inst.GetItemCount(71001);
 		FondForestGame game = User.Field<FondForestGame>(forest, "_game");
 		User.Press(forest, "TouchStartGameButton", (UIButton)null);
@@ -934,12 +940,7 @@ public class BattleTests : System.IDisposable
 	[Fact]
 	public void ALetterThatHitsWinsTheFrontServantsFavour()
 	{
-		if (LSHandler.Inst.GetItemCount(71001) < 1)
-		{
-			FinishExploration(10101);
-			BackHome();
-		}
-		FondForestLogic forest = OpenForestWithALine();
+		FondForestLogic forest = OpenForestWithALetter();
 		LSHandler.FondForest front = ForestLine()[0];
 		int fond = front.iFond;
 		FondForestGame game = User.Field<FondForestGame>(forest, "_game");
