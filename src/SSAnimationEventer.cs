@@ -79,4 +79,10 @@ public class SSAnimationEventer : MonoBehaviour
 	{
 		transform.parent.gameObject.SendMessageUpwards("FireEvent", eventType);
 	}
+
+	// A battle clip's event on this animator, carried to the battle above it.
+	private void FireAnimationEvent(EventType eventType)
+	{
+		transform.parent.gameObject.SendMessageUpwards("FireAnimationEvent", eventType);
+	}
 }

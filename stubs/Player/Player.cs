@@ -45,7 +45,7 @@ public static partial class Player
 	{
 		foreach (var p in Tables.prefabs) Engine.PrefabComponents[p.Key] = p.Value;
 		Engine.SceneBuilder = BuildScene;
-		Engine.Filled = c => { BlankFrames(c); TitleLabel(c); };
+		Engine.Filled = c => { BlankFrames(c); TitleLabel(c); StarClassClip(c); };
 		Engine.LoadNow("CI", false);
 	}
 
@@ -59,6 +59,14 @@ public static partial class Player
 		names.Add(c.name);
 		((List<float>)c.GetType().GetField("timeList").GetValue(c)).Add(0.1f);
 		((List<float>)c.GetType().GetField("sumTimeList").GetValue(c)).Add(0.1f);
+	}
+
+	// A star class plays its animation's default clip, art of its prefab: a blank one here.
+	static void StarClassClip(Component c)
+	{
+		if (c.GetType().Name != "ServantRarityPlayer") return;
+		var animation = (Animation)c.GetType().GetField("_starClassAnimation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);
+		if (animation != null && animation.clip == null) animation.clip = new AnimationClip { name = "StarClass" };
 	}
 
 	// A button that shows a title (isUsingLabel, a scene value the table sets) carries its title

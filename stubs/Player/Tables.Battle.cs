@@ -1,4 +1,7 @@
 // The start's scene table for the battle screens (see Player.Table).
+using System.Collections.Generic;
+using System.Linq;
+
 public static partial class Player
 {
 	static Table BattleTable()
@@ -27,7 +30,20 @@ public static partial class Player
 		t.prefabs["ReadyForBattleLogic.readyForBattleTeamCellPrefab"] = new[] { "UITableViewReadyForBattleTeamCell" };
 		t.prefabs["ReadyForBattleLogic.readyForBattleAllianceCellPrefab"] = new[] { "UITableViewReadyForBattleAllianceCell" };
 		t.prefabs["ReadyForBattleLogic.battleReportCellPrefab"] = new[] { "UITableViewBattleReportCell" };
-		t.prefabs["ScenarioAnimationPlayer._animatorList"] = new[] { "ScequenceAnimator", "OverlapAnimator" };
+		// The battle's animators carry their clips' events up to the battle: the events that show a
+		// value or let the battle go on (the others only play a sound or a particle).
+		t.prefabs["ScenarioAnimationPlayer._animatorList"] = new[] { "ScequenceAnimator", "OverlapAnimator", "SSAnimationEventer" };
+		foreach (var clip in new Dictionary<string, string[]>
+		{
+			{ "Appear", new[] { "Battle_ShowHpBar" } },
+			{ "Change", new[] { "Battle_ChangeTeamServantTexture" } },
+			{ "User", new[] { "Battle_ServantAttack1", "Battle_ServantAttack2", "Battle_ServantAttack3", "Battle_ServantAttackUp1", "Battle_ServantAttackUp2", "Battle_ServantAttackUp3", "Battle_ServantAttackSum", "Battle_EnemyHPDecrease" } },
+			{ "Enemy", new[] { "Battle_EnemyAttack", "Battle_EnemyAttackDown", "Battle_UserHPDecrease", "Battle_EnemyDamageDown_AlpahBlinkEnd" } },
+			{ "SkillDamageDown", new[] { "Battle_EnemyDamageDown_AlpahBlinkStart" } },
+			{ "SkillHealing", new[] { "Battle_ServantSkillHealSum", "Battle_UserHPIncrease" } },
+			{ "Skip", new[] { "Battle_Skip_Full" } },
+		})
+			t.prefabs["AnimationClip/" + clip.Key] = clip.Value.SelectMany(e => new[] { "FireAnimationEvent", e }).ToArray();
 		t.prefabs["StoryListLogic._storyListCellPrefab"] = new[] { "UITableViewStoryListCell" };
 		t.prefabs["StoryListLogic._storyTitleCellPrefab"] = new[] { "UITableViewTitleCell" };
 		t.prefabs["StoryListLogic._IntroMovieCellPrefab"] = new[] { "UITableViewIntroMovieCell" };
@@ -46,6 +62,9 @@ public static partial class Player
 		t.prefabs["PlayLessonLogic.lessonPlayer"] = new[] { "LessonPlayer", "Animation" };
 		t.prefabs["LessonPlayer._lessonAnimation"] = new[] { "=lessonPlayer" };
 		t.prefabs["AnimationClip/Lesson_Play01"] = new[] { "FireEvent", "Lesson_Play_GetAnimation" };
+		// The forest's result clip shows the servant won (whose card's end lets the forest go on).
+		t.prefabs["FondForestResultPlayer._forestAnimation"] = new[] { "SSAnimationEventer" };
+		t.prefabs["AnimationClip/Forest"] = new[] { "FireEvent", "FondForest_Show_Reward" };
 		t.prefabs["FondForestLogic._bombPopup"] = new[] { "UIView" };
 		t.prefabs["FondForestBombPopup._thisView"] = new[] { "^" };
 		// The letter game's bar runs between its ends at its speed; its gauges are of a size to hit.

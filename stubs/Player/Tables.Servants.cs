@@ -14,7 +14,15 @@ public static partial class Player
 		// The ether summon's animation sits on the player itself: its clip's event shows the draw.
 		t.prefabs["prefab/animation/EtherSummon"] = new[] { "EtherSummonPlayer", "Animation" };
 		t.prefabs["EtherSummonPlayer._cardGetAnimation"] = new[] { "^" };
-		t.prefabs["AnimationClip/CardSummon01"] = new[] { "FireEvent", "CardGet_Show_StarClass" };
+		// The card get's clip (shared with the ether summon, which its voice event hides) shows the
+		// stars and the brag button; the other players' clips show a fusion's result and the brag button.
+		t.prefabs["AnimationClip/CardSummon01"] = new[] { "FireEvent", "CardGet_Show_StarClass", "FireEvent", "SNS_Show_Brag_Button", "FireEvent", "CardGet_Play_Voice" };
+		t.prefabs["AnimationClip/Fusion01"] = new[] { "FireEvent", "Fusion_Show_Result" };
+		t.prefabs["AnimationClip/Change01"] = new[] { "FireEvent", "SNS_Show_Brag_Button" };
+		t.prefabs["AnimationClip/Makeup01"] = new[] { "FireEvent", "SNS_Show_Brag_Button" };
+		// The players' animated objects carry their clips' events up to them.
+		foreach (string animation in new[] { "ServantCardGetPlayer._cardGetAnimation", "ServantFusionPlayer._servantFusionAnimation", "ServantChangePlayer._servantChangeAnimation", "ServantMakeupPlayer._makeUpAnimation" })
+			t.prefabs[animation] = new[] { "SSAnimationEventer" };
 		// The lists' cell prefabs, whose field names do not say the cell's kind.
 		foreach (string logic in new[] { "ServantsLogic", "FusionServantsSelectLogic", "FusionServantsFusionLogic", "SellServantsLogic", "SkillUPSelectLogic", "ChargeLogic" })
 			t.prefabs[logic + ".servantsTableVIewCellPrefab"] = new[] { "UITableViewServantsCell" };

@@ -7,10 +7,14 @@ public static partial class Player
 		t.objects["ShopMain"] = new[] { "MenuButtonLeftTime" };
 		t.objects["CrystalCharge"] = new[] { "ShopIncentive" };
 		t.prefabs["ServantShopLogic.servantShopCellPrefab"] = new[] { "UITableViewServantShopCell" };
-		// The summon's animated cards: their clips show the brag button (and end a tutorial's wait).
+		// The summon's animated cards: their clips refresh the altar, show the stars, the voice's
+		// caption and the brag button (and end a tutorial's wait).
 		t.prefabs["ServantCardShopPlayer._cardShopAnimation"] = new[] { "SSAnimationEventer" };
 		foreach (string clip in new[] { "Gacha01", "Gacha02", "Gacha03" })
-			t.prefabs["AnimationClip/" + clip] = new[] { "FireEvent", "SNS_Show_Brag_Button" };
+			t.prefabs["AnimationClip/" + clip] = new[] { "FireEvent", "Shop_CardShop_WhiteOut", "FireEvent", "CardGet_Show_StarClass", "FireEvent", "CardGet_Show_Caption", "FireEvent", "SNS_Show_Brag_Button" };
+		// The mileage's ticket clip shows the tickets gained.
+		t.prefabs["ServantShopTicketPlayer._servantShopTicketAnimation"] = new[] { "SSAnimationEventer" };
+		t.prefabs["AnimationClip/Ticket01"] = new[] { "FireEvent", "Shop_Ticket_Update" };
 		t.prefabs["ItemShopLogic.itemShopCellPrefab"] = new[] { "UITableViewItemShopCell" };
 		t.prefabs["CrystalChargeLogic.crystalChargeCellPrefab"] = new[] { "UITableViewCrystalChargeCell" };
 		t.prefabs["GoldChargeLogic.goldChargeCellPrefab"] = new[] { "UITableViewGoldChargeCell" };

@@ -127,16 +127,21 @@ namespace UnityEngine
 				if (!a || a._playing == null || a._fired) { _ticking.Remove(a); continue; }
 				if (!a.isActiveAndEnabled || Time.time - a._playing._startedAt < a._playing.length / 2f / Math.Max(0.0001f, Math.Abs(a._playing.speed))) continue;
 				a._fired = true;
-				if (!Engine.PrefabComponents.TryGetValue("AnimationClip/" + a._playing.name, out string[] events)) continue;
-				for (int i = 0; i + 1 < events.Length; i += 2)
-					foreach (MonoBehaviour mb in a.GetComponents<MonoBehaviour>())
-					{
-						System.Reflection.MethodInfo m = Engine.FindMethod(mb.GetType(), events[i], 1);
-						if (m == null) continue;
-						Type p = m.GetParameters()[0].ParameterType;
-						Engine.Send(mb, events[i], p.IsEnum ? Enum.Parse(p, events[i + 1]) : Convert.ChangeType(events[i + 1], p));
-					}
+				FireClipEvents(a.gameObject, a._playing.name);
 			}
+		}
+
+		internal static void FireClipEvents(GameObject go, string clip)
+		{
+			if (!Engine.PrefabComponents.TryGetValue("AnimationClip/" + clip, out string[] events)) return;
+			for (int i = 0; i + 1 < events.Length; i += 2)
+				foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+				{
+					System.Reflection.MethodInfo m = Engine.FindMethod(mb.GetType(), events[i], 1);
+					if (m == null) continue;
+					Type p = m.GetParameters()[0].ParameterType;
+					Engine.Send(mb, events[i], p.IsEnum ? Enum.Parse(p, events[i + 1]) : Convert.ChangeType(events[i + 1], p));
+				}
 		}
 
 		public bool Play(PlayMode mode) { return Play(); }
@@ -229,6 +234,12 @@ namespace UnityEngine
 				if (!a) { _playing.Remove(a); continue; }
 				if (!a.isActiveAndEnabled) continue;
 				AnimatorStateInfo info = a.GetCurrentAnimatorStateInfo(0);
+				// A state's clip events (the start's table, as an Animation's) fire halfway through it.
+				if (!a._clipFired && info.normalizedTime >= 0.5f)
+				{
+					a._clipFired = true;
+					if (_stateNames.TryGetValue(a._state, out string clip)) Animation.FireClipEvents(a.gameObject, clip);
+				}
 				bool enter = !a._entered;
 				a._entered = true;
 				foreach (StateMachineBehaviour b in a._behaviours.ToArray())
@@ -249,11 +260,19 @@ namespace UnityEngine
 
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
-		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			_stateNames[StringToHash(stateName)] = stateName;
+			Play(StringToHash(stateName), layer, normalizedTime);
+		}
+
+		static readonly Dictionary<int, string> _stateNames = new Dictionary<int, string>();
+		bool _clipFired;
 
 		public void Play(int stateNameHash, int layer, float normalizedTime)
 		{
 			_state = stateNameHash;
+			_clipFired = normalizedTime >= 0.5f;
 			_stateStart = Time.time - normalizedTime / Math.Max(0.0001f, speed);
 			_entered = false;
 			if (!_playing.Contains(this)) _playing.Add(this);

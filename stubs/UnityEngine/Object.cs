@@ -195,6 +195,8 @@ namespace UnityEngine
 		static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
 		{
 			if (dst is Behaviour b) b._enabled = ((Behaviour)src)._enabled;
+			// An animation's default clip is serialized with it.
+			if (src is Animation a) ((Animation)dst).clip = a.clip;
 			foreach (FieldInfo f in SerializedFields(src.GetType()))
 				f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
 		}

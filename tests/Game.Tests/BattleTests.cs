@@ -743,7 +743,7 @@ public class BattleTests : System.IDisposable
 	}
 
 	// The lesson of the user's grade, open and ready to play.
-	static PlayLessonLogic OpenCurrentLesson()
+	internal static PlayLessonLogic OpenCurrentLesson()
 	{
 		LessonSceneSubLogic grades = OpenLessonGrades();
 		int grade = LSHandler.Inst.GetLesson(71).iGrade;
@@ -957,6 +957,33 @@ public class BattleTests : System.IDisposable
 		Assert.False(game.isGaming);
 		GameFixture.Until(() => LSHandler.Inst.fondForests[front.uidFondForest].iFond >= fond + Datatable.Inst.dtFondForestMiniGame[1].RWD_Fond, 900);
 		GameFixture.Until(() => User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf == false, 900);
+		BackHome();
+	}
+
+	[Fact]
+	public void ALetterThatWinsTheFrontServantShowsItsCardAndTheNextServantComesForward()
+	{
+		FondForestLogic forest = OpenForestWithALetter();
+		LSHandler.FondForest front = ForestLine()[0], next = ForestLine()[1];
+		int servants = LSHandler.Inst.servants.Count;
+		FondForestGame game = User.Field<FondForestGame>(forest, "_game");
+		User.Press(forest, "TouchStartGameButton", (UIButton)null);
+		GameFixture.Until(() => game.isGaming);
+		// Hit up to the level whose favour fills the servant's, then tapped beside the gauges.
+		while (game.isGaming)
+		{
+			bool hit = game.currentLevel < 3;
+			GameFixture.Until(() => !game.isGaming || (InGauge(game, hit ? 0.4f : 0.6f) == hit && !User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf));
+			User.Press(forest, "TouchHitGameButton", (UIButton)null);
+		}
+		GameFixture.Until(() => LSHandler.Inst.servants.Count == servants + 1, 900);
+		ServantCardGetPlayer card = null;
+		GameFixture.Until(() => (card = forest.GetComponentInChildren<ServantCardGetPlayer>()) != null, 900);
+		Assert.Equal(front.idServant, LSHandler.Inst.servants[User.Field<long>(card, "_uidServant")].idServant);
+		Assert.True(User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf);
+		GameFixture.Until(() => { User.Press(card, "TapBlockUpView", (UITapGestureRecognizer)null); return !card.gameObject.activeSelf; }, 900);
+		GameFixture.Until(() => !User.Field<UIView>(forest, "_touchBlockView").gameObject.activeSelf, 900);
+		GameFixture.Until(() => User.Field<List<LSHandler.FondForest>>(forest, "_fondForests")[0].uidFondForest == next.uidFondForest, 900);
 		BackHome();
 	}
 

@@ -461,6 +461,11 @@ public class ServantTests : IDisposable
 		GameFixture.Until(() => User.Field<ServantFusionPlayer>(fusion, "servantFusionPlayer") != null);
 		ServantFusionPlayer player = User.Field<ServantFusionPlayer>(fusion, "servantFusionPlayer");
 		GameFixture.Until(() => User.Field<object>(player, "_isPlaying").ToString() == "None", 900);
+		// Its clip shows the result: the fusions the base has left, one fewer than before.
+		ServantFusionResultView result = User.Field<ServantFusionResultView>(player, "_servantFusionResultView");
+		GameFixture.UntilShown(User.Field<UIView>(result, "_thisView"));
+		int left = LSHandler.Inst.servants[baseUid].maxFusion - 2;
+		Assert.Equal(new[] { (left + 1).ToString(), left.ToString() }, new[] { "_prevRemainFusionLabel", "_currentRemainFusionLabel" }.Select(l => User.Field<UIImageLabel>(result, l).text));
 		User.Press(player, "TapBlockUpView", (UITapGestureRecognizer)null);
 		GameFixture.WaitFor("FusionServantsSelect");
 		Assert.Equal(2, LSHandler.Inst.servants[baseUid].iFusion);
