@@ -64,10 +64,21 @@ namespace GameServer
 				case "Ticket": SetUser(c, new Dictionary<string, object> { { "iTicket", UserInt(c, "iTicket") + value } }); break;
 				case "Item": AddItem(c, value, count); AddReward(rewards, category, type, value, count); return;
 				case "Servant": AddReward(rewards, category, type, NewServant(c, value)); return;
-				case "Battle": AddReward(rewards, category, type, AddBattleFeed(c, value.ToString(CultureInfo.InvariantCulture), 0, 0)); return;
+				case "Battle": AddReward(rewards, category, type, AddBattleFeed(c, value.ToString(CultureInfo.InvariantCulture), 0, LessonSubOf(c, value / 1000))); return;
 				default: return;
 			}
 			AddReward(rewards, category, type, value);
+		}
+
+		// The lesson (at the user's grade in it) a battle is met in, or 0: an enemy is numbered by its
+		// lesson (71002 is met in lesson 71).
+		long LessonSubOf(Call c, long idLesson)
+		{
+			long grade = Math.Max(1, Int(Record(c, "Lesson", idLesson), "iGrade"));
+			foreach (Dictionary<string, object> row in Data.Sheet("LessonSubList"))
+				if (Int(row, "LessonType") == idLesson && Int(row, "Grade") == grade)
+					return Int(row, "ID");
+			return 0;
 		}
 
 		// Adds experience to a servant; its level follows the ServantEXP sheet (the total a level

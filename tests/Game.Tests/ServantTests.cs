@@ -161,6 +161,19 @@ public class ServantTests : IDisposable
 	}
 
 	[Fact]
+	public void ServantListShowsTheKindOfAServantsSkill()
+	{
+		long uid = GrantServant(10004000);
+		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");
+		int index = User.Field<List<ServantsInfo>>(list, "_showDataList").FindIndex(s => s.cardID == uid);
+		ServantsInformation info = User.Field<ServantsInformation>(Cell<UITableViewServantsCell>(User.Field<UITableView>(list, "servantsTableView"), index), "servantsInformation");
+		UIImageView kind = User.Field<UIImageView>(info, "SkillTypeImage");
+		Assert.True(kind.gameObject.activeSelf);
+		Assert.Equal("icon_attack", User.Field<string>(kind, "_spriteName"));
+		Home();
+	}
+
+	[Fact]
 	public void ServantListLocksServantsAndSavesOnLeave()
 	{
 		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");

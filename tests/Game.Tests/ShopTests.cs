@@ -430,21 +430,27 @@ public class ShopTests : IDisposable
 	}
 
 	[Fact]
-	public void ItemShopBuysAPotionAndUsesIt()
+	public void ItemShopBuysABoostAndPlayLessonShowsItWhileItLasts()
 	{
 		BuyCrystals();
 		int crystals = Me.iCrystal;
 		ItemShopLogic shop = OpenShop<ItemShopLogic>(2, "ItemShop");
 		UITableView table = User.Field<UITableView>(shop, "itemShopTableView");
-		UITableViewItemShopCell cell = Enumerable.Range(0, 10).Select(i => Row<UITableViewItemShopCell>(table, i)).First(c => User.Field<_Datatable.ItemShop>(c, "m_Data").Item_ID == 7101);
+		UITableViewItemShopCell cell = Enumerable.Range(0, table.countOfCellDelegate(table)).Select(i => Row<UITableViewItemShopCell>(table, i)).First(c => User.Field<_Datatable.ItemShop>(c, "m_Data").Item_ID == 9001);
 		User.Press(cell, "TouchShopButton", User.Button(0));
-		string name = Text(UIText.SHOP_ITEMSHOP_ITEM_NAME_FORMAT, Datatable.Inst.dtItem[7101].Name, 1);
+		string name = Text(UIText.SHOP_ITEMSHOP_ITEM_NAME_FORMAT, Datatable.Inst.dtItem[9001].Name, 1);
 		Answer(Alert(Text(UIText.SHOP_ALERT_BUYITEM, name)));
 		Answer(Alert(Text(UIText.SHOP_ALERT_ITEMBUYSUCCESS_PERIOD, name)));
 		Answer(UIText.SHOP_ALERT_ITEMEFFECT_INVOKE);
 		Assert.Equal(crystals - 10, Me.iCrystal);
-		Assert.True(LSHandler.Inst.effects[7101].isEnable);
-		Assert.InRange(LSHandler.Inst.effects[7101].iRemainHour, 23, 24);
+		Assert.True(LSHandler.Inst.effects[(int)ItemEffect.LessonSpeed].isEnable);
+		BackHome();
+
+		// The lesson shows the boost in use by its name, with the day it lasts counting down.
+		PeriodItemTitleState boost = User.Field<PeriodItemTitleState>(BattleTests.OpenCurrentLesson(), "periodItemTitleState");
+		Assert.True(boost.gameObject.activeSelf);
+		Assert.Equal(Datatable.Inst.dtItem[9001].Name, User.Field<UILabel>(boost, "_titleLabel").text);
+		Assert.Matches(@"^23:5\d:\d\d$", User.Field<UILabel>(boost, "_remainTimeLabel").text);
 		BackHome();
 	}
 
