@@ -74,11 +74,13 @@ namespace GameServer
 		// lesson (71002 is met in lesson 71).
 		long LessonSubOf(Call c, long idLesson)
 		{
-			long grade = Math.Max(1, Int(Record(c, "Lesson", idLesson), "iGrade"));
-			foreach (Dictionary<string, object> row in Data.Sheet("LessonSubList"))
-				if (Int(row, "LessonType") == idLesson && Int(row, "Grade") == grade)
-					return Int(row, "ID");
-			return 0;
+			return Int(LessonSub(idLesson, Math.Max(1, Int(Record(c, "Lesson", idLesson), "iGrade"))), "ID");
+		}
+
+		// The LessonSubList row of a lesson's grade, or null.
+		static Dictionary<string, object> LessonSub(long idLesson, long grade)
+		{
+			return Data.Sheet("LessonSubList").Find(row => Int(row, "LessonType") == idLesson && Int(row, "Grade") == grade);
 		}
 
 		// Adds experience to a servant; its level follows the ServantEXP sheet (the total a level
@@ -498,10 +500,7 @@ namespace GameServer
 		string Ch_lesson(Call c)
 		{
 			long idLesson = c.Long(0), grade = c.Long(1);
-			Dictionary<string, object> sub = null;
-			foreach (Dictionary<string, object> row in Data.Sheet("LessonSubList"))
-				if (Int(row, "LessonType") == idLesson && Int(row, "Grade") == grade)
-					sub = row;
+			Dictionary<string, object> sub = LessonSub(idLesson, grade);
 			if (sub == null || Row("LessonType", "ID", idLesson) == null)
 				return "LESSON_INVALID";
 			Dictionary<string, object> lesson = Record(c, "Lesson", idLesson);

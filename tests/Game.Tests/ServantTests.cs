@@ -163,7 +163,8 @@ public class ServantTests : IDisposable
 	[Fact]
 	public void ServantListShowsTheKindOfAServantsSkill()
 	{
-		long uid = GrantServant(10004000);
+		// The tutorial's summon gave the user a servant with a skill.
+		long uid = LSHandler.Inst.servants.Values.First(s => s.idServant == 10004000).uidServant;
 		ServantsLogic list = OpenFromDorm<ServantsLogic>(0, "Servants");
 		int index = User.Field<List<ServantsInfo>>(list, "_showDataList").FindIndex(s => s.cardID == uid);
 		ServantsInformation info = User.Field<ServantsInformation>(Cell<UITableViewServantsCell>(User.Field<UITableView>(list, "servantsTableView"), index), "servantsInformation");
