@@ -72,13 +72,13 @@ public class AWImageLabelRenderer : BitmapFont.Renderer {
 	public override void Render (Matrix4x4 matrix, Color multColor, int layer=0,Camera camera = null) {
 		_multColor = multColor;
 		Commit();
-		Graphics.DrawMesh( mMesh, matrix, _material, layer, null );
+		Graphics.DrawMesh( mMesh, matrix, _material, layer, camera );
 	}
 	
 	public override void Render (Matrix4x4 matrix, Color multColor, Color addColor, int layer, Camera camera) {
 		_multColor = multColor;
 		Commit();
-		Graphics.DrawMesh( mMesh, matrix, _material, layer, null );
+		Graphics.DrawMesh( mMesh, matrix, _material, layer, camera );
 	}
 	
 	public void SetImageFont(UIImageFont font) {
