@@ -77,6 +77,7 @@ public class AWLabelRenderer : LWF.UnityRenderer.ISystemFontRenderer
 
     public override void Destruct()
     {
+        Font.textureRebuilt -= RebuildCallback;
         Object.Destroy(_mesh);
     }
 
@@ -101,7 +102,7 @@ public class AWLabelRenderer : LWF.UnityRenderer.ISystemFontRenderer
     {
         Commit();
 
-        Graphics.DrawMesh(_mesh, matrix, _material, layer, null);
+        Graphics.DrawMesh(_mesh, matrix, _material, layer, camera);
     }
 
     public override void Render(Matrix4x4 matrix, Color multColor, int layer = 0, Camera camera = null)
@@ -110,7 +111,7 @@ public class AWLabelRenderer : LWF.UnityRenderer.ISystemFontRenderer
 
         Commit();
 
-        Graphics.DrawMesh(_mesh, matrix, _material, layer, null);
+        Graphics.DrawMesh(_mesh, matrix, _material, layer, camera);
     }
 
 
