@@ -426,13 +426,13 @@ public class AlbumLogic : LSSceneLogic
 
 			totalValue = totalValue + this.albumDataList[i].servantCount;
 			
-			if (Datatable.Inst.dtServant.ContainsKey(this.albumDataList[i].idServantList[0]) == false)
-			{
-				continue;
-			}
-
 			for (int j = 0; j < this.albumDataList[i].idServantList.Count; j++)
 			{
+				if (Datatable.Inst.dtServant.ContainsKey(this.albumDataList[i].idServantList[j]) == false)
+				{
+					continue;
+				}
+
 				__Datatable.Servant servant = Datatable.Inst.dtServant[this.albumDataList[i].idServantList[j]];
 				if (LSHandler.Inst.user.CheckServantBook(servant.ID))
 				{
