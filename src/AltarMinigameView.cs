@@ -137,6 +137,7 @@ public class AltarMinigameView : MonoBehaviour
     private void StopMove()
     {
         isMoving = false;
+        CancelInvoke();
         pointImage.StopAllAnimation(false);
         pointBackImage.StopAllAnimation(false);
         stopImage.StopAllAnimation(false);
