@@ -114,6 +114,7 @@ public class AlterManageUI : AlterSidianInfoDetailUI
         _tapState = TapState.Class;
         _subTapSate = SubTapState.Enchant;
         _pvpClass = pvpClass;
+        _pvpActor = null;
         SceneManager.Inst.SetBackButtonDelegate(() => { HidePopup(); });
         MonoSingle<AlterSidianInfoDetailUI>.mThis.Show(() => { });
         SetClassManagePopup();
@@ -292,6 +293,7 @@ public class AlterManageUI : AlterSidianInfoDetailUI
                         break;
                     case SubTapState.ChangeJob:
                         changeViewInfo.Init(LSHandler.m_MyPVPData.m_AlterSidians[_pvpActor.idServant]);
+                        changeClassSelectPvpSlot = null;
                         ChangeClassScrollViewSetData();
                         break;
                     case SubTapState.ClassManage:
@@ -488,6 +490,10 @@ public class AlterManageUI : AlterSidianInfoDetailUI
         }
         else
         {
+            if (enchantPickList.Count >= PvPSetting.Inst.PvPServantClass_Enchant_SelectMax)
+            {
+                return;
+            }
             pvpClassSlot.IsPick = true;
             enchantPickList.Add(pvpClassSlot);
         }
@@ -758,13 +764,16 @@ public class AlterManageUI : AlterSidianInfoDetailUI
         }
 
         SceneManager.Inst.ShowLoadingView();
-        LSHandler.Inst.doAlterSidianClassUP(_pvpActor.Class.uidAlterSidianClass, (callback) =>
+        LSHandler.Inst.doAlterSidianClassUP(_pvpActor != null ? _pvpActor.Class.uidAlterSidianClass : _pvpClass.uidAlterSidianClass, (callback) =>
         {
             SceneManager.Inst.HideLoadingView();
             if (callback == null)
             {
                 SSAlertView.ShowConfirmAlertView(UIText.ALTERSIDIAN_CLASS_LV_UP_SUCCESS);
-                classViewInfo.Init(LSHandler.m_MyPVPData.m_AlterSidians[_pvpActor.idServant]);
+                if (_pvpActor != null)
+                {
+                    classViewInfo.Init(LSHandler.m_MyPVPData.m_AlterSidians[_pvpActor.idServant]);
+                }
             }
             else
             {
@@ -873,6 +882,7 @@ public class AlterManageUI : AlterSidianInfoDetailUI
                             LSUIHandler.Inst.selectAlterSidianSlot.Reload();
                         }
                         SSAlertView.ShowConfirmAlertView(LSUIHandler.Inst.StringBuilderAppendFormat(UIText.ALTERSIDIAN_CLASS_CHANGED, changeClassSelectPvpSlot.PvpClass.ClassTBL.Name));
+                        changeClassSelectPvpSlot = null;
                         changeViewInfo.Init(LSHandler.m_MyPVPData.m_AlterSidians[_pvpActor.idServant]);
                         SetPopupObj();
                     }
@@ -901,6 +911,7 @@ public class AlterManageUI : AlterSidianInfoDetailUI
                     {
                         Destroy(changeClassSelectPvpSlot.gameObject);
                         SSAlertView.ShowConfirmAlertView(LSUIHandler.Inst.StringBuilderAppendFormat(UIText.ALTERSIDIAN_CLASS_CHANGED, changeClassSelectPvpSlot.PvpClass.ClassTBL.Name));
+                        changeClassSelectPvpSlot = null;
                         changeViewInfo.Init(LSHandler.m_MyPVPData.m_AlterSidians[_pvpActor.idServant]);
                         SetPopupObj();
                     }
