@@ -53,8 +53,10 @@ public class AlterSidianClassSlot : MonoBehaviour
         {
             if (_pvpClass.idServant != 0)
             {
+                equipAltersidianThumnailGroup.SetActive(true);
                 if (Datatable.Inst.dtServant.ContainsKey(_pvpClass.idServant))
                 {
+                    altersidianThumbnail.gameObject.SetActive(true);
                     SETool.LoadSprite(Datatable.Inst.dtServant[_pvpClass.idServant].ThumbImage, delegate (Sprite sprite)
                     {
                         altersidianThumbnail.sprite = sprite;
