@@ -191,7 +191,7 @@ public class AtelierSceneLogic : LSSceneLogic {
 			filterButton.isSelected = !(AtelierTabType.SummonStone == atelierTabTypeState);
 			break;
 		case AtelierTabType.Item:
-			filterButton.isSelected = (AtelierTabType.Item == atelierTabTypeState);
+			filterButton.isSelected = !(AtelierTabType.Item == atelierTabTypeState);
 			break;
 		default:
 			break;
