@@ -261,7 +261,7 @@ public class BattleLogic : LSSceneLogic
             {
                 for (int j = 0; j < LSUIHandler.Inst.battleData.servants.Length; ++j)
                 {
-                    if (LSUIHandler.Inst.battleData.servants[j] != null && LSUIHandler.Inst.battleData.servants[j].uidServant == int.Parse(reward.values[0]))
+                    if (LSUIHandler.Inst.battleData.servants[j] != null && LSUIHandler.Inst.battleData.servants[j].uidServant == long.Parse(reward.values[0]))
                     {
                         gainExpList[j] = int.Parse(reward.values[1]);
                         break;
@@ -270,7 +270,7 @@ public class BattleLogic : LSSceneLogic
             }
             else if (LSHandler.isCorrectReward(reward, "feed", "ServantArousal", new int[] { 0, 1 }))
             {
-                servantArousalInfoList.Add(new ServantArousalInfo(int.Parse(reward.values[0]), int.Parse(reward.values[1])));
+                servantArousalInfoList.Add(new ServantArousalInfo(long.Parse(reward.values[0]), int.Parse(reward.values[1])));
             }
             else if (LSHandler.isCorrectReward(reward, "feed", "Item", new int[] { 0, 1 }) ||
                 LSHandler.isCorrectReward(reward, "feed", "Crystal", new int[] { 0 }) ||
@@ -369,7 +369,7 @@ public class BattleLogic : LSSceneLogic
         //전투 결과화면(승리/패배)가 끝나고 exp증가와 arousal 보상이 나타나기 전에 스킵을 터치했을 때 호출되는 메서드.
         if(TutorialManager.isProgress)
         {
-            if((LSHandler.Inst.clientData.tutorialStep > 5) || (LSHandler.Inst.clientData.tutorialStep < 10))
+            if((LSHandler.Inst.clientData.tutorialStep > 5) && (LSHandler.Inst.clientData.tutorialStep < 10))
             {
                 TutorialManager.Inst.Resume();
             }
@@ -508,7 +508,7 @@ public class BattleLogic : LSSceneLogic
 
     private void RewardPoint()
     {
-        if ((itemRewards != null && itemRewards.Count > 0) || servantArousalInfoList.Count > 0 || uidRewardServantCard != 0)
+        if (mileageReward != null || (itemRewards != null && itemRewards.Count > 0) || servantArousalInfoList.Count > 0 || uidRewardServantCard != 0)
         {
             skipButtonTouchUpInsideAction.methodName = "TouchRewardPointSkip";
         }
