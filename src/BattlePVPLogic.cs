@@ -573,7 +573,8 @@ public class BattlePVPLogic : LSSceneLogicSingle<BattlePVPLogic>
 
 	void OnApplicationPause(bool pause)
 	{
-		mThis.IsPause = true;
+		if (pause)
+			mThis.IsPause = true;
 	}
 
 	System.Action resultRequestAction = null;
@@ -629,6 +630,10 @@ public class BattlePVPLogic : LSSceneLogicSingle<BattlePVPLogic>
 					{
 						errortext = DatatableManager.GetUIText(UIText.PVP_NETWORK_ERROR);
 						SSAlertView.ShowConfirmAlertView(errortext, (view) => resultRequestAction());
+					}
+					else if (_endCB != null)
+					{
+						_endCB(error);
 					}
 				}
 			});
@@ -1017,7 +1022,10 @@ public class BattlePVPLogic : LSSceneLogicSingle<BattlePVPLogic>
 		{
 			var arr = System.Enum.GetValues(typeof(BattleDirectionType));
 			int maxEnum = arr.Length;
-			directionType = (BattleDirectionType)(Random.Range(0, maxEnum-1));
+			do
+			{
+				directionType = (BattleDirectionType)arr.GetValue(Random.Range(0, maxEnum));
+			} while (directionType == BattleDirectionType.Random || directionType == BattleDirectionType.none);
 		}
 		MonoSingle<BattleElapseTimeText>.mThis.DirectionType = directionType;
 		SkillCameraDirection cam; yield return CameraDirectionInit(out cam, false, 0.5f, LeanTweenType.linear);
