@@ -268,6 +268,10 @@ public class BattleRewardCard : MonoBehaviour
         }
         else if (isAutoHide)
         {
+            if (endOfAnimationDelegate != null)
+            {
+                endOfAnimationDelegate();
+            }
             Stop();
         }
         else
