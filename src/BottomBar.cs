@@ -44,7 +44,7 @@ public class BottomBar : MonoBehaviour
     private int _currentAp, _currentMp;
     private int _apRegainTime, _mpRegainTime;
     private float _originalPositionY;
-    private bool _isShowComplete;
+    private bool _isShowComplete = true;
 
     private UITableView _mainTableView;
 
