@@ -48,6 +48,7 @@ public class BuffBoxManager : MonoBehaviour
 	public void ItemBoxSetData()
 	{
 		_itemList = new List<LSHandler.Item>(LSHandler.Inst.items.Values);
+		_itemDic.Clear();
 		foreach (LSHandler.Item item in _itemList)
 		{
 			_itemDic[item.idItem] = item;
@@ -134,6 +135,7 @@ public class BuffBoxManager : MonoBehaviour
 
 	public void BuffBoxSetData()
 	{
+		_mateRewardList.Clear();
 		foreach (KeyValuePair<int, _Datatable.MateReward> item in Datatable.Inst.dtMateReward)
 		{
 			if (item.Value.Type == 2)
@@ -239,12 +241,12 @@ public class BuffBoxManager : MonoBehaviour
 		}
 		if (_buffListMiddleIndex < 0)
 		{
-			_buffListMiddleIndex = _mateRewardList.Count - 1;
+			_buffListMiddleIndex = _dtItemList.Count - 1;
 		}
 		int num2 = 0;
-		int num3 = MateListIndexChooser(_buffListMiddleIndex, num + num2);
+		int num3 = ItemListIndexChooser(_buffListMiddleIndex, num + num2);
 		int value3 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num2);
-		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetData(_mateRewardList[num3], ShowBuffDetailPopup);
+		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetItemData(_dtItemList[num3], _itemDic.ContainsKey(_dtItemList[num3].ID) ? _itemDic[_dtItemList[num3].ID] : null, ShowItemDetailPopup);
 	}
 
 	private void TouchRightButtonBuff()
@@ -317,14 +319,14 @@ public class BuffBoxManager : MonoBehaviour
 		{
 			_buffSlotListMiddleIndex = 0;
 		}
-		if (_buffListMiddleIndex > _mateRewardList.Count - 1)
+		if (_buffListMiddleIndex > _dtItemList.Count - 1)
 		{
 			_buffListMiddleIndex = 0;
 		}
 		int num3 = 4;
-		int num4 = MateListIndexChooser(_buffListMiddleIndex, num + num3);
+		int num4 = ItemListIndexChooser(_buffListMiddleIndex, num + num3);
 		int value3 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num3);
-		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetData(_mateRewardList[num4], ShowBuffDetailPopup);
+		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetItemData(_dtItemList[num4], _itemDic.ContainsKey(_dtItemList[num4].ID) ? _itemDic[_dtItemList[num4].ID] : null, ShowItemDetailPopup);
 	}
 
 	private int MateImageListIndexChooser(int index, int value)
@@ -355,6 +357,12 @@ public class BuffBoxManager : MonoBehaviour
 			num = num - (_mateRewardList.Count - 1) - 1;
 		}
 		return num;
+	}
+
+	private int ItemListIndexChooser(int index, int value)
+	{
+		int count = _dtItemList.Count;
+		return ((index + value) % count + count) % count;
 	}
 
 	private void finishAni()
