@@ -60,7 +60,8 @@ public class BuiltInStringTable : NormalSingleton<BuiltInStringTable>
 	public bool ContainsStringKey(string stringKey)
 	{
 		foreach (var subTable in Table.Values)
-			return subTable.ContainsKey(stringKey);
+			if (subTable.ContainsKey(stringKey))
+				return true;
 		return false;
 	}
 
