@@ -49,7 +49,8 @@ public class ChangeUID : MonoBehaviour
 
     public void GetUIDAndPasscode(ref long uid, ref string passcode)
     {
-        uid = uidLabel.text == string.Empty ? 0 : long.Parse(uidLabel.text);
+        if (!long.TryParse(uidLabel.text, out uid))
+            uid = 0;
         passcode = this.passcode;
     }
     
