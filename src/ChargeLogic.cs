@@ -404,6 +404,7 @@ public class ChargeLogic : LSSceneLogic {
 		button.isSelected = !button.isSelected;
 		FilteringList();
 		Sorting();
+		SetNameSearchFilter();
 		selectTableView.Reload(true, true);
 	}
 
@@ -477,13 +478,13 @@ public class ChargeLogic : LSSceneLogic {
 			return;
 
 		for(int i = 0; i < _showDataList.Count; i++) {
-			if(_showDataList[i].servantName.ToLower().Contains(inputLabelView.text.ToLower()) == false) {
+			if(_showDataList[i].servantName.ToLower().Contains(searchText.ToLower()) == false) {
 				_showDataList.RemoveAt(i);
 				i--;
 			}
 		}
 
-		searchText = inputLabelView.text;
+		inputLabelView.text = searchText;
 		selectTableView.Reload(true, true);
 	}
 
@@ -496,6 +497,7 @@ public class ChargeLogic : LSSceneLogic {
 			}
 
 			if(inputLabelView.text.Trim().Length == 0) {
+				searchText = string.Empty;
 				HideInputViewAnimation();
 				FilteringList();
 				Sorting();
@@ -522,6 +524,7 @@ public class ChargeLogic : LSSceneLogic {
 			HideInputViewAnimation();
 
 			if(result == false) {
+				searchText = string.Empty;
 				FilteringList();
 				Sorting();
 				SSAlertView.ShowConfirmAlertView(UIText.SERVANTS_SEARCH_EMPTY);
