@@ -63,6 +63,7 @@ public class ClubBoardPopupLogic : MonoBehaviour
 		currentLogData = data != null ? data : new LSHandler.GuildLog();
 		_isWrite = data != null ? false : true;
 		LSHandler.GuildInfo guildInfo = LSHandler.Inst.guildInfoDetails[LSHandler.Inst.user.uidGuild].guild;
+		NamingLabel.gameObject.SetActive (true);
 		NamingLabel.text = data != null ? guildInfo.sName : LSHandler.Inst.user.sName;
 		DateLabel.gameObject.SetActive (!_isWrite);
 		if(!_isWrite) {
