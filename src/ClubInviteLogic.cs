@@ -197,7 +197,7 @@ public class ClubInviteLogic : LSSceneLogic
 				}
 				else 
 				{
-					dataList.Clear ();
+					dataList = new List<LSHandler.GuildFriend>();
 					foreach (LSHandler.Friend member in LSHandler.Inst.friendInfos.Values)
 					{
 						var recommand = new LSHandler.GuildFriend();
