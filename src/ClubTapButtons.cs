@@ -71,6 +71,10 @@ public class ClubTapButtons : MonoBehaviour {
 		{
 			clubButton.isDisabled = true;
 		}
+		else
+		{
+			clubButton.isDisabled = false;
+		}
 	}
 	private void TouchMemberButton(UIButton button) {
 		ShowMemberTap();
