@@ -128,7 +128,7 @@ public class DamagePrintText : MonoPoolObject
             text = _damage.ToString();
         }
 
-        yield return StartCoroutine(PrintTextRoutine(text, startWorldPos, _targetType));
+        yield return PrintTextRoutine(text, startWorldPos, _targetType);
     }
 
     public override void OnReleasePoolObject()
