@@ -72,7 +72,8 @@ public class DarkBravatiaRewardScreen : MonoSingle<DarkBravatiaRewardScreen>
 
         if (_smallRewards.Count==0 && _bigRewards.Count == 0)
         {
-            Hide();
+            isPlay = false;
+            On_Touch();
             return;
         }
 
