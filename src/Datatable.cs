@@ -328,9 +328,10 @@ public class Datatable : __Datatable {
         if (currentLanguage != lang) {
             currentLanguage = string.Empty;
             LoadDT("ML", "ml." + lang, delegate (bool failure) {
-                currentLanguage = lang;
-                if (!failure)
+                if (!failure) {
+                    currentLanguage = lang;
                     ConvertML();
+                }
                 if (cb != null)
                     cb(failure);
             });
