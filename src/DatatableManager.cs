@@ -2447,7 +2447,7 @@ public class DatatableManager
 			}
 			if (popupList.Count != 0)
 			{
-				int idx = (int)UnityEngine.Random.Range(0f, (float)popupList.Count);
+				int idx = UnityEngine.Random.Range(0, popupList.Count);
 				return popupList[idx];
 			}
 			break;
