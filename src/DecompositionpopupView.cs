@@ -27,6 +27,8 @@ public class DecompositionpopupView : UIView {
 	private bool _countuplong;
 	private bool _countdownclick;
 	private bool _countdownlong;
+	private Coroutine _countupCoroutine;
+	private Coroutine _countdownCoroutine;
 
 	public DecompositionpopupView.ItemPurifyDelegateMethod itempurifyDelegate;
 
@@ -143,13 +145,13 @@ public class DecompositionpopupView : UIView {
 		
 		Invoke("PressDown", 0.8f);
 		
-		StopCoroutine(PressItemCountUp());
+		if(_countupCoroutine != null) StopCoroutine(_countupCoroutine);
 	}
 	}
 	
 	void TouchItemCountDownStop(UIButton button){
 		_countdownclick = false;
-		StopCoroutine(PressItemCountDown());
+		if(_countdownCoroutine != null) StopCoroutine(_countdownCoroutine);
 		CancelInvoke("PressDown");
 	}	
 	
@@ -157,7 +159,7 @@ public class DecompositionpopupView : UIView {
 		_countdownlong = true;
 		if(_countdownclick && _countdownlong){
 			_countdownlong = false;
-			StartCoroutine(PressItemCountDown());
+			_countdownCoroutine = StartCoroutine(PressItemCountDown());
 		}
 	}		
 
@@ -202,13 +204,13 @@ public class DecompositionpopupView : UIView {
 		
 		Invoke("PressUp", 0.8f);
 		
-		StopCoroutine(PressItemCountDown());
+		if(_countdownCoroutine != null) StopCoroutine(_countdownCoroutine);
 	}
 	}
 	
 	void TouchItemCountUpStop(UIButton button){
 		_countupclick = false;
-		StopCoroutine(PressItemCountUp());
+		if(_countupCoroutine != null) StopCoroutine(_countupCoroutine);
 		CancelInvoke("PressUp");
 	}	
 	
@@ -216,7 +218,7 @@ public class DecompositionpopupView : UIView {
 		_countuplong = true;
 		if(_countupclick && _countuplong){
 			_countuplong = false;
-			StartCoroutine(PressItemCountUp());
+			_countupCoroutine = StartCoroutine(PressItemCountUp());
 		}
 	}		
 
