@@ -25,7 +25,7 @@ public class DeveloperAssistant : MonoBehaviour
             {
 				if(methodInfoList[i].GetParameters().Length != parameters.Length)
 				{
-					return;
+					continue;
 				}
 
                 methodInfo = methodInfoList[i];
