@@ -32,6 +32,10 @@ public class DirectShopPopup : MonoBehaviour
 	private Action<bool> _hidePopupDelegate;
 	private bool _isBuy;
 	
+	private bool _layoutSaved;
+	private Vector3 _crystalButtonPos, _goldButtonPos, _closeButtonPos;
+	private float _crystalButtonWidth, _goldButtonWidth, _closeButtonWidth, _priceCrystalWidth, _priceGoldWidth;
+	
 	public void Show (int idItemShop, Action<bool> hidePopupDelegate)
 	{
 		if (!SetData(idItemShop)) {
@@ -101,6 +105,18 @@ public class DirectShopPopup : MonoBehaviour
 			_priceGoldImageLabel.text = _goldItemShop.Price_Gold.ToString();
 		}
 		
+		if ( !_layoutSaved ) {
+			_crystalButtonPos = _buyCrystalButton.transform.localPosition;
+			_goldButtonPos = _buyGoldButton.transform.localPosition;
+			_closeButtonPos = _closeButton.transform.localPosition;
+			_crystalButtonWidth = _buyCrystalButton.width;
+			_goldButtonWidth = _buyGoldButton.width;
+			_closeButtonWidth = _closeButton.width;
+			_priceCrystalWidth = _priceCrystalImageLabel.width;
+			_priceGoldWidth = _priceGoldImageLabel.width;
+			_layoutSaved = true;
+		}
+		
 		if ( _crystalItemShop == null ) {
 			_buyCrystalButton.gameObject.SetActive(false);
 			
@@ -121,6 +137,17 @@ public class DirectShopPopup : MonoBehaviour
 			
 			_closeButton.transform.localPosition = new Vector3(246, _closeButton.transform.localPosition.y, _closeButton.transform.localPosition.z);
 			_closeButton.width = 160;
+		} else {
+			_buyCrystalButton.gameObject.SetActive(true);
+			_buyGoldButton.gameObject.SetActive(true);
+			_buyCrystalButton.transform.localPosition = _crystalButtonPos;
+			_buyGoldButton.transform.localPosition = _goldButtonPos;
+			_closeButton.transform.localPosition = _closeButtonPos;
+			_buyCrystalButton.width = _crystalButtonWidth;
+			_buyGoldButton.width = _goldButtonWidth;
+			_closeButton.width = _closeButtonWidth;
+			_priceCrystalImageLabel.width = _priceCrystalWidth;
+			_priceGoldImageLabel.width = _priceGoldWidth;
 		}
 		
 		return true;
