@@ -48,7 +48,6 @@ public class ElectionRankingLogic : LSSceneLogic
         base.ShowAnimation(endOfShowAnimation, () =>
         {
             ReloadRank(0, true);
-            electionRankingTableView.SetContentOffset(GetTableViewOffset(), true);
 
             userNameRollingViewGroup.StartAnimation(true);
         });
@@ -207,9 +206,10 @@ public class ElectionRankingLogic : LSSceneLogic
 
             if (doElectionRankResult == null)
             {
+                bool isFirstLoad = this.slot == -1;
                 UpdateData();
                 electionRankingTableView.Reload(true, isInitPosition);
-                if (slot == -1)
+                if (isFirstLoad)
                     electionRankingTableView.SetContentOffset(GetTableViewOffset(), true);
             }
             else
