@@ -63,6 +63,8 @@ public class EtherSummonPlayer : MonoBehaviour
 	private void SetRarity()
 	{
 		string resourcePath = "prefab/animation/StarClass03";
+		if (_rarityPlayers != null)
+			Destroy (_rarityPlayers.gameObject);
 		ServantRarityPlayer rarityPlayer = Instantiate<ServantRarityPlayer> (Resources.Load<ServantRarityPlayer> (resourcePath));
 		rarityPlayer.transform.parent = _rarityObject.transform;
 		rarityPlayer.transform.localPosition = new Vector3 (0f, 0f, 0f);
