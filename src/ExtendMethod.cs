@@ -155,7 +155,7 @@ public static class ExtendMethod
    public static List<T> GetAllComponents<T>(this Component me) where T : Component{
         List<T> arr = new List<T>();
 
-        // The component on this object goes first in the list, followed by every T that
+        // The component on this object goes first in the list, followed by every other T that
         // GetComponentsInChildren returns.
         T thisOne = me.GetComponent<T>();
         if (thisOne != null)
@@ -166,7 +166,7 @@ public static class ExtendMethod
         T[] children = me.GetComponentsInChildren<T>();
         if (children != null && children.Length > 0)
         {
-            arr.AddRange(children);
+            arr.AddRange(children.Where(c => c != thisOne));
         }
 
         return arr;
@@ -175,7 +175,8 @@ public static class ExtendMethod
   // 이름(Path)에 해당하는 컴포턴트 찾기 널브로 시작
    public static T FindTransRecursively<T>(this Component me, string name, bool isError = false) where T : Component{
          // 정답 넘김
-        return me.FindTransRecursively(name,isError).GetComponent<T>();
+        Transform found = me.FindTransRecursively(name,isError);
+        return found != null ? found.GetComponent<T>() : null;
     } 
 
  // 이름(Path)에 해당하는 컴포턴트 찾기 널브로 시작
