@@ -540,7 +540,7 @@ public class FeedSceneLogic : LSSceneLogic
 					{
 						SceneManager.Inst.HideLoadingView();
 						this._ableRemove = false;
-						if (doFeedRemoveResult != null)
+						if (doFeedRemoveResult == null)
 						{
 							this.RemoveCell();
 							this.feedTableView.Reload(true, true);
