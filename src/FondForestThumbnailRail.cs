@@ -74,6 +74,10 @@ public class FondForestThumbnailRail : MonoBehaviour {
             }
         }
 
+        for (int i = count; i < _thumbnailInfos.Count; i++) {
+            _thumbnailInfos[i].view.gameObject.SetActive(false);
+        }
+
         for (int i = 0; i < thumnInfos.Count; i++) {
             UpdateThumbnailAnimation(thumnInfos[i], i *0.08f);
         }
