@@ -119,7 +119,14 @@ public class FontManager : MonoBehaviour
         }
         else
         {
+            Font previousFont = _fontFormatter.font;
+
             SetDefaultFont();
+
+            if (_fontFormatter.font != previousFont && _onChangedFont != null)
+            {
+                _onChangedFont(_fontFormatter.font);
+            }
         }
 
         UnloadUnusedFont();
