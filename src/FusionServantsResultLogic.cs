@@ -240,15 +240,15 @@ public class FusionServantsResultLogic : LSSceneLogic
 
 	private void TapBackgroundView(UITapGestureRecognizer tapGestureRecognizer)
 	{
-		// Any ServantArousal reward switches to the arousal screen, whose end returns two scenes
-		// back.
+		// After the merge animation, any ServantArousal reward switches once to the arousal screen,
+		// whose end returns two scenes back.
 		foreach(LSHandler.Reward reward in LSUIHandler.Inst.rewards)
 		{
-			if(LSHandler.isCorrectReward(reward, null, "ServantArousal", new int[] { 0, 1 }) == true)
+			if(bFusionServantsRewardLWF && !bServantArousal && LSHandler.isCorrectReward(reward, null, "ServantArousal", new int[] { 0, 1 }) == true)
 			{
 				fusionServantsRewardLWF.gameObject.SetActive(false);
 				ResultView.gameObject.SetActive(false);
-				servantArousal.Init(int.Parse(reward.values[0]), int.Parse(reward.values[1]));
+				servantArousal.Init(long.Parse(reward.values[0]), int.Parse(reward.values[1]));
 				servantArousal.endOfAnimationDelegate = delegate()
 				{
 					EndEvent();
