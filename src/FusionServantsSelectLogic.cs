@@ -546,13 +546,13 @@ public class FusionServantsSelectLogic : LSSceneLogic {
 		if (searchText.Length == 0) return;
 		for (int i = 0; i < _showDataList.Count; i++)
 		{
-			if (_showDataList[i].servantName.ToLower().Contains(inputLabelView.text.ToLower()) == false)
+			if (_showDataList[i].servantName.ToLower().Contains(searchText.ToLower()) == false)
 			{
 				_showDataList.RemoveAt(i);
 				i--;
 			}
 		}
-		searchText = inputLabelView.text;
+		inputLabelView.text = searchText;
 		selectTableView.Reload();
 	}
 
@@ -570,6 +570,7 @@ public class FusionServantsSelectLogic : LSSceneLogic {
 			{
 				if (inputLabelView.text.Trim().Length == 0)
 				{
+					searchText = string.Empty;
 					HideInputViewAnimation();
 					FilteringList();
 					Sorting();
@@ -597,6 +598,7 @@ public class FusionServantsSelectLogic : LSSceneLogic {
 
 					if (flag == false)
 					{
+						searchText = string.Empty;
 						FilteringList();
 						Sorting();
 						SSAlertView.ShowConfirmAlertView(UIText.SERVANTS_SEARCH_EMPTY);
