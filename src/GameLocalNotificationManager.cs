@@ -516,9 +516,9 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
                     long todayTime2 = _20Millis + (long)(DateTime.Today - new DateTime()).TotalMilliseconds;
                     DateTime dt = new DateTime().AddMilliseconds(todayTime);
                     dt = new DateTime();
-                    var timespan = dt.AddMilliseconds(todayTime) - new DateTime();
+                    var timespan = dt.AddMilliseconds(todayTime) - new DateTime().AddMilliseconds(currentMilliSec);
                     DateTime dt2 = new DateTime();
-                    var timespan2 = dt2.AddMilliseconds(todayTime2) - new DateTime();
+                    var timespan2 = dt2.AddMilliseconds(todayTime2) - new DateTime().AddMilliseconds(currentMilliSec);
 
                     string notificationTitle = DatatableManager.GetUIText(UIText.NOTI_LOCAL_TITLE);
                     string notificationMessage = data.PushText_1;
