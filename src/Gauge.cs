@@ -106,7 +106,10 @@ public class Gauge : MonoBehaviour
 					}
 				};
 				
-			float ratio = Mathf.Abs(goalValue - _currentValue) / maxValue;
+			float ratio = 1;
+			if (maxValue != 0) {
+				ratio = Mathf.Abs(goalValue - _currentValue) / maxValue;
+			}
 			if (useRatioTime) {
 				duration *= ratio;
 			}
