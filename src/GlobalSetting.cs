@@ -131,7 +131,7 @@ public class GlobalSetting : ScriptableObject {
     public bool RemoveData(IList dataList, int index)
     {
         // A list is never reduced below one entry.
-        if (dataList.Count > 1 && dataList.Count > index)
+        if (index >= 0 && dataList.Count > 1 && dataList.Count > index)
         {
             dataList.RemoveAt(index);
             return true;
