@@ -283,8 +283,8 @@ public class ItemPopupView : MonoBehaviour
 				continue;
 			}
 			
-			// Item values are [id, count]. The first reward seen for an id is kept, and later ones
-			// add their count to it in place, so item 7 with 2 and item 7 with 3 become one entry
+			// Item values are [id, count]. A copy of the first reward seen for an id is kept, and
+			// later ones add their count to it, so item 7 with 2 and item 7 with 3 become one entry
 			// with 5.
 			if ( false == itemSeparateFlag && "Item" == ( _rewardList [i].type ) ) {
 				if (null == item) {
@@ -296,7 +296,10 @@ public class ItemPopupView : MonoBehaviour
 				});
 				if (null == oneRewardItem)
 				{
-					item.Add(_rewardList [i]);
+					LSHandler.Reward copyReward = new LSHandler.Reward ();
+					copyReward.type = _rewardList [i].type;
+					copyReward.values.AddRange (_rewardList [i].values);
+					item.Add(copyReward);
 				}
 				else
 				{
