@@ -66,7 +66,7 @@ public class ItemShopLogic : LSSceneLogic
 			if(data.ServantSlot > 0 && data.ServantSlot == LSHandler.Inst.user.iServantSlot)
 			{
 				// 타겟 슬롯이 같을 경우
-				if(alreadyShowPopups.Contains(data.ID) == false)
+				if(showPopups.Count == 0 && alreadyShowPopups.Contains(data.ID) == false)
 				{
 					// 팝업 보여줬던 ID 리스트에 없으면 등록 & 보여줄 대상으로 추가
 					showPopups.Add(data);
