@@ -26,11 +26,14 @@ public class ItemShopNewItemPopupView : MonoBehaviour
 	private UIView randomEffect02Blings;
 
 	private _Datatable.ItemShopPopup m_CurData;
+	private int m_EffectGen;
 
 	public void Show(_Datatable.ItemShopPopup _data)
 	{
 		m_CurData = _data;
 
+		m_EffectGen++;
+		CancelInvoke();
 		CustomInit();
 		AnimationEffect.PopupShowAnimation(GetComponent<UIView>(), () => {
 			
@@ -49,6 +52,8 @@ public class ItemShopNewItemPopupView : MonoBehaviour
 
 	private void TouchConfirmButton (UIButton button)
 	{
+		m_EffectGen++;
+		CancelInvoke();
 		AnimationEffect.PopupHideAnimation(GetComponent<UIView>(), () => {
 
 		});
@@ -119,8 +124,10 @@ public class ItemShopNewItemPopupView : MonoBehaviour
 	
 	private void PlayRandomEffect02EmitImage()
 	{
+		int gen = m_EffectGen;
 		randomEffect02EmitImage.ChangeRotateAnimation(2, -360, UIView.AnimationCurveOption.Linear, () => {
-			Invoke("PlayRandomEffect02EmitImage", 0);
+			if (gen == m_EffectGen)
+				Invoke("PlayRandomEffect02EmitImage", 0);
 		});
 	}
 	
