@@ -153,7 +153,7 @@ public partial class LSHandler
         {
             if (err == null)
             {
-                privateData.pw1 = password.ToString();
+                privateData.pw1 = password;
                 privateData.pw2 = string.Empty;
                 SaveAccountConfig();
             }
@@ -634,6 +634,9 @@ public partial class LSHandler
 	{
 		Request(Util.mkargs("guildInviteAccept", uidGuild), (err) => {
 			var index = guildInviteList.FindIndex( (GuildInvite guildInvite) => {return guildInvite.guild.uidGuild == uidGuild;});
+			if(err == null && index >= 0){
+				guildInviteList.RemoveAt(index);
+			}
 			if(cb != null) cb(err);
 		} );
 	}
@@ -641,12 +644,14 @@ public partial class LSHandler
 	public void doGuildInviteRefuse(long[] uidGuilds, Action<object> cb = null)
 	{
 		Request(Util.mkargs("guildInviteRefuse", uidGuilds), (err) => {
-			// Each refused guild id removes its first matching entry from guildInviteList; ids
+			// On success each refused guild id removes its first matching entry from guildInviteList; ids
 			// that are not in the list are ignored.
-			for(int i=0; i<uidGuilds.Length; ++i){
-				int removeIndex = guildInviteList.FindIndex( (GuildInvite guildInvite) => {return guildInvite.guild.uidGuild == uidGuilds[i];});
-				if(removeIndex>=0){
-					guildInviteList.RemoveAt(removeIndex);
+			if(err == null){
+				for(int i=0; i<uidGuilds.Length; ++i){
+					int removeIndex = guildInviteList.FindIndex( (GuildInvite guildInvite) => {return guildInvite.guild.uidGuild == uidGuilds[i];});
+					if(removeIndex>=0){
+						guildInviteList.RemoveAt(removeIndex);
+					}
 				}
 			}
 			if(cb != null) cb(err);
