@@ -390,7 +390,7 @@ public partial class LSHandler
 			for ( int j = 0; j < 3; j ++ )
 			{
 				if ( Inst.servants.ContainsKey(raidAlliance[i][j]) )
-					retList.Add( (int)raidAlliance[i][j] );
+					retList.Add( raidAlliance[i][j] );
 				else
 					retList.Add( 0 );
 			}
@@ -416,7 +416,7 @@ public partial class LSHandler
 				for ( int j = 0; j < 3; j ++ )
 				{
 					if ( Inst.servants.ContainsKey(raidAlliance[i][j]) )
-						list.Add( (int)raidAlliance[i][j] );
+						list.Add( raidAlliance[i][j] );
 				}
 				if ( list.Count != 0 ) allianceList.Add(list.ToArray());
 			}
@@ -449,7 +449,7 @@ public partial class LSHandler
 				for ( int j = 0; j < 3; j ++ )
 				{
 					if ( Inst.servants.ContainsKey(raidAlliance[i][j]) )
-						list.Add( (int)raidAlliance[i][j] );
+						list.Add( raidAlliance[i][j] );
 				}
 				if ( list.Count != 0 ) allianceList.Add(list.ToArray());
 			}
