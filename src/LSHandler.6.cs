@@ -1316,12 +1316,12 @@ public partial class LSHandler {
 		public AL.NetDictionary<int, PVPDeck> m_DecInfos = new AL.NetDictionary<int, PVPDeck>();
 
 		/// <summary>
-		/// Sums the BP of each nonzero entry in the deck list stored under key 0 of m_DecInfos,
-		/// reading each entry from m_AlterSidians by its id.
+		/// Sums the BP of each nonzero entry in the deck list stored under the given deck key of
+		/// m_DecInfos, reading each entry from m_AlterSidians by its id.
 		/// </summary>
 		public int GetBP(int deck) {
 			int bp = 0;
-			List<int> deckList = this.m_DecInfos[0].Deck;
+			List<int> deckList = this.m_DecInfos[deck].Deck;
 			for (int i = 0; i < deckList.Count; i++) {
 				if (deckList[i] != 0) {
 					bp += this.m_AlterSidians[deckList[i]].BP;
