@@ -12,8 +12,10 @@ public partial class LSHandler
 
 			if (isEnemy)
 			{
-				return m_AlterSidianEnemys [uidAlterSidianEnemy].iBattle == 0 &&
+				var enemyResult = m_AlterSidianEnemys [uidAlterSidianEnemy].iBattle == 0 &&
 				       equipServants.Count > 0;
+				ListPoolHelper.ReleasePoolList (equipServants);
+				return enemyResult;
 			} else
 			{
 				var result = GameExtend.IsBattleEnableActors (m_AlterSidians, equipServants);
