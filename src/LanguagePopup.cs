@@ -39,11 +39,11 @@ public class LanguagePopup : MonoBehaviour
 	private void Start()
 	{
 		this._languageDataList = DatatableManager.GetLanguageDataList();
-		// Caps the list at _maxDataCount entries. The start index is one below the cap, so with 10
-		// entries and a cap of 8 this removes 2 items starting at index 7.
+		// Caps the list at _maxDataCount entries. The start index equals the cap, so with 10
+		// entries and a cap of 8 this removes 2 items starting at index 8.
 		if (this._languageDataList.Count > this._maxDataCount)
 		{
-			this._languageDataList.RemoveRange(this._maxDataCount - 1, this._languageDataList.Count - this._maxDataCount);
+			this._languageDataList.RemoveRange(this._maxDataCount, this._languageDataList.Count - this._maxDataCount);
 		}
 		this.MakeLanguageButton();
 	}
