@@ -50,7 +50,7 @@ public class LessonProgressView : MonoBehaviour
     {
         if (_lesson == null) return;
 
-        if (progressGauge.currentValue != progressGauge.maxValue && IsLevelUp())
+        if (IsLevelUp())
         {
             PlayLevelUPAnimation();
         }
@@ -92,7 +92,11 @@ public class LessonProgressView : MonoBehaviour
 
     private void PlayProgressGaugeAnimation(float value, System.Action endAnimationDelegate)
     {
-        if(value == progressGauge.currentValue)return;
+        if(value == progressGauge.currentValue)
+        {
+            if (endAnimationDelegate != null) endAnimationDelegate();
+            return;
+        }
 
         var percentNumber = GetPercent(value, progressGauge.maxValue);
         progressImageLabel.ChangeNumberAnimation(0.3f, int.Parse(progressImageLabel.text), percentNumber, null);
