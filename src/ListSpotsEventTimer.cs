@@ -3,7 +3,7 @@ using UnityEngine;
 public class ListSpotsEventTimer : MonoBehaviour
 {
 
-    private long aTime = LSHandler.Inst.serverTime + 604800;
+    private long aTime = LSHandler.Inst.serverTime + 604800L * 1000;
     [SerializeField]
     private UIImageLabel EventTimeLabel;
 
