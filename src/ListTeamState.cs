@@ -77,11 +77,11 @@ public class ListTeamState : MonoBehaviour
 		string result = "-";
 		if (origData < currentData)
 		{
-			result = LSUIHandler.Inst.StringBuilderAppendFormat("p{0}", Mathf.Abs(currentData - origData));
+			result = LSUIHandler.Inst.StringBuilderAppendFormat("p{0}", System.Math.Abs(currentData - origData));
 		}
 		else if (origData > currentData)
 		{
-			result = LSUIHandler.Inst.StringBuilderAppendFormat("m{0}", Mathf.Abs(currentData - origData));
+			result = LSUIHandler.Inst.StringBuilderAppendFormat("m{0}", System.Math.Abs(currentData - origData));
 		}
 		return result;
 	}
