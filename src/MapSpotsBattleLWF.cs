@@ -88,9 +88,9 @@ public class MapSpotsBattleLWF : MonoBehaviour
 		switch (reward.type)
 		{
 		case "Battle":
-			if (LSHandler.Inst.feeds.ContainsKey(int.Parse(reward.values[0])) && LSHandler.Inst.feeds[int.Parse(reward.values[0])] is LSHandler.FeedBattle)
+			if (LSHandler.Inst.feeds.ContainsKey(long.Parse(reward.values[0])) && LSHandler.Inst.feeds[long.Parse(reward.values[0])] is LSHandler.FeedBattle)
 			{
-				_uidFeedBattle = int.Parse(reward.values[0]);
+				_uidFeedBattle = long.Parse(reward.values[0]);
 			}
 			break;
 		}
