@@ -163,7 +163,16 @@ public class MapSpotsRewordServant : MonoBehaviour
 			}
 			else if(ServantEXPGauge.currentValue >= ServantEXPGauge.maxValue)
 			{
-				levelUP(false);
+				if(Datatable.Inst.dtServantEXP.ContainsKey(int.Parse(NextLVLabel.text) + 1))
+				{
+					levelUP(false);
+				}
+				else
+				{
+					this.CancelInvoke("updateGauge");
+
+					setMaxLvUI();
+				}
 			}
 
 			EXPLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat("{0} %", (int)((ServantEXPGauge.currentValue * 100) / ServantEXPGauge.maxValue));
