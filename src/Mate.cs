@@ -108,6 +108,10 @@ public class Mate : MonoBehaviour {
         int value1 = 0; 
         int _questTypeID = questTypeID;
         QuestGenProcess(ref _questTypeID, ref value0, ref value1);
+        if(_questSubGenType == QuestSubGenType.Item && value1 == 0) {
+            mateDialogueManager.CallFixMate(76, Inst.GetMateIdRandom(), reactionEndDelegate);
+            return;
+        }
         
         SceneManager.Inst.ShowLoadingView();
         LSHandler.Inst.doMateQuestCreate(_questTypeID, mateId, value0, value1, (object callback) => {
@@ -467,10 +471,8 @@ public class Mate : MonoBehaviour {
                     tmpItemIndex = filterTmpList[Random.Range(0, filterTmpList.Count)];
                 }
                 
-                if(tmpItemIndex == 0)
+                if(tmpItemIndex != 0)
                 {
-                    mateDialogueManager.CallFixMate(76, Inst.GetMateIdRandom());
-                } else {
                     value1 = tmpItemIndex;
                 }
                 break;
@@ -490,7 +492,7 @@ public class Mate : MonoBehaviour {
                 if(tmpValue0List.Count > 0)
                     value0 = tmpValue0List[Random.Range(0, tmpValue0List.Count)];
                 else
-                    value0 = tmpValue0List[0];
+                    Debug.LogWarning("ServantChange Quest Error");
                 break;
         }
     }
@@ -872,7 +874,7 @@ public class Mate : MonoBehaviour {
                         mateDialogueManager.CallFixMate(79, mateId);
                         break;
                     case "INVALID_MATE_REACTION_REWARD":
-                        mateDialogueManager.CallFixMate(92, mateId);
+                        mateDialogueManager.CallFixMate(80, mateId);
                         break;
                     case "INVALID_MATE_REWARD_DATA":
                         mateDialogueManager.CallFixMate(81, mateId);
