@@ -135,7 +135,7 @@ public class MateApplicationPopup : MonoBehaviour
 		{
 			if(GetFreeMateCount() > 0)
 			{			
-				SSAlertView.ShowConfirmAlertView (string.Empty, null);
+				SSAlertView.ShowConfirmAlertView (UIText.MATE_EXEED, null);
 				return;
 			}
 				
