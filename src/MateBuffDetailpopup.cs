@@ -95,11 +95,11 @@ public class MateBuffDetailpopup : MonoBehaviour
 				SceneManager.Inst.HideLoadingView();			
 		        if (callback == null)
 		        {
-					HidePopup();
 					if(_hideDelegate != null)
 					{
 						_hideDelegate();
 					}
+					_hideDelegate = null;
 					Mate.Inst.ShowDialogueByRewardId(_mateRewardId, Mate.Inst.OneMateId(), 3, null);
 		        }
 		        else
@@ -149,6 +149,7 @@ public class MateBuffDetailpopup : MonoBehaviour
 						Mate.Inst.ShowDialogueByDialogueId((int)MateDialogueID.ServerError14, mateId, null);
 					break;
 					default:
+						SSAlertView.ShowConfirmAlertView (DatatableManager.GetServerErrorText((string)callback), null);
 					break;
 					}
 				}
@@ -232,6 +233,7 @@ public class MateBuffDetailpopup : MonoBehaviour
 			{
 				_hideDelegate();
 			}
+			_hideDelegate = null;
         }
         else
         {
