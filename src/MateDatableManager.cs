@@ -256,6 +256,8 @@ public class MateDatableManager : MonoBehaviour {
 			_fondForests.Add(fondForest);
 
 		}
+		if (_fondForests.Count == 0)
+			return 0;
 		return _fondForests[0].iFondLevel;
 	}
 
@@ -292,7 +294,7 @@ public class MateDatableManager : MonoBehaviour {
 	/// </summary>
 	public static int GetCurrentMileageScore()
 	{
-		if (LSHandler.Inst.GetCurrentMileageSchedule() != null)
+		if (LSHandler.Inst.GetCurrentMileageSchedule() == null)
 		{
 			return 0;
 		}
