@@ -248,9 +248,21 @@ public class MateDialogueManager : MonoBehaviour
 										this.ShowMiddleAnimation();
 									}, null, 1);
 								}
+								else
+								{
+									this.ShowMiddleAnimation();
+								}
 							}, null, 1);
 						}
+						else
+						{
+							this.ShowMiddleAnimation();
+						}
 					}, null, 1);
+				}
+				else
+				{
+					this.ShowMiddleAnimation();
 				}
 			}, null, 1);
 			break;
@@ -296,6 +308,10 @@ public class MateDialogueManager : MonoBehaviour
 			{
 				this.MoveMateToCenterPosition();
 			}, null, 1);
+		}
+		else
+		{
+			this.MoveMateToCenterPosition();
 		}
 	}
 
@@ -524,7 +540,6 @@ public class MateDialogueManager : MonoBehaviour
 			this.guideButtonList[0].SetTitle(UIButton.UIControlState.Normal, string.Empty);
 			this.guideButtonList[0].ChangeScaleAnimation(0.6f, 1f, 0f, UIView.AnimationCurveOption.Linear, delegate
 			{
-				this._dialogueId = Datatable.Inst.dtMateDialogue[this._dialogueId].NextID;
 				this.MoveMateToCenterPosionAfterNextDialogue();
 			}, null, 1);
 		}
@@ -544,7 +559,9 @@ public class MateDialogueManager : MonoBehaviour
 			this.mateNameLabel.text = string.Empty;
 			if (this._reactionEndDelegate != null)
 			{
-				this._reactionEndDelegate();
+				Action reactionEndDelegate = this._reactionEndDelegate;
+				this._reactionEndDelegate = null;
+				reactionEndDelegate();
 			}
 			if (this._mateQuest != null)
 			{
