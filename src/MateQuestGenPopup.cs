@@ -18,6 +18,7 @@ public class MateQuestGenPopup : MonoBehaviour
 
 	public void Show(LSHandler.MateQuest mateQuest, string questDesc, Action hideDelegate = null)
 	{
+		_hideDelegate = hideDelegate;
 		SoundManager.Inst.PlayEffect(SoundEffect.CREATE_QUEST, false, true);
 		CustomInit(mateQuest, questDesc);
 		AnimationEffect.PopupShowAnimation(base.GetComponent<UIView>(), delegate
