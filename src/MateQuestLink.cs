@@ -108,7 +108,7 @@ public class MateQuestLink : MonoBehaviour
     private static void GoRaidBoss()
     {
         SceneManager.Inst.LoadSceneAsync_Fake("ClubMenu");
-        SceneManager.Inst.LoadSceneAsync_Fake("ClubRaidBoss");
+        SceneManager.Inst.LoadSceneAsync("ClubRaidBoss");
     }
 
     private static void GoFeed()
