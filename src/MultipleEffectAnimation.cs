@@ -28,11 +28,22 @@ public class MultipleEffectAnimation : MonoBehaviour
     /// </summary>
     private EffectState effectState = EffectState.Left;
 
+    private bool started;
+
     void Start()
     {
         // The coroutine is started by its string name so that StopCoroutine with the same string
         // can stop it.
         StartCoroutine("ImageEffect");
+        started = true;
+    }
+
+    void OnEnable()
+    {
+        if (started)
+        {
+            StartCoroutine("ImageEffect");
+        }
     }
 
     void OnDisable()
