@@ -182,7 +182,7 @@ public class PVPActor : LSHandler.AlterSidian
             {
                 return SUtil.Format("<color=#FF0000>{0}</color>/{1}", this.iCount, CARD_MAX);
             }
-            else if (this.iCount > CARD_MAX)
+            else if (this.iCount >= CARD_MAX)
             {
                 return SUtil.Format("<color=#56DD40FF>{0}</color>/{1}", this.iCount, CARD_MAX);
             }
