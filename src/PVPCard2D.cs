@@ -13,6 +13,8 @@ public class PVPCard2D : PVPCard
     protected BoxCollider2D m_Collider = null;
 
     float m_ScaleFactor = 15;
+    Sprite m_CreatedFrameSprite = null;
+    Sprite m_CreatedCardSprite = null;
     #endregion
 
     #region Property
@@ -38,6 +40,15 @@ public class PVPCard2D : PVPCard
         base.OnReleasePoolObject();
         m_FrameRenderer.sprite = null;
         m_CardRenderer.sprite = null;
+        DestroyCreatedSprite(ref m_CreatedFrameSprite);
+        DestroyCreatedSprite(ref m_CreatedCardSprite);
+    }
+
+    private static void DestroyCreatedSprite(ref Sprite sprite)
+    {
+        if (sprite != null)
+            Object.Destroy(sprite);
+        sprite = null;
     }
     #endregion
     #region Property
@@ -73,13 +84,17 @@ public class PVPCard2D : PVPCard
     public override void OnFrameTextureLoaded(Texture tex)
     {
         base.OnFrameTextureLoaded(tex);
-        m_FrameRenderer.sprite = Sprite.Create((tex as Texture2D), PVPCard.m_BigFrameSliceRect, new Vector2(0.5f,0.5f));
+        DestroyCreatedSprite(ref m_CreatedFrameSprite);
+        m_CreatedFrameSprite = Sprite.Create((tex as Texture2D), PVPCard.m_BigFrameSliceRect, new Vector2(0.5f,0.5f));
+        m_FrameRenderer.sprite = m_CreatedFrameSprite;
     }
 
     public override void OnCardTextureLoaded(Texture tex)
     {
         base.OnCardTextureLoaded(tex);
-        m_CardRenderer.sprite = Sprite.Create((tex as Texture2D), PVPCard.m_SliceRect, new Vector2(0.5f, 0.5f));
+        DestroyCreatedSprite(ref m_CreatedCardSprite);
+        m_CreatedCardSprite = Sprite.Create((tex as Texture2D), PVPCard.m_SliceRect, new Vector2(0.5f, 0.5f));
+        m_CardRenderer.sprite = m_CreatedCardSprite;
     }
     #region InnerClasses
 
