@@ -228,7 +228,7 @@ public class PVPMainSceneLogic : LSSceneLogicSingle<PVPMainSceneLogic>
                     {
                         Debug.LogError(result2);
                     }
-                    resultCB(true);
+                    resultCB(result2 == null);
                 });
             }
             else
