@@ -204,7 +204,7 @@ public class PurifyRwdItem : MonoBehaviour
 
     private void TouchRetryButton()
     {
-        retrybutton.isDisabled = false;
+        retrybutton.isDisabled = true;
         LSHandler.Inst.doetherSummon(SummonNumber, delegate (object doSummonResult)
         {
             if (doSummonResult == null)
@@ -224,7 +224,7 @@ public class PurifyRwdItem : MonoBehaviour
 
 
 
-                ShowReward(findReward, SummonNumber, null);
+                ShowReward(findReward, SummonNumber, null, _hideAction);
                 EterCount.text = LSHandler.Inst.user.iEther.ToString();
 
                 if (LSHandler.Inst.user.iEther < GameSetting.Inst.EtherSummonHighPrice)
@@ -239,6 +239,7 @@ public class PurifyRwdItem : MonoBehaviour
             else
             {
 
+                retrybutton.isDisabled = false;
                 SSAlertView.ShowConfirmAlertView(DatatableManager.GetServerErrorText((string)doSummonResult), null);
 
             }
