@@ -82,8 +82,7 @@ public class PvpActorSelectUI : MonoSingle<PvpActorSelectUI>, ILobbyCharactorEve
             var info = m_ActorUIList[i];
             if (LSHandler.Inst.clientData.PVPActorSelectUI_AP0Hide)
             {
-                if (info.Actor.AP == 0)
-                    info.gameObject.SetActive(false);
+                info.gameObject.SetActive(info.Actor.AP != 0);
             }
             else
             {
