@@ -133,7 +133,7 @@ public class PvpRewardScreen : MonoBehaviour {
 
         if (showIndex < rewardList.Count)
         {
-            switch (rewardList[showIndex].rewardType)
+            switch (rewardList[showIndex - 1].rewardType)
             {
                 case RewardType.Card:
                     {
@@ -158,6 +158,7 @@ public class PvpRewardScreen : MonoBehaviour {
             tresureBox.Init();
             altercardSummonPlayer.Hide();
             rewardInfo.gameObject.ChangeAlphaAnimation(0f, 0);
+            showFlag = false;
             gameObject.SetActive(false);
         }
     }
