@@ -12,6 +12,7 @@ public class PvpSpecialSkillButton : MonoBehaviour
 
     UIImageEmblemLoader m_EmblemLoader;
     CanvasGroup m_Group;
+    Material m_GrayMatInstance;
     PVPCardForBattle m_BattleCard;
     public PVPCardForBattle BattleCard
     {
@@ -40,7 +41,12 @@ public class PvpSpecialSkillButton : MonoBehaviour
         m_ClassEmblem.gameObject.SetActive(true);
         m_EmblemLoader.LoadTexture(_card.Actor.Class.ClassTBL, UIImageEmblemLoader.SizeDef.Small);
 
+        if (m_GrayMatInstance != null)
+        {
+            Destroy(m_GrayMatInstance);
+        }
         var mat = Instantiate(m_GrayScaleMat);
+        m_GrayMatInstance = mat;
         m_ThumbNail.FrameImage.material = m_ThumbNail.CardImage.material = m_ClassEmblem.material = mat;
         Show(true);
     }
@@ -63,6 +69,10 @@ public class PvpSpecialSkillButton : MonoBehaviour
         if (m_BattleCard != null && m_BattleCard.SpecialSkill != null)
         {
             m_BattleCard.SpecialSkill.OnReserved -= OnReserverd;
+        }
+        if (m_GrayMatInstance != null)
+        {
+            Destroy(m_GrayMatInstance);
         }
     }
 
