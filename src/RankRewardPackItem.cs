@@ -7,6 +7,7 @@ public class RankRewardPackItem : MonoPoolObject, IPointerClickHandler
 {
     [SerializeField] Image m_Tumbnail;
     PvPPack m_Pack;
+    Sprite m_CreatedSprite;
 
     public void Init(PvPPack pack)
     {
@@ -14,7 +15,10 @@ public class RankRewardPackItem : MonoPoolObject, IPointerClickHandler
 
         ResourceManager.Inst.LoadTexture(pack.PackImage, (tex) =>
         {
-            m_Tumbnail.sprite = Sprite.Create((Texture2D)tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
+            if (m_CreatedSprite != null)
+                UnityEngine.Object.Destroy(m_CreatedSprite);
+            m_CreatedSprite = Sprite.Create((Texture2D)tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
+            m_Tumbnail.sprite = m_CreatedSprite;
         });
     }
 
