@@ -73,7 +73,7 @@ public class RankingLogic : LSSceneLogic {
 
     private int GetTableViewOffset() {
         var MyUID = LSHandler.Inst.user.uidUser;
-        int index = LSHandler.Inst.mileageRank.friends.FindIndex(friend => friend.uidFriend == MyUID);
+        int index = LSHandler.Inst.mileageRank.ranks.FindIndex(rank => rank.user == MyUID);
         if (this.needPrevRankingCell)
         { index++; }
         return Mathf.Max(index - 2, 0);
