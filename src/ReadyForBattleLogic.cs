@@ -409,7 +409,9 @@ public class ReadyForBattleLogic : LSSceneLogic
 
 			if(_feedBattle.isEnterFight == true)
 			{
+				removeButton.isDisabled = false;
 				SSAlertView.ShowConfirmCancelAlertView(UIText.READY_FOR_BATTLE_GIVEUP_CONFIRM_MESSAGE, delegate (UIAlertView alertView) {
+					removeButton.isDisabled = true;
 					SceneManager.Inst.ShowLoadingView();
 					LSHandler.Inst.doFeedRemove(_feedBattle.uidFeed, resultCallBack);
 				});
