@@ -337,7 +337,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
                         SceneManager.Inst.ShowLoadingView(0.3f);
                         if (bRaidBossPartyChange)
                         {
-                            LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance;
+                            LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance.ConvertAll((List<long[]> team) => team.ConvertAll((long[] squad) => (long[])squad.Clone()));
                         }
 
                         LSHandler.Inst.doClientDataSet(delegate (object obj)
@@ -376,6 +376,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
                         LSUIHandler.Inst.raidEditFlag = false;
                         SceneManager.Inst.BackSceneAsync(1, true);
                     });
+					return;
 				}
 				else
 				{
@@ -472,7 +473,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 					SceneManager.Inst.ShowLoadingView(0.3f);
 					if (bRaidBossPartyChange)
 					{
-						LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance;
+						LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance.ConvertAll((List<long[]> team) => team.ConvertAll((long[] squad) => (long[])squad.Clone()));
 					}
 					LSHandler.Inst.doClientDataSet(delegate (object obj)
 					{
@@ -509,6 +510,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 					LSUIHandler.Inst.dicSceneData.Remove("Servants_Servant");
 					SceneManager.Inst.BackSceneAsync(1, true);
 				});
+				return;
 			}
 			LSUIHandler.Inst.dicSceneData.Remove("Servants_Team");
 			LSUIHandler.Inst.dicSceneData.Remove("Servants_Servant");
@@ -682,6 +684,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 					}
 					else
 					{
+						SceneManager.Inst.HideLoadingView();
 						SSAlertView.ShowConfirmCancelAlertView(UIText.MAPSPOTS_MOVE_SHOP, delegate (UIAlertView alertView)
 						{
 							SceneManager.Inst.LoadSceneAsync("CrystalCharge");
@@ -885,7 +888,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 				SceneManager.Inst.ShowLoadingView(0.3f);
 				if (bRaidBossPartyChange)
 				{
-					LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance;
+					LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance.ConvertAll((List<long[]> team) => team.ConvertAll((long[] squad) => (long[])squad.Clone()));
 				}
 				LSHandler.Inst.doClientDataSet(delegate (object obj)
 				{
@@ -1026,7 +1029,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
                         SceneManager.Inst.ShowLoadingView(0.3f);
                         if (bRaidBossPartyChange)
                         {
-                            LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance;
+                            LSUIHandler.Inst.clientData.raidAlliance = LSUIHandler.Inst.clientData.currentRaidAlliance.ConvertAll((List<long[]> team) => team.ConvertAll((long[] squad) => (long[])squad.Clone()));
                         }
                         LSHandler.Inst.doClientDataSet(delegate (object obj)
                         {
@@ -1394,7 +1397,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 				long uidServant = 0L;
 				List<LSHandler.Reward> itemRewards = null;
 				this.MakeReward(ref uidServant, ref itemRewards);
-				if (itemRewards != null)
+				if (itemRewards != null || uidServant != 0L)
 				{
 					this.MakeServantCardGetPlayer();
 				}
