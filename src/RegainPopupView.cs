@@ -53,12 +53,9 @@ public class RegainPopupView : MonoBehaviour {
 	/// </summary>
 	private UIAlertView _regainAlertView = null;
 
-	/// <summary>
-	/// Checks this component's object, while Show and Hide check regainPopupView's object.
-	/// </summary>
 	public bool isShow {
 		get {
-			return gameObject.activeInHierarchy;
+			return regainPopupView.gameObject.activeInHierarchy;
 		}
 	}
 
@@ -90,8 +87,9 @@ public class RegainPopupView : MonoBehaviour {
 		SetType(type);
 
 		gameObject.SetActive(true);
+		regainPopupView.gameObject.SetActive(true);
 		tableView.Reload(false, true);
-		gameObject.SetActive(false);
+		regainPopupView.gameObject.SetActive(false);
 
 		AnimationEffect.PopupShowAnimation(regainPopupView, null);
 	}

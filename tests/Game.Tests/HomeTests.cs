@@ -1072,6 +1072,7 @@ public class HomeTests : IDisposable
 		User.Press(BottomBar.Inst, "TouchAPButton", (UIButton)null);
 		Assert.True(User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
 		Assert.Equal(shop.Price_Crystal.ToString(), User.Field<UIImageLabel>(regain, "instantRegainCrystalLabel").text);
+		GameFixture.Until(() => User.Field<UILabel>(regain, "fullRegenTimeLabel").text != "");
 		User.Press(regain, "TouchInstantRegainButton", (UIButton)null);
 		Assert.Equal(LSUIHandler.Inst.StringBuilderAppendFormat(UIText.REGAIN_ALERT_INSTANT_AP, shop.Price_Crystal), Answer(0));
 		GameFixture.Until(() => LSHandler.Inst.user.iAPCur >= 15 && !User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
@@ -1096,6 +1097,10 @@ public class HomeTests : IDisposable
 		Assert.Equal(Text(UIText.SHOP_ALERT_NOTENOUGHCRYSTAL), Answer(1));
 		Assert.Equal(5, LSHandler.Inst.user.iAPCur);
 		Assert.Equal("Home", Player.CurrentSceneName());
+		User.Press(regain, "TouchCloseButton", (UIButton)null);
+		GameFixture.Until(() => !User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
+		User.Press(BottomBar.Inst, "TouchAPButton", (UIButton)null);
+		Assert.True(User.Field<UIView>(regain, "regainPopupView").gameObject.activeSelf);
 		User.Press(regain, "TouchCloseButton", (UIButton)null);
 	}
 }
