@@ -193,7 +193,7 @@ public class RouletteBoard : MonoBehaviour {
 
     public bool RouletteIsAlreadyPlay()
     {
-        return isPlay;
+        return alreadyPlay;
     }
 
 	void TouchStartRoulette(UIButton  btn)
