@@ -87,10 +87,10 @@ public class SSAnimationTestPlayer : MonoBehaviour
 					patternValue.Add(value);
 			}
 
-			// A pattern with no usable index ends OnGUI for this frame, so later patterns get no
+			// A pattern with no usable index is skipped, so later patterns still get their
 			// button.
 			if (patternValue.Count < 1)
-				return;
+				continue;
 
 			if (DrawButtonMenu("패턴 재생하기"))
 			{
