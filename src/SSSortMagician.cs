@@ -122,7 +122,7 @@ public class SSSortMagician
 		System.Type dataType = typeof(TypeName);
 		List<object> sortDatas = new List<object>();
 
-		Dictionary<MemberInfo, Dictionary<int, object>> tmpValue = new Dictionary<MemberInfo, Dictionary<int, object>>();
+		Dictionary<MemberInfo, Dictionary<TypeName, object>> tmpValue = new Dictionary<MemberInfo, Dictionary<TypeName, object>>();
 		for( int i = 0; i < sortParmas.Length; ++i )
 		{
 			if( sortParmas[i] == null )
@@ -138,7 +138,7 @@ public class SSSortMagician
 				SortData sortData = MakeSortDataByString( dataType, (string)sortParmas[i] );
 				sortDatas.Add( sortData );
 
-				tmpValue[sortData.memberInfo] = new Dictionary<int, object>();
+				tmpValue[sortData.memberInfo] = new Dictionary<TypeName, object>();
 			}
 		}
 
@@ -155,23 +155,23 @@ public class SSSortMagician
 				else if( sortDatas[i] is SortData )
 				{
 					SortData sortData = sortDatas[i] as SortData;
-					if( tmpValue[sortData.memberInfo].ContainsKey( data1.GetHashCode() ) )
+					if( tmpValue[sortData.memberInfo].ContainsKey( data1 ) )
 					{
-						dataObject1 = tmpValue[sortData.memberInfo][data1.GetHashCode()];
+						dataObject1 = tmpValue[sortData.memberInfo][data1];
 					}
 					else
 					{
 						dataObject1 = sortData.GetValue( data1 );
-						tmpValue[sortData.memberInfo][data1.GetHashCode()] = dataObject1;
+						tmpValue[sortData.memberInfo][data1] = dataObject1;
 					}
-					if( tmpValue[sortData.memberInfo].ContainsKey( data2.GetHashCode() ) )
+					if( tmpValue[sortData.memberInfo].ContainsKey( data2 ) )
 					{
-						dataObject2 = tmpValue[sortData.memberInfo][data2.GetHashCode()];
+						dataObject2 = tmpValue[sortData.memberInfo][data2];
 					}
 					else
 					{
 						dataObject2 = sortData.GetValue( data2 );
-						tmpValue[sortData.memberInfo][data2.GetHashCode()] = dataObject2;
+						tmpValue[sortData.memberInfo][data2] = dataObject2;
 					}
 					result = CompareTo( dataObject1, dataObject2 );
 					if( sortData.descendingOrder )
