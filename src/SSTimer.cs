@@ -98,5 +98,10 @@ public class SSTimer : MonoBehaviour
 			_timerLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat(UIText.MISSION_LEFT_TIME, day, hour, min, sec);
 			_timerLabel.fontColor = (timeLeft <= 0) ? TimeOverColor : _originalLabelColor;
 		}
+		if (_timerImageLabel != null)
+		{
+			_timerImageLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat(UIText.MISSION_LEFT_TIME, day, hour, min, sec);
+			_timerImageLabel.fontColor = (timeLeft <= 0) ? TimeOverColor : _originalImageLabelColor;
+		}
 	}
 };
