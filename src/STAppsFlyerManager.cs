@@ -16,6 +16,7 @@ public class STAppsFlyerManager : MonoBehaviour
 		if( _inst != null )
 		{
 			Destroy( gameObject );
+			return;
 		}
 		_inst = this;
 	}
