@@ -298,7 +298,7 @@ public class STGooglePlayGameServicesManager : MonoBehaviour
 			{
 				if (result != null)
 				{
-					result(true);
+					result(false);
 				}
 				yield break;
 			}
