@@ -49,7 +49,7 @@ public class STParticleController : MonoBehaviour
 		}
 		else
 		{
-			_runTime += Time.deltaTime;
+			_runTime += Time.deltaTime * _speed;
 		}
 	}
 
