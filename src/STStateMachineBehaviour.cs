@@ -51,7 +51,7 @@ public class STStateMachineBehaviour : StateMachineBehaviour
 		{
 			if (stateInfo.normalizedTime > (_lastEndTime+1))
 			{
-				_lastEndTime = Mathf.CeilToInt(stateInfo.normalizedTime);
+				_lastEndTime = Mathf.FloorToInt(stateInfo.normalizedTime);
 				if (endState != null)
 				{
 					endState(animator, stateInfo);
