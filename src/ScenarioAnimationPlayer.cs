@@ -147,7 +147,9 @@ public class ScenarioAnimationPlayer : MonoBehaviour {
 		if (playData.StartsWith(DelayCommand)) {
 			float DelayValue = 1.0f;
 			playData = playData.Remove(0, DelayCommand.Length);
-			float.TryParse(playData, out DelayValue);
+			if (!float.TryParse(playData, out DelayValue)) {
+				DelayValue = 1.0f;
+			}
 			_delayCoroutines[animator] = StartCoroutine(Delay(DelayValue, animator));
 		} else if (playData.StartsWith(EventCommand)) {
 			playData = playData.Remove(0, EventCommand.Length);
@@ -167,12 +169,12 @@ public class ScenarioAnimationPlayer : MonoBehaviour {
 			}
 			return;
 		}
-		string playData = _playDatas[animator][_playDatas[animator].Count - 1];
+		string playData = _playDatas[animator].FindLast(p => !p.StartsWith(EventCommand));
 		_playDatas[animator].Clear();
 		if (_delayCoroutines.ContainsKey(animator)) {
 			StopCoroutine(_delayCoroutines[animator]);
 		}
-		if (playData.StartsWith(DelayCommand)) {
+		if (playData == null || playData.StartsWith(DelayCommand)) {
 			return;
 		}
 		animator.Play(playData, 0, 1.0f);
