@@ -104,7 +104,7 @@ public class Scene : MonoBehaviour
 		{
 			UnityEngine.Debug.LogWarning("Logic is null");
 		}
-		if (sceneLogic.IsAutoFinishLoadCall())
+		if (sceneLogic != null && sceneLogic.IsAutoFinishLoadCall())
 		{
 			SceneManager.Inst.FinishLoadScene();
 		}
@@ -158,9 +158,9 @@ public class Scene : MonoBehaviour
 		if (sceneLogic != null)
 		{
 			sceneLogic.WillDestroyScene();
+			// This runs after WillDestroyScene so it picks up what the logic stored during teardown.
+			sceneData = sceneLogic.sceneData;
 		}
-		// This runs after WillDestroyScene so it picks up what the logic stored during teardown.
-		sceneData = sceneLogic.sceneData;
 	}
 
 	public void Destroy()
