@@ -430,7 +430,7 @@ public class SceneManager : MonoBehaviour
         if (this._currentSceneName == sceneName)
             return;
 
-        this.StartCoroutine(this.ReadyForAvailableLoadScene(sceneName));
+        this.StartCoroutine("ReadyForAvailableLoadScene", sceneName);
     }
 
     public void SetRootScene()
