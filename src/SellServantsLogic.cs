@@ -738,9 +738,9 @@ public class SellServantsLogic : LSSceneLogic
     if (!dataList[dataIndex].isSelecting)
     {
       dicSelectingCard.Remove(cardId);
-      if (Datatable.Inst.dtServant.ContainsKey(LSHandler.Inst.servants[cardId].servantTypeID))
+      if (Datatable.Inst.dtServant.ContainsKey(LSHandler.Inst.servants[cardId].idServant))
       {
-        if (Datatable.Inst.dtServant[LSHandler.Inst.servants[cardId].servantTypeID].Card_Rarity > 2)
+        if (Datatable.Inst.dtServant[LSHandler.Inst.servants[cardId].idServant].Card_Rarity > 2)
         {
           rareCardCountInSelectingCardList--;
         }
@@ -771,9 +771,9 @@ public class SellServantsLogic : LSSceneLogic
     else
     {
       dicSelectingCard.Add(cardId, tableViewCellIndex);
-      if (Datatable.Inst.dtServant.ContainsKey(LSHandler.Inst.servants[cardId].servantTypeID))
+      if (Datatable.Inst.dtServant.ContainsKey(LSHandler.Inst.servants[cardId].idServant))
       {
-        if (Datatable.Inst.dtServant[LSHandler.Inst.servants[cardId].servantTypeID].Card_Rarity > 2)
+        if (Datatable.Inst.dtServant[LSHandler.Inst.servants[cardId].idServant].Card_Rarity > 2)
         {
           rareCardCountInSelectingCardList++;
         }
@@ -1012,14 +1012,14 @@ public class SellServantsLogic : LSSceneLogic
 
     for (int i = 0; i < _showDataList.Count; i++)
     {
-      if (!_showDataList[i].servantName.ToLower().Contains(inputLabelView.text.ToLower()))
+      if (!_showDataList[i].servantName.ToLower().Contains(searchText.ToLower()))
       {
         _showDataList.RemoveAt(i);
         --i;
       }
     }
 
-    searchText = inputLabelView.text;
+    inputLabelView.text = searchText;
     sellTableView.Reload(true, true);
   }
 
@@ -1037,6 +1037,7 @@ public class SellServantsLogic : LSSceneLogic
       if (inputLabelView.text.Trim().Length == 0)
       {
         HideInputViewAnimation();
+        searchText = string.Empty;
         FilteringList();
         Sorting();
         sellTableView.Reload(true, true);
@@ -1065,6 +1066,7 @@ public class SellServantsLogic : LSSceneLogic
 
       if (isValue == false)
       {
+        searchText = string.Empty;
         FilteringList();
         Sorting();
         SSAlertView.ShowConfirmAlertView(UIText.SERVANTS_SEARCH_EMPTY);
