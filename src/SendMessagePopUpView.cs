@@ -193,6 +193,7 @@ public class SendMessagePopUpView : MonoBehaviour
             else
             {
                 Debug.LogWarning(obj);
+                SceneManager.Inst.HideLoadingView();
             }
         });
     }
@@ -215,6 +216,7 @@ public class SendMessagePopUpView : MonoBehaviour
             else
             {
                 Debug.LogWarning(obj);
+                SceneManager.Inst.HideLoadingView();
             }
         });
     }
@@ -227,7 +229,7 @@ public class SendMessagePopUpView : MonoBehaviour
 
         // Sends only when the found member belongs to the user's own guild; otherwise no request
         // is sent and no alert is shown.
-        if (LSHandler.Inst.user.uidGuild == member.info.uidGuild)
+        if (member != null && LSHandler.Inst.user.uidGuild == member.info.uidGuild)
         {
             SceneManager.Inst.ShowLoadingView(0.3f);
 
@@ -244,6 +246,7 @@ public class SendMessagePopUpView : MonoBehaviour
                 else
                 {
                     Debug.LogWarning(obj);
+                    SceneManager.Inst.HideLoadingView();
                 }
             });
         }

@@ -386,23 +386,35 @@ public class ClubTests : IDisposable
 		Assert.Equal(ClubSetting.Inst.ClubPoint_Enter, Me.iGuildPointSum);
 	}
 
+	// The club's message popup: a text typed and sent.
+	static void SendToClub(ClubMineLogic mine, string text)
+	{
+		User.Press(mine, "TouchMessageButton", User.Button(0));
+		SendMessagePopUpView send = User.Field<SendMessagePopUpView>(mine, "sendMessagePopUpView");
+		GameFixture.Type(User.Field<ScrollableLabelView>(send, "messageLabelView"), "TapInputLabel", text);
+		User.Press(send, "TouchSendButton", User.Button(0));
+		Settle();
+	}
+
 	[Fact]
 	public void ClubMineSendsAMessageToAllMembers()
 	{
 		var member = new Peer("Member");
 		LeadClub("Writers", member);
-		ClubMineLogic mine = OpenClubMine();
-
-		User.Press(mine, "TouchMessageButton", User.Button(0));
-		SendMessagePopUpView send = User.Field<SendMessagePopUpView>(mine, "sendMessagePopUpView");
-		GameFixture.Type(User.Field<ScrollableLabelView>(send, "messageLabelView"), "TapInputLabel", "Meeting at noon");
-		User.Press(send, "TouchSendButton", User.Button(0));
-		Settle();
+		SendToClub(OpenClubMine(), "Meeting at noon");
 		Assert.Equal(Text(UIText.USER_INFO_MESSAGE_SUCCESS), AlertText());
 		Answer(0);
 
 		member.Do("guildInviteList");
 		Assert.Equal("Meeting at noon", member.Event("evtMsg")[2].GetProperty("sMsg").GetString());
+	}
+
+	[Fact]
+	public void ClubMineSendsNoMessageForAMemberAndTakesTouchesAgain()
+	{
+		JoinClubOf(new Peer("Leader"), "Listeners");
+		SendToClub(OpenClubMine(), "Hello all");
+		Assert.False(User.Busy());
 	}
 
 	[Fact]
