@@ -201,6 +201,7 @@ public class ServantCardGetPlayer : MonoBehaviour
     {
         this._isPlaying = true;
         yield return 0;
+        this.AnimationSpeedDown();
         _cardGetAnimation.Play(ServantCardGetAnimationClipName);
 
         while (_cardGetAnimation.isPlaying)
