@@ -30,9 +30,9 @@ public class ServantChangeLogic : LSSceneLogic {
 			if(LSUIHandler.Inst.dicTableViewPositionY.ContainsKey("ServantChange")) {
 				servantChangeTableView.Reload(isInitPosition: false, isAnimation: true);
 				servantChangeTableView.SetContentOffset(servantChangeTableView.contentView.transform.localPosition.x, LSUIHandler.Inst.dicTableViewPositionY["ServantChange"]);
+			} else {
+				servantChangeTableView.Reload(isInitPosition: true, isAnimation: false);
 			}
-
-			servantChangeTableView.Reload(isInitPosition: true, isAnimation: false);
 			
 		});
 	}
