@@ -78,6 +78,8 @@ public class ServantChangePlayer : MonoBehaviour {
 		// 텍스쳐 초기화
 		_beforeImageView.image = null;
 		_afterImageView.image = null;
+
+		_snsBragButton.gameObject.SetActive(false);
 		
 		gameObject.SetActive(true);
 	}
