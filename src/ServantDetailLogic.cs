@@ -56,7 +56,7 @@ public class ServantDetailLogic : SceneLogic
             {
                 endOfShowAnimation();
 
-                if (SceneManager.Inst.beforeSceneName == "ListTeam")
+                if (SceneManager.Inst.beforeSceneName == "ListTeam" && LSHandler.Inst.servants.ContainsKey(LSUIHandler.Inst.dicSceneData["ServantDetail"]))
                 {
                     selectLeaderPopup.ShowPopUp(LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].uidServant, (buttonIndex) =>
                         {
@@ -128,14 +128,14 @@ public class ServantDetailLogic : SceneLogic
             }
         }
             
-        if (!LSUIHandler.Inst.clientData.currentSquadsImage.ContainsKey(LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].idServant))
-        {
-            LSUIHandler.Inst.clientData.currentSquadsImage[LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].idServant] = LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].idServant;
-        }
-
         if (!LSHandler.Inst.servants.ContainsKey(LSUIHandler.Inst.dicSceneData["ServantDetail"]))
         {
             return;
+        }
+
+        if (!LSUIHandler.Inst.clientData.currentSquadsImage.ContainsKey(LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].idServant))
+        {
+            LSUIHandler.Inst.clientData.currentSquadsImage[LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].idServant] = LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].idServant;
         }
 
         if (Datatable.Inst.dtServant.ContainsKey(LSHandler.Inst.servants[LSUIHandler.Inst.dicSceneData["ServantDetail"]].idServant))
