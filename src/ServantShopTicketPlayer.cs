@@ -44,6 +44,7 @@ public class ServantShopTicketPlayer : MonoBehaviour
 		{
 			SoundManager.Inst.PlayEffect(SoundEffect.N_TICKET_GET, false, true);
 		}
+		this._ticket = ticket;
 		if (this._ticket == 0 || this._ticket == 1)
 		{
 			this._ticket1ImageView.gameObject.SetActive(true);
