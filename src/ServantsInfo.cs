@@ -148,7 +148,9 @@ public class ServantsInfo {
 			result.maxEXP = servantsInfo.maxEXP;
 			result.currentEXP = servantsInfo.currentEXP;
 			result.HP = servantsInfo.HP;
+			result.HpMultipleValue = servantsInfo.HpMultipleValue;
 			result.AK = servantsInfo.AK;
+			result.AkMultipleValue = servantsInfo.AkMultipleValue;
 			result.SkillLV = servantsInfo.SkillLV;
 			result.Card_Rarity = servantsInfo.Card_Rarity;
 			result.Attribute = servantsInfo.Attribute;
