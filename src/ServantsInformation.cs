@@ -341,7 +341,7 @@ public class ServantsInformation : MonoBehaviour {
         bool isTrue = true;
 
 		ServantNameLabel.text = data.servantName;
-		servantTypeId = LSHandler.Inst.servants[data.cardID].servantTypeID;
+		servantTypeId = LSHandler.Inst.servants.ContainsKey(data.cardID) ? LSHandler.Inst.servants[data.cardID].servantTypeID : 0;
        
         if (LSUIHandler.Inst.kindOfTeam == KindOfTeam.RAIDALLIANCE && LSUIHandler.Inst.checkRaidBuffServant(servantTypeId))
         {
