@@ -428,7 +428,7 @@ public class ServantsLogic : LSSceneLogic {
 			for (int i = 0; i < tempRaidAlliance.Count; i++) {
 				for (int j = 0; j < tempRaidAlliance[i].Count; j++) {
 					for (int k = 0; k < tempRaidAlliance[i][j].Length; k++) {
-						if (LSHandler.Inst.servants[_showDataList[index].cardID].uidServant == (int)LSUIHandler.Inst.clientData.currentRaidAlliance[i][j][k]) {
+						if (LSHandler.Inst.servants[_showDataList[index].cardID].uidServant == LSUIHandler.Inst.clientData.currentRaidAlliance[i][j][k]) {
 							x1 = i;
 							y1 = j;
 							z1 = k;
@@ -471,7 +471,7 @@ public class ServantsLogic : LSSceneLogic {
 
 			SceneManager.Inst.BackSceneAsync();
 		} else {
-			tempSquad[(int)LSUIHandler.Inst.dicSceneData["Servants_Team"] % 1000][(int)LSUIHandler.Inst.dicSceneData["Servants_Servant"]] = (int)LSUIHandler.Inst.dicSceneData["ServantDetail"];
+			tempSquad[(int)LSUIHandler.Inst.dicSceneData["Servants_Team"] % 1000][(int)LSUIHandler.Inst.dicSceneData["Servants_Servant"]] = LSUIHandler.Inst.dicSceneData["ServantDetail"];
 			SceneManager.Inst.BackSceneAsync();
 		}
 	}
@@ -628,13 +628,13 @@ public class ServantsLogic : LSSceneLogic {
 	    }
 
 	    for (int i = 0; i < _showDataList.Count; i++) {
-	        if (_showDataList[i].servantName.ToLower().Contains(inputLabelView.text.ToLower()) == false) {
+	        if (_showDataList[i].servantName.ToLower().Contains(searchText.ToLower()) == false) {
 	            _showDataList.RemoveAt(i);
 	            i--;
 	        }
 	    }
 
-        searchText = inputLabelView.text;
+        inputLabelView.text = searchText;
         servantsTableView.Reload(true, true);
 	}
 
@@ -691,6 +691,7 @@ public class ServantsLogic : LSSceneLogic {
 					break;
 				}
 			}
+			return;
 
 		}
 
@@ -722,6 +723,7 @@ public class ServantsLogic : LSSceneLogic {
             } 
             
 			if (inputLabelView.text.Trim().Length == 0) {
+				searchText = string.Empty;
 				HideInputViewAnimation();
 
 				FilteringList();
@@ -749,6 +751,7 @@ public class ServantsLogic : LSSceneLogic {
 			HideInputViewAnimation();
 
 			if (isExistResult == false) {
+				searchText = string.Empty;
 				FilteringList();
 				Sorting();
 				SSAlertView.ShowConfirmAlertView(UIText.SERVANTS_SEARCH_EMPTY);
