@@ -4,6 +4,7 @@ using System;
 public class ShopIncentive : MonoBehaviour {
 	enum BoardState {Show, Hide};
 	BoardState boardState = BoardState.Hide;
+	bool isBoardAnimating = false;
 
 	[SerializeField]
 	UIImageView arrowImage;
@@ -210,6 +211,10 @@ public class ShopIncentive : MonoBehaviour {
 	}
 
 	void TouchRewardBoard () {
+		if (isBoardAnimating) {
+			return;
+		}
+		isBoardAnimating = true;
 		Vector3 vScale = arrowImage.transform.localScale;
 		Vector3 arrowPos = arrowImage.transform.localPosition;
 
@@ -223,6 +228,7 @@ public class ShopIncentive : MonoBehaviour {
 			getRewardButton.gameObject.SetActive (false);
 			rewardBoardView.ChangePositionAnimation (0.3f, rewardBoardView.transform.localPosition.x, rewardBoardView.transform.localPosition.y - 158.0f, UIView.AnimationCurveOption.EaseOut, () =>{
 				boardState = BoardState.Hide;
+				isBoardAnimating = false;
 			}, null);
 			break;
 
@@ -235,6 +241,7 @@ public class ShopIncentive : MonoBehaviour {
 			rewardBoardButton.labelMarginTop = 0.0f;
 			rewardBoardView.ChangePositionAnimation (0.3f, rewardBoardView.transform.localPosition.x, rewardBoardView.transform.localPosition.y + 158.0f, UIView.AnimationCurveOption.EaseOut, () =>{
 				boardState = BoardState.Show;
+				isBoardAnimating = false;
 			}, null);
 			break;
 		}
