@@ -77,12 +77,12 @@ public class SkillCameraDirection : MonoSingle<SkillCameraDirection>
                 yield return null;
             }
         }
-        // The callback fires before the snap below. With time 0 it fires at once.
-        _endCB?.Invoke();
+        // The callback fires after the snap below. With time 0 it fires at once.
         // These assignments clear any leftover tween error, and with time 0 they are the whole
         // restore.
         m_Cam.orthographicSize = m_SaveCamSize; 
         m_MoveTrans.position = m_SaveCameraPos;
+        _endCB?.Invoke();
     }
 
 	/// <summary>
@@ -137,10 +137,9 @@ public class SkillCameraDirection : MonoSingle<SkillCameraDirection>
 
 	private LTDescr TweenMoveXY(Vector3 position, float time)
 	{
-		// Z is left alone so the camera keeps its depth. The moveY descriptor is returned, so an
-		// ease the caller sets applies only to the Y tween.
-		LeanTween.moveX(m_MoveTrans.gameObject, position.x, time);
-		return LeanTween.moveY(m_MoveTrans.gameObject, position.y, time);
+		// Z is left alone so the camera keeps its depth. A single move descriptor is returned, so an
+		// ease the caller sets applies to both X and Y.
+		return LeanTween.move(m_MoveTrans.gameObject, new Vector3(position.x, position.y, m_MoveTrans.position.z), time);
 	}
 
 	private LTDescr TweenMoveTargetXY(Transform target, float time)
