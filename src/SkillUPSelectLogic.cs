@@ -290,13 +290,13 @@ public class SkillUPSelectLogic : LSSceneLogic {
         }
 
         for (int i = 0; i < _showDataList.Count; i++) {
-            if (!_showDataList [i].servantName.ToLower ().Contains (inputLabelView.text.ToLower ())) {
+            if (!_showDataList [i].servantName.ToLower ().Contains (searchText.ToLower ())) {
                 _showDataList.RemoveAt (i);
                 i--;
             }
         }
 
-        searchText = inputLabelView.text;
+        inputLabelView.text = searchText;
         selectTableView.Reload (true, true);
     }
 
@@ -308,6 +308,7 @@ public class SkillUPSelectLogic : LSSceneLogic {
             if (searchText.Equals (inputLabelView.text)) {
                 HideInputViewAnimation ();
             } else if (inputLabelView.text.Trim ().Length == 0) {
+                searchText = string.Empty;
                 HideInputViewAnimation ();
 
                 FilteringList ();
@@ -332,6 +333,7 @@ public class SkillUPSelectLogic : LSSceneLogic {
                 HideInputViewAnimation ();
 
                 if (bExist == false) {
+                    searchText = string.Empty;
                     FilteringList ();
                     Sorting ();
 
