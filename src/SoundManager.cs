@@ -146,7 +146,7 @@ public class SoundManager : MonoBehaviour
 	{
 		for (int i = 0; i < _effectAudioSourceList.Count; i++)
 		{
-			if (_effectAudioSourceList[i].name == soundName && _effectAudioSourceList[i].isPlaying)
+			if (_effectAudioSourceList[i].clip && _effectAudioSourceList[i].clip.name == System.IO.Path.GetFileName(soundName) && _effectAudioSourceList[i].isPlaying)
 			{
 				_effectAudioSourceList[i].Stop();
 				_effectAudioSourceList[i].clip = null;
@@ -372,7 +372,7 @@ public class SoundManager : MonoBehaviour
 
 		_bgmAudioSource.clip = audioClip;
 		_bgmAudioSource.loop = isLoop;
-		_bgmAudioSource.volume = _bgmVolume;
+		_bgmAudioSource.volume = _bgmVolume * _bgmVolumeRatio;
 		_bgmAudioSource.Play();
 	}
 
@@ -395,7 +395,7 @@ public class SoundManager : MonoBehaviour
 
 			audioSource.clip = audioClip;
 			audioSource.loop = isLoop;
-			audioSource.volume = _effectVolume;
+			audioSource.volume = _effectVolume * _effectVolumeRatio;
 			audioSource.Play();
 		}
 	}
