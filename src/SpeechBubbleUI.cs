@@ -143,6 +143,7 @@ public class SpeechBubbleUI : MonoSingle<SpeechBubbleUI>
 
     IEnumerator ShowBubbleRoutine(RectTransform content, float time)
     {
+        m_Content = content;
         
 
 
