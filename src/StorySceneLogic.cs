@@ -172,7 +172,7 @@ public class StorySceneLogic : SceneLogic
 			List<_Datatable.Spot> prevSpots = arrSpotObject.FindAll(obj => obj.ZoneID < Datatable.Inst.dtSpot[LSHandler.Inst.user.idSpot].ZoneID - 1);
 			// Prompts when the spot's area is past the previous spot's area, or when no spot lies
 			// more than one zone behind.
-			if (Datatable.Inst.dtZone[Datatable.Inst.dtSpot[LSHandler.Inst.user.idSpot].ZoneID].AreaID > Datatable.Inst.dtZone[prevSpot.ZoneID].AreaID || prevSpots.Count <= 0)
+			if ((prevSpot != null && Datatable.Inst.dtZone[Datatable.Inst.dtSpot[LSHandler.Inst.user.idSpot].ZoneID].AreaID > Datatable.Inst.dtZone[prevSpot.ZoneID].AreaID) || prevSpots.Count <= 0)
 			{
 				UIAlertView.ShowAlert(Datatable.Inst.dtUIText.ContainsKey(4200) ? Datatable.Inst.dtUIText[4200].Text : "How do you feel about Bravatia?", new string[] { Datatable.Inst.dtUIText.ContainsKey(4201) ? Datatable.Inst.dtUIText[4201].Text : "Happy", Datatable.Inst.dtUIText.ContainsKey(4202) ? Datatable.Inst.dtUIText[4202].Text : "Unhappy" }, delegate (UIAlertView happyView, int happyIndex)
 				{
@@ -188,6 +188,7 @@ public class StorySceneLogic : SceneLogic
 								LSHandler.Inst.clientData.bReview = true;
 								LSHandler.Inst.doClientDataSet(delegate (object err)
 								{
+									SceneManager.Inst.HideLoadingView();
 									if (err == null)
 									{
 										if (Datatable.Inst.dtUIText.ContainsKey(4210))
@@ -203,7 +204,6 @@ public class StorySceneLogic : SceneLogic
 										LSHandler.Inst.clientData.bReview = false;
 									}
 								});
-								SceneManager.Inst.HideLoadingView();
 							}
 							else
 							{
@@ -235,11 +235,11 @@ public class StorySceneLogic : SceneLogic
 						});
 					}
 				});
+				return;
 			}
 		}
 
-		// This runs right after the alert is shown as well, so navigation does not wait for the
-		// player's answer.
+		// This runs when no review prompt is shown; the prompt's callbacks navigate on their own.
 		LSUIHandler.Inst.dicSceneData.Remove("MapSpots");
 		SceneManager.Inst.BackSceneAsync(3);
 	}
