@@ -270,9 +270,9 @@ public class TeaTimePopupView : MonoBehaviour
 
         currentLastIndex = currentIndex + (showCount - 1);
 
-        if (rewardList.Count + currentIndex - 2 > MaxIndex)
+        if (currentLastIndex > MaxIndex)
         {
-            currentIndex = MaxIndex - (showCount - 1);
+            currentIndex = Math.Max(1, MaxIndex - (showCount - 1));
             currentLastIndex = currentIndex + (showCount - 1);
         }
     }
@@ -379,7 +379,7 @@ public class TeaTimePopupView : MonoBehaviour
             }
             else
             {
-                if ((currentIndex + i - 3) < 0 && (currentIndex + i - 3) > rewardList.Count - 1)
+                if ((currentIndex + i - 3) < 0 || (currentIndex + i - 3) > rewardList.Count - 1)
                 {
                     rewardView[i].SetData(currentIndex + i - 2, null, TeaTimeRewardSlot.RewardState.NotRecived);
                 }
@@ -630,12 +630,14 @@ public class TeaTimePopupView : MonoBehaviour
 
         if (active == false)
         {
+            CancelInvoke("UpdateRemainTime");
             _endofdelegate();
             return;
         }
 
         if (initKey == false)
         {
+            CancelInvoke("UpdateRemainTime");
             _endofdelegate();
             return;
         }
@@ -662,6 +664,7 @@ public class TeaTimePopupView : MonoBehaviour
 
         if (initKey == false)
         {
+            CancelInvoke("UpdateRemainTime");
             SSAlertView.ShowConfirmAlertView(UIText.TEATIME_POPUP_NOT_EXIST);
             return;
         }
@@ -772,6 +775,8 @@ public class TeaTimePopupView : MonoBehaviour
 
     public void Hide()
     {
+        CancelInvoke("UpdateRemainTime");
+
         Action _endOfAnimation = null;
 
         _endOfAnimation = () =>
@@ -1038,6 +1043,7 @@ public class TeaTimePopupView : MonoBehaviour
     {
         UpdateRemainTime();
 
+        CancelInvoke("UpdateRemainTime");
         InvokeRepeating("UpdateRemainTime", 1.0f, 1.0f);
     }
 }
