@@ -9,6 +9,7 @@ public class TextTooltipView : MonoBehaviour
 	[SerializeField] private UISlicedImageView _backgroundImageView;
 	[SerializeField] private UILabel _textLabel;
 	private static TextTooltipView _inst;
+	private bool _isHiding;
 	public static TextTooltipView inst
 	{
 		get
@@ -56,9 +57,10 @@ public class TextTooltipView : MonoBehaviour
 
 	public void ShowTextTooltip(string text, Vector2 showPosition)
 	{
-		if (_thisView.gameObject.activeSelf == true) return;
+		if (_thisView.gameObject.activeSelf == true && !_isHiding) return;
 
 		_thisView.StopAllAnimation(true);
+		_isHiding = false;
 		float remainTime = (1.0f - _thisView.transform.localScale.x);
 		_thisView.gameObject.SetActive(true);
 		_thisView.ChangeScaleAnimation(animationTime*remainTime, 1.0f, 1.0f, UIView.AnimationCurveOption.EaseOut);
@@ -80,7 +82,9 @@ public class TextTooltipView : MonoBehaviour
 
 		_thisView.StopAllAnimation(true);
 		float remainTime = (_thisView.transform.localScale.x);
+		_isHiding = true;
 		_thisView.ChangeScaleAnimation(animationTime*remainTime, 0.0f, 0.0f, UIView.AnimationCurveOption.EaseOut, delegate () {
+			_isHiding = false;
 			_thisView.gameObject.SetActive(false);
 		});
 	}
