@@ -71,7 +71,7 @@ public  class TooltipView : MonoBehaviour
 	public void ShowServantTooltip(int idServant, Vector2 showPosition)
 	{
 		// A call while the tooltip is already visible is ignored; it must be hidden first.
-		if(_thisView.gameObject.activeSelf == true)
+		if(_thisView.gameObject.activeSelf == true && _idServant != 0)
 		{
 			return;
 		}
