@@ -20,6 +20,8 @@ public class TopIncentiveView : MonoBehaviour
         if (IncentiveCount == -1)
             return;
 
+        CancelInvoke("UtctimeSet");
+
         IncentiveLabel.text = string.Format("{0}:{1}", uiText, IncentiveCount);
 
         thisView.StopAllAnimation(true);
