@@ -72,8 +72,8 @@ public class UICamera : MonoBehaviour
 	{
 		get
 		{
-			m_DisplaySize.x = Screen.currentResolution.width;
-			m_DisplaySize.y = Screen.currentResolution.height;
+			m_DisplaySize.x = Screen.width;
+			m_DisplaySize.y = Screen.height;
 
 			return m_DisplaySize;
 		}
