@@ -160,14 +160,19 @@ public class UIControl : UIView
 	
 	public void RemoveControlAction(UIControlAction action)
 	{
-		List<UIControlAction> tempList = _actionDicionary[action.eventType];
-		for(int i = 0, iLength = tempList.Count; i < iLength; ++i)
+		for(int j = 0; j < _eventAttributeList.Count; ++j)
 		{
-			UIControlAction tempAction = tempList[i];
-			if(tempAction.target == action.target && tempAction.methodName == action.methodName)
+			if((action.eventType & _eventAttributeList[j]) != _eventAttributeList[j])
+				continue;
+			List<UIControlAction> tempList = _actionDicionary[_eventAttributeList[j]];
+			for(int i = 0, iLength = tempList.Count; i < iLength; ++i)
 			{
-				_actionDicionary[action.eventType].RemoveAt(i);
-				break;
+				UIControlAction tempAction = tempList[i];
+				if(tempAction.target == action.target && tempAction.methodName == action.methodName)
+				{
+					tempList.RemoveAt(i);
+					break;
+				}
 			}
 		}
 	}
@@ -211,10 +216,10 @@ public class UIControl : UIView
 		_state = UIControlState.Normal;
 		if(_isSelected)
 			_state = UIControlState.Selected;
-		if(_isDisabled)
-			_state = UIControlState.Disabled;
 		if(_isHighlighted)
 			_state = UIControlState.Highlighted;
+		if(_isDisabled)
+			_state = UIControlState.Disabled;
 		
 		if(_controlGroup != null)
 		{
