@@ -55,6 +55,8 @@ public class UIImageFont : MonoBehaviour
 		imageFont.lineSpacing 			= lineSpacing;
 		imageFont.letterSpacing 		= letterSpacing;	
 		imageFont.imageFontMapper 		= imageFontMapper;
+		imageFont._imageNameDic 		= null;
+		imageFont._imageDataDic 		= null;
 	}
 
 #region Private Method
