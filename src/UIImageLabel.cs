@@ -101,7 +101,7 @@ public class UIImageLabel : UIView
 			if (_alignment != value)
 			{
 				_alignment = value;
-				AlignText();
+				Commit();
 			}
 		}
 	}
