@@ -282,7 +282,7 @@ public class UIImageView : UIView
 			}
 		}
 		
-		if (_isUseClipping && easyMaterial.mainTexture)
+		if (_isUseClipping && easyMaterial != null && easyMaterial.mainTexture)
 		{
 			float textureWidth = easyMaterial.mainTexture.width;
 			float textureHeight = easyMaterial.mainTexture.height;
