@@ -287,9 +287,8 @@ public class UILabel : UIView {
 			if (_alignment != value)
 			{
 				_alignment = value;
-				// Only AlignText runs here, which shifts the existing vertices without a new
-				// layout.
-				AlignText();
+				// Commit lays the text out again, so alignment is applied to fresh vertices.
+				Commit();
 			}
 		}
 	}
@@ -368,12 +367,14 @@ public class UILabel : UIView {
 	{
 		if (_fontData == null)
 			PrintError("Font Data is Null");
-		
-		// set font material shader.
-		_fontData.fontFormatter.font.material.shader = Shader.Find("UIKit/Text");
-		
-		// set easy material.
-		easyMaterial = _fontData.fontFormatter.font.material;
+		else
+		{
+			// set font material shader.
+			_fontData.fontFormatter.font.material.shader = Shader.Find("UIKit/Text");
+			
+			// set easy material.
+			easyMaterial = _fontData.fontFormatter.font.material;
+		}
 		
 		// set temporal value.
 		_showLength = _text.Length;
@@ -412,7 +413,10 @@ public class UILabel : UIView {
 	public override void Redraw()
 	{
 		if (_fontData == null)
+		{
 			PrintError("Font Data is Null");
+			return;
+		}
 		
 		// set temporal value.
 		_showLength = _text.Length;
@@ -711,7 +715,7 @@ public class UILabel : UIView {
 						// character. The line keeps the width it had before this word. isWordBreak
 						// allows this only once per word, so a word wider than the view falls back
 						// to breaking between characters.
-						if (lineBreakMode == UILineBreakMode.WithoutWordBreak && isWordBreak == false)
+						if (lineBreakMode == UILineBreakMode.WithoutWordBreak && isWordBreak == false && lineWidth > spaceWidth)
 						{
 							isWordBreak = true;
 							index -= k;
