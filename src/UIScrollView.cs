@@ -252,7 +252,7 @@ public class UIScrollView : UIView {
 			_verticalScrollBarImageView.alpha = 1;
 			_verticalScrollBarImageView.width = _scrollBarBorderSize;
 			_verticalScrollBarImageView.height = Mathf.Max( _scrollBarMinimumSize, _height * (_height / contentView.height) );
-			float sx = _width - (_verticalScrollBarImageView.width - _verticalScrollBarInset);
+			float sx = _width - (_verticalScrollBarImageView.width + _verticalScrollBarInset);
 			float sy = CalculateSrollBarPositionFromScrollViewPosition(contentViewOffset.y, _height, contentView.height, _verticalScrollBarImageView.height, _scrollBarEdgeInset);
 			_verticalScrollBarImageView.transform.localPosition = new Vector3( sx, sy, _verticalScrollBarImageView.transform.localPosition.z );
 			if(_contentViewTransform.localPosition.y > 0) {
