@@ -67,7 +67,7 @@ public class UISwipeGestureRecognizer : UIGestureRecognizer
 			return UISwipeGestureRecognizerDirection.LEFT;
 		} 
 		// The right band wraps around zero, so it is tested as two ranges: above 330 or below 30.
-		if ((_rightAngle - _allowableAngle + 360 < angle && angle < 360) || (0f < angle && angle < _rightAngle + _allowableAngle)) {
+		if ((_rightAngle - _allowableAngle + 360 < angle && angle < 360) || (0f <= angle && angle < _rightAngle + _allowableAngle)) {
 			return UISwipeGestureRecognizerDirection.RIGHT;
 		}    
 		return UISwipeGestureRecognizerDirection.NONE;
