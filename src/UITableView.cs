@@ -133,6 +133,7 @@ public class UITableView : UIScrollView
 
 	public void Clear()
 	{
+		StopAllCoroutines();
 		StartCoroutine(ReloadCoroutine(UITableAnimationDirectionClear, true));
 	}
 
@@ -229,6 +230,7 @@ public class UITableView : UIScrollView
 			else
 			{
 				PrintError("makeCellDelegate is null");
+				_isReloading = false;
 				yield break;
 			}
 
@@ -271,9 +273,9 @@ public class UITableView : UIScrollView
 		{
 			index = 0;
 		}
-		index = _cellPositionsOfIndex.Count - 1 - index;
+		int lastIndex = _cellPositionsOfIndex.Count - 1;
 
-		float offsetY = _height - _cellPositionsOfIndex[index] - _cellHeightsOfIndex[index];
+		float offsetY = _height - (_cellPositionsOfIndex[lastIndex] + _cellHeightsOfIndex[lastIndex] - _cellPositionsOfIndex[index]);
 		if (offsetY > 0.0f)
 		{
 			offsetY = 0;
