@@ -135,7 +135,7 @@ public class UITableViewFeedNoticeCell : UITableViewFeedCell
         }
         else
         {
-            this.itemThumbnail.gameObject.SetActive(true);
+            this.itemThumbnail.gameObject.SetActive(false);
             this.servantThumbnail.gameObject.SetActive(false);
             this.rightOperatorIamgeView.gameObject.SetActive(true);
 
