@@ -77,6 +77,9 @@ public class UITableViewReadyForRaidBossBattleCell : UITableViewCell
 			totalHP += teamHPs[i];
 			totalATK += teamATKs[i];
 		}
+
+		allianceHPImageLabel.text = totalHP.ToString();
+		allianceAKImageLabel.text = totalATK.ToString();
 	}
 	
 	public void SetExpectResult(int enemyHP, int enemyATK)
@@ -138,5 +141,7 @@ public class UITableViewReadyForRaidBossBattleCell : UITableViewCell
 		teamHPs[0] = teamHPs[1] = teamHPs[2] = 0;
 		teamATKs[0] = teamATKs[1] = teamATKs[2] = 0;
 		totalHP = totalATK = 0;
+		allianceHPImageLabel.text = "0";
+		allianceAKImageLabel.text = "0";
 	}
 }
