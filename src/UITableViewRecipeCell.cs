@@ -207,6 +207,10 @@ public class UITableViewRecipeCell : UITableViewCell
 			}
 		} else if (DatatableManager.GetRecipeInstantCraft (_recipeId) == 2) {		// 골드
 			int calcPrice = CalcUseGoldInstantCraft ();
+
+			if (ItemOverFlow (_recipeId))
+				return;
+
 			if ( LSHandler.Inst.user.iGold >= calcPrice ){
 				SSAlertView.ShowConfirmCancelAlertView(LSUIHandler.Inst.StringBuilderAppendFormat(UIText.ATELIER_INSTANT_MAKE_MESSAGE_GOLD, calcPrice),(alertView)=>
 				{
