@@ -39,7 +39,7 @@ public class UITextParser
         List<Int32> originalTextPosition = new List<Int32>();
 
         for (Int32 index = 0; index < originalText.Length; index++) {
-            if (originalText[index] == ' ' || originalText[index] == '\n') {
+            if (originalText[index] == ' ' || originalText[index] == '\n' || originalText[index] == '\r') {
                 whiteSpaceCount++;
             } else {
                 originalTextPosition.Add(whiteSpaceCount);
@@ -47,7 +47,8 @@ public class UITextParser
         }
 
         tempText = tempText.Replace(" ", String.Empty);
-        tempText = tempText.Replace(Environment.NewLine, String.Empty);
+        tempText = tempText.Replace("\r", String.Empty);
+        tempText = tempText.Replace("\n", String.Empty);
 
         for (Int32 index = 0; index < tempText.Length - 1; index++) {
             if (tempText[index] != '<') {
@@ -63,8 +64,12 @@ public class UITextParser
 
             if (whiteSpaceCount != 0 && !isParseError) {
                 tempText = tempText.Remove(index, whiteSpaceCount);
-                originalText = originalText.Remove(index + originalTextPosition[index], whiteSpaceCount);
+                Int32 innerSpaceCount = originalTextPosition[index + whiteSpaceCount - 1] - originalTextPosition[index];
+                originalText = originalText.Remove(index + originalTextPosition[index], whiteSpaceCount + innerSpaceCount);
                 originalTextPosition.RemoveRange(index, whiteSpaceCount);
+                for (Int32 i = index; i < originalTextPosition.Count; i++) {
+                    originalTextPosition[i] -= innerSpaceCount;
+                }
                 index--;
             } else if (isParseError) {
                 return false;
