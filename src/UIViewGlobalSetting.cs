@@ -71,6 +71,7 @@ public class UIViewGlobalSetting : MonoBehaviour
     public static void AddView( UIView view )
     {
         if ( _isUpdating ) {
+            _mutexRemoveViewSet.Remove( view );
             _mutexAddViewSet.Add( view );
             return;
         }
