@@ -89,12 +89,12 @@ public class UserNameRollingView : MonoBehaviour
 	
 	public void ShowNameAnimation()
 	{
-		trophyView.ChangeAlphaAnimation(0.2f, 0f, UIView.AnimationCurveOption.Linear, TrophyAnimationComplete, null, 1);
+		trophyView.ChangeAlphaAnimation(0.2f, 0f, UIView.AnimationCurveOption.Linear, NameAnimationComplete, null, 1);
 	}
 	
 	public void ShowTrophyAnimation()
 	{
-		nameLabel.ChangeAlphaAnimation(0.2f, 0f, UIView.AnimationCurveOption.Linear, NameAnimationComplete, null, 1);
+		nameLabel.ChangeAlphaAnimation(0.2f, 0f, UIView.AnimationCurveOption.Linear, TrophyAnimationComplete, null, 1);
 	}
 
 	public void ShowName(float alpha)
