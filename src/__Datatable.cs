@@ -524,7 +524,7 @@ public partial class __Datatable : _Datatable
                     case 0:
                         break;
                     case 1:
-                        int.TryParse(tempStr[0], out tempHeader);
+                        if (!int.TryParse(tempStr[0], out tempHeader)) tempHeader = -1;
 
                         if (tempHeader == -1) break;
 
@@ -534,7 +534,7 @@ public partial class __Datatable : _Datatable
                         }
                         break;
                     case 2:
-                        int.TryParse(tempStr[0], out tempHeader);
+                        if (!int.TryParse(tempStr[0], out tempHeader)) tempHeader = -1;
                         int.TryParse(tempStr[1], out tempVoiceindex);
 
                         if (tempHeader == -1) break;
