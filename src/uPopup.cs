@@ -20,8 +20,8 @@ public class uPopup : MonoBehaviour {
         blockImage.gameObject.SetActive(true);
         LeanTween.alpha(this.gameObject, 0f, 0f);
         LeanTween.moveLocal(this.gameObject, movePos, 0);
-        LeanTween.alpha(this.gameObject, 0f, 0.3f);
-        LeanTween.moveLocal(this.gameObject, originPos, 0);
+        LeanTween.alpha(this.gameObject, 1f, 0.3f);
+        LeanTween.moveLocal(this.gameObject, originPos, 0.3f);
         Vector3Pool.Release(movePos);
     }
 
