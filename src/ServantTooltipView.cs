@@ -79,7 +79,7 @@ public class ServantTooltipView : MonoBehaviour
 
     public void ShowServantTooltip(int idServant, Vector2 showPosition)
     {
-        if (this._thisView.gameObject.activeSelf == true)
+        if (this._thisView.gameObject.activeSelf == true && this._idServant != 0)
             return;
 
         this._idServant = idServant;
