@@ -143,8 +143,10 @@ public class PurifyLogic : LSSceneLogic {
     private void TouchPurify(UIButton button)
     {
         _SummonNumber = button.marker;
+        button.isDisabled = true;
         LSHandler.Inst.doetherSummon(_SummonNumber, delegate (object doSummonResult) 
         {
+            button.isDisabled = false;
             if (doSummonResult == null)
             {
                 MakeServantCardGetPlayer();
