@@ -273,7 +273,7 @@ public class UITwirlImageView : UIView
 			}
 		}
 
-		if (_isUseClipping && easyMaterial.mainTexture)
+		if (_isUseClipping && easyMaterial != null && easyMaterial.mainTexture)
 		{
 			float textureWidth = easyMaterial.mainTexture.width;
 			float textureHeight = easyMaterial.mainTexture.height;
