@@ -21,6 +21,8 @@ public class DarkCrystalPurchasePopup : UIView {
         private bool _countdownlong = default(bool);
         private bool _countupclick = default(bool);
         private bool _countuplong = default(bool);
+        private Coroutine _countupCoroutine;
+        private Coroutine _countdownCoroutine;
 
 	    private int DarkCrystal_Purchase_Unit;
 		private int DarkCrystalCount;
@@ -126,7 +128,7 @@ public class DarkCrystalPurchasePopup : UIView {
 				
 
 				this.Invoke("PressDown", 0.8f);
-				StopCoroutine(PressItemCountUp());
+				if (_countupCoroutine != null) StopCoroutine(_countupCoroutine);
 			}
 		}
 
@@ -160,7 +162,7 @@ public class DarkCrystalPurchasePopup : UIView {
 		private void TouchItemCountDownStop(UIButton button)
 		{
 			_countdownclick = false;
-			StopCoroutine(PressItemCountDown());
+			if (_countdownCoroutine != null) StopCoroutine(_countdownCoroutine);
 			CancelInvoke("PressDown");
 		}
 
@@ -170,7 +172,7 @@ public class DarkCrystalPurchasePopup : UIView {
 			if (_countdownclick == true && _countdownlong == true)
 			{
 				_countdownlong = false;
-				StartCoroutine(PressItemCountDown());
+				_countdownCoroutine = StartCoroutine(PressItemCountDown());
 			}
 		}
 
@@ -212,14 +214,14 @@ public class DarkCrystalPurchasePopup : UIView {
 			    crystalPriceLabel.text = CrystalPrice.ToString();
 
 				this.Invoke("PressUp", 0.8f);
-				StopCoroutine(PressItemCountDown());
+				if (_countdownCoroutine != null) StopCoroutine(_countdownCoroutine);
 			}
 		}
 
 		private void TouchItemCountUpStop(UIButton button)
 		{
 			_countupclick = false;
-			StopCoroutine(PressItemCountUp());
+			if (_countupCoroutine != null) StopCoroutine(_countupCoroutine);
 			CancelInvoke("PressUp");
 		}
 
@@ -229,7 +231,7 @@ public class DarkCrystalPurchasePopup : UIView {
 			if (_countupclick == true && _countuplong == true)
 			{
 				_countuplong = false;
-				StartCoroutine(PressItemCountUp());
+				_countupCoroutine = StartCoroutine(PressItemCountUp());
 			}
 		}
 
