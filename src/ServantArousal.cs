@@ -163,6 +163,10 @@ public class ServantArousal : MonoBehaviour
         }
         else if (isAutoHide)
         {
+            if (endOfAnimationDelegate != null)
+            {
+                endOfAnimationDelegate();
+            }
             Stop();
         }
         else
