@@ -72,8 +72,8 @@ public class ListTeamLogic : LSSceneLogic
                         // 변경 된 경우에만 처리한다. 아니면 원본 데이타에 덮어 씌길 수 있다.
                         if(bSquadChange)
                         {
-                            LSUIHandler.Inst.clientData.squads = LSUIHandler.Inst.clientData.currentSquads;
-                            LSUIHandler.Inst.clientData.alliance = LSUIHandler.Inst.clientData.currentAlliance;
+                            LSUIHandler.Inst.clientData.squads = LSUIHandler.Inst.clientData.currentSquads.ConvertAll((long[] squad) => (long[])squad.Clone());
+                            LSUIHandler.Inst.clientData.alliance = LSUIHandler.Inst.clientData.currentAlliance.ConvertAll((List<long[]> team) => team.ConvertAll((long[] squad) => (long[])squad.Clone()));
                         }
                         if(servantImageChange)
                         {
@@ -373,8 +373,8 @@ public class ListTeamLogic : LSSceneLogic
             // 변경 된 경우에만 처리한다. 아니면 원본 데이타에 덮어 씌길 수 있다.
             if(bSquadChage)
             {
-                LSUIHandler.Inst.clientData.squads = LSUIHandler.Inst.clientData.currentSquads;
-                LSUIHandler.Inst.clientData.alliance = LSUIHandler.Inst.clientData.currentAlliance;
+                LSUIHandler.Inst.clientData.squads = LSUIHandler.Inst.clientData.currentSquads.ConvertAll((long[] squad) => (long[])squad.Clone());
+                LSUIHandler.Inst.clientData.alliance = LSUIHandler.Inst.clientData.currentAlliance.ConvertAll((List<long[]> team) => team.ConvertAll((long[] squad) => (long[])squad.Clone()));
             }
             if (servantImageChange)
             {
