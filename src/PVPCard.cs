@@ -71,6 +71,13 @@ public class PVPCard : MonoPoolObject
         alpha = 1f;
         m_Actor = null;
     }
+
+    protected static void DestroyCreatedSprite(ref Sprite sprite)
+    {
+        if (sprite != null)
+            Object.Destroy(sprite);
+        sprite = null;
+    }
     #endregion
 
     #region Virtual

@@ -43,13 +43,6 @@ public class PVPCard2D : PVPCard
         DestroyCreatedSprite(ref m_CreatedFrameSprite);
         DestroyCreatedSprite(ref m_CreatedCardSprite);
     }
-
-    private static void DestroyCreatedSprite(ref Sprite sprite)
-    {
-        if (sprite != null)
-            Object.Destroy(sprite);
-        sprite = null;
-    }
     #endregion
     #region Property
 

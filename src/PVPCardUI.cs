@@ -35,7 +35,12 @@ public class PVPCardUI : PVPCard
 			m_CardImage.sprite = null;
 		if (m_FrameImage != null)
 			m_FrameImage.sprite = null;
+		DestroyCreatedSprite(ref m_CreatedFrameSprite);
+		DestroyCreatedSprite(ref m_CreatedCardSprite);
 	}
+
+	protected Sprite m_CreatedFrameSprite = null;
+	protected Sprite m_CreatedCardSprite = null;
 
 	public override Vector2 Size
 	{
@@ -123,7 +128,9 @@ public class PVPCardUI : PVPCard
 
 		if (m_FrameImage != null)
 		{
-			m_FrameImage.sprite = Sprite.Create(tex as Texture2D, m_BigFrameSliceRect, new Vector2(0.5f, 0.5f));
+			DestroyCreatedSprite(ref m_CreatedFrameSprite);
+			m_CreatedFrameSprite = Sprite.Create(tex as Texture2D, m_BigFrameSliceRect, new Vector2(0.5f, 0.5f));
+			m_FrameImage.sprite = m_CreatedFrameSprite;
 			m_FrameImage.gameObject.SetActive(m_FrameImage.sprite != null);
 		}
 
@@ -133,7 +140,9 @@ public class PVPCardUI : PVPCard
 	{
 		base.OnCardTextureLoaded(tex);
 
-		m_CardImage.sprite = Sprite.Create(tex as Texture2D, m_SliceRect, new Vector2(0.5f, 0.5f));
+		DestroyCreatedSprite(ref m_CreatedCardSprite);
+		m_CreatedCardSprite = Sprite.Create(tex as Texture2D, m_SliceRect, new Vector2(0.5f, 0.5f));
+		m_CardImage.sprite = m_CreatedCardSprite;
 	}
 
 }

@@ -39,13 +39,17 @@ public class PvpTumbnailFrameUI : PVPCardUI
 	{
 		if (m_FrameImage != null)
 		{
-			m_FrameImage.sprite = Sprite.Create(tex as Texture2D, m_ThumbFrameSliceRect, new Vector2(0.5f, 0.5f));
+			DestroyCreatedSprite(ref m_CreatedFrameSprite);
+			m_CreatedFrameSprite = Sprite.Create(tex as Texture2D, m_ThumbFrameSliceRect, new Vector2(0.5f, 0.5f));
+			m_FrameImage.sprite = m_CreatedFrameSprite;
 			m_FrameImage.gameObject.SetActive(m_FrameImage.sprite != null);
 		}
 	}
 
 	public override void OnCardTextureLoaded(Texture tex)
 	{
-		m_CardImage.sprite = Sprite.Create(tex as Texture2D, m_ThumbSliceRect, new Vector2(0.5f, 0.5f));
+		DestroyCreatedSprite(ref m_CreatedCardSprite);
+		m_CreatedCardSprite = Sprite.Create(tex as Texture2D, m_ThumbSliceRect, new Vector2(0.5f, 0.5f));
+		m_CardImage.sprite = m_CreatedCardSprite;
 	}
 }
