@@ -19,6 +19,8 @@ public class EnemyTeamUI : PvpLobbyTeamUI
 	[SerializeField]
 	GameObject m_DoneImage;
 
+	Material m_GrayMatInstance;
+
 	public LSHandler.PVPRefereceData PVPData
 	{
 		get { return m_PVPData; }
@@ -79,7 +81,10 @@ public class EnemyTeamUI : PvpLobbyTeamUI
 			Graphic[] imgs = GetComponentsInChildren<Graphic>();
 			if (imgs != null)
 			{
+				if (m_GrayMatInstance != null)
+					Destroy(m_GrayMatInstance);
 				var newMat = GameObject.Instantiate(BattleLobbyLogic.mThis.m_GrayScaleMat);
+				m_GrayMatInstance = newMat;
 				for (int i = 0; i < imgs.Length; i++)
 				{
 					imgs[i].material = newMat;
@@ -114,5 +119,11 @@ public class EnemyTeamUI : PvpLobbyTeamUI
 	public void OnClickBattle()
 	{
 		BattleLobbyLogic.mThis.DoBattle(this, () => { });
+	}
+
+	void OnDestroy()
+	{
+		if (m_GrayMatInstance != null)
+			Destroy(m_GrayMatInstance);
 	}
 }
