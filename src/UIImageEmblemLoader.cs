@@ -12,6 +12,7 @@ public class UIImageEmblemLoader : MonoBehaviour
 
     [SerializeField]
     private Image       m_TargetImage;                                           // 사용할 이미지
+    Sprite m_CreatedSprite;
 
 
     public Image TargetImage
@@ -37,7 +38,10 @@ public class UIImageEmblemLoader : MonoBehaviour
 
         ResourceManager.Inst.LoadTexture(_path, (Texture tex) =>
         {
-            m_TargetImage.sprite = Sprite.Create((Texture2D)tex, _rt, new Vector2(0.5f, 0.5f));
+            if (m_CreatedSprite != null)
+                UnityEngine.Object.Destroy(m_CreatedSprite);
+            m_CreatedSprite = Sprite.Create((Texture2D)tex, _rt, new Vector2(0.5f, 0.5f));
+            m_TargetImage.sprite = m_CreatedSprite;
         });
     }
 }
