@@ -14,6 +14,7 @@ public class PvpLobbyTeamUI : MonoPoolObject, ILobbyCharactorEventHandeler
 	public STText m_BPText;
 	public STText m_WinLoseText;
 	public Image m_BattleImage;
+	Sprite m_CreatedSprite;
 
 	bool m_isMyTeam;
 	public bool IsMyTeam { get { return m_isMyTeam; } }
@@ -60,7 +61,10 @@ public class PvpLobbyTeamUI : MonoPoolObject, ILobbyCharactorEventHandeler
 		Datatable.Inst.dtServantArousal.TryGetValue(servantID, out servantArousal);
 		ResourceManager.Inst.LoadTexture(servantArousal.BattleImage, (Texture texture) =>
 		{
-			m_BattleImage.sprite = Sprite.Create(texture as Texture2D, PVPCard.m_BattleImageBigSliceRect, new Vector2(0.5f, 0.5f));
+			if (m_CreatedSprite != null)
+				UnityEngine.Object.Destroy(m_CreatedSprite);
+			m_CreatedSprite = Sprite.Create(texture as Texture2D, PVPCard.m_BattleImageBigSliceRect, new Vector2(0.5f, 0.5f));
+			m_BattleImage.sprite = m_CreatedSprite;
 		});
 	}
 
