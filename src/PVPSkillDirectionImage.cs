@@ -24,6 +24,7 @@ public class PVPSkillDirectionImage : MonoSingle<PVPSkillDirectionImage>
     public Image m_BackImage;
 
     public Image m_CharImage;
+    Sprite m_CreatedSprite;
 
     /// <summary>
     /// Index 0 is used for a non-enemy actor and index 1 for an enemy actor, so at least two
@@ -87,7 +88,10 @@ public class PVPSkillDirectionImage : MonoSingle<PVPSkillDirectionImage>
             _Datatable.ServantArousal data = Datatable.Inst.dtServantArousal[actor.Actor.idServant];
             ResourceManager.Inst.LoadTexture(data.BattleImage, (Texture tex) =>
             {
-                m_CharImage.sprite = Sprite.Create((Texture2D)tex, PVPCard.m_BattleImageDirectionSliceRect, Vector2.one * 0.5f);
+                if (m_CreatedSprite != null)
+                    UnityEngine.Object.Destroy(m_CreatedSprite);
+                m_CreatedSprite = Sprite.Create((Texture2D)tex, PVPCard.m_BattleImageDirectionSliceRect, Vector2.one * 0.5f);
+                m_CharImage.sprite = m_CreatedSprite;
             });
 
             // The LoadTexture callback is what sets the sprite, and the routine polls every frame
