@@ -26,6 +26,7 @@ public class DailyRewardSeqPopupView : MonoBehaviour
     private UIImageView randomEffect02EmitImage;
     [SerializeField]
     private UIView randomEffect02Blings;
+    private int _effectGen;
 
     private _Datatable.DailyReward curData;
 
@@ -35,6 +36,8 @@ public class DailyRewardSeqPopupView : MonoBehaviour
     {
         _hideDelegate = hideDelegate;
 
+        _effectGen++;
+        CancelInvoke();
         CustomInit();
 
         AnimationEffect.PopupShowAnimation(GetComponent<UIView>(), () => {
@@ -87,6 +90,8 @@ public class DailyRewardSeqPopupView : MonoBehaviour
 
     private void TouchConfirmButton(UIButton button)
     {
+        _effectGen++;
+        CancelInvoke();
         AnimationEffect.PopupHideAnimation(GetComponent<UIView>(), () => {
 
             LSUIHandler.Inst.isExistDailyReward = false;
@@ -196,9 +201,11 @@ public class DailyRewardSeqPopupView : MonoBehaviour
 
     private void PlayRandomEffect02EmitImage()
     {
+        int gen = _effectGen;
         randomEffect02EmitImage.ChangeRotateAnimation(2.0f, -360.0f, UIView.AnimationCurveOption.Linear, () => {
 
-            Invoke("PlayRandomEffect02EmitImage", 0.0f);
+            if (gen == _effectGen)
+                Invoke("PlayRandomEffect02EmitImage", 0.0f);
         });
     }
 
