@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 
-// Token: 0x020001E2 RID: 482
 public class FeedSceneLogic : LSSceneLogic
 {
-	// Token: 0x17000332 RID: 818
-	// (get) Token: 0x06000DE0 RID: 3552 RVA: 0x0004D039 File Offset: 0x0004B239
 	private bool _isDeleteMode
 	{
 		get
@@ -16,7 +13,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DE1 RID: 3553 RVA: 0x0004D048 File Offset: 0x0004B248
 	protected override void SceneInit()
 	{
 		base.SceneInit();
@@ -43,7 +39,6 @@ public class FeedSceneLogic : LSSceneLogic
 		Mate.Inst.mateslice.ShowMateSlice();
 	}
 
-	// Token: 0x06000DE2 RID: 3554 RVA: 0x0004D16A File Offset: 0x0004B36A
 	protected override void ShowAnimation(Action endOfShowAnimation, Action endedShowAnimationEvent)
 	{
 		base.ShowAnimation(endOfShowAnimation, delegate()
@@ -53,7 +48,6 @@ public class FeedSceneLogic : LSSceneLogic
 		});
 	}
 
-	// Token: 0x06000DE3 RID: 3555 RVA: 0x0004D188 File Offset: 0x0004B388
 	protected override void HideAnimationBeforeLoadNewScene(Action endOfHideAnimation)
 	{
 		Mate.Inst.mateslice.HideMateSlice();
@@ -61,7 +55,6 @@ public class FeedSceneLogic : LSSceneLogic
 		base.HideAnimationBeforeLoadNewScene(endOfHideAnimation);
 	}
 
-	// Token: 0x06000DE4 RID: 3556 RVA: 0x0004D1A8 File Offset: 0x0004B3A8
 	public override bool WillHideScene()
 	{
 		LSUIHandler.Inst.feedData.addFeedDelegate = null;
@@ -88,7 +81,6 @@ public class FeedSceneLogic : LSSceneLogic
 		return base.WillHideScene();
 	}
 
-	// Token: 0x06000DE5 RID: 3557 RVA: 0x0004D2C4 File Offset: 0x0004B4C4
 	private void UpdateFeedCount()
 	{
 		int feedCount = this._feedCount;
@@ -114,7 +106,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DE6 RID: 3558 RVA: 0x0004D444 File Offset: 0x0004B644
 	private void UpdateFeedCountImageLabel()
 	{
 		this.UpdateFeedCount();
@@ -129,7 +120,6 @@ public class FeedSceneLogic : LSSceneLogic
 		this.feedCountImageLabel.text = string.Format("{0}/{1}", LSHandler.Inst.UseableFeedCount(), LSHandler.Inst.user.FeedMaxCount);
 	}
 
-	// Token: 0x06000DE7 RID: 3559 RVA: 0x0004D4C8 File Offset: 0x0004B6C8
 	private void MakeFeedData()
 	{
 		TutorialManager.CheckAndStartFeedScene();
@@ -148,7 +138,6 @@ public class FeedSceneLogic : LSSceneLogic
 		this._showFeedList = LSUIHandler.Inst.feedData.GetFeedList(this._filterState, this._feedList, false);
 	}
 
-	// Token: 0x06000DE8 RID: 3560 RVA: 0x0004D588 File Offset: 0x0004B788
 	private void RemoveUnusedFriendFeed()
 	{
 		List<long> list = new List<long>();
@@ -208,7 +197,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DE9 RID: 3561 RVA: 0x0004D99C File Offset: 0x0004BB9C
 	private void AddFeed(LSHandler.Feed feed)
 	{
 		if (feed.sData.IndexOf ("raid") != -1) {
@@ -232,13 +220,11 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DEA RID: 3562 RVA: 0x0004D9F3 File Offset: 0x0004BBF3
 	private void OnRemoveFeed(long uidFeed)
 	{
 		this.RemoveFeed(uidFeed, true); 
 	}
 
-	// Token: 0x06000DEB RID: 3563 RVA: 0x0004DA02 File Offset: 0x0004BC02
 	private void RemoveFeed(long uidFeed, bool isForce)
 	{
 		if (this._ableRemove || isForce)
@@ -247,7 +233,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DEC RID: 3564 RVA: 0x0004DA18 File Offset: 0x0004BC18
 	private void OnUpdatedBattle(long uidBattle, LSHandler.Battle battle)
 	{
 		foreach (UITableView.CellInformation cellInformation in this.feedTableView.showCells)
@@ -260,43 +245,33 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DED RID: 3565 RVA: 0x0004DA88 File Offset: 0x0004BC88
 	private void RemoveCell()
 	{
 
 		if (this._removeList.Count != 0)
 		{
 			List<int> list = new List<int>();
-			using (List<long>.Enumerator enumerator = this._removeList.GetEnumerator())
+			foreach (long uidFeed in this._removeList)
 			{
-				while (enumerator.MoveNext())
+				int showIndex = this._showFeedList.FindIndex(
+					(LSHandler.Feed oneFeed) => oneFeed.uidFeed == uidFeed);
+				if (showIndex != -1)
 				{
-					long uidFeed = enumerator.Current;
-
-					int num = this._showFeedList.FindIndex(
-						(LSHandler.Feed oneFeed) => oneFeed.uidFeed == uidFeed);
-					if (num != -1)
-					{
-						list.Add(num);
-					}
+					list.Add(showIndex);
 				}
 			}
-			using (List<long>.Enumerator enumerator2 = this._removeList.GetEnumerator())
+			foreach (long uidFeed in this._removeList)
 			{
-				while (enumerator2.MoveNext())
+				int index = this._feedList.FindIndex((LSHandler.Feed oneFeed) => oneFeed.uidFeed == uidFeed);
+				if (index != -1)
 				{
-					long uidFeed = enumerator2.Current;
-					int num2 = this._feedList.FindIndex((LSHandler.Feed oneFeed) => oneFeed.uidFeed == uidFeed);
-					if (num2 != -1)
-					{
-						this._feedList.RemoveAt(num2);
-					}
-					num2 = this._showFeedList.FindIndex(
-						(LSHandler.Feed oneFeed) => oneFeed.uidFeed == uidFeed);
-					if (num2 != -1)
-					{
-						this._showFeedList.RemoveAt(num2);
-					}
+					this._feedList.RemoveAt(index);
+				}
+				index = this._showFeedList.FindIndex(
+					(LSHandler.Feed oneFeed) => oneFeed.uidFeed == uidFeed);
+				if (index != -1)
+				{
+					this._showFeedList.RemoveAt(index);
 				}
 			}
 			if (list.Count != 0)
@@ -307,7 +282,6 @@ public class FeedSceneLogic : LSSceneLogic
 		this._removeList.Clear();
 	}
 
-	// Token: 0x06000DEE RID: 3566 RVA: 0x0004DB4C File Offset: 0x0004BD4C
 	private int CountOfCell(UITableView tableView)
 	{
 		
@@ -322,7 +296,6 @@ public class FeedSceneLogic : LSSceneLogic
 		return this._showFeedList.Count;
 	}
 
-	// Token: 0x06000DEF RID: 3567 RVA: 0x0004DBB8 File Offset: 0x0004BDB8
 	private GameObject MakeCell(UITableView tableView, int index)
 	{
 		GameObject gameObject = null;
@@ -399,7 +372,6 @@ public class FeedSceneLogic : LSSceneLogic
 		return gameObject;
 	}
 
-	// Token: 0x06000DF0 RID: 3568 RVA: 0x0004DD54 File Offset: 0x0004BF54
 	private void SelectCell(UITableView tableView, int index, UITableViewCell cell)
 	{
 		if (this._isDeleteMode)
@@ -442,7 +414,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DF1 RID: 3569 RVA: 0x0004DE60 File Offset: 0x0004C060
 	private void SelectFeedRemove(LSHandler.Feed feed, int index)
 	{
 		if (LSHandler.Inst.feeds.ContainsKey(feed.uidFeed))
@@ -467,7 +438,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DF2 RID: 3570 RVA: 0x0004DF19 File Offset: 0x0004C119
 	private void ResultFeedRewardAndFeedRemove(object result)
 	{
 		SceneManager.Inst.HideLoadingView();
@@ -475,7 +445,6 @@ public class FeedSceneLogic : LSSceneLogic
 		this.RemoveCell();
 	}
 
-	// Token: 0x06000DF3 RID: 3571 RVA: 0x0004DF38 File Offset: 0x0004C138
 	private void SelectFeedItemAndFeedNoticeAndGoods(LSHandler.Feed feed, int index)
 	{
 		SceneManager.Inst.ShowLoadingView(0.3f);
@@ -512,7 +481,6 @@ public class FeedSceneLogic : LSSceneLogic
 		});
 	}
 
-	// Token: 0x06000DF4 RID: 3572 RVA: 0x0004DF89 File Offset: 0x0004C189
 	private void SelectFeedItemInappProduct(LSHandler.Feed feed, int index)
 	{
 		SceneManager.Inst.ShowLoadingView(0.3f);
@@ -551,7 +519,6 @@ public class FeedSceneLogic : LSSceneLogic
 		});
 	}
 
-	// Token: 0x06000DF5 RID: 3573 RVA: 0x0004DFD0 File Offset: 0x0004C1D0
 	private void SelectFeedBattle(LSHandler.Feed feedBattle, int index)
 	{
 		if (feedBattle.iState == (int)ServerFeedState.End)
@@ -584,7 +551,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DF6 RID: 3574 RVA: 0x0004E01C File Offset: 0x0004C21C
 	private void SelectFeedCustomPopup(LSHandler.FeedCustomPopup feedCustomPopup, int index)
 	{
 		long uidFeed = feedCustomPopup.uidFeed;
@@ -604,7 +570,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DF7 RID: 3575 RVA: 0x0004E084 File Offset: 0x0004C284
 	private void SelectFeedVideoAD(LSHandler.Feed feed, int index, UITableViewCell cell)
 	{
 		UITableViewFeedVideoADCell videoADCell = cell.GetComponent<UITableViewFeedVideoADCell>();
@@ -654,13 +619,11 @@ public class FeedSceneLogic : LSSceneLogic
 		});
 	}
 
-	// Token: 0x06000DF8 RID: 3576 RVA: 0x0004E0FE File Offset: 0x0004C2FE
 	private void TouchBackButton(UIButton button)
 	{
 		SceneManager.Inst.BackSceneAsync(1, true);
 	}
 
-	// Token: 0x06000DF9 RID: 3577 RVA: 0x0004E10C File Offset: 0x0004C30C
 	private void TouchGetAllItemButton(UIButton button)
 	{
 		if (this._isDeleteMode)
@@ -669,25 +632,25 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 		this.showReloadFlag = false;
 		List<LSHandler.Feed> list = new List<LSHandler.Feed>();
-		List<long> list2 = new List<long>();
-		bool flag = false;
+		List<long> rewardUids = new List<long>();
+		bool removedAny = false;
 		for (int i = 0; i < this._feedList.Count; i++)
 		{
 			LSHandler.Feed feed = this._feedList[i];
 			if (feed.isExpired || !LSHandler.Inst.feeds.ContainsKey(feed.uidFeed))
 			{
-				flag = true;
+				removedAny = true;
 				this.RemoveFeed(feed.uidFeed, true);
 			}
 			else if (feed.idFeed == (int)ServerFeedType.Item || (feed.idFeed == (int)ServerFeedType.Battle && (((LSHandler.FeedBattle)feed).isNeedReward || (feed.idFeed == (int)ServerFeedType.Battle && ((LSHandler.FeedBattle)feed).isEndBeforeEnterFight))))
 			{
 				list.Add(feed);
-				list2.Add(feed.uidFeed);
+				rewardUids.Add(feed.uidFeed);
 			}
 		}
-		if (list2.Count <= 0)
+		if (rewardUids.Count <= 0)
 		{
-			if (flag)
+			if (removedAny)
 			{
 				this.RemoveCell();
 			}
@@ -695,7 +658,7 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 		SceneManager.Inst.ShowLoadingView(0.3f);
 		this._ableRemove = true;
-		LSHandler.Inst.doFeedReward(list2.ToArray(), delegate(object doFeedRewardResult)
+		LSHandler.Inst.doFeedReward(rewardUids.ToArray(), delegate(object doFeedRewardResult)
 		{
 			SceneManager.Inst.HideLoadingView();
 			this._ableRemove = false;
@@ -711,7 +674,6 @@ public class FeedSceneLogic : LSSceneLogic
 		});
 	}
 
-	// Token: 0x06000DFA RID: 3578 RVA: 0x0004E205 File Offset: 0x0004C405
 	private void TouchDeleteMode(UIButton button)
 	{
 		if (this._isDeleteMode)
@@ -724,7 +686,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DFB RID: 3579 RVA: 0x0004E224 File Offset: 0x0004C424
 	private void SetDeleteMode(UIButton button)
 	{
 		this.feedTableView.SetMultipleSelecttion(true);
@@ -733,7 +694,6 @@ public class FeedSceneLogic : LSSceneLogic
 		button.isSelected = true;
 	}
 
-	// Token: 0x06000DFC RID: 3580 RVA: 0x0004E268 File Offset: 0x0004C468
 	private void ChangeNormalMode(UIButton button)
 	{
 		int[] selectedCellIndexes = this.feedTableView.selectedCellIndexes;
@@ -776,7 +736,6 @@ public class FeedSceneLogic : LSSceneLogic
 		});
 	}
 
-	// Token: 0x06000DFD RID: 3581 RVA: 0x0004E374 File Offset: 0x0004C574
 	private void SetNormalMode(UIButton button)
 	{
 		this.feedTableView.SetMultipleSelecttion(false);
@@ -785,7 +744,6 @@ public class FeedSceneLogic : LSSceneLogic
 		button.isSelected = false;
 	}
 
-	// Token: 0x06000DFE RID: 3582 RVA: 0x0004296A File Offset: 0x00040B6A
 	private void SetFilterButtonState()
 	{
 		if (this._filterState == 0)
@@ -798,7 +756,6 @@ public class FeedSceneLogic : LSSceneLogic
 		}
 	}
 
-	// Token: 0x06000DFF RID: 3583 RVA: 0x0004E3B8 File Offset: 0x0004C5B8
 	private void TouchFilterButton(UIButton button)
 	{
 		if (this._isDeleteMode)
@@ -808,7 +765,6 @@ public class FeedSceneLogic : LSSceneLogic
 		this.filterAndSorterPopup.ShowPopUp(this._filterState);
 	}
 
-	// Token: 0x06000E00 RID: 3584 RVA: 0x0004E3D4 File Offset: 0x0004C5D4
 	private void TouchFilterAndSortPopupConfirmButton(int filter, int sort, FilterRightCheckButton.CheckBoxState sortState)
 	{
 		if (this._filterState == filter)
@@ -822,7 +778,6 @@ public class FeedSceneLogic : LSSceneLogic
 		this.userNameRollingViewGroup.StartAnimation(false);
 	}
 
-	// Token: 0x06000E01 RID: 3585 RVA: 0x0004E43A File Offset: 0x0004C63A
 	private void TouchReloadButton(UIButton button)
 	{
 		AnimationEffect.PopupHideAnimation(this.reloadButton, null);
@@ -831,7 +786,6 @@ public class FeedSceneLogic : LSSceneLogic
 		this.userNameRollingViewGroup.StartAnimation(false);
 	}
 
-	// Token: 0x06000E02 RID: 3586 RVA: 0x0004E469 File Offset: 0x0004C669
 	private void TouchGoSpotButton(UIButton button)
 	{
 		SceneManager.Inst.LoadSceneAsync("MapSpots");
@@ -841,87 +795,64 @@ public class FeedSceneLogic : LSSceneLogic
 	[SerializeField]
 	private UIButton filterButton;
 
-	// Token: 0x04000E49 RID: 3657
 	[SerializeField]
 	private UITableView feedTableView;
 
-	// Token: 0x04000E4A RID: 3658
 	[SerializeField]
 	private UIImageLabel feedCountImageLabel;
 
-	// Token: 0x04000E4B RID: 3659
 	[SerializeField]
 	private GameObject feedItemPrefab;
 
-	// Token: 0x04000E4C RID: 3660
 	[SerializeField]
 	private GameObject feedBattlePrefab;
 
-	// Token: 0x04000E4D RID: 3661
 	[SerializeField]
 	private GameObject feedNoticePrefab;
 
-	// Token: 0x04000E4E RID: 3662
 	[SerializeField]
 	private GameObject feedPopupPrefab;
 
-	// Token: 0x04000E4F RID: 3663
 	[SerializeField]
 	private GameObject feedVideoADPrefab;
 
-	// Token: 0x04000E50 RID: 3664
 	[SerializeField]
 	private GameObject feedGoodsPrefab;
 
-	// Token: 0x04000E51 RID: 3665
 	[SerializeField]
 	private FilterAndSorterPopup filterAndSorterPopup;
 
-	// Token: 0x04000E52 RID: 3666
 	[SerializeField]
 	private ItemPopupView itemPopupView;
 
-	// Token: 0x04000E53 RID: 3667
 	[SerializeField]
 	private UIButton reloadButton;
 
-	// Token: 0x04000E54 RID: 3668
 	[SerializeField]
 	private UIView emptyFeedView;
 
-	// Token: 0x04000E55 RID: 3669
 	[SerializeField]
 	private UserNameRollingViewGroup userNameRollingViewGroup;
 
-	// Token: 0x04000E56 RID: 3670
 	[SerializeField]
 	private UIImageView deleteModeImageView;
 
-	// Token: 0x04000E57 RID: 3671
 	private List<LSHandler.Feed> _feedList;
 
-	// Token: 0x04000E58 RID: 3672
 	private List<LSHandler.Feed> _showFeedList;
 
-	// Token: 0x04000E59 RID: 3673
 	private List<long> _removeList = new List<long>();
 
-	// Token: 0x04000E5A RID: 3674
 	private bool _ableRemove;
 
-	// Token: 0x04000E5B RID: 3675
 	private int _filterState;
 
-	// Token: 0x04000E5C RID: 3676
 	private Color feedCountNormalColor = new Color(1f, 1f, 1f, 1f);
 
-	// Token: 0x04000E5D RID: 3677
 	private Color feedCountOverColor = new Color(1f, 0f, 0f, 1f);
 
-	// Token: 0x04000E5E RID: 3678
 	private int _feedCount = -1;
 
-	// Token: 0x04000E5F RID: 3679
 	private bool showReloadFlag = true;
 
 

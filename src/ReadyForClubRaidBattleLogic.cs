@@ -195,12 +195,11 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 			TutorialManager.Inst.SetSceneInit();
 		}
 		this.isEditTeamFlag = LSUIHandler.Inst.raidEditFlag;
-		bool flag = this.isEditTeamFlag;
-		if (!flag)
+		if (!this.isEditTeamFlag)
 		{
 			this.SetEditButton();
 		}
-		else if (flag == true)
+		else
 		{
 			this.SetEditCompleteButton();
 		}
@@ -492,15 +491,15 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 					});
 				}, delegate (UIAlertView alertView)
 				{
-					for (int num = 0; num < 1; num++)
+					for (int alliance = 0; alliance < 1; alliance++)
 					{
-						for (int num2 = 0; num2 < 3; num2++)
+						for (int team = 0; team < 3; team++)
 						{
-							for (int num3 = 0; num3 < 3; num3++)
+							for (int slot = 0; slot < 3; slot++)
 							{
-								if (LSUIHandler.Inst.clientData.currentRaidAlliance[num][num2][num3] != LSUIHandler.Inst.clientData.raidAlliance[num][num2][num3])
+								if (LSUIHandler.Inst.clientData.currentRaidAlliance[alliance][team][slot] != LSUIHandler.Inst.clientData.raidAlliance[alliance][team][slot])
 								{
-									LSUIHandler.Inst.clientData.currentRaidAlliance[num][num2][num3] = LSUIHandler.Inst.clientData.raidAlliance[num][num2][num3];
+									LSUIHandler.Inst.clientData.currentRaidAlliance[alliance][team][slot] = LSUIHandler.Inst.clientData.raidAlliance[alliance][team][slot];
 								}
 							}
 						}
@@ -630,42 +629,42 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private void SelectAlliance(int index)
 	{
-        bool flag = false;
+        bool hasMpDiscount = false;
         if (LSHandler.Inst.effects.ContainsKey(Datatable.Inst.dtMateReward[7].Effect_ID) && LSHandler.Inst.serverTime < LSHandler.Inst.effects[Datatable.Inst.dtMateReward[7].Effect_ID].iFinish)
         {
-            flag = true;
+            hasMpDiscount = true;
         }
 
-        int num = this._feedBattle.costMP;
-        if (flag)
+        int mpCost = this._feedBattle.costMP;
+        if (hasMpDiscount)
         {
-            num = (int)Mathf.FloorToInt(num - (float)(num * Datatable.Inst.dtMateReward[7].Value));
+            mpCost = Mathf.FloorToInt(mpCost - (float)(mpCost * Datatable.Inst.dtMateReward[7].Value));
         }
 
-        if (LSHandler.Inst.user.dMPCur >= num)
+        if (LSHandler.Inst.user.dMPCur >= mpCost)
         {
             List<long[]> list = new List<long[]>();
 			List<long[]> raidAlliance = LSUIHandler.Inst.clientData.raidAlliance[index];
 			for (int i = 0; i < 3; i++)
 			{
-				List<long> list2 = new List<long>();
+				List<long> squadUids = new List<long>();
                 for (int j = 0; j < 3; j++)
                 {
                     if (LSHandler.Inst.servants.ContainsKey(raidAlliance[i][j]))
                     {
-                        list2.Add(raidAlliance[i][j]);
+                        squadUids.Add(raidAlliance[i][j]);
                     }
 				}
-				if (list2.Count != 0)
+				if (squadUids.Count != 0)
 				{
-					list.Add(list2.ToArray());
+					list.Add(squadUids.ToArray());
 				}
 			}
 			LSUIHandler.Inst.battleData.SetBattleBaseInforamtion(this._feedBattle.uidFeed);
 			LSUIHandler.Inst.battleData.SetServant(list);
-			int num2 = 3;
-			int.TryParse(this.currentPartImageLabel.text, out num2);
-			if (num2 >= GameSetting.Inst.RaidBattleAvailable)
+			int entryCount = 3;
+			int.TryParse(this.currentPartImageLabel.text, out entryCount);
+			if (entryCount >= GameSetting.Inst.RaidBattleAvailable)
 			{
 				string tempUImsg = DatatableManager.GetUIText(UIText.CLUB_RAID_BOSS_EXCEED_ENTER);
 				tempUImsg = LSUIHandler.Inst.StringBuilderAppendFormat(tempUImsg, new object[]
@@ -762,23 +761,23 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private bool IsAvailableFeedBattle(float mpCostRatio)
 	{
-		if (!LSHandler.Inst.feeds.ContainsKey(this._feedBattle.uidFeed) || this._feedBattle.isExpired || this._feedBattle.iState == 4 || (LSHandler.Inst.battles.ContainsKey((long)this._feedBattle.uidBattle) && LSHandler.Inst.battles[(long)this._feedBattle.uidBattle].isEnd))
+		if (!LSHandler.Inst.feeds.ContainsKey(this._feedBattle.uidFeed) || this._feedBattle.isExpired || this._feedBattle.iState == (int)ServerFeedState.End || (LSHandler.Inst.battles.ContainsKey(this._feedBattle.uidBattle) && LSHandler.Inst.battles[this._feedBattle.uidBattle].isEnd))
 		{
 			return false;
 		}
-        bool flag = false;
+        bool hasMpDiscount = false;
         if (LSHandler.Inst.effects.ContainsKey(Datatable.Inst.dtMateReward[7].Effect_ID) && LSHandler.Inst.serverTime < LSHandler.Inst.effects[Datatable.Inst.dtMateReward[7].Effect_ID].iFinish)
         {
-            flag = true;
+            hasMpDiscount = true;
         }
 
-        int num = Mathf.CeilToInt(this._feedBattle.costMP * mpCostRatio);
-        if (flag)
+        int mpCost = Mathf.CeilToInt(this._feedBattle.costMP * mpCostRatio);
+        if (hasMpDiscount)
         {
-            num = (int)Mathf.FloorToInt(num - (float)(num * Datatable.Inst.dtMateReward[7].Value));
+            mpCost = Mathf.FloorToInt(mpCost - (float)(mpCost * Datatable.Inst.dtMateReward[7].Value));
         }
 
-        if (LSHandler.Inst.user.iMPCur < num)
+        if (LSHandler.Inst.user.iMPCur < mpCost)
         {
             if (Mate.Inst.GetMateIdRandom() != 0)
             {
@@ -834,9 +833,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private void TouchEditTeam()
 	{
-		bool flag = true;
-		bool flag2 = this.isEditTeamFlag;
-		if (flag2)
+		if (this.isEditTeamFlag)
 		{
 			this.isEditTeamFlag = false;
 			LSUIHandler.Inst.raidEditFlag = false;
@@ -849,8 +846,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 			this.isEditTeamFlag = true;
 			LSUIHandler.Inst.raidEditFlag = true;
 		}
-		bool flag3 = this.isEditTeamFlag;
-		if (!flag3)
+		if (!this.isEditTeamFlag)
 		{
 			if (this._feedBattle.enemyCurrentHP < 1)
 			{
@@ -871,8 +867,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 				this.isHistoryFlag = true;
 				this.SetButton(ReadyForClubRaidBattleLogic.ButtonType.RaidAlliance);
 			}
-			bool flag4 = this.sceneTableViewState == ReadyForClubRaidBattleLogic.SceneTableViewState.RaidAlliance;
-			if (flag4)
+			if (this.sceneTableViewState == ReadyForClubRaidBattleLogic.SceneTableViewState.RaidAlliance)
 			{
 				this.isHistoryFlag = false;
 				this.SetButton(ReadyForClubRaidBattleLogic.ButtonType.History);
@@ -908,7 +903,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 				});
 			}
 		}
-		else if (flag3 == flag)
+		else
 		{
 			this.thumbnailTouchObject.SetActive(true);
 			this.editObject.SetActive(true);
@@ -924,15 +919,13 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private void SetTable(ReadyForClubRaidBattleLogic.SceneTableViewState tableState)
 	{
-		bool flag = this.sceneTableViewState == ReadyForClubRaidBattleLogic.SceneTableViewState.RaidAlliance;
-		if (flag)
+		if (this.sceneTableViewState == ReadyForClubRaidBattleLogic.SceneTableViewState.RaidAlliance)
 		{
 			this.sceneTableViewState = ReadyForClubRaidBattleLogic.SceneTableViewState.RaidAlliance;
 		}
 		else
 		{
-			bool flag2 = this.sceneTableViewState == ReadyForClubRaidBattleLogic.SceneTableViewState.BattleReport;
-			if (flag2)
+			if (this.sceneTableViewState == ReadyForClubRaidBattleLogic.SceneTableViewState.BattleReport)
 			{
 				this.sceneTableViewState = ReadyForClubRaidBattleLogic.SceneTableViewState.BattleReport;
 			}
@@ -941,8 +934,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private void SetButton(ReadyForClubRaidBattleLogic.ButtonType buttonType)
 	{
-		bool flag = buttonType == ReadyForClubRaidBattleLogic.ButtonType.Reward;
-		if (flag)
+		if (buttonType == ReadyForClubRaidBattleLogic.ButtonType.Reward)
 		{
 			this.rewardButton.gameObject.SetActive(true);
 			this.deleteButton.gameObject.SetActive(false);
@@ -951,8 +943,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 		}
 		else
 		{
-			bool flag2 = buttonType == ReadyForClubRaidBattleLogic.ButtonType.Delete;
-			if (flag2)
+			if (buttonType == ReadyForClubRaidBattleLogic.ButtonType.Delete)
 			{
 				this.rewardButton.gameObject.SetActive(false);
 				this.deleteButton.gameObject.SetActive(true);
@@ -961,8 +952,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 			}
 			else
 			{
-				bool flag3 = buttonType == ReadyForClubRaidBattleLogic.ButtonType.History;
-				if (flag3)
+				if (buttonType == ReadyForClubRaidBattleLogic.ButtonType.History)
 				{
 					this.rewardButton.gameObject.SetActive(false);
 					this.deleteButton.gameObject.SetActive(false);
@@ -971,8 +961,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 				}
 				else
 				{
-					bool flag4 = buttonType == ReadyForClubRaidBattleLogic.ButtonType.RaidAlliance;
-					if (flag4)
+					if (buttonType == ReadyForClubRaidBattleLogic.ButtonType.RaidAlliance)
 					{
 						this.rewardButton.gameObject.SetActive(false);
 						this.deleteButton.gameObject.SetActive(false);
@@ -998,8 +987,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private void TouchHistory()
 	{
-		bool flag = this.isEditTeamFlag;
-		if (flag)
+		if (this.isEditTeamFlag)
 		{
 			return;
 		}
@@ -1100,53 +1088,45 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	public void findAutoServants(List<List<long[]>> raidAlliance)
 	{
-		List<LSHandler.Servant> list = new List<LSHandler.Servant>();
+		List<LSHandler.Servant> picked = new List<LSHandler.Servant>();
 		this.MakeBuffServantList();
-		int num = 9;
-		num -= this.selectBuffList.Count;
-		List<LSHandler.Servant> list2 = new List<LSHandler.Servant>(LSHandler.Inst.servants.Values);
-		list2.Sort(delegate (LSHandler.Servant x, LSHandler.Servant y)
+		int openSlots = 9;
+		openSlots -= this.selectBuffList.Count;
+		List<LSHandler.Servant> byStrength = new List<LSHandler.Servant>(LSHandler.Inst.servants.Values);
+		byStrength.Sort(delegate (LSHandler.Servant x, LSHandler.Servant y)
 		{
 			if (Datatable.Inst.dtServant.ContainsKey(x.idServant) && Datatable.Inst.dtServant.ContainsKey(y.idServant) && Datatable.Inst.dtServantType.ContainsKey(Datatable.Inst.dtServant[x.idServant].typeID) && Datatable.Inst.dtServantType.ContainsKey(Datatable.Inst.dtServant[y.idServant].typeID))
 			{
-				int num2 = (y.atk + y.hp).CompareTo(x.atk + x.hp);
-				if (num2 == 0)
+				int order = (y.atk + y.hp).CompareTo(x.atk + x.hp);
+				if (order == 0)
 				{
 					return y.iSkillLV.CompareTo(x.iSkillLV);
 				}
-				if (num2 > 0)
-				{
-					return num2;
-				}
-				if (num2 < 0)
-				{
-					return num2;
-				}
-				return 0;
+				return order;
 			}
 			else
 			{
 				return 0;
 			}
 		});
-		List<LSHandler.Servant> list3 = new List<LSHandler.Servant>(list2);
+		List<LSHandler.Servant> distinctTypes = new List<LSHandler.Servant>(byStrength);
 		for (int i = 0; i < this.selectBuffList.Count; i++)
 		{
-			list.Add(this.selectBuffList[i]);
-			list3.RemoveAll((LSHandler.Servant obj) => Datatable.Inst.dtServant.ContainsKey(obj.idServant) && Datatable.Inst.dtServant.ContainsKey(this.selectBuffList[i].idServant) && Datatable.Inst.dtServant[obj.idServant].typeID == Datatable.Inst.dtServant[this.selectBuffList[i].idServant].typeID);
+			picked.Add(this.selectBuffList[i]);
+			distinctTypes.RemoveAll((LSHandler.Servant obj) => Datatable.Inst.dtServant.ContainsKey(obj.idServant) && Datatable.Inst.dtServant.ContainsKey(this.selectBuffList[i].idServant) && Datatable.Inst.dtServant[obj.idServant].typeID == Datatable.Inst.dtServant[this.selectBuffList[i].idServant].typeID);
 		}
-		while (0 < num)
+		while (0 < openSlots)
 		{
-			if (list3.Count <= 0)
+			if (distinctTypes.Count <= 0)
 			{
 				break;
 			}
-			list.Add(list3[0]);
-			list2.Remove(list3[0]);
-			list3.RemoveAll((LSHandler.Servant obj) => Datatable.Inst.dtServant.ContainsKey(obj.idServant) && Datatable.Inst.dtServant.ContainsKey(list[list.Count - 1].idServant) && Datatable.Inst.dtServant[obj.idServant].typeID == Datatable.Inst.dtServant[list[list.Count - 1].idServant].typeID);
+			picked.Add(distinctTypes[0]);
+			byStrength.Remove(distinctTypes[0]);
+			distinctTypes.RemoveAll((LSHandler.Servant obj) => Datatable.Inst.dtServant.ContainsKey(obj.idServant) && Datatable.Inst.dtServant.ContainsKey(picked[picked.Count - 1].idServant) && Datatable.Inst.dtServant[obj.idServant].typeID == Datatable.Inst.dtServant[picked[picked.Count - 1].idServant].typeID);
 		}
-		int num3 = 0;
-		if (list.Count < 1)
+		int nextPick = 0;
+		if (picked.Count < 1)
 		{
 			this.mainTableView.Reload(false, false);
 			return;
@@ -1157,14 +1137,14 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 			{
 				for (int l = 0; l < 3; l++)
 				{
-					if (list.Count <= num3)
+					if (picked.Count <= nextPick)
 					{
 						LSUIHandler.Inst.clientData.currentRaidAlliance[j][k][l] = 0L;
 					}
 					else
 					{
-						LSUIHandler.Inst.clientData.currentRaidAlliance[j][k][l] = list[num3].uidServant;
-                        ++num3;
+						LSUIHandler.Inst.clientData.currentRaidAlliance[j][k][l] = picked[nextPick].uidServant;
+                        ++nextPick;
 					}
 				}
 			}
@@ -1235,13 +1215,13 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private bool isChangeTeamData()
 	{
-		for (int num = 0; num < 1; num++)
+		for (int alliance = 0; alliance < 1; alliance++)
 		{
-			for (int num2 = 0; num2 < 3; num2++)
+			for (int team = 0; team < 3; team++)
 			{
-				for (int num3 = 0; num3 < 3; num3++)
+				for (int slot = 0; slot < 3; slot++)
 				{
-					if (LSUIHandler.Inst.clientData.raidAlliance[num][num2][num3] != LSUIHandler.Inst.clientData.currentRaidAlliance[num][num2][num3])
+					if (LSUIHandler.Inst.clientData.raidAlliance[alliance][team][slot] != LSUIHandler.Inst.clientData.currentRaidAlliance[alliance][team][slot])
 					{
 						return true;
 					}
@@ -1278,7 +1258,7 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 	{
 		if (!this._isUpToData)
 		{
-			if (this._feedBattle.uidBattle == 0 && this._feedBattle.iState == 4)
+			if (this._feedBattle.uidBattle == 0 && this._feedBattle.iState == (int)ServerFeedState.End)
 			{
 				this.MakeSelfBattleReport();
 				this._isUpToData = true;
@@ -1314,30 +1294,22 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 			if (doBattleLogResult == null)
 			{
 				Dictionary<long, ReadyForClubRaidBattleLogic.BattleReport> dictionary = new Dictionary<long, ReadyForClubRaidBattleLogic.BattleReport>();
-				LSHandler.Battle battle = LSHandler.Inst.battles[(long)this._feedBattle.uidBattle];
-				using (List<LSHandler.Friend>.Enumerator enumerator = battle.friends.GetEnumerator())
+				LSHandler.Battle battle = LSHandler.Inst.battles[this._feedBattle.uidBattle];
+				foreach (LSHandler.Friend friend in battle.friends)
 				{
-					while (enumerator.MoveNext())
+					if (!dictionary.ContainsKey(friend.uidFriend))
 					{
-						LSHandler.Friend friend = enumerator.Current;
-						if (!dictionary.ContainsKey(friend.uidFriend))
-						{
-							dictionary.Add(friend.uidFriend, new ReadyForClubRaidBattleLogic.BattleReport());
-						}
-						dictionary[friend.uidFriend].SetFriend(friend);
+						dictionary.Add(friend.uidFriend, new ReadyForClubRaidBattleLogic.BattleReport());
 					}
+					dictionary[friend.uidFriend].SetFriend(friend);
 				}
-				using (List<LSHandler._Battle.Attack>.Enumerator enumerator2 = battle.attacks.GetEnumerator())
+				foreach (LSHandler._Battle.Attack attack in battle.attacks)
 				{
-					while (enumerator2.MoveNext())
+					if (!dictionary.ContainsKey(attack.uidUser))
 					{
-						LSHandler._Battle.Attack attack = enumerator2.Current;
-						if (!dictionary.ContainsKey(attack.uidUser))
-						{
-							dictionary.Add(attack.uidUser, new ReadyForClubRaidBattleLogic.BattleReport());
-						}
-						dictionary[attack.uidUser].SetAttack(attack);
+						dictionary.Add(attack.uidUser, new ReadyForClubRaidBattleLogic.BattleReport());
 					}
+					dictionary[attack.uidUser].SetAttack(attack);
 				}
 				this._battleReportList.Clear();
 				this._battleReportList.AddRange(dictionary.Values);
@@ -1416,35 +1388,30 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 
 	private void MakeReward(ref long uidServant, ref List<LSHandler.Reward> itemRewards)
 	{
-		using (List<LSHandler.Reward>.Enumerator enumerator = LSHandler.Inst.rewards.GetEnumerator())
+		foreach (LSHandler.Reward reward in LSHandler.Inst.rewards)
 		{
-			while (enumerator.MoveNext())
+			if (LSHandler.isCorrectReward(reward, null, "Servant", new int[1]))
 			{
-				LSHandler.Reward reward = enumerator.Current;
-				if (LSHandler.isCorrectReward(reward, null, "Servant", new int[1]))
+				uidServant = long.Parse(reward.values[0]);
+			}
+			else if (LSHandler.isCorrectReward(reward, null, "Item", new int[]
+			{
+				0,
+				1
+			}))
+			{
+				if (itemRewards == null)
 				{
-					uidServant = long.Parse(reward.values[0]);
+					itemRewards = new List<LSHandler.Reward>();
 				}
-				else if (LSHandler.isCorrectReward(reward, null, "Item", new int[]
-				{
-					0,
-					1
-				}))
-				{
-					if (itemRewards == null)
-					{
-						itemRewards = new List<LSHandler.Reward>();
-					}
-					itemRewards.Add(reward);
-				}
+				itemRewards.Add(reward);
 			}
 		}
 	}
 
 	private void MakeServantCardGetPlayer()
 	{
-		bool flag = this._servantCardGetPlayer != null;
-		if (!flag)
+		if (this._servantCardGetPlayer == null)
 		{
 			this._servantCardGetPlayer = ServantCardGetPlayer.Make(this._guideObject.transform);
 			this._servantCardGetPlayer.transform.localPosition = new Vector3(this._servantCardGetPlayer.transform.localPosition.x, this._servantCardGetPlayer.transform.localPosition.y, -1100f);
@@ -1468,8 +1435,8 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 	{
 		if (this._touchBuffThumbnailFlag)
 		{
-			bool flag = false;
-			long num = 0L;
+			bool found = false;
+			long movedUid = 0L;
 			int indexI = 0;
 			int indexJ = 0;
 			int indexK = 0;
@@ -1495,53 +1462,53 @@ public class ReadyForClubRaidBattleLogic : LSSceneLogic
 							indexI = i;
 							indexJ = j;
 							indexK = k;
-							flag = true;
-							num = LSUIHandler.Inst.clientData.currentRaidAlliance[i][j][k];
+							found = true;
+							movedUid = LSUIHandler.Inst.clientData.currentRaidAlliance[i][j][k];
 							LSUIHandler.Inst.clientData.currentRaidAlliance[i][j][k] = 0L;
 							break;
 						}
 					}
 				}
 			}
-			if (flag)
+			if (found)
 			{
-				long num2 = (long)uiTapGestureRecognizer.parentView.marker;
-				int num3 = 0;
-				int num4 = 0;
-				int num5 = 0;
-				while (num2 >= 0L)
+				long slotIndex = (long)uiTapGestureRecognizer.parentView.marker;
+				int alliance = 0;
+				int team = 0;
+				int slot = 0;
+				while (slotIndex >= 0L)
 				{
-					if (num2 > 2L)
+					if (slotIndex > 2L)
 					{
-						num4++;
-						num2 -= 3L;
+						team++;
+						slotIndex -= 3L;
 					}
 					else
 					{
-						num5 = (int)num2;
-						LSUIHandler.Inst.clientData.currentRaidAlliance[indexI][indexJ][indexK] = LSUIHandler.Inst.clientData.currentRaidAlliance[num3][num4][num5];
-						LSUIHandler.Inst.clientData.currentRaidAlliance[num3][num4][num5] = this._savebuffuid;
+						slot = (int)slotIndex;
+						LSUIHandler.Inst.clientData.currentRaidAlliance[indexI][indexJ][indexK] = LSUIHandler.Inst.clientData.currentRaidAlliance[alliance][team][slot];
+						LSUIHandler.Inst.clientData.currentRaidAlliance[alliance][team][slot] = this._savebuffuid;
 						break;
 					}
 				}
 			}
 			else
 			{
-				long num6 = (long)uiTapGestureRecognizer.parentView.marker;
-				int num7 = 0;
-				int num8 = 0;
-				int num9 = 0;
-				while (num6 >= 0L)
+				long slotIndex = (long)uiTapGestureRecognizer.parentView.marker;
+				int alliance = 0;
+				int team = 0;
+				int slot = 0;
+				while (slotIndex >= 0L)
 				{
-					if (num6 > 2L)
+					if (slotIndex > 2L)
 					{
-						num8++;
-						num6 -= 3L;
+						team++;
+						slotIndex -= 3L;
 					}
 					else
 					{
-						num9 = (int)num6;
-						LSUIHandler.Inst.clientData.currentRaidAlliance[num7][num8][num9] = this._savebuffuid;
+						slot = (int)slotIndex;
+						LSUIHandler.Inst.clientData.currentRaidAlliance[alliance][team][slot] = this._savebuffuid;
 						break;
 					}
 				}
