@@ -113,10 +113,10 @@ public class AtelierSceneLogic : LSSceneLogic {
 
 			var recipeList = DatatableManager.GetUseableRecipe(grade);
 
-			_useableRecipeList[AtelierTabType.SummonStone] = recipeList.FindAll((Recipe recipe) => DatatableManager.GetItemType(recipe.Item_ID) == 4);
+			_useableRecipeList[AtelierTabType.SummonStone] = recipeList.FindAll((Recipe recipe) => DatatableManager.GetItemType(recipe.Item_ID) == (int)ItemType.SummonStone);
 			_useableRecipeList[AtelierTabType.SummonStone].Sort(CompareSummonStone);
 
-			_useableRecipeList[AtelierTabType.Item] = recipeList.FindAll((Recipe recipe) => DatatableManager.GetItemType(recipe.Item_ID) != 4);
+			_useableRecipeList[AtelierTabType.Item] = recipeList.FindAll((Recipe recipe) => DatatableManager.GetItemType(recipe.Item_ID) != (int)ItemType.SummonStone);
 			_useableRecipeList[AtelierTabType.Item].Sort(CompareItem);
 
 			_useableRecipeList[AtelierTabType.Hot] = recipeList.FindAll((Recipe recipe) => recipe.IsHot == 1);

@@ -87,7 +87,7 @@ public class BattleLogic : LSSceneLogic
         base.ShowAnimation(delegate()
         {
             SoundManager.Inst.StopBGM();
-            if (LSUIHandler.Inst.battleData.feedBattle.enemyType == 2)
+            if (LSUIHandler.Inst.battleData.feedBattle.enemyType == (int)EnemyType.Boss)
             {
                 SoundManager.Inst.PlayBGM(SoundBGM.BATTLE_BOSS, true);
             }
@@ -369,7 +369,7 @@ public class BattleLogic : LSSceneLogic
         //전투 결과화면(승리/패배)가 끝나고 exp증가와 arousal 보상이 나타나기 전에 스킵을 터치했을 때 호출되는 메서드.
         if(TutorialManager.isProgress)
         {
-            if((LSHandler.Inst.clientData.tutorialStep > 5) && (LSHandler.Inst.clientData.tutorialStep < 10))
+            if((LSHandler.Inst.clientData.tutorialStep > 5) && (LSHandler.Inst.clientData.tutorialStep < (int)NewTutorial.TUTORIAL_STEP.ENHANCEMENT_COMPLETE))
             {
                 TutorialManager.Inst.Resume();
             }

@@ -366,7 +366,7 @@ public class BottomBar : MonoBehaviour
             LSHandler.Feed _f = it.Current.Value;
 
             if (_f.isStarted == true)
-                if (_f.idFeed == 6 || _f.idFeed == 8 || (_f.idFeed == 7 && _f is LSHandler.FeedCustomVideoAD))
+                if (_f.idFeed == (int)ServerFeedType.Notice || _f.idFeed == (int)ServerFeedType.Goods || (_f.idFeed == (int)ServerFeedType.Custom && _f is LSHandler.FeedCustomVideoAD))
                 {
                     feed = _f;
                 }

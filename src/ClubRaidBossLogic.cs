@@ -127,11 +127,11 @@ public class ClubRaidBossLogic : LSSceneLogic {
 		{
 			if (feed.sData.IndexOf("raid") != -1)
 			{
-				if (feed.iState == 4 || feed.isExpired)
+				if (feed.iState == (int)ServerFeedState.End || feed.isExpired)
 				{
 					if (GetSData("iCount", feed) != "0")
 					{
-						if (feed.idFeed == 3 && (feed as LSHandler.FeedBattle).enemyCurrentHP < 1)
+						if (feed.idFeed == (int)ServerFeedType.Battle && (feed as LSHandler.FeedBattle).enemyCurrentHP < 1)
 							_ClearList.Add(feed);
 					}
 				}
@@ -145,7 +145,7 @@ public class ClubRaidBossLogic : LSSceneLogic {
 			}
 			if (feed.sData.IndexOf("members") != -1)
 			{
-				if (feed.iState == 4 || feed.isExpired)
+				if (feed.iState == (int)ServerFeedState.End || feed.isExpired)
 				{
 					if (GetSData("iCount", feed) != "0")
 						_ClearList.Add(feed);

@@ -69,7 +69,7 @@ public class ClubRaidSummonLogic : LSSceneLogic {
         }
 
         List<LSHandler.Item> items = new List<LSHandler.Item>(LSHandler.Inst.items.Values);
-        items = items.FindAll(item => (DatatableManager.GetItemType(item.idItem) == 18 && item.iCount > 0));
+        items = items.FindAll(item => (DatatableManager.GetItemType(item.idItem) == (int)ItemType.RaidBossSummonRecipe && item.iCount > 0));
         if(items.Count == 0) {
             SSAlertView.ShowConfirmAlertView(UIText.CLUB_RAID_SUMMON_STONE_AMOUNT_ZERO);
             return;
@@ -161,7 +161,7 @@ public class ClubRaidSummonLogic : LSSceneLogic {
 
     
     private void endSummon() {
-        Invoke("delayedEndSummon", (float)1f);
+        Invoke("delayedEndSummon", 1f);
     }
 
     private void delayedEndSummon() {

@@ -75,12 +75,12 @@ public class DirectShopPopup : MonoBehaviour
 			return false;
 		}
 		
-		if ( itemShop.CurrencyType == 1 ) // Crystal
+		if ( itemShop.CurrencyType == CURRENCY_TYPE.TYPE_CASH ) // Crystal
 		{
 			_crystalItemShop = itemShop;
 			_goldItemShop = DatatableManager.GetPairItemShop(itemShop.ID);
 		}
-		else if ( itemShop.CurrencyType == 2 ) // Gold
+		else if ( itemShop.CurrencyType == CURRENCY_TYPE.TYPE_GOLD ) // Gold
 		{
 			_goldItemShop = itemShop;
 			_crystalItemShop = DatatableManager.GetPairItemShop(itemShop.ID);

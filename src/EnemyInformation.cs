@@ -25,7 +25,7 @@ public class EnemyInformation : MonoBehaviour {
 
     public void SetData(LSHandler.FeedBattle feedBattle) {
         _feedBattle = feedBattle;
-        this.isEnableBattleReport = _feedBattle.enemyType == 3 && LSHandler.Inst.battles.ContainsKey(_feedBattle.uidBattle);
+        this.isEnableBattleReport = _feedBattle.enemyType == (int)EnemyType.Exceptional && LSHandler.Inst.battles.ContainsKey(_feedBattle.uidBattle);
 
         levelImageLabel.text = _feedBattle.enemyLevel.ToString();
 
@@ -62,7 +62,7 @@ public class EnemyInformation : MonoBehaviour {
 
         enemyAttributeImageView.SetTk2dImage(string.Format("attribute_{0}", _feedBattle.enemyAttribute));
 
-        if (_feedBattle.enemyType != 5) {
+        if (_feedBattle.enemyType != (int)EnemyType.RaidBoss) {
             enemyTypeImageView.SetTk2dImage(string.Format("battle_{0}", _feedBattle.enemyType));
         }
 
@@ -107,9 +107,9 @@ public class EnemyInformation : MonoBehaviour {
 
         var remainingTime = (long)Mathf.Max(0f, _expireTime - LSHandler.Inst.serverTime) / 1000;
 
-        long hour = (remainingTime) / 3600;
-        long minute = (remainingTime % 3600) / 60;
-        long second = (remainingTime) % 60;
+        long hour = (remainingTime) / GameDefine.HOUR_SEC;
+        long minute = (remainingTime % GameDefine.HOUR_SEC) / GameDefine.MIN_SEC;
+        long second = (remainingTime) % GameDefine.MIN_SEC;
 
         leftTimeImageLabel.text = string.Format("{0:00}:{1:00}:{2:00}", hour, minute, second);
     }

@@ -32,11 +32,11 @@ public class ItemThumbnail : UIView
         string frameImageName = string.Empty;
         switch( type )
         {
-            case 1: 
+            case (int)ItemType.Material: 
                 frameImageName = "frame_material";
             break;
-            case 2:  
-            case 4:
+            case (int)ItemType.Product:  
+            case (int)ItemType.SummonStone:
                 frameImageName = "frame_" + DatatableManager.GetItemAttribute(_idItem);
             break;
             default:
@@ -238,7 +238,7 @@ public class ItemThumbnail : UIView
         int type = DatatableManager.GetItemType( _idItem );
         switch(type)
         {
-            case 12:
+            case (int)ItemType.Trophy:
             useMarkObject.SetActive(_idItem == LSHandler.Inst.user.idTrophyItem);
             break;
             
@@ -257,7 +257,7 @@ public class ItemThumbnail : UIView
 
         switch(type)
         {
-            case 4:
+            case (int)ItemType.SummonStone:
             int rarity = DatatableManager.GetItemAltarRarity(_idItem);
             
             rarityImageView.gameObject.SetActive(rarity > 0);

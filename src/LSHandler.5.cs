@@ -32,7 +32,7 @@ public partial class LSHandler
 
             // Only the Servant type tops out at MakeUp2. Monster, EXPJoker, FusionJoker4 and
             // FusionLesser all stop at MakeUp0, and any other type gets None.
-            switch ((ServantType)Datatable.Inst.dtServant[(int)idServant].type)
+            switch ((ServantType)Datatable.Inst.dtServant[idServant].type)
             {
                 case ServantType.Servant: return ServantBookType.MakeUp2;
                 case ServantType.Monster: return ServantBookType.MakeUp0;
@@ -436,7 +436,7 @@ public partial class LSHandler
                     // 레이드
                     if (feed.sData.IndexOf("raid") >= 0)
                     {
-                        if (feed.iState != 4 && feed.isExpired == false)
+                        if (feed.iState != (int)ServerFeedState.End && feed.isExpired == false)
                         {
                             return true;
                         }
@@ -452,7 +452,7 @@ public partial class LSHandler
                         // A monster-appearance feed counts only after the broadcast delay has
                         // passed. For example, with RaidBattleExpireSec 3600 and a delay of 600,
                         // it becomes true once 3000 or fewer seconds remain.
-                        if (feed.iState != 4 && feed.isExpired == false)
+                        if (feed.iState != (int)ServerFeedState.End && feed.isExpired == false)
                         {
                             long expire = feed.iExpire;
                             // Mathf.Max clamps an already passed expiry to 0. The division by 1000
@@ -1063,12 +1063,12 @@ public partial class LSHandler
         {
             switch (int.Parse(d["idFeed"].ToString()))
             {
-                case 2: return new FeedItem();
-                case 3: return new FeedBattle();
-                case 4: return new FeedExplore();
-                case 6: return new FeedNotice();
-                case 7: return FeedCustom.CreateCustomFeed(d["sData"].ToString());
-                case 8: return new FeedGoods();
+                case (int)ServerFeedType.Item: return new FeedItem();
+                case (int)ServerFeedType.Battle: return new FeedBattle();
+                case (int)ServerFeedType.Explore: return new FeedExplore();
+                case (int)ServerFeedType.Notice: return new FeedNotice();
+                case (int)ServerFeedType.Custom: return FeedCustom.CreateCustomFeed(d["sData"].ToString());
+                case (int)ServerFeedType.Goods: return new FeedGoods();
                 default: return new Feed();
             }
         }
@@ -1196,8 +1196,8 @@ public partial class LSHandler
             {
                 // State 4 is terminal. A state-2 feed whose battle reports isEnd is shown as 4
                 // even before the server updates it.
-                if (base.iState == 4) return base.iState;
-                if (base.iState == 2 && LSHandler.Inst.battles.ContainsKey(uidBattle) && LSHandler.Inst.battles[uidBattle].isEnd) return 4;
+                if (base.iState == (int)ServerFeedState.End) return base.iState;
+                if (base.iState == (int)ServerFeedState.After && LSHandler.Inst.battles.ContainsKey(uidBattle) && LSHandler.Inst.battles[uidBattle].isEnd) return (int)ServerFeedState.End;
                 return base.iState;
             }
         }
@@ -1337,7 +1337,7 @@ public partial class LSHandler
             get
             {
                 // Takes the overridden iState, so an ended battle is never state 1 here.
-                if (iState == 1)
+                if (iState == (int)ServerFeedState.Before)
                 {
                     // 몬스터 출현시 일정 시간 제한이 있기 때문에 화면에서 몬스터 타입에 대한 변경이 필요해서 처리함.
                     return (int)EnemyType.Irregular;
@@ -1352,7 +1352,7 @@ public partial class LSHandler
         {
             get
             {
-                if (iState == 1)
+                if (iState == (int)ServerFeedState.Before)
                 {
                     // 몬스터 출현시 일정 시간 제한이 있기 때문에 화면에서 몬스터 타입에 대한 변경이 필요해서 처리함.
                     return (int)ServantAttributeType.None;
@@ -1434,7 +1434,7 @@ public partial class LSHandler
                 // enemyType reports Irregular in state 1, the time-limited subtraction applies only
                 // outside state 1.
                 if (LSHandler.Inst.battles.ContainsKey(uidBattle)) return LSHandler.Inst.battles[uidBattle].iLeftHP;
-                if (iState == 4) return 0;
+                if (iState == (int)ServerFeedState.End) return 0;
                 // 기간 제한이 있는 피드보스는 이미 공격한 값을 빼서 보여 줌.
                 if (enemyType == (int)EnemyType.Exceptional)
                 {
@@ -1564,7 +1564,7 @@ public partial class LSHandler
         /// <summary>
         /// Marks a feed that ended before the player dealt any damage.
         /// </summary>
-        public bool isEndBeforeEnterFight { get { return (this.isEnterFight == false && this.iState == 4); } }
+        public bool isEndBeforeEnterFight { get { return (this.isEnterFight == false && this.iState == (int)ServerFeedState.End); } }
 
         ///<summary>
         /// 격하보스이면서 참여는 했지만 보상을 안받은상태
@@ -1576,7 +1576,7 @@ public partial class LSHandler
             {
                 // Holds when the player fought a shared boss whose (possibly overridden) state is
                 // 4. While true, iExpire returns 0 so the feed stays until the reward is taken.
-                return this.isEnterFight && iLV != 0 && iState == 4;
+                return this.isEnterFight && iLV != 0 && iState == (int)ServerFeedState.End;
             }
         }
     }

@@ -496,13 +496,13 @@ public class LSUIHandler
 			}
 			else if (_list[i].isExpired)
 			{
-				if (_list[i].idFeed == 3 && (_list[i] as LSHandler.FeedBattle).enemyType == 3)
+				if (_list[i].idFeed == (int)ServerFeedType.Battle && (_list[i] as LSHandler.FeedBattle).enemyType == (int)EnemyType.Exceptional)
 				{
 					expiredFeeds.Add(_list[i].uidFeed);
 				}
 				else
 				{
-					if (_list[i].idFeed == 3 && (_list[i] as LSHandler.FeedBattle).enemyType == 0)
+					if (_list[i].idFeed == (int)ServerFeedType.Battle && (_list[i] as LSHandler.FeedBattle).enemyType == (int)EnemyType.Unknown)
 					{
 						_list.RemoveAt(i);
 						i--;
@@ -532,10 +532,10 @@ public class LSUIHandler
 			if (feed == null)
 				continue;
 
-			if (feed.iState != 4 && feed.idFeed != 3)
+			if (feed.iState != (int)ServerFeedState.End && feed.idFeed != (int)ServerFeedType.Battle)
 				continue;
 
-			if (feed.iState != 4 && feed.idFeed == 3 && LSHandler.Inst.battles.ContainsKey(feed.uidBattle)
+			if (feed.iState != (int)ServerFeedState.End && feed.idFeed == (int)ServerFeedType.Battle && LSHandler.Inst.battles.ContainsKey(feed.uidBattle)
 				&& (feed as LSHandler.FeedBattle).enemyCurrentHP > 0
 				&& (feed as LSHandler.FeedBattle).iExpire > LSHandler.Inst.serverTime)
 				continue;
@@ -975,7 +975,7 @@ public class LSUIHandler
 					// 09.08 '결투' 필터가 '기타'로 분류되어 있어 처리 예외처리
 					if( FilterAndSorterPopup.CheckFilterBit(state, PopupFilter.EnemyType_Etc) )
 					{
-						if (feed.idFeed != 3)
+						if (feed.idFeed != (int)ServerFeedType.Battle)
 						{
 							resultList.Add(feed);
 							continue;
@@ -985,8 +985,8 @@ public class LSUIHandler
 							LSHandler.FeedBattle feedBattle = feed as LSHandler.FeedBattle;
 							int enemyType = feedBattle.enemyType;
 
-							if (enemyType != 1 && enemyType != 2 &&
-								enemyType != 3 && enemyType != 4)
+							if (enemyType != (int)EnemyType.Irregular && enemyType != (int)EnemyType.Boss &&
+								enemyType != (int)EnemyType.Exceptional && enemyType != (int)EnemyType.Intruder)
 							{
 								resultList.Add(feed);
 								continue;
@@ -1000,7 +1000,7 @@ public class LSUIHandler
 					}
 
 					// 허거덩10 enemyAttribute
-					if (feed.idFeed == 3)
+					if (feed.idFeed == (int)ServerFeedType.Battle)
 					{
 						LSHandler.FeedBattle feedBattle = feed as LSHandler.FeedBattle;
 

@@ -193,7 +193,7 @@ public class LessonSceneSubLogic : LSSceneLogic
                 //배틀 예약 시간 중인 아이템에 대해서는 삭제하지 않는다.
                 try
                 {
-                    if ((_feedList[i] as LSHandler.FeedBattle).enemyType == 1)	// PvP
+                    if ((_feedList[i] as LSHandler.FeedBattle).enemyType == (int)EnemyType.Irregular)	// ordinary enemy
                     {
                         _removeList.Add(_feedList[i].uidFeed);
                     }
@@ -225,7 +225,7 @@ public class LessonSceneSubLogic : LSSceneLogic
             {
                 if (_feedList[i].uidBattle != 0 && !LSHandler.Inst.battles.ContainsKey(_feedList[i].uidBattle))
                 {
-                    if ((_feedList[i] as LSHandler.FeedBattle).enemyType == 3)	// 3 : LSUIHandler.EnemyType.PC
+                    if ((_feedList[i] as LSHandler.FeedBattle).enemyType == (int)EnemyType.Exceptional)	// sudden enemy
                     {
                         if (_feedList[i].sData.IndexOf("lesson") != -1 || _feedList[i].sData.IndexOf("explore") != -1)
                         {

@@ -402,14 +402,14 @@ public class Mate : MonoBehaviour {
                             int _idFeed = _tmp[tmpIndex].idFeed;
 
                             // 조사 몬스터/ NPC 서번트 정보 처리
-                            if(_idFeed == 3) // 조사 몬스터/ 조사 NPC
+                            if(_idFeed == (int)ServerFeedType.Battle) // 조사 몬스터/ 조사 NPC
                             {
                                 if(((_tmp[tmpIndex] as LSHandler.FeedBattle).idEnemyServant) != 0)
                                 {
                                     int tmpEnemeyServantIndex = (_tmp[tmpIndex] as LSHandler.FeedBattle).idEnemyServant;
 
                                     //  적에 속한 NPC는 빼둔다 
-                                    if((_tmp[tmpIndex] as LSHandler.FeedBattle).enemyType != 3 && Datatable.Inst.dtServant.ContainsKey((tmpEnemeyServantIndex))) 
+                                    if((_tmp[tmpIndex] as LSHandler.FeedBattle).enemyType != (int)EnemyType.Exceptional && Datatable.Inst.dtServant.ContainsKey((tmpEnemeyServantIndex))) 
                                     {
                                         tmpEnemyServantTypeId = tmpEnemeyServantIndex;                        
                                     }

@@ -154,7 +154,7 @@ public class MateQuestLink : MonoBehaviour
         {
             if (feed.sData.IndexOf("raid") != -1)//raid
             {
-                if (feed.iState == 4 || feed.isExpired) continue;
+                if (feed.iState == (int)ServerFeedState.End || feed.isExpired) continue;
                 if (GetSData("iCount", feed) == "0")
                 {
                     ls.Add(feed);
@@ -166,7 +166,7 @@ public class MateQuestLink : MonoBehaviour
             }
             if(feed.sData.IndexOf("members") != -1)
             {
-                if (feed.iState == 4 || feed.isExpired) continue;
+                if (feed.iState == (int)ServerFeedState.End || feed.isExpired) continue;
                 if (GetSData("iCount", feed) == "0")
                 {
                     long returnTime = feed.iExpire;//보스 레이드가 종료되는 시간

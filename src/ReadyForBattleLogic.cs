@@ -145,7 +145,7 @@ public class ReadyForBattleLogic : LSSceneLogic
 	void SetActionButton()
 	{
 		// 매치 기반 퀘스트의 타입일경우 
-		if(_feedBattle.enemyType == 1|| _feedBattle.enemyType ==4)
+		if(_feedBattle.enemyType == (int)EnemyType.Irregular || _feedBattle.enemyType == (int)EnemyType.Intruder)
 		{
 			teamSelectButton.isDisabled = true;
 			allianceButton.isDisabled = false;
@@ -153,7 +153,7 @@ public class ReadyForBattleLogic : LSSceneLogic
 			giveUpButton.gameObject.SetActive(true);
 		}
 		// 이벤트 퀘스트의 타입일경우
-		else if(_feedBattle.enemyType == 2)
+		else if(_feedBattle.enemyType == (int)EnemyType.Boss)
 		{
 			teamSelectButton.isDisabled = true;
 			allianceButton.isDisabled = false;
@@ -161,12 +161,12 @@ public class ReadyForBattleLogic : LSSceneLogic
 			giveUpButton.gameObject.SetActive(false);
 		}
 		// 보스 퀘스트의 타입일경우 
-		else if(_feedBattle.enemyType == 3)
+		else if(_feedBattle.enemyType == (int)EnemyType.Exceptional)
 		{
 			battleReportButton.gameObject.SetActive(true);
 			showLvDownButton.gameObject.SetActive(false);
 			// 파티 선택 후 지원 되지 않았을 때
-			if( _feedBattle.uidBattle == 0 && _feedBattle.iState != 4)
+			if( _feedBattle.uidBattle == 0 && _feedBattle.iState != (int)ServerFeedState.End)
 			{
 				PauseUpdateBattleData();
 				teamSelectButton.isDisabled = true;
@@ -239,7 +239,7 @@ public class ReadyForBattleLogic : LSSceneLogic
 	
 	void SetLvDownInformation()
 	{
-		if(_feedBattle.enemyType == 3)
+		if(_feedBattle.enemyType == (int)EnemyType.Exceptional)
 		{
 			currentLvImageLabel.text = _feedBattle.enemyLevel.ToString();
 			downedLvImageLabel.text = _feedBattle.enemyDownedLevel.ToString();
@@ -256,7 +256,7 @@ public class ReadyForBattleLogic : LSSceneLogic
 	
 	void SetLvChangeInformation()
 	{
-		if(_feedBattle.enemyType == 3)
+		if(_feedBattle.enemyType == (int)EnemyType.Exceptional)
 		{
 			currentLvImageLabel.text = _feedBattle.enemyLevel.ToString();
 			downedLvImageLabel.text = _feedBattle.enemyChangedLevel.ToString();
@@ -398,7 +398,7 @@ public class ReadyForBattleLogic : LSSceneLogic
 		removeButton.isDisabled = true;
 		
 		//보스 지원
-		if(_feedBattle.enemyType == 3)
+		if(_feedBattle.enemyType == (int)EnemyType.Exceptional)
 		{
 			SceneManager.Inst.ShowLoadingView();
 			LSHandler.Inst.doFeedReward(_feedBattle.uidFeed, resultCallBack);	//과거의 결전 삭제
@@ -553,7 +553,7 @@ public class ReadyForBattleLogic : LSSceneLogic
 	{
 		if (_isUpToData == false)
 		{
-			if(_feedBattle.uidBattle == 0 && _feedBattle.iState == 4)
+			if(_feedBattle.uidBattle == 0 && _feedBattle.iState == (int)ServerFeedState.End)
 			{
 				MakeSelfBattleReport();
 
@@ -776,7 +776,7 @@ public class ReadyForBattleLogic : LSSceneLogic
 	bool IsAvailableFeedBattle(float mpCostRatio) {
 		if (!LSHandler.Inst.feeds.ContainsKey(_feedBattle.uidFeed) || 
 			_feedBattle.isExpired || 
-			_feedBattle.iState == 4 ||
+			_feedBattle.iState == (int)ServerFeedState.End ||
 			(LSHandler.Inst.battles.ContainsKey(_feedBattle.uidBattle) && LSHandler.Inst.battles[_feedBattle.uidBattle].isEnd)) {
 			SSAlertView.ShowConfirmAlertView(UIText.READY_FOR_BATTLE_ALERT_EXPIRE_MESSAGE);
 			return false;

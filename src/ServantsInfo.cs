@@ -79,7 +79,7 @@ public class ServantsInfo {
 			 * 서번트 타입 - MAX Fusion
 			 *  - (펫: Type.3) 융합 안되는 펫
 			 */
-		if ( Datatable.Inst.dtServantType[ Datatable.Inst.dtServant[ ServantID ].typeID ].Type != 3 ) {
+		if ( Datatable.Inst.dtServantType[ Datatable.Inst.dtServant[ ServantID ].typeID ].Type != (int)ServantType.EXPJoker ) {
 			_Datatable.ServantLV data2 = Datatable.Inst.dtServantLV.FindLast (
 				 delegate( _Datatable.ServantLV obj ) {
 					 return Card_Rarity == obj.Rarity;

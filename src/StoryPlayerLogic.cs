@@ -19,7 +19,7 @@ public class StoryPlayerLogic : LSSceneLogic
 
         SceneManager.Inst.SetBackButtonDelegate(delegate()
         {
-            if (_storyTextID != 1000)
+            if (_storyTextID != ConstValue.TutorialStoryID)
             {
                 _scenarioManager.BackScene();
             }

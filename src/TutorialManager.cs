@@ -46,7 +46,6 @@ public class TutorialManager : MonoBehaviour
 
 	private const string PrefabPath = "prefab/TutorialManager";
 	private const string SkipCodeKey = "TutorialSkipCode";
-	private const int PrologueStoryTextID = 1000;
 	private const int LinesPerStep = 100;
 	private const int SubTutorialStepBase = 100;
 
@@ -118,7 +117,7 @@ public class TutorialManager : MonoBehaviour
 				startMenu.ShowCodePopup();
 				return;
 			}
-			LSUIHandler.Inst.storyTextID = PrologueStoryTextID;
+			LSUIHandler.Inst.storyTextID = ConstValue.TutorialStoryID;
 			SceneManager.Inst.LoadSceneAsync("StoryPlayer");
 			return;
 		}

@@ -63,7 +63,7 @@ public class UITableViewFeedBattleCell : UITableViewFeedCell
 
         hitMarkImageView.gameObject.SetActive(_feedBattle.isEnterFight);
 
-        if (_feedBattle.iState == 1)
+        if (_feedBattle.iState == (int)ServerFeedState.Before)
         {
             enemyThumbnail.SetCloseMode();
             mpLabel.text = string.Empty;
@@ -111,7 +111,7 @@ public class UITableViewFeedBattleCell : UITableViewFeedCell
     {
         if (isSelected && _feedBattle != null)
         {
-            if (_feedBattle.enemyType == 1 || _feedBattle.enemyType == 4)
+            if (_feedBattle.enemyType == (int)EnemyType.Irregular || _feedBattle.enemyType == (int)EnemyType.Intruder)
             {
                 selectedObject.SetActive(true);
             }
@@ -159,7 +159,7 @@ public class UITableViewFeedBattleCell : UITableViewFeedCell
 
     private void SetHP(bool isAnimation)
     {
-        if (_feedBattle.iState == 1)
+        if (_feedBattle.iState == (int)ServerFeedState.Before)
         {
             hpObject.gameObject.SetActive(false);
             return;

@@ -31,12 +31,12 @@ public class UITableViewMyItemCell : UITableViewCell
         {
             itemView.gameObject.SetActive(true);
             string newSprite = DatatableManager.GetIsUsableItem(idItem) || LSHandler.Inst.user.idTrophyItem == idItem ? "myitem_list3" :
-                    DatatableManager.GetIsRecipeOutcomeItemID(idItem) || DatatableManager.GetItemType(idItem) == 2 || DatatableManager.GetItemType(idItem) == 4 ? "myitem_list" : "myitem_list2";
+                    DatatableManager.GetIsRecipeOutcomeItemID(idItem) || DatatableManager.GetItemType(idItem) == (int)ItemType.Product || DatatableManager.GetItemType(idItem) == (int)ItemType.SummonStone ? "myitem_list" : "myitem_list2";
             itemBackgroundButton.SetSpriteName(UIControl.UIControlState.Normal, newSprite);
             itemBackgroundButton.marker = idItem;
 
             itemThumbnail.SetData(idItem);
-            itemCountLabel.text = DatatableManager.GetItemType(idItem) == 12 ? string.Empty : LSHandler.Inst.GetItemCount(idItem).ToString();
+            itemCountLabel.text = DatatableManager.GetItemType(idItem) == (int)ItemType.Trophy ? string.Empty : LSHandler.Inst.GetItemCount(idItem).ToString();
             itemNameLabel.text = DatatableManager.GetItemName(idItem);
             itemEffectLabel.text = DatatableManager.GetItemDescEffect(idItem);
 
