@@ -138,9 +138,9 @@ public class ClubRankRewardLogic : LSSceneLogic {
 			return;
 		}
 
-		int curDayAsLong = (int)(LSHandler.Inst.serverOffsetTime / 86400000L);
+		int today = (int)(LSHandler.Inst.serverOffsetTime / Defines.OneDayMillis);
 
-		if (LSHandler.Inst.flags.ContainsKey("guildPointReward") && LSHandler.Inst.flags["guildPointReward"].iValue == curDayAsLong) {
+		if (LSHandler.Inst.flags.ContainsKey("guildPointReward") && LSHandler.Inst.flags["guildPointReward"].iValue == today) {
 			SSAlertView.ShowConfirmAlertView(UIText.CLUB_RANKREWARD_ALREADY_GET_REWARD);
 		}
 		else {
@@ -216,9 +216,9 @@ public class ClubRankRewardLogic : LSSceneLogic {
 			return;
 		}
 
-		int curDayAsLong = (int)(LSHandler.Inst.serverOffsetTime / 86400000L);
+		int today = (int)(LSHandler.Inst.serverOffsetTime / Defines.OneDayMillis);
 
-		if (LSHandler.Inst.flags.ContainsKey("guildBonusCircleReward") && LSHandler.Inst.flags["guildBonusCircleReward"].iValue == curDayAsLong) {
+		if (LSHandler.Inst.flags.ContainsKey("guildBonusCircleReward") && LSHandler.Inst.flags["guildBonusCircleReward"].iValue == today) {
 			SSAlertView.ShowConfirmAlertView(UIText.CLUB_RANKREWARD_ALREADY_GET_REWARD);
 		}
 		else {

@@ -337,7 +337,7 @@ public class FondForestLogic : LSSceneLogic, TooltipEventer.IServantTooltipEvent
             if (remainSec >= 60)
             {
                 _remainFreeRefreshTimeLabel.fontColor = RemainTextColor1;
-                _remainFreeRefreshTimeLabel.text = string.Format("{0}:{1:0#}", (remainSec / 3600), (remainSec / 60) % 60);
+                _remainFreeRefreshTimeLabel.text = string.Format("{0}:{1:0#}", (remainSec / GameDefine.HOUR_SEC), (remainSec / GameDefine.MIN_SEC) % 60);
             }
             else
             {

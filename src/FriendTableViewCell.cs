@@ -25,7 +25,7 @@ public class FriendTableViewCell : UITableViewCell
 		lastLoginTime = lastLoginTime/1000;
 		
 		// 마지막 로그인 날짜를 표기한다. //
-		long lastLoginHourTime = lastLoginTime/3600;
+		long lastLoginHourTime = lastLoginTime/GameDefine.HOUR_SEC;
 		if (friend.iLastLogin == 0) // 친구 미등록 상태 //
 		{
 			lastLoginLabel.text = string.Empty;

@@ -56,7 +56,7 @@ public class HomeLwfLoader : MonoBehaviour
 
     bool CheckNight()
     {
-        long day = 1000L * 60 * 60 * 24;
+        long day = Defines.OneDayMillis;
         long today = (long)(AL.Util.Millis % day);
         today = (long)(today * 0.001f);
 

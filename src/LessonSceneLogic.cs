@@ -66,10 +66,10 @@ public class LessonSceneLogic : LSSceneLogic
             long days = leftTime / 86400;
             if (days > 0) return LSUIHandler.Inst.StringBuilderAppendFormat(UIText.LESSON_LEFTTIME_DAY, days);
             leftTime %= 86400;
-            long hours = leftTime / 3600;
+            long hours = leftTime / GameDefine.HOUR_SEC;
             if (hours > 0) return LSUIHandler.Inst.StringBuilderAppendFormat(UIText.LESSON_LEFTTIME_HOUR, hours);
-            leftTime %= 3600;
-            long minutes = leftTime / 60;
+            leftTime %= GameDefine.HOUR_SEC;
+            long minutes = leftTime / GameDefine.MIN_SEC;
             if (minutes > 0) return LSUIHandler.Inst.StringBuilderAppendFormat(UIText.LESSON_LEFTTIME_MINUTE, minutes);
         }
 

@@ -305,9 +305,9 @@ public class MapSpotsExploringState : MonoBehaviour
         {
 			ExploringEndTimeLabel.fontColor = new Color(0.1882353f, 0.09411765f, 0.05490196f);
 		}
-		long iHour = iTime / 3600;
-		long iMin = ((iTime % 3600) / 60);
-		long iSec = iTime % 60;
+		long iHour = iTime / GameDefine.HOUR_SEC;
+		long iMin = ((iTime % GameDefine.HOUR_SEC) / GameDefine.MIN_SEC);
+		long iSec = iTime % GameDefine.MIN_SEC;
 
         string strTime = String.Format("{0:000}:{1:00}:{2:00}", iHour, iMin, iSec);
         ExploringEndTimeLabel.text = strTime;

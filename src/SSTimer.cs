@@ -60,9 +60,9 @@ public class SSTimer : MonoBehaviour
 			}
 		}
 
-		long hour = timeLeft / 3600;
-		long min = (timeLeft % 3600) / 60;
-		long sec = timeLeft % 60;
+		long hour = timeLeft / GameDefine.HOUR_SEC;
+		long min = (timeLeft % GameDefine.HOUR_SEC) / GameDefine.MIN_SEC;
+		long sec = timeLeft % GameDefine.MIN_SEC;
 		if (_timerLabel != null)
 		{
 			_timerLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat("{0:00}:{1:00}:{2:00}", hour, min, sec);
@@ -88,10 +88,10 @@ public class SSTimer : MonoBehaviour
 			}
 		}
 
-		long day = timeLeft / 3600 / 24;
-		long hour = (timeLeft / 3600) % 24;
-		long min = (timeLeft % 3600) / 60;
-		long sec = timeLeft % 60;
+		long day = timeLeft / GameDefine.HOUR_SEC / 24;
+		long hour = (timeLeft / GameDefine.HOUR_SEC) % 24;
+		long min = (timeLeft % GameDefine.HOUR_SEC) / GameDefine.MIN_SEC;
+		long sec = timeLeft % GameDefine.MIN_SEC;
 
 		if (_timerLabel != null)
 		{
