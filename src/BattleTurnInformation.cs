@@ -128,8 +128,8 @@ internal class BattleTurnInformation
 	/// </summary>
 	private bool MakeServantData(LSHandler.Turn oneTurn, int index, out int damage)
 	{
-		bool flag = oneTurn.atks.Count > index;
-		if (flag)
+		bool attacked = oneTurn.atks.Count > index;
+		if (attacked)
 		{
 			damage = oneTurn.atks[index].atk;
 			if (Datatable.Inst.dtServantSkill.ContainsKey(oneTurn.atks[index].sid))
@@ -162,6 +162,6 @@ internal class BattleTurnInformation
 		{
 			damage = 0;
 		}
-		return flag;
+		return attacked;
 	}
 }

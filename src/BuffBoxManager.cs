@@ -176,18 +176,18 @@ public class BuffBoxManager : MonoBehaviour
 			return;
 		}
 		_isAnimation = true;
-		int num = -2;
+		int firstOffset = -2;
 		for (int i = 0; i < buffViewCount; i++)
 		{
-			int value = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + i);
-			int value2 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + i + 1);
+			int slot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i);
+			int neighbourSlot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i + 1);
 			if (i < buffViewCount - 1)
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0.2f, _periodIteSlot[value2].transform.localPosition.x, _periodIteSlot[value2].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
+				_periodIteSlot[slot].ChangePositionAnimation(0.2f, _periodIteSlot[neighbourSlot].transform.localPosition.x, _periodIteSlot[neighbourSlot].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
 			}
 			else
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0f, FirstViewPositionObject.transform.localPosition.x, FirstViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
+				_periodIteSlot[slot].ChangePositionAnimation(0f, FirstViewPositionObject.transform.localPosition.x, FirstViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
 				{
 					Invoke("finishAni", 0.2f);
 				});
@@ -203,10 +203,9 @@ public class BuffBoxManager : MonoBehaviour
 		{
 			_buffListMiddleIndex = _mateRewardList.Count - 1;
 		}
-		int num2 = 0;
-		int num3 = MateListIndexChooser(_buffListMiddleIndex, num + num2);
-		int value3 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num2);
-		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetData(_mateRewardList[num3], ShowBuffDetailPopup);
+		int listIndex = MateListIndexChooser(_buffListMiddleIndex, firstOffset);
+		int slotIndex = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset);
+		_periodIteSlot[slotIndex].GetComponent<MatePeriodItemSlot>().SetData(_mateRewardList[listIndex], ShowBuffDetailPopup);
 	}
 
 	private void TouchLeftButtonItem()
@@ -216,18 +215,18 @@ public class BuffBoxManager : MonoBehaviour
 			return;
 		}
 		_isAnimation = true;
-		int num = -2;
+		int firstOffset = -2;
 		for (int i = 0; i < buffViewCount; i++)
 		{
-			int value = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + i);
-			int value2 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + i + 1);
+			int slot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i);
+			int neighbourSlot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i + 1);
 			if (i < buffViewCount - 1)
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0.2f, _periodIteSlot[value2].transform.localPosition.x, _periodIteSlot[value2].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
+				_periodIteSlot[slot].ChangePositionAnimation(0.2f, _periodIteSlot[neighbourSlot].transform.localPosition.x, _periodIteSlot[neighbourSlot].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
 			}
 			else
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0f, FirstViewPositionObject.transform.localPosition.x, FirstViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
+				_periodIteSlot[slot].ChangePositionAnimation(0f, FirstViewPositionObject.transform.localPosition.x, FirstViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
 				{
 					Invoke("finishAni", 0.2f);
 				});
@@ -243,10 +242,9 @@ public class BuffBoxManager : MonoBehaviour
 		{
 			_buffListMiddleIndex = _dtItemList.Count - 1;
 		}
-		int num2 = 0;
-		int num3 = ItemListIndexChooser(_buffListMiddleIndex, num + num2);
-		int value3 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num2);
-		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetItemData(_dtItemList[num3], _itemDic.ContainsKey(_dtItemList[num3].ID) ? _itemDic[_dtItemList[num3].ID] : null, ShowItemDetailPopup);
+		int listIndex = ItemListIndexChooser(_buffListMiddleIndex, firstOffset);
+		int slotIndex = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset);
+		_periodIteSlot[slotIndex].GetComponent<MatePeriodItemSlot>().SetItemData(_dtItemList[listIndex], _itemDic.ContainsKey(_dtItemList[listIndex].ID) ? _itemDic[_dtItemList[listIndex].ID] : null, ShowItemDetailPopup);
 	}
 
 	private void TouchRightButtonBuff()
@@ -256,18 +254,18 @@ public class BuffBoxManager : MonoBehaviour
 			return;
 		}
 		_isAnimation = true;
-		int num = -2;
-		for (int num2 = buffViewCount - 1; num2 > -1; num2--)
+		int firstOffset = -2;
+		for (int i = buffViewCount - 1; i > -1; i--)
 		{
-			int value = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num2);
-			int value2 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num2 - 1);
-			if (num2 > 0)
+			int slot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i);
+			int neighbourSlot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i - 1);
+			if (i > 0)
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0.2f, _periodIteSlot[value2].transform.localPosition.x, _periodIteSlot[value2].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
+				_periodIteSlot[slot].ChangePositionAnimation(0.2f, _periodIteSlot[neighbourSlot].transform.localPosition.x, _periodIteSlot[neighbourSlot].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
 			}
 			else
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0f, LastViewPositionObject.transform.localPosition.x, LastViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
+				_periodIteSlot[slot].ChangePositionAnimation(0f, LastViewPositionObject.transform.localPosition.x, LastViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
 				{
 					Invoke("finishAni", 0.2f);
 				});
@@ -283,10 +281,10 @@ public class BuffBoxManager : MonoBehaviour
 		{
 			_buffListMiddleIndex = 0;
 		}
-		int num3 = 4;
-		int num4 = MateListIndexChooser(_buffListMiddleIndex, num + num3);
-		int value3 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num3);
-		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetData(_mateRewardList[num4], ShowBuffDetailPopup);
+		int lastViewIndex = 4;
+		int listIndex = MateListIndexChooser(_buffListMiddleIndex, firstOffset + lastViewIndex);
+		int slotIndex = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + lastViewIndex);
+		_periodIteSlot[slotIndex].GetComponent<MatePeriodItemSlot>().SetData(_mateRewardList[listIndex], ShowBuffDetailPopup);
 	}
 
 	private void TouchRightButtonItem()
@@ -296,18 +294,18 @@ public class BuffBoxManager : MonoBehaviour
 			return;
 		}
 		_isAnimation = true;
-		int num = -2;
-		for (int num2 = buffViewCount - 1; num2 > -1; num2--)
+		int firstOffset = -2;
+		for (int i = buffViewCount - 1; i > -1; i--)
 		{
-			int value = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num2);
-			int value2 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num2 - 1);
-			if (num2 > 0)
+			int slot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i);
+			int neighbourSlot = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + i - 1);
+			if (i > 0)
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0.2f, _periodIteSlot[value2].transform.localPosition.x, _periodIteSlot[value2].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
+				_periodIteSlot[slot].ChangePositionAnimation(0.2f, _periodIteSlot[neighbourSlot].transform.localPosition.x, _periodIteSlot[neighbourSlot].transform.localPosition.y, UIView.AnimationCurveOption.Linear);
 			}
 			else
 			{
-				_periodIteSlot[value].ChangePositionAnimation(0f, LastViewPositionObject.transform.localPosition.x, LastViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
+				_periodIteSlot[slot].ChangePositionAnimation(0f, LastViewPositionObject.transform.localPosition.x, LastViewPositionObject.transform.localPosition.y, UIView.AnimationCurveOption.Linear, delegate
 				{
 					Invoke("finishAni", 0.2f);
 				});
@@ -323,10 +321,10 @@ public class BuffBoxManager : MonoBehaviour
 		{
 			_buffListMiddleIndex = 0;
 		}
-		int num3 = 4;
-		int num4 = ItemListIndexChooser(_buffListMiddleIndex, num + num3);
-		int value3 = MateImageListIndexChooser(_buffSlotListMiddleIndex, num + num3);
-		_periodIteSlot[value3].GetComponent<MatePeriodItemSlot>().SetItemData(_dtItemList[num4], _itemDic.ContainsKey(_dtItemList[num4].ID) ? _itemDic[_dtItemList[num4].ID] : null, ShowItemDetailPopup);
+		int lastViewIndex = 4;
+		int listIndex = ItemListIndexChooser(_buffListMiddleIndex, firstOffset + lastViewIndex);
+		int slotIndex = MateImageListIndexChooser(_buffSlotListMiddleIndex, firstOffset + lastViewIndex);
+		_periodIteSlot[slotIndex].GetComponent<MatePeriodItemSlot>().SetItemData(_dtItemList[listIndex], _itemDic.ContainsKey(_dtItemList[listIndex].ID) ? _itemDic[_dtItemList[listIndex].ID] : null, ShowItemDetailPopup);
 	}
 
 	private int MateImageListIndexChooser(int index, int value)

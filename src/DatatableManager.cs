@@ -273,8 +273,7 @@ public class DatatableManager
 				{
 					if (CheckApBuff())
 					{
-						var ap = Mathf.FloorToInt((float)(lessonContent.Cost_AP * Datatable.Inst.dtMateReward[14].Value));
-						return ap;
+						return Mathf.FloorToInt((float)(lessonContent.Cost_AP * Datatable.Inst.dtMateReward[14].Value));
 					}
 					return lessonContent.Cost_AP;
 				}
@@ -994,7 +993,7 @@ public class DatatableManager
 			if (targetServantChangeData.Condition_fusionMax == 0)
 				return true;
 
-			if (targetServantChangeData.Condition_fusionMax == 1 && hostServant.type != 3 && hostServant.iFusion == hostServant.maxFusion)
+			if (targetServantChangeData.Condition_fusionMax == 1 && hostServant.type != (int)ServantType.EXPJoker && hostServant.iFusion == hostServant.maxFusion)
 				return true;
 		}
 		return false;
@@ -1657,13 +1656,13 @@ public class DatatableManager
 		var itemShop = GetItemShop(idShop);
 		if (itemShop != null)
 		{
-			bool isGold = itemShop.CurrencyType == 1;
+			bool isCrystalShop = itemShop.CurrencyType == CURRENCY_TYPE.TYPE_CASH;
 
 			foreach (var kvp in Datatable.Inst.dtItemShop)
 			{
 				if (kvp.Value.Item_ID == itemShop.Item_ID && kvp.Value.Item_Quantity == itemShop.Item_Quantity)
 				{
-					if (isGold)
+					if (isCrystalShop)
 					{
 						if (kvp.Value.Price_Gold > 0)
 							return kvp.Value;
@@ -2012,7 +2011,7 @@ public class DatatableManager
 			return Datatable.Inst.dtCountry[countryCode].UseVideoAD != 0;
 		}
 		
-		return (bool)true;
+		return true;
 	}
 	#endregion
 
@@ -2565,19 +2564,19 @@ public class DatatableManager
 	static double ErrorDouble(params object[] obj)
 	{
 		Debug.LogWarning(AL.Logger.Write("DatatableManagerError", obj, Environment.StackTrace));
-		return (double)0d;
+		return 0d;
 	}
 
 	static int ErrorInt(params object[] obj)
 	{
 		Debug.LogWarning(AL.Logger.Write("DatatableManagerError", obj, Environment.StackTrace));
-		return (int)0;
+		return 0;
 	}
 
 	static bool ErrorBool(params object[] obj)
 	{
 		Debug.LogWarning(AL.Logger.Write("DatatableManagerError", obj, Environment.StackTrace));
-		return (bool)false;	
+		return false;	
 	}
 
 	#endregion

@@ -133,7 +133,7 @@ public class ElectionLogic : LSSceneLogic
 					});
 					servantNameLabel.text = DatatableManager.GetServantNameByID(dataList[index].idServant);
 					servantSpeechLabel.text = dataList[index].ServantSpeech;
-					servantSpeechBubble.gameObject.SetActive (dataList[index].ServantSpeech.Length > 1 ? true : false);
+					servantSpeechBubble.gameObject.SetActive (dataList[index].ServantSpeech.Length > 1);
 					showSpeechPlatform();
 				});
 			}
@@ -208,9 +208,9 @@ public class ElectionLogic : LSSceneLogic
 		remainSecond = (electionSchedule.finish - LSHandler.Inst.serverTime) / 1000;
 		if (remainSecond < 0) remainSecond = 0;
 
-		long hour = remainSecond / 3600;
-		long minutes = (remainSecond % 3600) / 60;
-		long second = (remainSecond % 60);
+		long hour = remainSecond / GameDefine.HOUR_SEC;
+		long minutes = (remainSecond % GameDefine.HOUR_SEC) / GameDefine.MIN_SEC;
+		long second = (remainSecond % GameDefine.MIN_SEC);
 		remainTimeLabel.text = string.Format ("{0:00}:{1:00}:{2:00}", hour, minutes, second);
 	}
 	

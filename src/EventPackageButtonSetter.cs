@@ -18,8 +18,7 @@ public class EventPackageButtonSetter : MonoBehaviour
 
 	public void SetEventPackageButton()
 	{
-		bool flag = CheckIsEventPackage();
-		if (flag)
+		if (CheckIsEventPackage())
 		{
 			base.gameObject.SetActive(value: true);
 			SetTimer();
@@ -62,18 +61,18 @@ public class EventPackageButtonSetter : MonoBehaviour
 
 	private void UpdateLeftTimeLabel()
 	{
-		long num = (long)Mathf.Max(0f, _packagelist[0].finish - LSHandler.Inst.serverTime);
-		num /= 1000;
-		long num2 = num / 3600;
-		long num3 = num % 3600 / 60;
-		long num4 = num % 60;
-		if (num <= 0)
+		long remainSec = (long)Mathf.Max(0f, _packagelist[0].finish - LSHandler.Inst.serverTime);
+		remainSec /= 1000;
+		long hours = remainSec / GameDefine.HOUR_SEC;
+		long minutes = remainSec % GameDefine.HOUR_SEC / GameDefine.MIN_SEC;
+		long seconds = remainSec % GameDefine.MIN_SEC;
+		if (remainSec <= 0)
 		{
 			SetEndTime();
 		}
 		else
 		{
-			leftTimeLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat("{0:00}:{1:00}:{2:00}", num2, num3, num4);
+			leftTimeLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat("{0:00}:{1:00}:{2:00}", hours, minutes, seconds);
 		}
 	}
 

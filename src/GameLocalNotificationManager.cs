@@ -397,7 +397,7 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
 
         long currentMilliSec = AL.Util.Millis;
         // Hour setting in milliseconds, e.g. 12 becomes 43,200,000.
-        long _12Millis = GameSetting.Inst.SmartPushType1Time1 * 60 * 60 * 1000;
+        long firstPushHourMillis = GameSetting.Inst.SmartPushType1Time1 * 60 * 60 * 1000;
         float remainTime = -1.0f;
 
 
@@ -412,7 +412,7 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
             if (retensionDay == data2.CheckValue && AlreadySmartPushRewardID < data2.ID)
             {
                 //오늘 오전 12시 밀리초 계산
-                long todayTime = _12Millis + (long)(DateTime.Today - new DateTime()).TotalMilliseconds;
+                long todayTime = firstPushHourMillis + (long)(DateTime.Today - new DateTime()).TotalMilliseconds;
 
                 // todayTime is today's local midnight, counted in milliseconds from DateTime's
                 // zero point, plus the configured hour, compared directly with AL.Util.Millis;
@@ -485,8 +485,8 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
 
             // Two hours of the day taken from GameSetting, in milliseconds; every scheduled row
             // gets one reminder at each.
-            long _12Millis = GameSetting.Inst.SmartPushType1Time1 * 60 * 60 * 1000;
-            long _20Millis = GameSetting.Inst.SmartPushType1Time2 * 60 * 60 * 1000;
+            long firstPushHourMillis = GameSetting.Inst.SmartPushType1Time1 * 60 * 60 * 1000;
+            long secondPushHourMillis = GameSetting.Inst.SmartPushType1Time2 * 60 * 60 * 1000;
 
             // Stops at the first row, going down from the highest ID, whose day the player has
             // already passed, so only today's and later rows are scheduled.
@@ -503,7 +503,7 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
                 else if (retensionDay == data.CheckValue)
                 {
                     //오늘 오전 xx시 밀리초 계산
-                    long todayTime = _12Millis + (long)(DateTime.Today - new DateTime()).TotalMilliseconds;
+                    long todayTime = firstPushHourMillis + (long)(DateTime.Today - new DateTime()).TotalMilliseconds;
 
                     // A row for today is skipped when its first hour has already passed, so
                     // neither of its two reminders is scheduled.
@@ -513,12 +513,9 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
                     }
 
                     // Builds the two target moments for today from the configured hours.
-                    long todayTime2 = _20Millis + (long)(DateTime.Today - new DateTime()).TotalMilliseconds;
-                    DateTime dt = new DateTime().AddMilliseconds(todayTime);
-                    dt = new DateTime();
-                    var timespan = dt.AddMilliseconds(todayTime) - new DateTime().AddMilliseconds(currentMilliSec);
-                    DateTime dt2 = new DateTime();
-                    var timespan2 = dt2.AddMilliseconds(todayTime2) - new DateTime().AddMilliseconds(currentMilliSec);
+                    long todayTime2 = secondPushHourMillis + (long)(DateTime.Today - new DateTime()).TotalMilliseconds;
+                    var timespan = new DateTime().AddMilliseconds(todayTime) - new DateTime().AddMilliseconds(currentMilliSec);
+                    var timespan2 = new DateTime().AddMilliseconds(todayTime2) - new DateTime().AddMilliseconds(currentMilliSec);
 
                     string notificationTitle = DatatableManager.GetUIText(UIText.NOTI_LOCAL_TITLE);
                     string notificationMessage = data.PushText_1;
@@ -550,13 +547,11 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
                     // milliseconds from DateTime's zero point.
                     var timespan = (dt - new DateTime().AddMilliseconds(currentMilliSec));
 
-                    DateTime dt22 = new DateTime();
                     // From that midnight it adds remainDay - 1 more days and the first hour, so
                     // remainDay 2 with an hour of 12 lands at 12:00 two days after today;
                     // timespan3 does the same with the second hour.
-                    var timespan2 = dt22.Add(timespan).AddDays(remainDay - 1).AddMilliseconds(_12Millis) - new DateTime();
-                    DateTime dt222 = new DateTime();
-                    var timespan3 = dt222.Add(timespan).AddDays(remainDay - 1).AddMilliseconds(_20Millis) - new DateTime();
+                    var timespan2 = new DateTime().Add(timespan).AddDays(remainDay - 1).AddMilliseconds(firstPushHourMillis) - new DateTime();
+                    var timespan3 = new DateTime().Add(timespan).AddDays(remainDay - 1).AddMilliseconds(secondPushHourMillis) - new DateTime();
 
                     string notificationTitle = DatatableManager.GetUIText(UIText.NOTI_LOCAL_TITLE);
                     string notificationMessage = data.PushText_1;
@@ -757,8 +752,7 @@ public class GameLocalNotificationManager : MonoSingle<GameLocalNotificationMana
         // Gives a fixed one-hour reminder only when no exploration spot is set; -1 means none.
         if (LSHandler.Inst.user.idExploreSpot == 0)
         {
-            long periodMillis = 1 * 60 * 60 * 1000;
-            return periodMillis;
+            return 60 * 60 * 1000;
         }
         return -1;
     }

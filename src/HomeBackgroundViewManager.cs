@@ -34,7 +34,7 @@ public class HomeBackgroundViewManager : MonoBehaviour
 		3
 	};
 
-	private long secondOfDay = 86400000L;
+	private long dayMillis = Defines.OneDayMillis;
 
 	/// <summary>
 	/// Milliseconds since midnight. Each pair of boundaries 15 seconds apart makes a short fade,
@@ -42,7 +42,7 @@ public class HomeBackgroundViewManager : MonoBehaviour
 	/// </summary>
 	private long[] imageTime = new long[]
 	{
-		(long)(6.0 * (double)HomeBackgroundViewManager.hour + 59.0 * (double)HomeBackgroundViewManager.minute + 45.0 * (double)HomeBackgroundViewManager.second),
+		6L * HomeBackgroundViewManager.hour + 59L * HomeBackgroundViewManager.minute + 45L * HomeBackgroundViewManager.second,
 		7L * HomeBackgroundViewManager.hour,
 		7L * HomeBackgroundViewManager.hour + 15L * HomeBackgroundViewManager.second,
 		10L * HomeBackgroundViewManager.hour,
@@ -61,10 +61,8 @@ public class HomeBackgroundViewManager : MonoBehaviour
 
 	public void Init()
 	{
-		int[] array = this.imageIndex;
-		for (int i = 0; i < array.Length; i++)
+		foreach (int index in this.imageIndex)
 		{
-			int index = array[i];
 			if (GameSetting.Inst.HomeList.Count > index)
 			{
 				ResourceManager.Inst.LoadTexture(GameSetting.Inst.HomeList[index], delegate(Texture tex)
@@ -79,7 +77,7 @@ public class HomeBackgroundViewManager : MonoBehaviour
 		}
 		// A speed above 1 shortens the simulated day, and every boundary is scaled by the same
 		// factor.
-		this.secondOfDay = (long)((double)this.secondOfDay / (double)this.speed);
+		this.dayMillis = (long)((double)this.dayMillis / (double)this.speed);
 		for (int j = 0; j < this.imageTime.Length; j++)
 		{
 			this.imageTime[j] = (long)((double)this.imageTime[j] / (double)this.speed);
@@ -100,43 +98,42 @@ public class HomeBackgroundViewManager : MonoBehaviour
 
 	private void UpdateBackgroundImage()
 	{
-		this.UpdateTimeLabel(AL.Util.Millis % this.secondOfDay);
+		this.UpdateTimeLabel(AL.Util.Millis % this.dayMillis);
 		long passTime = 0L;
 		long remainTime = 0L;
-		long num = AL.Util.Millis % this.secondOfDay;
-		long num2 = this.secondOfDay - this.imageTime[this.imageTime.Length - 1];
+		long timeOfDay = AL.Util.Millis % this.dayMillis;
+		long wrapGap = this.dayMillis - this.imageTime[this.imageTime.Length - 1];
 		for (int i = 0; i < this.imageTime.Length; i++)
 		{
-			if (num < this.imageTime[i])
+			if (timeOfDay < this.imageTime[i])
 			{
 				// Before the first boundary, the elapsed time wraps back to the last boundary of
 				// the previous day.
-				passTime = ((i >= 1) ? (num - this.imageTime[i - 1]) : (num + num2));
-				remainTime = this.imageTime[i] - num;
+				passTime = ((i >= 1) ? (timeOfDay - this.imageTime[i - 1]) : (timeOfDay + wrapGap));
+				remainTime = this.imageTime[i] - timeOfDay;
 				this.SetBackgroundImageView(i, passTime, remainTime);
 				return;
 			}
 		}
-		passTime = num - this.imageTime[this.imageTime.Length - 1];
+		passTime = timeOfDay - this.imageTime[this.imageTime.Length - 1];
 		// After the last boundary, the time remaining runs into the next day's first boundary.
-		remainTime = this.secondOfDay - num + this.imageTime[0];
+		remainTime = this.dayMillis - timeOfDay + this.imageTime[0];
 		this.SetBackgroundImageView(0, passTime, remainTime);
 	}
 
 	private void SetBackgroundImageView(int index, long passTime, long remainTime)
 	{
 		// Slot 0 fades from the last image, which wraps around.
-		int index2 = (index >= 1) ? (index - 1) : (this.backgroundImage.Count - 1);
-		this.leftBackgroundImageView1.image = this.backgroundImage[index2];
-		this.rightBackgroundImageView1.image = this.backgroundImage[index2];
+		int previousIndex = (index >= 1) ? (index - 1) : (this.backgroundImage.Count - 1);
+		this.leftBackgroundImageView1.image = this.backgroundImage[previousIndex];
+		this.rightBackgroundImageView1.image = this.backgroundImage[previousIndex];
 		this.leftBackgroundImageView2.image = this.backgroundImage[index];
 		this.rightBackgroundImageView2.image = this.backgroundImage[index];
-		UIImageView uIImageView = this.leftBackgroundImageView2;
 		// The fade fraction runs from 0 to 1 between the two boundaries. For example, 5 s passed
 		// out of 15 s gives an alpha of 0.33.
 		float alpha = (float)passTime / (float)(remainTime + passTime);
 		this.rightBackgroundImageView2.alpha = alpha;
-		uIImageView.alpha = alpha;
+		this.leftBackgroundImageView2.alpha = alpha;
 	}
 
 	private void UpdateTimeLabel(long currentTime)
@@ -146,9 +143,9 @@ public class HomeBackgroundViewManager : MonoBehaviour
 			return;
 		}
 		// Scale factor that shows the game clock on a 24-hour face when speed is not 1.
-		float num = this.secondOfDay / 8.64E+07f;
-		int num2 = (int)(currentTime / (3600f * num * 1000f));
-		int num3 = (int)(currentTime / (60f * num * 1000f)) % 60;
-		this.timeLabel.text = string.Format("{0:00}:{1:00}", num2, num3);
+		float speedScale = this.dayMillis / (float)Defines.OneDayMillis;
+		int hours = (int)(currentTime / (3600f * speedScale * 1000f));
+		int minutes = (int)(currentTime / (60f * speedScale * 1000f)) % 60;
+		this.timeLabel.text = string.Format("{0:00}:{1:00}", hours, minutes);
 	}
 }

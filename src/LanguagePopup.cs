@@ -71,33 +71,33 @@ public class LanguagePopup : MonoBehaviour
 	private void MakeLanguageButton()
 	{
 		int count = this._languageDataList.Count;
-		float num = this._languageButtonHeight + this._languageButtonYTerm;
-		float num2 = (float)count * num;
-		this._backgroundImageView.height += num2;
-		this._titleLabel.transform.localPosition = new Vector3(this._titleLabel.transform.localPosition.x, this._titleLabel.transform.localPosition.y + num2 * 0.5f, this._titleLabel.transform.localPosition.z);
-		float num3 = this._languageButtonYPosition + num2 * 0.5f;
+		float buttonStep = this._languageButtonHeight + this._languageButtonYTerm;
+		float addedHeight = (float)count * buttonStep;
+		this._backgroundImageView.height += addedHeight;
+		this._titleLabel.transform.localPosition = new Vector3(this._titleLabel.transform.localPosition.x, this._titleLabel.transform.localPosition.y + addedHeight * 0.5f, this._titleLabel.transform.localPosition.z);
+		float buttonY = this._languageButtonYPosition + addedHeight * 0.5f;
 		string languageType = LSUIHandler.Inst.language.GetLanguageType();
 		for (int i = 0; i < this._languageDataList.Count; i++)
 		{
 			LanguageButton component = UnityEngine.Object.Instantiate<GameObject>(this._languageButtonPrefab).GetComponent<LanguageButton>();
 			if (!(component == null))
 			{
-				bool flag = this._languageDataList[i].LanguageType == languageType;
-				if (flag)
+				bool isCurrent = this._languageDataList[i].LanguageType == languageType;
+				if (isCurrent)
 				{
 					this._selectedLanguageData = this._languageDataList[i];
 				}
 				this._languageButtonList.Add(component);
-				component.SetLanguageData(this._languageDataList[i], flag, new Action<LanguageButton, _Datatable.Language>(this.TouchLanguageButton));
+				component.SetLanguageData(this._languageDataList[i], isCurrent, new Action<LanguageButton, _Datatable.Language>(this.TouchLanguageButton));
 				// The button is parented first so that the localPosition set next is relative to
 				// the background.
 				component.transform.parent = this._backgroundImageView.transform;
 				// A slightly negative z keeps the button drawn in front of the background.
-				component.transform.localPosition = new Vector3(0f, num3, -0.1f);
-				num3 -= num;
+				component.transform.localPosition = new Vector3(0f, buttonY, -0.1f);
+				buttonY -= buttonStep;
 			}
 		}
-		this._closeButton.transform.localPosition = new Vector3(this._closeButton.transform.localPosition.x, this._closeButton.transform.localPosition.y - num2 * 0.5f, this._closeButton.transform.localPosition.z);
+		this._closeButton.transform.localPosition = new Vector3(this._closeButton.transform.localPosition.x, this._closeButton.transform.localPosition.y - addedHeight * 0.5f, this._closeButton.transform.localPosition.z);
 	}
 
 	private void TouchLanguageButton(LanguageButton languageButton, _Datatable.Language languageData)

@@ -45,8 +45,8 @@ public class MapSpotsCloudSetter : MonoBehaviour
 		}
 		if (base.transform.localPosition.y == endY)
 		{
-			int num = Random.Range(-1, 2);
-			localPosition.y = startY + 10f * (float)num;
+			int step = Random.Range(-1, 2);
+			localPosition.y = startY + 10f * (float)step;
 		}
 		base.transform.localPosition = localPosition;
 		randomCloud();
@@ -55,8 +55,8 @@ public class MapSpotsCloudSetter : MonoBehaviour
 	private void moveCloudPos()
 	{
 		float movingTime = this.movingTime * (base.transform.localPosition.x - endX) / (startX - endX);
-		int num = Random.Range(-1, 2);
-		cloudView.ChangePositionAnimation(movingTime, endX, endY + 10f * (float)num, UIView.AnimationCurveOption.Linear, delegate
+		int step = Random.Range(-1, 2);
+		cloudView.ChangePositionAnimation(movingTime, endX, endY + 10f * (float)step, UIView.AnimationCurveOption.Linear, delegate
 		{
 			initCloudPos();
 			Invoke("moveCloudPos", delayingTime);
@@ -65,11 +65,11 @@ public class MapSpotsCloudSetter : MonoBehaviour
 
 	private void randomCloud()
 	{
-		int num = Random.Range(-1, 2);
+		int step = Random.Range(-1, 2);
 		Vector3 localScale = base.transform.localScale;
-		localScale.x = 1f - (float)num * 0.2f;
-		localScale.y = 1f - (float)num * 0.2f;
-		localScale.z = 1f - (float)num * 0.2f;
+		localScale.x = 1f - (float)step * 0.2f;
+		localScale.y = 1f - (float)step * 0.2f;
+		localScale.z = 1f - (float)step * 0.2f;
 		base.transform.localScale = localScale;
 		float alpha = Random.Range(0.6f, 1f);
 		cloudView.alpha = alpha;

@@ -151,20 +151,20 @@ public class MateSlice : MonoBehaviour
 
 	private void RemoveCell(int type)
 	{
-		int num = -1;
+		int questIndex = -1;
 		for (int i = 0; i < _questList.Count; i++)
 		{
 			if (_questList[i].iType == type)
 			{
-				num = i;
+				questIndex = i;
 				break;
 			}
 		}
-		if (num != -1)
+		if (questIndex != -1)
 		{
-			_questList.RemoveAt(num);
+			_questList.RemoveAt(questIndex);
 		}
-		mateQuestTableView.RemoveCell(new int[1] { num }, UITableView.UITableAnimationDirection.Bottom);
+		mateQuestTableView.RemoveCell(new int[1] { questIndex }, UITableView.UITableAnimationDirection.Bottom);
 		questStateLabel.text = LSUIHandler.Inst.StringBuilderAppendFormat(UIText.MATE_QUEST_STATE, _questList.Count, MateSetting.Inst.MatePerQuestBoard * LSHandler.Inst.mateServants.Count);
 	}
 
@@ -315,35 +315,35 @@ public class MateSlice : MonoBehaviour
 
 	private bool CoolTimeCheck(int id)
 	{
-		bool flag = false;
+		bool isReady = false;
 		if (LSHandler.Inst.clientData.mateUserActionIdTimeDic.ContainsKey(id))
 		{
 			if (LSHandler.Inst.clientData.mateUserActionIdTimeDic[id] <= LSHandler.Inst.serverTime)
 			{
-				flag = true;
+				isReady = true;
 			}
 			else
 			{
-				flag = false;
+				isReady = false;
 			}
 		}
 		else
 		{
-			flag = true;
+			isReady = true;
 		}
-		if (!flag)
+		if (!isReady)
 		{
-			long num = LSHandler.Inst.clientData.mateUserActionIdTimeDic[id] - LSHandler.Inst.serverTime;
-			num /= 1000;
-			long num2 = num / 3600;
-			long num3 = num % 3600 / 60;
-			long num4 = num % 60;
-			string text = LSUIHandler.Inst.StringBuilderAppendFormat("{0:00}:{1:00}:{2:00}", num2, num3, num4);
+			long remainSec = LSHandler.Inst.clientData.mateUserActionIdTimeDic[id] - LSHandler.Inst.serverTime;
+			remainSec /= 1000;
+			long hours = remainSec / GameDefine.HOUR_SEC;
+			long minutes = remainSec % GameDefine.HOUR_SEC / GameDefine.MIN_SEC;
+			long seconds = remainSec % GameDefine.MIN_SEC;
+			string text = LSUIHandler.Inst.StringBuilderAppendFormat("{0:00}:{1:00}:{2:00}", hours, minutes, seconds);
 			text = LSUIHandler.Inst.StringBuilderAppendFormat(DatatableManager.GetUIText(UIText.MATE_CALL_TIME_LATER), text);
 			Debug.LogWarning(text);
 			SSAlertView.ShowConfirmAlertView(text);
 		}
-		return flag;
+		return isReady;
 	}
 
 	private enum SliceState

@@ -238,10 +238,10 @@ public class PlayLessonLogic : LSSceneLogic
 				try
 				{
 					int idFeed = _feedList[i].idFeed;
-					if (idFeed == 7)
+					if (idFeed == (int)ServerFeedType.Custom)
 					{
 						LSHandler.FeedCustom feedCustom = _feedList[i] as LSHandler.FeedCustom;
-						if (feedCustom.customType == 1)
+						if (feedCustom.customType == (int)CustomFeedType.Popup)
 						{
 							list.Add(_feedList[i].uidFeed);
 						}
@@ -324,22 +324,22 @@ public class PlayLessonLogic : LSSceneLogic
 					PlayLesson(costAP);
 					if (TutorialManager.isProgress)
 					{
-						int num = LSHandler.Inst.clientData.tutorialStep;
-						int num2 = num;
-						switch (num)
+						int step = LSHandler.Inst.clientData.tutorialStep;
+						int nextStep = step;
+						switch (step)
 						{
 						case 2:
 							TutorialManager.Inst.Restore();
-							num2 = 3;
+							nextStep = 3;
 							break;
 						case 3:
 							TutorialManager.Inst.Restore();
-							num2 = 4;
+							nextStep = 4;
 							break;
 						}
-						if (num != num2)
+						if (step != nextStep)
 						{
-							TutorialManager.Inst.SaveStep(num2);
+							TutorialManager.Inst.SaveStep(nextStep);
 						}
 					}
 					try

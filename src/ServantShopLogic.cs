@@ -230,18 +230,18 @@ public class ServantShopLogic : LSSceneLogic
 
     private void SelectCell(UITableView tableView, int index, UITableViewCell cell)
     {
-        ServantShop data1 = Datatable.Inst.dtServantShop[servantShopList[index]];
-        ServantShop1stPrice data2 = servantShop1stPriceList[index];
+        ServantShop shop = Datatable.Inst.dtServantShop[servantShopList[index]];
+        ServantShop1stPrice firstPrice = servantShop1stPriceList[index];
 
-        if (!CheckServantShop(data1))
+        if (!CheckServantShop(shop))
         {
             return;
         }
 
-        string priceType = data2 != null ? data2.Price_Type : data1.Price_Type;
-        int priceValue = data2 != null ? data2.Price_Value : data1.Price_Value;
+        string priceType = firstPrice != null ? firstPrice.Price_Type : shop.Price_Type;
+        int priceValue = firstPrice != null ? firstPrice.Price_Value : shop.Price_Value;
 
-        if (GameExtend.IsFreeServant(data1) && GameExtend.IsEnableBuyFree(data1))
+        if (GameExtend.IsFreeServant(shop) && GameExtend.IsEnableBuyFree(shop))
         {
         }
         else if (!CheckPrice(priceType, priceValue))
@@ -253,22 +253,22 @@ public class ServantShopLogic : LSSceneLogic
         {
             DoShopServant(servantShopList[index]);
         }
-        else if(data1.IsTransform == 1)
+        else if(shop.IsTransform == 1)
         {
             LSUIHandler.Inst.dicSceneData.Remove("ReplaceServants");
-            LSUIHandler.Inst.dicSceneData.Add("ReplaceServants", data1.ID);
+            LSUIHandler.Inst.dicSceneData.Add("ReplaceServants", shop.ID);
             SceneManager.Inst.LoadSceneAsync("ReplaceServants");
         }
-        else if (GameExtend.IsEnableBuyFree(data1))
+        else if (GameExtend.IsEnableBuyFree(shop))
         {
             DoShopServantFree(servantShopList[index]);
         }
         else
         {
-            SSAlertView.ShowConfirmCancelAlertView(GetAlertString(data1, data2),
+            SSAlertView.ShowConfirmCancelAlertView(GetAlertString(shop, firstPrice),
                 delegate (UIAlertView alertView)
                 {
-                    if (CheckServantShop(data1))
+                    if (CheckServantShop(shop))
                     {
                         DoShopServant(servantShopList[index]);
                     }
@@ -474,10 +474,10 @@ public class ServantShopLogic : LSSceneLogic
             LSHandler.Inst.doShopServant(id, 0, 0, done);
     }
 
-    private string GetAlertString(ServantShop data1, ServantShop1stPrice data2)
+    private string GetAlertString(ServantShop shop, ServantShop1stPrice firstPrice)
     {
-        string priceType = data2 != null ? data2.Price_Type : data1.Price_Type;
-        int priceValue = data2 != null ? data2.Price_Value : data1.Price_Value;
+        string priceType = firstPrice != null ? firstPrice.Price_Type : shop.Price_Type;
+        int priceValue = firstPrice != null ? firstPrice.Price_Value : shop.Price_Value;
 
         switch (priceType)
         {

@@ -56,12 +56,12 @@ public class SettingMainLogic : LSSceneLogic
 			{
 				_keyboard.text = _keyboard.text.Substring(0, 16);
 			}
-			int num2 = UnityEngine.Mathf.Min(_couponLabels.Length, UnityEngine.Mathf.CeilToInt((float)_keyboard.text.Length / 4f));
-			for (int j = 0; j < num2; j++)
+			int filledLabels = UnityEngine.Mathf.Min(_couponLabels.Length, UnityEngine.Mathf.CeilToInt((float)_keyboard.text.Length / 4f));
+			for (int j = 0; j < filledLabels; j++)
 			{
 				_couponLabels[j].text = _keyboard.text.Substring(j * 4, UnityEngine.Mathf.Min(4, _keyboard.text.Length - 4 * j));
 			}
-			for (int k = num2; k < _couponLabels.Length; k++)
+			for (int k = filledLabels; k < _couponLabels.Length; k++)
 			{
 				_couponLabels[k].text = string.Empty;
 			}
@@ -80,9 +80,9 @@ public class SettingMainLogic : LSSceneLogic
 		_viewContainer.SetViews(0, 1, 4);
 		if (!GameSetting.Inst.IsAppStoreInReview && GameSetting.Inst.IsEnableCouponCodeAndroid)
 		{
-			bool flag = LSHandler.Inst.user.uidFbPresent == 0;
+			bool hasNoFacebook = LSHandler.Inst.user.uidFbPresent == 0;
 			_viewContainer.AddViews(2);
-			if (flag)
+			if (hasNoFacebook)
 			{
 				_viewContainer.AddViews(3);
 			}
@@ -143,9 +143,9 @@ public class SettingMainLogic : LSSceneLogic
 	public void TouchCouponButton(UIButton button)
 	{
 		UILabel[] couponLabels = _couponLabels;
-		foreach (UILabel uILabel in couponLabels)
+		foreach (UILabel label in couponLabels)
 		{
-			uILabel.text = string.Empty;
+			label.text = string.Empty;
 		}
 		AnimationEffect.InputViewShowAnimation(_couponPopupView);
 		ShowKeyboard(InputType.COUPON, string.Empty);
@@ -158,24 +158,24 @@ public class SettingMainLogic : LSSceneLogic
 
 	public void TouchCouponConfirmButton(UIButton button)
 	{
-		string text = MakeCouponText();
-		if (text.Length > 16)
+		string couponCode = MakeCouponText();
+		if (couponCode.Length > 16)
 		{
-			text = text.Substring(0, 16);
+			couponCode = couponCode.Substring(0, 16);
 		}
-		else if (text.Length < 16)
+		else if (couponCode.Length < 16)
 		{
 			SSAlertView.ShowConfirmAlertView(UIText.GAMESETTING_COUPON_INVALID);
 			return;
 		}
 		SceneManager.Inst.ShowLoadingView();
-		LSHandler.Inst.doCoupon(text, delegate(object doCouponResult)
+		LSHandler.Inst.doCoupon(couponCode, delegate(object doCouponResult)
 		{
 			SceneManager.Inst.HideLoadingView();
-			string text2 = string.Empty;
+			string message = string.Empty;
 			if (doCouponResult == null)
 			{
-				text2 = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_SUCCESS);
+				message = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_SUCCESS);
 				TouchCouponCloseButton(null);
 			}
 			else
@@ -183,20 +183,20 @@ public class SettingMainLogic : LSSceneLogic
 				switch ((string)doCouponResult)
 				{
 				case "INVALID_COUPON":
-					text2 = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_INVALID);
+					message = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_INVALID);
 					break;
 				case "ALREADY_USED_COUPON":
-					text2 = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_ALREADYUSED);
+					message = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_ALREADYUSED);
 					break;
 				case "COUPON_ERROR":
-					text2 = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_ERROR);
+					message = DatatableManager.GetUIText(UIText.GAMESETTING_COUPON_ERROR);
 					break;
 				default:
-					text2 = (string)doCouponResult;
+					message = (string)doCouponResult;
 					break;
 				}
 			}
-			SSAlertView.ShowConfirmAlertView(text2);
+			SSAlertView.ShowConfirmAlertView(message);
 		});
 	}
 
@@ -260,9 +260,9 @@ public class SettingMainLogic : LSSceneLogic
 	{
 		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(16);
 		UILabel[] couponLabels = _couponLabels;
-		foreach (UILabel uILabel in couponLabels)
+		foreach (UILabel label in couponLabels)
 		{
-			stringBuilder.Append(uILabel.text);
+			stringBuilder.Append(label.text);
 		}
 		return stringBuilder.ToString();
 	}

@@ -120,7 +120,7 @@ public class UIScrollView : UIView {
 
 	protected float _verticalScrollSpeed = 0;
 
-	protected UIView _isTouchSubView = null;
+	protected UIView _touchedSubView = null;
 
 	private bool _hasTouchDown = false;
 
@@ -411,7 +411,7 @@ public class UIScrollView : UIView {
 	protected virtual bool PassMouseDownToSubViews(Vector2 touchPosition) {
 		UIView[] subViews = GetComponentsInChildren<UIView>();
 		Array.Sort(subViews, new UIViewCompare().CompareZ);
-		_isTouchSubView = null;
+		_touchedSubView = null;
 		for(int loop = 0;loop<subViews.Length;loop++) {
 			if(subViews[loop] == this) {
 				continue;
@@ -421,7 +421,7 @@ public class UIScrollView : UIView {
 			}
 			if( subViews[loop].isUserInteractive && subViews[loop].isContainWithPosition(touchPosition) ) {
 				subViews[loop].OnMouseDown();
-				_isTouchSubView = subViews[loop];
+				_touchedSubView = subViews[loop];
 				return true;
 			}
 		}
@@ -429,7 +429,7 @@ public class UIScrollView : UIView {
 	}
 
 	protected virtual void PassMouseUpToSubViews(Vector2 touchPosition) {
-		if(_isTouchSubView != null) {
+		if(_touchedSubView != null) {
 			UIView[] subViews = GetComponentsInChildren<UIView>();
 			Array.Sort(subViews, new UIViewCompare().CompareZ);
 			for(int loop = 0;loop<subViews.Length;loop++) {
@@ -440,23 +440,23 @@ public class UIScrollView : UIView {
 					continue;
 				}
 				if( subViews[loop].isUserInteractive && subViews[loop].isContainWithPosition(touchPosition) ) {
-					if( subViews[loop] == _isTouchSubView ) {
+					if( subViews[loop] == _touchedSubView ) {
 						subViews[loop].OnMouseUpAsButton();
 						subViews[loop].OnMouseUp();
 					}
 				}else{
-					if( subViews[loop] == _isTouchSubView ) {
+					if( subViews[loop] == _touchedSubView ) {
 						subViews[loop].OnMouseUp();
 					}
 				}
 			}
-			_isTouchSubView = null;
+			_touchedSubView = null;
 		}
 	}
 
 	protected virtual void PassMouseDragToSubViews() {
-		if( _isTouchSubView != null ) {
-			_isTouchSubView.OnMouseDrag();
+		if( _touchedSubView != null ) {
+			_touchedSubView.OnMouseDrag();
 		}
 	}
 
@@ -471,7 +471,7 @@ public class UIScrollView : UIView {
 				continue;
 			}
 			subViews[loop].OnMouseCancel();
-			_isTouchSubView = null;
+			_touchedSubView = null;
 		}
 	}
 

@@ -760,7 +760,7 @@ public class UITableView : UIScrollView
 		_currentSelectCellIndex = -1;
 		_currentSelectCell = null;
 
-		if (base.PassMouseDownToSubViews(touchPosition) == false || ((object)_isTouchSubView) is UITableViewCell)
+		if (base.PassMouseDownToSubViews(touchPosition) == false || _touchedSubView is UITableViewCell)
 		{
 			foreach (CellInformation cellInfo in _showCells)
 			{

@@ -48,16 +48,16 @@ public class UITableViewServantShopCell : UITableViewCell
 		middleImage.isUsingOriginalImageSize = false;
 	}
 	
-	public void setData(ServantShopLogic _logic, _Datatable.ServantShop data1, _Datatable.ServantShop1stPrice data2)
+	public void setData(ServantShopLogic _logic, _Datatable.ServantShop shop, _Datatable.ServantShop1stPrice firstPrice)
 	{
-		m_ServantShopData = data1;
-		m_1stPriceData = data2;
+		m_ServantShopData = shop;
+		m_1stPriceData = firstPrice;
 
 		m_Logic = _logic;
 
 		m_ToolTip.gameObject.SetActive(GameExtend.IsFreeServant(m_ServantShopData));
 
-		string backImgName = (data2 != null ? data2.BackImage : data1.BackImage);
+		string backImgName = (firstPrice != null ? firstPrice.BackImage : shop.BackImage);
 		ResourceManager.Inst.LoadTexture(backImgName, (texture) => {
 			backImage.image = texture;
 		});
@@ -68,21 +68,21 @@ public class UITableViewServantShopCell : UITableViewCell
 			backRightImage.image = texture;
 		});
 
-		ResourceManager.Inst.LoadTexture((data2 != null ? data2.MiddleImage : data1.MiddleImage), (texture) => {
+		ResourceManager.Inst.LoadTexture((firstPrice != null ? firstPrice.MiddleImage : shop.MiddleImage), (texture) => {
 			middleImage.image = texture;
 		});
 
 		if(m_InfomationButton != null) {
-			m_InfomationButton.gameObject.SetActive(data1.IsInfo != 0);
+			m_InfomationButton.gameObject.SetActive(shop.IsInfo != 0);
 		}
 
-		SetServant(servantLeftImage, data1.ServantThumb_Left);
-		SetServant(servantRightImage, data1.ServantThumb_Right);
+		SetServant(servantLeftImage, shop.ServantThumb_Left);
+		SetServant(servantRightImage, shop.ServantThumb_Right);
 
-		descLabel.text = data1.ProductDesc;
+		descLabel.text = shop.ProductDesc;
 
-		newImage.SetActive(data1.Mark == 1);
-		saleImage.SetActive(data1.Mark == 2);
+		newImage.SetActive(shop.Mark == 1);
+		saleImage.SetActive(shop.Mark == 2);
 
 
 		//필제서번트 상점 쿨타임
@@ -103,11 +103,11 @@ public class UITableViewServantShopCell : UITableViewCell
 			if (result > (long)cooldownBase) {
 				CancelInvoke("TimeUpdate");
 
-				ResourceManager.Inst.LoadTexture(data1.FreeMiddleImage, (texture) => {
+				ResourceManager.Inst.LoadTexture(shop.FreeMiddleImage, (texture) => {
 					middleImage.image = texture;
 				});
 			} else {
-				ResourceManager.Inst.LoadTexture((data2 != null ? data2.MiddleImage : data1.MiddleImage), (texture) => {
+				ResourceManager.Inst.LoadTexture((firstPrice != null ? firstPrice.MiddleImage : shop.MiddleImage), (texture) => {
 					middleImage.image = texture;
 				});
 				TimeUpdate();
@@ -115,7 +115,7 @@ public class UITableViewServantShopCell : UITableViewCell
 		} else {
 			CancelInvoke("TimeUpdate");
 
-			ResourceManager.Inst.LoadTexture((data2 != null ? data2.MiddleImage : data1.MiddleImage), (texture) => {
+			ResourceManager.Inst.LoadTexture((firstPrice != null ? firstPrice.MiddleImage : shop.MiddleImage), (texture) => {
 				middleImage.image = texture;
 			});
 		}
