@@ -47,23 +47,23 @@ public class AlterSidianEnchantResultSlot : UnityEngine.MonoBehaviour
 		switch (state)
 		{
 		case State.Fail:
-			((UnityEngine.Component)successImage).gameObject.SetActive(false);
-			((UnityEngine.Component)failImage).gameObject.SetActive(true);
+			successImage.gameObject.SetActive(false);
+			failImage.gameObject.SetActive(true);
 			m_Enchant_Price_Text.text = SUtil.Text(pvpClassData.gold);
 			if (LSHandler.m_MyPVPData.m_AlterSidianClasses.ContainsKey(pvpClassData.uid))
 			{
-				((UnityEngine.Component)failImage).gameObject.SetActive(false);
+				failImage.gameObject.SetActive(false);
 				m_Enchant_Price_Text.text = SUtil.Text(0);
 			}
 			break;
 		case State.None:
-			((UnityEngine.Component)successImage).gameObject.SetActive(false);
-			((UnityEngine.Component)failImage).gameObject.SetActive(false);
+			successImage.gameObject.SetActive(false);
+			failImage.gameObject.SetActive(false);
 			m_Enchant_Price_Text.text = SUtil.Text(0);
 			break;
 		case State.Success:
-			((UnityEngine.Component)successImage).gameObject.SetActive(true);
-			((UnityEngine.Component)failImage).gameObject.SetActive(false);
+			successImage.gameObject.SetActive(true);
+			failImage.gameObject.SetActive(false);
 			m_Enchant_Price_Text.text = SUtil.Text(pvpClassData.gold);
 			break;
 		}

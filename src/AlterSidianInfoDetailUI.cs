@@ -61,7 +61,7 @@ public class AlterSidianInfoDetailUI : MonoSingle<AlterSidianInfoDetailUI>, Unit
 	protected override void Awake()
 	{
 		base.Awake();
-		m_Ani = ((UnityEngine.Component)this).GetComponent<TweenUIAnimator>();
+		m_Ani = GetComponent<TweenUIAnimator>();
 	}
 
 	public void Init(PVPActor _actor)

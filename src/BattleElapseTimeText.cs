@@ -55,8 +55,8 @@ public class BattleElapseTimeText : MonoSingle<BattleElapseTimeText>
 	protected override void Awake()
 	{
 		base.Awake();
-		m_Text = ((UnityEngine.Component)this).GetComponent<TMPro.TMP_Text>();
-		((UnityEngine.Component)this).gameObject.SetActive(false);
+		m_Text = GetComponent<TMPro.TMP_Text>();
+		gameObject.SetActive(false);
 	}
 
 	public void BattleStart()

@@ -10,7 +10,7 @@ public class BattleRewardPackItem : MonoPoolObject
 		m_Pack = pack;
 		ResourceManager.Inst.LoadTexture(pack.PackImage, delegate(UnityEngine.Texture tex)
 		{
-			m_Tumbnail.sprite = UnityEngine.Sprite.Create((UnityEngine.Texture2D)(object)tex, new UnityEngine.Rect(0f, 0f, (float)tex.width, (float)tex.height), UnityEngine.Vector2.one * 0.5f);
+			m_Tumbnail.sprite = UnityEngine.Sprite.Create((UnityEngine.Texture2D)tex, new UnityEngine.Rect(0f, 0f, (float)tex.width, (float)tex.height), UnityEngine.Vector2.one * 0.5f);
 		});
 	}
 }

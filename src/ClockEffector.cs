@@ -8,8 +8,6 @@ public class ClockEffector : MonoBehaviour
 	[SerializeField]
 	private UIImageView clockImage;
 
-	private static UIViewAnimationInfo.AnimationCompleteDelegateMethod cdf;
-
 	private void Start()
 	{
 	}
@@ -22,7 +20,7 @@ public class ClockEffector : MonoBehaviour
 	private void ClockEffect()
 	{
 		clockImage.ChangeAlphaAnimation(2f, 1f);
-		((UnityEngine.Component)clockEffect).gameObject.SetActive(true);
+		clockEffect.gameObject.SetActive(true);
 		clockEffect.SetTk2dImage("clock_1");
 		clockEffect.ChangeAlphaAnimation(1.5f, 0f, UIView.AnimationCurveOption.EaseIn, delegate
 		{
@@ -47,7 +45,7 @@ public class ClockEffector : MonoBehaviour
 	public void OffClockEffector()
 	{
 		CancelInvoke("ClockEffect");
-		((UnityEngine.Component)clockImage).gameObject.SetActive(false);
-		((UnityEngine.Component)clockEffect).gameObject.SetActive(false);
+		clockImage.gameObject.SetActive(false);
+		clockEffect.gameObject.SetActive(false);
 	}
 }

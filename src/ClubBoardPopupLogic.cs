@@ -61,7 +61,7 @@ public class ClubBoardPopupLogic : MonoBehaviour
 
 		gameObject.SetActive (true);
 		currentLogData = data != null ? data : new LSHandler.GuildLog();
-		_isWrite = data != null ? false : true;
+		_isWrite = data == null;
 		LSHandler.GuildInfo guildInfo = LSHandler.Inst.guildInfoDetails[LSHandler.Inst.user.uidGuild].guild;
 		NamingLabel.gameObject.SetActive (true);
 		NamingLabel.text = data != null ? guildInfo.sName : LSHandler.Inst.user.sName;
@@ -94,7 +94,7 @@ public class ClubBoardPopupLogic : MonoBehaviour
 	public void ShowPopUp(LSHandler.GuildBoard data = null, TouchButtonDelegateMethod touchDelegate = null)
 	{
 		currentData = data != null ? data : new LSHandler.GuildBoard();
-		_isWrite = data != null ? false : true;
+		_isWrite = data == null;
 		NamingLabel.gameObject.SetActive (true);
 		NamingLabel.text = data != null ? data.sName : LSHandler.Inst.user.sName;
 		DateLabel.gameObject.SetActive (!_isWrite);

@@ -700,7 +700,7 @@ public static class ExtendMethod
     public static float GetAspectRatio_H_div_W(this Vector2 _this){
         // Height over width, so (100, 200) gives 2; an x of zero gives infinity or NaN under float
         // division rather than an exception.
-        return (float)_this.y / (float)_this.x;
+        return _this.y / _this.x;
     }
 
     public static bool IsSafe<T>(this List<T> _me) where T : new(){

@@ -294,7 +294,7 @@ public class FondForestGame : MonoBehaviour
             _gaugeImageViews[i].width = gaugeSize;
             _gaugeImageViews[i].transform.localPosition = new Vector3(randomPosition, _gaugeImageViews[i].transform.localPosition.y, _gaugeImageViews[i].transform.localPosition.z);
 
-            _bonusGaugeImageView.gameObject.SetActive((GameSetting.Inst.FondforestHitBonusRatio == 0) ? false : true);
+            _bonusGaugeImageView.gameObject.SetActive(GameSetting.Inst.FondforestHitBonusRatio != 0);
             _bonusGaugeImageView.transform.localPosition = _gaugeImageViews[i].transform.localPosition + new Vector3(0, 0, -1f);
             _bonusGaugeImageView.width = _gaugeSize * GameSetting.Inst.FondforestHitBonusRatio;
         }

@@ -956,12 +956,12 @@ public partial class LSHandler
           succ = true;
           AL.HTTPGateway.Inst.Request("sing-router", new System.Object[1]
           {
-            (object) "init"
-          }, (Action<object>) (loadServerUrl => {
+            "init"
+          }, loadServerUrl => {
             retry--;
             SingRouterHandler.Inst.serverURL = (string) loadServerUrl;
             Global.Inst.PushTimeout(2000L, (Action) (() => this.seRequest(args, cb, retry)));
-          }));
+          });
           return;
         }
       }
@@ -979,7 +979,7 @@ public partial class LSHandler
       }     
       // Any other reply, or a retryable one once retries run out, is passed to cb as it is.
       succ = true;
-      if((object)cb != null)
+      if (cb != null)
         cb(r);
     });
     // If no reply arrives within 10 s, this call is cancelled and re-sent with the same retry
@@ -1004,7 +1004,7 @@ public partial class LSHandler
     // With no session channel, the request fails at once with the network-error text and nothing
     // is sent.
     if (chctx == null) {
-      if((object)cb != null)
+      if (cb != null)
         cb(DatatableManager.GetUIText(UIText.LOGIN_ALERT_NETWORKERROR2));
       return;
     }
@@ -1025,7 +1025,7 @@ public partial class LSHandler
         r = DatatableManager.GetUIText(UIText.CLUB_MENU_INVALIDCLUB);
       }
       
-      if((object)cb != null)
+      if (cb != null)
         cb(r);
     }));
   }

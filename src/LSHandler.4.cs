@@ -506,8 +506,7 @@ public partial class LSHandler
 	/// </summary>
 	public DateTime GetServerDateTime()
 	{
-		DateTime dateTime = new DateTime(1970, 1, 1) + TimeSpan.FromMilliseconds((double)Inst.serverOffsetTime);
-		return dateTime;
+		return new DateTime(1970, 1, 1) + TimeSpan.FromMilliseconds((double)Inst.serverOffsetTime);
 	}
 
 	/// <summary>
@@ -608,8 +607,7 @@ public partial class LSHandler
 	{
 		long seconds = Inst.serverOffsetTime;
 		seconds /= 1000;
-		long day = seconds / 3600 / 24;
-		return day;
+		return seconds / GameDefine.HOUR_SEC / 24;
 	}
 
 	/// <summary>

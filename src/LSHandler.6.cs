@@ -50,14 +50,13 @@ public partial class LSHandler {
 		{
 			int type = int.Parse((AL.Util.JsonDecode(sData) as IDictionary)[FeedCustom.customTypeKey].ToString());
 			LSHandler.Feed result;
-			if (type != 1)
+			if (type != (int)CustomFeedType.Popup)
 			{
-				if (type != 2)
+				if (type != (int)CustomFeedType.VideoAD)
 				{
 					if (type != 3)
 					{
-						result = new LSHandler.Feed();
-						return result;
+						return new LSHandler.Feed();
 					}
 					LSHandler.FeedCustomInappProduct feedCustomInappProduct = new LSHandler.FeedCustomInappProduct();
 					// Only the purchase branch has side effects. When a purchase state is pending,
@@ -88,11 +87,9 @@ public partial class LSHandler {
 					result = feedCustomInappProduct;
 					return result;
 				}
-				result = new LSHandler.FeedCustomVideoAD();
-				return result;
+				return new LSHandler.FeedCustomVideoAD();
 			}
-			result = new LSHandler.FeedCustomPopup();
-			return result;
+			return new LSHandler.FeedCustomPopup();
 		}
 	}
 
@@ -214,7 +211,7 @@ public partial class LSHandler {
 				// this uidBattle, so at most one feed per battle is expected. The battle is the
 				// player's own only when its feed has idFeed 3 and a uidFriend of zero.
 				LSHandler.Feed feed = LSHandler.Inst.feeds.Values.SingleOrDefault((LSHandler.Feed oneFeed) => oneFeed.uidBattle == this.uidBattle);
-				return feed != null && feed.idFeed == 3 && (feed as LSHandler.FeedBattle).uidFriend == 0L;
+				return feed != null && feed.idFeed == (int)ServerFeedType.Battle && (feed as LSHandler.FeedBattle).uidFriend == 0L;
 			}
 		}
 
@@ -990,13 +987,10 @@ public partial class LSHandler {
 					// uidEventMission. Every caller sees that new order afterward, and the
 					// schedules are checked from the lowest uid up.
 					LSHandler.Inst.missionSchedules.Sort((LSHandler.MissionSchedule ms1, LSHandler.MissionSchedule ms2) => ms1.uidEventMission.CompareTo(ms2.uidEventMission));
-					using (List<LSHandler.MissionSchedule>.Enumerator enumerator = LSHandler.Inst.missionSchedules.GetEnumerator()) {
-						while (enumerator.MoveNext()) {
-							LSHandler.MissionSchedule current = enumerator.Current;
-							if (current.isAble && this.isParent(current.idMissionBoard)) {
-								result = true;
-								return result;
-							}
+					foreach (LSHandler.MissionSchedule current in LSHandler.Inst.missionSchedules) {
+						if (current.isAble && this.isParent(current.idMissionBoard)) {
+							result = true;
+							return result;
 						}
 					}
 					result = false;

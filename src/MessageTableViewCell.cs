@@ -46,8 +46,8 @@ public class MessageTableViewCell : UITableViewCell
         LSHandler.Message message = LSHandler.Inst.messages[_uidMessage];
         LSHandler.Friend messenger = LSHandler.Inst.friends.ContainsKey(message.uidSender) ? LSHandler.Inst.friends[message.uidSender] : null;
 
-        servantThumbnail.gameObject.SetActive(message.uidSender != 0 ? true : false);
-        operatorThumnail.gameObject.SetActive(message.uidSender == 0 ? true : false);
+        servantThumbnail.gameObject.SetActive(message.uidSender != 0);
+        operatorThumnail.gameObject.SetActive(message.uidSender == 0);
 
         if (messenger != null && messenger.iTrust == 1)
         {

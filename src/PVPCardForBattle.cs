@@ -134,7 +134,7 @@ public class PVPCardForBattle : PVPCard2D
     {
         get
         {
-            return (int)m_CurrentHP > 0;
+            return m_CurrentHP > 0;
         }
     }
     public float HP_Rate => ((float)CurrentHP / (float)m_Actor.HP);

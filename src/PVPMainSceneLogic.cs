@@ -213,7 +213,7 @@ public class PVPMainSceneLogic : LSSceneLogicSingle<PVPMainSceneLogic>
                     PVPRankingSceneLogic.m_MyRank = null;
                 }
                 LSHandler.Inst.OnRankList += QueryRanks;
-                LSHandler.Inst.doPVPRankList(PVPRankingSceneLogic.ListViewItemCount * 0, PVPRankingSceneLogic.ListViewItemCount, (result2) =>
+                LSHandler.Inst.doPVPRankList(0, PVPRankingSceneLogic.ListViewItemCount, (result2) =>
                 {
                     LSHandler.Inst.OnRankList -= QueryRanks;
                     if (result2 == null)

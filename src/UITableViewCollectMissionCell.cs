@@ -81,29 +81,26 @@ public class UITableViewCollectMissionCell : UITableViewCell
 
 		Dictionary<int, LSHandler.Servant> clearServantDic = new Dictionary<int, LSHandler.Servant>();
 		
-		using(Dictionary<long, LSHandler.Servant>.KeyCollection.Enumerator enumerator = LSHandler.Inst.servants.Keys.GetEnumerator())
+		foreach(long key in LSHandler.Inst.servants.Keys)
 		{
-			while(enumerator.MoveNext())
+			int uidServant = (int)key;
+			
+			// 모으기 대상.... 또는 당첨 리스트 데이터를 찾음.
+			if(data.collectMission.ServantIDList().FindIndex( obj => 
+			                                                 {
+				return obj == Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID;
+			}
+			                                                 ) >= 0)
 			{
-				int uidServant = (int)enumerator.Current;
-				
-				// 모으기 대상.... 또는 당첨 리스트 데이터를 찾음.
-				if(data.collectMission.ServantIDList().FindIndex( obj => 
-				                                                 {
-					return obj == Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID;
-				}
-				                                                 ) >= 0)
+				if(!clearServantDic.ContainsKey(Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID))
 				{
-					if(!clearServantDic.ContainsKey(Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID))
+					clearServantDic[Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID] = LSHandler.Inst.servants[uidServant];
+				}
+				else
+				{
+					if(clearServantDic[Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID].iLV <= LSHandler.Inst.servants[uidServant].iLV)
 					{
 						clearServantDic[Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID] = LSHandler.Inst.servants[uidServant];
-					}
-					else
-					{
-						if(clearServantDic[Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID].iLV <= LSHandler.Inst.servants[uidServant].iLV)
-						{
-							clearServantDic[Datatable.Inst.dtServant[LSHandler.Inst.servants[uidServant].idServant].typeID] = LSHandler.Inst.servants[uidServant];
-						}
 					}
 				}
 			}
@@ -132,8 +129,8 @@ public class UITableViewCollectMissionCell : UITableViewCell
 			if(i < data.collectMission.ServantIDList().Count
 			   && data.collectMissionState != CollectMissionState.INACTIVE)
 			{
-				servantThumbnailList[i].setData(data.collectMission.ServantIDList()[i], false, (clearServantDic.ContainsKey(data.collectMission.ServantIDList()[i]))
-				                                || (data.collectMissionState == CollectMissionState.CLEAR) ? false : true);
+				servantThumbnailList[i].setData(data.collectMission.ServantIDList()[i], false, !((clearServantDic.ContainsKey(data.collectMission.ServantIDList()[i]))
+				                                || (data.collectMissionState == CollectMissionState.CLEAR)));
 			}
 			else
 			{
