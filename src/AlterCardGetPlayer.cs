@@ -35,9 +35,9 @@ public class AlterCardGetPlayer : MonoBehaviour
 
 
 
-	public static ServantCardGetPlayer Make(Transform parent)
+	public static AlterCardGetPlayer Make(Transform parent)
 	{
-		ServantCardGetPlayer sendObject = Instantiate(Resources.Load<ServantCardGetPlayer>("prefab/animation/CardSummonPlayer")) as ServantCardGetPlayer;
+		AlterCardGetPlayer sendObject = Instantiate(Resources.Load<AlterCardGetPlayer>("prefab/animation/CardSummonPlayer")) as AlterCardGetPlayer;
 		Vector3 localPosition = sendObject.transform.localPosition;
 
 		sendObject.transform.parent = parent;

@@ -730,7 +730,7 @@ public static class ExtendMethod
         if (_me != null)     GameObject.DestroyImmediate(_me.gameObject);
     }
 
-    public static void Set(this Color _me, float r, float g, float b, float a = 1.0f)
+    public static void Set(ref this Color _me, float r, float g, float b, float a = 1.0f)
     {
         _me.r = r;
         _me.g = g;

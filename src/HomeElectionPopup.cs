@@ -297,10 +297,6 @@ public class HomeElectionPopup : MonoBehaviour {
 		LSHandler.Inst.doElectionReward(DatatableManager.GetElectionPopupID(PopUpType.Result), dtElectionCellData[servantArrayIndex].electionCandidateData.ID, (obj) => {
 			SceneManager.Inst.HideLoadingView();
 
-			itemPopupView.endOfHideItemPopupViewAnimationDelegate = delegate() {
-			};
-			itemPopupView.Show(LSHandler.Inst.rewards, DatatableManager.GetUIText(UIText.ELECTION_REWARD_POPUP_REWARD));
-
 			if(obj != null) {
 				SSAlertView.ShowConfirmAlertView(DatatableManager.GetServerErrorText((string)obj));
 			} else {

@@ -25,7 +25,7 @@ public class RaidBossThumbnail : MonoBehaviour {
             ResourceManager.Inst.LoadTexture(Datatable.Inst.dtServant[servantID].ThumbImage, (obj) => {
                 ServantImage.image = obj;
             });
+            ServantFrameImage.SetTk2dImage(LSUIHandler.Inst.StringBuilderAppendFormat("frame_{0}",Datatable.Inst.dtServant[servantID].Attribute.ToString()));
         }
-        ServantFrameImage.SetTk2dImage(LSUIHandler.Inst.StringBuilderAppendFormat("frame_{0}",Datatable.Inst.dtServant[servantID].Attribute.ToString()));
     }
 }

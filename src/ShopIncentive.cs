@@ -39,6 +39,11 @@ public class ShopIncentive : MonoBehaviour {
 	int _myScore = 0;
 	int _rewardIndexID = 0;
 
+	// The key of the next reward to claim; the last reward's once every reward is claimed.
+	int nextRewardKey {
+		get { return Math.Min (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + dtFirstKey, Datatable.Inst.dtCrystalIncentive.Count); }
+	}
+
 	void Start () {
 		Init ();
 
@@ -66,7 +71,9 @@ public class ShopIncentive : MonoBehaviour {
 				_rewardIndexID = Datatable.Inst.dtCrystalIncentive.Count + 1;
 			}
 			
-			if (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive < _rewardIndexID-1) {
+			if (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive >= Datatable.Inst.dtCrystalIncentive.Count) {
+				_rewardState = RewardState.None;
+			} else if (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive < _rewardIndexID-1) {
 
 				if( _myScore < Datatable.Inst.dtCrystalIncentive[LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive+dtFirstKey].RwdPoint ){
 					_rewardState = RewardState.None;
@@ -128,27 +135,27 @@ public class ShopIncentive : MonoBehaviour {
 
 	LSHandler.Reward MakeRewardData (){
 		if (LSHandler.Inst.crystalIncentive.ContainsKey (LSHandler.Inst.user.uidUser)) {
-			switch (Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + 1].Rwd_Type) {
+			switch (Datatable.Inst.dtCrystalIncentive [nextRewardKey].Rwd_Type) {
 			case "Item":
 				return LSHandler.MakeReward (null, "Item", new string[]{
-					Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + 1].Rwd_Value,
-					Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + 1].Rwd_Qt.ToString ()
+					Datatable.Inst.dtCrystalIncentive [nextRewardKey].Rwd_Value,
+					Datatable.Inst.dtCrystalIncentive [nextRewardKey].Rwd_Qt.ToString ()
 				});
 			case "Ticket":
 				return LSHandler.MakeReward (null, "Ticket", new string[]{
-					Datatable.Inst.dtCrystalIncentive[LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive+1].Rwd_Qt.ToString()
+					Datatable.Inst.dtCrystalIncentive[nextRewardKey].Rwd_Qt.ToString()
 				});
 			case "Gold":
 				return LSHandler.MakeReward (null, "Gold", new string[]{
-					Datatable.Inst.dtCrystalIncentive[LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive+1].Rwd_Qt.ToString()
+					Datatable.Inst.dtCrystalIncentive[nextRewardKey].Rwd_Qt.ToString()
 				});
 			case "Crystal":
 				return LSHandler.MakeReward (null, "Crystal", new string[]{
-					Datatable.Inst.dtCrystalIncentive[LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive+1].Rwd_Qt.ToString()
+					Datatable.Inst.dtCrystalIncentive[nextRewardKey].Rwd_Qt.ToString()
 				});
 			case "Servant":
 				return LSHandler.MakeReward (null, "Servant", new string[]{
-					Datatable.Inst.dtCrystalIncentive[LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive+1].Rwd_Value
+					Datatable.Inst.dtCrystalIncentive[nextRewardKey].Rwd_Value
 				});
 			default:
 				return LSHandler.MakeReward (null, null, new string[]{ string.Empty });
@@ -187,17 +194,17 @@ public class ShopIncentive : MonoBehaviour {
 		switch (_rewardState) {
 		case RewardState.IsReward:
 			rewardBoxCountView.text = LSUIHandler.Inst.StringBuilderAppendFormat (DatatableManager.GetUIText (UIText.CLUB_BONUSREWARD_BOXCOUNT), LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive, Datatable.Inst.dtCrystalIncentive.Count);
-			guageController.RedrawGauge (Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + 1].ReqNextRank, Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + 1].ReqNextRank);
+			guageController.RedrawGauge (Datatable.Inst.dtCrystalIncentive [nextRewardKey].ReqNextRank, Datatable.Inst.dtCrystalIncentive [nextRewardKey].ReqNextRank);
 			break;
 		case RewardState.None:
 			if (LSHandler.Inst.crystalIncentive.ContainsKey (LSHandler.Inst.user.uidUser)) {
 				rewardBoxCountView.text = LSUIHandler.Inst.StringBuilderAppendFormat (DatatableManager.GetUIText (UIText.CLUB_BONUSREWARD_BOXCOUNT), LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive, Datatable.Inst.dtCrystalIncentive.Count);
 
 				if ( LSHandler.Inst.crystalIncentive[LSHandler.Inst.user.uidUser].idCrystalIncentive == 0 ) {
-					guageController.RedrawGauge (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].iPoint, Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + 1].ReqNextRank);
+					guageController.RedrawGauge (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].iPoint, Datatable.Inst.dtCrystalIncentive [nextRewardKey].ReqNextRank);
 
 				} else {
-					guageController.RedrawGauge (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].iPoint - Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive].RwdPoint, Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive + 1].ReqNextRank);
+					guageController.RedrawGauge (LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].iPoint - Datatable.Inst.dtCrystalIncentive [LSHandler.Inst.crystalIncentive [LSHandler.Inst.user.uidUser].idCrystalIncentive].RwdPoint, Datatable.Inst.dtCrystalIncentive [nextRewardKey].ReqNextRank);
 
 				}
 			} else {

@@ -26,7 +26,7 @@ public static class _DatatableExtensions
 	public static int OpenService(this _Datatable.Area area)
 	{
 		if (area.OnService <= 0)
-			area.OnService = LSHandler.Inst.OnServiceLessonSubList(area.ID);
+			area.OnService = LSHandler.Inst.OnServiceArea(area.ID);
 		return area.OnService;
 	}
 	public static Dictionary<int,List<int>> collectMissionServantIDLists = new Dictionary<int, List<int>>();
